@@ -1,0 +1,7 @@
+namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
+{
+    public class ImportAnalyzingError
+    {
+        public string Description { get; set; }
+    }
+}

@@ -1,0 +1,746 @@
+using Lantevan.WinNcc.Contracts.Attributes;
+using System.Runtime.Serialization;
+
+namespace Lantevan.WinNcc.Contracts
+{
+    /// <summary>
+    /// The data contract namespace is part of the exchanged form, so changing it breaks exchange
+    /// with peers that use the current one.
+    /// </summary>
+    [DataContract(Namespace = "http://network-center.example")]
+    public enum AppliedTaskNumber
+    {
+        /// <summary>
+        /// The wire name "CoordinatorKB2" differs from the member name. Renaming the member leaves
+        /// the exchanged value unchanged, but editing this string breaks data already exchanged.
+        /// Every other member has a bare EnumMember, so its wire name is the member name itself and
+        /// renaming it changes the exchanged form. TunnelsCount 65535 here is the same value that
+        /// other models write as 0xFFFF.
+        /// </summary>
+        [EnumMember(Value = "CoordinatorKB2")]
+        [ResourceNameAndDescription("CoordinatorKB1000", "CoordinatorKB1000Description")]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 65535)]
+        CoordinatorKB1000 = 45,
+        /// <summary>
+        /// Despite its name, this code is flagged as a real task (true), like most members. Only
+        /// Communication, ServerDNS, ServerWINS, CoordinatorEndpoint and
+        /// CoordinatorEndpointWithOpenInternet carry false.
+        /// </summary>
+        [ResourceNameAndDescription("IgnoredTaskCode", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        IgnoredTaskCode = 42,
+
+        /// <summary>
+        /// Zero is the default of any enum, so an unset or default-initialised AppliedTaskNumber
+        /// field reads as BusinessMail rather than as "no task".
+        /// </summary>
+        [ResourceNameAndDescription("BusinessMail", "BusinessMailDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        BusinessMail = 0x00000000,
+
+        /// <summary>
+        /// Numeric values are not in order and mix hex and decimal, so check the whole list before
+        /// adding a value. A duplicate number would compile, but two names would then share one
+        /// code.
+        /// </summary>
+        [ResourceNameAndDescription("ServerSga", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ServerSga = 58,
+
+        [ResourceNameAndDescription("ClientSga", "ClientSgaDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ClientSga = 59,
+
+        /// <summary>
+        /// Marked false, so this code is not counted as a real task even though it is listed and
+        /// serialised like the others.
+        /// </summary>
+        [ResourceNameAndDescription("Communication", "CommunicationDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(false)]
+        Communication = 89,
+
+        [ResourceNameAndDescription("Manager", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        Manager = 0x00000003,
+
+        [ResourceNameAndDescription("Ncc", "NccDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        Ncc = 0x00000004,
+
+        [ResourceNameAndDescription("Dispatcher", "DispatcherDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        Dispatcher = 0x00000005,
+
+        /// <summary>
+        /// The display-name key "CryptoService2" does not match the member name. Resource keys are
+        /// looked up exactly as written, independent of the member identifier.
+        /// </summary>
+        [ResourceNameAndDescription("CryptoService2", "CryptoServiceDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        CryptoService = 32,
+
+        [ResourceNameAndDescription("Mftp", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        Mftp = 20,
+
+        [ResourceNameAndDescription("WinMail", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        WinMail = 0x00000015,
+
+        [ResourceNameAndDescription("VipNetSdk", "VipNetSdkDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        VipNetSdk = 41,
+
+        /// <summary>
+        /// The member is IPLir, but its display keys are VpnClient and VpnClientDescription.
+        /// Renaming one side does not rename the other.
+        /// </summary>
+        [ResourceNameAndDescription("VpnClient", "VpnClientDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        IPLir = 0x00000017,
+
+        /// <summary>
+        /// The keys are spelled "VpnCoorinator" and must match the resource entries character for
+        /// character. Correcting only the spelling here would break the lookup.
+        /// </summary>
+        [ResourceNameAndDescription("VpnCoorinator", "VpnCoorinatorDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        IPAddrServer = 0x00000018,
+
+        [ResourceNameAndDescription("RegistrationPoint", "RegistrationPointDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        RC = 29,
+
+        [ResourceNameAndDescription("ExchangeAssymmetricKey", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ExchangeAssymmetricKey = 25,
+
+        [ResourceNameAndDescription("FileExchange", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        FileExchange = 27,
+
+        [ResourceNameAndDescription("SafeDisk", "SafeDiskDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        SafeDisk = 30,
+
+        [ResourceNameAndDescription("PolicyManager", "PolicyManagerDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        PolicyManager = 12,
+
+        [ResourceNameAndDescription("CrlDelivery", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        CrlDelivery = 33,
+
+        [ResourceNameAndDescription("ViPNetFailover", "ViPNetFailoverDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ViPNetFailover = 37,
+
+        [ResourceNameAndDescription("ViPNetFailover100", "ViPNetFailover100Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ViPNetFailover100 = 104,
+
+        [ResourceNameAndDescription("ViPNetFailover1000", "ViPNetFailover1000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ViPNetFailover1000 = 105,
+
+        [ResourceNameAndDescription("ViPNetFailover2000", "ViPNetFailover2000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ViPNetFailover2000 = 106,
+
+        [ResourceNameAndDescription("ViPNetFailover500", "ViPNetFailover500Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ViPNetFailover500 = 109,
+
+        [ResourceNameAndDescription("Solaris", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        Solaris = 38,
+
+        [ResourceNameAndDescription("ClusterSolaris", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ClusterSolaris = 40,
+
+        [ResourceNameAndDescription("WebGate", "WebGateDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        WebGate = 44,
+
+        [ResourceNameAndDescription("TerminalNavigator", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        TerminalNavigator = 46,
+
+        [ResourceNameAndDescription("TerminalSpectrum", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        TerminalSpectrum = 47,
+
+        [ResourceNameAndDescription("TerminalArealService", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        TerminalArealService = 48,
+
+        [ResourceNameAndDescription("VipNetCluster", "VipNetClusterDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        VipNetCluster = 50,
+
+        [ResourceNameAndDescription("PolicyManagerDomainMember", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        PolicyManagerDomainMember = 53,
+
+        [ResourceNameAndDescription("APMMonnitoring", "APMMonnitoringDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        APMMonnitoring = 54,
+
+        [ResourceNameAndDescription("PublisherService", "PublisherServiceDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        PublisherService = 56,
+
+        [ResourceNameAndDescription("ServerTls", "ServerTlsDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ServerTls = 60,
+
+        [ResourceNameAndDescription("CryptoFile", "CryptoFileDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        CryptoFile = 67,
+
+        [ResourceNameAndDescription("EToken", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        EToken = 70,
+
+        [ResourceNameAndDescription("StateWatcher", "StateWatcherDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        StateWatcher = 71,
+
+        [ResourceNameAndDescription("CryptoServiceLinux", "CryptoServiceLinuxDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        CryptoServiceLinux = 72,
+
+        /// <summary>
+        /// The key uses "ViPNet" while the member uses "VipNet". Keys and member names are matched
+        /// separately, so keep each as it is.
+        /// </summary>
+        [ResourceNameAndDescription("ViPNetTerminal", "ViPNetTerminalDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        VipNetTerminal = 73,
+
+        [ResourceNameAndDescription("TtrSpectrum", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        TtrSpectrum = 74,
+
+        /// <summary>
+        /// 0xFFFF equals 65535, the largest value of an unsigned 16-bit number. The same value
+        /// appears in decimal on CoordinatorKB1000.
+        /// </summary>
+        [ResourceNameAndDescription("HWVPNM", "HWVPNMDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        HWVPNM = 75,
+
+        /// <summary>
+        /// Hardware models carry HwAppliedTaskMetadata with a per-model TunnelsCount, for example 2
+        /// here, 5 for HW100B and 10 for HW100C. Members without the attribute have no tunnel limit
+        /// recorded.
+        /// </summary>
+        [ResourceNameAndDescription("HW100A", "HW100ADescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 2)]
+        HW100A = 64,
+
+        [ResourceNameAndDescription("HW100B", "HW100BDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 5)]
+        HW100B = 65,
+        
+        [ResourceNameAndDescription("HW100C", "HW100CDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 10)]
+        HW100C = 66,
+
+        [ResourceNameAndDescription("HW100CU", "HW100CUDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        HW100CU = 76,
+
+        [ResourceNameAndDescription("HW100AU", "HW100AUDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        HW100AU = 77,
+
+        [ResourceNameAndDescription("HW1000", "HW1000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        HW1000 = 68,
+
+        [ResourceNameAndDescription("HW2000", "HW2000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        HW2000 = 69,
+
+        /// <summary>
+        /// 0x78 is 120, which places this code between StateWatcherVA (119) and HWRPi (0x79, 121),
+        /// not near its neighbours in the list.
+        /// </summary>
+        [ResourceNameAndDescription("HW50AU", "HW50AUDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        HW50AU = 0x00000078,
+
+        [ResourceNameAndDescription("MonitoringAgent", "MonitoringAgentDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        MonitoringAgent = 78,
+
+        [ResourceNameAndDescription("MobileClient", "MobileClientDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ClientIOS = 79,
+
+        [ResourceNameAndDescription("DeviceMagistral", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        DeviceMagistral = 49,
+
+        [ResourceNameAndDescription("DeviceNavigator", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        DeviceNavigator = 51,
+
+        [ResourceNameAndDescription("DeviceSpectrum", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        DeviceSpectrum = 52,
+
+        [ResourceNameAndDescription("DeviceVideotone", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        DeviceVideotone = 55,
+
+        /// <summary>
+        /// 0x39 is 57, which falls between PublisherService (56) and ServerSga (58).
+        /// </summary>
+        [ResourceNameAndDescription("UfsInterface", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        UfsInterface = 0x00000039,
+
+        [ResourceNameAndDescription("IttsTsi", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        IttsTsi = 61,
+
+        [ResourceNameAndDescription("OrderPaymentSystemIntegration", "OrderPaymentSystemIntegrationDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        OrderPaymentSystemIntegration = 62,
+
+        [ResourceNameAndDescription("DeviceTsi", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        DeviceTsi = 63,
+
+        /// <summary>
+        /// 0x50 is 80 and HW110 below is 0x51, or 81. Both sit after ClientIOS (79) in the
+        /// numbering.
+        /// </summary>
+        [ResourceNameAndDescription("HW100CHB", "HW100CHBDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 1)]
+        HW100CHB = 0x00000050,
+        
+        [ResourceNameAndDescription("HW110", "HW110Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 10)]
+        HW110 = 0x00000051,
+
+        [ResourceNameAndDescription("JaltarioMonitoringService", "JaltarioMonitoringServiceDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        JaltarioMonitoringService = 82,
+
+        [ResourceNameAndDescription("ViPNetSecurityGateway", "ViPNetSecurityGatewayDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        ViPNetSecurityGateway = 0x00000053,
+
+        [ResourceNameAndDescription("CoordinatorKB100", "CoordinatorKB100Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        CoordinatorKB100 = 0x00000054,
+
+        /// <summary>
+        /// 147 is the highest code in the list, above ClientForLinux (145), even though this member
+        /// is declared mid-list.
+        /// </summary>
+        [ResourceNameAndDescription("CoordinatorKB5000", "CoordinatorKB5000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        CoordinatorKB5000 = 147,
+
+        /// <summary>
+        /// This coordinator has no HwAppliedTaskMetadata, unlike the surrounding hardware
+        /// coordinators, so no TunnelsCount is attached to it.
+        /// </summary>
+        [ResourceNameAndDescription("CoordinatorHWVA", "CoordinatorHWVADescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        CoordinatorHWVA = 0x00000055,
+
+        [ResourceNameAndDescription("ServerTSP_OCSP", "ServerTSP_OCSPDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ServerTSP_OCSP = 0x00000056,
+
+        [ResourceNameAndDescription("CoordinatorHW10", "CoordinatorHW10Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 2)]
+        CoordinatorHW10 = 0x00000057,
+        
+        [ResourceNameAndDescription("CoordinatorHWMCM", "CoordinatorHWMCMDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        CoordinatorHWMCM = 0x00000058,
+
+        /// <summary>
+        /// 31 fills the gap between SafeDisk (30) and CryptoService (32), although it is declared
+        /// far from them.
+        /// </summary>
+        [ResourceNameAndDescription("UsedInServiceGoal", "DescriptionNotSet")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        UsedInServiceGoal = 31,
+
+        /// <summary>
+        /// ServerDNS and ServerWINS (90, 91) are both flagged false, so neither counts as a real
+        /// task.
+        /// </summary>
+        [ResourceNameAndDescription("ServerDNS", "ServerDNSDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(false)]
+        ServerDNS = 90,
+
+            [ResourceNameAndDescription("ServerWINS", "ServerWINSDescription")]
+            [EnumMember]
+            [AppliedTaskNumber(false)]
+            ServerWINS = 91,
+
+            [ResourceNameAndDescription("CoordinatorHW10VSG", "CoordinatorHW10VSGDescription")]
+            [EnumMember]
+            [AppliedTaskNumber(true)]
+            [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+            CoordinatorHW10VSG = 92,
+
+            /// <summary>
+            /// The description key is shared with the generic CoordinatorHW100VSG text, so this
+            /// member has no description of its own.
+            /// </summary>
+            [ResourceNameAndDescription("CoordinatorHW100Disk1VSG", "CoordinatorHW100VSGDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        CoordinatorHW100Disk1VSG = 93,
+
+        [ResourceNameAndDescription("CoordinatorHW100Advanced", "CoordinatorHW100AdvancedDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        CoordinatorHW100Advanced = 94,
+
+        [ResourceNameAndDescription("CoordinatorHW1000VSG", "CoordinatorHW1000VSGDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        CoordinatorHW1000VSG = 95,
+
+        [ResourceNameAndDescription("CoordinatorHW2000VSG", "CoordinatorHW2000VSGDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        CoordinatorHW2000VSG = 96,
+
+        [ResourceNameAndDescription("CoordinatorVA100", "CoordinatorVA100Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        CoordinatorVA100 = 97,
+
+        [ResourceNameAndDescription("CoordinatorVA1000", "CoordinatorVA1000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        CoordinatorVA1000 = 98,
+
+        [ResourceNameAndDescription("CoordinatorVA2000", "CoordinatorVA2000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        CoordinatorVA2000 = 99,
+
+        [ResourceNameAndDescription("CoordinatorHW100D", "CoordinatorHW100DDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 100)]
+        CoordinatorHW100D = 100,
+
+        [ResourceNameAndDescription("CoordinatorHW50A", "CoordinatorHW50ADescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 2)]
+        CoordinatorHW50A = 102,
+
+        [ResourceNameAndDescription("CoordinatorHW50B", "CoordinatorHW50BDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 5)]
+        CoordinatorHW50B = 103,
+
+        [ResourceNameAndDescription("Communicator", "CommunicatorDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        Communicator = 101,
+
+        [ResourceNameAndDescription("CoordinatorVA500", "CoordinatorVA500Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        CoordinatorVA500 = 108,
+
+        [ResourceNameAndDescription("HW1000C", "HW1000CDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        HW1000C = 110,
+
+        [ResourceNameAndDescription("HW1000D", "HW1000DDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        HW1000D = 111,
+
+        [ResourceNameAndDescription("HW5000", "HW5000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        HW5000 = 112,
+
+        [ResourceNameAndDescription("IG10", "IG10Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 5)]
+        IG10 = 113,
+
+        [ResourceNameAndDescription("IPSecGatewayConnection", "IPSecGatewayConnectionDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        IPSecGatewayConnection = 114,
+
+        [ResourceNameAndDescription("IPSecClientToSite", "IPSecClientToSiteDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        IPSecClientToSite = 115,
+
+        [ResourceNameAndDescription("CoordinatorKB2000", "CoordinatorKB2000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        CoordinatorKB2000 = 116,
+
+        /// <summary>
+        /// The keys use "Statewatcher" with a lower-case w while the members use StateWatcher.
+        /// Lookups go by the key string as written.
+        /// </summary>
+        [ResourceNameAndDescription("StatewatcherHW1000", "StatewatcherHW1000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        StateWatcherHW1000 = 117,
+
+        [ResourceNameAndDescription("StatewatcherHW2000", "StatewatcherHW2000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        StateWatcherHW2000 = 118,
+
+        [ResourceNameAndDescription("StatewatcherVA", "StatewatcherVADescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        StateWatcherVA = 119,
+
+        [ResourceNameAndDescription("HWRPi", "HWRPiDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 10)]
+        HWRPi = 0x00000079,
+
+        /// <summary>
+        /// The same key serves as both name and description here, so both texts resolve to one
+        /// resource entry. This member and the next are flagged false.
+        /// </summary>
+        [ResourceNameAndDescription("CoordinatorEndpoint", "CoordinatorEndpoint")]
+        [EnumMember]
+        [AppliedTaskNumber(false)]
+        CoordinatorEndpoint = 128,
+
+        [ResourceNameAndDescription("CoordinatorEndpointWithOpenInternet", "CoordinatorEndpointWithOpenInternet")]
+        [EnumMember]
+        [AppliedTaskNumber(false)]
+        CoordinatorEndpointWithOpenInternet = 135,
+
+        [ResourceNameAndDescription("ConServer", "ConServerDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ConServer = 129,
+
+        [ResourceNameAndDescription("CPNs", "CPNsDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        CPNs = 130,
+
+        /// <summary>
+        /// The xF models record TunnelsCount 0, which is distinct from 0xFFFF. Code reading the
+        /// attribute must not treat the two values alike.
+        /// </summary>
+        [ResourceNameAndDescription("xF100", "xF100Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0)]
+        xF100 = 131,
+
+        [ResourceNameAndDescription("xF1000", "xF1000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0)]
+        xF1000 = 132,
+
+        [ResourceNameAndDescription("xF2000", "xF2000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0)]
+        xF2000 = 133,
+
+        [ResourceNameAndDescription("xF5000", "xF5000Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0)]
+        xF5000 = 134,
+
+        /// <summary>
+        /// In the IG10 and IG100 series, the A variants carry 5 tunnels and the B variants carry
+        /// 0xFFFF. Keep this pairing in mind when adding a variant.
+        /// </summary>
+        [ResourceNameAndDescription("IG10A0", "IG10A0Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 5)]
+        IG10A0 = 136,
+
+        [ResourceNameAndDescription("IG10B0", "IG10B0Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        IG10B0 = 137,
+
+        [ResourceNameAndDescription("IG10A1", "IG10A1Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 5)]
+        IG10A1 = 138,
+
+        [ResourceNameAndDescription("IG10B1", "IG10B1Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        IG10B1 = 139,
+
+        [ResourceNameAndDescription("IG100A0", "IG100A0Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 5)]
+        IG100A0 = 140,
+
+        [ResourceNameAndDescription("IG100B0", "IG100B0Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        IG100B0 = 141,
+
+        [ResourceNameAndDescription("IG100A1", "IG100A1Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 5)]
+        IG100A1 = 142,
+
+        [ResourceNameAndDescription("IG100B1", "IG100B1Description")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0xFFFF)]
+        IG100B1 = 143,
+
+        [ResourceNameAndDescription("xFVA", "xFVADescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        [HwAppliedTaskMetadata(TunnelsCount = 0)]
+        xFVA = 144,
+
+        /// <summary>
+        /// 145 is the last value in declaration order but not the largest, since CoordinatorKB5000
+        /// is 147. Choose any new code from the gaps or above 147.
+        /// </summary>
+        [ResourceNameAndDescription("ClientForLinux", "ClientForLinuxDescription")]
+        [EnumMember]
+        [AppliedTaskNumber(true)]
+        ClientForLinux = 145,
+    }
+}

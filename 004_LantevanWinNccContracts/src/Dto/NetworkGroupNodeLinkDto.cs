@@ -1,0 +1,16 @@
+using System.Runtime.Serialization;
+using Lantevan.WinNcc.Contracts.Attributes;
+
+namespace Lantevan.WinNcc.Contracts.Dto
+{
+	[DataContract(Namespace = "http://winncc.example")]
+	[DtoDomainType(DomainType = DomainModel.NetworkGroupsLink)]
+	public class NetworkGroupNodeLinkDto : BaseDto
+	{
+		[DataMember]
+		public int NetworkGroupId { get; set; }
+
+		[DataMember]
+		public int NetworkNodeId { get; set; }
+	}
+}

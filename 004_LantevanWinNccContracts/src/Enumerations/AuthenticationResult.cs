@@ -1,0 +1,26 @@
+using System.Runtime.Serialization;
+using Lantevan.WinNcc.Resources;
+
+namespace Lantevan.WinNcc.Contracts.Enumerations
+{
+	/// Результат аутентификации
+	[DataContract(Namespace = "http://winncc.lantevan.ru")]
+	public enum AuthenticationResult : int
+	{
+		/// Вход в систему произведен успешно
+		[EnumMember] 
+		AuthenticationSucceeded = 0,
+		/// У пользователя уже есть активная сессия
+		[EnumMember] 
+		UsersSessionExists = 1,
+		/// Вход в систему не выполнен
+		[EnumMember] 
+		AuthenticationFailed = 2,
+		/// Номер сессии отменен сервером
+		[EnumMember]
+		ServerSessionAbort = 3,
+		/// Номер сессии неверный
+		[EnumMember]
+		UsersSessionInvalid=4
+	}
+}

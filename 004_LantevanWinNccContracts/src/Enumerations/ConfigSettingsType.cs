@@ -1,0 +1,14 @@
+using System.Runtime.Serialization;
+using Lantevan.WinNcc.Resources;
+
+namespace Lantevan.WinNcc.Contracts.Enumerations
+{
+    /// Тип конфигурационного файла
+    [DataContract(Namespace = "http://winncc.lantevan.ru")]
+    public enum ConfigSettingsType : int
+    {
+        /// Конфигурационный файл клиента ViPNet Terminal
+        [EnumMember] 
+        ViPNetTerminal = 1
+    }
+}

@@ -1,0 +1,13 @@
+namespace Lantevan.WinNcc.Contracts.Enumerations
+{
+	/// Важность конфликта (поиска не соблюдённых зависимостей)
+	public enum ConflictSeverity
+	{
+		/// Предупреждение
+		Warning = 1,
+		/// Ошибка
+		Error = 2,
+		///Информация
+		Information=3
+	}
+}

@@ -1,0 +1,18 @@
+using System.Runtime.Serialization;
+using Lantevan.WinNcc.Resources;
+
+namespace Lantevan.WinNcc.Contracts.Enumerations
+{
+	/// Тип операции, выполняемой при подготовке данных для отправки.
+	[DataContract(Namespace = "http://winncc.lantevan.ru")]
+	public enum LoadType:int
+	{
+		/// Загрузка FTP
+		[EnumMember]
+		MFTP=1,
+		/// Загрузка узла пользователя
+		[EnumMember]
+		User=2
+
+	}
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Lantevan.WinNcc.Contracts.Terminal
+{
+    /// <summary>
+    /// Коллекция параметров профиля подключения
+    /// </summary>
+    public class TerminalParameterCollection : List<TerminalParameter>
+    {
+    }
+}

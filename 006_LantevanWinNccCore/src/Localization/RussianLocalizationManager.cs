@@ -1,0 +1,57 @@
+namespace Lantevan.WinNcc.Core.Localization
+{
+    using System;
+
+    public class RussianLocalizationManager : LocalizationManager
+    {
+        public override string GetDateTimeFormatString()
+        {
+            return "dd.MM.yy HH:mm";
+        }
+
+        public override string GetPlural(int number, string pattern)
+        {
+            string[] splittedPattern = pattern.Split(new[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
+            if (splittedPattern.Length != 3)
+            {
+                throw new ArgumentException("A pattern must have 3 variants", pattern);
+            }
+
+            int index = this.GetIndexByNumber(number);
+
+            return splittedPattern[index];
+        }
+
+        /// <summary>
+        /// The teen check must come first, otherwise 11 would be singular. 21 gives 0, 22 gives 1,
+        /// 25 gives 2, and 111 and 112 give 2. Negative numbers leave negative remainders and reach
+        /// the exception.
+        /// </summary>
+        private int GetIndexByNumber(int number)
+        {
+            int n1 = number % 100;
+            if (n1 >= 10 && n1 <= 20)
+            {
+                return 2;
+            }
+
+            int n2 = number % 10;
+            if (n2 == 1)
+            {
+                return 0;
+            }
+
+            if (n2 >= 2 && n2 <= 4)
+            {
+                return 1;
+            }
+
+            if ((n2 >= 5 && n2 <= 9) || n2 == 0)
+            {
+                return 2;
+            }
+
+            throw new ApplicationException("A plural is not defined");
+        }
+    }
+}

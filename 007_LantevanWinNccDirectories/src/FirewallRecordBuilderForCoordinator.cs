@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using FirewallSettings = Lantevan.WinNcc.Contracts.FirewallSettings;
+
+namespace Lantevan.WinNcc.Directories {
+    /// <summary>
+    /// Абстрактный класс для создания записей брандмауэра для координаторов.
+    /// </summary>
+    /// <typeparam name="TSettings">Тип настроек брандмауэра.</typeparam>
+    public abstract class FirewallRecordBuilderForCoordinator<TSettings> :
+            IpLirRecordBuilderBase
+            where TSettings : FirewallSettings.BaseFirewallSettings {
+
+        /// <summary>
+        /// Создать запись для записи с адресом адаптера сетевого адаптера.
+        /// </summary>
+        /// <param name="node">Настраиваемый узел.</param>
+        /// <param name="settings">Настройки брандмауэра.</param>
+        /// <returns>Запись с адресом адаптера.</returns>
+        protected virtual IplirAdrRecord GetAdapterIpRecord( NetworkNodeData node, TSettings settings ) {
+
+            return new IplirAdrRecord(
+                node.NetworkAddress,
+                string.Format(
+                    "E:{0}-0.0.0.0:OUT",
+                    string.IsNullOrEmpty( settings.FirewallAdapterIPAddress ) ? "0.0.0.0" : settings.FirewallAdapterIPAddress ),
+                FirewallSettings.ConfigurationType.Local );
+        }
+
+        /// <summary>
+        /// Получить собственные записи для координаторакоординатора.
+        /// </summary>
+        /// <param name="node">Настраиваемый узел.</param>
+        /// <param name="settings">Настройки брандмауэра.</param>
+        /// <returns>Перечисление записей.</returns>
+        protected virtual IEnumerable<IplirAdrRecord> GetOwnRecordsForCoordinator( NetworkNodeData node, TSettings settings ) {
+            // Default yields nothing; derived builders override to add their own entries.
+            yield break;
+        }
+
+        /// <summary>
+        /// Получить публичные записи для координатора.
+        /// </summary>
+        /// <param name="node">Настраиваемый узел.</param>
+        /// <param name="settings">Настройки брандмауэра.</param>
+        /// <returns>Перечисление записей.</returns>
+        protected virtual IEnumerable<IplirAdrRecord> GetPublicRecordsForCoordinator( NetworkNodeData node, TSettings settings ) {
+            // Default yields nothing; derived builders override to add published entries.
+            yield break;
+        }
+
+        /// <summary>
+        ///  Получить запись с адрессом адаптера, если нужно.
+        /// </summary>
+        /// <param name="node">Настраиваемый узел.</param>
+        /// <param name="settings">Настройки брандмауэра.</param>
+        /// <returns>Перечисление записей.</returns>
+        private IEnumerable<IplirAdrRecord> GetAdapterIpRecordIfSetted( NetworkNodeData node, TSettings settings ) {
+            // The adapter record is produced only when the adapter address type is ManuallySet;
+            // otherwise the sequence is empty.
+            if( settings.AdapterIPAddressType == FirewallSettings.AdapterIPAddressType.ManuallySet ) {
+                yield return GetAdapterIpRecord( node, settings );
+            }
+        }
+    }
+}

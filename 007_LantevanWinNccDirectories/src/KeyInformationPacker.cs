@@ -1,0 +1,149 @@
+using System;
+using System.Runtime.InteropServices;
+using Lantevan.WinNcc.Edm;
+using Lantevan.WinNcc.Edm.Repositories;
+
+namespace Lantevan.WinNcc.Directories
+{
+    /// <summary>
+    /// Усовершенствованный упаковщик ключевой информации.
+    /// </summary>
+    public class KeyInformationPacker
+    {
+        [DllImport("pack_ke.dll", EntryPoint = "PKEGlueOpenBuffer", CallingConvention = CallingConvention.Cdecl)]
+        private static extern IntPtr PKEGlueOpenBuffer(byte[] buffer, int size);
+
+        [DllImport("pack_ke.dll", EntryPoint = "PKEGlueAddFile", CallingConvention = CallingConvention.Cdecl)]
+        private static extern int PKEGlueAddFile(IntPtr handle, string name, byte[] data, int dataSize, int attr, DateTime lastWriteTime);
+
+        [DllImport("pack_ke.dll", EntryPoint = "PKEGlueSerializeToBuffer", CallingConvention = CallingConvention.Cdecl)]
+        private static extern int PKEGlueSerializeToBuffer(IntPtr handle, IntPtr buffer, out int bufferSize);
+
+        [DllImport("pack_ke.dll", EntryPoint = "PKEGlueCloseObject", CallingConvention = CallingConvention.Cdecl)]
+        private static extern void PKEGlueCloseObject(IntPtr handle);
+        
+        /// <summary>
+        /// Упаковывает данные обновлений криптоокружения в пакет с ключевой информацией.
+        /// </summary>
+        /// <param name="node">Узел.</param>
+        /// <param name="repository">Хранилище.</param>
+        /// <param name="needPackKcaContent">Признак необходимости упаковки P7S в ключевой пакет.</param>
+        /// <param name="packName">Имя пакета.</param>
+        public KeyInfoPack GetCAUpdatesForNode(NetworkNode node, IEntityRepository repository, bool needPackKcaContent, string packName)
+        {
+            // With needPackKcaContent false, the raw updates are returned unpacked.
+            byte[] keyInformation = node.GetKeysForNode().CADataUpdates;
+
+            if (needPackKcaContent)
+            {
+                keyInformation = Pack(keyInformation, node.NetworkNumber, repository);
+            }
+
+            return new KeyInfoPack
+            {
+                Content = keyInformation,
+                DateCreated = node.GetCAUpdateDateCreated(repository) ?? DateTime.UtcNow,
+                Name = packName
+            };
+        }
+
+        /// <summary>
+        /// Упаковывает ключевую информацию для узла в пакет с ключевой информацией.
+        /// </summary>
+        /// <param name="node">Узел.</param>
+        /// <param name="repository">Хранилище.</param>
+        /// <param name="needPackKcaContent">Признак необходимости упаковки P7S в ключевой пакет.</param>
+        /// <param name="packName">Имя пакета.</param>
+        public KeyInfoPack GetKeysForNode(NetworkNode node, IEntityRepository repository, bool needPackKcaContent, string packName)
+        {
+            byte[] keyInformation = node.GetKeysForNode().Keys;
+
+            if (needPackKcaContent)
+            {
+                // Only with the flag set are the revocation lists appended to the key set.
+                keyInformation = Pack(keyInformation, node.NetworkNumber, repository);
+            }
+
+            return new KeyInfoPack
+            {
+                Content = keyInformation,
+                DateCreated = node.GetKeySetDateCreated(repository) ?? DateTime.UtcNow,
+                Name = packName
+            };
+        }
+
+        #region Private methods
+
+        private byte[] Pack(byte[] keyInfo, int ownNetworkNumber, IEntityRepository repository)
+        {
+            try
+            {
+                // Contents held in memory take precedence over the repository. Type 1 is the own
+                // network's list and type 2 is the trusted networks' list, and either may be
+                // absent, in which case its file is not added.
+                var uctTrlContent = CrlContainer.Instance.P7sOwnNetwork ?? repository.GetKcaDictionaryContentByType(1);
+                var uadTrlContent = CrlContainer.Instance.P7sTrustedNetwork ?? repository.GetKcaDictionaryContentByType(2);
+
+                // Local date with the time of day dropped, used as the timestamp of both added
+                // files.
+                var now = DateTime.Now.Date;
+
+                var handle = PKEGlueOpenBuffer(keyInfo, keyInfo.Length);
+
+                if (uctTrlContent != null)
+                {
+                    PKEGlueAddFile(
+                        handle,
+                        string.Format(@"d_station/{0}_trl.p7s", ownNetworkNumber.ToString("X4")),
+                        uctTrlContent,
+                        uctTrlContent.Length,
+                        0,
+                        now);
+                }
+
+                if (uadTrlContent != null)
+                {
+                    PKEGlueAddFile(
+                        handle,
+                        @"d_station/0000_trl.p7s",
+                        uadTrlContent,
+                        uadTrlContent.Length,
+                        0,
+                        now);
+                }
+
+                int bufferSize;
+
+                // The first call passes a null buffer only to learn the required size, and the
+                // second call fills the array.
+                PKEGlueSerializeToBuffer(handle, IntPtr.Zero, out bufferSize);
+
+                var keyInformationPackage = new byte[bufferSize];
+
+                // Pinned so the garbage collector cannot move the array while native code writes
+                // into it.
+                var pinnedArray = GCHandle.Alloc(keyInformationPackage, GCHandleType.Pinned);
+                var pointer = pinnedArray.AddrOfPinnedObject();
+
+                PKEGlueSerializeToBuffer(handle, pointer, out bufferSize);
+
+                // The native object is closed before the pin is released. Both are needed to avoid
+                // leaking the handle or keeping the array pinned.
+                PKEGlueCloseObject(handle);
+                pinnedArray.Free();
+
+                return keyInformationPackage;
+            }
+            finally
+            {
+                // Runs on success and on exception alike, forcing a collection plus finalizers
+                // after each pack.
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                GC.Collect();
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,120 @@
+using System.Linq;
+using Lantevan.WinNcc.Contracts;
+using Lantevan.WinNcc.Contracts.Enumerations;
+using Lantevan.WinNcc.Contracts.FirewallSettings;
+using Lantevan.WinNcc.Edm.Properties;
+
+namespace Lantevan.WinNcc.Edm
+{
+    /// <summary>
+    /// Базовый валидатор настроек межсетевого экрана для Рабочей станции, Координатора и Конечного узла
+    /// </summary>
+    [FirewallSettings(NodeType.AutoDetectNode, FirewallType.NoFirewall)]
+    [FirewallSettings(NodeType.Workstation, FirewallType.NoFirewall)]
+    public class BaseFirewallSettingsValidator : IFirewallSettingsValidator
+    {          
+        protected const int PortMax = 65535;
+
+        protected const int PortMin = 1;
+
+        public virtual void Validate(BaseFirewallSettings firewallToValidate, ValidationResults results, NetworkNode node, IEntityRepository repository)
+        {
+            if (node is Coordinator && firewallToValidate.NodeType != NodeType.Coordinator && firewallToValidate.NodeType != NodeType.AutoDetectNode)
+            {
+                results.AddError(Resources.WrongNodeTypeForFirewall, ExceptionType.Standard);
+                return;
+            }
+
+            if (node is Workstation && firewallToValidate.NodeType != NodeType.Workstation)
+            {
+                results.AddError(Resources.WrongNodeTypeForFirewall, ExceptionType.Standard);
+                return;
+            }
+
+            if (node is Endpoint && firewallToValidate.NodeType != NodeType.Endpoint)
+            {
+                results.AddError(Resources.WrongNodeTypeForFirewall, ExceptionType.Standard);
+                return;
+            }
+
+            if (!CheckConfigurationType(firewallToValidate, results))
+            {
+                return;
+            }
+
+            if (!CheckIpAddressAdapter(firewallToValidate, node, results))
+            {
+                return;
+            }
+
+            ValidateTcpTunnel(firewallToValidate, results);
+        }
+
+        private static bool CheckConfigurationType(BaseFirewallSettings firewall, ValidationResults results)
+        {
+            if (firewall.NodeType == NodeType.AutoDetectNode || firewall.NodeType == NodeType.Endpoint)
+            {
+                if (firewall.ConfigurationType != ConfigurationType.NotConnectedCoordinator)
+                {
+                    results.AddError(Resources.ConfigurationTypeShouldNotBeSet, ExceptionType.Standard);
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
+        private static bool CheckIpAddressAdapter(BaseFirewallSettings firewall, NetworkNode node, ValidationResults results)
+        {
+            if (firewall.NodeType != NodeType.AutoDetectNode && firewall.NodeType != NodeType.Endpoint)
+            {
+                if (firewall.FirewallAdapterIPAddress != null && firewall.AdapterIPAddressType != AdapterIPAddressType.AllAdapters)
+                {
+                    results.AddError(Resources.IPAddressAdapterShouldNotBeSet, ExceptionType.Standard);
+                    return false;
+                }
+            }
+            else
+            {
+                if (!string.IsNullOrEmpty(firewall.FirewallAdapterIPAddress))
+                {
+                    if (node.IpAdresses.FirstOrDefault(item => item.Value == firewall.FirewallAdapterIPAddress) == null)
+                    {
+                        results.AddError(Resources.IPAddressAdapterShouldBeAmoungOwnIPAddresses,
+                            ExceptionType.Custom);
+                        return false;
+                    }
+                }
+            }
+
+            return true;
+        }
+
+        private static void ValidateTcpTunnel(BaseFirewallSettings firewallToValidate, ValidationResults results)
+        {
+            var useTcpTunnel = firewallToValidate.UseTcpTunnel;
+            if (!useTcpTunnel)
+            {
+                return;
+            }
+
+            if (firewallToValidate.NodeType == NodeType.Workstation ||
+                firewallToValidate.NodeType == NodeType.AutoDetectNode)
+            {
+                results.AddError(Resources.WrongTcpTunnelSettings, ExceptionType.Standard);
+                return;
+            }
+
+            if (firewallToValidate.FirewallType != FirewallType.None && firewallToValidate.UseFirewall)
+            {
+                results.AddError(Resources.WrongTcpTunnelSettings, ExceptionType.Standard);
+                return;
+            }
+
+            if (firewallToValidate.TcpTunnelPort < PortMin || firewallToValidate.TcpTunnelPort > PortMax)
+            {
+                results.AddError(Resources.WrongTcpTunnelSettings, ExceptionType.Standard);
+            }
+        }
+    }
+}

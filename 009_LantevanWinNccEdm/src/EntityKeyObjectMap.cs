@@ -1,0 +1,38 @@
+using Lantevan.WinNcc.Edm.NHibernate.Maps;
+using NHibernate.Driver;
+using NHibernate.Mapping.ByCode;
+using NHibernate.Mapping.ByCode.Conformist;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq.Expressions;
+
+namespace Lantevan.WinNcc.Edm
+{
+    public class EntityKeyObjectMap<T> : ClassMapping<T> where T : EntityKeyObject
+    {
+        public EntityKeyObjectMap()
+            : base()
+        {
+            // Default key mapping to column ID without a generator; derived maps override it with
+            // AssignedIdMapper.
+            Id(x => x.Id, map => { map.Column("ID"); });
+        }
+
+
+        protected void AssignedIdMapper(IIdMapper idMapper)
+        {
+            idMapper.Column("ID");
+            // Assigned generator: NHibernate inserts the Id already set on the object and never
+            // generates one.
+            idMapper.Generator(Generators.Assigned);
+        }
+
+
+        /// <summary>
+        /// Table name comes from the generator for T, so mapping and key source agree.
+        /// </summary>
+        protected string GetAssignedIdTableName()
+        {
+            return EntityIdGenerator.GetTableName<T>();
+        }
+    }
+}

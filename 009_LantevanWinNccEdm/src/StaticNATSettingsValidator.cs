@@ -1,0 +1,79 @@
+using System.Linq;
+using Lantevan.WinNcc.Contracts;
+using Lantevan.WinNcc.Contracts.Enumerations;
+using Lantevan.WinNcc.Contracts.FirewallSettings;
+using Lantevan.WinNcc.Edm.Properties;
+
+namespace Lantevan.WinNcc.Edm
+{
+    [FirewallSettings(NodeType.Workstation, FirewallType.None)]
+    [FirewallSettings(NodeType.AutoDetectNode, FirewallType.None)]
+    [FirewallSettings(NodeType.Coordinator, FirewallType.None)]
+    [FirewallSettings(NodeType.Endpoint, FirewallType.None)]
+    public class StaticNATSettingsValidator : BaseFirewallSettingsValidator
+    {
+        public override void Validate(BaseFirewallSettings firewallToValidate, ValidationResults results, NetworkNode node, IEntityRepository repository)
+        {
+            var firewall = (StaticNATSettings)firewallToValidate;
+
+            if (firewall.NodeType == NodeType.AutoDetectNode)
+            {
+                return;
+            }
+
+            if (!CheckPort(firewall, results))
+            {
+                return;
+            }
+
+            if (!CheckIPAdresses(firewall, results))
+            {
+                return;
+            }
+
+            if (!CheckUseFixedIpFlag(firewall, results))
+            {
+                return;
+            }
+
+            if (!CheckFixedIpAddress(firewall, results))
+            {
+                return;
+            }
+
+            base.Validate(firewallToValidate, results, node, repository);
+        }
+
+        protected bool CheckFixedIpAddress(StaticNATSettings firewall, ValidationResults results)
+        {
+			return true;
+        }
+
+		protected bool CheckIPAdresses(StaticNATSettings firewall, ValidationResults results)
+		{
+			int uniqueIpCount = firewall.IPAddresses.GroupBy(item => item).Count();
+			if (uniqueIpCount != firewall.IPAddresses.Count())
+			{
+				results.AddError(Resources.DuplicateIpAddress, ExceptionType.Custom);
+				return false;
+			}
+
+			return true;
+		}
+
+        protected bool CheckPort(StaticNATSettings firewall, ValidationResults results)
+        {
+            if (firewall.Port < PortMin || firewall.Port > PortMax)
+            {
+                results.AddError(Resources.WrongPort, ExceptionType.Standard);
+                return false;
+            }
+            return true;
+        }
+
+        protected bool CheckUseFixedIpFlag(StaticNATSettings firewall, ValidationResults results)
+        {
+            return true;
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace Lantevan.WinNcc.Envelopes.Receipt
+{
+    /// <summary>
+    /// Класс конверта-квитанции.
+    /// </summary>
+    public class ReceiptEnvelope : Envelope
+    {
+        /// <summary>
+        /// Конструктор класса
+        /// </summary>
+        /// <param name="senderNodeInfo">Адрес узла, с которого отправляются конверты</param>
+        /// <param name="recipientsNodesInfo">Адреса узлов получателей, для которых формируются конверты</param>
+        /// <param name="sourceEnvelopeName">Полное имя исходного конверта.</param>
+        /// <param name="envelopeName">Имя отправителя ответственного лица за конверт</param>
+        /// <param name="envelopeCommandType">Тип запроса.</param>
+        /// <param name="envelopeKind">Вид квитанции.</param>
+        public ReceiptEnvelope(EnvelopeBuilder.NetworkNodeInfo senderNodeInfo,
+            IEnumerable<EnvelopeBuilder.NetworkNodeInfo> recipientsNodesInfo,
+            string sourceEnvelopeName,
+            string envelopeName,
+            EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.ResultReceipt,
+            EnvelopeKind envelopeKind = EnvelopeKind.Delivery)
+            : base(senderNodeInfo, envelopeCommandType, envelopeName)
+        {
+            if (recipientsNodesInfo == null)
+            {
+                throw new ArgumentNullException("recipientsNodesInfo", Properties.Resources.MustBeSpecifiedNodeForWhichEnvelopeIsFormed);
+            }
+
+            if (String.IsNullOrWhiteSpace(envelopeName))
+            {
+                throw new ArgumentNullException("envelopeName", Properties.Resources.InvalidUsernameEnvelope);
+            }
+
+            envelopeItems[0] = new InitialHeader(envelopeKind);
+            envelopeItems[1] = new AdditionalHeader(recipientsNodesInfo.Count());
+            envelopeItems[2] = new CommonHeader(senderNodeInfo, envelopeCommandType);
+            envelopeItems[3] = new PrivateHeaderContainer(recipientsNodesInfo, envelopeName);
+            envelopeItems[4] = new ReceiptBody(sourceEnvelopeName);
+            envelopeItems[5] = new EmptyHeader(4);
+            envelopeItems[6] = new EmptyHeader(8);
+        }
+
+        /// <summary>
+        /// Конструктор класса
+        /// </summary>
+        /// <param name="stream">Поток с конвертом</param>
+        /// <param name="envelopeName">Полное имя конверта.</param>
+        public ReceiptEnvelope(Stream stream, string envelopeName)
+            : base(stream)
+        {
+        }
+
+        /// <summary>
+        /// Загружает объект из потока
+        /// </summary>
+        /// <param name="stream">Поток, из которого происходит чтение</param>
+        public override void LoadFromStream(Stream stream)
+        {
+            envelopeItems[0] = new InitialHeader(stream);
+            envelopeItems[1] = new AdditionalHeader(stream);
+            envelopeItems[2] = new CommonHeader(stream);
+            envelopeItems[3] = new PrivateHeaderContainer(stream, BitConverter.ToInt32(AdditionalHeader["NA"], 0));
+            envelopeItems[4] = new ReceiptBody(stream);
+            envelopeItems[5] = new EmptyHeader(stream, 4);
+            envelopeItems[6] = new EmptyHeader(stream, 8);
+        }
+    }
+}

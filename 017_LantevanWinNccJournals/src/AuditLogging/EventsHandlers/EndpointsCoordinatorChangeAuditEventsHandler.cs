@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using System.Linq;
+using Lantevan.WinNcc.Contracts;
+using Lantevan.WinNcc.EventHandling.Common;
+
+namespace Lantevan.WinNcc.Journals.AuditLogging.EventsHandlers
+{
+	/// <summary>
+	/// Participants come only from endpoint associations of the FrSubject_NetworkEndpoint kind.
+	/// </summary>
+	internal class EndpointsCoordinatorChangeAuditEventsHandler : BaseAuditEventsHandler
+	{
+		public EndpointsCoordinatorChangeAuditEventsHandler(AuditEventData auditEventData)
+			: base(auditEventData)
+		{
+		}
+
+		/// <summary>
+		/// Ignores the requested entity types and the domain event type.
+		/// </summary>
+		protected override IEnumerable<DomainEventData> GetEventsWithParticipants(IEnumerable<DomainModel> entityTypes)
+		{
+			return
+				events.OfType<AssociationEventData>()
+					.Where(item => item.EntityType == DomainModel.NetworkEndpoint)
+					.Where(item => item.AssociationType == AssociationType.FrSubject_NetworkEndpoint);
+		}
+	}
+}

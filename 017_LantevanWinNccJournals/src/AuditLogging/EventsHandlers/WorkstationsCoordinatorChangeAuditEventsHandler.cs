@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using System.Linq;
+using Lantevan.WinNcc.Contracts;
+using Lantevan.WinNcc.EventHandling.Common;
+
+namespace Lantevan.WinNcc.Journals.AuditLogging.EventsHandlers
+{
+	/// <summary>
+	/// Participants are endpoint associations of the RegUser_ManagementTool kind only, ignoring the
+	/// requested entity types.
+	/// </summary>
+	internal class WorkstationsCoordinatorChangeAuditEventsHandler : BaseAuditEventsHandler
+	{
+		public WorkstationsCoordinatorChangeAuditEventsHandler(AuditEventData auditEventData)
+			: base(auditEventData)
+		{
+		}
+
+		protected override IEnumerable<DomainEventData> GetEventsWithParticipants(IEnumerable<DomainModel> entityTypes)
+		{
+			return
+				events.OfType<AssociationEventData>()
+					.Where(item => item.EntityType == DomainModel.NetworkEndpoint && item.AssociationType == AssociationType.RegUser_ManagementTool);
+		}
+	}
+}

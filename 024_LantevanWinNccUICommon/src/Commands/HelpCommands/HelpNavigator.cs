@@ -1,0 +1,14 @@
+namespace Lantevan.WinNcc.UICommon.Commands.HelpCommands
+{
+    /// <summary>
+    /// Ways to open help: at a topic, the table of contents or the index.
+    /// </summary>
+    public enum HelpNavigator
+    {
+        Topic,
+
+        TableOfContents,
+
+        Index
+    }
+}

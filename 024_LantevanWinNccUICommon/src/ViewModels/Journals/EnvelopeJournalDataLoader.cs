@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using System.Linq;
+using Lantevan.WinNcc.Contracts;
+using Lantevan.WinNcc.Contracts.Dto;
+using Lantevan.WinNcc.Contracts.QueryObjects;
+using Lantevan.WinNcc.Factories;
+using Lantevan.WinNcc.ModelContracts;
+using Lantevan.WinNcc.UICommon.Collections;
+using Microsoft.Practices.Unity;
+
+namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
+{
+    /// <summary>
+    /// Loads the whole list of envelope journals in one page and filters it by name on the client.
+    /// </summary>
+    public class EnvelopeJournalDataLoader : QueryObjectDataLoader<EnvelopeJournalDto, QueryObject>
+    {
+        private readonly IClientService service;
+
+        public EnvelopeJournalDataLoader()
+        {
+            Query = new QueryObject(DomainModel.EnvelopeJournal, false, false);
+            service = ModelsFactory.Container.Resolve<IClientService>();
+        }
+
+        public override IEnumerable<EnvelopeJournalDto> GetObjects(int pageNumber = 0, int pageSize = 0)
+        {
+            // All data comes on the first page; later pages return null.
+            if (pageNumber > 0)
+            {
+                return null;
+            }
+
+            IEnumerable<EnvelopeJournalDto> objects = service.GetEnvelopeJournals();
+            if (!string.IsNullOrWhiteSpace(Filter))
+            {
+                // The filter matches any part of the name, ignoring case.
+                objects = objects.Where(x => (x.Name.IndexOf(Filter, System.StringComparison.OrdinalIgnoreCase) != -1));
+            }
+
+            return objects.OrderBy(x => x.Name);
+        }
+    }
+}

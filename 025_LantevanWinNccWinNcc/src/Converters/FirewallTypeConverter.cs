@@ -1,0 +1,43 @@
+using System;
+using System.Windows.Data;
+using Lantevan.WinNcc.UICommon.Enums;
+using Lantevan.WinNcc.WinNcc.Properties;
+
+namespace Lantevan.WinNcc.WinNcc.Converters
+{
+	/// <summary>
+	/// Maps each SelectedFirewall value to its localized display text for one-way binding.
+	/// </summary>
+	public class FirewallTypeConverter : IValueConverter
+	{
+		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+		{
+			if (value is SelectedFirewall)
+			{
+				var firewall = (SelectedFirewall) value;
+				switch (firewall)
+				{
+					case SelectedFirewall.CoordinatorAsFirewall:
+						return Resources.coordinatorAsFirewall;
+					case SelectedFirewall.WithDynamicNat:
+						return Resources.withDynamicNAT;
+					case SelectedFirewall.WithStaticNat:
+						return Resources.withStaticNAT;
+					case SelectedFirewall.AccordingToIpAddress:
+						return Resources.accordingToParametersOfIPAddressServerOfClient;
+					case SelectedFirewall.Inactive:
+						return Resources.DoNotUse;
+				}
+			}
+
+			// A non-enum value, or an enum member with no case above, is passed through unchanged
+			// rather than converted to text.
+			return value;
+		}
+
+		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+		{
+			throw new NotSupportedException();
+		}
+	}
+}

@@ -1,0 +1,65 @@
+using System;
+using Lantevan.WinNcc.Contracts;
+using Lantevan.WinNcc.Contracts.Operations;
+using Lantevan.WinNcc.Edm;
+using Lantevan.WinNcc.Edm.Exceptions;
+using Lantevan.WinNcc.ServiceLocation;
+using Lantevan.WinNcc.Workflow.Properties;
+using Microsoft.Practices.Unity;
+
+namespace Lantevan.WinNcc.Workflow.OperationHandlers
+{
+    /// <summary>
+    /// Create and Remoting share one path; CreateOrUpdateKeyInfo decides whether the key info is
+    /// added or changed.
+    /// </summary>
+    [OperationExecutor(ObjectType = DomainModel.KeyInfo,
+        OperationMode = OperationMode.Create)]
+    [OperationExecutor(ObjectType = DomainModel.KeyInfo,
+        OperationMode = OperationMode.Remoting)]
+    public class CreateOrUpdateVariantOperationExecutor : OperationExecutorBase
+    {
+        protected override OperationResult ExecuteOperation(IOperation operation, IOperationContainerHandlerCache cache,
+            IEntityRepository repository)
+        {
+            string networkNodeName = null;
+            try
+            {
+                if (operation.OperationMode != OperationMode.Create
+                    && operation.OperationMode != OperationMode.Remoting)
+                {
+                    throw new ArgumentException(Resources.TypeOfOperationShouldBeCreationOrUpdateOfKeyInfo);
+                }
+
+                // Works on a separately resolved repository that is saved and disposed here, not
+                // the one passed in, so its changes are committed apart from the caller's Save.
+                using (var repo1 = ServiceLocator.Current.Resolve<IEntityRepository>())
+                {
+                    var networkNode = this.GetValueFromCacheByParameterName<NetworkNode>(
+                        "Id",
+                        operation,
+                        cache,
+                        repo1);
+                    // Stays null if the node lookup fails, so the error message then carries no
+                    // node name.
+                    networkNodeName = networkNode.Name;
+                    var variant = this.GetValueFromOperationData<int>("Variant", operation);
+                    networkNode.CreateOrUpdateKeyInfo(variant, repo1);
+                    repo1.Save();
+                }
+
+                // Returns no result even on success.
+                return null;
+            }
+            catch (Exception)
+            {
+                RaiseMessageGenerated(
+                    MessageBuilder.GetErrorMessageByOperation(
+                        operation.ObjectType,
+                        networkNodeName,
+                        operation.OperationMode));
+                throw;
+            }
+        }
+    }
+}
