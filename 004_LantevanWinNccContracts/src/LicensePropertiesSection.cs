@@ -5,7 +5,7 @@ using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.License;
 using Lantevan.WinNcc.ServiceLocation;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Contracts
 {

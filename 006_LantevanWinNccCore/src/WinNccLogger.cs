@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using Lantevan.WinNcc.Core.Logging;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 using NLog;
 
 namespace Lantevan.WinNcc.Core

@@ -11,7 +11,7 @@ using Lantevan.WinNcc.Directories.Data;
 using Lantevan.WinNcc.Directories.DataFormation;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Directories
 {

@@ -1,6 +1,6 @@
 namespace Lantevan.WinNcc.Directories
 {
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;

@@ -6,7 +6,7 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;

@@ -5,7 +5,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Transactions;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Core.Extensions;

@@ -8,7 +8,7 @@ using Lantevan.WinNcc.Directories.Files;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Licensing;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Collections.Generic;
 using System.Linq;
 

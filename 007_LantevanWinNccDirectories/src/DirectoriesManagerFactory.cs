@@ -6,7 +6,8 @@ using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Directories.DataFormation;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 
 namespace Lantevan.WinNcc.Directories
 {

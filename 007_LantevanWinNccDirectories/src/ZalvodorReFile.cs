@@ -6,7 +6,7 @@ using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Licensing;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Directories
 {

@@ -20,7 +20,7 @@ using System.Text;
 using Lantevan.WinNcc.DosNccConverter.Properties;
 using Lantevan.WinNcc.Edm.Mapping;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.DosNccConverter
 {

@@ -14,7 +14,8 @@ namespace Lantevan.WinNcc.DosNccConverter
     using Lantevan.WinNcc.Pipelines;
     using Lantevan.WinNcc.ServiceLocation;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Resolution;
 
     /// <summary>
     /// Makes import/export operations.

@@ -15,7 +15,7 @@ using System.IO;
 using System.Linq;
 using Lantevan.WinNcc.DosNccConverter.Properties;
 using Lantevan.WinNcc.EventHandling.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.DosNccConverter
 {

@@ -13,7 +13,7 @@ using Lantevan.WinNcc.Licensing;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Edm;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Linq;
 
 #endregion

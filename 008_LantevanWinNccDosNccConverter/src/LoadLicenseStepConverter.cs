@@ -22,7 +22,7 @@ namespace Lantevan.WinNcc.DosNccConverter
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.Edm.NHibernate.Utils;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     #endregion
     

@@ -11,7 +11,7 @@ using Lantevan.WinNcc.Contracts.Terminal;
 using Lantevan.WinNcc.Edm.Helpers.LicenseValidator;
 using Lantevan.WinNcc.Edm.Properties;
 using Lantevan.WinNcc.Exceptions;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Edm
 {

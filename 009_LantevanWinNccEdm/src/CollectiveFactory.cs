@@ -1,7 +1,7 @@
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Exceptions;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 
 namespace Lantevan.WinNcc.Edm

@@ -3,7 +3,7 @@ using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Exceptions;
 using System;
 using Lantevan.WinNcc.Edm.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Edm
 {

@@ -27,7 +27,7 @@ using Lantevan.WinNcc.Edm.NHibernate.Utils.Comparers;
 using Lantevan.WinNcc.Edm.Properties;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.Linq;

@@ -5,7 +5,7 @@ using System.Linq;
 
 using Dapper;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using NHibernate;
 using NHibernate.Criterion;

@@ -10,7 +10,7 @@ using Lantevan.WinNcc.Edm.Connections;
 using Lantevan.WinNcc.Edm.NetworkStatistic;
 using Lantevan.WinNcc.Edm.NHibernate.Repositories;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 using NHibernate;
 using NHibernate.Criterion;
 

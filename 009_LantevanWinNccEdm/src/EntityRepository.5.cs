@@ -16,7 +16,7 @@ using Lantevan.WinNcc.Edm.NHibernate;
 using Lantevan.WinNcc.Edm.NHibernate.Criterions;
 using Lantevan.WinNcc.Edm.NHibernate.Repositories;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.SqlCommand;

@@ -16,7 +16,7 @@ using Lantevan.WinNcc.Extensions;
 using Lantevan.WinNcc.KcaIntegration;
 using Lantevan.WinNcc.KcaIntegration.Commands;
 using Lantevan.WinNcc.Localization;
-using Microsoft.Practices.Unity;
+using Unity;
 using NHibernate;
 using NHibernate.Linq;
 using NHibernate.Transform;

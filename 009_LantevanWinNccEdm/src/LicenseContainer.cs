@@ -3,7 +3,7 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Exceptions;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Edm
 {

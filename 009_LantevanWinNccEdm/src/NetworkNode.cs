@@ -5,7 +5,7 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using Microsoft.Practices.ObjectBuilder2;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.AppliedTasks.NetworkMap;
 using Lantevan.WinNcc.Contracts.ConfigSettings;

@@ -12,7 +12,7 @@ using global::NHibernate.Event;
 using global::NHibernate.Event.Default;
 using global::NHibernate.Mapping.ByCode;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Edm
 {

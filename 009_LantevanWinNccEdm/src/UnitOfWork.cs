@@ -18,7 +18,7 @@ using global::NHibernate.Linq;
 using global::NHibernate.Persister.Entity;
 using global::NHibernate.Proxy;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Edm
 {

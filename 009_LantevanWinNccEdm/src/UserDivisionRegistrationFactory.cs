@@ -4,7 +4,7 @@ using System.Linq;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm.Properties;
 using Lantevan.WinNcc.Exceptions;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Edm
 {

@@ -1,7 +1,7 @@
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 
 namespace Lantevan.WinNcc.Edm

@@ -11,7 +11,7 @@ namespace Lantevan.WinNcc.EntityTranslators
     using Lantevan.WinNcc.Core;
     using Lantevan.WinNcc.Edm;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     #endregion
 

@@ -10,7 +10,7 @@ using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Journals.AuditLogging;
 using Lantevan.WinNcc.ServerAuthentication;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.EventHandling.Server
 {

@@ -15,7 +15,7 @@ namespace Lantevan.WinNcc.FileWatcher
     using Lantevan.WinNcc.FileWatcher.Parsers;
     using Lantevan.WinNcc.ServiceLocation;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Properties;
 

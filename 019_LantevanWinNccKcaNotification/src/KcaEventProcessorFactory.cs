@@ -8,7 +8,7 @@ namespace Lantevan.WinNcc.KcaNotification
 	using Lantevan.WinNcc.Contracts.Enumerations;
 	using Lantevan.WinNcc.KcaNotification.Attributes;
 
-	using Microsoft.Practices.Unity;
+	using Unity;
 
 	/// <summary>
 	/// Фабрика обработчиков событий УКЦ.

@@ -15,7 +15,7 @@ namespace Lantevan.WinNcc.KcaNotification
 	using Lantevan.WinNcc.ServiceLocation;
 	using Lantevan.WinNcc.Wrappers;
 
-	using Microsoft.Practices.Unity;
+	using Unity;
 
 	/// <summary>
 	/// Обработчик события получения ответа на запрос изменения RPL.

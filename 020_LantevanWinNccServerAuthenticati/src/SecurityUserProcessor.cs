@@ -6,7 +6,8 @@ using Lantevan.WinNcc.Edm.Factories;
 using Lantevan.WinNcc.Exceptions;
 using Lantevan.WinNcc.SessionManager;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using Lantevan.WinNcc.ServerAuthentication.Properties;
 
 namespace Lantevan.WinNcc.ServerAuthentication

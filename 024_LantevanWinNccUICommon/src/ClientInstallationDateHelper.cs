@@ -1,5 +1,5 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Lantevan.WinNcc.Contracts.License;
 using Lantevan.WinNcc.Factories;

@@ -11,7 +11,7 @@ using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels.MessageBoxViewModels;
-using Microsoft.Practices.Unity;
+using Unity;
 using Timer = System.Timers.Timer;
 using Lantevan.WinNcc.UICommon.Properties;
 

@@ -12,7 +12,7 @@ using Lantevan.WinNcc.UICommon.CustomControl;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Settings;
 using Lantevan.WinNcc.UICommon.ViewModels;
-using Microsoft.Practices.Unity;
+using Unity;
 using Size = System.Drawing.Size;
 using SystemInformation = System.Windows.Forms.SystemInformation;
 

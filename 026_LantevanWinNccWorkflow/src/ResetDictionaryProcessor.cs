@@ -10,7 +10,7 @@ using Lantevan.WinNcc.EventHandling.Common.Contracts;
 using Lantevan.WinNcc.EventHandling.Server;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Workflow
 {

@@ -3,7 +3,7 @@ using System;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.ServiceLocation;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Workflow
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Lantevan.WinNcc.Core;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Workflow
 {

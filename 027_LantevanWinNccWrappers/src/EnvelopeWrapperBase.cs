@@ -21,7 +21,7 @@ using Lantevan.WinNcc.Edm.Repositories;
 using Lantevan.WinNcc.Journals;
 using Lantevan.WinNcc.NativeInterop;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Text;
 using Lantevan.WinNcc.Wrappers.Properties;
 

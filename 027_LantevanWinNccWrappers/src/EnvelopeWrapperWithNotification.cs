@@ -18,7 +18,7 @@ using Lantevan.WinNcc.Envelopes;
 using Lantevan.WinNcc.Envelopes.EnvelopeBuilder;
 using Lantevan.WinNcc.ServiceLocation;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Wrappers
 {

@@ -13,7 +13,7 @@ using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Envelopes.EnvelopeBuilder;
 using Lantevan.WinNcc.Contracts.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Wrappers
 {

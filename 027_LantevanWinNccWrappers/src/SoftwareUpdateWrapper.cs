@@ -6,7 +6,7 @@ using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Interfaces;
 using Lantevan.WinNcc.Edm.Loaders;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Wrappers
 {

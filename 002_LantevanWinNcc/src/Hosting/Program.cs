@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceProcess;

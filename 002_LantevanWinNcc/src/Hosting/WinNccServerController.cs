@@ -30,7 +30,8 @@ namespace Lantevan.WinNcc.Hosting
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Workflow.LicenseManager;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Lifetime;
 
     using ServiceLocator = Lantevan.WinNcc.ServiceLocation.ServiceLocator;
 

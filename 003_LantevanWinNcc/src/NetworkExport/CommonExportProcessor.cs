@@ -18,7 +18,7 @@ using Lantevan.WinNcc.Edm.Repositories;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Wrappers;
 using Lantevan.WinNcc.Communication.Server.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.NetworkExport
 {

@@ -3,7 +3,7 @@ using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.EventHandling.Common;
 using System.Collections.Generic;

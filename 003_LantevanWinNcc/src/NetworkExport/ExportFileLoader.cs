@@ -8,7 +8,7 @@ using Lantevan.WinNcc.Edm.Loaders;
 using Lantevan.WinNcc.Edm.Repositories;
 using Lantevan.WinNcc.Exceptions;
 using Lantevan.WinNcc.Communication.Server.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.NetworkExport
 {

@@ -15,7 +15,7 @@ using Lantevan.WinNcc.EventHandling.Common.Exceptions;
 using Lantevan.WinNcc.Exceptions;
 using Lantevan.WinNcc.Journals.AuditLogging;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.EventHandling.Common.Contracts;
 
 namespace Lantevan.WinNcc.NetworkExport

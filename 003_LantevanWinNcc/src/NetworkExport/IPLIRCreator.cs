@@ -10,7 +10,7 @@ using Lantevan.WinNcc.Directories;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Connections;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.NetworkExport
 {

@@ -14,7 +14,7 @@ using Lantevan.WinNcc.Exceptions;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow.ConflictManagement;
 using Lantevan.WinNcc.Communication.Server.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.NetworkExport
 {

@@ -12,7 +12,7 @@ using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Connections;
 using Lantevan.WinNcc.Communication.Server.Properties;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.NetworkExport
 {

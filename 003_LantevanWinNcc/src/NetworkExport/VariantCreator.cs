@@ -8,7 +8,7 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm.Connections;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.NetworkExport
 {

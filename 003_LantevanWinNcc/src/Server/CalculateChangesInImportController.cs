@@ -11,7 +11,7 @@ namespace Lantevan.WinNcc.Server
     using Lantevan.WinNcc.EventHandling.Common;
     using Lantevan.WinNcc.EventHandling.Server;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Communication.Server.Pipelines;
 

@@ -11,7 +11,7 @@ namespace Lantevan.WinNcc.Server
     using EventHandling.Server;
     using EntityTranslators;
     using ServiceLocation;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Communication.Server.Pipelines;
     using Workflow.ConflictManagement;
 

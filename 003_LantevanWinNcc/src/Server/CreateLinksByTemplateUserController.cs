@@ -11,7 +11,7 @@ using Lantevan.WinNcc.EventHandling.Server;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Core.Exceptions;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Server
 {

@@ -23,7 +23,7 @@ using Lantevan.WinNcc.Journals;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow;
 using Lantevan.WinNcc.Workflow.LicenseManager;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Server
 {

@@ -19,7 +19,7 @@ using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Server;
 using Lantevan.WinNcc.Server;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Server
 {

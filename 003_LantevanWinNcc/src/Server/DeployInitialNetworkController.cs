@@ -15,7 +15,7 @@ using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow.InitialNetworkDeployment;
 using Lantevan.WinNcc.Contracts.Journal;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Server
 {

@@ -33,7 +33,8 @@ namespace Lantevan.WinNcc.Server
     using Lantevan.WinNcc.NetworkExport;
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Workflow.LicenseManager;
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Resolution;
 
     using ServiceLocator = Lantevan.WinNcc.ServiceLocation.ServiceLocator;
 

@@ -17,7 +17,7 @@ namespace Lantevan.WinNcc.Server
     using Lantevan.WinNcc.KcaNotification;
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Communication.Server;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using ServiceLocator = ServiceLocation.ServiceLocator;
     

@@ -24,7 +24,8 @@ using Lantevan.WinNcc.NetworkExport;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Wrappers;
 using Lantevan.WinNcc.Workflow.ImportChangesVisualization;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 
 namespace Lantevan.WinNcc.Server
 {

@@ -11,7 +11,7 @@ namespace Lantevan.WinNcc.Server
     using Lantevan.WinNcc.EventHandling.Server;
     using Lantevan.WinNcc.ServiceLocation;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Контроллер отклонения входящих каналов.

@@ -14,7 +14,8 @@ namespace Lantevan.WinNcc.Server
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Workflow;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Resolution;
 
     /// <summary>
     /// Контроллер, который удаляет локальную сеть из списка доверенных.

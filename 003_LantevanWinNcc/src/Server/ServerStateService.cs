@@ -20,7 +20,7 @@ namespace Lantevan.WinNcc.Server
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Workflow;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// WCF служба, сообщающая пользователям о том, насколько мы заняты блокировками, выполнением лицензии,

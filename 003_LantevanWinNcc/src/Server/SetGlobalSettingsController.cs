@@ -19,7 +19,7 @@ using Lantevan.WinNcc.ExceptionHandling;
 using Lantevan.WinNcc.Journals.AuditLogging;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Server
 {

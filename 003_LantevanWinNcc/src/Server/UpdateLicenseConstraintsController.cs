@@ -12,7 +12,7 @@ using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.EventHandling.Server;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow.LicenseManager;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Server
 {

@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 using Lantevan.WinNcc.Contracts.Attributes;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Contracts.Dto
 {

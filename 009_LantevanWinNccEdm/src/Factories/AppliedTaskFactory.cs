@@ -3,7 +3,7 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.License.Sections;
 using Lantevan.WinNcc.Edm.NHibernate.Maps;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Edm.Factories
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Exceptions;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Edm.Factories
 {

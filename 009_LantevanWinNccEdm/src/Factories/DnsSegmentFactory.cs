@@ -1,6 +1,6 @@
 using Lantevan.WinNcc.Edm.Validators;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Edm.Factories
 {

@@ -1,7 +1,7 @@
 using System;
 using Lantevan.WinNcc.Edm.Properties;
 using Lantevan.WinNcc.Exceptions;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Edm.Factories
 {

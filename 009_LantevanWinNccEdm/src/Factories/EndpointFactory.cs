@@ -5,7 +5,7 @@ namespace Lantevan.WinNcc.Edm.Factories
 
     public class EndpointFactory : NetworkNodeFactory
     {
-        [Microsoft.Practices.Unity.InjectionConstructor]
+        [Unity.InjectionConstructor]
         public EndpointFactory(CollectiveFactory collectiveFactory,
                                IEntityRepository repository,
                                ILicenseContainer licenseContainer,

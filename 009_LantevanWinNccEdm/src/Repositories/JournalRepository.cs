@@ -18,7 +18,7 @@ namespace Lantevan.WinNcc.Edm.Repositories
     using Helpers;
     using Journals;
     using Properties;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using NHibernate;
 
     /// <summary>

@@ -6,7 +6,7 @@ using Lantevan.WinNcc.Edm.Journals;
 using Lantevan.WinNcc.Edm.NHibernate.Extensions;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Edm.Repositories
 {

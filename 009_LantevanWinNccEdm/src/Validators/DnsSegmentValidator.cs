@@ -1,6 +1,6 @@
 using Lantevan.WinNcc.Contracts.Validation.DnsSegments;
 using Lantevan.WinNcc.Exceptions;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Edm.Validators
 {

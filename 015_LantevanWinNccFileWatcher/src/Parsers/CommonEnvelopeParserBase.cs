@@ -3,7 +3,7 @@ namespace Lantevan.WinNcc.FileWatcher.Parsers
     using Lantevan.WinNcc.Contracts.Interfaces;
     using Lantevan.WinNcc.Envelopes;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Utils;
 

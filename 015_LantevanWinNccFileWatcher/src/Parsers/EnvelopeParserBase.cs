@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.FileWatcher.Parsers
     using Lantevan.WinNcc.Envelopes;
     using Lantevan.WinNcc.LZH;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Utils;
 

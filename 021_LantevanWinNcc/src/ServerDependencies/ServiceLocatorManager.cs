@@ -30,7 +30,9 @@ namespace Lantevan.WinNcc.ServerDependencies
 	using Lantevan.WinNcc.Workflow;
 	using Lantevan.WinNcc.Workflow.ConflictManagement;
 	using Lantevan.WinNcc.Workflow.LicenseManager;
-	using Microsoft.Practices.Unity;
+	using Unity;
+	using Unity.Lifetime;
+	using Unity.Injection;
 	using Wrappers;
 
 	public static class ServiceLocatorManager

@@ -3,7 +3,7 @@ namespace Lantevan.WinNcc.ServiceLocation
     using System.Diagnostics.CodeAnalysis;
     using System.Runtime.CompilerServices;
     using Microsoft.Practices.EnterpriseLibrary.Common.Configuration.Unity;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Microsoft.Practices.Unity.Configuration;
 
     /// <summary>

@@ -12,7 +12,7 @@ using Lantevan.WinNcc.Contracts.Templates;
 using Lantevan.WinNcc.Core.ExtensionMethods;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.Filtration;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.UICommon.Properties;
 

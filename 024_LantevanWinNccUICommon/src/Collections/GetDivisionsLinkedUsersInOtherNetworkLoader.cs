@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ModelContracts;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.Collections
 {

@@ -6,7 +6,7 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Helpers;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ModelContracts;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.Collections
 {

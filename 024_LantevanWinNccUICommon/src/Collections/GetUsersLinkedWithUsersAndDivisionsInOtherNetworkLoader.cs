@@ -4,7 +4,7 @@ using System.Linq;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ModelContracts;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.Collections
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.ModelContracts;
 using Lantevan.WinNcc.UICommon.Collections;

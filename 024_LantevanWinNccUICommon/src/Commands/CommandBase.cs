@@ -17,7 +17,7 @@ using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.MessageBoxViewModels;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Lantevan.WinNcc.UICommon.Properties;
 
@@ -260,7 +260,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
         /// <summary>
         ///     Менеджер событий.
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public ISpecificEventProvider Provider
         {
             get { return this.provider; }
@@ -293,7 +293,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
         /// <summary>
         ///     Сервис.
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public IClientService Service
         {
             get { return this.service; }

@@ -11,7 +11,7 @@ using Lantevan.WinNcc.UICommon.Attributes;
 using Lantevan.WinNcc.UICommon.Enums;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.EndpointViewModels;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.Commands
 {

@@ -5,7 +5,7 @@ using Lantevan.WinNcc.Contracts.Helpers;
 using Lantevan.WinNcc.Contracts.License;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.UICommon.ViewModels.License;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

@@ -10,7 +10,7 @@ using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.Settings;
 using Lantevan.WinNcc.UICommon.ViewModels.License;
 using Microsoft.Win32;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts;
 

@@ -12,7 +12,7 @@ using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.Commands
 {

@@ -32,7 +32,7 @@ using System.Windows;
 using System.Windows.Input;
 using Lantevan.WinNcc.UICommon.ViewModels.SubsidiaryModels;
 using Lantevan.WinNcc.UICommon.Wizards;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Windows.Threading;
 using Lantevan.WinNcc.ServiceLocator;
 using Lantevan.WinNcc.UICommon.Models;

@@ -8,7 +8,7 @@ using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Journals;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Factories;
-using Microsoft.Practices.Unity;
+using Unity;
 using Resources = Lantevan.WinNcc.UICommon.Properties.Resources;
 
 namespace Lantevan.WinNcc.UICommon.Commands

@@ -8,7 +8,7 @@ using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.Models;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.UICommon.Presenters;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.Settings;

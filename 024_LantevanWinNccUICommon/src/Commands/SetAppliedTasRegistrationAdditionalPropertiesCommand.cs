@@ -17,7 +17,7 @@ using Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedTaskR
 using Lantevan.WinNcc.UICommon.ViewModels.AppliedTaskTemplateViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.Commands
 {

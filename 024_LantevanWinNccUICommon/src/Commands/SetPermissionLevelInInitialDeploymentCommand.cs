@@ -14,7 +14,7 @@ using Lantevan.WinNcc.UICommon.UserControlDialogs;
 using System.Windows;
 using System.Linq;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Collections.Generic;
 using System.ComponentModel;
 

@@ -15,7 +15,7 @@ using Lantevan.WinNcc.UICommon.ViewModels.License;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.Commands
 {

@@ -9,7 +9,7 @@ using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.Services;
 using Lantevan.WinNcc.UICommon.Helpers;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.Presenters;

@@ -18,7 +18,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
     using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
     using Lantevan.WinNcc.UICommon.ViewModels.Journals;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Microsoft.Win32;
 
     #endregion

@@ -16,7 +16,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
     using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
     using Lantevan.WinNcc.UICommon.ViewModels.License;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Команда отображения ограничение лицензии на собственную сеть.

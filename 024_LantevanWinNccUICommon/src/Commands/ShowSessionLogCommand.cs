@@ -7,7 +7,7 @@ using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.Services;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.Views;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.Commands
 {

@@ -6,7 +6,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
     using System.Windows.Data;
     using Converters;
     using Factories;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ModelContracts;
 
     /// <summary>

@@ -11,7 +11,7 @@ using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels.Wizards;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.UICommon.Helpers;
 
 

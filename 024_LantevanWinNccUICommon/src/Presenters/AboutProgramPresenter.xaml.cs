@@ -12,7 +12,7 @@ using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.Core;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.Presenters
 {

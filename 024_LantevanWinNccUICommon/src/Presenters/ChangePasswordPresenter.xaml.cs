@@ -10,7 +10,7 @@ using System.ComponentModel;
 using Lantevan.WinNcc.UICommon.Commands.HelpCommands;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.Presenters
 {

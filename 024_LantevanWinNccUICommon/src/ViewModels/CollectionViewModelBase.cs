@@ -21,7 +21,7 @@ using Lantevan.WinNcc.UICommon.WeakEvents;
 using Lantevan.WinNcc.ModelContracts;
 using Lantevan.WinNcc.ModelContracts.Core;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 #region Resharper disable
 

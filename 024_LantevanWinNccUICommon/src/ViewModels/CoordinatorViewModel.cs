@@ -13,7 +13,7 @@ using Lantevan.WinNcc.UICommon.Attributes;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.Settings;
 using Lantevan.WinNcc.Utils;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

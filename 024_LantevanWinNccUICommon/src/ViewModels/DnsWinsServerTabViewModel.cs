@@ -9,7 +9,7 @@ using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Common;
 using Lantevan.WinNcc.UICommon.Comparers;
 using Lantevan.WinNcc.UICommon.Controls;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 

@@ -10,7 +10,7 @@ using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.EventArgs;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ModelContracts;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

@@ -10,7 +10,7 @@ using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.UICommon.WeakEvents;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Factories;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels

@@ -19,7 +19,7 @@ using Lantevan.WinNcc.UICommon.Extensions;
 using Lantevan.WinNcc.UICommon.Interfaces;
 using Lantevan.WinNcc.UICommon.Notifications;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.UICommon.Properties;
 using System.Windows.Input;
 using System.Windows.Controls;

@@ -5,7 +5,7 @@ using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ServiceLocator;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
     using Lantevan.WinNcc.ModelContracts;
     using Lantevan.WinNcc.ModelContracts.WeakEvents;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Класс представления модели контекста на основе базовой модели

@@ -19,7 +19,7 @@ using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.Reports;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels.Logs;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 

@@ -18,7 +18,7 @@ using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels.Templates;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ServiceLocator;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

@@ -8,7 +8,7 @@ using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.ViewModels.ProgressViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Wizards.UpdateApplication;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

@@ -19,7 +19,7 @@ using Lantevan.WinNcc.UICommon.Collections;
 using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

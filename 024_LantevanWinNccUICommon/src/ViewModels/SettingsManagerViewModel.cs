@@ -7,7 +7,7 @@ using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.Settings;
 using Lantevan.WinNcc.UICommon.ViewModels.Settings;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

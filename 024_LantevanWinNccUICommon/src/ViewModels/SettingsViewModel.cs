@@ -5,7 +5,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
     using Lantevan.WinNcc.Contracts.Settings;
     using Lantevan.WinNcc.UICommon.Settings;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Представляет модель представления настроек

@@ -16,7 +16,7 @@ using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Microsoft.Practices.EnterpriseLibrary.Caching;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

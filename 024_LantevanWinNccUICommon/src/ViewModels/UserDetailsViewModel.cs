@@ -22,7 +22,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 	using Lantevan.WinNcc.UICommon.Enums;
 	using Lantevan.WinNcc.UICommon.Properties;
 
-	using Microsoft.Practices.Unity;
+	using Unity;
 
 	#endregion
 

@@ -26,7 +26,7 @@ using Lantevan.WinNcc.ModelContracts.Wcf;
 using Lantevan.WinNcc.ModelContracts.WeakEvents;
 using Lantevan.WinNcc.UICommon.Commands;
 using Microsoft.Practices.EnterpriseLibrary.Caching;
-using Microsoft.Practices.Unity;
+using Unity;
 using IClientService = Lantevan.WinNcc.ModelContracts.IClientService;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels

@@ -18,7 +18,7 @@ using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels.WorkstationViewModels;
 using Lantevan.WinNcc.UICommon.Properties;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Resources = Lantevan.WinNcc.UICommon.Properties.Resources;
 

@@ -11,7 +11,7 @@ using System.Windows.Input;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using System.Windows.Controls;
 using Lantevan.WinNcc.ModelContracts;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.Settings;

@@ -7,7 +7,7 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ModelContracts;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.WinNcc.Converters {
     /// <summary>

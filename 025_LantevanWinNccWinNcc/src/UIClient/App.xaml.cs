@@ -30,7 +30,7 @@ using Lantevan.WinNcc.UICommon.Settings;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.WinNcc;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using WinNccResources = Lantevan.WinNcc.WinNcc.Properties.Resources;
 

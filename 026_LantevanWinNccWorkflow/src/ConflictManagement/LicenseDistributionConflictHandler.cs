@@ -5,7 +5,7 @@ using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Factories;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow.LicenseManager;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Workflow.ConflictManagement
 {

@@ -3,7 +3,7 @@ using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Factories;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Workflow.ConflictManagement
 {

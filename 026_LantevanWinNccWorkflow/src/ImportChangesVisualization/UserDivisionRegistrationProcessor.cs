@@ -7,7 +7,7 @@ using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.NHibernate.Maps;
 using Lantevan.WinNcc.Edm.NHibernate.Utils;
 using Lantevan.WinNcc.EventHandling.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 using NHibernate;
 using Lantevan.WinNcc.Contracts.Operations;
 

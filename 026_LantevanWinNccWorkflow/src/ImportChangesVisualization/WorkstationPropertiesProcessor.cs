@@ -9,7 +9,7 @@ using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.NHibernate.Maps;
 using Lantevan.WinNcc.Edm.NHibernate.Utils;
 using Lantevan.WinNcc.EventHandling.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 using NHibernate;
 
 namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization

@@ -9,7 +9,8 @@ using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.NHibernate.Utils;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 
 namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
 {

@@ -9,7 +9,7 @@ using Lantevan.WinNcc.Edm.NHibernate.Utils;
 using Lantevan.WinNcc.Directories;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
 {

@@ -10,7 +10,7 @@ using Lantevan.WinNcc.Exceptions;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow.LicenseManager;
 using Lantevan.WinNcc.Workflow.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 using LicenseInfo = Lantevan.WinNcc.Contracts.LicenseInfo;
 
 namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment

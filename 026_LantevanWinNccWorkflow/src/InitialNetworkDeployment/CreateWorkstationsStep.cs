@@ -13,7 +13,7 @@ using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.NHibernate.Utils;
 using Lantevan.WinNcc.Exceptions;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Workflow.Properties;
 
 namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment

@@ -10,7 +10,7 @@ using Lantevan.WinNcc.Core.Batchers;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Workflow.Properties;
 
 namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment

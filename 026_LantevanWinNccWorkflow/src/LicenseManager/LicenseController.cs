@@ -3,7 +3,7 @@ using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Factories;
 using Lantevan.WinNcc.Licensing;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,7 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Factories;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.ServiceLocation;
 
 namespace Lantevan.WinNcc.Workflow.LicenseManager

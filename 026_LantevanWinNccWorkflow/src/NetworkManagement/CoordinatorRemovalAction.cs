@@ -5,7 +5,7 @@ using Lantevan.WinNcc.Contracts.Settings;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.EventHandling.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.ExceptionHandling;
 using Lantevan.WinNcc.Workflow.Properties;
 using System.Collections.Generic;

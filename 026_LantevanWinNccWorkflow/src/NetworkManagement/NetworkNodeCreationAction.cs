@@ -11,7 +11,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.Edm.Entities.NetworkObjects;
     using Lantevan.WinNcc.Core;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using ServiceLocator = Lantevan.WinNcc.ServiceLocation.ServiceLocator;
 

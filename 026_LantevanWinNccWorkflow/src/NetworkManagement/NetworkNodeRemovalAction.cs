@@ -11,7 +11,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
     using Lantevan.WinNcc.EventHandling.Common;
     using Lantevan.WinNcc.ExceptionHandling;
     using Lantevan.WinNcc.ServiceLocation;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Действие, предназначенное для удаления объекта типа "Узел сети".

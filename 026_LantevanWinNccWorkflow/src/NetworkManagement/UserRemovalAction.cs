@@ -11,7 +11,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
     using Lantevan.WinNcc.ExceptionHandling;
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Workflow.Properties;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Действие, предназначенное для удаления средств пользовательского доступа.

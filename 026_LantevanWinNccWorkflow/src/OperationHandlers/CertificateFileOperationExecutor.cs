@@ -8,7 +8,7 @@ using Lantevan.WinNcc.Contracts.Operations;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Workflow.OperationHandlers
 {

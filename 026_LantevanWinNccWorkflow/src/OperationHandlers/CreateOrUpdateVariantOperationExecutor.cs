@@ -5,7 +5,7 @@ using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Exceptions;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Workflow.OperationHandlers
 {

@@ -13,7 +13,7 @@ using Lantevan.WinNcc.EventHandling.Common.Contracts;
 using Lantevan.WinNcc.Exceptions;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Workflow.OperationHandlers
 {

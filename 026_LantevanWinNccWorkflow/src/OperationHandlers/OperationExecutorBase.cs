@@ -11,7 +11,8 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     using Lantevan.WinNcc.Edm.Entities.Interfaces;
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Workflow.Messaging;
-    using Microsoft.Practices.Unity;
+    using Unity;
+    using Unity.Resolution;
 
     /// <summary>
     /// Класс, предоставляющий базовые обработчики контейнеров операций по конфигурации сети и ЛВС.

@@ -14,7 +14,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     using Lantevan.WinNcc.KcaIntegration.Common;
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Workflow.Properties;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     #endregion
 

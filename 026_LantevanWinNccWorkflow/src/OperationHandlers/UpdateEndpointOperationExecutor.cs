@@ -8,7 +8,7 @@ using Lantevan.WinNcc.Edm.Entities;
 using Lantevan.WinNcc.Edm.NHibernate;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Workflow.OperationHandlers
 {

@@ -9,7 +9,7 @@ using Lantevan.WinNcc.Common.Client;
 using Lantevan.WinNcc.Contracts.Interfaces;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Core;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Client
 {

@@ -11,7 +11,7 @@ using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Interfaces;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Core;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Client
 {

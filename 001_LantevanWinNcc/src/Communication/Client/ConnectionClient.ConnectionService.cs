@@ -3,7 +3,7 @@ namespace Lantevan.WinNcc.Communication.Client
     using System;
     using System.ServiceModel;
     using Contracts.Interfaces;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ServiceLocation;
 
     public class ConnectionClient<TService> : ClientBase<TService>, IConnectionService where TService : class, IConnectionService

@@ -3,7 +3,7 @@ using System.Threading;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Client
 {

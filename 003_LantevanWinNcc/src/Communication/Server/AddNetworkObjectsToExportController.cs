@@ -6,7 +6,7 @@ using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Contracts.Requests;
 using Lantevan.WinNcc.Communication.Server.Pipelines;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Server
 {

@@ -15,7 +15,7 @@ namespace Lantevan.WinNcc.Communication.Server
     using Lantevan.WinNcc.Exceptions;
     using Lantevan.WinNcc.Workflow.TechnicalLinks;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Contracts;
     using Contracts.QueryObjects;
     using Edm.Repositories;

@@ -11,7 +11,7 @@ using Lantevan.WinNcc.EventHandling.Server;
 using Lantevan.WinNcc.Journals.AuditLogging;
 using Lantevan.WinNcc.ServiceLocation;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Server
 {    

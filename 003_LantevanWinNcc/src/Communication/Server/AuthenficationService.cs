@@ -17,7 +17,7 @@ using Lantevan.WinNcc.Journals.AuditLogging;
 using Lantevan.WinNcc.ServerAuthentication;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Server;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Communication.Server.Properties;
 
 namespace Lantevan.WinNcc.Communication.Server

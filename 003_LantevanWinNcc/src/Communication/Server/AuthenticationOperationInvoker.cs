@@ -4,7 +4,7 @@ using System.ServiceModel.Dispatcher;
 using System.Data;
 using System.Data.SqlClient;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Interfaces;
 using Lantevan.WinNcc.Core;

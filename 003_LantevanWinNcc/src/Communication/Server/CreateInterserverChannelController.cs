@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Transactions;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.EntityTranslators;
 using Lantevan.WinNcc.Workflow;
 using Lantevan.WinNcc.Edm;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Communication.Server.Services;
 using Lantevan.WinNcc.Contracts.Requests;
 using Lantevan.WinNcc.Contracts.Requests.Queryable;

@@ -17,7 +17,7 @@ namespace Lantevan.WinNcc.Communication.Server
     using Lantevan.WinNcc.ServerAuthentication;
     using Lantevan.WinNcc.ServiceLocation;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// This class handles the requests for linking the network groups and network groups.

@@ -5,7 +5,7 @@ using System.Transactions;
 using Lantevan.WinNcc.EntityTranslators;
 using Lantevan.WinNcc.Workflow;
 using System.Data;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.Contracts.Requests;

@@ -12,7 +12,7 @@ using Lantevan.WinNcc.Core.Logging;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Repositories;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Server
 {

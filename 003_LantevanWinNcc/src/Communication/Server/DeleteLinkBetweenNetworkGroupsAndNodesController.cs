@@ -15,7 +15,7 @@ namespace Lantevan.WinNcc.Communication.Server
     using Lantevan.WinNcc.ServerAuthentication;
     using Lantevan.WinNcc.ServiceLocation;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// This class handles the requests for deletion of link between the network groups and network nodes.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Transactions;
 using Lantevan.WinNcc.EntityTranslators;
 using Lantevan.WinNcc.Workflow;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.Contracts.Requests;

@@ -19,7 +19,7 @@ namespace Lantevan.WinNcc.Communication.Server
     using Lantevan.WinNcc.EventHandling.Common;
     using Lantevan.WinNcc.EventHandling.Server;
     using Lantevan.WinNcc.ServiceLocation;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Провайдер удаления группы из узла. Реализует "Удаление группы из узла".

@@ -13,7 +13,7 @@ using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Contracts.Requests;
 using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.EventHandling.Server;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Server
 {

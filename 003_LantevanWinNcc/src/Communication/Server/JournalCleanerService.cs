@@ -4,7 +4,7 @@ using Lantevan.WinNcc.Contracts.Journal;
 using Lantevan.WinNcc.Contracts.Settings;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Server
 {

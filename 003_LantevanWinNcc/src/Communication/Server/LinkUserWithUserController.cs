@@ -17,7 +17,7 @@ using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.ExceptionHandling;
 using Lantevan.WinNcc.Journals.AuditLogging;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Server
 {

@@ -9,7 +9,8 @@ using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.ExceptionHandling;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 
 namespace Lantevan.WinNcc.Communication.Server
 {

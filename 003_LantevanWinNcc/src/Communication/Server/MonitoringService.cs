@@ -6,7 +6,7 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Settings;
 using Lantevan.WinNcc.Contracts.Interfaces;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Server
 {

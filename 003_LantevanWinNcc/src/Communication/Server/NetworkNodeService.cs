@@ -13,7 +13,7 @@ namespace Lantevan.WinNcc.Communication.Server
     using EventHandling.Server;
     using ExceptionHandling;
     using Journals.AuditLogging;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using ServiceLocation;
     using Workflow;
     using Resources = Properties.Resources;

@@ -21,7 +21,7 @@ namespace Lantevan.WinNcc.Communication.Server
     using EventHandling.Common.EventData;
     using EventHandling.Server;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using ServiceLocation;
 

@@ -21,7 +21,7 @@ namespace Lantevan.WinNcc.Communication.Server
     using Exceptions;
     using ExceptionHandling;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Pipelines;
 

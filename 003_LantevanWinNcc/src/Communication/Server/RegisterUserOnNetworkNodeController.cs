@@ -10,7 +10,7 @@ namespace Lantevan.WinNcc.Communication.Server
     using Edm.NHibernate.Utils;
     using System;
     using ExceptionHandling;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Pipelines;
     using ServiceLocation;
     using Resources = Properties.Resources;

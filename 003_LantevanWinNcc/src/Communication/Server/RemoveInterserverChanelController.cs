@@ -6,7 +6,7 @@ namespace Lantevan.WinNcc.Communication.Server
     using EventHandling.Common;
     using EventHandling.Common.EventData;
     using System;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Pipelines;
     using ServiceLocation;
     using Resources = Lantevan.WinNcc.Communication.Server.Properties.Resources;

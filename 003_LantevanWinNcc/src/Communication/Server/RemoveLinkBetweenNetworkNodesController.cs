@@ -16,7 +16,7 @@ namespace Lantevan.WinNcc.Communication.Server
 
     using Exceptions;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Pipelines;
 

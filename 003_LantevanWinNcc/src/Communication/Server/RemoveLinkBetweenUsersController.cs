@@ -16,7 +16,7 @@ namespace Lantevan.WinNcc.Communication.Server
 
     using ExceptionHandling;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Pipelines;
 

@@ -13,7 +13,7 @@ using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.ExceptionHandling;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Contracts.Validators;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Server
 {

@@ -5,7 +5,7 @@ using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.Dialogs
 {

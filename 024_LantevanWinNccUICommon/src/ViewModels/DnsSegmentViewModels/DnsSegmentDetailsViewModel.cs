@@ -7,7 +7,7 @@ using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using ViewModel = Lantevan.WinNcc.UICommon.ViewModels.ViewModel;
 using DialogService = Lantevan.WinNcc.UICommon.Dialogs.DialogService;
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.ServiceLocator;
 using Lantevan.WinNcc.UICommon.Attributes;
 using Lantevan.WinNcc.UICommon.Enums;

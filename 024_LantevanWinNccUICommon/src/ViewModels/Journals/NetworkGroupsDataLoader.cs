@@ -3,7 +3,7 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ModelContracts;
 using Lantevan.WinNcc.UICommon.Collections;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
 {

@@ -19,7 +19,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
     using Lantevan.WinNcc.UICommon.Dialogs;
     using Lantevan.WinNcc.UICommon.Properties;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     #endregion
 

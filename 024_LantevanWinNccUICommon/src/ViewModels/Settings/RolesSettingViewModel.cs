@@ -16,7 +16,7 @@ using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Extensions;
 using Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedTaskRegistration;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.Settings
 {

@@ -15,7 +15,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
     using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
     using Lantevan.WinNcc.UICommon.Commands;
     using Lantevan.WinNcc.ServiceLocator;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Lantevan.WinNcc.Contracts.QueryObjects;
 
     /// <summary>

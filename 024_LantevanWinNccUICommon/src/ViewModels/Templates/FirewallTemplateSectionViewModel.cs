@@ -28,7 +28,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
 
     using Properties;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Вью-модель для секции настройки межсетевого экрана.

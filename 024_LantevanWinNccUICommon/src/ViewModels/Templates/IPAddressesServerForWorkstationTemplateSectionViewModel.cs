@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Contracts.Templates;
 using Lantevan.WinNcc.UICommon.Properties;
 

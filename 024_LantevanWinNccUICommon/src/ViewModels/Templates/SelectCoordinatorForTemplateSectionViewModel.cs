@@ -15,7 +15,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
     using Lantevan.WinNcc.UICommon.Dialogs;
     using Lantevan.WinNcc.UICommon.Properties;
     using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Содержит свойства и методы для проверки и выбора координатора для раздела плана

@@ -14,7 +14,7 @@ using Lantevan.WinNcc.UICommon.Extensions;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedTaskRegistration;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,7 @@ using System.Windows.Media;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels.Wizards.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards
 {

@@ -2,7 +2,7 @@ using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels.Wizards.Interfaces;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;

@@ -18,7 +18,8 @@ using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.EventHandling.Server;
 using Lantevan.WinNcc.Journals.AuditLogging;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 
 namespace Lantevan.WinNcc.Communication.Server.Controllers
 {

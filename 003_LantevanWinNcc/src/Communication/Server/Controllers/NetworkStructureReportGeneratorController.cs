@@ -6,7 +6,7 @@ using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Communication.Server.NetworkStatistic;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.EventHandling.Server;
 
 namespace Lantevan.WinNcc.Communication.Server.Controllers

@@ -7,7 +7,7 @@ using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Wrappers;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Server.Controllers
 {

@@ -12,7 +12,8 @@ using Lantevan.WinNcc.EventHandling.Server;
 using Lantevan.WinNcc.Journals.AuditLogging;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Wrappers;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 
 namespace Lantevan.WinNcc.Communication.Server.Controllers
 {

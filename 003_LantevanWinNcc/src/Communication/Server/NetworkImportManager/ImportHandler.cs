@@ -13,7 +13,7 @@ using Lantevan.WinNcc.Exceptions;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow.Messaging;
 using Lantevan.WinNcc.Workflow.OperationHandlers;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 {

@@ -15,7 +15,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.ServiceLocation;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Класс, обрабатывающий загрузку данных по сетевому сотрудничеству

@@ -6,7 +6,7 @@ using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.EntityTranslators;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -11,7 +11,7 @@ using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.ExceptionHandling;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Server.Pipelines
 {

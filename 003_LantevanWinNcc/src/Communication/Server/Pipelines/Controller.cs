@@ -7,7 +7,7 @@ using Lantevan.WinNcc.Contracts.Requests;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Journals.AuditLogging;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Communication.Server.Pipelines
 {

@@ -17,7 +17,8 @@ using Lantevan.WinNcc.Journals.AuditLogging;
 using Lantevan.WinNcc.ServiceLocation;
 using System.Linq;
 using Lantevan.WinNcc.Communication.Server.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 
 namespace Lantevan.WinNcc.Communication.Server.Pipelines
 {

@@ -8,7 +8,7 @@ using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Common.Contracts;
 using Lantevan.WinNcc.Exceptions;
 using Lantevan.WinNcc.Workflow;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Workflow.NetworkManagement;
 using Lantevan.WinNcc.ExceptionHandling;
 using Lantevan.WinNcc.Edm;

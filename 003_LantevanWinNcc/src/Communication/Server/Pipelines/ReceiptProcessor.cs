@@ -13,7 +13,7 @@ using Lantevan.WinNcc.EventHandling.Server;
 using Lantevan.WinNcc.Envelopes;
 using Lantevan.WinNcc.Journals;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Edm.Repositories;
 using System.Threading.Tasks;
 using Lantevan.WinNcc.Edm.NHibernate.Extensions;

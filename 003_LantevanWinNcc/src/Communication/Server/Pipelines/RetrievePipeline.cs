@@ -20,7 +20,8 @@ using Lantevan.WinNcc.Edm.Repositories.Files;
 using Lantevan.WinNcc.EntityTranslators;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow.ConflictManagement;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using Dto = Lantevan.WinNcc.Contracts.Dto;
 using Edm = Lantevan.WinNcc.Edm;
 

@@ -16,7 +16,7 @@ namespace Lantevan.WinNcc.Communication.Server.Services
     using Lantevan.WinNcc.EventHandling.Common;
     using Lantevan.WinNcc.EventHandling.Common.Contracts;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using Lantevan.WinNcc.ServiceLocation;
     using System.Linq;

@@ -5,7 +5,7 @@ using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.EventHandling.Client;
 using Lantevan.WinNcc.Models.Facade;
 using Lantevan.WinNcc.ServiceLocation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Factories
 {

@@ -2,7 +2,7 @@ using System.Windows;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.ModelContracts;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.Factories
 {

@@ -10,7 +10,7 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedTaskRegistration
 {

@@ -11,7 +11,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
     using Lantevan.WinNcc.UICommon.Helpers;
     using Lantevan.WinNcc.UICommon.Settings;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Microsoft.Win32;
 
     using Properties;

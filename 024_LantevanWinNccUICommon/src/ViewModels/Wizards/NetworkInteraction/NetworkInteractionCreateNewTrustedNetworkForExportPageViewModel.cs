@@ -16,7 +16,7 @@ using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels.WizardNetworkItem;
 using Lantevan.WinNcc.UICommon.Wizards;
-using Microsoft.Practices.Unity;
+using Unity;
 
 #endregion
 

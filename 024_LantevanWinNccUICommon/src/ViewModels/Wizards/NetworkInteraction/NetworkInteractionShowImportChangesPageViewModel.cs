@@ -8,7 +8,7 @@ using Lantevan.WinNcc.Contracts.QueryObject;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using System.Windows.Data;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Contracts.Requests;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction

@@ -2,7 +2,7 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ModelContracts;
 using Lantevan.WinNcc.UICommon.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

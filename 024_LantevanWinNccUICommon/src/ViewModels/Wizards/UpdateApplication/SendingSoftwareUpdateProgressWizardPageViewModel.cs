@@ -3,7 +3,7 @@ using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.Models;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.ViewModels.MessageBoxViewModels;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Linq;
 using System.Text;

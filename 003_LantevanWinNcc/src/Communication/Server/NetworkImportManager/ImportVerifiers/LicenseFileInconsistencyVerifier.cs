@@ -16,7 +16,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
     using Lantevan.WinNcc.Licensing;
     using Lantevan.WinNcc.ServiceLocation;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Checks the license embedded in an import file. Each failure path stops the remaining checks,

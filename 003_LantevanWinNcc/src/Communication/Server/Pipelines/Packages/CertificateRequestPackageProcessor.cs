@@ -19,7 +19,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
     using Lantevan.WinNcc.ServiceLocation;
 	using Lantevan.WinNcc.Wrappers;
 
-	using Microsoft.Practices.Unity;
+	using Unity;
 
 	/// <summary>
 	/// Представляет процессор запросов на выдачу сертификатов

@@ -17,7 +17,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 	using Lantevan.WinNcc.Journals;
 	using Lantevan.WinNcc.Envelopes;
 
-    using Microsoft.Practices.Unity;
+    using Unity;
 
 	using ServiceLocator = Lantevan.WinNcc.ServiceLocation.ServiceLocator;
 	using Lantevan.WinNcc.Wrappers;

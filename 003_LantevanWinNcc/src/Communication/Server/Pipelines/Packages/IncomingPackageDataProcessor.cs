@@ -10,7 +10,8 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 	using Lantevan.WinNcc.Exceptions;
 	using Lantevan.WinNcc.ServiceLocation;
 
-	using Microsoft.Practices.Unity;
+	using Unity;
+	using Unity.Resolution;
 
 	/// <summary>
 	/// Представляет реализацию <see cref="IIncomingPackageDataProcessor"/> по умолчанию

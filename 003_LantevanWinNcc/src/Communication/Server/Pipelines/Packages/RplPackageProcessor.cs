@@ -23,7 +23,7 @@ using Lantevan.WinNcc.ServerAuthentication;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow;
 using Lantevan.WinNcc.Workflow.OperationHandlers;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.Communication.Server.Properties;
 using Lantevan.WinNcc.Wrappers;
 

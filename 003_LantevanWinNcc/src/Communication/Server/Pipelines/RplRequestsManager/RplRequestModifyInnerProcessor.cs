@@ -8,7 +8,7 @@ using Lantevan.WinNcc.Contracts.Settings;
 using Lantevan.WinNcc.Directories;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Workflow;
-using Microsoft.Practices.Unity;
+using Unity;
 using Lantevan.WinNcc.ServiceLocation;
 
 namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager

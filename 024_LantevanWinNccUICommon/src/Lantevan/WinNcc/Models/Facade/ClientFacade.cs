@@ -20,7 +20,8 @@ using Lantevan.WinNcc.EventHandling.Client;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ModelContracts;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 
 namespace Lantevan.WinNcc.Models.Facade
 {
