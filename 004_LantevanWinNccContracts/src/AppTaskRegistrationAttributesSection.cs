@@ -37,14 +37,14 @@ namespace Lantevan.WinNcc.Contracts
             clustersInVipNetClusterCountProperty = new LicenseProperty(
                 value: LicenseValue.Forbidden,
                 lineNumber: 70,
-                name: "MaximumNumberOfClustersForVipNetCluster",
+                nameResourceKey: "MaximumNumberOfClustersForVipNetCluster",
                 category: LicenseCategory.ParametersAdditionRoles,
                 order: 1);
 
             addressesInWebGateCountProperty = new LicenseProperty(
                 value: LicenseValue.Forbidden,
                 lineNumber: 72,
-                name: "MaximumNumberOfAddressesForWebGate",
+                nameResourceKey: "MaximumNumberOfAddressesForWebGate",
                 category: LicenseCategory.ParametersAdditionRoles,
                 order: 2);
 
@@ -89,7 +89,7 @@ namespace Lantevan.WinNcc.Contracts
             availabilityCAProperty = new LicenseProperty(
                 value: LicenseValue.Forbidden,
                 lineNumber: null,
-                name: LicenseConstants.AvailabilityCaResourceKey,
+                nameResourceKey: LicenseConstants.AvailabilityCaResourceKey,
                 category: LicenseCategory.NetworkObjectsLimitCount,
                 order: 6);
 

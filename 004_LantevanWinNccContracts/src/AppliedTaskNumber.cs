@@ -742,5 +742,484 @@ namespace Lantevan.WinNcc.Contracts
         [EnumMember]
         [AppliedTaskNumber(true)]
         ClientForLinux = 145,
+
+        // Коды задач, которые использует код правил прикладных задач (009) и для которых в дереве нет числового
+        // значения: значения назначены с 1000, не пересекаясь с существующими.
+        [EnumMember]
+        ARM = 1000,
+        [EnumMember]
+        AccessControl = 1001,
+        [EnumMember]
+        Alerts = 1002,
+        [EnumMember]
+        ApplicationProgramEventListExtension = 1003,
+        [EnumMember]
+        ApplicationProgramsRunningControl = 1004,
+        [EnumMember]
+        ApplicationsInspection = 1005,
+        [EnumMember]
+        ApplyPropertyFile = 1006,
+        [EnumMember]
+        Asafcms = 1007,
+        [EnumMember]
+        BillingServer = 1008,
+        [EnumMember]
+        BuhSuv = 1009,
+        [EnumMember]
+        CalculationDigestsTrustedApplicationPrograms = 1010,
+        [EnumMember]
+        CascadeNetwork = 1011,
+        [EnumMember]
+        CertificateRequest = 1012,
+        [EnumMember]
+        CertificatesList = 1013,
+        [EnumMember]
+        ChannelPortGateway = 1014,
+        [EnumMember]
+        ChannelPortServer = 1015,
+        [EnumMember]
+        ClientDiagnostic = 1016,
+        [EnumMember]
+        Cluster = 1017,
+        [EnumMember]
+        Cluster3000 = 1018,
+        [EnumMember]
+        ComputerIp = 1019,
+        [EnumMember]
+        ConfigurationAndProtectionComponentsIntegrityManagement = 1020,
+        [EnumMember]
+        ControlIntrusionAndComponentIntegrity = 1021,
+        [EnumMember]
+        DCC = 1022,
+        [EnumMember]
+        DeviceTypeRegistration = 1023,
+        [EnumMember]
+        DevicesControl = 1024,
+        [EnumMember]
+        Dial = 1025,
+        [EnumMember]
+        DigestsTrustedProgramsGroupsManagement = 1026,
+        [EnumMember]
+        DoItNow = 1027,
+        [EnumMember]
+        DtpkiEventRestriction = 1028,
+        [EnumMember]
+        EecFilter = 1029,
+        [EnumMember]
+        EndpointsConfigExtension = 1030,
+        [EnumMember]
+        EndpointsConfigurationManagement = 1031,
+        [EnumMember]
+        ErsdClient = 1032,
+        [EnumMember]
+        Ethernet = 1033,
+        [EnumMember]
+        EventLog = 1034,
+        [EnumMember]
+        FWClient = 1035,
+        [EnumMember]
+        FWServer = 1036,
+        [EnumMember]
+        GeoMapClient = 1037,
+        [EnumMember]
+        HierarchyAccessRightsButton = 1038,
+        [EnumMember]
+        HierarchyAccessRightsEndoint = 1039,
+        [EnumMember]
+        HierarchyAccessRightsUsb = 1040,
+        [EnumMember]
+        IG_ForeignNetwork = 1041,
+        [EnumMember]
+        IG_NOCC = 1042,
+        [EnumMember]
+        IG_NetFlow = 1043,
+        [EnumMember]
+        IG_OwnNetwork = 1044,
+        [EnumMember]
+        IG_Server = 1045,
+        [EnumMember]
+        IG_UserPC = 1046,
+        [EnumMember]
+        IG_UserRouters = 1047,
+        [EnumMember]
+        IG_UserRoutersWithAccessControl = 1048,
+        [EnumMember]
+        IONService = 1049,
+        [EnumMember]
+        IPSecConfig = 1050,
+        [EnumMember]
+        IPSecServerNcc = 1051,
+        [EnumMember]
+        IdentificationDevice = 1052,
+        [EnumMember]
+        IdentificationSystemComponent = 1053,
+        [EnumMember]
+        InRing = 1054,
+        [EnumMember]
+        InterpretedProgramsGroupsManagement = 1055,
+        [EnumMember]
+        IsolationAlarms = 1056,
+        [EnumMember]
+        KCAKC1 = 1057,
+        [EnumMember]
+        KCAKC2 = 1058,
+        [EnumMember]
+        KCAKCServerODBCArchive = 1059,
+        [EnumMember]
+        KCAKSServer = 1060,
+        [EnumMember]
+        KCAStation = 1061,
+        [EnumMember]
+        KlipsClient = 1062,
+        [EnumMember]
+        KlipsClientCoordinator = 1063,
+        [EnumMember]
+        KlipsMFTUZServer = 1064,
+        [EnumMember]
+        LicensingExtension = 1065,
+        [EnumMember]
+        LicensingManagement = 1066,
+        [EnumMember]
+        LicensingOfMembers = 1067,
+        [EnumMember]
+        LocalMacStatusManagement = 1068,
+        [EnumMember]
+        LocalMonitoring = 1069,
+        [EnumMember]
+        LocalNetworkRegistration = 1070,
+        [EnumMember]
+        LocalSocialEDS = 1071,
+        [EnumMember]
+        MFTUZ = 1072,
+        [EnumMember]
+        ManagePolicyViaPolicyManager = 1073,
+        [EnumMember]
+        MentorFunctions = 1074,
+        [EnumMember]
+        ModificationConfigurationFile = 1075,
+        [EnumMember]
+        ModuleNetworkControl = 1076,
+        [EnumMember]
+        ModuleProgramAccessPermissionsExtension = 1077,
+        [EnumMember]
+        NCC5Station = 1078,
+        [EnumMember]
+        NMCServer = 1079,
+        [EnumMember]
+        NccAriadna = 1080,
+        [EnumMember]
+        NccAssist = 1081,
+        [EnumMember]
+        NccConserverPushNotification = 1082,
+        [EnumMember]
+        NccConserverPushNotificationServer = 1083,
+        [EnumMember]
+        NccEndpointAuth = 1084,
+        [EnumMember]
+        NccEndpointLogFileCollecting = 1085,
+        [EnumMember]
+        NccEndpointSecurityMonitor = 1086,
+        [EnumMember]
+        NccEndpointSession = 1087,
+        [EnumMember]
+        NccEndpointStation = 1088,
+        [EnumMember]
+        NccEndpointUser = 1089,
+        [EnumMember]
+        NccIPSec = 1090,
+        [EnumMember]
+        NccKvs = 1091,
+        [EnumMember]
+        NccKvsServer = 1092,
+        [EnumMember]
+        NccMonitorPC = 1093,
+        [EnumMember]
+        NccMonitoring = 1094,
+        [EnumMember]
+        NccNotification = 1095,
+        [EnumMember]
+        NccPolicy = 1096,
+        [EnumMember]
+        NccStatisticDetailsModule = 1097,
+        [EnumMember]
+        NccWatch5 = 1098,
+        [EnumMember]
+        NccWatchSecurity = 1099,
+        [EnumMember]
+        NetMonitorClient = 1100,
+        [EnumMember]
+        NetworkControl = 1101,
+        [EnumMember]
+        NormalIntegrityCheck = 1102,
+        [EnumMember]
+        NotSet = 1103,
+        [EnumMember]
+        Office = 1104,
+        [EnumMember]
+        OsFirewallClient = 1105,
+        [EnumMember]
+        OutRing3000 = 1106,
+        [EnumMember]
+        OutRingTEL = 1107,
+        [EnumMember]
+        PPPoEServer = 1108,
+        [EnumMember]
+        PolicyManagerClientCoordinator = 1109,
+        [EnumMember]
+        PolicyManagerStart = 1110,
+        [EnumMember]
+        PolicyRegistrator = 1111,
+        [EnumMember]
+        ProgramAccessPermissionsExtension = 1112,
+        [EnumMember]
+        ProtectionComponentsMonitoring = 1113,
+        [EnumMember]
+        ProtectionSystemConfiguration = 1114,
+        [EnumMember]
+        PubKeyDTPkiCrypt = 1115,
+        [EnumMember]
+        PubKeyDTPkiSign = 1116,
+        [EnumMember]
+        ReportsModule = 1117,
+        [EnumMember]
+        SetLanguage = 1118,
+        [EnumMember]
+        StateWatcherAgent = 1119,
+        [EnumMember]
+        StateWatcherConsole = 1120,
+        [EnumMember]
+        StateWatcherServer = 1121,
+        [EnumMember]
+        StationEntryExtension = 1122,
+        [EnumMember]
+        StatisticsServer = 1123,
+        [EnumMember]
+        Suid100 = 1124,
+        [EnumMember]
+        Suid108 = 1125,
+        [EnumMember]
+        Suid109 = 1126,
+        [EnumMember]
+        Suid110 = 1127,
+        [EnumMember]
+        Suid111 = 1128,
+        [EnumMember]
+        Suid112 = 1129,
+        [EnumMember]
+        Suid113 = 1130,
+        [EnumMember]
+        Suid120 = 1131,
+        [EnumMember]
+        Suid121 = 1132,
+        [EnumMember]
+        Suid136 = 1133,
+        [EnumMember]
+        Suid137 = 1134,
+        [EnumMember]
+        Suid138 = 1135,
+        [EnumMember]
+        Suid139 = 1136,
+        [EnumMember]
+        Suid140 = 1137,
+        [EnumMember]
+        Suid141 = 1138,
+        [EnumMember]
+        Suid142 = 1139,
+        [EnumMember]
+        Suid143 = 1140,
+        [EnumMember]
+        Suiid102 = 1141,
+        [EnumMember]
+        Suiid103 = 1142,
+        [EnumMember]
+        SwitchChainPorts = 1143,
+        [EnumMember]
+        SwitchingCenter = 1144,
+        [EnumMember]
+        SynchronizationEndpointDataWithCoordinator = 1145,
+        [EnumMember]
+        SynchronizeWithNcc = 1146,
+        [EnumMember]
+        SystemActivationDeactivation = 1147,
+        [EnumMember]
+        SystemAndComponentStatusMonitoring = 1148,
+        [EnumMember]
+        SystemGuardExtension = 1149,
+        [EnumMember]
+        SystemNetworkTableSynchronizationSetting = 1150,
+        [EnumMember]
+        SystemPropertyManagement = 1151,
+        [EnumMember]
+        TELImage = 1152,
+        [EnumMember]
+        TemporaryLicensingOfMembers = 1153,
+        [EnumMember]
+        TrustedProgramsGroupExtension = 1154,
+        [EnumMember]
+        UsbComponentAddition = 1155,
+        [EnumMember]
+        UsbComponentManagement = 1156,
+        [EnumMember]
+        UsbComponentRegistration = 1157,
+        [EnumMember]
+        UsbControl = 1158,
+        [EnumMember]
+        UsbDigests = 1159,
+        [EnumMember]
+        VipNetPKTransport = 1160,
+        [EnumMember]
+        VipNetPKTransportClient = 1161,
+        [EnumMember]
+        VipNetPKTransportCoordinator = 1162,
+        [EnumMember]
+        VipNetPkPacketManager = 1163,
+        [EnumMember]
+        VipNetPkPacketManagerClientCoordinator = 1164,
+        [EnumMember]
+        VipNetS2SMonitoring = 1165,
+        [EnumMember]
+        VipNetSTLSGateway1000R = 1166,
+        [EnumMember]
+        VipNetSTLSGateway3000 = 1167,
+        [EnumMember]
+        VipNetTLSGateway1000R = 1168,
+        [EnumMember]
+        VipNetTLSGateway3000 = 1169,
+        [EnumMember]
+        Vipnet = 1170,
+        [EnumMember]
+        VipnetAllowCombineAlarm = 1171,
+        [EnumMember]
+        VipnetDenyCombineAlarm = 1172,
+        [EnumMember]
+        VipnetDsNcc = 1173,
+        [EnumMember]
+        VipnetFUIClient = 1174,
+        [EnumMember]
+        VipnetFailoverSecondSus = 1175,
+        [EnumMember]
+        VipnetHostsList = 1176,
+        [EnumMember]
+        VipnetIp = 1177,
+        [EnumMember]
+        VipnetLinux = 1178,
+        [EnumMember]
+        VipnetPolicyManagementSubsystem = 1179,
+        [EnumMember]
+        VipnetRounteServer = 1180,
+        [EnumMember]
+        VipnetSDP = 1181,
+        [EnumMember]
+        VipnetSTLSCC100R = 1182,
+        [EnumMember]
+        VipnetSafeNho = 1183,
+        [EnumMember]
+        VipnetSecret = 1184,
+        [EnumMember]
+        VipnetServerBilling = 1185,
+        [EnumMember]
+        VipnetServerOPC = 1186,
+        [EnumMember]
+        VipnetTlsGateway = 1187,
+        [EnumMember]
+        VipnetVISService = 1188,
+        [EnumMember]
+        WaysClientCoordinator = 1189,
+        [EnumMember]
+        WaysServer = 1190,
+        [EnumMember]
+        WindowsFirewallNcc = 1191,
+        [EnumMember]
+        WindowsFirewallNccServer = 1192,
+        [EnumMember]
+        WlxEventExtension = 1193,
+        [EnumMember]
+        Workstation = 1194,
+        [EnumMember]
+        RCDeviceRole = 1195,
+        [EnumMember]
+        RCReserv = 1196,
+        [EnumMember]
+        RCMaster = 1197,
+        [EnumMember]
+        RCMasterPowerSupply = 1198,
+        [EnumMember]
+        RCReservPowerSupply = 1199,
+        [EnumMember]
+        RCServerRole = 1200,
+        [EnumMember]
+        RCOperatorRole = 1201,
+        [EnumMember]
+        RCManagedNodeRole = 1202,
+        [EnumMember]
+        ReservRCAddress = 1203,
+        [EnumMember]
+        DeviceRoleUnderMaster = 1204,
+        [EnumMember]
+        ClientPortNumberOnDevicesUnderMaster = 1205,
+        [EnumMember]
+        SelectedWorkMode = 1206,
+        [EnumMember]
+        UploadMode = 1207,
+        [EnumMember]
+        TemporarySecurityModeReason = 1208,
+        [EnumMember]
+        SkzTransportProtectionReason = 1209,
+        [EnumMember]
+        UnProtectedTransportNode = 1210,
+        [EnumMember]
+        UnProtectedNetworkRole = 1211,
+        [EnumMember]
+        BorderCoordinatorRole = 1212,
+        [EnumMember]
+        DnsServerGate = 1213,
+        [EnumMember]
+        WinsServerGate = 1214,
+        [EnumMember]
+        KeyCenter = 1215,
+        [EnumMember]
+        CertificationAuthority = 1216,
+        [EnumMember]
+        RegistrationAuthority = 1217,
+        [EnumMember]
+        KcaAdministrator = 1218,
+        [EnumMember]
+        ConfigurationSettings = 1219,
+        [EnumMember]
+        ReasonOfTechnicalLink = 1220,
+        [EnumMember]
+        PhysicalLink = 1221,
+        [EnumMember]
+        TerminalLink = 1222,
+        [EnumMember]
+        DataSwitch = 1223,
+        [EnumMember]
+        SetLimitForOpenIp = 1224,
+        [EnumMember]
+        SoftwareUpdateWithReboot = 1225,
+        [EnumMember]
+        InstallKcaUpdates = 1226,
+        [EnumMember]
+        TunnelWithInternet = 1227,
+        [EnumMember]
+        TunnelWithoutInternet = 1228,
+        [EnumMember]
+        TunnelBalancing = 1229,
+        [EnumMember]
+        HardwareTunnelBalancing = 1230,
+        [EnumMember]
+        BalancingDebitingPackets = 1231,
+        [EnumMember]
+        BalancingPacketTransmissionForSingleEndpointGroup = 1232,
+        [EnumMember]
+        BalancingPacketTransmissionForEndpointsGroup = 1233,
+        [EnumMember]
+        Fig = 1234,
+        [EnumMember]
+        FigSwapDomain = 1235,
+        [EnumMember]
+        FigLockNetworkAddressing = 1236,
+        [EnumMember]
+        FigAddressingWithDomainCollisionCaused = 1237,
     }
 }

@@ -180,6 +180,11 @@ namespace Lantevan.WinNcc.Contracts
         /// Связь между узлом Endpoint и его координатором
         /// </summary>
         [EnumMember]
-        CoordinatorWithEndpoint = 28
+        CoordinatorWithEndpoint = 28,
+        /// <summary>
+        /// Группа пользователей шифрмашины.
+        /// </summary>
+        [EnumMember]
+        CiphermachineUserGroup = 29
     }
 }

@@ -377,6 +377,36 @@ namespace Lantevan.WinNcc.Contracts
         /// Свободный идентификатор пользователя
         /// </summary>
         [EnumMember]
-        FreeUserIdentifier = 1L << 56
+        FreeUserIdentifier = 1L << 56,
+
+        /// <summary>
+        /// Канал связи
+        /// </summary>
+        [EnumMember]
+        Channel = 1L << 57,
+
+        /// <summary>
+        /// Рабочие станции (виртуальное свойство запросов)
+        /// </summary>
+        [EnumMember]
+        Workstations = 1L << 58,
+
+        /// <summary>
+        /// Конфликт пользователя
+        /// </summary>
+        [EnumMember]
+        UserConflict = 1L << 59,
+
+        /// <summary>
+        /// Конфликт координатора
+        /// </summary>
+        [EnumMember]
+        CoordinatorConflict = 1L << 60,
+
+        /// <summary>
+        /// Объекты управления сетью, события которых не журналируются
+        /// </summary>
+        [EnumMember]
+        NetMgmt = 1L << 61
     }
 }

@@ -8,9 +8,7 @@ namespace Lantevan.WinNcc.Contracts
     using Lantevan.WinNcc.Contracts.License.Enumerations;
     using Lantevan.WinNcc.Contracts.License.Sections;
 
-    using RegFiles;
 
-    using Versioning;
     using System.Reflection;
 
     /// <summary>
@@ -184,13 +182,13 @@ namespace Lantevan.WinNcc.Contracts
             {
                 Id = this.Id,
                 ChangeStamp = this.ChangeStamp,
-                ApplicationTaskRegistration = this.ApplicationTaskRegistration.Clone(),
-                AppTaskRegistrationAttributes = this.AppTaskRegistrationAttributes.Clone(),
-                Contacts = this.Contacts.Clone(),
-                LicenseProperties = this.LicenseProperties.Clone(),
-                NetworkInformation = this.NetworkInformation.Clone(),
-                NetworkObjects = this.NetworkObjects.Clone(),
-                VersionInfo = this.VersionInfo.Clone()
+                ApplicationTaskRegistration = (ApplicationTaskRegistrationSection)this.ApplicationTaskRegistration.Clone(),
+                AppTaskRegistrationAttributes = (AppTaskRegistrationAttributesSection)this.AppTaskRegistrationAttributes.Clone(),
+                Contacts = (ContactInformationSection)this.Contacts.Clone(),
+                LicenseProperties = (LicensePropertiesSection)this.LicenseProperties.Clone(),
+                NetworkInformation = (NetworkInformationSection)this.NetworkInformation.Clone(),
+                NetworkObjects = (NetworkObjectsSection)this.NetworkObjects.Clone(),
+                VersionInfo = (VersionInfoSection)this.VersionInfo.Clone()
             };
 
             return clone;
@@ -670,7 +668,7 @@ namespace Lantevan.WinNcc.Contracts
         public void SetStateWatcherForRegFile()
         {
             // Only registry-file licences carry the watcher date.
-            if (this.Version != LicenseVersion.RegistryFile)
+            if (this.Version != LicenseVersion.Reg)
             {
                 return;
             }

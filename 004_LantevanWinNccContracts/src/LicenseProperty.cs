@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.Contracts
         /// </summary>
         public LicenseProperty(
             Contracts.License.Sections.LicenseValue value,
-            int? lineNumber,
+            int? lineNumber = null,
             string nameResourceKey = null,
             Enumerations.LicenseCategory category = default(Enumerations.LicenseCategory),
             int order = 0,

@@ -23,7 +23,7 @@ namespace Lantevan.WinNcc.Contracts
 					"SameTimeTunneledCount",
 					LicenseCategory.ParametersAdditionRoles,
 					7,
-					isIndicative: true);
+					allowInfinite: true);
 
 			outerUsersCertificatesCountProperty = new LicenseProperty(
 					LicenseValue.Forbidden,
@@ -31,7 +31,7 @@ namespace Lantevan.WinNcc.Contracts
 					"OuterUsersCertificates",
 					LicenseCategory.NetworkObjectsLimitCount,
 					8,
-					isIndicative: true);
+					allowInfinite: true);
 
 			innerUsersCertificatesCountProperty = new LicenseProperty(
 					LicenseValue.Forbidden,
@@ -39,7 +39,7 @@ namespace Lantevan.WinNcc.Contracts
 					"VipnetUsersCertificates",
 					LicenseCategory.NetworkObjectsLimitCount,
 					9,
-					isIndicative: true);
+					allowInfinite: true);
 		}
 
 		/// <summary>

@@ -44,6 +44,11 @@ namespace Lantevan.WinNcc.Contracts
         /// Все типы
         /// </summary>
         [EnumMember]
-        All = Endpoint | WorkstationOrCoordinator
+        All = Endpoint | WorkstationOrCoordinator,
+        /// <summary>
+        /// Сеть (отдельный тип узла, не сочетание флагов).
+        /// </summary>
+        [EnumMember]
+        Network = 8
     }
 }

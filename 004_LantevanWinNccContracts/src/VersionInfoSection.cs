@@ -33,7 +33,7 @@ namespace Lantevan.WinNcc.Contracts
             dispatcherVersionProperty = new LicenseProperty(LicenseValue.FromInt(0), 41);
             iplirVersionProperty = new LicenseProperty(LicenseValue.FromInt(0), 44);
             vipnetVersionProperty = new LicenseProperty(LicenseValue.FromString(null), 45,
-                "MaximumVersionOfViPNetAdministrator", Enumerations.LicenseCategory.InformationAboutNetworkProperty, Enumerations.LicenseOptions.Noneditable);
+                "MaximumVersionOfViPNetAdministrator", Enumerations.LicenseCategory.InformationAboutNetworkProperty);
             kcaVersionProperty = new LicenseProperty(LicenseValue.FromInt(0), 43);
             appControlVersionProperty = new LicenseProperty(LicenseValue.FromInt(0), 9);
         }

@@ -83,7 +83,7 @@ namespace Lantevan.WinNcc.Envelopes
         /// Конструктор класса "CommonHeader"
         /// </summary>
         /// <param name="appliedEnvelopeCommandType">Тип конверта, который указан в общем заголовке</param>
-        public CommonHeader(EnvelopeCommandType appliedEnvelopeCommandType = EnvelopeCommandType.ControlCommand)
+        public CommonHeader(EnvelopeCommandType appliedEnvelopeCommandType = EnvelopeCommandType.SendFiles)
         {
             Fields.Add(new HeaderField { Name = ManagingByteFieldName, Value = new byte[1] });
             Fields.Add(new HeaderField { Name = AppliedEnvelopeTypeFieldName, Value = new byte[1] { (byte)appliedEnvelopeCommandType } });
@@ -101,7 +101,7 @@ namespace Lantevan.WinNcc.Envelopes
         /// </summary>
         /// <param name="senderNodeInfo">Информация об узле, с которого отправляется конверт</param>
         /// <param name="envelopeCommandType">Тип конверта, который указан в общем заголовке</param>
-        public CommonHeader(Envelopes.EnvelopeBuilder.NetworkNodeInfo senderNodeInfo, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.ControlCommand)
+        public CommonHeader(Envelopes.EnvelopeBuilder.NetworkNodeInfo senderNodeInfo, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.SendFiles)
             : this(envelopeCommandType)
         {
             SetProperty(NetworkAddressFieldName, senderNodeInfo.NetworkAddress);
@@ -112,7 +112,7 @@ namespace Lantevan.WinNcc.Envelopes
         /// Конструктор класса "CommonHeader"
         /// </summary>
         public CommonHeader(Stream stream)
-            : this(EnvelopeCommandType.ControlCommand)
+            : this(EnvelopeCommandType.SendFiles)
         {
             LoadFromStream(stream);
         }

@@ -33,13 +33,13 @@ namespace Lantevan.WinNcc.Envelopes
                 throw new ArgumentException(Properties.Resources.NotSpecifiedFilesContainingContentsOfEnvelope, "files");
             }
 
-            envelopeItems[IndexOfInitialHeader] = new InitialHeader(EnvelopeKind.ControlEnvelope);
+            envelopeItems[IndexOfInitialHeader] = new InitialHeader(EnvelopeKind.ControlRequest);
             envelopeItems[IndexOfAdditionalHeader] = new AdditionalHeader(recipientsNodesInfo.Count());
             envelopeItems[IndexOfCommonHeader] = new CommonHeader(senderNodeInfo, envelopeCommandType);
             envelopeItems[IndexOfPrivateHeader] = new PrivateHeaderContainer(recipientsNodesInfo, envelopeName);
             envelopeItems[IndexOfEnvelopeBody] = new EnvelopeBody(files,                                
-                InitialHeader[Lantevan.WinNcc.Envelopes.InitialHeader.EnvelopeTypeField][0] == (byte) EnvelopeKind.ControlEnvelope
-                || InitialHeader[Lantevan.WinNcc.Envelopes.InitialHeader.EnvelopeTypeField][0] == (byte)EnvelopeKind.ControlAnswerEnvelope);
+                InitialHeader[Lantevan.WinNcc.Envelopes.InitialHeader.EnvelopeTypeField][0] == (byte) EnvelopeKind.ControlRequest
+                || InitialHeader[Lantevan.WinNcc.Envelopes.InitialHeader.EnvelopeTypeField][0] == (byte)EnvelopeKind.ReplyOnControlRequest);
             envelopeItems[IndexOfMessageAuthenticationCode] = new EmptyHeader(MessageAuthenticationCodeSize);
             envelopeItems[IndexOfSynchrosignal] = new EmptyHeader(SinchrosygnalSize);
         }
@@ -64,8 +64,8 @@ namespace Lantevan.WinNcc.Envelopes
             envelopeItems[IndexOfAdditionalHeader] = new AdditionalHeader(stream);
             envelopeItems[IndexOfCommonHeader] = new CommonHeader(stream);
             envelopeItems[IndexOfPrivateHeader] = new PrivateHeaderContainer(stream, BitConverter.ToInt32(AdditionalHeader[Lantevan.WinNcc.Envelopes.AdditionalHeader.NumberOfReceiversName], 0));
-            var isControlBit = InitialHeader[Lantevan.WinNcc.Envelopes.InitialHeader.EnvelopeTypeField][0] == (byte) EnvelopeKind.ControlEnvelope
-                               || InitialHeader[Lantevan.WinNcc.Envelopes.InitialHeader.EnvelopeTypeField][0] == (byte)EnvelopeKind.ControlAnswerEnvelope;
+            var isControlBit = InitialHeader[Lantevan.WinNcc.Envelopes.InitialHeader.EnvelopeTypeField][0] == (byte) EnvelopeKind.ControlRequest
+                               || InitialHeader[Lantevan.WinNcc.Envelopes.InitialHeader.EnvelopeTypeField][0] == (byte)EnvelopeKind.ReplyOnControlRequest;
             envelopeItems[IndexOfEnvelopeBody] = new EnvelopeBody(stream, isControlBit);
             envelopeItems[IndexOfMessageAuthenticationCode] = new EmptyHeader(stream, MessageAuthenticationCodeSize);
             envelopeItems[IndexOfSynchrosignal] = new EmptyHeader(stream, SinchrosygnalSize);

@@ -37,7 +37,7 @@ namespace Lantevan.WinNcc.Envelopes
         /// Конструктор класса "InitialHeader"
         /// </summary>
         /// <param name="envelopeType">Тип конверта, указанный в общем заголовке</param>
-        public InitialHeader(EnvelopeKind envelopeType = EnvelopeKind.ControlEnvelope)
+        public InitialHeader(EnvelopeKind envelopeType = EnvelopeKind.ControlRequest)
         {
             Fields.Add(new HeaderField { Name = EnvelopeIdentifierField, Value = TextEncoding.GetBytes(ITCS) });
             Fields.Add(new HeaderField { Name = EnvelopeTypeField, Value = new byte[1] { (byte)envelopeType } });
@@ -49,7 +49,7 @@ namespace Lantevan.WinNcc.Envelopes
         /// </summary>
         /// <param name="stream">Поток, из которого выполняется загрузка заголовка</param>
         public InitialHeader(Stream stream)
-            : this(EnvelopeKind.ControlEnvelope)
+            : this(EnvelopeKind.ControlRequest)
         {
             LoadFromStream(stream);
         }

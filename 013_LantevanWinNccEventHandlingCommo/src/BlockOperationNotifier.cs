@@ -51,18 +51,18 @@ namespace Lantevan.WinNcc.EventHandling.Common
 	      }
 	      // Free-access and block types get fixed messages; any other type keeps the message
 	      // unset, which is null or empty depending on the payload's constructor.
-	      if (operationType == BlockOperationType.MaformFreeAccess
-		      || operationType == BlockOperationType.ModifyDescriptionFreeAccess
-		      || operationType == BlockOperationType.RefreshUpdateFreeAccess
-		      || operationType == BlockOperationType.UnitsMaformFreeAccess)
+	      if (operationType == BlockOperationType.Completed
+		      || operationType == BlockOperationType.KcaModifyCompleted
+		      || operationType == BlockOperationType.BackupingCompleted
+		      || operationType == BlockOperationType.RestoringCompleted)
 	      {
 		      ServerStatus = BlockOperationType.None;
 				blockInfo.Message = "Service is in free access";
 	      }
-	      if (operationType == BlockOperationType.MaformBlock
-		      || operationType == BlockOperationType.ModifyDescriptionBlock
-		      || operationType==BlockOperationType.RefreshUpdateBlock
-		      || operationType==BlockOperationType.UnitsMaformBlock)
+	      if (operationType == BlockOperationType.Started
+		      || operationType == BlockOperationType.KcaModifyData
+		      || operationType==BlockOperationType.BackupingStarted
+		      || operationType==BlockOperationType.RestoringStarted)
 	      {
 			blockInfo.Message = "Service is busy by block operation";
 	      }

@@ -82,7 +82,7 @@ namespace Lantevan.WinNcc.EventHandling.Common
 			set
 			{
 				// NccBaseDomain is refused here, in the constructor as well as for later sets.
-				if (value == DomainModel.NccBaseDomain)
+				if (value == DomainModel.None)
 				{
 					throw new ArgumentException(Resources.WrongEntityTypeMessage, EntityTypeParameterName);
 				}

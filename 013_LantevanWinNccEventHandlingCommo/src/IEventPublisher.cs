@@ -3,7 +3,6 @@ namespace Lantevan.WinNcc.EventHandling.Common
     using System;
     using System.Collections.Generic;
     using System.ServiceModel;
-    using VipNet.Core.MessageBus;
 
     /// <summary>
     /// Сервис опубликовывания событий

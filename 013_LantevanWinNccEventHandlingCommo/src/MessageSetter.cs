@@ -162,7 +162,7 @@ namespace Lantevan.WinNcc.EventHandling.Common
 			// Find uses the accusative case for the object type and other operations use the
 			// nominative; an empty name still leaves its separating space, and the error text gets
 			// a ": " prefix only when it is non-empty.
-			return string.Format("{0} {1} {2}{3}", GetErrorOperationName(operationType, objectType), GetObjectTypeName(objectType, operationType == ConverterOperationType.Find ? WordContext.AccusativeCase : WordContext.NominativeCase), GetObjectNameString(objectName), 
+			return string.Format("{0} {1} {2}{3}", GetErrorOperationName(operationType, objectType), GetObjectTypeName(objectType, operationType == ConverterOperationType.Find ? WordContext.AddPreposition : WordContext.NominativeCase), GetObjectNameString(objectName), 
 				!string.IsNullOrEmpty(errorMessage) ? string.Format(": {0}", errorMessage) : string.Empty);
 		}
 
@@ -171,7 +171,7 @@ namespace Lantevan.WinNcc.EventHandling.Common
 		{
 			// The target type takes a preposition form chosen by the operation, through
 			// GetOperationWordContext.
-			return string.Format("{0} {1} {2} {3} {4}{5}", GetErrorOperationName(operationType, objectType), GetObjectTypeName(objectType, operationType == ConverterOperationType.Find ? WordContext.AccusativeCase : WordContext.NominativeCase), GetObjectNameString(objectName),
+			return string.Format("{0} {1} {2} {3} {4}{5}", GetErrorOperationName(operationType, objectType), GetObjectTypeName(objectType, operationType == ConverterOperationType.Find ? WordContext.AddPreposition : WordContext.NominativeCase), GetObjectNameString(objectName),
 				GetObjectTypeName(targetObjectType, GetOperationWordContext(operationType)), GetObjectNameString(targetObjectName), !string.IsNullOrEmpty(errorMessage) ? string.Format(": {0}", errorMessage) : string.Empty);
 		}
 

@@ -282,7 +282,7 @@ namespace Lantevan.WinNcc.EventHandling.Common
             // One error slot per logical step; a restart discards earlier error counts.
             errors = new int[count];
 
-            var data = new ProgressChangedEventData(operationType, string.Empty, WorkState.Started, 0,
+            var data = new ProgressChangedEventData(operationType, string.Empty, WorkState.WorkStarted, 0,
                 visualTotalStepCount ?? totalCount, 0);
             SentNotification(data);
         }

@@ -14,7 +14,7 @@ namespace Lantevan.WinNcc.EventHandling.Common
         /// Инициализация нового объекта <see cref="VipNetEventArgs"/>
         /// </summary>
         /// <param name="eventsData">данные о событии</param>
-        public VipNetEventArgs(VipNet.Core.MessageBus.NotificationPackage eventsData)
+        public VipNetEventArgs(NotificationPackage eventsData)
         {
             // The constructor reads eventsData with no null check, so a null package fails right
             // here.

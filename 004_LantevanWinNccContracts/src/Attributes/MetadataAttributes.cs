@@ -52,7 +52,7 @@ namespace Lantevan.WinNcc.Contracts.Attributes
 	public class SoftwareUpdateTypeGroupAttribute : SoftwareUpdateTypeBaseAttribute
 	{
 		public SoftwareUpdateTypeGroupAttribute(SoftwareUpdateNetworkNodeType networkNodeType, bool isRegistered, 
-			AppliedTaskGroup[] appliedTaskGroup) : base(networkNodeType, isRegistered)
+			params AppliedTaskGroup[] appliedTaskGroup) : base(networkNodeType, isRegistered)
 		{
 			AppliedTaskGroup = appliedTaskGroup;
 		}

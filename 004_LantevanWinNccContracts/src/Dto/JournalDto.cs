@@ -15,7 +15,7 @@ namespace Lantevan.WinNcc.Contracts.Dto
             // The category comes from a JournalCategoryAttribute on the runtime subclass, not
             // inherited. Without one, the category is Default.
             var journalCategoryAttribute = GetType().GetCustomAttributes(typeof(JournalCategoryAttribute), false).OfType<JournalCategoryAttribute>().FirstOrDefault();
-            JournalCategory = journalCategoryAttribute != null ? journalCategoryAttribute.Category : JournalCategory.Default;
+            JournalCategory = journalCategoryAttribute != null ? journalCategoryAttribute.Category : JournalCategory.Undefined;
         }
 
         /// <summary>

@@ -120,5 +120,45 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
 
         [EnumMember]
         Win = 24,
+        /// <summary>
+        /// Группа не задана.
+        /// </summary>
+        [EnumMember]
+        None = 0,
+
+        [EnumMember]
+        CommunicationCheck = 25,
+
+        [EnumMember]
+        HW = 26,
+
+        [EnumMember]
+        VipnetFailover = 27,
+
+        [EnumMember]
+        VipnetFailoverFtp = 28,
+
+        [EnumMember]
+        VipnetFailoverGroup = 29,
+
+        [EnumMember]
+        VipnetFailovers_2_5_2000 = 30,
+
+        [EnumMember]
+        VipnetIPSec = 31,
+        [EnumMember]
+        NodeOuterProtectionRoles = 32,
+
+        [EnumMember]
+        NodeSkzProtectionRoles = 33,
+
+        [EnumMember]
+        NetworkUnprotectedRoles = 34,
+
+        [EnumMember]
+        BeslRoles = 35,
+
+        [EnumMember]
+        JamingProtectionRoles = 36
     }
 }

@@ -129,6 +129,52 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         /// </summary>
         [PropertyType(typeof(string))]
         [EnumMember]
-        IgFirewallType
+        IgFirewallType,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        DCA,
+
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        NCC,
+
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        FB,
+
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        MAA,
+
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        RG,
+
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        FGW,
+
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        ReserveChannel,
+
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        OpenToCommunicateEther,
+
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        OpenToCommunicateNetwork,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        ExpirationDateTime,
+
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        WorkAreas,
+
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        Performers
     }
 }

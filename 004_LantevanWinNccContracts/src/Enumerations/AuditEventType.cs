@@ -1,7 +1,5 @@
 using System.Runtime.Serialization;
 using Lantevan.WinNcc.Contracts.Attributes;
-using Lantevan.WinNcc.Contracts.AuditEvents;
-using Lantevan.WinNcc.Contracts.DomainModel;
 
 namespace Lantevan.WinNcc.Contracts.Enumerations
 {
@@ -111,7 +109,7 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         [EnumMember]
         [ResourceDescription("AddUserToUserGroup")]
         [AuditEventTypeDescription(AuditEventGroup.UsersAndDivisionsManagement)]
-        [MainAuditEvent(typeof(User), AssociationType.UserDivisionRegistration, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.User, AssociationType.UserDivisionRegistration, DomainEventType.Added)]
         UserToDivisionAddition = 12,
 
         /// <summary>
@@ -128,7 +126,7 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         [EnumMember]
         [ResourceDescription("DeleteUserFromUserGroup")]
         [AuditEventTypeDescription(AuditEventGroup.UsersAndDivisionsManagement)]
-        [MainAuditEvent(typeof(User), AssociationType.UserDivisionRegistration, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.User, AssociationType.UserDivisionRegistration, DomainEventType.Deleted)]
         UserFromDivisionDeletion = 14,
         
         /// <summary>
@@ -137,9 +135,9 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         [EnumMember]
         [ResourceDescription("AddUsersOnNetworkNode")]
         [AuditEventTypeDescription(AuditEventGroup.UsersAndDivisionsManagement)]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.Collective, DomainEventType.Added)]
-        [MainAuditEvent(typeof(Workstation), AssociationType.Collective, DomainEventType.Added)]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.Collective, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.Collective, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Workstation, AssociationType.Collective, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.Collective, DomainEventType.Added)]
         UsersToNetworkNodeAddition = 17,
 
         /// <summary>
@@ -148,9 +146,9 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         [EnumMember]
         [ResourceDescription("DeleteUsersFromNetworkNode")]
         [AuditEventTypeDescription(AuditEventGroup.UsersAndDivisionsManagement)]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.Collective, DomainEventType.Deleted)]
-        [MainAuditEvent(typeof(Workstation), AssociationType.Collective, DomainEventType.Deleted)]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.Collective, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.Collective, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Workstation, AssociationType.Collective, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.Collective, DomainEventType.Deleted)]
         UsersFromNetworkNodeDeletion = 18,
 
         /// <summary>
@@ -159,7 +157,7 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         [EnumMember]
         [ResourceDescription("UserAliasesChange")]
         [AuditEventTypeDescription(AuditEventGroup.UsersAndDivisionsManagement)]
-        [MainAuditEvent(typeof(User), AssociationType.UserWithUserAlias, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.User, AssociationType.UserWithUserAlias, DomainEventType.Added)]
         UserAliasesChange = 19,
 
         /// <summary>
@@ -304,32 +302,32 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         [EnumMember]
         [ResourceDescription("ChangeClientCoordinator")]
         [AuditEventTypeDescription(AuditEventGroup.NetworkNodesParametersChanges)]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.CoordinatorWithWorkstation, DomainEventType.Added, typeof(Workstation))]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.CoordinatorWithWorkstation, DomainEventType.Deleted, typeof(Workstation))]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.CoordinatorWithWorkstation, DomainEventType.Added, DomainModel.Workstation)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.CoordinatorWithWorkstation, DomainEventType.Deleted, DomainModel.Workstation)]
         WorkstationsCoordinatorChange = 37,
 
         /// <summary>
         /// Изменение адреса сетевого узла (ViPNet, MFTP-адреса, порты сетевого узла).
         /// </summary>
         [ResourceDescription("ChangeAddressSettingsInOuterNetworks")]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.NetworkNodeMftpAddress, DomainEventType.Added)]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.NetworkNodeMftpAddress, DomainEventType.Deleted)]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.NetworkNodeMftpAddress, DomainEventType.Added)]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.NetworkNodeMftpAddress, DomainEventType.Deleted)]
-        [MainAuditEvent(typeof(Workstation), AssociationType.NetworkNodeMftpAddress, DomainEventType.Added)]
-        [MainAuditEvent(typeof(Workstation), AssociationType.NetworkNodeMftpAddress, DomainEventType.Deleted)]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.OwnIPAddressNetworkNode, DomainEventType.Added)]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.OwnIPAddressNetworkNode, DomainEventType.Deleted)]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.OwnIPAddressNetworkNode, DomainEventType.Added)]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.OwnIPAddressNetworkNode, DomainEventType.Deleted)]
-        [MainAuditEvent(typeof(Workstation), AssociationType.OwnIPAddressNetworkNode, DomainEventType.Added)]
-        [MainAuditEvent(typeof(Workstation), AssociationType.OwnIPAddressNetworkNode, DomainEventType.Deleted)]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.DnsNameNetworkNode, DomainEventType.Added)]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.DnsNameNetworkNode, DomainEventType.Deleted)]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.DnsNameNetworkNode, DomainEventType.Added)]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.DnsNameNetworkNode, DomainEventType.Deleted)]
-        [MainAuditEvent(typeof(Workstation), AssociationType.DnsNameNetworkNode, DomainEventType.Added)]
-        [MainAuditEvent(typeof(Workstation), AssociationType.DnsNameNetworkNode, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.NetworkNodeMftpAddress, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.NetworkNodeMftpAddress, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.NetworkNodeMftpAddress, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.NetworkNodeMftpAddress, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Workstation, AssociationType.NetworkNodeMftpAddress, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Workstation, AssociationType.NetworkNodeMftpAddress, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.OwnIPAddressNetworkNode, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.OwnIPAddressNetworkNode, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.OwnIPAddressNetworkNode, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.OwnIPAddressNetworkNode, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Workstation, AssociationType.OwnIPAddressNetworkNode, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Workstation, AssociationType.OwnIPAddressNetworkNode, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.DnsNameNetworkNode, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.DnsNameNetworkNode, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.DnsNameNetworkNode, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.DnsNameNetworkNode, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Workstation, AssociationType.DnsNameNetworkNode, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Workstation, AssociationType.DnsNameNetworkNode, DomainEventType.Deleted)]
         [AuditEventTypeDescription(AuditEventGroup.NetworkNodesParametersChanges)]
         [EnumMember]
         NetworkNodeAdressParametersChange = 38,
@@ -340,20 +338,20 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         [EnumMember]
         [ResourceDescription("ChangeFirewallSettings")]
         [AuditEventTypeDescription(AuditEventGroup.NetworkNodesParametersChanges)]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.EndpointFirewallSettings, DomainEventType.Deleted, typeof(Endpoint))]
-        [MainAuditEvent(typeof(Workstation), AssociationType.WorkstationFirewallSettings, DomainEventType.Added, typeof(Workstation))]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.CoordinatorFirewallSettings, DomainEventType.Added, typeof(Coordinator))]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.EndpointFirewallSettings, DomainEventType.Added, typeof(Endpoint))]
-        [MainAuditEvent(typeof(Workstation), AssociationType.WorkstationFirewallSettings, DomainEventType.Deleted, typeof(Workstation))]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.CoordinatorFirewallSettings, DomainEventType.Deleted, typeof(Coordinator))]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.EndpointFirewallSettings, DomainEventType.Deleted, DomainModel.Endpoint)]
+        [MainAuditEvent(DomainModel.Workstation, AssociationType.WorkstationFirewallSettings, DomainEventType.Added, DomainModel.Workstation)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.CoordinatorFirewallSettings, DomainEventType.Added, DomainModel.Coordinator)]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.EndpointFirewallSettings, DomainEventType.Added, DomainModel.Endpoint)]
+        [MainAuditEvent(DomainModel.Workstation, AssociationType.WorkstationFirewallSettings, DomainEventType.Deleted, DomainModel.Workstation)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.CoordinatorFirewallSettings, DomainEventType.Deleted, DomainModel.Coordinator)]
         OwnFirewallSettingsChange = 39,
 
         /// <summary>
         /// Изменение IP-адреса сервера.
         /// </summary>
         [ResourceDescription("ChangeIPAddressServerForClient")]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.WorkstationIPCoordinator, DomainEventType.Added, typeof(Workstation))]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.WorkstationIPCoordinator, DomainEventType.Deleted, typeof(Workstation))]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.WorkstationIPCoordinator, DomainEventType.Added, DomainModel.Workstation)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.WorkstationIPCoordinator, DomainEventType.Deleted, DomainModel.Workstation)]
         [AuditEventTypeDescription(AuditEventGroup.NetworkNodesParametersChanges)]
         [EnumMember]
         WorkstationIPServerChange = 41,
@@ -363,9 +361,9 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         /// </summary>
         [EnumMember]
         [ResourceDescription("AddRoleToNetworkNode")]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.AppliedTaskRegistration, DomainEventType.Added)]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.AppliedTaskRegistration, DomainEventType.Added)]
-        [MainAuditEvent(typeof(Workstation), AssociationType.AppliedTaskRegistration, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.AppliedTaskRegistration, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.AppliedTaskRegistration, DomainEventType.Added)]
+        [MainAuditEvent(DomainModel.Workstation, AssociationType.AppliedTaskRegistration, DomainEventType.Added)]
         [AuditEventTypeDescription(AuditEventGroup.RolesManagement)]
         RoleToNetworkNodeAddition = 42,
 
@@ -374,9 +372,9 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         /// </summary>
         [EnumMember]
         [ResourceDescription("DeleteRoleFromNetworkNode")]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.AppliedTaskRegistration, DomainEventType.Deleted)]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.AppliedTaskRegistration, DomainEventType.Deleted)]
-        [MainAuditEvent(typeof(Workstation), AssociationType.AppliedTaskRegistration, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.AppliedTaskRegistration, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.AppliedTaskRegistration, DomainEventType.Deleted)]
+        [MainAuditEvent(DomainModel.Workstation, AssociationType.AppliedTaskRegistration, DomainEventType.Deleted)]
         [AuditEventTypeDescription(AuditEventGroup.RolesManagement)]
         RoleFromNetworkNodeDeletion = 43,
 
@@ -434,8 +432,8 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         [EnumMember]
         [ResourceDescription("ChangeOwnGateCoordinator")]
         [AuditEventTypeDescription(AuditEventGroup.NetworkInteraction)]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.GatewayOwnCoordinator, DomainEventType.Added, typeof(Network))]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.GatewayOwnCoordinator, DomainEventType.Deleted, typeof(Network))]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.GatewayOwnCoordinator, DomainEventType.Added, DomainModel.Network)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.GatewayOwnCoordinator, DomainEventType.Deleted, DomainModel.Network)]
         OwnGatewayCoordinatorChange = 53,
 
         /// <summary>
@@ -838,10 +836,10 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         [EnumMember]
         [ResourceDescription("TunnelIpAddressesChanged")]
         [AuditEventTypeDescription(AuditEventGroup.NetworkNodesParametersChanges)]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.CoordinatorWithTunnelIPRange, DomainEventType.Added, typeof(Coordinator))]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.CoordinatorWithTunnelIPRange, DomainEventType.Deleted, typeof(Coordinator))]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.CoordinatorWithTunnelIPRange, DomainEventType.Added, typeof(Coordinator))]
-        [MainAuditEvent(typeof(Endpoint), AssociationType.CoordinatorWithTunnelIPRange, DomainEventType.Deleted, typeof(Coordinator))]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.CoordinatorWithTunnelIPRange, DomainEventType.Added, DomainModel.Coordinator)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.CoordinatorWithTunnelIPRange, DomainEventType.Deleted, DomainModel.Coordinator)]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.CoordinatorWithTunnelIPRange, DomainEventType.Added, DomainModel.Coordinator)]
+        [MainAuditEvent(DomainModel.Endpoint, AssociationType.CoordinatorWithTunnelIPRange, DomainEventType.Deleted, DomainModel.Coordinator)]
         TunnelIpRangesChanged = 98,
 
         /// <summary>
@@ -850,8 +848,8 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         [EnumMember]
         [ResourceDescription("ChangeEndpointCoordinator")]
         [AuditEventTypeDescription(AuditEventGroup.NetworkNodesParametersChanges)]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.CoordinatorWithEndpoint, DomainEventType.Added, typeof(Endpoint))]
-        [MainAuditEvent(typeof(Coordinator), AssociationType.CoordinatorWithEndpoint, DomainEventType.Deleted, typeof(Endpoint))]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.CoordinatorWithEndpoint, DomainEventType.Added, DomainModel.Endpoint)]
+        [MainAuditEvent(DomainModel.Coordinator, AssociationType.CoordinatorWithEndpoint, DomainEventType.Deleted, DomainModel.Endpoint)]
         EndpointsCoordinatorChange = 99,
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using Lantevan.WinNcc.Resources;
 
 namespace Lantevan.WinNcc.Contracts.Enumerations
 {
@@ -21,6 +20,22 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
 		ServerSessionAbort = 3,
 		/// Номер сессии неверный
 		[EnumMember]
-		UsersSessionInvalid=4
+		UsersSessionInvalid=4,
+		/// <summary>
+		/// Учетная запись пользователя не найдена.
+		/// </summary>
+		[EnumMember]
+		UserNotFound = 5,
+
+		/// <summary>
+		/// Версия сборки клиента не совпадает с версией сервера.
+		/// </summary>
+		[EnumMember]
+		InvalidBuildVersion = 6,
+		/// <summary>
+		/// Сессия существует, но не принадлежит указанному пользователю.
+		/// </summary>
+		[EnumMember]
+		NewSessionCreatedExceptUser = 7
 	}
 }

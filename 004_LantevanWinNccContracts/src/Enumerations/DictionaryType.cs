@@ -42,6 +42,10 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         /// AdminPlatform.EsmDns.ini
         Dns = 18,
         /// ETHNEIGHBOURS.DRAMETEC.XML
-        drametecXml = 19
+        drametecXml = 19,
+        /// <summary>
+        /// Обновление ПО и КЦ.
+        /// </summary>
+        Update = 20
     }
 }

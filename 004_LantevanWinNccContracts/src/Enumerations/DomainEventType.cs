@@ -28,6 +28,11 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
 		///	Если модель переделать, то тип не потребуется.
 		///	некоторые подписчики не обрабатывают это событие.
 		[EnumMember]
-		None=5
+		None=5,
+		/// <summary>
+		/// Связь удалена.
+		/// </summary>
+		[EnumMember]
+		AssociationDeleted = 6
 	}
 }

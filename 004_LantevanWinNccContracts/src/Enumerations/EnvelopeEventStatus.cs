@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using Lantevan.WinNcc.Contracts.Attributes;
-using Lantevan.WinNcc.Resources;
 
 namespace Lantevan.WinNcc.Contracts.Enumerations
 {

@@ -8,6 +8,8 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         /// некорректный аргумент
         ArgumentError = 1,
         /// ошибка в бизнес-логике
-        BusinessRuleError = 2
+        BusinessRuleError = 2,
+        /// ошибка, описанная вызывающим кодом
+        CustomError = 3
     }
 }

@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using Lantevan.WinNcc.Resources;
 
 namespace Lantevan.WinNcc.Contracts.Enumerations
 {

@@ -6,6 +6,9 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
 	[DataContract(Namespace = "http://winncc.lantevan.ru")]
 	public enum NetworkNodeType:int
 	{
+		/// Неизвестный тип узла
+		[EnumMember]
+		Unknown=0,
 		/// Координатор
 		[EnumMember]
 		Coordinator=1,

@@ -86,6 +86,20 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         /// Связь "Сервер IP-адресов (отправитель ЦМ) - Оконечный узел (Получатель ЦМ)"
         /// </summary>
         [EnumMember]
-        IpServerToEndpoint = 2048
+        IpServerToEndpoint = 2048,
+        [EnumMember]
+        PhysicalLink = 4096,
+
+        [EnumMember]
+        NetworkAccessing = 8192,
+
+        [EnumMember]
+        WorkstationsMerged = 16384,
+
+        [EnumMember]
+        WorkstationsFromFirstNetworkMergedWithSecondNetwork = 32768,
+
+        [EnumMember]
+        NodesFromFirstNetworkConnectedToNetworkNodesFromSecondNetwork = 65536
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Lantevan.WinNcc.Contracts.License;
-using Lantevan.WinNcc.Contracts.License.Entities;
 using Lantevan.WinNcc.Contracts.License.Enumerations;
 using Lantevan.WinNcc.Contracts.License.Sections;
 

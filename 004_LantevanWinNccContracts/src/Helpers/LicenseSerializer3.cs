@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using Lantevan.WinNcc.Contracts.License.Enumerations;
 using Lantevan.WinNcc.Contracts.License.Sections;
-using DataContractSerializer = Lantevan.WinNcc.Core.SerializerHelper.DataContractSerializer;
+using Lantevan.WinNcc.Core;
 
 namespace Lantevan.WinNcc.Contracts.Helpers
 {
@@ -40,7 +40,7 @@ namespace Lantevan.WinNcc.Contracts.Helpers
 
             // Id and changeStamp are not part of the XML; they come from the caller and are
             // attached to the result.
-            var contract = DataContractSerializer.Deserialize<ItsclicLicenseSerializationContract>(xml);
+            var contract = SerializerHelper.DataContractSerializer.Deserialize<ItsclicLicenseSerializationContract>(xml);
             return GetLicenseFromContract(contract, id, changeStamp);
         }
 
@@ -57,7 +57,7 @@ namespace Lantevan.WinNcc.Contracts.Helpers
             CopyDataToContract(contract, license);
 
 
-            return DataContractSerializer.Serialize(contract);
+            return SerializerHelper.DataContractSerializer.Serialize(contract);
         }
 
         /// <summary>

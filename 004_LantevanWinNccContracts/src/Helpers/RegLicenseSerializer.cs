@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Contracts.License.Application;
 using Lantevan.WinNcc.Contracts.License.Sections;
-using Lantevan.WinNcc.Core.SerializerHelper;
+using Lantevan.WinNcc.Core;
 
 namespace Lantevan.WinNcc.Contracts.Helpers
 {

@@ -21,5 +21,9 @@ namespace Lantevan.WinNcc.Contracts.License
         /// Бессрочная лицензия.
         /// </summary>
         DrameTecUnlimited,
+        /// <summary>
+        /// Текущий формат версии 3.
+        /// </summary>
+        Version3,
     }
 }

@@ -25,6 +25,7 @@ namespace Lantevan.WinNcc.Contracts.Metadata
     [KnownType(typeof(GenericMetadata<SoftwareUpdateType>))]
     [KnownType(typeof(GenericMetadata<RplType>))]
     [KnownType(typeof(StringMetadata))]
+    [KnownType(typeof(IntegerMetadata))]
     [KnownType(typeof(GenericMetadata<EnvelopeType>))]
     [KnownType(typeof(AuditEventTypesMetadata))]
     [KnownType(typeof(GenericMetadata<AuditEventType>))]

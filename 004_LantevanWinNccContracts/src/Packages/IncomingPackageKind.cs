@@ -30,6 +30,11 @@ namespace Lantevan.WinNcc.Contracts.Packages
         /// Квитанция.
         /// </summary>
         [EnumMember]
-        ReceiptRequest
+        ReceiptRequest,
+        /// <summary>
+        /// Информация управляющего конверта экспорта.
+        /// </summary>
+        [EnumMember]
+        ControlInfo
     }
 }

@@ -48,6 +48,30 @@ namespace Lantevan.WinNcc.Contracts.Settings
         /// Настройки безопасности
         /// </summary>
         [EnumMember]
-        Security
+        Security,
+
+        /// <summary>
+        /// Настройки менеджера соединений.
+        /// </summary>
+        [EnumMember]
+        ConnectionManager,
+
+        /// <summary>
+        /// Настройки типа соединения.
+        /// </summary>
+        [EnumMember]
+        ConnectionType,
+
+        /// <summary>
+        /// Настройки менеджера сети.
+        /// </summary>
+        [EnumMember]
+        NetworkManager,
+
+        /// <summary>
+        /// Настройки сервиса TransportCalculator.
+        /// </summary>
+        [EnumMember]
+        TransportCalculator
     }
 }

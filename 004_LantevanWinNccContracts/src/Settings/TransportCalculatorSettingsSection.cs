@@ -5,7 +5,7 @@ namespace Lantevan.WinNcc.Contracts.Settings {
     /// <summary>
     /// Содержит параметры сервиса TransportCalculator
     /// </summary>
-    [SettingsType(SettingsType.ConnectionManager)]
+    [SettingsType(SettingsType.TransportCalculator)]
     [DataContract(Namespace = XmlNamespaces.WinNcc)]
     public class TransportCalculatorSettingsSection : SettingsSection {
         /// <summary>

@@ -181,7 +181,7 @@ namespace Lantevan.WinNcc.Contracts.Templates
 
         public void SetProperty(AppliedTaskRegistrationPropertyName name, string value)
         {
-            SetProperty(name, new StringMetadata() { Value = value });
+            SetProperty(name, (BaseMetadata)new StringMetadata() { Value = value });
         }
 
         public void SetTerminalSettings(TerminalWrapper terminalWrapper)

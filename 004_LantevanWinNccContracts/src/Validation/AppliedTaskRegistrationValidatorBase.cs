@@ -270,7 +270,7 @@ namespace Lantevan.WinNcc.Contracts.Validation
         {
             switch (propertyKey)
             {
-                case AppliedTaskRegistrationPropertyName.OpenInternetSign:
+                case AppliedTaskRegistrationPropertyName.OpenInternetServerSign:
                 {
                     string openInternetSign = propertyValue.ToString();
 

@@ -22,7 +22,7 @@ namespace Lantevan.WinNcc.Envelopes.EnvelopeBuilder {
         /// <param name="senderNodeInfo">Информация об узле, с которого отправляется управляющий конверт</param>
         /// <param name="envelopeCommandType">Тип команды, выполняемой получателем</param>
         /// <returns>Информация о конверте.</returns>
-        public EnvelopeInformation CreateAndSendControlEnvelopeFile(IDictionary<string, byte[]> files, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, NetworkNodeInfo senderNodeInfo, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.ControlCommand) {
+        public EnvelopeInformation CreateAndSendControlEnvelopeFile(IDictionary<string, byte[]> files, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, NetworkNodeInfo senderNodeInfo, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.SendFiles) {
             
             string envelopeName = EnvelopeHelper.CreateUniqueEnvelopeName();
             WinNccLogger.WriteDebug(string.Format("Создано имя конверта:{0}", envelopeName), "SendEnvelopes");
@@ -44,7 +44,7 @@ namespace Lantevan.WinNcc.Envelopes.EnvelopeBuilder {
         /// <param name="envelopeCommandType">Тип команды, выполняемой получателем. (по умолчанию - квитанция)</param>
         /// <param name="envelopeKind">Флаг, показывающий, что получателем конверта является абонент (по умолчанию), либо связист</param>
         /// <returns>Информация о конверте.</returns>
-        public EnvelopeInformation CreateAndSendReceiptEnvelopeFile(NetworkNodeInfo senderNodeInfo, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, string envelopeName, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.ReceiptMailServices, EnvelopeKind envelopeKind = EnvelopeKind.NormalEnvelope) {
+        public EnvelopeInformation CreateAndSendReceiptEnvelopeFile(NetworkNodeInfo senderNodeInfo, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, string envelopeName, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.SentFilesAck, EnvelopeKind envelopeKind = EnvelopeKind.AppliedEnvelope) {
             string receiptEnvelopeName = EnvelopeHelper.CreateUniqueEnvelopeName();
             var envelope = new ReceiptEnvelope(senderNodeInfo, recipientsNodesInfo, envelopeName, receiptEnvelopeName, envelopeCommandType,
                                                                                                                                                               envelopeKind);
@@ -55,7 +55,7 @@ namespace Lantevan.WinNcc.Envelopes.EnvelopeBuilder {
 
         #region Образ СОК
 
-        public EnvelopeInformation CreateAndSendSokEnvelopeFile(NetworkNodeInfo senderNodeInfo, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, byte[] content, EnvelopeKind envelopeKind = EnvelopeKind.NormalEnvelope) {
+        public EnvelopeInformation CreateAndSendSokEnvelopeFile(NetworkNodeInfo senderNodeInfo, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, byte[] content, EnvelopeKind envelopeKind = EnvelopeKind.AppliedEnvelope) {
             string envelopeName = EnvelopeHelper.CreateUniqueEnvelopeName();
             var envelope= new SokEnvelope(senderNodeInfo, recipientsNodesInfo, envelopeName, content, envelopeName, envelopeKind);
             WriteEnvelopeToTransportCatalog(envelopeName, envelope);

@@ -16,7 +16,7 @@ namespace Lantevan.WinNcc.Envelopes.EnvelopeBuilder
         /// <param name="envelopeName">Имя отправителя ответственного лица за конверт</param>
         /// <param name="envelopeKind">Вид конверта.</param>
         /// <returns>Общая информация об конверте</returns>
-        EnvelopeInformation CreateAndSendReceiptEnvelopeFile(NetworkNodeInfo senderNodeInfo, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, string envelopeName, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.ResultReceipt, EnvelopeKind envelopeKind = EnvelopeKind.Delivery);
+        EnvelopeInformation CreateAndSendReceiptEnvelopeFile(NetworkNodeInfo senderNodeInfo, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, string envelopeName, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.SentFilesAck, EnvelopeKind envelopeKind = EnvelopeKind.TransportTicket);
 
         /// <summary>
         /// Создает и отправляет конверт обмена СОК по шаблону
@@ -26,7 +26,7 @@ namespace Lantevan.WinNcc.Envelopes.EnvelopeBuilder
         /// <param name="content">Содержимое, содержащихся в конверте, файлов</param>
         /// <param name="envelopeKind">Вид конверта.</param>
         /// <returns>Общая информация об конверте</returns>
-        EnvelopeInformation CreateAndSendSokEnvelopeFile(NetworkNodeInfo senderNodeInfo, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, byte[] content, EnvelopeKind envelopeKind = EnvelopeKind.Delivery);
+        EnvelopeInformation CreateAndSendSokEnvelopeFile(NetworkNodeInfo senderNodeInfo, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, byte[] content, EnvelopeKind envelopeKind = EnvelopeKind.TransportTicket);
 
         /// <summary>
         /// Создает и отправляет контрольный конверт по шаблону.
@@ -36,7 +36,7 @@ namespace Lantevan.WinNcc.Envelopes.EnvelopeBuilder
         /// <param name="senderNodeInfo">Адрес узла, с которого отправляются конверты</param>
         /// <param name="envelopeCommandType">Тип запроса.</param>
         /// <returns>Общая информация об конверте</returns>
-        EnvelopeInformation CreateAndSendControlEnvelopeFile(IDictionary<string, byte[]> files, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, NetworkNodeInfo senderNodeInfo, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.FileErrorOrNotAvailable);
+        EnvelopeInformation CreateAndSendControlEnvelopeFile(IDictionary<string, byte[]> files, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, NetworkNodeInfo senderNodeInfo, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.NAckFilesCmd);
 
         /// <summary>
         /// Получает путь, где находится каталог транспортного модуля

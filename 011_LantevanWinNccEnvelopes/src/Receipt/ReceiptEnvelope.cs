@@ -23,8 +23,8 @@ namespace Lantevan.WinNcc.Envelopes.Receipt
             IEnumerable<EnvelopeBuilder.NetworkNodeInfo> recipientsNodesInfo,
             string sourceEnvelopeName,
             string envelopeName,
-            EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.ResultReceipt,
-            EnvelopeKind envelopeKind = EnvelopeKind.Delivery)
+            EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.SentFilesAck,
+            EnvelopeKind envelopeKind = EnvelopeKind.TransportTicket)
             : base(senderNodeInfo, envelopeCommandType, envelopeName)
         {
             if (recipientsNodesInfo == null)

@@ -24,8 +24,8 @@ namespace Lantevan.WinNcc.Envelopes.Sok
             string fileName, 
             Byte[] content, 
             string envelopeName, 
-            EnvelopeKind envelopeKind = EnvelopeKind.Delivery)
-            : base(senderNodeInfo, EnvelopeCommandType.Sok, envelopeName)
+            EnvelopeKind envelopeKind = EnvelopeKind.TransportTicket)
+            : base(senderNodeInfo, EnvelopeCommandType.SokFileAnswer, envelopeName)
         {
             if (recipientsNodesInfo == null)
             {
@@ -34,7 +34,7 @@ namespace Lantevan.WinNcc.Envelopes.Sok
 
             envelopeItems[0] = new InitialHeader(envelopeKind);
             envelopeItems[1] = new AdditionalHeader(recipientsNodesInfo.Count());
-            envelopeItems[2] = new CommonHeader(senderNodeInfo, EnvelopeCommandType.Sok);
+            envelopeItems[2] = new CommonHeader(senderNodeInfo, EnvelopeCommandType.SokFileAnswer);
             envelopeItems[3] = new PrivateHeaderContainer(recipientsNodesInfo, envelopeName);
             envelopeItems[4] = new SokBody(fileName, content, (Byte)0);
             envelopeItems[5] = new EmptyHeader(4);

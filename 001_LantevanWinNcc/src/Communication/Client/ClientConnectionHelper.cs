@@ -154,11 +154,11 @@ namespace Lantevan.WinNcc.Communication.Client
         {
             if (exception.Code != null)
             {
-                if (exception.Code.Name == AuthenticationResult.UserHasSession.ToString())
+                if (exception.Code.Name == AuthenticationResult.UsersSessionExists.ToString())
                 {
                     return TestConnectionResult.UsersSesionExists;
                 }
-                if (exception.Code.Name == AuthenticationResult.Failed.ToString())
+                if (exception.Code.Name == AuthenticationResult.AuthenticationFailed.ToString())
                 {
                     return TestConnectionResult.SecurityException;
                 }
@@ -168,7 +168,7 @@ namespace Lantevan.WinNcc.Communication.Client
 
         private TestConnectionResult GetConnectionresultForSecurityException(FaultException exception)
         {
-            if (exception != null && exception.Code != null && exception.Code.Name == AuthenticationResult.UserHasSession.ToString())
+            if (exception != null && exception.Code != null && exception.Code.Name == AuthenticationResult.UsersSessionExists.ToString())
             {
                 return TestConnectionResult.UsersSesionExists;
             }

@@ -62,7 +62,7 @@ namespace Lantevan.WinNcc.Communication.Client
             // The null check is needed because calling ToString on a null request would throw
             // before the service is reached. A null request is logged as an empty string and is
             // still sent to the service unchanged, so rejecting null is left to the far side.
-            WinNccLogger.WriteMethodParameters(request == null ? string.Empty : request.ToString());
+            WinNccLogger.WriteMethodParameters(request == null ? string.Empty : request.ToString(), "RetrievingData");
 
             return Run(service => service.CheckCoordinatorsOnRemoving(request));
         }
@@ -377,7 +377,7 @@ namespace Lantevan.WinNcc.Communication.Client
             // logger with no null check here. Whatever the logger does with null therefore decides
             // what is written for a null request. The call sits before Run, so the request is
             // logged even when the service call fails.
-            WinNccLogger.WriteMethodParameters(request);
+            WinNccLogger.WriteMethodParameters(request, "RetrievingData");
             
             // The type argument is written out, so Run returns IEnumerable<BaseDto> whatever the
             // delegate's inferred type would be. Removing it leaves the result to type inference.
@@ -391,7 +391,7 @@ namespace Lantevan.WinNcc.Communication.Client
         {
             // The bare network id is logged before the call, so it is recorded even if the service
             // call fails.
-            WinNccLogger.WriteMethodParameters(networkId);
+            WinNccLogger.WriteMethodParameters(networkId, "RetrievingData");
 
             return Run(service => service.GetExportedObjectsCountForNetwork(networkId));
         }
@@ -404,7 +404,7 @@ namespace Lantevan.WinNcc.Communication.Client
             // The request is logged before the call, with no null check, just as in
             // GetEntityObjectsByQuery. The method is virtual, and an override that does not call
             // the base skips this log entry.
-            WinNccLogger.WriteMethodParameters(request);
+            WinNccLogger.WriteMethodParameters(request, "RetrievingData");
 
             return Run(service => service.GetObjectIdsByQuery(request));
         }
@@ -416,7 +416,7 @@ namespace Lantevan.WinNcc.Communication.Client
         {
             // The request is logged before the call with no null check, so a null request is still
             // forwarded.
-            WinNccLogger.WriteMethodParameters(request);
+            WinNccLogger.WriteMethodParameters(request, "RetrievingData");
 
             return Run(service => service.GetObjectsCountByQuery(request));
         }
@@ -457,7 +457,7 @@ namespace Lantevan.WinNcc.Communication.Client
             // service call throws. Moving the log line after the call would lose the entry for
             // exactly the calls that fail. The ids are formatted with string.Format, so both ints
             // always appear in the text, including zero or negative values.
-            WinNccLogger.WriteMethodParameters(string.Format("NetworkId : {0}, NodeId = {1}", networkId, nodeId));
+            WinNccLogger.WriteMethodParameters(string.Format("NetworkId : {0}, NodeId = {1}", networkId, nodeId), "RetrievingData");
 
             return Run(service => service.GetAppliedTaskRegistrationStatistics(networkId, nodeId));
         }
@@ -470,7 +470,7 @@ namespace Lantevan.WinNcc.Communication.Client
         {
             // Only the node id is logged, with a "NetworkNodeId" label, before the service is
             // called.
-            WinNccLogger.WriteMethodParameters(string.Format("NetworkNodeId : {0}", networkNodeId));
+            WinNccLogger.WriteMethodParameters(string.Format("NetworkNodeId : {0}", networkNodeId), "RetrievingData");
 
             return Run(service => service.GetNotRegisteredTasksByNode(networkNodeId));
         }
@@ -483,7 +483,7 @@ namespace Lantevan.WinNcc.Communication.Client
         {
             // The task id is logged first and then forwarded. Unlike the other logging methods,
             // there is no blank line between the two statements, but the order is the same.
-            WinNccLogger.WriteMethodParameters(string.Format("TaskId : {0}", taskId));
+            WinNccLogger.WriteMethodParameters(string.Format("TaskId : {0}", taskId), "RetrievingData");
             return Run(service => service.GetNetworkNodesByTaskId(taskId));
         }
 
@@ -493,7 +493,7 @@ namespace Lantevan.WinNcc.Communication.Client
         public NetworkStatisticsDto GetNetworkStatistics(int networkId)
         {
             // The network id is logged before the call, so it survives a failing request.
-            WinNccLogger.WriteMethodParameters(string.Format("NetworkId : {0}", networkId));
+            WinNccLogger.WriteMethodParameters(string.Format("NetworkId : {0}", networkId), "RetrievingData");
 
             return Run(service => service.GetNetworkStatistics(networkId));
         }
@@ -517,7 +517,7 @@ namespace Lantevan.WinNcc.Communication.Client
             // This logs the same way as GetObjectsCountByQuery, and the request goes to a separate
             // service operation for uncommitted objects. The two counts come from different calls
             // and are not combined here.
-            WinNccLogger.WriteMethodParameters(request);
+            WinNccLogger.WriteMethodParameters(request, "RetrievingData");
 
             return Run(service => service.GetUncommittedObjectsCountByQuery(request));
         }

@@ -82,7 +82,7 @@ namespace Lantevan.WinNcc.Communication.Client
         /// </summary>
         public void NotifyReceiptArrived(ReceiptEnvelopeInformation information)
         {
-            WinNccLogger.WriteMethodParameters(information);
+            WinNccLogger.WriteMethodParameters(information, "ServerInteraction");
             Run(service => service.NotifyReceiptArrived(information));
         }
 

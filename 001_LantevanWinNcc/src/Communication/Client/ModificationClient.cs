@@ -38,25 +38,25 @@ namespace Lantevan.WinNcc.Communication.Client
         /// </summary>
         public void ModifyData(ObjectModificationRequest request)
         {
-            WinNccLogger.WriteMethodParameters(request);
+            WinNccLogger.WriteMethodParameters(request, "ServerInteraction");
             Run(service => service.Execute(request));
         }
 
         public void ModifyData(CreateWithTemplatesRequest request)
         {
-            WinNccLogger.WriteMethodParameters(request);
+            WinNccLogger.WriteMethodParameters(request, "ServerInteraction");
             Run(service => service.Execute(request));
         }
 
         public void ModifyData(CreateDictionariesRequest request)
         {
-            WinNccLogger.WriteMethodParameters(request);
+            WinNccLogger.WriteMethodParameters(request, "ServerInteraction");
             Run(service => service.Execute(request));
         }
 
         public void ModifyData(AssociationModificationRequest request)
         {
-            WinNccLogger.WriteMethodParameters(request);
+            WinNccLogger.WriteMethodParameters(request, "ServerInteraction");
             Run(service => service.Execute(request));
         }
 

@@ -73,7 +73,7 @@ namespace Lantevan.WinNcc.Communication.Client
         /// </summary>
         public SendDpiResponse SendDpi(SendDpiRequest request)
         {
-            WinNccLogger.WriteMethodParameters(request);
+            WinNccLogger.WriteMethodParameters(request, "ServerInteraction");
             return RunSynchronously(service => service.SendDpi(request));
         }
 

@@ -137,7 +137,7 @@ namespace Lantevan.WinNcc.Communication.Client
             // rethrowing.
             if (ex.Code.Name == AuthenticationResult.UserNotFound.ToString() ||
                 ex.Code.Name == AuthenticationResult.InvalidBuildVersion.ToString() ||
-                ex.Code.Name == AuthenticationResult.SessionExists.ToString())
+                ex.Code.Name == AuthenticationResult.UsersSessionExists.ToString())
             {
                 token.Cancel();
 

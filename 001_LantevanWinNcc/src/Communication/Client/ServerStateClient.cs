@@ -35,7 +35,7 @@ namespace Lantevan.WinNcc.Communication.Client
         /// </summary>
         public void CancelOperation(CancelRequest request)
         {
-            WinNccLogger.WriteMethodParameters(request);
+            WinNccLogger.WriteMethodParameters(request, "ServerInteraction");
             Run(service => service.CancelOperation(request));
         }
 
@@ -74,14 +74,14 @@ namespace Lantevan.WinNcc.Communication.Client
         /// of 5000 is applied here on the client when callers omit it.
         /// </summary>
         public bool EnableComplexBlock(string blockMessage, Guid sessionId, Guid requestId,
-            InternalLockState lockState = InternalLockState.ServerLock, bool shouldNotifyClient = true,
+            InternalLockState lockState = InternalLockState.NccModifyData, bool shouldNotifyClient = true,
             int timeOut = 5000)
         {
             return Run(service => service.EnableComplexBlock(blockMessage, sessionId, requestId, lockState, shouldNotifyClient, timeOut));
         }
 
         public bool EnableDbBlock(string blockMessage, Guid sessionId, Guid requestId,
-            InternalLockState lockState = InternalLockState.ServerLock, bool shouldNotifyClient = true,
+            InternalLockState lockState = InternalLockState.NccModifyData, bool shouldNotifyClient = true,
             int timeOut = 5000)
         {
             return Run(service => service.EnableDbBlock(blockMessage, sessionId, requestId, lockState, shouldNotifyClient, timeOut));

@@ -78,6 +78,14 @@ namespace Lantevan.WinNcc.Contracts.License.Sections
         }
 
         /// <summary>
+        ///     Разрешено (значение 1 для ограничений-признаков, например доступности КЦ)
+        /// </summary>
+        public static LicenseValue LicenseAllowed
+        {
+            get { return FromInt(1); }
+        }
+
+        /// <summary>
         ///     Правило форматирования для <see cref="DateTime" />
         /// </summary>
         public string FormatRule

@@ -91,7 +91,7 @@ namespace Lantevan.WinNcc.Licensing
 			return licenseContext;
 		}
 
-		protected int? ParseInt(string value, int? defaultValue)
+		protected int? ParseInt(string value, int? defaultValue = null)
 		{
 			int number;
 			if (Int32.TryParse(value, out number))

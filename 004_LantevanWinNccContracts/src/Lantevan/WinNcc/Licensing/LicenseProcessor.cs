@@ -34,7 +34,7 @@ namespace Lantevan.WinNcc.Licensing
             return parsedInt == 0 ? LicenseValue.Forbidden : LicenseValue.FromInt(parsedInt);
         }
 
-        protected int? ParseIntOrDefault(string value, int? defaultValue)
+        protected int? ParseIntOrDefault(string value, int? defaultValue = null)
         {
             int parsedInt;
             // NumberStyles.None rejects signs, surrounding whitespace and separators. So "-5", "

@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Text;
+
+namespace Lantevan.WinNcc.Contracts.FirewallSettings
+{
+	/// <summary>
+	/// Создает настройки МЭ по типу узла и типу МЭ (класс выбирается по <see cref="FirewallSettingsAttribute"/>),
+	/// а также читает и записывает их в XML.
+	/// </summary>
+	public static class FirewallSettingsFactory
+	{
+		private static readonly DataContractSerializer Serializer = new DataContractSerializer(typeof(BaseFirewallSettings));
+
+		/// <summary>
+		/// Создать настройки по умолчанию с включенным TCP-туннелем.
+		/// </summary>
+		/// <param name="nodeType">Тип узла</param>
+		/// <param name="firewallType">Тип МЭ</param>
+		/// <param name="useUDPTunnel">Использовать МЭ (UDP-туннель)</param>
+		public static BaseFirewallSettings Create(NodeType nodeType, FirewallType firewallType, bool useUDPTunnel = true)
+		{
+			var settings = CreateWithoutTcpTunnel(nodeType, firewallType, useUDPTunnel);
+			settings.UseTcpTunnel = true;
+			return settings;
+		}
+
+		/// <summary>
+		/// Создать настройки по умолчанию без TCP-туннеля.
+		/// </summary>
+		/// <exception cref="ArgumentException">Для такого сочетания типа узла и типа МЭ нет настроек.</exception>
+		public static BaseFirewallSettings CreateWithoutTcpTunnel(NodeType nodeType, FirewallType firewallType, bool useUDPTunnel)
+		{
+			var key = new FirewallSettingsAttribute(nodeType, firewallType);
+			var type = typeof(BaseFirewallSettings).Assembly.GetTypes()
+				.FirstOrDefault(t => typeof(BaseFirewallSettings).IsAssignableFrom(t)
+					&& t.GetCustomAttributes(typeof(FirewallSettingsAttribute), false).Cast<FirewallSettingsAttribute>()
+						.Any(a => a.NodeType == key.NodeType && a.FirewallType == key.FirewallType));
+			if (type == null)
+				throw new ArgumentException(string.Format("{0}, {1}", nodeType, firewallType), "firewallType");
+
+			var settings = (BaseFirewallSettings)Activator.CreateInstance(type, true);
+			settings.NodeType = nodeType;
+			settings.FirewallType = firewallType;
+			settings.UseFirewall = useUDPTunnel;
+			settings.UseTcpTunnel = false;
+			return settings;
+		}
+
+		/// <summary>
+		/// Получить независимую копию настроек.
+		/// </summary>
+		public static BaseFirewallSettings GetCopy(BaseFirewallSettings settings)
+		{
+			return CreateFromXml(WriteToXml(settings));
+		}
+
+		/// <summary>
+		/// Прочитать настройки из XML; пустая строка дает null.
+		/// </summary>
+		public static BaseFirewallSettings CreateFromXml(string xml)
+		{
+			if (string.IsNullOrEmpty(xml))
+				return null;
+
+			using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(xml)))
+			{
+				return (BaseFirewallSettings)Serializer.ReadObject(stream);
+			}
+		}
+
+		/// <summary>
+		/// Записать настройки в XML.
+		/// </summary>
+		public static string WriteToXml(BaseFirewallSettings settings)
+		{
+			using (var stream = new MemoryStream())
+			{
+				Serializer.WriteObject(stream, settings);
+				return Encoding.UTF8.GetString(stream.ToArray());
+			}
+		}
+
+		/// <summary>
+		/// Тип МЭ настроек, записанных в XML.
+		/// </summary>
+		public static FirewallType GetFirewallSettingsFirewallTypeParam(string xml)
+		{
+			return CreateFromXml(xml).FirewallType;
+		}
+
+		/// <summary>
+		/// Признак использования МЭ в настройках, записанных в XML.
+		/// </summary>
+		public static bool GetFirewallSettingsUseFirewallParam(string xml)
+		{
+			return CreateFromXml(xml).UseFirewall;
+		}
+	}
+}
