@@ -1221,5 +1221,73 @@ namespace Lantevan.WinNcc.Contracts
         FigLockNetworkAddressing = 1236,
         [EnumMember]
         FigAddressingWithDomainCollisionCaused = 1237,
+        [EnumMember]
+        ServerRemoteAdministration = 1238,
+        [EnumMember]
+        LectorNtp = 1239,
+        [EnumMember]
+        LookUpTableNtp = 1240,
+        [EnumMember]
+        SignServer = 1241,
+        [EnumMember]
+        DocServer = 1242,
+        [EnumMember]
+        DocServerSocks = 1243,
+        [EnumMember]
+        PacketSwitchSocks = 1244,
+        [EnumMember]
+        CryptoServer = 1245,
+        [EnumMember]
+        KrippServerKasko = 1246,
+        [EnumMember]
+        KripConverterServer = 1247,
+        [EnumMember]
+        StmpGate = 1248,
+        [EnumMember]
+        ReceiptServer = 1249,
+        [EnumMember]
+        ExtNetServer = 1250,
+        [EnumMember]
+        IntraNetGrKantor = 1251,
+        [EnumMember]
+        IntraNetGrReg = 1252,
+        [EnumMember]
+        IntraNetGrOno = 1253,
+        [EnumMember]
+        IntraNetGrOf = 1254,
+        [EnumMember]
+        IntraNetGrFt = 1255,
+        [EnumMember]
+        IntraNetGr = 1256,
+        [EnumMember]
+        IntraNetGrPk = 1257,
+        [EnumMember]
+        IntraNetGrVi = 1258,
+        [EnumMember]
+        NetworkDirectory = 1259,
+        [EnumMember]
+        NetworkDirectoryForCoadd = 1260,
+        [EnumMember]
+        CommunicationManager = 1261,
+        [EnumMember]
+        ChatAndFileExchange = 1262,
+        [EnumMember]
+        Messenger = 1263,
+        [EnumMember]
+        HW1000V3 = 1264,
+        [EnumMember]
+        HW2000V3_D = 1265,
+        [EnumMember]
+        HW100V3 = 1266,
+        [EnumMember]
+        V4NetCipherOnNode = 1267,
+        [EnumMember]
+        PrvSwitchHW1000V3 = 1268,
+        [EnumMember]
+        PrvSwitchHW2000V3_D = 1269,
+        [EnumMember]
+        PrvSwitchHW100V3 = 1270,
+        [EnumMember]
+        FailoverService = 1271,
     }
 }

@@ -162,7 +162,7 @@ namespace Lantevan.WinNcc.Edm
 			registrations.Add(appliedTaskRegistration);
 			// Adding records a Created event even if the registration is already in the
 			// collection.
-			EntityStateEntry.Add(this, appliedTaskRegistration, AssociationType.NodeAppliedTaskAppliedTaskRegistration, RelationType.Child, DomainEventType.Created);
+			EntityStateEntry.Add(this, appliedTaskRegistration, AssociationType.AppliedTaskRegistration, RelationType.ManyToOne, DomainEventType.Added);
 		}
 		
 		/// <summary>
@@ -213,7 +213,7 @@ namespace Lantevan.WinNcc.Edm
 			// present.
 			if (removedFromCollection)
 			{
-				EntityStateEntry.Add(this, appliedTaskRegistration, AssociationType.NodeAppliedTaskAppliedTaskRegistration, RelationType.Child, DomainEventType.Deleted);
+				EntityStateEntry.Add(this, appliedTaskRegistration, AssociationType.AppliedTaskRegistration, RelationType.ManyToOne, DomainEventType.Deleted);
 				// Removing also marks the task modified, which adding does not.
 				EntityStateEntry.MarkAsModified(true);
 			}

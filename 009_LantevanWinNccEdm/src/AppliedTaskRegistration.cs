@@ -150,7 +150,7 @@ namespace Lantevan.WinNcc.Edm
         {
             get
             {
-                if (propertyName == AppliedTaskRegistrationPropertyName.PolicyManagerAddresses)
+                if (propertyName == AppliedTaskRegistrationPropertyName.PolicyManager)
                 {
                     // The policy manager list is built from the node set, not from a stored
                     // string.
@@ -195,19 +195,19 @@ namespace Lantevan.WinNcc.Edm
                 }
             }
 
-            if (AppliedTask.Code == AppliedTaskNumber.DnsAddress && NetworkNode.DnsAddresses.Any())
+            if (AppliedTask.Code == AppliedTaskNumber.ServerDNS && NetworkNode.DnsAddresses.Any())
             {
                 NetworkNode.RemoveDnsAddressesFromDnsServers(NetworkNode.DnsAddresses.ToList(), repository);
             }
 
-            if (AppliedTask.Code == AppliedTaskNumber.WinsAddress && NetworkNode.WinsAddresses.Any())
+            if (AppliedTask.Code == AppliedTaskNumber.ServerWINS && NetworkNode.WinsAddresses.Any())
             {
                 NetworkNode.RemoveWinsAddressesFromWinsServers(NetworkNode.WinsAddresses.ToList(), repository);
             }
 
             if (AppliedTask.Code == AppliedTaskNumber.ConfigurationSettings)
             {
-                NetworkNode.RemoveConfigSettings(ConfigSettingsType.Basic);
+                NetworkNode.RemoveConfigSettings(ConfigSettingsType.ViPNetTerminal);
             }
 
             // Detached from the task only after every role-specific cleanup above, because those
@@ -222,7 +222,7 @@ namespace Lantevan.WinNcc.Edm
             // node-roles event; other roles send nothing here.
             if (new[] { AppliedTaskNumber.KeyCenter, AppliedTaskNumber.CertificationAuthority, AppliedTaskNumber.RegistrationAuthority, AppliedTaskNumber.KcaAdministrator }.Contains(AppliedTask.Code))
             {
-                MessageWriter.PostEventManually(repository.GetConnection().ConnectionString, NetworkNode.Id, DomainModel.NetworkNode, KcaDomainEventType.NodeRoles);
+                MessageWriter.PostEventManually(repository.GetConnection().ConnectionString, NetworkNode.Id, DomainModel.NetworkNode, KcaDomainEventType.Modified);
             }
         }
 
@@ -334,14 +334,14 @@ namespace Lantevan.WinNcc.Edm
         {
             // This runs before the generic string branch; because the value is GenericMetadata,
             // not StringMetadata, no Properties row is stored for the policy manager list.
-            if (propertyName == AppliedTaskRegistrationPropertyName.PolicyManagerAddresses)
+            if (propertyName == AppliedTaskRegistrationPropertyName.PolicyManager)
             {
                 SetPolicyManagerRegistration(value, repository);
             }
 
             if (propertyName == AppliedTaskRegistrationPropertyName.Performers)
             {
-                if (AppliedTask.Code == AppliedTaskNumber.DnsAddress || AppliedTask.Code == AppliedTaskNumber.WinsAddress)
+                if (AppliedTask.Code == AppliedTaskNumber.ServerDNS || AppliedTask.Code == AppliedTaskNumber.ServerWINS)
                 {
                     var ipAddresses = ((StringMetadata)value).Value.Split(new [] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -398,7 +398,7 @@ namespace Lantevan.WinNcc.Edm
                 return;
 
             // Only linked nodes of the own network whose key information is Unloaded are flagged.
-            var linksByNode = entityRepository.GetNetworkNodesFromOwnNetworkLinkedWithNetworkNode(NetworkNode.Id, KeyInformationStatus.Unloaded);
+            var linksByNode = entityRepository.GetNetworkNodesFromOwnNetworkLinkedWithNetworkNode(NetworkNode.Id, KeyInformationStatus.ComponentsForUnAvailableNetworkNodeChanged);
             foreach (var nodeItem in linksByNode)
             {
                 nodeItem.RequiresDictionaryUpdate();
@@ -510,7 +510,7 @@ namespace Lantevan.WinNcc.Edm
             // only.
             if (AppliedTask.Code == AppliedTaskNumber.PolicyManager)
             {
-                yield return new Tuple<AppliedTaskRegistrationPropertyName, BaseMetadata>(AppliedTaskRegistrationPropertyName.PolicyManagerAddresses,
+                yield return new Tuple<AppliedTaskRegistrationPropertyName, BaseMetadata>(AppliedTaskRegistrationPropertyName.PolicyManager,
                     new GenericMetadata<NetworkNode[]>
                     {
                         Value = PolicyManagerManagedNetworkNodes.ToArray()
@@ -537,8 +537,8 @@ namespace Lantevan.WinNcc.Edm
         {
             var excludedCodes = new List<AppliedTaskNumber>
             {
-                AppliedTaskNumber.DnsAddress,
-                AppliedTaskNumber.WinsAddress,
+                AppliedTaskNumber.ServerDNS,
+                AppliedTaskNumber.ServerWINS,
                 AppliedTaskNumber.DnsServerGate,
                 AppliedTaskNumber.WinsServerGate
             };
@@ -669,11 +669,11 @@ namespace Lantevan.WinNcc.Edm
         {
             switch (AppliedTask.Code)
             {
-                case AppliedTaskNumber.DnsAddress:
+                case AppliedTaskNumber.ServerDNS:
                     networkNode.SetDnsAddresses(ipAddresses, repository);
                     break;
 
-                case AppliedTaskNumber.WinsAddress:
+                case AppliedTaskNumber.ServerWINS:
                     networkNode.SetWinsAddresses(ipAddresses, repository);
                     break;
             }

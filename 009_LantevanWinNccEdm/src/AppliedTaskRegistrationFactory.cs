@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Contracts.Helpers.NodeFilter;
 using Lantevan.WinNcc.Contracts.License.Sections;
 using Lantevan.WinNcc.Contracts.Metadata;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Contracts.Terminal;
-using Lantevan.WinNcc.Edm.Helpers.LicenseValidator;
 using Lantevan.WinNcc.Edm.Properties;
 using Lantevan.WinNcc.Exceptions;
 using Unity;
@@ -354,11 +352,7 @@ namespace Lantevan.WinNcc.Edm
 			{
 				// Looks for NCC nodes in the same network, leaving out the node being registered,
 				// so it never links to itself.
-				var queryObject = new QueryObject(DomainModel.NccCafe, false, false);
-				queryObject.Filters["Network.Id"] = network.Id;
-				queryObject.Filters.AddProperty("Id", node.Id, FilterOperator.NotEqual);
-
-				foreach (NetworkNode neighbourNode in repository.GetNetworkNodesByQuery(queryObject))
+				foreach (NetworkNode neighbourNode in repository.GetNetworkNodesWithAppliedTaskCodeForOwnNetwork(AppliedTaskNumber.Ncc).Where(x => x.Id != node.Id))
 				{
 					node.CreateLinkWithNetworkNode(neighbourNode, repository, linkFlags);
 				}

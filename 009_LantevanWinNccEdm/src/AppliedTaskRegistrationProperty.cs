@@ -129,7 +129,7 @@ namespace Lantevan.WinNcc.Edm
             // dictionaries are flagged as well.
             if (this.Name == AppliedTaskRegistrationPropertyName.WorkAreas)
             {
-                var linkedNodes = repository.GetNetworkNodesFromOwnNetworkLinkedWithNetworkNode(registrationNetworkNode.Id, KeyInformationStatus.NotKnown);
+                var linkedNodes = repository.GetNetworkNodesFromOwnNetworkLinkedWithNetworkNode(registrationNetworkNode.Id, KeyInformationStatus.ComponentsForUnAvailableNetworkNodeChanged);
 
                 foreach (var node in linkedNodes)
                 {

@@ -9,8 +9,8 @@ namespace Lantevan.WinNcc.Edm
     /// <summary>
     /// Базовый валидатор настроек межсетевого экрана для Рабочей станции, Координатора и Конечного узла
     /// </summary>
-    [FirewallSettings(NodeType.AutoDetectNode, FirewallType.NoFirewall)]
-    [FirewallSettings(NodeType.Workstation, FirewallType.NoFirewall)]
+    [FirewallSettings(NodeType.WorkstationBehindIPServer, FirewallType.RequestOnIPServer)]
+    [FirewallSettings(NodeType.Workstation, FirewallType.RequestOnIPServer)]
     public class BaseFirewallSettingsValidator : IFirewallSettingsValidator
     {          
         protected const int PortMax = 65535;
@@ -19,21 +19,21 @@ namespace Lantevan.WinNcc.Edm
 
         public virtual void Validate(BaseFirewallSettings firewallToValidate, ValidationResults results, NetworkNode node, IEntityRepository repository)
         {
-            if (node is Coordinator && firewallToValidate.NodeType != NodeType.Coordinator && firewallToValidate.NodeType != NodeType.AutoDetectNode)
+            if (node is Coordinator && firewallToValidate.NodeType != NodeType.Coordinator && firewallToValidate.NodeType != NodeType.WorkstationBehindIPServer)
             {
-                results.AddError(Resources.WrongNodeTypeForFirewall, ExceptionType.Standard);
+                results.AddError(Resources.WrongNodeTypeForFirewall, ExceptionType.BusinessRuleError);
                 return;
             }
 
             if (node is Workstation && firewallToValidate.NodeType != NodeType.Workstation)
             {
-                results.AddError(Resources.WrongNodeTypeForFirewall, ExceptionType.Standard);
+                results.AddError(Resources.WrongNodeTypeForFirewall, ExceptionType.BusinessRuleError);
                 return;
             }
 
             if (node is Endpoint && firewallToValidate.NodeType != NodeType.Endpoint)
             {
-                results.AddError(Resources.WrongNodeTypeForFirewall, ExceptionType.Standard);
+                results.AddError(Resources.WrongNodeTypeForFirewall, ExceptionType.BusinessRuleError);
                 return;
             }
 
@@ -52,11 +52,11 @@ namespace Lantevan.WinNcc.Edm
 
         private static bool CheckConfigurationType(BaseFirewallSettings firewall, ValidationResults results)
         {
-            if (firewall.NodeType == NodeType.AutoDetectNode || firewall.NodeType == NodeType.Endpoint)
+            if (firewall.NodeType == NodeType.WorkstationBehindIPServer || firewall.NodeType == NodeType.Endpoint)
             {
-                if (firewall.ConfigurationType != ConfigurationType.NotConnectedCoordinator)
+                if (firewall.ConfigurationType != ConfigurationType.Any)
                 {
-                    results.AddError(Resources.ConfigurationTypeShouldNotBeSet, ExceptionType.Standard);
+                    results.AddError(Resources.ConfigurationTypeShouldNotBeSet, ExceptionType.BusinessRuleError);
                     return false;
                 }
             }
@@ -66,11 +66,11 @@ namespace Lantevan.WinNcc.Edm
 
         private static bool CheckIpAddressAdapter(BaseFirewallSettings firewall, NetworkNode node, ValidationResults results)
         {
-            if (firewall.NodeType != NodeType.AutoDetectNode && firewall.NodeType != NodeType.Endpoint)
+            if (firewall.NodeType != NodeType.WorkstationBehindIPServer && firewall.NodeType != NodeType.Endpoint)
             {
-                if (firewall.FirewallAdapterIPAddress != null && firewall.AdapterIPAddressType != AdapterIPAddressType.AllAdapters)
+                if (firewall.FirewallAdapterIPAddress != null && firewall.AdapterIPAddressType != AdapterIPAddressType.SetOnNode)
                 {
-                    results.AddError(Resources.IPAddressAdapterShouldNotBeSet, ExceptionType.Standard);
+                    results.AddError(Resources.IPAddressAdapterShouldNotBeSet, ExceptionType.BusinessRuleError);
                     return false;
                 }
             }
@@ -81,7 +81,7 @@ namespace Lantevan.WinNcc.Edm
                     if (node.IpAdresses.FirstOrDefault(item => item.Value == firewall.FirewallAdapterIPAddress) == null)
                     {
                         results.AddError(Resources.IPAddressAdapterShouldBeAmoungOwnIPAddresses,
-                            ExceptionType.Custom);
+                            ExceptionType.BusinessRuleError);
                         return false;
                     }
                 }
@@ -99,21 +99,21 @@ namespace Lantevan.WinNcc.Edm
             }
 
             if (firewallToValidate.NodeType == NodeType.Workstation ||
-                firewallToValidate.NodeType == NodeType.AutoDetectNode)
+                firewallToValidate.NodeType == NodeType.WorkstationBehindIPServer)
             {
-                results.AddError(Resources.WrongTcpTunnelSettings, ExceptionType.Standard);
+                results.AddError(Resources.WrongTcpTunnelSettings, ExceptionType.BusinessRuleError);
                 return;
             }
 
-            if (firewallToValidate.FirewallType != FirewallType.None && firewallToValidate.UseFirewall)
+            if (firewallToValidate.FirewallType != FirewallType.StaticNAT && firewallToValidate.UseFirewall)
             {
-                results.AddError(Resources.WrongTcpTunnelSettings, ExceptionType.Standard);
+                results.AddError(Resources.WrongTcpTunnelSettings, ExceptionType.BusinessRuleError);
                 return;
             }
 
             if (firewallToValidate.TcpTunnelPort < PortMin || firewallToValidate.TcpTunnelPort > PortMax)
             {
-                results.AddError(Resources.WrongTcpTunnelSettings, ExceptionType.Standard);
+                results.AddError(Resources.WrongTcpTunnelSettings, ExceptionType.BusinessRuleError);
             }
         }
     }

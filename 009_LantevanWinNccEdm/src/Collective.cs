@@ -102,7 +102,7 @@ namespace Lantevan.WinNcc.Edm
                         {
                             // NotInstalled means the link should not exist, so it is detached from
                             // both nodes rather than given a status.
-                            if (networkNodesLinkStatus.LinkStatus != LinkStatus.NotInstalled)
+                            if (networkNodesLinkStatus.LinkStatus != LinkStatus.NotSet)
                             {
                                 nodesLink.SetLinkStatus(networkNodesLinkStatus.LinkStatus, entityRepository);
                             }
@@ -119,17 +119,17 @@ namespace Lantevan.WinNcc.Edm
         void IEntityWithComplexRemovalLogic2.Delete(IEntityRepository repository)
         {
             // The node's key set status drops to NotKnown before linked nodes are processed.
-            this.NetworkNode.SetKeySetStatus(KeyInformationStatus.NotKnown, true);
+            this.NetworkNode.SetKeySetStatus(KeyInformationStatus.ComponentsForUnAvailableNetworkNodeChanged, true);
 
             //Субабоненты: а
-            var affectedSubNodesPlusNoKeys = repository.GetNetworkNodesFromOwnNetworkOfCollectivesLinkedWithCollective(this.Id, KeyInformationStatus.NotKnown, null);
+            var affectedSubNodesPlusNoKeys = repository.GetNetworkNodesFromOwnNetworkOfCollectivesLinkedWithCollective(this.Id, KeyInformationStatus.ComponentsForUnAvailableNetworkNodeChanged, null);
             foreach (var node in affectedSubNodesPlusNoKeys)
             {
-                node.SetKeySetStatus(KeyInformationStatus.NotKnown, true);
+                node.SetKeySetStatus(KeyInformationStatus.ComponentsForUnAvailableNetworkNodeChanged, true);
             }
 
             //Субабоненты: б
-            var affectedSubNodesNotNoKeys = repository.GetNetworkNodesFromOwnNetworkOfCollectivesLinkedWithCollective(this.Id, null, KeyInformationStatus.NotKnown);
+            var affectedSubNodesNotNoKeys = repository.GetNetworkNodesFromOwnNetworkOfCollectivesLinkedWithCollective(this.Id, null, KeyInformationStatus.ComponentsForUnAvailableNetworkNodeChanged);
             foreach (var node in affectedSubNodesNotNoKeys)
             {
                 node.RequiresDictionaryUpdate();
@@ -157,13 +157,13 @@ namespace Lantevan.WinNcc.Edm
         }
 
         /// <summary>
-        /// Добавляет событие связи <see cref="AssociationType.User_MainCollectives"/>.
+        /// Добавляет событие связи <see cref="AssociationType.MainCollective"/>.
         /// </summary>
         /// <param name="user">Пользователь, чей признак назначения основным коллективом установлен или отменен.</param>
         /// <param name="eventType">Тип события.</param>
         public virtual void AddUserMainCollectivesEvent(User user, DomainEventType eventType)
         {
-            this.EntityStateEntry.Add(this, user, AssociationType.User_MainCollectives, RelationType.Specialized, eventType);
+            this.EntityStateEntry.Add(this, user, AssociationType.MainCollective, RelationType.OneToOne, eventType);
             // Recording an association event also marks this collective as modified.
             this.EntityStateEntry.MarkAsModified(false);
         }

@@ -77,13 +77,13 @@ namespace Lantevan.WinNcc.Edm
             {
                 // This node and each dependent node the repository returns are marked as needing
                 // updated key information.
-                networkNode.SetKeySetStatus(KeyInformationStatus.None, true);
+                networkNode.SetKeySetStatus(KeyInformationStatus.ComponentsForUnAvailableNetworkNodeChanged, true);
                 var dependentNetworkNodes =
                     entityRepository.GetNetworkNodesForKeyInfoStateUpdateWhenCollectiveIsCreated(
                         networkNode.Id, linkableNetworkObject.Id);
                 foreach (var dependentNetworkNode in dependentNetworkNodes)
                 {
-                    dependentNetworkNode.SetKeySetStatus(KeyInformationStatus.None, true);
+                    dependentNetworkNode.SetKeySetStatus(KeyInformationStatus.ComponentsForUnAvailableNetworkNodeChanged, true);
                 }
             }
         }

@@ -5,9 +5,6 @@ using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm.EventDataManagement;
-using Lantevan.WinNcc.Contracts.Interfaces.Decoupling;
-using Lantevan.WinNcc.ServiceLocator;
-using Lantevan.WinNcc.Event.Messages;
 
 namespace Lantevan.WinNcc.Edm
 {

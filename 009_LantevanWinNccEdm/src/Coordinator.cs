@@ -134,7 +134,7 @@ namespace Lantevan.WinNcc.Edm
         {
             // This only records the association; the endpoint side is not recorded here, unlike in
             // AddWorkstation.
-            EntityStateEntry.Add(this, endpoint, AssociationType.CoordinatorEndpointAutoLink);
+            EntityStateEntry.Add(this, endpoint, AssociationType.CoordinatorWithEndpoint);
         }
 
         /// <summary>
@@ -143,8 +143,8 @@ namespace Lantevan.WinNcc.Edm
         /// <param name="workstation">Workstation instance.</param>
         public virtual void AddWorkstation(Workstation workstation)
         {
-            EntityStateEntry.Add(this, workstation, AssociationType.CoordinatorWorkstationAutoLink);
-            EntityStateEntry.Add(workstation, this, AssociationType.CoordinatorWorkstationAutoLink);
+            EntityStateEntry.Add(this, workstation, AssociationType.CoordinatorWithWorkstation);
+            EntityStateEntry.Add(workstation, this, AssociationType.CoordinatorWithWorkstation);
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace Lantevan.WinNcc.Edm
         /// <param name="workstation">Рабочая станция, добавляемая в коллекцию.</param>
         public virtual void AddWorkstationToServerIpAddresses(Workstation workstation)
         {
-            EntityStateEntry.Add(this, workstation, AssociationType.CoordinatorIPServerWorkstations);
+            EntityStateEntry.Add(this, workstation, AssociationType.WorkstationIPCoordinator);
         }
 
         /// <summary>
@@ -231,10 +231,10 @@ namespace Lantevan.WinNcc.Edm
         public override List<DictionaryType> GetCommonDictionariesTypes()
         {
             var types = base.GetCommonDictionariesTypes();
-            types.Add(DictionaryType.InterserverChannel);
+            types.Add(DictionaryType.NodeXnw);
             if (CheckRegistrationInIG10())
             {
-                types.Add(DictionaryType.SwapDomain);
+                types.Add(DictionaryType.drametecXml);
             }
 
             return types;
@@ -277,7 +277,7 @@ namespace Lantevan.WinNcc.Edm
         /// <param name="endpoint">Endpoint which should be removed.</param>
         public virtual void RemoveEndpoint(Endpoint endpoint)
         {
-            EntityStateEntry.Add(this, endpoint, AssociationType.CoordinatorEndpointAutoLink, RelationType.OneToMany, DomainEventType.Deleted);
+            EntityStateEntry.Add(this, endpoint, AssociationType.CoordinatorWithEndpoint, RelationType.ManyToOne, DomainEventType.Deleted);
         }
 
         /// <summary>
@@ -356,8 +356,8 @@ namespace Lantevan.WinNcc.Edm
         /// <param name="workstation">Workstation which should be removed from coordinator.</param>
         public virtual void RemoveWorkstation(Workstation workstation)
         {
-            EntityStateEntry.Add(this, workstation, AssociationType.CoordinatorWorkstationAutoLink, RelationType.OneToMany, DomainEventType.Deleted);
-            EntityStateEntry.Add(workstation, this, AssociationType.CoordinatorWorkstationAutoLink, RelationType.OneToMany, DomainEventType.Deleted);
+            EntityStateEntry.Add(this, workstation, AssociationType.CoordinatorWithWorkstation, RelationType.ManyToOne, DomainEventType.Deleted);
+            EntityStateEntry.Add(workstation, this, AssociationType.CoordinatorWithWorkstation, RelationType.ManyToOne, DomainEventType.Deleted);
         }
 
         /// <summary>
@@ -366,7 +366,7 @@ namespace Lantevan.WinNcc.Edm
         /// <param name="workstation">Рабочая станция, удаляемая из коллекции.</param>
         public virtual void RemoveWorkstationFromServerIpAddresses(Workstation workstation)
         {
-            EntityStateEntry.Add(this, workstation, AssociationType.CoordinatorIPServerWorkstations, RelationType.OneToMany, DomainEventType.Deleted);
+            EntityStateEntry.Add(this, workstation, AssociationType.WorkstationIPCoordinator, RelationType.ManyToOne, DomainEventType.Deleted);
         }
 
         /// <summary>
@@ -666,8 +666,8 @@ namespace Lantevan.WinNcc.Edm
             // records no second association entry.
             if (isAdded)
             {
-                EntityStateEntry.Add(this, coordinator, AssociationType.CoordinatorInterserverChannel, RelationType.ManyToMany);
-                EntityStateEntry.Add(coordinator, this, AssociationType.CoordinatorInterserverChannel, RelationType.ManyToMany);
+                EntityStateEntry.Add(this, coordinator, AssociationType.InterserverChannel, RelationType.ManyToMany);
+                EntityStateEntry.Add(coordinator, this, AssociationType.InterserverChannel, RelationType.ManyToMany);
             }
         }
 
@@ -802,7 +802,7 @@ namespace Lantevan.WinNcc.Edm
 
         private bool IsChangedIpServerSection(Template template)
         {
-            if (template.GetSection(TemplateSectionType.IpServer) is IPServerSection ipServerSection)
+            if (template.GetSection(TemplateSectionType.IPServer) is IPServerSection ipServerSection)
             {
                 if (ipServerSection.CoordinatorId != null && ipServerSection.CoordinatorId.Value == Id)
                 {
@@ -922,7 +922,7 @@ namespace Lantevan.WinNcc.Edm
 
             if (isRemoved)
             {
-                EntityStateEntry.Add(this, coordinator, AssociationType.CoordinatorInterserverChannel, RelationType.ManyToMany, DomainEventType.Deleted);
+                EntityStateEntry.Add(this, coordinator, AssociationType.InterserverChannel, RelationType.ManyToMany, DomainEventType.Deleted);
             }
         }
 
@@ -932,7 +932,7 @@ namespace Lantevan.WinNcc.Edm
 
             if (isRemoved)
             {
-                EntityStateEntry.Add(this, coordinator, AssociationType.CoordinatorInterserverChannel, RelationType.ManyToMany, DomainEventType.Deleted);
+                EntityStateEntry.Add(this, coordinator, AssociationType.InterserverChannel, RelationType.ManyToMany, DomainEventType.Deleted);
             }
         }
 
@@ -966,7 +966,7 @@ namespace Lantevan.WinNcc.Edm
         private void SetDefaultCoordinatorFirewallSettings(IEntityRepository repository, bool useFirewallSettings)
         {
             CoordinatorFirewallSettings = CoordinatorFirewallSettings ?? new FirewallSettings();
-            BaseFirewallSettings settings = FirewallSettingsFactory.Create(NodeType.Coordinator, FirewallType.None, useFirewallSettings);
+            BaseFirewallSettings settings = FirewallSettingsFactory.Create(NodeType.Coordinator, FirewallType.StaticNAT, useFirewallSettings);
 
             // Foreign-network coordinators never get the TCP tunnel by default.
             if (!IsNodeFromOwnNetwork())
@@ -982,7 +982,7 @@ namespace Lantevan.WinNcc.Edm
         {
             WorkstationFirewallSettings = WorkstationFirewallSettings ?? new FirewallSettings();
             var settings =
-                FirewallSettingsFactory.Create(NodeType.Workstation, FirewallType.CoordinatorFirewall, useFirewallSettings) as CoordinatorFirewallSettings;
+                FirewallSettingsFactory.Create(NodeType.Workstation, FirewallType.Coordinator, useFirewallSettings) as CoordinatorFirewallSettings;
 
             // By default, workstations use this coordinator as their firewall.
             settings.FirewallCoordinatorId = Id;

@@ -8,10 +8,10 @@ namespace Lantevan.WinNcc.Edm
     /// <summary>
     /// Валидатор настроек межсетевого экрана для Координатора
     /// </summary>
-    [FirewallSettings(NodeType.Coordinator, FirewallType.Firewall)]
-    [FirewallSettings(NodeType.Workstation, FirewallType.Firewall)]
-    [FirewallSettings(NodeType.AutoDetectNode, FirewallType.Firewall)]
-    [FirewallSettings(NodeType.Endpoint, FirewallType.Firewall)]
+    [FirewallSettings(NodeType.Coordinator, FirewallType.Coordinator)]
+    [FirewallSettings(NodeType.Workstation, FirewallType.Coordinator)]
+    [FirewallSettings(NodeType.WorkstationBehindIPServer, FirewallType.Coordinator)]
+    [FirewallSettings(NodeType.Endpoint, FirewallType.Coordinator)]
     public class CoordinatorFirewallSettingsValidator : BaseFirewallSettingsValidator
     {
         public override void Validate(BaseFirewallSettings firewallToValidate, ValidationResults results, NetworkNode node, IEntityRepository repository)
@@ -34,7 +34,7 @@ namespace Lantevan.WinNcc.Edm
                 {
                     if (IsOwnNetworkNode(node) || IsTemplateValidation(node, firewall))
                     {
-                        results.AddError(Resources.FirewallCoordinatorShouldBeSet, ExceptionType.Standard);
+                        results.AddError(Resources.FirewallCoordinatorShouldBeSet, ExceptionType.BusinessRuleError);
                         return false;
                     }
                 }
@@ -47,7 +47,7 @@ namespace Lantevan.WinNcc.Edm
             var coord = repository.GetById<Coordinator>(firewall.FirewallCoordinatorId);
             if (coord == null && firewall.UseFirewall)
             {
-                results.AddError(Resources.FirewallCoordinatorShouldBeSet, ExceptionType.Standard);
+                results.AddError(Resources.FirewallCoordinatorShouldBeSet, ExceptionType.BusinessRuleError);
             }
 
             return true;

@@ -101,9 +101,9 @@ namespace Lantevan.WinNcc.Edm
             this.EntityStateEntry.Add(
                 this, 
                 link, 
-                AssociationType.LinkableNetworkObjectUserDivisionLink, 
-                RelationType.Association, 
-                DomainEventType.Insert);
+                AssociationType.UserWithDivision, 
+                RelationType.ManyToOne, 
+                DomainEventType.Added);
         }
 
         /// <summary>
@@ -117,8 +117,8 @@ namespace Lantevan.WinNcc.Edm
                 this,
                 userDivisionRegistration,
                 AssociationType.UserDivisionRegistration,
-                RelationType.Association,
-                DomainEventType.Insert);
+                RelationType.ManyToOne,
+                DomainEventType.Added);
         }
 
         /// <summary>
@@ -147,9 +147,9 @@ namespace Lantevan.WinNcc.Edm
                 this.EntityStateEntry.Add(
                     this,
                     link,
-                    AssociationType.LinkableNetworkObjectUserDivisionLink,
-                    RelationType.Association,
-                    DomainEventType.Delete);
+                    AssociationType.UserWithDivision,
+                    RelationType.ManyToOne,
+                    DomainEventType.Deleted);
             }
         }
 
@@ -168,8 +168,8 @@ namespace Lantevan.WinNcc.Edm
                 this,
                 userDivisionRegistration,
                 AssociationType.UserDivisionRegistration,
-                RelationType.Association,
-                DomainEventType.Delete);
+                RelationType.ManyToOne,
+                DomainEventType.Deleted);
             }
         }
 

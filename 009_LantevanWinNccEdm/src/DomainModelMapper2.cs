@@ -34,7 +34,7 @@ namespace Lantevan.WinNcc.Edm
             Register<User>(DomainModel.User);
             Register<Division>(DomainModel.Division);
             Register<LinkableNetworkObject>(DomainModel.LinkableNetworkObject);
-            Register<NetworkGroup>(DomainModel.Group);
+            Register<NetworkGroup>(DomainModel.NetworkGroup);
             Register<NetworkObject>(DomainModel.NetworkObject);
             Register<AppliedTask>(DomainModel.AppliedTask);
             Register<Collective>(DomainModel.Collective);
@@ -69,15 +69,15 @@ namespace Lantevan.WinNcc.Edm
             Register<TemplateContainer>(DomainModel.TemplateContainer);
             Register<NetworkGroupsLink>(DomainModel.NetworkGroupsLink);
             Register<NetworkGroupNodeLink>(DomainModel.NetworkGroupNodeLink);
-            Register<DnsWinsAddress>(DomainModel.DnsWinsAddress);
-            Register<DnsAddress>(DomainModel.DnsAddress);
-            Register<WinsAddress>(DomainModel.WinsAddress);
+            Register<DnsWinsAddress>(DomainModel.DnsWinsServer);
+            Register<DnsAddress>(DomainModel.DnsServer);
+            Register<WinsAddress>(DomainModel.WinsServer);
             Register<Endpoint>(DomainModel.Endpoint);
             Register<DnsSegment>(DomainModel.DnsSegment);
             Register<DnsZone>(DomainModel.DnsZone);
             Register<FreeNodeIdentifier>(DomainModel.FreeNodeIdentifier);
             Register<FreeUserIdentifier>(DomainModel.FreeUserIdentifier);
-            // This type maps to DomainModel.Empty, so GetDomainModel returns Empty for it. Any
+            // This type maps to DomainModel.None, so GetDomainModel returns Empty for it. Any
             // second type registered as empty would replace it in the model-to-type direction and
             // leave GetEntityType(Empty) pointing at that type.
             RegisterEmptyModel<AppliedTaskRegistrationProperty>();
@@ -128,7 +128,7 @@ namespace Lantevan.WinNcc.Edm
 
         private static void RegisterEmptyModel<TEntity>() where TEntity : EntityKeyObject
         {
-            Register<TEntity>(DomainModel.Empty);
+            Register<TEntity>(DomainModel.None);
         }
 
         #endregion

@@ -5,8 +5,8 @@ using Lantevan.WinNcc.Edm.Properties;
 
 namespace Lantevan.WinNcc.Edm
 {
-    [FirewallSettings(NodeType.Endpoint, FirewallType.DynamicNat)]
-    [FirewallSettings(NodeType.Coordinator, FirewallType.DynamicNat)]
+    [FirewallSettings(NodeType.Endpoint, FirewallType.DynamicNAT)]
+    [FirewallSettings(NodeType.Coordinator, FirewallType.DynamicNAT)]
     public class DynamicNATCoordinatorSettingsValidator : DynamicNATWithIPListSettingsValidator
     {
         public override void Validate(BaseFirewallSettings firewallToValidate, ValidationResults results, NetworkNode node, IEntityRepository repository)
@@ -30,7 +30,7 @@ namespace Lantevan.WinNcc.Edm
 
             if (node != null && firewall.InputConnectionsCoordinatorId == node.Id)
             {
-                results.AddError(Resources.FirewallSettingsWrongCoordinator, ExceptionType.Standard);
+                results.AddError(Resources.FirewallSettingsWrongCoordinator, ExceptionType.BusinessRuleError);
                 return false;
             }
 

@@ -5,7 +5,7 @@ using Lantevan.WinNcc.Edm.Properties;
 
 namespace Lantevan.WinNcc.Edm
 {
-    [FirewallSettings(NodeType.AutoDetectNode, FirewallType.DynamicNat)]
+    [FirewallSettings(NodeType.WorkstationBehindIPServer, FirewallType.DynamicNAT)]
     public class DynamicNATSettingsValidator : BaseFirewallSettingsValidator
     {
         private const int ServerPollPeriodMaxTime = 65000;
@@ -26,7 +26,7 @@ namespace Lantevan.WinNcc.Edm
         {
             if (firewall.ServerPollPeriod < ServerPollPeriodMinTime || firewall.ServerPollPeriod > ServerPollPeriodMaxTime)
             {
-                results.AddError(Resources.WrongServerPollPeriod, ExceptionType.Standard);
+                results.AddError(Resources.WrongServerPollPeriod, ExceptionType.BusinessRuleError);
                 return false;
             }
 

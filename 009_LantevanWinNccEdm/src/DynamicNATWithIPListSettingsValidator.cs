@@ -6,7 +6,7 @@ using Lantevan.WinNcc.Edm.Properties;
 
 namespace Lantevan.WinNcc.Edm
 {
-	[FirewallSettings(NodeType.Workstation, FirewallType.DynamicNat)]
+	[FirewallSettings(NodeType.Workstation, FirewallType.DynamicNAT)]
     public class DynamicNATWithIPListSettingsValidator : DynamicNATSettingsValidator
     {
         public bool CheckIPAdresses(DynamicNATWithIPListSettings firewall, ValidationResults results)
@@ -14,7 +14,7 @@ namespace Lantevan.WinNcc.Edm
             int uniqueIpCount = firewall.IPAddresses.GroupBy(item => item).Count();
             if (uniqueIpCount != firewall.IPAddresses.Count())
             {
-                results.AddError(Resources.DuplicateIpAddress, ExceptionType.Custom);
+                results.AddError(Resources.DuplicateIpAddress, ExceptionType.BusinessRuleError);
                 return false;
             }
 

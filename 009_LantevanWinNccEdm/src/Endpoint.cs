@@ -5,17 +5,12 @@ using System.Linq;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.ConfigSettings;
 using Lantevan.WinNcc.Contracts.DataContracts;
-using Lantevan.WinNcc.Contracts.Entities.Networks;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.FirewallSettings;
 using Lantevan.WinNcc.Contracts.License.Sections;
 using Lantevan.WinNcc.Contracts.Templates;
-using Lantevan.WinNcc.Edm.CommonNetworksInterfaces;
-using Lantevan.WinNcc.Edm.EntityInterfaces;
 using Lantevan.WinNcc.Edm.Extensions;
 using Lantevan.WinNcc.Exceptions;
-using Lantevan.WinNcc.FirewallSettingsLogic;
-using Lantevan.WinNcc.Logging;
 
 namespace Lantevan.WinNcc.Edm
 {
@@ -63,9 +58,9 @@ namespace Lantevan.WinNcc.Edm
 
                 EntityStateEntry.Add(this,
                     value,
-                    AssociationType.NetworknodeFirewallsettings,
+                    AssociationType.EndpointFirewallSettings,
                     RelationType.ManyToOne,
-                    DomainEventType.ModifyRelation);
+                    DomainEventType.Modified);
             }
         }
 
@@ -124,7 +119,7 @@ namespace Lantevan.WinNcc.Edm
 
         public virtual void ClearSettings()
         {
-            FirewallSettings.EntityStateEntry.Add(FirewallSettings, this, AssociationType.FirewallsettingsNetworknode, RelationType.OneToOne, DomainEventType.Delete);
+            FirewallSettings.EntityStateEntry.Add(FirewallSettings, this, AssociationType.EndpointFirewallSettings, RelationType.OneToOne, DomainEventType.Deleted);
         }
 
         public override int GetCoordinatorNumber()
@@ -209,7 +204,7 @@ namespace Lantevan.WinNcc.Edm
         public override void SetDefaultFirewallSettings(IEntityRepository repository, bool useFirewallSettings = true)
         {
             FirewallSettings = FirewallSettings ?? new FirewallSettings();
-            BaseFirewallSettings newSettings = FirewallSettingsFactory.Create(NodeType.Client, FirewallType.Default, useFirewallSettings);
+            BaseFirewallSettings newSettings = FirewallSettingsFactory.Create(NodeType.Endpoint, FirewallType.StaticNAT, useFirewallSettings);
             // TCP tunnelling is switched off for nodes that are not in the own network.
             if (!IsNodeFromOwnNetwork())
             {
@@ -269,7 +264,7 @@ namespace Lantevan.WinNcc.Edm
             {
                 var previousLink = repository.GetNetworkNodeLink(this, IPAddressServer);
 
-                previousLink?.RemoveReasonForTechnicalLink(TechnicalLinkReasons.IpAddressServer);
+                previousLink?.RemoveReasonForTechnicalLink(TechnicalLinkReasons.IpServerToEndpoint);
             }
 
             // Outside the own network no technical link is created, but the server is still
@@ -278,7 +273,7 @@ namespace Lantevan.WinNcc.Edm
             {
                 var link = repository.GetNetworkNodeLink(this, server) ?? CreateLinkWithNetworkNode(server, repository);
 
-                link.AddReasonForTechnicalLink(TechnicalLinkReasons.IpAddressServer);
+                link.AddReasonForTechnicalLink(TechnicalLinkReasons.IpServerToEndpoint);
             }
 
             IPAddressServer = server;
@@ -545,7 +540,7 @@ namespace Lantevan.WinNcc.Edm
 
         private bool ResetInputConnectionServerForRelatedTemplate(Template template)
         {
-            var firewallSettings = template.GetSection(TemplateSectionType.Firewall) as FirewallSettingsSection;
+            var firewallSettings = template.GetSection(TemplateSectionType.FirewallSettings) as FirewallSettingsSection;
 
             if (firewallSettings == null)
             {
@@ -581,11 +576,11 @@ namespace Lantevan.WinNcc.Edm
                 Coordinator.RequiresDictionaryUpdate();
                 var link = repository.GetNetworkNodeLink(this, Coordinator);
 
-                link?.RemoveReasonForTechnicalLink(TechnicalLinkReasons.Coordinator);
+                link?.RemoveReasonForTechnicalLink(TechnicalLinkReasons.EndpointToCoordinator);
             }
 
             newCoordinator.RequiresDictionaryUpdate();
-            ((IEntityWithUpdateKeyInfoStateLogic)this).UpdateKeyInfoState(repository);
+            ((IEntityWithUpdateKeyInfoStateLogic2)this).UpdateKeyInfoState(repository);
         }
 
         private void UpdateNumberOnCoordinator(Coordinator newCoordinator, IEntityRepository repository)
@@ -614,7 +609,7 @@ namespace Lantevan.WinNcc.Edm
 
             if (Network != null && Network.IsOwnNetwork)
             {
-                CreateLinkWithNetworkNode(newCoordinator, repository, TechnicalLinkReasons.Coordinator);
+                CreateLinkWithNetworkNode(newCoordinator, repository, TechnicalLinkReasons.EndpointToCoordinator);
             }
         }
 

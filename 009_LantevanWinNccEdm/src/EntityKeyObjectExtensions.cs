@@ -25,7 +25,7 @@ namespace Lantevan.WinNcc.Edm
 										item, 
 										associationType,
 										relationType,
-										DomainEventType.CreateRelation);
+										DomainEventType.Added);
 		}
 
 		/// <summary>
@@ -37,7 +37,7 @@ namespace Lantevan.WinNcc.Edm
 			where TTarget : INccEntity2
 			where TItem : INccEntity2
 		{
-			value.EntityStateEntry.Add(value, item, associationType, relationType, DomainEventType.CreateRelation);
+			value.EntityStateEntry.Add(value, item, associationType, relationType, DomainEventType.Added);
 		}
 
 		/// <summary>
@@ -81,7 +81,7 @@ namespace Lantevan.WinNcc.Edm
 											item,
 											associationType,
 											relationType,
-											DomainEventType.DeleteRelation);
+											DomainEventType.Deleted);
 			}
 		}
 

@@ -28,6 +28,15 @@ namespace Lantevan.WinNcc.Edm
 
 
         /// <summary>
+        /// Настраивает отображение свойства с доступом через само свойство (способ доступа по умолчанию).
+        /// </summary>
+        protected static void ConfigurePropertyWithDefaultAccessor(IPropertyMapper propertyMapper)
+        {
+            propertyMapper.Access(Accessor.Property);
+        }
+
+
+        /// <summary>
         /// Table name comes from the generator for T, so mapping and key source agree.
         /// </summary>
         protected string GetAssignedIdTableName()

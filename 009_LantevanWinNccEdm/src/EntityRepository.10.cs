@@ -14,16 +14,10 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.License.Sections;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Lantevan.WinNcc.Contracts.QueryObjects.Criterion;
-using Lantevan.WinNcc.Contracts.Services;
-using Lantevan.WinNcc.Contracts.Utils.ExpressionHelpers;
 using Lantevan.WinNcc.Core.Extensions;
-using Lantevan.WinNcc.Core.LoggingFacility;
-using Lantevan.WinNcc.Core.Utils;
 using Lantevan.WinNcc.Edm.Connections;
 using Lantevan.WinNcc.Edm.NHibernate.Maps;
 using Lantevan.WinNcc.Edm.NHibernate.Utils;
-using Lantevan.WinNcc.Edm.NHibernate.Utils.Comparers;
 using Lantevan.WinNcc.Edm.Properties;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.ServiceLocation;
@@ -470,7 +464,7 @@ COMMIT";
 		        case NetworkNodeType.Endpoint:
 		            nodeTypeString = "SELECT nn.ID, NodeType = 4 FROM Ncc.NetworkNode nn JOIN Ncc.[Endpoint] e ON e.ID = nn.ID ";
 		            break;
-		        case NetworkNodeType.All:
+		        case NetworkNodeType.Any:
 		            // Coordinator is checked before Endpoint, and any node matched by neither gets
 		            // NodeType 2, the same code as the Workstation branch. The Workstation join is
 		            // not used in the CASE.

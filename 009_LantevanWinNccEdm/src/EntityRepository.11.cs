@@ -24,7 +24,9 @@ namespace Lantevan.WinNcc.Edm
         /// threads.
         /// </summary>
         private static readonly ConcurrentDictionary<AppliedTaskGroup, HashSet<AppliedTaskNumber>> AppliedTaskGroupCache = new ConcurrentDictionary<AppliedTaskGroup, HashSet<AppliedTaskNumber>>();
+        /// <summary>Major версия EDM</summary>
         public static readonly int MajorEdmVersion = 218;
+        /// <summary>Minor версия EDM</summary>
         public static readonly int MinorEdmVersion = 27;
 
         private NetworkNodeDto GetNetworkNodeDto(DataRow row)
@@ -46,14 +48,14 @@ namespace Lantevan.WinNcc.Edm
             string convertedAppliedTaskCodes = appliedTaskCodes != null ? ConvertAppliedTaskCodesToString(appliedTaskCodes) : string.Empty;
             switch (networkNodeType)
             {
-                case SoftwareUpdateNetworkNodeType.UntrustedWorkstation:
+                case SoftwareUpdateNetworkNodeType.Workstation:
                     return GetWorkstationNodesInAppliedTaskList(convertedAppliedTaskCodes, isRegistered, considerAllTasks);
                 case SoftwareUpdateNetworkNodeType.Coordinator:
                     return GetCoordinatorNodesInAppliedTaskList(convertedAppliedTaskCodes, isRegistered, considerAllTasks);
-                case SoftwareUpdateNetworkNodeType.Endpoints:
+                case SoftwareUpdateNetworkNodeType.Endpoint:
                     return GetEndpointNodesInAppliedTaskList(convertedAppliedTaskCodes, isRegistered, considerAllTasks);
                 // Runs three separate stored procedure calls with the same arguments.
-                case SoftwareUpdateNetworkNodeType.All:
+                case SoftwareUpdateNetworkNodeType.Any:
                     {
                         var untrustedWorkstations = GetWorkstationNodesInAppliedTaskList(convertedAppliedTaskCodes, isRegistered, considerAllTasks);
                         var coordinators = GetCoordinatorNodesInAppliedTaskList(convertedAppliedTaskCodes, isRegistered, considerAllTasks);
@@ -137,7 +139,7 @@ namespace Lantevan.WinNcc.Edm
         {
             // A network is kept when it has no export or its export is not OutOfProgress; Distinct
             // removes networks exported by several of the given objects.
-            var netIds = Query<NetworkObject>().Where(nobj => ids.Contains(nobj.Id)).SelectMany(nobj => nobj.ExportedNetworks).Where(n => n.Export == null || n.Export.ExportStatus != ExportStatus.OutOfProgress).Distinct().ToList();
+            var netIds = Query<NetworkObject>().Where(nobj => ids.Contains(nobj.Id)).SelectMany(nobj => nobj.ExportedNetworks).Where(n => n.Export == null || n.Export.ExportStatus != ExportStatus.Processed).Distinct().ToList();
             return netIds;
         }
 

@@ -9,20 +9,15 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.License.Sections;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Lantevan.WinNcc.Contracts.QueryObjects.QueryItems;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Core.Extensions;
 using Lantevan.WinNcc.Edm.NHibernate.QueryObjectProcessors;
-using Lantevan.WinNcc.Edm.NHibernate.QueryObjects;
 using Lantevan.WinNcc.Edm.NHibernate.Repositories;
 using Lantevan.WinNcc.Edm.NHibernate.Utils;
 using Lantevan.WinNcc.Edm.NetworkStatistic;
 using Lantevan.WinNcc.Edm.Properties;
 using Lantevan.WinNcc.ExceptionHandling;
 using Lantevan.WinNcc.Exceptions;
-using Lantevan.WinNcc.Settings;
-using Lantevan.WinNcc.Settings.Extensions;
-using Lantevan.WinNcc.Settings.Sections.DataAccessSection;
 using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.Linq;
@@ -422,7 +417,7 @@ WHERE nObj.NetworkID = :NetworkID").SetParameter("NetworkID", networkId).UniqueR
                         .CreateAlias("AppliedTask", "at")
                         .CreateAlias("NetworkNode", "nn")
                         .Add(Restrictions.Eq("nn.NetworkNumber", networkId))
-                        .Add(Restrictions.In("at.Id", idList)).List<AppliedTaskRegistration>());
+                        .Add(Restrictions.In("at.Id", idList)).List<AppliedTaskRegistration>().ToList());
         }
 
         /// <summary>

@@ -11,12 +11,9 @@ using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.Transform;
 
-using Lantevan.WinNcc.Activation;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Lantevan.WinNcc.Database.Common.Queries;
-using Lantevan.WinNcc.Database.Common.Queries.Sql;
 using Lantevan.WinNcc.Edm.Connections;
 using Lantevan.WinNcc.Edm.NetworkStatistic;
 using Lantevan.WinNcc.Edm.NHibernate.QueryObjectProcessors;
@@ -81,7 +78,7 @@ namespace Lantevan.WinNcc.Edm
             // Contains over all of them in one query, without batching.
             IList<int> ids = unitOfWork.CreateSqlQuery("SELECT [NetworkNodeId] FROM [Kca].[CrlDistributionList]").List<int>();
             var query = new QueryObject(DomainModel.NetworkNode);
-            query.Filters.AddProperty("Id", ids, FilterOperator.Contains);
+            query.Filters.AddProperty("Id", ids, FilterOperator.In);
             return GetEntityObjectsByQuery<NetworkNode>(query).ToList();
         }
 
@@ -353,7 +350,7 @@ namespace Lantevan.WinNcc.Edm
             var query = new DomainQueryObject<T>();
             // The id sequence is materialised once here, so a lazy sequence is enumerated only one
             // time.
-            query.Filters.AddProperty("Id", idList.ToArray(), FilterOperator.Contains);
+            query.Filters.AddProperty("Id", idList.ToArray(), FilterOperator.In);
 
             return GetEntityObjectsByQuery(query);
         }

@@ -10,10 +10,8 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Core.Extensions;
-using Lantevan.WinNcc.Core.WcfExceptions;
 using Lantevan.WinNcc.Edm.Connections;
 using Lantevan.WinNcc.Edm.NHibernate;
-using Lantevan.WinNcc.Edm.NHibernate.Criterions;
 using Lantevan.WinNcc.Edm.NHibernate.Repositories;
 using Lantevan.WinNcc.ServiceLocation;
 using Unity;
@@ -525,7 +523,7 @@ namespace Lantevan.WinNcc.Edm
                 .JoinAlias(() => appliedTaskRegistration.AppliedTask, () => appliedTask, JoinType.InnerJoin)
                 .JoinAlias(x => x.Network, () => network, JoinType.InnerJoin)
                 .Where(x => network.IsOwnNetwork)
-                .Where(Restrictions.Not(Restrictions.Eq("SummaryKeyInfoState", NetworkNodeKeyInfoState.Unknown)))
+                .Where(Restrictions.Not(Restrictions.Eq("SummaryKeyInfoState", SummaryKeyInfoState.NotFormed)))
                 .Where(() => ((object)appliedTask.Code).IsIn(tasks))
                 .TransformUsing(Transformers.DistinctRootEntity)
                 .List<NetworkNode>().ToList();

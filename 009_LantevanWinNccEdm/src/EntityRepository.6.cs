@@ -11,13 +11,9 @@ using EntLib = Lantevan.WinNcc.Edm.NHibernate.Repositories;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Contracts.Enumerations.EntityName.Converters;
-using Lantevan.WinNcc.Contracts.FilterComparers;
-using Lantevan.WinNcc.Contracts.Filters;
-using Lantevan.WinNcc.Contracts.FilterValues;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Lantevan.WinNcc.Edm.Exceptions;
 using Lantevan.WinNcc.Edm.NetworkStatistic;
+using NetworkNodeInfo = Lantevan.WinNcc.Edm.NetworkStatistic.NetworkNodeInfo;
 using Lantevan.WinNcc.Edm.NHibernate;
 
 using NHibernate;

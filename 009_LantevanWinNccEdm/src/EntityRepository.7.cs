@@ -12,15 +12,13 @@ using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Core.Extensions;
-using Lantevan.WinNcc.Core.ExtentionMethods;
 using Lantevan.WinNcc.Edm.NHibernate;
 using Lantevan.WinNcc.Edm.NHibernate.QueryObjectProcessors;
-using Lantevan.WinNcc.Edm.NHibernate.Queryable;
 using Lantevan.WinNcc.Edm.NHibernate.Repositories;
-using Lantevan.WinNcc.Edm.NHibernate.ResultTransformers;
 using Lantevan.WinNcc.Edm.NHibernate.Utils;
 using Lantevan.WinNcc.ExceptionHandling;
 using Lantevan.WinNcc.Edm.NetworkStatistic;
+using NetworkNodeInfo = Lantevan.WinNcc.Edm.NetworkStatistic.NetworkNodeInfo;
 using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.Transform;
@@ -266,7 +264,7 @@ namespace Lantevan.WinNcc.Edm
 			return unitOfWork.CreateSqlQuery(query).UniqueResult<int>();
 		}
 
-		public IEnumerable<NetworkNodesLink> GetPossibleNetworkNodeLinksForProposedUsersLink(int linkableObject1Id, int linkableObject2Id, LinkStatus? proposedLinkStatus = LinkStatus.ApprovedByAdmin, int linkId = 0)
+		public IEnumerable<NetworkNodesLink> GetPossibleNetworkNodeLinksForProposedUsersLink(int linkableObject1Id, int linkableObject2Id, LinkStatus? proposedLinkStatus = LinkStatus.EnabledInOwnNetwork, int linkId = 0)
 		{
 			return NetworkNodeRepository.GetPossibleNetworkNodeLinksForProposedUsersLink(linkableObject1Id, linkableObject2Id, proposedLinkStatus, linkId);
 		}

@@ -6,13 +6,10 @@ using Dapper;
 using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.SqlCommand;
-using Lantevan.WinNcc.Core.Abstracts;
 using Lantevan.WinNcc.Edm.NHibernate;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Core.Extensions;
-using Lantevan.WinNcc.Contracts.DataBase.Interfaces;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Edm.EntityFramework;
 
 namespace Lantevan.WinNcc.Edm
 {
@@ -25,8 +22,8 @@ namespace Lantevan.WinNcc.Edm
             // existing links from being copied over.
             var templateUserLinks = from x in unitOfWork.Query<UserDivisionLink>()
                 where x.User.Id == templateUserId &&
-                      (int)x.LinkStatus != (int)LinkStatus.NoLink &&
-                      (int)x.LinkStatus != (int)LinkStatus.DeclinedByHand &&
+                      (int)x.LinkStatus != (int)LinkStatus.NotSet &&
+                      (int)x.LinkStatus != (int)LinkStatus.DisabledInOwnNetwork &&
                       !(from p in unitOfWork.Query<UserDivisionLink>()
                         where p.User.Id == userId && p.Division.Id == x.Division.Id
                         select p.Division).Any()

@@ -12,10 +12,7 @@ using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.NetworkStatistic;
 using Lantevan.WinNcc.EventHandling.Common;
-using Lantevan.WinNcc.Extensions;
 using Lantevan.WinNcc.KcaIntegration;
-using Lantevan.WinNcc.KcaIntegration.Commands;
-using Lantevan.WinNcc.Localization;
 using Unity;
 using NHibernate;
 using NHibernate.Linq;
@@ -168,7 +165,7 @@ namespace Lantevan.WinNcc.Edm
             // Matches users with at least one main collective on the node. Each user appears once,
             // however many such collectives they have.
             return
-                Query<User>().Where(u => u.MainCollectives.Any(mc => mc.NetworkNode.Id == networNodeId)).ToList();
+                Query<User>().Where(u => u.MainCollectivesInternal.Any(mc => mc.NetworkNode.Id == networNodeId)).ToList();
         }
 
         /// <summary>
@@ -454,7 +451,7 @@ namespace Lantevan.WinNcc.Edm
             // rejected.
             if (requestStatus != null)
             {
-                return requestStatus == (int)CertificateRequestStatus.Rejected;
+                return requestStatus == (int)RplKcaStatus.Rejected;
             }
 
             return false;

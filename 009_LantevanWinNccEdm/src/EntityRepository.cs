@@ -20,6 +20,7 @@ namespace Lantevan.WinNcc.Edm
     using Lantevan.WinNcc.Core.Extensions;
     using Lantevan.WinNcc.Edm.Entities;
     using Lantevan.WinNcc.Edm.NetworkStatistic;
+    using NetworkNodeInfo = Lantevan.WinNcc.Edm.NetworkStatistic.NetworkNodeInfo;
     using Lantevan.WinNcc.Edm.NHibernate;
     using Lantevan.WinNcc.Edm.NHibernate.QueryObjectProcessors;
     using Lantevan.WinNcc.Edm.NHibernate.Repositories;
@@ -33,10 +34,6 @@ namespace Lantevan.WinNcc.Edm
     {
         #region Fields
 
-        /// <summary>Major версия EDM</summary>
-        public static readonly int MajorEdmVersion;
-        /// <summary>Minor версия EDM</summary>
-        public static readonly int MinorEdmVersion;
         /// <summary>Процессор запросов</summary>
         private readonly MainQueryObjectProcessor2 queryProcessor;
         /// <summary>Unit Of Work, который обеспечивает взаимодействия конкретных репозиториев</summary>
@@ -221,7 +218,7 @@ namespace Lantevan.WinNcc.Edm
             // loaded. The flag is set on tracked entities and reaches the database only when the
             // unit of work flushes.
             var notDownloadedCoordinatorsInOwnNetwork = unitOfWork.Session.Query<Coordinator>()
-                                                                  .Where(x => x.DictionaryStatus != DictionaryStatus.Actual && x.Network.IsOwnNetwork)
+                                                                  .Where(x => x.DictionaryStatus != KeyInformationStatus.Loaded && x.Network.IsOwnNetwork)
                                                                   .ToList();
 
             foreach (var item in notDownloadedCoordinatorsInOwnNetwork)
@@ -445,7 +442,7 @@ namespace Lantevan.WinNcc.Edm
                 // loaded as a NetworkNode gives null here and a NullReferenceException on
                 // assignment. The DnsResolving reset relies on the affected-node list being read
                 // before any segment or zone is deleted.
-                affectedNetworkNode.DnsResolving = DnsResolving.None;
+                affectedNetworkNode.DnsResolving = DnsResolving.Unavailable;
             }     
 
             // удаляем сегмент из бд
@@ -662,7 +659,7 @@ namespace Lantevan.WinNcc.Edm
                 Content = dict.Content,
                 DictionaryType = dict.DictionaryType,
                 Id = dict.Id,
-                NetworkNodeId = dict.NetworkNodeId,
+                NetworkNodeId = dict.NetworkNode.Id,
                 Time = dict.Time,
                 ChangeStamp = dict.ChangeStamp
             });

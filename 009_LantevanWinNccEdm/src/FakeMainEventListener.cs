@@ -1,6 +1,8 @@
 namespace Lantevan.WinNcc.Edm
 {
     using System.Collections.Generic;
+    using System.Threading;
+    using System.Threading.Tasks;
     using global::NHibernate.Event;
 
     /// <summary>
@@ -38,5 +40,19 @@ namespace Lantevan.WinNcc.Edm
         public void OnSaveOrUpdate(SaveOrUpdateEvent ev)
         {
         }
+
+        public Task OnDeleteAsync(DeleteEvent deleteEvent, CancellationToken cancellationToken) => Task.CompletedTask;
+
+        public Task OnDeleteAsync(DeleteEvent deleteEvent, ISet<object> transientEntities, CancellationToken cancellationToken) => Task.CompletedTask;
+
+        public Task OnFlushEntityAsync(FlushEntityEvent flushEvent, CancellationToken cancellationToken) => Task.CompletedTask;
+
+        public Task OnPostUpdateAsync(PostUpdateEvent postUpdateEvent, CancellationToken cancellationToken) => Task.CompletedTask;
+
+        public Task<bool> OnPreInsertAsync(PreInsertEvent ev, CancellationToken cancellationToken) => Task.FromResult(false);
+
+        public Task<bool> OnPreUpdateAsync(PreUpdateEvent preUpdateEvent, CancellationToken cancellationToken) => Task.FromResult(false);
+
+        public Task OnSaveOrUpdateAsync(SaveOrUpdateEvent ev, CancellationToken cancellationToken) => Task.CompletedTask;
     }
 }

@@ -110,7 +110,7 @@ namespace Lantevan.WinNcc.Edm
                 Lantevan.WinNcc.Contracts.ValidationResult firstError = results.GetErrors().First();
                 // The first error decides which exception is thrown, and only its message is
                 // passed on; later errors are dropped.
-                if (firstError.ErrorType == ExceptionType.ArgumentException)
+                if (firstError.ErrorType == ExceptionType.ArgumentError)
                 {
                     throw new ArgumentException(firstError.Message);
                 }
@@ -196,10 +196,10 @@ namespace Lantevan.WinNcc.Edm
                 bool needChange = false;
                 switch (value.FirewallType)
                 {
-                    case FirewallType.Static:
+                    case FirewallType.StaticNAT:
                         needChange = hasIpPresets || hasDnsNames;
                         break;
-                    case FirewallType.DynamicList:
+                    case FirewallType.DynamicNAT:
                         needChange = hasIpPresets;
                         break;
                     case FirewallType.Coordinator:
@@ -264,11 +264,11 @@ namespace Lantevan.WinNcc.Edm
         {
             switch (settings.FirewallType)
             {
-                case FirewallType.Static:
+                case FirewallType.StaticNAT:
                     // Casts by FirewallType; the settings object must be the concrete type that
                     // matches its firewall type, or this throws NullReferenceException.
                     return (settings as StaticNATSettings).IPAddresses.Any();
-                case FirewallType.DynamicList:
+                case FirewallType.DynamicNAT:
                     return (settings as DynamicNATWithIPListSettings).IPAddresses.Any();
                 default:
                     return false;
@@ -312,10 +312,10 @@ namespace Lantevan.WinNcc.Edm
                         // A missing link is created with the reason, and the reason is then added
                         // again; this relies on AddReasonForTechnicalLink tolerating a duplicate
                         // reason.
-                        link = node.CreateLinkWithNetworkNode(hostNode, repository, TechnicalLinkReasons.HasOwnFirewall);
+                        link = node.CreateLinkWithNetworkNode(hostNode, repository, TechnicalLinkReasons.FirewallSettings);
                     }
 
-                    link.AddReasonForTechnicalLink(TechnicalLinkReasons.HasOwnFirewall);
+                    link.AddReasonForTechnicalLink(TechnicalLinkReasons.FirewallSettings);
                 }
             }
         }
@@ -328,7 +328,7 @@ namespace Lantevan.WinNcc.Edm
                 return;
             }
 
-            link.RemoveReasonForTechnicalLink(TechnicalLinkReasons.HasOwnFirewall);
+            link.RemoveReasonForTechnicalLink(TechnicalLinkReasons.FirewallSettings);
             // A link is deleted only when it has no technical reason left, at least one node is
             // outside the own network, and no user links connect the two nodes.
             if (this.NeedsDeleteLinkBetweenNodes(repository, node, link, hostNode))
@@ -362,7 +362,7 @@ namespace Lantevan.WinNcc.Edm
                 this.UsedNodes.Add(added);
                 // Newly used nodes always get a HasOwnFirewall link, even when the firewall is
                 // off; UpdateLinksBetweenNodes handles only UseFirewall changes.
-                node.CreateLinkWithNetworkNode(added, repository, TechnicalLinkReasons.HasOwnFirewall);
+                node.CreateLinkWithNetworkNode(added, repository, TechnicalLinkReasons.FirewallSettings);
             }
         }
 

@@ -55,8 +55,8 @@ namespace Lantevan.WinNcc.Edm
                     ownGateCoordinator.EntityStateEntry.Add(
                         ownGateCoordinator,
                         null,
-                        AssociationType.Coordinator_OwnGateCoordinator,
-                        RelationType.TwoWay,
+                        AssociationType.GatewayOwnCoordinator,
+                        RelationType.OneToOne,
                         DomainEventType.Deleted);
                 }
 
@@ -67,8 +67,8 @@ namespace Lantevan.WinNcc.Edm
                     value.EntityStateEntry.Add(
                         value,
                         null,
-                        AssociationType.Coordinator_OwnGateCoordinator,
-                        RelationType.TwoWay,
+                        AssociationType.GatewayOwnCoordinator,
+                        RelationType.OneToOne,
                         DomainEventType.Added);
                 }
             }
@@ -141,7 +141,7 @@ namespace Lantevan.WinNcc.Edm
         private void RemoveInterserverChannel(Coordinator firstCoordinator, Coordinator secondCoordinator, IEntityRepository entityRepository)
         {
             var technicalLink = entityRepository.GetNetworkNodeLink(firstCoordinator, secondCoordinator);
-            technicalLink.RemoveReasonForTechnicalLink(TechnicalLinkReasons.ConnectionBetweenGateways);
+            technicalLink.RemoveReasonForTechnicalLink(TechnicalLinkReasons.NetworkGateway);
 
             firstCoordinator.RemoveInterserverChannel(secondCoordinator, entityRepository);
         }
@@ -153,7 +153,7 @@ namespace Lantevan.WinNcc.Edm
         private void ResetOwnFirewallSettings(Coordinator ownCoordinator, Coordinator trustedCoordinator, IEntityRepository entityRepository)
         {
             var technicalLink = entityRepository.GetNetworkNodeLink(ownCoordinator, trustedCoordinator);
-            if (technicalLink.TechnicalLinkReasons == TechnicalLinkReasons.ChannelToHighReliablePointOfInformationUnloading)
+            if (technicalLink.TechnicalLinkReasons == TechnicalLinkReasons.FirewallSettings)
             {
                 if (ownCoordinator.WorkstationFirewallSettings != null)
                 {
@@ -196,7 +196,7 @@ namespace Lantevan.WinNcc.Edm
 
                 // The reason is dropped only after the settings stop pointing at the trusted
                 // coordinator.
-                technicalLink.RemoveReasonForTechnicalLink(TechnicalLinkReasons.ChannelToHighReliablePointOfInformationUnloading);
+                technicalLink.RemoveReasonForTechnicalLink(TechnicalLinkReasons.FirewallSettings);
             }
         }
 
@@ -235,9 +235,9 @@ namespace Lantevan.WinNcc.Edm
                     if (nccTaskNode != null)
                     {
                         var nccTaskLink = entityRepository.GetNetworkNodeLink(oldOwnGateCoordinator, nccTaskNode);
-                        if (nccTaskLink != null && nccTaskLink.TechnicalLinkReasons == TechnicalLinkReasons.ChannelToHighReliablePointOfInformationUnloading)
+                        if (nccTaskLink != null && nccTaskLink.TechnicalLinkReasons == TechnicalLinkReasons.FirewallSettings)
                         {
-                            nccTaskLink.RemoveReasonForTechnicalLink(TechnicalLinkReasons.ChannelToHighReliablePointOfInformationUnloading);
+                            nccTaskLink.RemoveReasonForTechnicalLink(TechnicalLinkReasons.FirewallSettings);
                         }
                     }
 
@@ -256,7 +256,7 @@ namespace Lantevan.WinNcc.Edm
         {
             // The channel carries two reasons, so it can lose ConnectionBetweenGateways while
             // GatewaysChannel stays.
-            firstCoordinator.CreateInterserverChannel(secondCoordinator, entityRepository, TechnicalLinkReasons.ConnectionBetweenGateways | TechnicalLinkReasons.GatewaysChannel);
+            firstCoordinator.CreateInterserverChannel(secondCoordinator, entityRepository, TechnicalLinkReasons.NetworkGateway | TechnicalLinkReasons.InterserverChannel);
         }
 
         private void UpdateTrustedGateCoordinator([NotNull] Coordinator newCoordinator, [NotNull] IEntityRepository entityRepository)

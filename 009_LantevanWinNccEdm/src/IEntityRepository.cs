@@ -1218,7 +1218,7 @@ namespace Lantevan.WinNcc.Edm
         /// Both trailing arguments are optional. linkId defaults to 0 when omitted, and
         /// proposedLinkStatus is nullable, so null is a valid value.
         /// </summary>
-        IEnumerable<NetworkNodesLink> GetPossibleNetworkNodeLinksForProposedUsersLink(int linkableObject1Id, int linkableObject2Id, LinkStatus? proposedLinkStatus, int linkId = 0);
+        IEnumerable<NetworkNodesLink> GetPossibleNetworkNodeLinksForProposedUsersLink(int linkableObject1Id, int linkableObject2Id, LinkStatus? proposedLinkStatus = LinkStatus.EnabledInOwnNetwork, int linkId = 0);
 
         /// <summary>
         /// Возвращает значение параметра "Количество конфигураций координаторов"

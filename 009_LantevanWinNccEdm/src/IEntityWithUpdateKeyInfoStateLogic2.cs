@@ -1,9 +1,6 @@
 namespace Lantevan.WinNcc.Edm
 {
-    using Lantevan.WinNcc.Edm.Entities.Helpers;
     using Lantevan.WinNcc.Edm.EventDataManagement;
-    using Lantevan.WinNcc.Edm.Exceptions;
-    using Lantevan.WinNcc.Utils;
 
     /// <summary>
     /// Entity that recalculates its key info state when it changes.

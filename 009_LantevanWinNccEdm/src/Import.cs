@@ -116,14 +116,14 @@ namespace Lantevan.WinNcc.Edm
 
             // Content is dropped only on a real status change to something other than Loaded, and
             // only when the content has been saved (Id greater than 0).
-            if (newImportStatus != Contracts.ImportStatus.Loaded &&
+            if (newImportStatus != Contracts.ImportStatus.RequireProcessing &&
                 newImportStatus != this.ImportStatus &&
                 this.ImportContent != null &&
                 this.ImportContent.Id > 0)
             {
                 // On a change to Loading the persisted content is only detached, not deleted; for
                 // other statuses it is deleted from the repository.
-                if (newImportStatus != Contracts.ImportStatus.Loading)
+                if (newImportStatus != Contracts.ImportStatus.Accepted)
                 {
                     networkRepository.Delete(this.ImportContent);
                 }

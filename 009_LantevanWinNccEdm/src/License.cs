@@ -87,19 +87,19 @@ namespace Lantevan.WinNcc.Edm
                 // Main.
                 if (Network == null)
                 {
-                    LicenseType = LicenseType.Infero;
+                    LicenseType = LicenseType.General;
                 }
                 else if (value.IsSimple())
                 {
-                    LicenseType = LicenseType.Simple;
+                    LicenseType = LicenseType.OwnSimple;
                 }
                 else if (value.IsMain())
                 {
-                    LicenseType = LicenseType.Main;
+                    LicenseType = LicenseType.OwnMain;
                 }
                 else
                 {
-                    LicenseType = LicenseType.Additional;
+                    LicenseType = LicenseType.Dependent;
                 }
 
                 LicenseVersion = value.Version;

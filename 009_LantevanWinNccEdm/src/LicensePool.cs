@@ -225,8 +225,8 @@ namespace Lantevan.WinNcc.Edm
         public void CheckLicenseVersion(LicenseInfo newLicense)
         {
             // Only a new-to-old downgrade is refused; every other pair of versions passes.
-            if (OwnLicense.Version == LicenseVersion.NewLicense
-                    && newLicense.Version == LicenseVersion.OldLicense)
+            if (OwnLicense.Version == LicenseVersion.Drametec1
+                    && newLicense.Version == LicenseVersion.Reg)
             {
                 throw new LicenseException(Resources.UnableUpdateFromItcToReg);
             }
@@ -654,10 +654,10 @@ namespace Lantevan.WinNcc.Edm
             // When an old-version local licence moves under a new-version general licence, this
             // value comes only from whether the old licence has certificates, replacing the value
             // clamped above.
-            if (local != null && local.Version == LicenseVersion.OldLicense && general.Version == LicenseVersion.NewLicense)
+            if (local != null && local.Version == LicenseVersion.Reg && general.Version == LicenseVersion.Drametec1)
             {
                 //копируем ограничения КЦ из-за того, что иначе клиентский реестр сетей IPL не сработает
-                license.AppTaskRegistrationAttributes.AvailabilityCA = local.HasSomeCertificates() ? LicenseValue.LicenseAllowed : LicenseValue.LicenseNotAllowed;
+                license.AppTaskRegistrationAttributes.AvailabilityCA = local.HasSomeCertificates() ? LicenseValue.LicenseAllowed : LicenseValue.Forbidden;
             }
         }
 

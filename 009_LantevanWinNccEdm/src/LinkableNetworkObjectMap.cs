@@ -15,6 +15,8 @@ namespace Lantevan.WinNcc.Edm
             Table("[Ncc].[LinkableNetworkObject]");
             Key(x => { x.Column("ID"); });
             Property(x => x.CollectiveTypeIdentifier, map => map.NotNullable(true));
+            Property(x => x.DisabledAt);
+            Property(x => x.IsEmbedded);
             Bag(x => x.Collectives, colmap =>
             {
                 colmap.Key(x => x.Column("LinkableNetworkObjectID"));

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Edm.EventDataManagement;
@@ -19,7 +21,7 @@ namespace Lantevan.WinNcc.Edm
     /// Records added, updated and deleted entities into each INccEntity2's EntityStateEntry, and
     /// runs the custom removal logic on delete.
     /// </summary>
-    public class MainEventListener : NHibernate.EmptyInterceptor,
+    public class MainEventListener : global::NHibernate.EmptyInterceptor,
                                IMainEventListener,
                                ISaveOrUpdateEventListener,
                                IPreUpdateEventListener,
@@ -79,7 +81,7 @@ namespace Lantevan.WinNcc.Edm
             // state is treated as AssociationAdded.
             if (eventInfo.Associations.Any() && eventInfo.EventType == DomainEventType.AssociationDeleted)
             {
-                eventInfo.EventType = DomainEventType.AssociationAdded;
+                eventInfo.EventType = DomainEventType.AssociationChanged;
             }
 
             var dirtyProperties = flushEvent.DirtyProperties ?? new int[0];
@@ -99,7 +101,7 @@ namespace Lantevan.WinNcc.Edm
             }
 
             // Updated takes priority over AssociationAdded.
-            if (eventInfo.EventType == DomainEventType.AssociationAdded && newChangeState == DomainEventType.Updated)
+            if (eventInfo.EventType == DomainEventType.AssociationChanged && newChangeState == DomainEventType.Modified)
             {
                 eventInfo.EventType = newChangeState;
             }
@@ -113,7 +115,7 @@ namespace Lantevan.WinNcc.Edm
                     || dirtyProperties.Contains(property.Number));
 
             var currentState = entry.LoadedState;
-            var currentEntityValues = persister.GetPropertyValues(entity, sessionImpl.EntityMode);
+            var currentEntityValues = persister.GetPropertyValues(entity);
             foreach (var property in properties)
             {
                 // With no loaded state, as for a new entity, the old value is logged as an empty
@@ -181,6 +183,50 @@ namespace Lantevan.WinNcc.Edm
 
         #endregion
 
+        #region Async Members
+
+        public Task OnDeleteAsync(DeleteEvent deleteEvent, CancellationToken cancellationToken)
+        {
+            OnDelete(deleteEvent);
+            return Task.CompletedTask;
+        }
+
+        public Task OnDeleteAsync(DeleteEvent deleteEvent, ISet<object> transientEntities, CancellationToken cancellationToken)
+        {
+            OnDelete(deleteEvent, transientEntities);
+            return Task.CompletedTask;
+        }
+
+        public Task OnFlushEntityAsync(FlushEntityEvent flushEvent, CancellationToken cancellationToken)
+        {
+            OnFlushEntity(flushEvent);
+            return Task.CompletedTask;
+        }
+
+        public Task OnPostUpdateAsync(PostUpdateEvent postUpdateEvent, CancellationToken cancellationToken)
+        {
+            OnPostUpdate(postUpdateEvent);
+            return Task.CompletedTask;
+        }
+
+        public Task<bool> OnPreInsertAsync(PreInsertEvent ev, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(OnPreInsert(ev));
+        }
+
+        public Task<bool> OnPreUpdateAsync(PreUpdateEvent preUpdateEvent, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(OnPreUpdate(preUpdateEvent));
+        }
+
+        public Task OnSaveOrUpdateAsync(SaveOrUpdateEvent ev, CancellationToken cancellationToken)
+        {
+            OnSaveOrUpdate(ev);
+            return Task.CompletedTask;
+        }
+
+        #endregion
+
         private static DomainEventType GetNewChangeState(FlushEntityEvent flushEvent, DomainEventType currentState, EntityEntry entityEntry, int[] dirtyProperties)
         {
             // Deleting an entity that was added in the same unit is reported as
@@ -198,12 +244,12 @@ namespace Lantevan.WinNcc.Edm
             // Scalar changes count as Updated before collection changes are checked.
             if (dirtyProperties.Any())
             {
-                return DomainEventType.Updated;
+                return DomainEventType.Modified;
             }
 
             if (HasDirtyCollections(flushEvent, flushEvent.EntityEntry.Persister, flushEvent.EntityEntry.Status))
             {
-                return DomainEventType.AssociationAdded;
+                return DomainEventType.AssociationChanged;
             }
 
             return currentState;

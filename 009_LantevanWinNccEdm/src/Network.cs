@@ -7,7 +7,6 @@ namespace Lantevan.WinNcc.Edm
     using Lantevan.WinNcc.Edm.Entities.Interfaces;
     using Lantevan.WinNcc.Edm.EventDataManagement;
     using Lantevan.WinNcc.Edm.Properties;
-    using Lantevan.WinNcc.Edm.SharingChecksums;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -201,10 +200,10 @@ namespace Lantevan.WinNcc.Edm
 
                 if (this.Children.Any())
                 {
-                    return NetworkType.DependentWithInteraction;
+                    return NetworkType.Main;
                 }
 
-                return NetworkType.IndependentOrFullTrustedDependent;
+                return NetworkType.NonHierarchical;
             }
         }
 
@@ -294,7 +293,7 @@ namespace Lantevan.WinNcc.Edm
             // The parent field is set directly, so the child's journal records no entry; only this
             // network's journal records the attach.
             childNetwork.parent = this;
-            this.EntityStateEntry.Add(this, childNetwork, AssociationType.NetworkNetwork, RelationType.ParentAndChild, DomainEventType.Attach);
+            this.EntityStateEntry.Add(this, childNetwork, AssociationType.NetworkNetwork, RelationType.ManyToOne, DomainEventType.Added);
         }
 
         /// <summary>
@@ -359,15 +358,15 @@ namespace Lantevan.WinNcc.Edm
             // change.
             if (this.Export == null)
             {
-                var export = new Export { ExportStatus = ExportStatus.RequeiredCreating, ChangeStatusDate = DateTime.Now };
+                var export = new Export { ExportStatus = ExportStatus.RequireCreating, ChangeStatusDate = DateTime.Now };
                 export.SetNetwork(this);
                 this.Export = export;
                 return;
             }
 
-            if (this.Export.ExportStatus != ExportStatus.RequeiredCreating)
+            if (this.Export.ExportStatus != ExportStatus.RequireCreating)
             {
-                this.Export.SetExportStatus(ExportStatus.RequeiredCreating);
+                this.Export.SetExportStatus(ExportStatus.RequireCreating);
             }
         }
 
@@ -438,13 +437,13 @@ namespace Lantevan.WinNcc.Edm
             var myNcc = repository.GetNodeWithNccTask(this.Number);
             // Only links between these two networks that carry the active-centre reason are
             // touched, in either direction; links with other networks keep it.
-            var links = repository.GetNetworkNodeLinksWithFlags(TechnicalLinkReasons.SetAsActiveCentreForNetwork).Where(item =>
+            var links = repository.GetNetworkNodeLinksWithFlags(TechnicalLinkReasons.NccToNcc).Where(item =>
                 (item.FirstNetworkNode.Network.Id == this.Id && item.SecondNetworkNode.Network.Id == trustedNetwork.Id) ||
                 (item.FirstNetworkNode.Network.Id == trustedNetwork.Id && item.SecondNetworkNode.Network.Id == this.Id)).ToList();
 
             // Any earlier active-centre link between the two networks loses that reason first, so
             // after a re-link only the newly created link carries it.
-            links.ForEach(x => x.RemoveReasonForTechnicalLink(TechnicalLinkReasons.SetAsActiveCentreForNetwork));
+            links.ForEach(x => x.RemoveReasonForTechnicalLink(TechnicalLinkReasons.NccToNcc));
 
             var otherNcc = repository.GetNodeWithNccTask(trustedNetwork.Number);
             // If the trusted network has no node with an ncc task, nothing is created and the pair
@@ -453,8 +452,8 @@ namespace Lantevan.WinNcc.Edm
             {
                 // The link is created from this network's own ncc node, so that node is expected
                 // to exist once the trusted one does.
-                var nccLink = myNcc.CreateLinkWithNetworkNode(otherNcc, repository, TechnicalLinkReasons.SetAsActiveCentreForNetwork, null);
-                nccLink.LinkStatus = LinkStatus.Created;
+                var nccLink = myNcc.CreateLinkWithNetworkNode(otherNcc, repository, TechnicalLinkReasons.NccToNcc, null);
+                nccLink.LinkStatus = LinkStatus.Enabled;
             }
         }
 
@@ -677,7 +676,7 @@ namespace Lantevan.WinNcc.Edm
 
             // The parent's children list is not updated here, unlike AddNetworkChild.
             this.parent = parentNetwork;
-            this.EntityStateEntry.Add(this, parentNetwork, AssociationType.NetworkNetwork, RelationType.ParentAndChild, DomainEventType.Attach);
+            this.EntityStateEntry.Add(this, parentNetwork, AssociationType.NetworkNetwork, RelationType.ManyToOne, DomainEventType.Added);
         }
 
         /// <summary>
@@ -720,6 +719,18 @@ namespace Lantevan.WinNcc.Edm
             }
 
             this.licenses.Add(license);
+        }
+
+        /// <summary>
+        /// Добавляет объект сети, если его еще нет в сети.
+        /// </summary>
+        /// <param name="networkObject">Объект сети.</param>
+        protected internal virtual void AddNetworkObject(NetworkObject networkObject)
+        {
+            if (!this.networkObjects.Contains(networkObject))
+            {
+                this.networkObjects.Add(networkObject);
+            }
         }
 
         /// <summary>
@@ -870,7 +881,7 @@ namespace Lantevan.WinNcc.Edm
         /// <param name="networkObject">Объект транспорта.</param>
         private void AddExportedObject(NetworkObject networkObject)
         {
-            this.EntityStateEntry.Add(this, networkObject, AssociationType.NetworkExport, RelationType.Aggregation, DomainEventType.Attach);
+            this.EntityStateEntry.Add(this, networkObject, AssociationType.NetworkWithExportedObject, RelationType.ManyToMany, DomainEventType.Added);
         }
 
         /// <summary>
@@ -879,7 +890,7 @@ namespace Lantevan.WinNcc.Edm
         /// <param name="networkObject">Объект транспорта.</param>
         private void RemoveExportedObject(NetworkObject networkObject)
         {
-            this.EntityStateEntry.Add(this, networkObject, AssociationType.NetworkExport, RelationType.Aggregation, DomainEventType.Delete);
+            this.EntityStateEntry.Add(this, networkObject, AssociationType.NetworkWithExportedObject, RelationType.ManyToMany, DomainEventType.Deleted);
         }
 
         /// <summary>
@@ -993,7 +1004,7 @@ namespace Lantevan.WinNcc.Edm
 
                 // Links still in the ReadyForCreating state are kept; only the other links with
                 // trusted nodes are removed.
-                if (networkNodesLink != null && networkNodesLink.LinkStatus != LinkStatus.ReadyForCreating)
+                if (networkNodesLink != null && networkNodesLink.LinkStatus != LinkStatus.EnabledInTrustedNetwork)
                 {
                     networkNode.RemoveLinksWithNetworkNode(networkNode1, repository, true, true);
                 }
@@ -1068,7 +1079,7 @@ namespace Lantevan.WinNcc.Edm
                 }
 
                 // Links in the ReadyForCreating state are kept.
-                if (userUserSa.LinkStatus != LinkStatus.ReadyForCreating)
+                if (userUserSa.LinkStatus != LinkStatus.EnabledInTrustedNetwork)
                 {
                     user.RemoveLinkWithUser(user1, repository);
                 }
@@ -1081,7 +1092,7 @@ namespace Lantevan.WinNcc.Edm
                 // The division link is used without a null check, so each returned division is
                 // expected to have a link on this user.
                 var userDivisionLink = user.UserDivisionLinks.FirstOrDefault(x => x.Division.Id == division.Id);
-                if (userDivisionLink.LinkStatus != LinkStatus.ReadyForCreating)
+                if (userDivisionLink.LinkStatus != LinkStatus.EnabledInTrustedNetwork)
                 {
                     user.RemoveLinkWithDivision(division, repository);
                 }

@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 
-using Lantevan.WinNcc.Edm.ElementaryEntityCommands;
 using Lantevan.WinNcc.Edm.Entities;
 using Lantevan.WinNcc.Edm.NHibernate;
 

@@ -4,10 +4,8 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Globalization;
 using System.Linq;
-using Microsoft.Practices.ObjectBuilder2;
 using Unity;
 using Lantevan.WinNcc.Contracts;
-using Lantevan.WinNcc.Contracts.AppliedTasks.NetworkMap;
 using Lantevan.WinNcc.Contracts.ConfigSettings;
 using Lantevan.WinNcc.Contracts.DataContracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
@@ -282,13 +280,13 @@ namespace Lantevan.WinNcc.Edm
 		public virtual void AddTunnelIPRange(TunnelIPRange tunnelIPRange)
 		{
 			tunnelIPRanges.Add(tunnelIPRange);
-			EntityStateEntry.Add(this, tunnelIPRange, AssociationType.TunnelIpRanges, RelationType.OneToMany, DomainEventType.Imported);
+			EntityStateEntry.Add(this, tunnelIPRange, AssociationType.CoordinatorWithTunnelIPRange, RelationType.ManyToOne, DomainEventType.Added);
 		}
 
 		public virtual void AddAppliedTaskRegistration(AppliedTaskRegistration appliedTaskRegistration)
 		{
 			appliedTaskRegistrations.Add(appliedTaskRegistration);
-			EntityStateEntry.Add(this, appliedTaskRegistration, AssociationType.AppliedTaskRegistrations, RelationType.OneToMany, DomainEventType.Imported);
+			EntityStateEntry.Add(this, appliedTaskRegistration, AssociationType.AppliedTaskRegistration, RelationType.ManyToOne, DomainEventType.Added);
 		}
 
 		public virtual void AddIpAddresses(IEnumerable<OwnIPAddress> newIpAddresses, IEntityRepository entityRepository)
@@ -311,10 +309,10 @@ namespace Lantevan.WinNcc.Edm
 			bool added = networkGroups.Add(networkGroup);
 			if (added)
 			{
-				EntityStateEntry.Add(this, networkGroup, AssociationType.NodeNetworkGroups,
-					RelationType.ManyToMany, DomainEventType.Imported);
-				EntityStateEntry.Add(networkGroup, this, AssociationType.NodeNetworkGroups,
-					RelationType.ManyToMany, DomainEventType.Imported);
+				EntityStateEntry.Add(this, networkGroup, AssociationType.NetworkNodeWithNetworkGroup,
+					RelationType.ManyToMany, DomainEventType.Added);
+				EntityStateEntry.Add(networkGroup, this, AssociationType.NetworkNodeWithNetworkGroup,
+					RelationType.ManyToMany, DomainEventType.Added);
 			}
 		}
 
@@ -399,7 +397,7 @@ namespace Lantevan.WinNcc.Edm
 		{
 			return new List<DictionaryType>
 			{
-				DictionaryType.NetworkMap
+				DictionaryType.NodeMap
 			};
 		}
 
@@ -527,8 +525,8 @@ namespace Lantevan.WinNcc.Edm
 			bool removed = appliedTaskRegistrations.Remove(appliedTaskRegistration);
 			if (removed)
 			{
-				EntityStateEntry.Add(this, appliedTaskRegistration, AssociationType.AppliedTaskRegistrations,
-					RelationType.OneToMany, DomainEventType.Deleted);
+				EntityStateEntry.Add(this, appliedTaskRegistration, AssociationType.AppliedTaskRegistration,
+					RelationType.ManyToOne, DomainEventType.Deleted);
 
 				appliedTaskRegistration.AppliedTask.EntityStateEntry.MarkAsModified(true);
 			}
@@ -613,9 +611,9 @@ namespace Lantevan.WinNcc.Edm
 			bool removed = networkGroups.Remove(networkGroup);
 			if (removed)
 			{
-				EntityStateEntry.Add(this, networkGroup, AssociationType.NodeNetworkGroups,
+				EntityStateEntry.Add(this, networkGroup, AssociationType.NetworkNodeWithNetworkGroup,
 					RelationType.ManyToMany, DomainEventType.Deleted);
-				EntityStateEntry.Add(networkGroup, this, AssociationType.NodeNetworkGroups,
+				EntityStateEntry.Add(networkGroup, this, AssociationType.NetworkNodeWithNetworkGroup,
 					RelationType.ManyToMany, DomainEventType.Deleted);
 			}
 		}
@@ -625,7 +623,7 @@ namespace Lantevan.WinNcc.Edm
 			bool removed = tunnelIPRanges.Remove(tunnelIPRange);
 			if (removed)
 			{
-				EntityStateEntry.Add(this, tunnelIPRange, AssociationType.TunnelIpRanges, RelationType.OneToMany,
+				EntityStateEntry.Add(this, tunnelIPRange, AssociationType.CoordinatorWithTunnelIPRange, RelationType.ManyToOne,
 					DomainEventType.Deleted);
 			}
 		}
@@ -750,7 +748,7 @@ namespace Lantevan.WinNcc.Edm
 			// Only addresses not already kept get new DnsAddress objects, so the kept entries keep
 			// their identity.
 			var newAddresses = addressesToSet.Except(needToKeep.Select(x => x.IpAddress)).Select(x => new DnsAddress(this, x));
-			newAddresses.ForEach(DnsAddresses.Add);
+			newAddresses.ToList().ForEach(DnsAddresses.Add);
 		}
 
 		public virtual void SetDnsNames(IEnumerable<DnsName> newDnsNames, IEntityRepository entityRepository)
@@ -941,22 +939,22 @@ namespace Lantevan.WinNcc.Edm
 			// Only ReadyToInstall and RequiredToGenerate take a change here; from any other
 			// current state the call does nothing. Going from RequiredToGenerate back to itself is
 			// not allowed.
-			if (SummaryKeyInfoState == Contracts.Enumerations.SummaryKeyInfoState.ReadyToInstall)
+			if (SummaryKeyInfoState == Contracts.Enumerations.SummaryKeyInfoState.Delivered)
 			{
-				if (state == Contracts.Enumerations.SummaryKeyInfoState.Installed ||
-					state == Contracts.Enumerations.SummaryKeyInfoState.CompromiseReported ||
-					state == Contracts.Enumerations.SummaryKeyInfoState.RequiredToGenerate ||
-					state == Contracts.Enumerations.SummaryKeyInfoState.ApplyNewVariantKey)
+				if (state == Contracts.Enumerations.SummaryKeyInfoState.Accepted ||
+					state == Contracts.Enumerations.SummaryKeyInfoState.NotAccepted ||
+					state == Contracts.Enumerations.SummaryKeyInfoState.NotFormed ||
+					state == Contracts.Enumerations.SummaryKeyInfoState.CannotBeAccepted)
 				{
 					SummaryKeyInfoState = state;
 					LastStateChange = DateTime.Now;
 				}
 			}
-			else if (SummaryKeyInfoState == Contracts.Enumerations.SummaryKeyInfoState.RequiredToGenerate)
+			else if (SummaryKeyInfoState == Contracts.Enumerations.SummaryKeyInfoState.NotFormed)
 			{
-				if (state == Contracts.Enumerations.SummaryKeyInfoState.Installed ||
-					state == Contracts.Enumerations.SummaryKeyInfoState.CompromiseReported ||
-					state == Contracts.Enumerations.SummaryKeyInfoState.ApplyNewVariantKey)
+				if (state == Contracts.Enumerations.SummaryKeyInfoState.Accepted ||
+					state == Contracts.Enumerations.SummaryKeyInfoState.NotAccepted ||
+					state == Contracts.Enumerations.SummaryKeyInfoState.CannotBeAccepted)
 				{
 					SummaryKeyInfoState = state;
 					LastStateChange = DateTime.Now;
@@ -1024,7 +1022,7 @@ namespace Lantevan.WinNcc.Edm
 			RemoveWinsAddressesFromWinsServers(deletedAddresses, repository);
 
 			var newAddresses = addressesToSet.Except(needToKeep.Select(x => x.IpAddress)).Select(x => new WinsAddress(this, x));
-			newAddresses.ForEach(WinsAddresses.Add);
+			newAddresses.ToList().ForEach(WinsAddresses.Add);
 		}
 
 		public virtual SetDnsWinsOperationResult SetWinsServers(IEnumerable<WinsAddress> newWinsServers,
@@ -1129,7 +1127,7 @@ namespace Lantevan.WinNcc.Edm
 		protected internal virtual void AddRegisteredCollective(Collective collective)
 		{
 			registeredCollectives.Add(collective);
-			EntityStateEntry.Add(this, collective, AssociationType.HasCollectiveObject, RelationType.OneToMany, DomainEventType.Imported);
+			EntityStateEntry.Add(this, collective, AssociationType.Collective, RelationType.ManyToOne, DomainEventType.Added);
 		}
 
 		protected internal virtual void RemoveNetworkNodesLinkFromCollections(NetworkNodesLink link)
@@ -1144,7 +1142,7 @@ namespace Lantevan.WinNcc.Edm
 			bool removed = registeredCollectives.Remove(collective);
 			if (removed)
 			{
-				EntityStateEntry.Add(this, collective, AssociationType.HasCollectiveObject, RelationType.OneToMany, DomainEventType.Deleted);
+				EntityStateEntry.Add(this, collective, AssociationType.Collective, RelationType.ManyToOne, DomainEventType.Deleted);
 			}
 		}
 
@@ -1312,7 +1310,7 @@ namespace Lantevan.WinNcc.Edm
 			dnsNames.Add(dnsName);
 			dnsName.NetworkNode = this;
 
-			EntityStateEntry.Add(this, dnsName, AssociationType.DnsNames, RelationType.OneToMany, DomainEventType.Imported);
+			EntityStateEntry.Add(this, dnsName, AssociationType.DnsNameNetworkNode, RelationType.ManyToOne, DomainEventType.Added);
 		}
 
 		private void AddDnsServer(DnsAddress dnsAddress, IEntityRepository repository)
@@ -1333,7 +1331,7 @@ namespace Lantevan.WinNcc.Edm
 			{
 				address.NetworkNode = this;
 				ipAddresses.Add(address);
-				EntityStateEntry.Add(this, address, AssociationType.IpAddresses, RelationType.OneToMany, DomainEventType.Imported);
+				EntityStateEntry.Add(this, address, AssociationType.OwnIPAddressNetworkNode, RelationType.ManyToOne, DomainEventType.Added);
 
 				entityRepository.Save(address);
 			}
@@ -1382,7 +1380,7 @@ namespace Lantevan.WinNcc.Edm
 
 			// Both the status check and the technical reason check throw the same message. The
 			// reason check can be skipped with ignoreReasons, the status check cannot.
-			if (!networkNodesLink.LinkStatus.CanChangeStatus(LinkStatus.Deleted))
+			if (!networkNodesLink.CanChangeStatus(LinkStatus.NotSet))
 			{
 				throw new BusinessRuleException(Resources.CannotRemoveTechnicalOrAutoLink);
 			}
@@ -1420,7 +1418,7 @@ namespace Lantevan.WinNcc.Edm
 
 		private bool ChangeTerminalSettingsForRoleSectionWithThisNode(RolesSection rolesSection, IEntityRepository repository)
 		{
-			var terminalServerRole = rolesSection.Roles.SingleOrDefault(x => x.Number == AppliedTaskNumber.TerminalServer);
+			var terminalServerRole = rolesSection.Roles.SingleOrDefault(x => x.Number == AppliedTaskNumber.VipNetTerminal);
 			if (terminalServerRole == null)
 			{
 				return false;
@@ -1444,7 +1442,7 @@ namespace Lantevan.WinNcc.Edm
 					continue;
 				}
 
-				var queryObject = new QueryObject(DomainModel.QueryAndIndexSystem);
+				var queryObject = new QueryObject(DomainModel.NetworkNode);
 				// The "id" address is read as hex after two leading characters; the low 16 bits
 				// are the inner network identifier and the high 16 bits the network number, so
 				// "0x00A30012" gives identifier 0x0012 and network 0x00A3.
@@ -1466,7 +1464,7 @@ namespace Lantevan.WinNcc.Edm
 
 			// The wrapper is written back even when nothing changed, but only a true result makes
 			// the caller store the template.
-			rolesSection.SetTerminalSettings(terminalWrapper);
+			terminalServerRole.SetTerminalSettings(terminalWrapper);
 
 			return needAddNewTask;
 		}
@@ -1615,7 +1613,7 @@ namespace Lantevan.WinNcc.Edm
 			foreach (var registration in registrations)
 			{
 				var prop = registration.Properties.FirstOrDefault(item =>
-					item.Name == AppliedTaskRegistrationPropertyName.Ip);
+					item.Name == AppliedTaskRegistrationPropertyName.IpAddress);
 
 				if (prop == null || string.IsNullOrEmpty(prop.Value))
 				{
@@ -1650,7 +1648,7 @@ namespace Lantevan.WinNcc.Edm
 				var newIpRanges = ipRangesForDelete.Distinct().Aggregate(String.Empty,
 					(current, tunnelIpRange) => current + (tunnelIpRange + ";"));
 
-				registration.SetProperty(AppliedTaskRegistrationPropertyName.Ip,
+				registration.SetProperty(AppliedTaskRegistrationPropertyName.IpAddress,
 					new StringMetadata(newIpRanges), repository);
 			}
 		}
@@ -1726,10 +1724,10 @@ namespace Lantevan.WinNcc.Edm
 					&& KeyDiskStatus != KeyInformationStatus.RequireCreating
 					&& CAUpdateStatus != KeyInformationStatus.RequireCreating)
 				{
-					return Contracts.Enumerations.SummaryKeyInfoState.Actual;
+					return Contracts.Enumerations.SummaryKeyInfoState.Accepted;
 				}
 
-				return Contracts.Enumerations.SummaryKeyInfoState.BeingProcessed;
+				return Contracts.Enumerations.SummaryKeyInfoState.WaitingForKeys;
 			}
 
 			if (DictionaryStatus == KeyInformationStatus.NotRequested)
@@ -1740,7 +1738,7 @@ namespace Lantevan.WinNcc.Edm
 			// Past this point the dictionary is neither being created nor waiting to be sent.
 			if (KeySetStatus == KeyInformationStatus.NotRequested)
 			{
-				return Contracts.Enumerations.SummaryKeyInfoState.Actual;
+				return Contracts.Enumerations.SummaryKeyInfoState.Accepted;
 			}
 
 			// ReadyToInstall needs a loaded key set and nothing else pending creation.
@@ -1748,10 +1746,10 @@ namespace Lantevan.WinNcc.Edm
 				&& KeyDiskStatus != KeyInformationStatus.RequireCreating
 				&& CAUpdateStatus != KeyInformationStatus.RequireCreating)
 			{
-				return Contracts.Enumerations.SummaryKeyInfoState.ReadyToInstall;
+				return Contracts.Enumerations.SummaryKeyInfoState.Delivered;
 			}
 
-			return Contracts.Enumerations.SummaryKeyInfoState.BeingProcessed;
+			return Contracts.Enumerations.SummaryKeyInfoState.WaitingForKeys;
 		}
 
 		private void FreeInnerIdentifier(IEntityRepository entityRepository)
@@ -1809,7 +1807,7 @@ namespace Lantevan.WinNcc.Edm
 			{
 				foreach (var ownUser in ownUsers)
 				{
-					ownUser.LinkWithUser(trustedUser, repository, changeExportStatus: false);
+					ownUser.LinkWithUser(trustedUser, repository);
 				}
 			}
 		}
@@ -1822,8 +1820,8 @@ namespace Lantevan.WinNcc.Edm
 				// A new link is Complete inside one network, or when either network is unknown,
 				// and Blocked across networks. An explicit newLinkStatus overrides this.
 				var linkStatus = Network != null && networkNode.Network != null
-									 ? (Network.Id == networkNode.Network.Id ? LinkStatus.Complete : LinkStatus.Blocked)
-									 : LinkStatus.Complete;
+									 ? (Network.Id == networkNode.Network.Id ? LinkStatus.Enabled : LinkStatus.NotSet)
+									 : LinkStatus.Enabled;
 
 				if (newLinkStatus.HasValue)
 				{
@@ -1843,9 +1841,9 @@ namespace Lantevan.WinNcc.Edm
 				// whenever its status allows it, even if it was created earlier with another
 				// status.
 				if (networkNodesLink.FirstNetworkNode.NetworkId != networkNodesLink.SecondNetworkNode.NetworkId &&
-					networkNodesLink.CanChangeStatus(LinkStatus.Blocked))
+					networkNodesLink.CanChangeStatus(LinkStatus.NotSet))
 				{
-					networkNodesLink.SetLinkStatus(LinkStatus.Blocked, repository);
+					networkNodesLink.SetLinkStatus(LinkStatus.NotSet, repository);
 				}
 			}
 
@@ -1878,7 +1876,7 @@ namespace Lantevan.WinNcc.Edm
 
 		private void RemoveDnsAddresesFromDnsSegments()
 		{
-			DnsAddresses.ForEach(x =>
+			DnsAddresses.ToList().ForEach(x =>
 			{
 				if (x.DnsSegment != null)
 				{
@@ -1892,7 +1890,7 @@ namespace Lantevan.WinNcc.Edm
 			bool removed = dnsNames.Remove(dnsName);
 			if (removed)
 			{
-				EntityStateEntry.Add(this, dnsName, AssociationType.DnsNames, RelationType.OneToMany, DomainEventType.Deleted);
+				EntityStateEntry.Add(this, dnsName, AssociationType.DnsNameNetworkNode, RelationType.ManyToOne, DomainEventType.Deleted);
 			}
 		}
 
@@ -1922,7 +1920,7 @@ namespace Lantevan.WinNcc.Edm
 			bool removed = ipAddresses.Remove(ipAddress);
 			if (removed)
 			{
-				EntityStateEntry.Add(this, ipAddress, AssociationType.IpAddresses, RelationType.OneToMany, DomainEventType.Deleted);
+				EntityStateEntry.Add(this, ipAddress, AssociationType.OwnIPAddressNetworkNode, RelationType.ManyToOne, DomainEventType.Deleted);
 			}
 		}
 
@@ -1950,7 +1948,7 @@ namespace Lantevan.WinNcc.Edm
 			// Removing a reason can change the status; a link that was Blocked is put back to
 			// Blocked so that dropping a DNS or WINS reason does not unblock a link between
 			// networks.
-			if (statusBefore == LinkStatus.Blocked)
+			if (statusBefore == LinkStatus.NotSet)
 			{
 				link.LinkStatus = statusBefore;
 			}

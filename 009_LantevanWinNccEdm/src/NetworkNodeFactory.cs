@@ -66,7 +66,7 @@ namespace Lantevan.WinNcc.Edm
             {
                 int nccNodeId;
                 bool isNccNodeExists = Repository.IsTaskRegisteredInNetwork(
-                    AppliedTaskNumber.NCC,
+                    AppliedTaskNumber.Ncc,
                     network.Id,
                     out nccNodeId);
 
@@ -82,7 +82,7 @@ namespace Lantevan.WinNcc.Edm
                         networkNode.CreateLinkWithNetworkNode(
                             nccNode,
                             Repository,
-                            TechnicalLinkReasons.CreatedByNCC);
+                            TechnicalLinkReasons.NccToNode);
                     }
                 }
             }

@@ -98,9 +98,9 @@ namespace Lantevan.WinNcc.Edm
 
 			// After the variant changes, every own-network node linked to this node is marked as
 			// needing key information again.
-			foreach (NetworkNode networkNode in repository.GetNetworkNodesFromOwnNetworkLinkedWithNetworkNode(this.Id))
+			foreach (NetworkNode networkNode in repository.GetNetworkNodesFromOwnNetworkLinkedWithNetworkNode(this.Id, null))
 			{
-				networkNode.SetKeySetStatus(KeyInformationStatus.Required, true);
+				networkNode.SetKeySetStatus(KeyInformationStatus.ComponentsForUnAvailableNetworkNodeChanged, true);
 			}
 		}
 	}

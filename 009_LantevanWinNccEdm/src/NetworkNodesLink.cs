@@ -10,7 +10,7 @@ namespace Lantevan.WinNcc.Edm
     /// <summary>
     /// Объект, описывающий линк между сетевыми объявлениями.
     /// </summary>
-    public class NetworkNodesLink : DomainObject<NetworkNodesLink>, IObjectsLink, INccEntity, IEntityWithUpdateKeyInfoStateLogic, IEntityWithComplexRemovalLogic
+    public class NetworkNodesLink : DomainObject<NetworkNodesLink>, IObjectsLink2, INccEntity2, IEntityWithUpdateKeyInfoStateLogic2, IEntityWithComplexRemovalLogic2
     {
         /// <summary>
         /// Состояние линка. Для работы с целыми числами.
@@ -51,7 +51,7 @@ namespace Lantevan.WinNcc.Edm
             TechnicalLinkReasons = linkFlags;
             // The field is written directly, so no key-info or export-status side effects run
             // during construction.
-            this.linkStatus = IsAlwaysEnabled() ? (int)LinkStatus.On : (int)linkStatus;
+            this.linkStatus = IsAlwaysEnabled() ? (int)LinkStatus.Enabled : (int)linkStatus;
         }
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace Lantevan.WinNcc.Edm
                 {
                     // Reasons are only ever forced up to On here; removing a permanent reason
                     // never switches the link off by itself.
-                    LinkStatus = LinkStatus.On; // включения линка при установке технической причины
+                    LinkStatus = LinkStatus.Enabled; // включения линка при установке технической причины
                 }
             }
         }
@@ -178,16 +178,16 @@ namespace Lantevan.WinNcc.Edm
         public virtual bool CanChangeStatus(LinkStatus newLinkStatus)
         {
             // The two loss-probability statuses may not be set on a link that is currently On.
-            bool isUnacceptableForLinkWithDefaultProbabilityOfLoss = newLinkStatus == LinkStatus.ProbabilityOfLoss200
-                                                                     || newLinkStatus == LinkStatus.ProbabilityOfLoss100;
-            bool isUnnacceptableForNotActiveLink = LinkStatus == LinkStatus.On && isUnacceptableForLinkWithDefaultProbabilityOfLoss;
+            bool isUnacceptableForLinkWithDefaultProbabilityOfLoss = newLinkStatus == LinkStatus.EnabledInOwnNetwork
+                                                                     || newLinkStatus == LinkStatus.EnabledInTrustedNetwork;
+            bool isUnnacceptableForNotActiveLink = LinkStatus == LinkStatus.Enabled && isUnacceptableForLinkWithDefaultProbabilityOfLoss;
             if (isUnnacceptableForNotActiveLink)
             {
                 return false;
             }
 
             // нельзя выключить линк у которого есть техническая причина
-            return !IsAlwaysEnabled() || (newLinkStatus == LinkStatus.On);
+            return !IsAlwaysEnabled() || (newLinkStatus == LinkStatus.Enabled);
         }
 
         /// <summary>
@@ -251,7 +251,7 @@ namespace Lantevan.WinNcc.Edm
             if (LinkStatus != linkStatus)
             {
                 // нельзя выключить линк у которого есть техническая причина
-                bool isRestrictedChange = IsAlwaysEnabled() && linkStatus != LinkStatus.On;
+                bool isRestrictedChange = IsAlwaysEnabled() && linkStatus != LinkStatus.Enabled;
                 // The change is dropped silently instead of throwing; callers that need to know
                 // should call CanChangeStatus first.
                 if (isRestrictedChange)
@@ -278,7 +278,7 @@ namespace Lantevan.WinNcc.Edm
         /// Метод, вызываемый при удалении линка.
         /// </summary>
         /// <param name="repository">Репозиторий NetworkNodesLink.</param>
-        void IEntityWithComplexRemovalLogic.Delete(IEntityRepository repository)
+        void IEntityWithComplexRemovalLogic2.Delete(IEntityRepository repository)
         {
             // Deletion and key-info updates share the same two steps, in the same order.
             this.ChangeKeyInfoStatusForAddedOrDeletedLink();
@@ -289,7 +289,7 @@ namespace Lantevan.WinNcc.Edm
         /// Обновить информацию о ключах объекта.
         /// </summary>
         /// <param name="entityRepository">Репозиторий.</param>
-        void IEntityWithUpdateKeyInfoStateLogic.UpdateKeyInfoState(IEntityRepository entityRepository)
+        void IEntityWithUpdateKeyInfoStateLogic2.UpdateKeyInfoState(IEntityRepository entityRepository)
         {
             this.ChangeKeyInfoStatusForAddedOrDeletedLink();
             ChangeCoordinatorsDictionaryStatus();
@@ -379,9 +379,9 @@ namespace Lantevan.WinNcc.Edm
         {
             // These three reasons make the link permanent. The other reasons, including the two
             // cleared in DeleteLink, do not.
-            return TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.CoordinatorsConnectedInOneNetwork)
+            return TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.InterserverChannel)
                    || TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.WorkstationsMerged)
-                   || TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.NodesConnectedToCoordinator);
+                   || TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.ClientToCoordinator) || TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.EndpointToCoordinator);
         }
 
         /// <summary>
@@ -394,9 +394,9 @@ namespace Lantevan.WinNcc.Edm
         {
             // Export status changes when a link goes from ProbabilityOfLoss100 to On, or when it
             // moves to Probability or ProbabilityOfLoss200 from any status.
-            var isActiveLink = (newLinkStatus == LinkStatus.On) && (oldLinkStatus == LinkStatus.ProbabilityOfLoss100);
-            var isProbability = newLinkStatus == LinkStatus.Probability;
-            var isProbabilityForLinkWithDefaultProbabilityOfLoss = newLinkStatus == LinkStatus.ProbabilityOfLoss200;
+            var isActiveLink = (newLinkStatus == LinkStatus.Enabled) && (oldLinkStatus == LinkStatus.EnabledInTrustedNetwork);
+            var isProbability = newLinkStatus == LinkStatus.DisabledInOwnNetwork;
+            var isProbabilityForLinkWithDefaultProbabilityOfLoss = newLinkStatus == LinkStatus.EnabledInOwnNetwork;
 
             return isActiveLink || isProbability || isProbabilityForLinkWithDefaultProbabilityOfLoss;
         }

@@ -85,7 +85,7 @@ namespace Lantevan.WinNcc.Edm
             }
 
             // Only established links affect key information.
-            if (link.LinkStatus == LinkStatus.Established)
+            if (link.LinkStatus == LinkStatus.Enabled)
             {
                 UpdateKeySetStatus(object1, object2);
             }
@@ -110,7 +110,7 @@ namespace Lantevan.WinNcc.Edm
             // The ids are loaded once into a list because Contains is called for each collective.
             var linkedNetworkNodes = repository.GetLinkedNetworkNodesByLinkableNetworkObjects(object1, object2).ToList();
 
-            if (link.LinkStatus == LinkStatus.Established)
+            if (link.LinkStatus == LinkStatus.Enabled)
             {
                 UpdateKeySetStatus(object1, object2, linkedNetworkNodes);
             }
@@ -135,7 +135,7 @@ namespace Lantevan.WinNcc.Edm
 
             // A move into or out of Established both need a key refresh, and so does Established
             // to Established.
-            if (link.LinkStatus == LinkStatus.Established || newLinkStatus == LinkStatus.Established)
+            if (link.LinkStatus == LinkStatus.Enabled || newLinkStatus == LinkStatus.Enabled)
             {
                 UpdateKeySetStatus(object1, object2);
             }
@@ -184,7 +184,7 @@ namespace Lantevan.WinNcc.Edm
         /// </summary>
         private static void UpdateKeySetStatus(LinkableNetworkObject object1, LinkableNetworkObject object2)
         {
-            if (object1.EntityStateEntry.EventType != DomainEventType.Add && object1.Network.IsOwnNetwork)
+            if (object1.EntityStateEntry.EventType != DomainEventType.Added && object1.Network.IsOwnNetwork)
             {
                 foreach (var collective in object1.Collectives.Where(x => x.NetworkNode != null))
                 {
@@ -192,7 +192,7 @@ namespace Lantevan.WinNcc.Edm
                 }
             }
 
-            if (object2.EntityStateEntry.EventType != DomainEventType.Add && object2.Network.IsOwnNetwork)
+            if (object2.EntityStateEntry.EventType != DomainEventType.Added && object2.Network.IsOwnNetwork)
             {
                 foreach (var collective in object2.Collectives.Where(x => x.NetworkNode != null))
                 {
@@ -207,7 +207,7 @@ namespace Lantevan.WinNcc.Edm
         /// </summary>
         private static void UpdateKeySetStatus(LinkableNetworkObject object1, LinkableNetworkObject object2, IEnumerable<int> networkNodesToUpdate)
         {
-            if (object1.EntityStateEntry.EventType != DomainEventType.Add && object1.Network.IsOwnNetwork)
+            if (object1.EntityStateEntry.EventType != DomainEventType.Added && object1.Network.IsOwnNetwork)
             {
                 foreach (var collective in object1.Collectives.Where(x => x.NetworkNode != null && networkNodesToUpdate.Contains(x.NetworkNode.Id)))
                 {
@@ -215,7 +215,7 @@ namespace Lantevan.WinNcc.Edm
                 }
             }
 
-            if (object2.EntityStateEntry.EventType != DomainEventType.Add && object2.Network.IsOwnNetwork)
+            if (object2.EntityStateEntry.EventType != DomainEventType.Added && object2.Network.IsOwnNetwork)
             {
                 foreach (var collective in object2.Collectives.Where(x => x.NetworkNode != null && networkNodesToUpdate.Contains(x.NetworkNode.Id)))
                 {

@@ -8,7 +8,7 @@ namespace Lantevan.WinNcc.Edm
     /// <summary>
     /// Класс, описывающий IP-адреса, назначаемые рабочей станции самостоятельно.
     /// </summary>
-    public class OwnIPAddress : DomainObject<OwnIPAddress>, INccEntity
+    public class OwnIPAddress : DomainObject<OwnIPAddress>, INccEntity2
     {
         /// <summary>
         /// Строковое значения адреса.

@@ -68,7 +68,7 @@ namespace Lantevan.WinNcc.Edm
             dictionary.TryGetValue(AppliedTaskRegistrationPropertyName.NCC, out ncc);
 
             int pm;
-            dictionary.TryGetValue(AppliedTaskRegistrationPropertyName.PM, out pm);
+            dictionary.TryGetValue(AppliedTaskRegistrationPropertyName.PolicyManager, out pm);
 
             int fb;
             dictionary.TryGetValue(AppliedTaskRegistrationPropertyName.FB, out fb);
@@ -103,7 +103,7 @@ namespace Lantevan.WinNcc.Edm
                                                            {
                                                                AppliedTaskRegistrationPropertyName.DCA, 
                                                                AppliedTaskRegistrationPropertyName.NCC, 
-                                                               AppliedTaskRegistrationPropertyName.PM, 
+                                                               AppliedTaskRegistrationPropertyName.PolicyManager, 
                                                                AppliedTaskRegistrationPropertyName.MAA, 
                                                                AppliedTaskRegistrationPropertyName.FB, 
                                                                AppliedTaskRegistrationPropertyName.RG, 
@@ -120,7 +120,7 @@ namespace Lantevan.WinNcc.Edm
 
             // PM is always replaced by the count of policy manager nodes, whatever rows were
             // registered for it.
-            dictionary[AppliedTaskRegistrationPropertyName.PM] = this.Repository.GetPolicyManagerNetworkNodesCount();
+            dictionary[AppliedTaskRegistrationPropertyName.PolicyManager] = this.Repository.GetPolicyManagerNetworkNodesCount();
             return dictionary;
         }
 
@@ -140,10 +140,10 @@ namespace Lantevan.WinNcc.Edm
                 version, 
                 networkInformation: null, 
                 versionInfo: null, 
-                appTaskRegistration: null, 
+                applicationTaskRegistration: null, 
                 appTaskRegistrationAttributes: this.CreateAppTaskRegistrationAttributesSection(), 
-                contactInfo: null, 
-                properties: null, 
+                contacts: null, 
+                licenseProperties: null, 
                 networkObjects: networkObjectsSection);
             result.SetRoleValues(this.GetAppliedTaskStatistics());
             return result;

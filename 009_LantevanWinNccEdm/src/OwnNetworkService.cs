@@ -99,7 +99,7 @@ namespace Lantevan.WinNcc.Edm
 
         private Network GetOwnNetwork()
         {
-            var queryOptions = new QueryObject(DomainModel.Ncc);
+            var queryOptions = new QueryObject(DomainModel.Network);
             queryOptions.Filters["IsOwnNetwork"] = true;
             // Returns the first match, or null when no network is flagged as the own network.
             var network = this.repository.GetEntityObjectsByQuery<Network>(queryOptions).FirstOrDefault();

@@ -76,7 +76,7 @@ namespace Lantevan.WinNcc.Edm
 			foreach (var attpliedTaskValidationRuleType in attpliedTaskValidationRuleTypes)
 			{
 				var appliedTaskArrayAttribute = attpliedTaskValidationRuleType.GetCustomAttributes(typeof(AppliedTaskArrayAttribute), false).FirstOrDefault() as AppliedTaskArrayAttribute;
-				if ((appliedTaskArrayAttribute != null) && (appliedTaskArrayAttribute.AppliedTaskGroup != AppliedTaskGroupType.None))
+				if ((appliedTaskArrayAttribute != null) && (appliedTaskArrayAttribute.AppliedTaskGroup != AppliedTaskGroup.None))
 				{
 					// Opens a repository per rule type to look up the task numbers of its group.
 					using (var entityRepository = ServiceLocator.Current.Resolve<IEntityRepository>())

@@ -6,17 +6,17 @@ using Lantevan.WinNcc.Edm.Properties;
 
 namespace Lantevan.WinNcc.Edm
 {
-    [FirewallSettings(NodeType.Workstation, FirewallType.None)]
-    [FirewallSettings(NodeType.AutoDetectNode, FirewallType.None)]
-    [FirewallSettings(NodeType.Coordinator, FirewallType.None)]
-    [FirewallSettings(NodeType.Endpoint, FirewallType.None)]
+    [FirewallSettings(NodeType.Workstation, FirewallType.StaticNAT)]
+    [FirewallSettings(NodeType.WorkstationBehindIPServer, FirewallType.StaticNAT)]
+    [FirewallSettings(NodeType.Coordinator, FirewallType.StaticNAT)]
+    [FirewallSettings(NodeType.Endpoint, FirewallType.StaticNAT)]
     public class StaticNATSettingsValidator : BaseFirewallSettingsValidator
     {
         public override void Validate(BaseFirewallSettings firewallToValidate, ValidationResults results, NetworkNode node, IEntityRepository repository)
         {
             var firewall = (StaticNATSettings)firewallToValidate;
 
-            if (firewall.NodeType == NodeType.AutoDetectNode)
+            if (firewall.NodeType == NodeType.WorkstationBehindIPServer)
             {
                 return;
             }
@@ -54,7 +54,7 @@ namespace Lantevan.WinNcc.Edm
 			int uniqueIpCount = firewall.IPAddresses.GroupBy(item => item).Count();
 			if (uniqueIpCount != firewall.IPAddresses.Count())
 			{
-				results.AddError(Resources.DuplicateIpAddress, ExceptionType.Custom);
+				results.AddError(Resources.DuplicateIpAddress, ExceptionType.BusinessRuleError);
 				return false;
 			}
 
@@ -65,7 +65,7 @@ namespace Lantevan.WinNcc.Edm
         {
             if (firewall.Port < PortMin || firewall.Port > PortMax)
             {
-                results.AddError(Resources.WrongPort, ExceptionType.Standard);
+                results.AddError(Resources.WrongPort, ExceptionType.BusinessRuleError);
                 return false;
             }
             return true;

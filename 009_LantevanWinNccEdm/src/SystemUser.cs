@@ -3,11 +3,9 @@ using System.Text;
 
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Attributes;
-using Lantevan.WinNcc.Contracts.Common.Services;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Edm.EventDataManagement;
-using Lantevan.WinNcc.Contracts.Interfaces.Decoupling;
 using Lantevan.WinNcc.Edm.NHibernate.Maps;
 using System.Linq;
 

@@ -117,8 +117,8 @@ namespace Lantevan.WinNcc.Edm
             foreach (DnsAddress dnsServer in dnsServers)
             {
                 this.dnsServers.Add(dnsServer);
-                EntityStateEntry.Add(this, dnsServer, AssociationType.TemplateContainerDnsServer,
-                    Contracts.DataContracts.RelationType.OneToOne, DomainEventType.Created);
+                EntityStateEntry.Add(this, dnsServer, AssociationType.TemplateDnsServer,
+                    Contracts.DataContracts.RelationType.OneToOne, DomainEventType.Added);
             }
         }
 
@@ -133,8 +133,8 @@ namespace Lantevan.WinNcc.Edm
             foreach (WinsAddress winsServer in winsServers)
             {
                 this.winsServers.Add(winsServer);
-                EntityStateEntry.Add(this, winsServer, AssociationType.TemplateContainerWinsServer,
-                    Contracts.DataContracts.RelationType.OneToOne, DomainEventType.Created);
+                EntityStateEntry.Add(this, winsServer, AssociationType.TemplateWinsServer,
+                    Contracts.DataContracts.RelationType.OneToOne, DomainEventType.Added);
             }
         }
 

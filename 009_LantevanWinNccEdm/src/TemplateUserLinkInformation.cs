@@ -1,7 +1,5 @@
 namespace Lantevan.WinNcc.Edm {
     using Lantevan.WinNcc.Contracts;
-    using Lantevan.WinNcc.Contracts.Entities;
-    using Lantevan.WinNcc.ServiceLocator;
     using System.Transactions;
 
     /// <summary>

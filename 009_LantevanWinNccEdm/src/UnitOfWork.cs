@@ -164,8 +164,8 @@ namespace Lantevan.WinNcc.Edm
             // reading the database. A flush therefore sees no change until the entity is modified
             // again.
             IEntityPersister persister = this.session.GetSessionImplementation().GetEntityPersister(NHibernateProxyHelper.GuessClass(entity).FullName, entity);
-            object[] propertyValues = persister.GetPropertyValues(entity, this.session.ActiveEntityMode);
-            object identifier = persister.GetIdentifier(entity, this.session.ActiveEntityMode);
+            object[] propertyValues = persister.GetPropertyValues(entity);
+            object identifier = persister.GetIdentifier(entity);
             this.session.GetSessionImplementation().PersistenceContext.AddEntry(entity, Status.Loaded, propertyValues, null, identifier, null, LockMode.None, true, persister, true, false);
         }
 
@@ -483,7 +483,7 @@ namespace Lantevan.WinNcc.Edm
 
         private static bool IsEntityAddedOrModified(INccEntity2 x)
         {
-            return x.EntityStateEntry.EventType == DomainEventType.EntityAdded || x.EntityStateEntry.EventType == DomainEventType.Modify || x.EntityStateEntry.EventType == DomainEventType.CriticalModification;
+            return x.EntityStateEntry.EventType == DomainEventType.Added || x.EntityStateEntry.EventType == DomainEventType.Modified || x.EntityStateEntry.EventType == DomainEventType.Modified;
         }
 
         private void AttachToSessionOrCreateNew(ISession externalSession = null)
@@ -538,10 +538,10 @@ namespace Lantevan.WinNcc.Edm
                     // objects that changed get a new Guid.
                     if (entityEntry.Status != Status.Deleted && entityEntry.Status != Status.Gone
                         && entityEntry.LoadedState != null
-                        && networkObject.EntityStateEntry.EventType != DomainEventType.EntityAdded)
+                        && networkObject.EntityStateEntry.EventType != DomainEventType.Added)
                     {
                         object[] oldState = entityEntry.LoadedState;
-                        object[] currentState = entityEntry.Persister.GetPropertyValues(key, sessionImpl.EntityMode);
+                        object[] currentState = entityEntry.Persister.GetPropertyValues(key);
                         // NHibernate returns null here when no property differs, so unchanged
                         // objects are left alone.
                         int[] dirtyProperties = entityEntry.Persister.FindDirty(currentState, oldState, key, sessionImpl);

@@ -196,7 +196,7 @@ namespace Lantevan.WinNcc.Edm
         public virtual void AddUserDivisionRegistration(UserDivisionRegistration userDivisionRegistration)
         {
             divisionRegistrations.Add(userDivisionRegistration);
-            EntityStateEntry.Add(this, userDivisionRegistration, AssociationType.User_UserDivisionRegistration, RelationType.ReferenceOnNewEntity, DomainEventType.Added);
+            EntityStateEntry.Add(this, userDivisionRegistration, AssociationType.UserDivisionRegistration, RelationType.ManyToOne, DomainEventType.Added);
         }
 
         /// <summary>
@@ -272,13 +272,13 @@ namespace Lantevan.WinNcc.Edm
                 // the default.
                 var alreadyExistsInTheOwnNetwork = Network.Id == division.Network.Id;
                 var linkStatus = alreadyExistsInTheOwnNetwork
-                    ? LinkStatus.Exists
-                    : proposedLinkStatus ?? LinkStatus.RequiresCreating;
+                    ? LinkStatus.Enabled
+                    : proposedLinkStatus ?? LinkStatus.EnabledInOwnNetwork;
                 // Auto-accept applies only when the caller proposed ApplicationSent. The link is
                 // then created as Exists and the user's export status is changed.
-                if (autoAcceptLink && proposedLinkStatus == LinkStatus.ApplicationSent)
+                if (autoAcceptLink && proposedLinkStatus == LinkStatus.EnabledInOwnNetwork)
                 {
-                    linkStatus = LinkStatus.Exists;
+                    linkStatus = LinkStatus.Enabled;
                     ChangeExportStatus(entityRepository);
                 }
                 userGroupLink = AddLinkWithDivision(division, entityRepository, linkStatus);
@@ -360,7 +360,7 @@ namespace Lantevan.WinNcc.Edm
             var removed = divisionRegistrations.Remove(userDivisionRegistration);
             if (removed)
             {
-                EntityStateEntry.Add(this, userDivisionRegistration, AssociationType.User_UserDivisionRegistration, RelationType.ReferenceOnNewEntity, DomainEventType.Deleted);
+                EntityStateEntry.Add(this, userDivisionRegistration, AssociationType.UserDivisionRegistration, RelationType.ManyToOne, DomainEventType.Deleted);
             }
         }
 
@@ -373,7 +373,7 @@ namespace Lantevan.WinNcc.Edm
             linksByFirstUserId.Remove(link);
             linksBySecondUserId.Remove(link);
             freshLinks.Remove(link);
-            EntityStateEntry.Add(this, link, AssociationType.User_UsersLink, RelationType.ReferenceOnNewEntity, DomainEventType.Deleted);
+            EntityStateEntry.Add(this, link, AssociationType.UserWithUser, RelationType.ManyToOne, DomainEventType.Deleted);
         }
 
         public virtual void SetKeyDiskStatus(KeyInformationStatus status)
@@ -433,7 +433,7 @@ namespace Lantevan.WinNcc.Edm
                 var remove = userAliases.Remove(ua);
                 if (remove)
                 {
-                    EntityStateEntry.Add(this, null, AssociationType.User_NccUserAliases, RelationType.ReferenceOnNewEntity, DomainEventType.Deleted);
+                    EntityStateEntry.Add(this, null, AssociationType.UserWithUserAlias, RelationType.ManyToOne, DomainEventType.Deleted);
                 }
 
                 repository.Delete(ua);
@@ -450,7 +450,7 @@ namespace Lantevan.WinNcc.Edm
                 {
                     ua.User = this;
                     userAliases.Add(ua);
-                    EntityStateEntry.Add(this, null, AssociationType.User_NccUserAliases, RelationType.ReferenceOnNewEntity, DomainEventType.Added);
+                    EntityStateEntry.Add(this, null, AssociationType.UserWithUserAlias, RelationType.ManyToOne, DomainEventType.Added);
                     repository.Add(ua);
                 }
             }
@@ -468,7 +468,7 @@ namespace Lantevan.WinNcc.Edm
                 linkedCollective.NetworkNode.RequiresDictionaryUpdate();
 
                 var networkNodes = entityRepository.GetNetworkNodesFromOwnNetworkOfCollectivesLinkedWithCollective(
-                    linkedCollective.Id, notKeyStatus: KeyInformationStatus.FilledIn);
+                    linkedCollective.Id, dictionaryStatusId: KeyInformationStatus.FilledIn);
                 foreach (var networkNode in networkNodes)
                 {
                     networkNode.RequiresDictionaryUpdate();
@@ -479,20 +479,20 @@ namespace Lantevan.WinNcc.Edm
         protected internal virtual void AddLinksByFirstUser(UsersLink link)
         {
             linksByFirstUserId.Add(link);
-            EntityStateEntry.Add(this, link, AssociationType.User_UsersLink, RelationType.ReferenceOnNewEntity, DomainEventType.Added);
+            EntityStateEntry.Add(this, link, AssociationType.UserWithUser, RelationType.ManyToOne, DomainEventType.Added);
         }
 
         protected internal virtual void AddLinksBySecondUser(UsersLink link)
         {
             linksBySecondUserId.Add(link);
-            EntityStateEntry.Add(this, link, AssociationType.User_UsersLink, RelationType.ReferenceOnNewEntity, DomainEventType.Added);
+            EntityStateEntry.Add(this, link, AssociationType.UserWithUser, RelationType.ManyToOne, DomainEventType.Added);
         }
 
         protected internal virtual void AddUserDivisionLink(UserDivisionLink userDivisionLink)
         {
             userDivisionLinks.Add(userDivisionLink);
-            EntityStateEntry.Add(this, userDivisionLink, AssociationType.User_UserDivisionLink,
-                RelationType.ReferenceOnNewEntity, DomainEventType.Added);
+            EntityStateEntry.Add(this, userDivisionLink, AssociationType.UserWithDivision,
+                RelationType.ManyToOne, DomainEventType.Added);
         }
 
         protected internal virtual void RemoveUserDivisionLink(UserDivisionLink userDivisionLink)
@@ -501,8 +501,8 @@ namespace Lantevan.WinNcc.Edm
             var removed = userDivisionLinks.Remove(userDivisionLink);
             if (removed)
             {
-                EntityStateEntry.Add(this, userDivisionLink, AssociationType.User_UserDivisionLink,
-                    RelationType.ReferenceOnNewEntity, DomainEventType.Deleted);
+                EntityStateEntry.Add(this, userDivisionLink, AssociationType.UserWithDivision,
+                    RelationType.ManyToOne, DomainEventType.Deleted);
             }
         }
 
@@ -576,7 +576,7 @@ namespace Lantevan.WinNcc.Edm
             {
                 TargetType = DomainModel.User,
                 SourceType = DomainModel.Collective,
-                AssociationType = CrossType.LinkOrChild,
+                AssociationType = CrossType.Collective,
                 SourceId = node.Id
             };
             var usersOnNode = repository.GetEntityObjectsByQuery<User>(q);
@@ -594,8 +594,8 @@ namespace Lantevan.WinNcc.Edm
                 TargetType = DomainModel.Collective,
                 Filters =
                 {
-                    { "NetworkNode", node.Id },
-                    { "LinkableNetworkObject", division.Id }
+                    ["NetworkNode"] = node.Id,
+                    ["LinkableNetworkObject"] = division.Id
                 }
             };
 
@@ -639,7 +639,7 @@ namespace Lantevan.WinNcc.Edm
         private void AddMainCollectiveInternal(Collective mainCollective)
         {
             mainCollectivesInternal.Add(mainCollective);
-            EntityStateEntry.Add(this, mainCollective, AssociationType.User_Collective__MainCollective, RelationType.ReferenceOnNewEntity, DomainEventType.Added);
+            EntityStateEntry.Add(this, mainCollective, AssociationType.MainCollective, RelationType.ManyToOne, DomainEventType.Added);
         }
 
         private void AddUserLink(UsersLink link)
@@ -672,7 +672,7 @@ namespace Lantevan.WinNcc.Edm
 
             // The same status rule applies to division links, and the thrown error carries the
             // division name.
-            if (!LinksStatusHelper.CanChangeStatus(link.LinkStatus, LinkStatus.MarkedAsRemoved))
+            if (!LinksStatusHelper.CanChangeStatus(link.LinkStatus, LinkStatus.NotSet))
             {
                 throw new BusinessRuleException(Resources.CannotBreakLinkWithDivision, division.Name);
             }
@@ -701,7 +701,7 @@ namespace Lantevan.WinNcc.Edm
 
             // Links whose status cannot move to MarkedAsRemoved may not be broken, and an error
             // naming the other user is thrown.
-            if (!LinksStatusHelper.CanChangeStatus(link.LinkStatus, LinkStatus.MarkedAsRemoved))
+            if (!LinksStatusHelper.CanChangeStatus(link.LinkStatus, LinkStatus.NotSet))
             {
                 throw new BusinessRuleException(
                     string.Format(Resources.CannotBreakLinkWithUser, user.Name));
@@ -715,7 +715,7 @@ namespace Lantevan.WinNcc.Edm
 
             // A link in ApplicationReceived status, or any link when the caller opts out, keeps
             // its export status.
-            if (link.LinkStatus != LinkStatus.ApplicationReceived && changeExportStatus)
+            if (link.LinkStatus != LinkStatus.EnabledInTrustedNetwork && changeExportStatus)
             {
                 link.ChangeExportStatus();
             }
@@ -731,7 +731,7 @@ namespace Lantevan.WinNcc.Edm
             LinkStatus userLinkStatus)
         {
             // No node links are built for a user link that is already marked as removed.
-            if (userLinkStatus == LinkStatus.MarkedAsRemoved)
+            if (userLinkStatus == LinkStatus.NotSet)
             {
                 return;
             }
@@ -824,14 +824,14 @@ namespace Lantevan.WinNcc.Edm
                 // of Exists.
                 var linkStatus = proposedLinkStatus ??
                     (alreadyExistsInTheOwnNetwork
-                        ? LinkStatus.Exists
-                        : LinkStatus.RequiresCreating);
+                        ? LinkStatus.Enabled
+                        : LinkStatus.EnabledInOwnNetwork);
 
                 // Auto-accept turns ApplicationSent into Exists and puts the other user's network
                 // back into RequiresCreating export status.
-                if (autoAcceptLink && linkStatus == LinkStatus.ApplicationSent)
+                if (autoAcceptLink && linkStatus == LinkStatus.EnabledInOwnNetwork)
                 {
-                    linkStatus = LinkStatus.Exists;
+                    linkStatus = LinkStatus.Enabled;
                     user.Network.ChangeExportStatusToRequireCreating();
                 }
 
@@ -873,7 +873,7 @@ namespace Lantevan.WinNcc.Edm
 
                 // A suggested MarkedAsRemoved deletes the node link. Other statuses are applied
                 // only when the transition is allowed, and node pairs with no link are skipped.
-                if (item.LinkStatus == LinkStatus.MarkedAsRemoved)
+                if (item.LinkStatus == LinkStatus.NotSet)
                 {
                     networkNodesLink.DeleteLink(repository, changeExportStatus);
                 }
@@ -889,7 +889,7 @@ namespace Lantevan.WinNcc.Edm
             var removed = mainCollectivesInternal.Remove(mainCollective);
             if (removed)
             {
-                EntityStateEntry.Add(this, mainCollective, AssociationType.User_Collective__MainCollective, RelationType.ReferenceOnNewEntity, DomainEventType.Deleted);
+                EntityStateEntry.Add(this, mainCollective, AssociationType.MainCollective, RelationType.ManyToOne, DomainEventType.Deleted);
             }
 
             return removed;

@@ -64,7 +64,7 @@ namespace Lantevan.WinNcc.Edm
 
             foreach (var element in possibleLinks)
             {
-                element.FirstNetworkNode.CreateLinkWithNetworkNode(element.SecondNetworkNode, repository, TechnicalLinkReasons.NotSet, element.ProposedStatus);
+                element.FirstNetworkNode.CreateLinkWithNetworkNode(element.SecondNetworkNode, repository, TechnicalLinkReasons.None, element.ProposedStatus);
             }
         }
 
@@ -82,7 +82,7 @@ namespace Lantevan.WinNcc.Edm
                 UpdateNetworkNodeLinkStatuses(linkStatus, entityRepository);
                 // Deleting and Forbidden return before ChangeExportStatus; only other new statuses
                 // change the export status.
-                if (linkStatus == LinkStatus.Deleting || linkStatus == LinkStatus.Forbidden)
+                if (linkStatus == LinkStatus.NotSet || linkStatus == LinkStatus.DisabledInTrustedNetwork)
                 {
                     return;
                 }

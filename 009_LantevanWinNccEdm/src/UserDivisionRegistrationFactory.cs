@@ -132,7 +132,7 @@ namespace Lantevan.WinNcc.Edm
                 var newUsers = division.LinkedUsers.Where(x => x.Id != user.Id && !registeredUserIdentifiersInDivision.Contains(x.Id));
                 foreach (var networkNode in newUsers.SelectMany(x => x.NetworkNodes))
                 {
-                    networkNode.SetKeySetStatus(Contracts.Enumerations.KeyInformationStatus.None, true);
+                    networkNode.SetKeySetStatus(Contracts.Enumerations.KeyInformationStatus.ComponentsForUnAvailableNetworkNodeChanged, true);
                 }
 
                 RegisterDivisionOnNetworkNodes(division, user.NetworkNodes);

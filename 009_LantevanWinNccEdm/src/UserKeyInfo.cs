@@ -4,8 +4,6 @@ using Lantevan.WinNcc.Contracts.Attributes;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Edm.EventDataManagement;
 using Lantevan.WinNcc.Edm.NHibernate;
-using Lantevan.WinNcc.Edm.NHibernate.Configuration;
-using Lantevan.WinNcc.Contracts.Interfaces.Decoupling;
 using Lantevan.WinNcc.Contracts.Enumerations;
 
 namespace Lantevan.WinNcc.Edm
@@ -13,7 +11,7 @@ namespace Lantevan.WinNcc.Edm
     /// <summary>
     /// Хранит информацию, полученную от КСА, о текущем ВК ИЛИ о резервном множестве ВК.
     /// </summary>
-    [WinNccDomainEntity(DomainModel.Default, DomainModel.KCA)]
+    [WinNccDomainEntity(DomainModel.None, DomainModel.KcaToNcc)]
     public class UserKeyInfo : DomainObject
     {
         /// <summary>

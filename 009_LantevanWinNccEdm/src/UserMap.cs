@@ -2,13 +2,13 @@ namespace Lantevan.WinNcc.Edm
 {
 	using System.Linq;
 
-	using NHibernate;
-	using NHibernate.Cfg.MappingSchema;
-	using NHibernate.Driver;
-	using NHibernate.Dialect;
-	using NHibernate.Mapping.ByCode;
-	using NHibernate.Mapping.ByCode.Conformist;
-	using NHibernate.Type;
+	using global::NHibernate;
+	using global::NHibernate.Cfg.MappingSchema;
+	using global::NHibernate.Driver;
+	using global::NHibernate.Dialect;
+	using global::NHibernate.Mapping.ByCode;
+	using global::NHibernate.Mapping.ByCode.Conformist;
+	using global::NHibernate.Type;
 	using Lantevan.WinNcc.Edm;
 	/// <summary>
 	/// Joined subclass: user columns sit in [Ncc].[User], joined to the base table on ID.

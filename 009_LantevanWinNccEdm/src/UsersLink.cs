@@ -48,7 +48,7 @@ namespace Lantevan.WinNcc.Edm
             // networks starts as Proposed.
             if (linkStatus == null)
             {
-                linkStatus = (firstUser.Network.Id == secondUser.Network.Id) ? LinkStatus.Normal : LinkStatus.Proposed;
+                linkStatus = (firstUser.Network.Id == secondUser.Network.Id) ? LinkStatus.Enabled : LinkStatus.EnabledInOwnNetwork;
             }
 
             // Goes through SetLinkStatus, not the property, so key states, node links and export
@@ -178,10 +178,10 @@ namespace Lantevan.WinNcc.Edm
             // Export status changes on a move to Proposed or Changed, or to Normal from
             // Normalizing or Deleting. Other transitions, such as Proposed to Normal, leave it as
             // is.
-            var normalized = newLinkStatus == LinkStatus.Normal &&
-                             (oldLinkStatus == LinkStatus.Normalizing || oldLinkStatus == LinkStatus.Deleting);
-            var proposed = newLinkStatus == LinkStatus.Proposed;
-            var changed = newLinkStatus == LinkStatus.Changed;
+            var normalized = newLinkStatus == LinkStatus.Enabled &&
+                             (oldLinkStatus == LinkStatus.EnabledInTrustedNetwork || oldLinkStatus == LinkStatus.NotSet);
+            var proposed = newLinkStatus == LinkStatus.EnabledInOwnNetwork;
+            var changed = newLinkStatus == LinkStatus.DisabledInOwnNetwork;
 
             return normalized || proposed || changed;
         }

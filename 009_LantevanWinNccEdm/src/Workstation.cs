@@ -6,13 +6,9 @@ using Lantevan.WinNcc.Contracts.ConfigSettings;
 using Lantevan.WinNcc.Contracts.DataContracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.FirewallSettings;
-using Lantevan.WinNcc.Contracts.Independency;
 using Lantevan.WinNcc.Contracts.Templates;
-using Lantevan.WinNcc.Edm.Base;
 using Lantevan.WinNcc.Edm.Extensions;
-using Lantevan.WinNcc.Edm.Interfaces;
 using Lantevan.WinNcc.Exceptions;
-using Lantevan.WinNcc.Services;
 
 namespace Lantevan.WinNcc.Edm
 {
@@ -179,9 +175,9 @@ namespace Lantevan.WinNcc.Edm
 			{
 				//дополнительная проверка на то, что пришли не те же самые настройки (в таком случае не стоит создавать новые настройки)
 				var oldSettings = this.settings.Select(s =>
-					s.Settings.WriteToXml()).OrderBy(s => s).ToArray();
+					FirewallSettingsFactory.WriteToXml(s.Settings)).OrderBy(s => s).ToArray();
 				var newSettings = settings.Select(s =>
-					s.Settings.WriteToXml()).OrderBy(s => s).ToArray();
+					FirewallSettingsFactory.WriteToXml(s.Settings)).OrderBy(s => s).ToArray();
 
 				if (oldSettings.SequenceEqual(newSettings))
 				{
@@ -215,8 +211,8 @@ namespace Lantevan.WinNcc.Edm
             // during the loop.
             foreach (var setting in Settings.ToList())
             {
-                setting.EntityStateEntry.Add(setting, this, AssociationType.OneToOne, RelationType.Settings,
-                    DomainEventType.ObjectAssociationRemoving);
+                setting.EntityStateEntry.Add(setting, this, AssociationType.WorkstationFirewallSettings, RelationType.OneToOne,
+                    DomainEventType.Deleted);
                 DeleteFirewallSettings(setting);
             }
         }
@@ -259,7 +255,7 @@ namespace Lantevan.WinNcc.Edm
 			{
 				// Only K0 settings are adjusted. All other firewall types are returned as they
 				// are.
-				if (setting.FirewallType != FirewallType.K0)
+				if (setting.FirewallType != FirewallType.RequestOnIPServer)
 				{
 					yield return setting;
 					continue;
@@ -281,7 +277,7 @@ namespace Lantevan.WinNcc.Edm
 				{
 					// If the server has no workstation settings, a coordinator K0 default with the
 					// firewall on is used.
-					yield return FirewallSettingsFactory.Create(NodeType.Coordinator, FirewallType.K0, true);
+					yield return FirewallSettingsFactory.Create(NodeType.Coordinator, FirewallType.Coordinator, true);
 				}
 				else
 				{
@@ -308,7 +304,7 @@ namespace Lantevan.WinNcc.Edm
 		/// <returns>Темплейт</returns>
 		public virtual ConfigSettings GetTerminalSettings()
 		{
-			return this.ConfigSettings.FirstOrDefault(x => x.ConfigSettingsType == Contracts.Enumerations.ConfigSettingsType.Terminal);
+			return this.ConfigSettings.FirstOrDefault(x => x.ConfigSettingsType == Contracts.Enumerations.ConfigSettingsType.ViPNetTerminal);
 		}
 
 		public override void RemoveLinksWithNetworkNode(NetworkNode networkNode, IEntityRepository repository, bool ignoreTecnicalLinkReasons = false, bool changeExportStatus = true)
@@ -398,9 +394,9 @@ namespace Lantevan.WinNcc.Edm
 			// Default settings use ConfigurationType None, so SetFirewallSettingsInner keeps this
 			// one setting alone.
 			var setting = new FirewallSettings();
-			var settings = FirewallSettingsFactory.Create(NodeType.Workstation, FirewallType.K0,
+			var settings = FirewallSettingsFactory.Create(NodeType.Workstation, FirewallType.RequestOnIPServer,
 				useFirewallSettings);
-			settings.ConfigurationType = ConfigurationType.None;
+			settings.ConfigurationType = ConfigurationType.Any;
 			setting.SetSettings(settings, this, repository);
 
 			SetFirewallSettingsInner(setting, repository);
@@ -452,7 +448,7 @@ namespace Lantevan.WinNcc.Edm
 				var link = repository.GetNetworkNodeLink(this, IPAddressServer);
 				if (link != null)
 				{
-					link.RemoveReasonForTechnicalLink(TechnicalLinkReasons.WorkstationFirewallSettings);
+					link.RemoveReasonForTechnicalLink(TechnicalLinkReasons.FirewallSettings);
 				}
 
 				IPAddressServer.RemoveWorkstationFromServerIpAddresses(this);
@@ -464,7 +460,7 @@ namespace Lantevan.WinNcc.Edm
 			{
 				var link = repository.GetNetworkNodeLink(this, server) ?? CreateLinkWithNetworkNode(server, repository);
 
-				link.AddReasonForTechnicalLink(TechnicalLinkReasons.WorkstationFirewallSettings);
+				link.AddReasonForTechnicalLink(TechnicalLinkReasons.FirewallSettings);
 			}
 
 			IPAddressServer = server;
@@ -503,7 +499,7 @@ namespace Lantevan.WinNcc.Edm
 			}
 
 			//Если ни какие правила не применяются (отключены все), то делаем обе настройки выключенными
-			if (newSettings.Settings.ConfigurationType == ConfigurationType.None)
+			if (newSettings.Settings.ConfigurationType == ConfigurationType.Any)
 			{
 				ClearSettings();
 				AddFirewallSettings(newSettings);
@@ -546,7 +542,7 @@ namespace Lantevan.WinNcc.Edm
 		protected override void OnConfigSettingsChanging(ConfigSettings currentConfigSettings, IConfigSettingsWrapper newConfigSettings)
 		{
 			// Assigning Terminal settings where there were none always triggers an update.
-			if (currentConfigSettings == null && newConfigSettings.ConfigSettingsType == Contracts.Enumerations.ConfigSettingsType.Terminal)
+			if (currentConfigSettings == null && newConfigSettings.ConfigSettingsType == Contracts.Enumerations.ConfigSettingsType.ViPNetTerminal)
 			{
 				RequiresDictionaryUpdate();
 				return;
@@ -554,7 +550,7 @@ namespace Lantevan.WinNcc.Edm
 
 			var settingsXml = newConfigSettings.SaveToXml();
 			// Replacing Terminal settings triggers an update only when the XML differs.
-			if (currentConfigSettings != null && currentConfigSettings.ConfigSettingsType == Contracts.Enumerations.ConfigSettingsType.Terminal && settingsXml != currentConfigSettings.Settings)
+			if (currentConfigSettings != null && currentConfigSettings.ConfigSettingsType == Contracts.Enumerations.ConfigSettingsType.ViPNetTerminal && settingsXml != currentConfigSettings.Settings)
 			{
 				RequiresDictionaryUpdate();
 			}
@@ -595,10 +591,10 @@ namespace Lantevan.WinNcc.Edm
 		private void AddFirewallSettings(FirewallSettings settings)
 		{
 			this.settings.Add(settings);
-			settings.EntityStateEntry.Add(settings, this, AssociationType.OneToOne, RelationType.Settings,
-				DomainEventType.ObjectAssociationAdd);
-			EntityStateEntry.Add(this, settings, AssociationType.OneToOne, RelationType.Settings,
-				DomainEventType.ObjectAssociationAdd);
+			settings.EntityStateEntry.Add(settings, this, AssociationType.WorkstationFirewallSettings, RelationType.OneToOne,
+				DomainEventType.Added);
+			EntityStateEntry.Add(this, settings, AssociationType.WorkstationFirewallSettings, RelationType.OneToOne,
+				DomainEventType.Added);
 		}
 
 		/// <summary>
@@ -628,7 +624,7 @@ namespace Lantevan.WinNcc.Edm
 		{
 			var result = new FirewallSettings();
 			var settings = FirewallSettingsFactory.Create(NodeType.Workstation,
-				FirewallType.K0, true);
+				FirewallType.RequestOnIPServer, true);
 			settings.ConfigurationType = configType;
 			result.SetSettings(settings, this, repository);
 
@@ -640,8 +636,8 @@ namespace Lantevan.WinNcc.Edm
 			var removed = this.settings.Remove(settings);
 			if (removed)
 			{
-				EntityStateEntry.Add(this, settings, AssociationType.OneToOne, RelationType.Settings,
-					DomainEventType.ObjectAssociationRemoving);
+				EntityStateEntry.Add(this, settings, AssociationType.WorkstationFirewallSettings, RelationType.OneToOne,
+					DomainEventType.Deleted);
 			}
 		}
 
@@ -670,7 +666,7 @@ namespace Lantevan.WinNcc.Edm
 				 var link = repository.GetNetworkNodeLink(this, this.Coordinator);
 				if (link != null)
 				{
-					link.RemoveReasonForTechnicalLink(TechnicalLinkReasons.ChangeExportStatus);
+					link.RemoveReasonForTechnicalLink(TechnicalLinkReasons.ClientToCoordinator);
 				}
 			}
 
@@ -708,7 +704,7 @@ namespace Lantevan.WinNcc.Edm
 			{
                 // The link to the new coordinator carries the ChangeExportStatus reason. That
                 // reason is removed again on the next coordinator change.
-                CreateLinkWithNetworkNode(newCoordinator, repository, TechnicalLinkReasons.ChangeExportStatus);
+                CreateLinkWithNetworkNode(newCoordinator, repository, TechnicalLinkReasons.ClientToCoordinator);
 			}
 		}
 

@@ -4,7 +4,6 @@ using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Factories;
 using Lantevan.WinNcc.Exceptions;
-using Lantevan.WinNcc.SessionManager;
 using Lantevan.WinNcc.ServiceLocation;
 using Unity;
 using Unity.Resolution;
@@ -183,9 +182,9 @@ namespace Lantevan.WinNcc.ServerAuthentication
         /// <param name="serverSessionId">Идентификатор серверной сессии</param>
         /// <param name="userName">Имя пользователя</param>
         /// <returns>
-        /// <para><see cref="AuthenticationResult.Success"/>, если сессия существует и соответствует серверной сессии.</para>
-        /// <para><see cref="AuthenticationResult.SessionDoesNotExist"/>, если сессия не имеется.</para>
-        /// <para><see cref="AuthenticationResult.NewSessionCreated"/>, если в ходе проверки выяснится, что был перезапуск приложения, создастся новая сессия с такимя же параметрами</para>
+        /// <para><see cref="AuthenticationResult.AuthenticationSucceeded"/>, если сессия существует и соответствует серверной сессии.</para>
+        /// <para><see cref="AuthenticationResult.UsersSessionInvalid"/>, если сессия не имеется.</para>
+        /// <para><see cref="AuthenticationResult.ServerSessionAbort"/>, если в ходе проверки выяснится, что был перезапуск приложения, создастся новая сессия с такимя же параметрами</para>
         /// </returns>
         public AuthenticationResult ValidateSystemUserSession(Guid sessionId, Guid serverSessionId, string userName = null)
         {
@@ -195,7 +194,7 @@ namespace Lantevan.WinNcc.ServerAuthentication
                 // session never gets a new-session result.
                 if (!sessionManager.SessionExists(sessionId))
                 {
-                    return AuthenticationResult.SessionDoesNotExist;
+                    return AuthenticationResult.UsersSessionInvalid;
                 }
 
                 // A server session id that differs from the client's copy means the server
@@ -210,14 +209,14 @@ namespace Lantevan.WinNcc.ServerAuthentication
                         // The user has no session of their own, so the passed session is accepted
                         // without being tied to the user; without a restart the
                         // NewSessionCreatedExceptUser result reports that.
-                        return newSessionCreated ? AuthenticationResult.NewSessionCreated : AuthenticationResult.NewSessionCreatedExceptUser;
+                        return newSessionCreated ? AuthenticationResult.ServerSessionAbort : AuthenticationResult.NewSessionCreatedExceptUser;
                     }
 
                     // The user's session is a different one than the client sent, so the client
                     // session is treated as not existing.
                     if (canBeSessionId.Value != sessionId)
                     {
-                        return AuthenticationResult.SessionDoesNotExist;
+                        return AuthenticationResult.UsersSessionInvalid;
                     }
                 }
 
@@ -230,7 +229,7 @@ namespace Lantevan.WinNcc.ServerAuthentication
 
                 // Both the restart case and the normal case get here only once the session exists
                 // and, if a user was named, belongs to that user.
-                return newSessionCreated ? AuthenticationResult.NewSessionCreated : AuthenticationResult.Success;
+                return newSessionCreated ? AuthenticationResult.ServerSessionAbort : AuthenticationResult.AuthenticationSucceeded;
             }
         }
     }

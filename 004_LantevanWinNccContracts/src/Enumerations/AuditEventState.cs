@@ -22,6 +22,12 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         /// </summary>
         [ResourceDescription("Error")]
         [EnumMember]
-        Fault = 2
+        Fault = 2,
+        /// <summary>
+        /// Операция начата.
+        /// </summary>
+        [ResourceDescription("Start")]
+        [EnumMember]
+        Start = 3
     }
 }

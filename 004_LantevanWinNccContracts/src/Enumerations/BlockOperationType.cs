@@ -38,6 +38,9 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
 		BackupFailed=9,
 		/// удаление данных из БД Kca на префиксе завершено
 		[EnumMember]
-		KcaModifyCompleted=10
+		KcaModifyCompleted=10,
+		/// импорт файла транзакций при восстановлении
+		[EnumMember]
+		ImportTransactionFile=11
 	}
 }

@@ -46,6 +46,14 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         /// <summary>
         /// Обновление ПО и КЦ.
         /// </summary>
-        Update = 20
+        Update = 20,
+        /// <summary>
+        /// Файлы, которые покрывает контрольная сумма APNxxxx.CRG.
+        /// </summary>
+        DoguTxt = 21,
+        DoguprTxt = 22,
+        InforaTxt = 23,
+        AlnktxtTxt = 24,
+        SetobjTxt = 25
     }
 }

@@ -24,7 +24,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
 
         static AppliedTaskRule()
         {
-            allowedAppliedTasksForTemplate[TemplateNodeType.Common] 
+            allowedAppliedTasksForTemplate[TemplateNodeType.Any] 
                 = new List<AppliedTaskNumber>() { AppliedTaskNumber.TrustedProgramsGroupExtension };
 
             allowedAppliedTasksForTemplate[TemplateNodeType.Coordinator] = new List<AppliedTaskNumber>
@@ -423,13 +423,13 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
             // not handled here throws ArgumentException.
             switch (this.NodeType)
             {
-                case NodeTypeForAppliedTask.Common:
+                case NodeTypeForAppliedTask.All:
                     return true;
 
                 case NodeTypeForAppliedTask.None:
                     return false;
 
-                case NodeTypeForAppliedTask.Server:
+                case NodeTypeForAppliedTask.WorkstationOrCoordinator:
                     return node is Coordinator || node is Workstation;
 
                 case NodeTypeForAppliedTask.Coordinator:
@@ -464,7 +464,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
         /// </summary>
         private bool IsTemplateNodeTypeCompatible(TemplateNodeType templateNodeTypen)
         {
-            return templateNodeTypen == TemplateNodeType.Common
+            return templateNodeTypen == TemplateNodeType.Any
                    || (this.NodeType.HasFlag(NodeTypeForAppliedTask.Coordinator) && templateNodeTypen == TemplateNodeType.Coordinator)
                    || (this.NodeType.HasFlag(NodeTypeForAppliedTask.Workstation) && templateNodeTypen == TemplateNodeType.Workstation)
                    || (this.NodeType.HasFlag(NodeTypeForAppliedTask.Endpoint) && templateNodeTypen == TemplateNodeType.Endpoint);

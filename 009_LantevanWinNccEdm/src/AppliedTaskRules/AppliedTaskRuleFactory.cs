@@ -141,7 +141,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
             // requirements or prohibitions specific to that task.
             mapping.AddMapping<VipnetFailoverAppliedTaskRule>
             (
-                AppliedTaskNumber.VipnetFailover
+                AppliedTaskNumber.ViPNetFailover
             );
             mapping.AddMapping<CommunicationAppliedTaskRule>
             (
@@ -157,15 +157,15 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
             );
             mapping.AddMapping<MonitoringAgentAppliedTaskRule>
             (
-                AppliedTaskNumber.ComputerMonitoringAgent
+                AppliedTaskNumber.MonitoringAgent
             );
             mapping.AddMapping<VipnetClusterAppliedTaskRule>
             (
-                AppliedTaskNumber.VipnetCluster
+                AppliedTaskNumber.VipNetCluster
             );
             mapping.AddMapping<NccAppliedTaskRule>
             (
-                AppliedTaskNumber.NCC
+                AppliedTaskNumber.Ncc
             );
             mapping.AddMapping<PublisherServiceAppliedTaskRule>
             (
@@ -177,23 +177,23 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
             );
             mapping.AddMapping<VipnetFailover100AppliedTaskRule>
             (
-                AppliedTaskNumber.VipnetFailover100
+                AppliedTaskNumber.ViPNetFailover100
             );
             mapping.AddMapping<VipnetFailover1000AppliedTaskRule>
             (
-                AppliedTaskNumber.VipnetFailover1000
+                AppliedTaskNumber.ViPNetFailover1000
             );
             mapping.AddMapping<VipnetFailover2000AppliedTaskRule>
             (
-                AppliedTaskNumber.VipnetFailover2000
+                AppliedTaskNumber.ViPNetFailover2000
             );
             mapping.AddMapping<CommunicatorAppliedTaskRule>
             (
-                AppliedTaskNumber.NccCommunicator
+                AppliedTaskNumber.Communicator
             );
             mapping.AddMapping<ConServerAppliedTaskRule>
             (
-                AppliedTaskNumber.CON
+                AppliedTaskNumber.ConServer
             );
             mapping.AddMapping<СutomerPushNotificationServerAppliedTaskRule>
             (
@@ -201,11 +201,11 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
             );
             mapping.AddMapping<VipnetFailover500AppliedTaskRule>
             (
-                AppliedTaskNumber.VipnetFailover500
+                AppliedTaskNumber.ViPNetFailover500
             );
             mapping.AddMapping<ClientForLinuxAppliedTaskRule>
             (
-                AppliedTaskNumber.VipnetClientLinux
+                AppliedTaskNumber.ClientForLinux
             );
             // Both codes share one rule type, but each gets its own instance built with its own
             // code.
@@ -283,7 +283,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
     {
         public СutomerPushNotificationServerAppliedTaskRule(AppliedTaskNumber code) : base(code) {}
 
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.ServerProduct; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Workstation; } }
         
         /// <summary>
         /// A new array is built on every read, so callers cannot change the requirement list of the

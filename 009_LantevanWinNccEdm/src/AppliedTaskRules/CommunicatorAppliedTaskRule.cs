@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
 
         protected override bool IgnoreAllSufficientFlag { get { return true; } }
 
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.ServerProduct; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Workstation; } }
 
         protected override AppliedTaskNumber[] RequiredTasks
         {

@@ -9,7 +9,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
     {
         public ConServerAppliedTaskRule(AppliedTaskNumber code) : base(code) { }
 
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.ServerProduct; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Workstation; } }
 
         protected override AppliedTaskNumber[] RequiredTasks { get { return new[] { AppliedTaskNumber.ComputerIp }; } }
     }

@@ -9,6 +9,6 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
     {
         public CoordinatorAppliedTaskRule(AppliedTaskNumber code) : base(code) { }
 
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.ServerOfNcc; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Coordinator; } }
     }
 }

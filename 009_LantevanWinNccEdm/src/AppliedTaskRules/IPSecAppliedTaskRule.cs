@@ -1,6 +1,5 @@
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Edm.AppliedTaskVerification;
 
 namespace Lantevan.WinNcc.Edm.AppliedTaskRules
 {
@@ -13,7 +12,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
         public IPSecAppliedTaskRule(AppliedTaskNumber code) : base(code) {}
 
         protected override bool IgnoreAllSufficientFlag { get { return true; } }
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.ServerOfNcc; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Coordinator; } }
         protected override AppliedTaskGroup? RequiredTaskGroup { get { return AppliedTaskGroup.VipnetIPSec; } }
     }
 }

@@ -16,6 +16,6 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
             get { return AppliedTaskGroup.CommunicationCheck; }
         }
 
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.ServerOfNcc; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Coordinator; } }
     }
 }

@@ -10,8 +10,8 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
     {
         public NccAppliedTaskRule(AppliedTaskNumber code) : base(code) {}
 
-        protected override AppliedTaskNumber? ForbiddenTaskOnNetwork { get { return AppliedTaskNumber.NCC; } }
+        protected override AppliedTaskNumber? ForbiddenTaskOnNetwork { get { return AppliedTaskNumber.Ncc; } }
 
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.ServerProduct; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Workstation; } }
     }
 }

@@ -11,8 +11,8 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
 
         protected override AppliedTaskNumber? ForbiddenTaskOnNetwork { get { return AppliedTaskNumber.PolicyManager; } }
 
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.ServerProduct; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Workstation; } }
 
-        protected override AppliedTaskNumber[] RequiredTasks { get { return new[] { AppliedTaskNumber.NCC }; } }
+        protected override AppliedTaskNumber[] RequiredTasks { get { return new[] { AppliedTaskNumber.Ncc }; } }
     }
 }

@@ -11,6 +11,6 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
 
         protected override AppliedTaskNumber? ForbiddenTaskOnNetwork { get { return AppliedTaskNumber.PublisherService; } }
 
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.ServerProduct; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Workstation; } }
     }
 }

@@ -1,6 +1,5 @@
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Edm.AppliedTaskVerification;
 
 namespace Lantevan.WinNcc.Edm.AppliedTaskRules
 {
@@ -15,8 +14,8 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
         protected override bool IgnoreAllSufficientFlag { get { return true; } }
         protected override AppliedTaskNumber[] ForbiddenTasksOnNode
         {
-            get { return new[] { AppliedTaskNumber.VipnetClientLinux }; }
+            get { return new[] { AppliedTaskNumber.ClientForLinux }; }
         }
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Server; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.WorkstationOrCoordinator; } }
     }
 }

@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
 
         protected override bool IgnoreAllSufficientFlag { get { return true; } }
 
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.ServerOfNcc; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Coordinator; } }
 
         protected override AppliedTaskNumber[] RequiredTasks
         {

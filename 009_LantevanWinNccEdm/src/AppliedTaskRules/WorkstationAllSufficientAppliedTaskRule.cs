@@ -11,6 +11,6 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
 
         protected override bool IsAllSufficient { get { return true; } }
 
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.ServerProduct; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Workstation; } }
     }
 }

@@ -12,6 +12,6 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
         {
         }
 
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Server; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.WorkstationOrCoordinator; } }
     }
 }

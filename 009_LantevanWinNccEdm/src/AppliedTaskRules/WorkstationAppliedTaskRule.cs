@@ -10,6 +10,6 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskRules
     {
         public WorkstationAppliedTaskRule(AppliedTaskNumber code) : base(code) { }
 
-        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.ServerProduct; } }
+        protected override NodeTypeForAppliedTask NodeType { get { return NodeTypeForAppliedTask.Workstation; } }
     }
 }

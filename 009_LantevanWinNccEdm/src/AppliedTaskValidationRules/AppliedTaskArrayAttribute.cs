@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         /// Создает экземпляр с заданным массивом.
         /// </summary>
         /// <param name="listOfTasks">Массив задач, которые обрабатываются реализованным <see cref="IAppliedTaskValidationRule"/>.</param>
-        public AppliedTaskArrayAttribute(AppliedTaskNumber[] listOfTasks)
+        public AppliedTaskArrayAttribute(params AppliedTaskNumber[] listOfTasks)
         {
             // When this constructor is used, AppliedTaskGroup keeps its enum default, so a reader
             // has to tell from ListOfTasks which form was applied.

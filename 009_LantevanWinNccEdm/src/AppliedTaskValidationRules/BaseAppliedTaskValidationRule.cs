@@ -112,7 +112,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
                 // silently ignored.
                 results.AddError(
                     string.Format(Resources.PropertyCannotBeSetForRole, propertyName, taskCode),
-                    ExceptionType.BusinessRuleException);
+                    ExceptionType.BusinessRuleError);
             }
 
             return results;

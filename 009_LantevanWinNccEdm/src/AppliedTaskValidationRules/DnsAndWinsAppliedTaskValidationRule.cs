@@ -14,7 +14,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
     /// One rule serves both the DNS and WINS roles; the IP address validator itself also checks
     /// that the role is one of these two.
     /// </summary>
-    [AppliedTaskArray(AppliedTaskNumber.DNS, AppliedTaskNumber.WINS)]
+    [AppliedTaskArray(AppliedTaskNumber.ServerDNS, AppliedTaskNumber.ServerWINS)]
     public class DnsAndWinsAppliedTaskValidationRule : BaseAppliedTaskValidationRule
     {
         #region Constructors and Destructors
@@ -46,7 +46,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             return new Dictionary<AppliedTaskRegistrationPropertyName, IPropertyValidator>
                    {
                        {
-                           AppliedTaskRegistrationPropertyName.IPAddress,
+                           AppliedTaskRegistrationPropertyName.IpAddress,
                            new IpAddressForDnsOrWinsPropertyValidator(null)
                        }
                    };

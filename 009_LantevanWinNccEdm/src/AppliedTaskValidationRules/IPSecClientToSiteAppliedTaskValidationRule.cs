@@ -53,7 +53,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         /// <inheritdoc />
         public override string GetDefaultValueForProperty(AppliedTaskRegistrationPropertyName propertyName)
         {
-            if (propertyName == AppliedTaskRegistrationPropertyName.ClientIpSecConnections)
+            if (propertyName == AppliedTaskRegistrationPropertyName.IPSecClientToSiteAmount)
             {
                 return DefaultIPSecClientToSiteElements.ToString();
             }
@@ -64,7 +64,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         /// <inheritdoc />
         public override ValidationResults Validate(IEntityRepository repository, AppliedTaskRegistration registration, AppliedTaskNumber taskCode, AppliedTaskRegistrationPropertyName propertyName, string propertyValue)
         {
-            if (propertyName == AppliedTaskRegistrationPropertyName.ClientIpSecConnections)
+            if (propertyName == AppliedTaskRegistrationPropertyName.IPSecClientToSiteAmount)
             {
                 int valueAsInt;
                 // A failed parse leaves zero, which does not match -1, so bad text falls through
@@ -80,7 +80,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
                     results.AddError(
                         string.Format(
                             Resources.ParameterValueForRoleIsNotInRange, propertyName, taskCode),
-                        ExceptionType.BusinessRuleException);
+                        ExceptionType.BusinessRuleError);
                     return results;
                 }
             }
@@ -117,7 +117,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             return new Dictionary<AppliedTaskRegistrationPropertyName, IPropertyValidator>
                    {
                        {
-                           AppliedTaskRegistrationPropertyName.ClientIpSecConnections, 
+                           AppliedTaskRegistrationPropertyName.IPSecClientToSiteAmount, 
                            new IntegerPropertyValidator(DefaultIPSecClientToSiteElements, AmountOfIPSecClientToSiteLeftBorder, amountOfNetworkObjectRightBorder)
                        }
                    };
@@ -133,7 +133,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             var networkNumber = this.LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber;
             var amountOfSettedIPSecClientToSiteProperties =
                 repository.GetAmountOfAdditionalProperties(
-                    AppliedTaskRegistrationPropertyName.ClientIpSecConnections, 
+                    AppliedTaskRegistrationPropertyName.IPSecClientToSiteAmount, 
                     networkNumber, 
                     registration.NetworkNode);
 

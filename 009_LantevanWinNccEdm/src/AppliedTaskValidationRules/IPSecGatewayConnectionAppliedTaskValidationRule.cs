@@ -53,7 +53,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         /// <inheritdoc />
         public override ValidationResults Validate(IEntityRepository repository, AppliedTaskRegistration registration, AppliedTaskNumber taskCode, AppliedTaskRegistrationPropertyName propertyName, string propertyValue)
         {
-            if (propertyName == AppliedTaskRegistrationPropertyName.GatewayIpSecConnections)
+            if (propertyName == AppliedTaskRegistrationPropertyName.IPSecGatewayConnectionAmount)
             {
                 int valueAsInt;
                 int.TryParse(propertyValue, out valueAsInt);
@@ -68,7 +68,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
                     results.AddError(
                         string.Format(
                             Resources.ParameterValueForRoleIsNotInRange, propertyName, taskCode),
-                        ExceptionType.BusinessRuleException);
+                        ExceptionType.BusinessRuleError);
                     return results;
                 }
             }
@@ -80,7 +80,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         /// <inheritdoc />
         public override string GetDefaultValueForProperty(AppliedTaskRegistrationPropertyName propertyName)
         {
-            if (propertyName == AppliedTaskRegistrationPropertyName.GatewayIpSecConnections)
+            if (propertyName == AppliedTaskRegistrationPropertyName.IPSecGatewayConnectionAmount)
             {
                 return DefaultIPsecGatewayConnectionElements.ToString();
             }
@@ -115,7 +115,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             return new Dictionary<AppliedTaskRegistrationPropertyName, IPropertyValidator>
                    {
                        {
-                           AppliedTaskRegistrationPropertyName.GatewayIpSecConnections, 
+                           AppliedTaskRegistrationPropertyName.IPSecGatewayConnectionAmount, 
                            new IntegerPropertyValidator(DefaultIPsecGatewayConnectionElements, AmountOfIPsecGatewayConnectionLeftBorder, amountOfNetworkObjectRightBorder)
                        }
                    };
@@ -131,7 +131,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             var networkNumber = this.LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber;
             var amountOfSettedIPSecGatewayConnectionProperties =
                 repository.GetAmountOfAdditionalProperties(
-                    AppliedTaskRegistrationPropertyName.GatewayIpSecConnections, networkNumber, registration.NetworkNode);
+                    AppliedTaskRegistrationPropertyName.IPSecGatewayConnectionAmount, networkNumber, registration.NetworkNode);
 
             // Remaining allowance is the licence's server connection count minus the amount
             // already set in the network; 10 allowed with 4 set leaves 6.

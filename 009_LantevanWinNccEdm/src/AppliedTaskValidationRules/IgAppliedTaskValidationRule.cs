@@ -32,10 +32,10 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         /// </summary>
         private readonly IgFirewallType[] allowedFirewallTypeValues = new[]
                                                                       {
-                                                                          IgFirewallType.Simple, IgFirewallType.Serial
+                                                                          IgFirewallType.FirewallTypeA, IgFirewallType.FirewallTypeD
                                                                       };
 
-        private readonly IgFirewallType defaultFirewallTypeValue = IgFirewallType.Simple;
+        private readonly IgFirewallType defaultFirewallTypeValue = IgFirewallType.FirewallTypeA;
 
         private readonly string defaultOpenInternetSignValue = "P";
 
@@ -69,14 +69,14 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         public override string GetDefaultValueForProperty(
             AppliedTaskRegistrationPropertyName propertyName)
         {
-            if (propertyName == AppliedTaskRegistrationPropertyName.FirewallType)
+            if (propertyName == AppliedTaskRegistrationPropertyName.IgFirewallType)
             {
                 // Must stay equal to defaultFirewallTypeValue, which GetValidators uses as the
                 // stored default.
-                return IgFirewallType.Simple.ToString();
+                return IgFirewallType.FirewallTypeA.ToString();
             }
 
-            if (propertyName == AppliedTaskRegistrationPropertyName.AllowedInternetSign)
+            if (propertyName == AppliedTaskRegistrationPropertyName.OpenInternetServerSign)
             {
                 return this.defaultOpenInternetSignValue;
             }
@@ -94,13 +94,13 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             return new Dictionary<AppliedTaskRegistrationPropertyName, IPropertyValidator>
                    {
                        {
-                           AppliedTaskRegistrationPropertyName.FirewallType,
+                           AppliedTaskRegistrationPropertyName.IgFirewallType,
                            new StringPropertyValidator(
                            this.defaultFirewallTypeValue.ToString(), 
                            this.allowedFirewallTypeValues.Select(x => x.ToString()).ToArray())
                        }, 
                        {
-                           AppliedTaskRegistrationPropertyName.AllowedInternetSign,
+                           AppliedTaskRegistrationPropertyName.OpenInternetServerSign,
                            new StringPropertyValidator(
                            this.defaultOpenInternetSignValue, 
                            new[] { this.defaultOpenInternetSignValue })

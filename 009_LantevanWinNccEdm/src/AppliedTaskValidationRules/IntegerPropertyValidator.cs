@@ -108,7 +108,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
                     {
                         results.AddError(
                             string.Format(Resources.ParameterValueForRoleIsNotInRange, propertyRuName, roleName),
-                            ExceptionType.BusinessRuleException);
+                            ExceptionType.BusinessRuleError);
                     }
                 }
             }
@@ -117,7 +117,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
                 // Text that does not parse, including null or empty, is reported as not a number.
                 results.AddError(
                     string.Format(Resources.ParameterValueForRoleIsNotANumber, propertyRuName, roleName),
-                    ExceptionType.BusinessRuleException);
+                    ExceptionType.BusinessRuleError);
             }
         }
 

@@ -59,10 +59,10 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         public void ValidateProperty(AppliedTaskNumber taskCode, AppliedTaskRegistrationPropertyName propertyName, string propertyValue, ValidationResults results)
         {
             // Guards against the validator being wired to another role or property.
-            if ((taskCode != AppliedTaskNumber.DNS && taskCode != AppliedTaskNumber.WINS)
-                || propertyName != AppliedTaskRegistrationPropertyName.IPAddress)
+            if ((taskCode != AppliedTaskNumber.ServerDNS && taskCode != AppliedTaskNumber.ServerWINS)
+                || propertyName != AppliedTaskRegistrationPropertyName.IpAddress)
             {
-                results.AddError(Resources.RoleTypeDoesNotMeetsSelectedProperty, ExceptionType.ArgumentException);
+                results.AddError(Resources.RoleTypeDoesNotMeetsSelectedProperty, ExceptionType.ArgumentError);
                 return;
             }
 
@@ -77,7 +77,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             {
                 if (!string.IsNullOrEmpty(ipAddress) && !IpAddressValidator.Validate(ipAddress))
                 {
-                    results.AddError(Resources.IPAddressError, ExceptionType.ArgumentException);
+                    results.AddError(Resources.IPAddressError, ExceptionType.ArgumentError);
                     // Only one address error is reported, however many entries are bad.
                     break;
                 }

@@ -80,9 +80,9 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         {
             switch (propertyName)
             {
-                case AppliedTaskRegistrationPropertyName.AmountOfDistributives:
+                case AppliedTaskRegistrationPropertyName.RestrictionOfDistributiveRequestsAmount:
                     return DefaultAmountOfDistributives.ToString();
-                case AppliedTaskRegistrationPropertyName.AmountOfCertificates:
+                case AppliedTaskRegistrationPropertyName.RestrictionOfСertificateRequestsAmount:
                     return DefaultAmountOfCertificates.ToString();
                 default:
                     throw new ArgumentException(string.Format(Resources.PropertyWithNameNotFound, propertyName));
@@ -93,7 +93,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             IEntityRepository repository, AppliedTaskRegistration registration, 
             AppliedTaskNumber taskCode, AppliedTaskRegistrationPropertyName propertyName, string propertyValue)
         {
-            if (propertyName == AppliedTaskRegistrationPropertyName.AmountOfCertificates)
+            if (propertyName == AppliedTaskRegistrationPropertyName.RestrictionOfСertificateRequestsAmount)
             {
                 int valueAsInt;
                 int.TryParse(propertyValue, out valueAsInt);
@@ -107,7 +107,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
                     results.AddError(
                         string.Format(Resources.ParameterValueForRoleCanBeSetNegativeIfCertificateRequestIsZero,
                                       propertyName, taskCode),
-                        ExceptionType.BusinessRuleException);
+                        ExceptionType.BusinessRuleError);
                     return results;
                 }
             }
@@ -137,12 +137,12 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             return new Dictionary<AppliedTaskRegistrationPropertyName, IPropertyValidator>
                    {
                        {
-                           AppliedTaskRegistrationPropertyName.AmountOfDistributives, 
+                           AppliedTaskRegistrationPropertyName.RestrictionOfDistributiveRequestsAmount, 
                            new IntegerPropertyValidator(DefaultAmountOfDistributives, 
                            AmountOfDistributivesLeftBorder, amountOfDistributivesRightBorder)
                        }, 
                        {
-                           AppliedTaskRegistrationPropertyName.AmountOfCertificates, 
+                           AppliedTaskRegistrationPropertyName.RestrictionOfСertificateRequestsAmount, 
                            new IntegerPropertyValidator(DefaultAmountOfCertificates, 
                            AmountOfCertificatesLeftBorder, amountOfCertificatesRightBorder)
                        }
@@ -159,7 +159,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             var networkNumber = this.LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber;
             var amountOfSettedDistributivesProperties =
                 repository.GetAmountOfAdditionalProperties(
-                    AppliedTaskRegistrationPropertyName.AmountOfDistributives, networkNumber, node);
+                    AppliedTaskRegistrationPropertyName.RestrictionOfDistributiveRequestsAmount, networkNumber, node);
 
             // Distributives are limited by NetworkObjectDto.MaxQuantityOfNetworkObjects, not by a
             // licence entry, minus the amount already set in the network.
@@ -178,7 +178,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             var networkNumber = this.LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber;
             var amountOfSettedCertificatesProperties =
                 repository.GetAmountOfAdditionalProperties(
-                    AppliedTaskRegistrationPropertyName.AmountOfCertificates, networkNumber, node);
+                    AppliedTaskRegistrationPropertyName.RestrictionOfСertificateRequestsAmount, networkNumber, node);
 
             // Certificates are limited by the licence's user certificate maximum minus the amount
             // already set; a maximum of 500 with 450 set leaves 50.

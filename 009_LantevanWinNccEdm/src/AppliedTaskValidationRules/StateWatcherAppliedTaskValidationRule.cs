@@ -74,12 +74,12 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             {
                 // The default for UnmanagedNodesCount comes from the derived-nodes constant, so
                 // this property and "derived nodes" are the same count here.
-                case AppliedTaskRegistrationPropertyName.UnmanagedNodesCount:
+                case AppliedTaskRegistrationPropertyName.StateWatcherDerivedNodesNumber:
                 {
                     int value = DefaultAmountOfDerivedNodes;
                     return value.ToString();
                 }
-                case AppliedTaskRegistrationPropertyName.ManagedNodesCount:
+                case AppliedTaskRegistrationPropertyName.StateWatcherManagedNodesNumber:
                     return DefaultAmountOfManagedNodes.ToString();
                 // Any other property name is not handled by this rule and is rejected, so a new
                 // property must be added both here and in GetValidators.
@@ -105,11 +105,11 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             return new Dictionary<AppliedTaskRegistrationPropertyName, IPropertyValidator>
             {
                 {
-                    AppliedTaskRegistrationPropertyName.UnmanagedNodesCount,
+                    AppliedTaskRegistrationPropertyName.StateWatcherDerivedNodesNumber,
                     new IntegerPropertyValidator(DefaultAmountOfDerivedNodes, AmountOfDerivedNodesLeftBorder, maxDerivedNodesAmount)
                 },
                 {
-                    AppliedTaskRegistrationPropertyName.ManagedNodesCount,
+                    AppliedTaskRegistrationPropertyName.StateWatcherManagedNodesNumber,
                     new IntegerPropertyValidator(DefaultAmountOfManagedNodes, AmountOfManagedNodesLeftBorder, maxManagedNodesAmount)
                 }
             };
@@ -126,7 +126,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         {
             int networkNumber = LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber;
             int amountOfDerivedNodesInClusters = repository.GetAmountOfAdditionalProperties(
-                AppliedTaskRegistrationPropertyName.UnmanagedNodesCount, networkNumber, registration.NetworkNode);
+                AppliedTaskRegistrationPropertyName.StateWatcherDerivedNodesNumber, networkNumber, registration.NetworkNode);
 
             // The subtraction is done on LicenseValue and only then turned into an int, so any
             // handling of special licence values stays inside LicenseValue.
@@ -140,7 +140,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         {
             int networkNumber = LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber;
             int amountOfManagedNodes = repository.GetAmountOfAdditionalProperties(
-                AppliedTaskRegistrationPropertyName.ManagedNodesCount, networkNumber, registration.NetworkNode);
+                AppliedTaskRegistrationPropertyName.StateWatcherManagedNodesNumber, networkNumber, registration.NetworkNode);
 
             return (LicenseContainer.LicenseInfo.AppTaskRegistrationAttributes.NodesInStateWatcherCount -
                 LicenseValue.FromInt(amountOfManagedNodes)).IntValue;

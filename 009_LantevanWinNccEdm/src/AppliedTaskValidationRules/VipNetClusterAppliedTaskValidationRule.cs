@@ -49,7 +49,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         public override string GetDefaultValueForProperty(AppliedTaskRegistrationPropertyName propertyName)
         {
             // ClusterElementsCount is the only property this rule supplies a default for.
-            if (propertyName == AppliedTaskRegistrationPropertyName.ClusterElementsCount)
+            if (propertyName == AppliedTaskRegistrationPropertyName.EfficientClusterElementsCount)
             {
                 return DefaultAmountOfClusterElements.ToString();
             }
@@ -74,7 +74,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             return new Dictionary<AppliedTaskRegistrationPropertyName, IPropertyValidator>
             {
                 {
-                    AppliedTaskRegistrationPropertyName.ClusterElementsCount,
+                    AppliedTaskRegistrationPropertyName.EfficientClusterElementsCount,
                     new IntegerPropertyValidator(DefaultAmountOfClusterElements, AmountOfClusterElementsLeftBorder, maxClusterElementsAmount)
                 }
             };
@@ -90,7 +90,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         {
             int networkNumber = LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber;
             int amountOfClusterElements = repository.GetAmountOfAdditionalProperties(
-                AppliedTaskRegistrationPropertyName.ClusterElementsCount, networkNumber, registration.NetworkNode);
+                AppliedTaskRegistrationPropertyName.EfficientClusterElementsCount, networkNumber, registration.NetworkNode);
 
             // The subtraction is done on LicenseValue before conversion, as in the other rules.
             return (LicenseContainer.LicenseInfo.AppTaskRegistrationAttributes.ClustersInVipNetClusterCount -

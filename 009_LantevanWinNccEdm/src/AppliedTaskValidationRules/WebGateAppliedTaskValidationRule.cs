@@ -52,7 +52,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         public override string GetDefaultValueForProperty(AppliedTaskRegistrationPropertyName propertyName)
         {
             // VirtualAddressCount is the only property this rule supplies a default for.
-            if (propertyName == AppliedTaskRegistrationPropertyName.VirtualAddressCount)
+            if (propertyName == AppliedTaskRegistrationPropertyName.WebGatewayAddressesNumber)
             {
                 return DefaultAmountOfWebGateAddresses.ToString();
             }
@@ -77,7 +77,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
             return new Dictionary<AppliedTaskRegistrationPropertyName, IPropertyValidator>
             {
                 {
-                    AppliedTaskRegistrationPropertyName.VirtualAddressCount,
+                    AppliedTaskRegistrationPropertyName.WebGatewayAddressesNumber,
                     new IntegerPropertyValidator(DefaultAmountOfWebGateAddresses, AmountOfWebGateAddressesLeftBorder, maxVirtualAddressesAmount)
                 }
             };
@@ -93,7 +93,7 @@ namespace Lantevan.WinNcc.Edm.AppliedTaskValidationRules
         {
             int networkNumber = LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber;
             int amountOfWebGateAddresses = repository.GetAmountOfAdditionalProperties(
-                AppliedTaskRegistrationPropertyName.VirtualAddressCount, networkNumber, registration.NetworkNode);
+                AppliedTaskRegistrationPropertyName.WebGatewayAddressesNumber, networkNumber, registration.NetworkNode);
 
             // The subtraction is done on LicenseValue before conversion, as in the other rules.
             return (LicenseContainer.LicenseInfo.AppTaskRegistrationAttributes.AddressesInWebGateCount -

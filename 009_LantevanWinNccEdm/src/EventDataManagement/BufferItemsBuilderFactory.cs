@@ -17,14 +17,14 @@ namespace Lantevan.WinNcc.Edm.EventDataManagement
 		{
 			// Unchanged entities yield no builders, so they produce no events at all, not even for
 			// their associations.
-			if (entity.EntityStateEntry.EventType == DomainEventType.Unchanged)
+			if (entity.EntityStateEntry.EventType == DomainEventType.None)
 			{
 				yield break;
 			}
 
 			// An association-only change has no object event of its own; only its associations
 			// below produce items.
-			if (entity.EntityStateEntry.EventType != DomainEventType.Association)
+			if (entity.EntityStateEntry.EventType != DomainEventType.AssociationChanged)
 			{
 				yield return new ObjectBufferItemBuilder(entity);
 			}

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Lantevan.WinNcc.Contracts;
+using Lantevan.WinNcc.Contracts.DataContracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
 
 namespace Lantevan.WinNcc.Edm.EventDataManagement
@@ -23,7 +24,7 @@ namespace Lantevan.WinNcc.Edm.EventDataManagement
         {
             // A new entry starts Unchanged, so the first recorded property moves it to Modified
             // through MarkAsModified(false).
-            this.EventType = DomainEventType.Unchanged;
+            this.EventType = DomainEventType.None;
             this.Associations = new List<AssociationInfo>();
         }
 
@@ -54,7 +55,7 @@ namespace Lantevan.WinNcc.Edm.EventDataManagement
         /// <param name="associationType">Тип связи</param>
         /// <param name="relationType">Тип отношений</param>
         /// <param name="eventType">Тип события</param>
-        public void Add(INccEntity2 left, INccEntity2 right, AssociationType associationType, RelationType relationType, DomainEventType eventType)
+        public void Add(INccEntity2 left, INccEntity2 right, AssociationType associationType, RelationType relationType = RelationType.ManyToOne, DomainEventType eventType = DomainEventType.Added)
         {
             this.Associations.Add(new AssociationInfo(left, right, associationType, relationType, eventType));
         }
@@ -89,7 +90,7 @@ namespace Lantevan.WinNcc.Edm.EventDataManagement
             this.properties.Clear();
             this.Associations.Clear();
             // Resets the entry so the next round of tracking starts empty and Unchanged.
-            this.EventType = DomainEventType.Unchanged;
+            this.EventType = DomainEventType.None;
         }
 
         /// <summary>
@@ -174,7 +175,7 @@ namespace Lantevan.WinNcc.Edm.EventDataManagement
         public void MarkAsModified(bool overwrite = false)
         {
             // overwrite true forces Modified over any current event type, for example Added.
-            if (EventType == DomainEventType.Unchanged || overwrite)
+            if (EventType == DomainEventType.None || overwrite)
             {
                 EventType = DomainEventType.Modified;
             }

@@ -129,7 +129,7 @@ namespace Lantevan.WinNcc.Edm.EventDataManagement
                 changedItems
                 .Where(i =>
                     i.EntityStateEntry.EventType == DomainEventType.Modified
-                    || i.EntityStateEntry.EventType == DomainEventType.Changed)
+                    || i.EntityStateEntry.EventType == DomainEventType.Modified)
                 .OfType<NetworkNode>()
                 .ToList();
 

@@ -27,7 +27,7 @@ namespace Lantevan.WinNcc.Edm.EventDataManagement
 			{
 				// The right side is reported as an Update, not with the association's own event
 				// type.
-				items.Add(new ObjectBufferItem(Association.Rigth, DomainEventType.Update, GetProperties(Association.Rigth)));
+				items.Add(new ObjectBufferItem(Association.Rigth, DomainEventType.Modified, GetProperties(Association.Rigth)));
 			}
 
 			return items;

@@ -23,12 +23,12 @@ namespace Lantevan.WinNcc.Edm.EventDataManagement
 			// Each side is checked on its own; either, both or neither may produce an item.
 			if (ShouldCreateEventData(left))
 			{
-				items.Add(new ObjectBufferItem(left, DomainEventType.Update, GetProperties(left)));
+				items.Add(new ObjectBufferItem(left, DomainEventType.Modified, GetProperties(left)));
 			}
 			INccEntity2 rigth = Association.Rigth;
 			if (ShouldCreateEventData(rigth))
 			{
-				items.Add(new ObjectBufferItem(rigth, DomainEventType.Update, GetProperties(rigth)));
+				items.Add(new ObjectBufferItem(rigth, DomainEventType.Modified, GetProperties(rigth)));
 			}
 			return items;
 		}

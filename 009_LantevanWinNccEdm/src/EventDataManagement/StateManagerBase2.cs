@@ -128,12 +128,12 @@ namespace Lantevan.WinNcc.Edm.EventDataManagement
 
             // Only Update and Add events are handled; any other event type is ignored. Since an
             // entry has one event type, at most one of the two branches runs.
-            if (eventType == DomainEventType.Update && modificationRules.ContainsKey(entityType))
+            if (eventType == DomainEventType.Modified && modificationRules.ContainsKey(entityType))
             {
                 ProcessChangesForModifiedEntity(stateEntry, unitOfWork);
             }
 
-            if (eventType == DomainEventType.Add && creationRules.ContainsKey(entityType))
+            if (eventType == DomainEventType.Added && creationRules.ContainsKey(entityType))
             {
                 // Each handled entity gets a fresh EntityRepository over the same unit of work.
                 ProcessChangesForAddedEntity(stateEntry, new EntityRepository(unitOfWork));

@@ -13,8 +13,6 @@ namespace Lantevan.WinNcc.Edm.Journals
 
     using Contracts;
 
-    using XmlSerializer = Lantevan.WinNcc.Core.SerializerHelper.XmlSerializer;
-
     using Properties;
 
 
@@ -142,7 +140,7 @@ namespace Lantevan.WinNcc.Edm.Journals
                 // does not persist; changes must go through AddProperty or AddProperties.
                 return string.IsNullOrEmpty(this.properties)
                            ? new EnvelopeProperties()
-                           : XmlSerializer.Deserialize<EnvelopeProperties>(this.properties);
+                           : SerializerHelper.XmlSerializer.Deserialize<EnvelopeProperties>(this.properties);
             }
         }
 
@@ -532,7 +530,7 @@ namespace Lantevan.WinNcc.Edm.Journals
 
             // Goes through the properties setter so the change is reported to the tracker and
             // saved.
-            this.properties = XmlSerializer.Serialize(properties);
+            this.properties = SerializerHelper.XmlSerializer.Serialize(properties);
         }
     }
 }

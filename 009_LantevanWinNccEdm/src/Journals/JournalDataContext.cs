@@ -626,6 +626,17 @@ namespace Lantevan.WinNcc.Edm.Journals {
             return base.ExecuteFunction<AuditSignInfo>("GetRecordsAndParticipantsSigns");
         }
 
+        /// <summary>
+        /// Выполняет скалярную функцию хранилища и возвращает ее результат.
+        /// </summary>
+        /// <param name="functionName">Имя функции в хранилище, например [Journal].[fn_Name].</param>
+        /// <param name="parameters">Параметры функции в порядке ее аргументов.</param>
+        public int ExecuteScalarFunction(string functionName, System.Data.Common.DbParameter[] parameters)
+        {
+            var arguments = string.Join(", ", parameters.Select(p => "@" + p.ParameterName.TrimStart('@')));
+            return ExecuteStoreQuery<int>(string.Format("SELECT {0}({1})", functionName, arguments), parameters).Single();
+        }
+
         #endregion
     }
     

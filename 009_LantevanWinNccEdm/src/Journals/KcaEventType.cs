@@ -3,7 +3,6 @@ namespace Lantevan.WinNcc.Edm.Journals
     using System.Data.Entity.Core.Objects.DataClasses;
     using System.Runtime.Serialization;
 
-    using Lantevan.WinNcc.Utils;
 
     /// <summary>
     /// Тип события KCA

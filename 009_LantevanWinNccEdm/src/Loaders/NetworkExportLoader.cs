@@ -46,7 +46,7 @@ namespace Lantevan.WinNcc.Edm.Loaders
 
 		public override FileContainer LoadContext(int contextId, IEntityRepository repository)
 		{
-			var context = new QueryObject(DomainModel.Repository);
+			var context = new QueryObject(DomainModel.Export);
 			// Here the context identifier is a network identifier, unlike SaveContext, which
 			// filters on the export Id.
 			context.Filters["Network.Id"] = contextId;			
@@ -65,7 +65,7 @@ namespace Lantevan.WinNcc.Edm.Loaders
 
 		public override void SaveContext(int contextId, FileContainer file, IEntityRepository repository)
 		{
-			QueryObject exportQO = new QueryObject(DomainModel.Repository);
+			QueryObject exportQO = new QueryObject(DomainModel.Export);
 			exportQO.Filters["Id"] = contextId;
 
             // When no export has this Id a new one is created, and the same identifier is then
@@ -75,7 +75,7 @@ namespace Lantevan.WinNcc.Edm.Loaders
 
 			export.FileName = file.Name;
 			export.Content = file.Content.ToByteArray();
-            export.SetExportStatus(ExportStatus.Created);
+            export.SetExportStatus(ExportStatus.RequireSending);
 			// An existing network link is kept; only an unlinked export is attached to the
 			// network.
 			if (export.Network == null)

@@ -6,9 +6,7 @@ using Lantevan.WinNcc.Contracts.Attributes;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Edm.EventDataManagement;
 using Lantevan.WinNcc.Edm.NHibernate;
-using Lantevan.WinNcc.Edm.NHibernate.Configuration;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Common;
 using Lantevan.WinNcc.Core;
 
 namespace Lantevan.WinNcc.Edm.NHibernate

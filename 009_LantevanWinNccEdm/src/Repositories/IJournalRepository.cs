@@ -7,6 +7,7 @@ namespace Lantevan.WinNcc.Edm.Repositories
     using System.Data.Entity.Core.Objects;
     using System.Data.Entity.Core.Objects.DataClasses;
     using System.Data.SqlClient;
+    using EntityState = System.Data.Entity.EntityState;
 
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Enumerations;

@@ -8,6 +8,7 @@ namespace Lantevan.WinNcc.Edm.Repositories
     using System.Data.Entity.Core.Objects;
     using System.Data.Entity.Core.Objects.DataClasses;
     using System.Data.SqlClient;
+    using EntityState = System.Data.Entity.EntityState;
     using System.Linq;
     using Contracts;
     using Contracts.Enumerations;

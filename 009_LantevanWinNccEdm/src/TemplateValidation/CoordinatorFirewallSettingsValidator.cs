@@ -9,7 +9,7 @@ namespace Lantevan.WinNcc.Edm.TemplateValidation
 	/// </summary>
 	public class CoordinatorFirewallSettingsValidator : TemplateSectionValidator<FirewallSettingsSection>
 	{
-		public override TemplateSectionType SectionType { get { return TemplateSectionType.CoordinatorFirewallSettings; } }
+		public override TemplateSectionType SectionType { get { return TemplateSectionType.FirewallSettings; } }
 
 		internal override Tuple<bool, string> ValidateSectionProtected(FirewallSettingsSection section)
 		{

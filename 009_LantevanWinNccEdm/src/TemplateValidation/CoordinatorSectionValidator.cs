@@ -7,7 +7,7 @@ namespace Lantevan.WinNcc.Edm.TemplateValidation
 {
 	public class CoordinatorSectionValidator : TemplateSectionValidator<CoordinatorSection>
 	{
-		public override TemplateSectionType SectionType { get { return TemplateSectionType.ServerAddress; } }
+		public override TemplateSectionType SectionType { get { return TemplateSectionType.Coordinator; } }
 
 		internal override Tuple<bool, string> ValidateSectionProtected(CoordinatorSection section)
 		{

@@ -12,6 +12,6 @@ namespace Lantevan.WinNcc.Edm.TemplateValidation
 		/// Reuses the coordinator check, requiring a coordinator id, for the ServerIpAddress
 		/// section.
 		/// </summary>
-		public override TemplateSectionType SectionType { get { return TemplateSectionType.ServerIpAddress; } }
+		public override TemplateSectionType SectionType { get { return TemplateSectionType.IPServer; } }
 	}
 }

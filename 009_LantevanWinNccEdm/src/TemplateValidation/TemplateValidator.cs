@@ -39,10 +39,10 @@ namespace Lantevan.WinNcc.Edm.TemplateValidation
 		{
 			validatorCache[TemplateSectionType.Name] = new NameSectionValidator();
 			validatorCache[TemplateSectionType.Roles] = new RolesSectionValidator();
-			validatorCache[TemplateSectionType.ServerIpAddress] = new ServerIpAddressSectionValidator();
+			validatorCache[TemplateSectionType.IPServer] = new ServerIpAddressSectionValidator();
 			// The ServerAddress section is checked by the coordinator validator.
-			validatorCache[TemplateSectionType.ServerAddress] = new CoordinatorSectionValidator();
-			validatorCache[TemplateSectionType.CoordinatorFirewallSettings] = new CoordinatorFirewallSettingsValidator();
+			validatorCache[TemplateSectionType.Coordinator] = new CoordinatorSectionValidator();
+			validatorCache[TemplateSectionType.FirewallSettings] = new CoordinatorFirewallSettingsValidator();
 			validatorCache[TemplateSectionType.EndpointFirewallSettings] = new EndpointFirewallSettingsValidator();
 		}
 	}

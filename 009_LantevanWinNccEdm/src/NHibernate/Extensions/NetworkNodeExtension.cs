@@ -18,19 +18,19 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Extensions
 
 			if (type == typeof(Workstation))
 			{
-				return DomainModel.WorkstationManagement;
+				return DomainModel.Workstation;
 			}
 			if (type == typeof(Coordinator))
 			{
-				return DomainModel.CoordinatorManagement;
+				return DomainModel.Coordinator;
 			}
 			if (type == typeof(Endpoint))
 			{
-				return DomainModel.EndpointManagement;
+				return DomainModel.Endpoint;
 			}
 			// Any other node type maps to all three management models together.
-			return DomainModel.WorkstationManagement | DomainModel.CoordinatorManagement
-					| DomainModel.EndpointManagement;
+			return DomainModel.Workstation | DomainModel.Coordinator
+					| DomainModel.Endpoint;
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using Lantevan.WinNcc.Edm.Enumerations;
 using NHibernate;
 using NHibernate.Mapping.ByCode;
 using NHibernate.Mapping.ByCode.Conformist;

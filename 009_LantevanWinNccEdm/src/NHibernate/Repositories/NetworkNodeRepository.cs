@@ -151,7 +151,7 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Repositories
                 {
                     // The status column is unboxed to int first, because an unboxing cast straight
                     // to the enum needs an int in the box.
-                    var link = new NetworkNodesLink((LinkStatus) (int) userLinkStatus[2], firstNode, secondNode, TechnicalLinkReasons.NoReason);
+                    var link = new NetworkNodesLink((LinkStatus) (int) userLinkStatus[2], firstNode, secondNode, TechnicalLinkReasons.None);
                     links.Add(link);
                 }
             }
@@ -172,6 +172,21 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Repositories
         }
 
         /// <summary>
+        /// Возвращает группы узлов, в которые входят заданные узлы (по одному разу каждую).
+        /// Callback for Batcher; each batch holds at most 500 ids.
+        /// </summary>
+        public List<NetworkGroup> GetNetworkGroupsOfNetworkNodes(List<int> batchOfIds)
+        {
+            NetworkNode node = null;
+            return UnitOfWork.Session.QueryOver<NetworkGroup>()
+                .JoinAlias(x => x.NetworkNodes, () => node)
+                .WhereRestrictionOn(() => node.Id).IsIn(batchOfIds)
+                .TransformUsing(Transformers.DistinctRootEntity)
+                .List()
+                .ToList();
+        }
+
+        /// <summary>
         /// Callback for Batcher; each batch holds at most 500 ids.
         /// </summary>
         private IEnumerable<NetworkNode> GetByListOfIds(List<int> batchOfIds)
@@ -189,7 +204,7 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Repositories
         internal NetworkNodesLink[] GetPossibleNetworkNodeLinksForProposedUsersLink(
             int userId,
             int divisionId,
-            LinkStatus? linkStatusId = LinkStatus.Proposed,
+            LinkStatus? linkStatusId = LinkStatus.EnabledInOwnNetwork,
             int linkId = 0)
         {
             var links = new List<NetworkNodesLink>();
@@ -206,7 +221,7 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Repositories
                     (LinkStatus)result["LinkStatusId"],
                     LoadById((int)result["Id1"]),
                     LoadById((int)result["Id2"]),
-                    TechnicalLinkReasons.NoReason);
+                    TechnicalLinkReasons.None);
                 links.Add(link);
             }
             return links.ToArray();

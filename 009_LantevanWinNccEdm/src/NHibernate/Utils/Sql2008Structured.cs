@@ -1,5 +1,8 @@
 using System;
 using System.Data;
+using System.Data.Common;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Data.SqlClient;
 using System.Xml;
 using NHibernate;
@@ -119,14 +122,13 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Utils
         /// Get the hashCode for the Object
         /// </summary>
         /// <param name="x">The object to get the hashCode for</param>
-        /// <param name="entityMode">The EntityMode to use</param>
         /// <returns></returns>
-        public int GetHashCode(object x, EntityMode entityMode)
+        public int GetHashCode(object x)
         {
             throw new NotSupportedException();
         }
 
-        public int GetHashCode(object x, EntityMode entityMode, ISessionFactoryImplementor factory)
+        public int GetHashCode(object x, ISessionFactoryImplementor factory)
         {
             throw new NotSupportedException();
         }
@@ -136,7 +138,7 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Utils
             throw new NotSupportedException();
         }
 
-        public object Hydrate(IDataReader rs, string[] names, ISessionImplementor session, object owner)
+        public object Hydrate(DbDataReader rs, string[] names, ISessionImplementor session, object owner)
         {
             throw new NotSupportedException();
         }
@@ -146,14 +148,13 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Utils
         /// </summary>
         /// <param name="x">The left object to compare</param>
         /// <param name="y">The right object to compare</param>
-        /// <param name="entityMode">The EntityMode to use</param>
         /// <returns>true if the objects are equal, otherwise false</returns>
-        public bool IsEqual(object x, object y, EntityMode entityMode)
+        public bool IsEqual(object x, object y)
         {
             throw new NotSupportedException();
         }
 
-        public bool IsEqual(object x, object y, EntityMode entityMode, ISessionFactoryImplementor factory)
+        public bool IsEqual(object x, object y, ISessionFactoryImplementor factory)
         {
             throw new NotSupportedException();
         }
@@ -163,9 +164,8 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Utils
         /// </summary>
         /// <param name="x">The left object to compare</param>
         /// <param name="y">The right object to compare</param>
-        /// <param name="entityMode">The EntityMode to use</param>
         /// <returns>true if the objects are the same, otherwise false</returns>
-        public bool IsSame(object x, object y, EntityMode entityMode)
+        public bool IsSame(object x, object y)
         {
             throw new NotSupportedException();
         }
@@ -174,15 +174,14 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Utils
         /// Get a copy of the value. This method only makes a difference to mutable objects.
         /// </summary>
         /// <param name="val">The object to copy</param>
-        /// <param name="entityMode">The EntityMode to use when creating the copy</param>
         /// <param name="factory">The current ISessionFactory</param>
         /// <returns>A copy, or the original object if the type is not mutable</returns>
-        public object DeepCopy(object val, EntityMode entityMode, ISessionFactoryImplementor factory)
+        public object DeepCopy(object val, ISessionFactoryImplementor factory)
         {
             throw new NotSupportedException();
         }
 
-        public object NullSafeGet(IDataReader rs, string[] names, ISessionImplementor session, object owner)
+        public object NullSafeGet(DbDataReader rs, string[] names, ISessionImplementor session, object owner)
         {
             throw new NotSupportedException();
         }
@@ -195,7 +194,7 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Utils
         /// <param name="session">The session from which the request originates</param>
         /// <param name="owner">The instance of the object owning the property</param>
         /// <returns>A property value converted from the field of the IDataReader</returns>
-        public object NullSafeGet(IDataReader rs, string name, ISessionImplementor session, object owner)
+        public object NullSafeGet(DbDataReader rs, string name, ISessionImplementor session, object owner)
         {
             throw new NotSupportedException();
         }
@@ -210,7 +209,7 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Utils
         /// <param name="settable">An array of booleans indicating which mapped columns are to be written to the IDbCommand.
         /// This is ultimately a concatenation of the results of <paramref name="IType.ToColumnNullness"/> for all the Type's properties.</param>
         /// <param name="session">The session from which the request originates.</param>
-        public void NullSafeSet(IDbCommand st, object value, int index, bool[] settable, ISessionImplementor session)
+        public void NullSafeSet(DbCommand st, object value, int index, bool[] settable, ISessionImplementor session)
         {
             throw new NotSupportedException();
         }
@@ -219,7 +218,7 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Utils
         /// This overload is the only working path: it turns the already created parameter at index
         /// into a table-valued parameter.
         /// </summary>
-        public void NullSafeSet(IDbCommand st, object value, int index, ISessionImplementor session)
+        public void NullSafeSet(DbCommand st, object value, int index, ISessionImplementor session)
         {
             // Only SqlClient supports Structured; any other provider throws NotSupportedException.
             if (st is SqlCommand)
@@ -316,10 +315,50 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Utils
             throw new NotSupportedException();
         }
 
-        public int Compare(object x, object y, EntityMode? entityMode)
+        public int Compare(object x, object y)
         {
             throw new NotSupportedException();
         }
+        #endregion
+        #region Asynchronous members
+
+        /// <summary>
+        /// Asynchronous forms of the members above; only NullSafeSetAsync works, like NullSafeSet.
+        /// </summary>
+        public Task NullSafeSetAsync(DbCommand st, object value, int index, ISessionImplementor session, CancellationToken cancellationToken)
+        {
+            NullSafeSet(st, value, index, session);
+            return Task.CompletedTask;
+        }
+
+        public Task NullSafeSetAsync(DbCommand st, object value, int index, bool[] settable, ISessionImplementor session, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public Task<bool> IsDirtyAsync(object old, object current, ISessionImplementor session, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public Task<bool> IsDirtyAsync(object old, object current, bool[] checkable, ISessionImplementor session, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public Task<bool> IsModifiedAsync(object oldHydratedState, object currentState, bool[] checkable, ISessionImplementor session, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public Task<object> NullSafeGetAsync(DbDataReader rs, string[] names, ISessionImplementor session, object owner, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public Task<object> NullSafeGetAsync(DbDataReader rs, string name, ISessionImplementor session, object owner, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public Task<object> HydrateAsync(DbDataReader rs, string[] names, ISessionImplementor session, object owner, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public Task<object> ResolveIdentifierAsync(object value, ISessionImplementor session, object owner, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public Task<object> SemiResolveAsync(object value, ISessionImplementor session, object owner, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public Task<object> ReplaceAsync(object original, object target, ISessionImplementor session, object owner, System.Collections.IDictionary copiedAlready, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public Task<object> ReplaceAsync(object original, object target, ISessionImplementor session, object owner, System.Collections.IDictionary copyCache, ForeignKeyDirection foreignKeyDirection, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public Task<object> DisassembleAsync(object value, ISessionImplementor session, object owner, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public Task<object> AssembleAsync(object cached, ISessionImplementor session, object owner, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public Task BeforeAssembleAsync(object cached, ISessionImplementor session, CancellationToken cancellationToken) => throw new NotSupportedException();
+
         #endregion
     }
 }

@@ -9,7 +9,6 @@ using Lantevan.WinNcc.Contracts.QueryObjects;
 using NHibernate;
 using NHibernate.Criterion;
 
-using NHibernateExtensions;
 
 namespace Lantevan.WinNcc.Edm.NHibernate.QueryObjectProcessors.PropertyTranslators
 {

@@ -55,8 +55,9 @@ namespace Lantevan.WinNcc.Edm.NHibernate.QueryObjectProcessors.PropertyTranslato
                 new[]
                     {
                         default(DomainModel),
-                        DomainModel.RangeSetting, DomainModel.SauAccount, DomainModel.PortRange, DomainModel.WiredNetwork, DomainModel.WiredNetworkTerminal, DomainModel.MobileNetwork,
-                        DomainModel.MobileNetworkTerminal, DomainModel.WirelessNetwork, DomainModel.WirelessNetworkTerminal
+                        DomainModel.AppliedTaskTemplate, DomainModel.AppliedTaskTemplateItem, DomainModel.EnvelopeRecordType, DomainModel.EnvelopeRecord, DomainModel.NetworkNodeRecord, DomainModel.EnvelopeJournal,
+                        DomainModel.EnvelopeRecordContent, DomainModel.AuditJournal, DomainModel.AuditEventParticipant,
+                        DomainModel.Channel, DomainModel.Workstations, DomainModel.UserConflict, DomainModel.CoordinatorConflict, DomainModel.NetMgmt
                     };
 
             return Enum.GetValues(typeof(DomainModel))

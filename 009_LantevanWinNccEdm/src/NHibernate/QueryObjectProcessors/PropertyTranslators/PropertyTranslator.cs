@@ -101,28 +101,28 @@ namespace Lantevan.WinNcc.Edm.NHibernate.QueryObjectProcessors.PropertyTranslato
             ICriterion restriction;
             switch (propertyInFilter.PropertyOperator)
             {
-                case FilterOperator.Equal:
+                case FilterOperator.Equals:
                     restriction = Restrictions.Eq(projection, propertyInFilter.PropertyValue);
                     break;
                 // Equals is a membership test: PropertyValue must implement ICollection, or the
                 // cast throws InvalidCastException.
-                case FilterOperator.Equals:
+                case FilterOperator.In:
                     restriction = new JoinedInExpression(projection, (System.Collections.ICollection)propertyInFilter.PropertyValue);
                     break;
-                case FilterOperator.NotEqual:
+                case FilterOperator.NotEquals:
                     // As SQL NOT (x = v), rows where the column is NULL are excluded as well.
                     restriction = Restrictions.Not(Restrictions.Eq(projection, propertyInFilter.PropertyValue));
                     break;
-                case FilterOperator.Greater:
+                case FilterOperator.More:
                     restriction = Restrictions.Gt(projection, propertyInFilter.PropertyValue);
                     break;
-                case FilterOperator.GreaterEqual:
+                case FilterOperator.MoreOrEqual:
                     restriction = Restrictions.Ge(projection, propertyInFilter.PropertyValue);
                     break;
                 case FilterOperator.Less:
                     restriction = Restrictions.Lt(projection, propertyInFilter.PropertyValue);
                     break;
-                case FilterOperator.LessEqual:
+                case FilterOperator.LessOrEqual:
                     restriction = Restrictions.Le(projection, propertyInFilter.PropertyValue);
                     break;
                 case FilterOperator.Like:
@@ -133,7 +133,7 @@ namespace Lantevan.WinNcc.Edm.NHibernate.QueryObjectProcessors.PropertyTranslato
                     // MatchMode.Anywhere wraps the value in %, e.g. "a_b" becomes %a[_]b%.
                     restriction = Restrictions.Like(projection, propertyValue, MatchMode.Anywhere);
                     break;
-                case FilterOperator.NotLike:
+                case FilterOperator.NotIn:
                     // NotLike is an exclusion from a collection, not a pattern match;
                     // PropertyValue must implement ICollection.
                     restriction = new JoinedInExpression(projection, (System.Collections.ICollection)propertyInFilter.PropertyValue).Not();

@@ -53,7 +53,7 @@ namespace Lantevan.WinNcc.Edm.NHibernate.QueryObjectProcessors.PropertyTranslato
                 VirtualPropertyTranslator.For("DivisionName").InnerJoin("Division", "Name")
             });
 
-            virtualProperties.Add(DomainModel.UserRegistration, new List<PropertyTranslator>
+            virtualProperties.Add(DomainModel.UserDivisionRegistration, new List<PropertyTranslator>
             {
                 VirtualPropertyTranslator.For("UserName").InnerJoin("User", "Name"),
                 VirtualPropertyTranslator.For("DivisionName").InnerJoin("Division", "Name")

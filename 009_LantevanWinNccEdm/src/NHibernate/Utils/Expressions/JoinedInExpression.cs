@@ -37,7 +37,7 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Utils.Expressions
             return this;
         }
 
-        public override SqlString ToSqlString(ICriteria criteria, ICriteriaQuery criteriaQuery, System.Collections.Generic.IDictionary<string, IFilter> enabledFilters)
+        public override SqlString ToSqlString(ICriteria criteria, ICriteriaQuery criteriaQuery)
         {
             // An empty list would produce "in ()", which is invalid SQL, so an always-false
             // condition is emitted instead, whether or not Not() was called.
@@ -46,7 +46,7 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Utils.Expressions
                 return new SqlString("1=0");
             }
 
-            var projectionColumns = CriterionUtil.GetColumnNames(projection.PropertyName, projection, criteriaQuery, criteria, enabledFilters).First();
+            var projectionColumns = CriterionUtil.GetColumnNames(projection.PropertyName, projection, criteriaQuery, criteria).First();
             var inValues = GetInValues();
             return new SqlStringBuilder()
                 .Add(projectionColumns)
