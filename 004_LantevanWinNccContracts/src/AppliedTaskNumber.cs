@@ -1289,5 +1289,7 @@ namespace Lantevan.WinNcc.Contracts
         PrvSwitchHW100V3 = 1270,
         [EnumMember]
         FailoverService = 1271,
+        [EnumMember]
+        ThroughTaskDescriptionWriter = 1272,
     }
 }

@@ -230,7 +230,7 @@ namespace Lantevan.WinNcc.FileWatcher
             // One pulse is recorded per file found on each pass, including files that later turn
             // out to be locked or unparsable.
             var controller = ServiceLocator.Current.Resolve<IStatisticsController<StatisticsKeyForFileWatcher>>();
-            controller.Pulse(Path.GetFileName(file), StatisticsKeyForFileWatcher.Exchange);
+            controller.Pulse(Path.GetFileName(file), StatisticsKeyForFileWatcher.GetCtlInFileWatcher);
         }
 
         /// <summary>

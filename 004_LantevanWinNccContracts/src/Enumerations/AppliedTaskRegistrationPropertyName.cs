@@ -175,6 +175,9 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
 
         [PropertyType(typeof(string))]
         [EnumMember]
-        Performers
+        Performers,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        IsVerifyCertificates
     }
 }

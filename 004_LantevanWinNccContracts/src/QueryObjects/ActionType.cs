@@ -30,6 +30,16 @@ namespace Lantevan.WinNcc.Contracts.QueryObjects
         /// The object is modified.
         /// </summary>
         [EnumMember]
-        Modify = 3
+        Modify = 3,
+        /// <summary>
+        /// Объект создан и затем изменен в том же запросе.
+        /// </summary>
+        [EnumMember]
+        CreateAndUpdate = 4,
+        /// <summary>
+        /// Объект создан копированием существующего.
+        /// </summary>
+        [EnumMember]
+        Copy = 5
     }
 }

@@ -49,6 +49,14 @@ namespace Lantevan.WinNcc.Contracts.Templates
         /// <summary>
         /// Раздел сервера WINS
         /// </summary>
-        WinsServers
+        WinsServers,
+        /// <summary>
+        /// Раздел настроек туннеля КЦ
+        /// </summary>
+        KcaTunnelConfig,
+        /// <summary>
+        /// Раздел времени обновления ключей
+        /// </summary>
+        KeyUpdateTime
     }
 }

@@ -130,14 +130,14 @@ namespace Lantevan.WinNcc.FileWatcher.Parsers
             }
 
             // The envelope is skipped when no receiver has the sender role.
-            if (!envelopeView.Receivers.Any(info => info.AppliedTask == AppliedTaskNumber.Sender))
+            if (!envelopeView.Receivers.Any(info => info.AppliedTask == AppliedTaskNumber.Ncc))
             {
-                return this.Skipped(Resources.SenderRoleNumberDoesNotEqual, (byte)AppliedTaskNumber.Sender);
+                return this.Skipped(Resources.SenderRoleNumberDoesNotEqual, (byte)AppliedTaskNumber.Ncc);
             }
 
             // Single throws when more than one receiver has the sender role; the exception reaches
             // ParseFile, and the next parser is tried.
-            var senderInfo = envelopeView.Receivers.Single(info => info.AppliedTask == AppliedTaskNumber.Sender);
+            var senderInfo = envelopeView.Receivers.Single(info => info.AppliedTask == AppliedTaskNumber.Ncc);
 
             var selfNetworkAddress = this.DataService.GetNetworAddressOfNccInOwnNetwork();
 

@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.FileWatcher.Parsers
 
             // Only a sender with the RFO applied task is accepted; every other role is rejected
             // before any network lookup.
-            if (nodeInfo.AppliedTask != AppliedTaskNumber.RFO)
+            if (nodeInfo.AppliedTask != AppliedTaskNumber.Ncc)
                 return Failed(Resources.SenderRoleNumberDoesNotEqual, (byte)4);
 
             // More than one receiver is rejected. Zero receivers passes here but fails the
