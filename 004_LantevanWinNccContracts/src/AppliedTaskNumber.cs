@@ -1291,5 +1291,25 @@ namespace Lantevan.WinNcc.Contracts
         FailoverService = 1271,
         [EnumMember]
         ThroughTaskDescriptionWriter = 1272,
+        [EnumMember]
+        ExpressSpeechCommunication = 1273,
+        [EnumMember]
+        ProxyServices = 1274,
+        [EnumMember]
+        SwitchingOfSubsystems = 1275,
+        [EnumMember]
+        ThinClient = 1276,
+        [EnumMember]
+        SnapShotZone = 1277,
+        [EnumMember]
+        CommonUsage = 1278,
+        [EnumMember]
+        OpenSubsystemsConnections = 1279,
+        [EnumMember]
+        ZoneAccess = 1280,
+        [EnumMember]
+        CryptoUtilsRemoteControl = 1281,
+        [EnumMember]
+        AdministrationClient = 1282,
     }
 }

@@ -125,5 +125,10 @@ namespace Lantevan.WinNcc.Contracts
         /// </summary>
         [ImportFileType(RegexPatternString = @"<itcs_license_package version=""2\.0"">", FileNameFormat = "*.drametec")]
         LicenseItc = 20,
+
+        /// <summary>
+        /// Тип файла не определен
+        /// </summary>
+        Unknown = 0,
     }
 }

@@ -34,7 +34,7 @@ namespace Lantevan.WinNcc.Directories
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.AapTxt; }
+            get { return DictionaryType.Apa; }
         }
 
         #endregion Public properties

@@ -71,10 +71,10 @@ namespace Lantevan.WinNcc.Directories
             // sections.
             var appliedTasksForDictionaryParameter = this.CreateParameter("@AppliedTasksForDictionary", new[]
                 {
-                    (int)AppliedTaskNumber.RegistrationCenter,
+                    (int)AppliedTaskNumber.RC,
                     (int)AppliedTaskNumber.CommunicationManager,
                     (int)AppliedTaskNumber.ChatAndFileExchange,
-                    (int)AppliedTaskNumber.FileExchangeAgent
+                    (int)AppliedTaskNumber.FileExchange
                 });
             using (var reader = new Reader("[Ncc].[usp_GetDataForApiTxt]", networkNodesIdsParameter, appliedTasksForDictionaryParameter))
             {
@@ -85,7 +85,7 @@ namespace Lantevan.WinNcc.Directories
             // If the settings manager returns something other than a SecuritySettingsSection, a
             // default-constructed section is used so that the later record builders never see
             // null.
-            var args = settingsManager.LoadSettings(SettingsType.SecuritySettings) as SecuritySettingsSection ?? new SecuritySettingsSection();
+            var args = settingsManager.LoadSettings(SettingsType.Security) as SecuritySettingsSection ?? new SecuritySettingsSection();
             this.apiTxtSecuritySettings = new ApiTxtSecuritySettings(args);
         }
         private void AddCommonRecords(List<ApiRecord> records)
@@ -104,9 +104,9 @@ namespace Lantevan.WinNcc.Directories
         {
             // Both the Reg Center values and the AppTask sections are emitted only for nodes
             // carrying this task.
-            if (data.AppliedTasksRegisteredOnNode.ContainsKey(AppliedTaskNumber.SecureAccessServer))
+            if (data.AppliedTasksRegisteredOnNode.ContainsKey(AppliedTaskNumber.RC))
             {
-                records.AddRange(GetRegCenterCategory(data.AppliedTasksRegisteredOnNode[AppliedTaskNumber.SecureAccessServer].Properties));
+                records.AddRange(GetRegCenterCategory(data.AppliedTasksRegisteredOnNode[AppliedTaskNumber.RC].Properties));
                 records.AddRange(this.GetAppliedTasksInformationCategory());
             }
         }
@@ -120,10 +120,10 @@ namespace Lantevan.WinNcc.Directories
             // matches repeat the same keys.
             AppliedTaskNumber[] securityWatchingAppliedTasks = new[]
                 {
-                    AppliedTaskNumber.SecurityWatchingGroup,
-                    AppliedTaskNumber.SecurityWatchingGroupAdmin,
-                    AppliedTaskNumber.SecurityWatchingGroupOperator,
-                    AppliedTaskNumber.ResourceMonitorAgent
+                    AppliedTaskNumber.StateWatcher,
+                    AppliedTaskNumber.StateWatcherServer,
+                    AppliedTaskNumber.StateWatcherConsole,
+                    AppliedTaskNumber.StateWatcherAgent
                 };
             foreach (AppliedTaskNumber appliedTaskNumber in securityWatchingAppliedTasks)
             {
@@ -142,7 +142,7 @@ namespace Lantevan.WinNcc.Directories
         }
         private void AddViPNetTerminalRecords(int nodeId, ApiTxtData data, List<ApiRecord> records)
         {
-            if (data.AppliedTasksRegisteredOnNode.ContainsKey(AppliedTaskNumber.ViPNetTerminalAgent))
+            if (data.AppliedTasksRegisteredOnNode.ContainsKey(AppliedTaskNumber.VipNetTerminal))
             {
                 // Without stored XML a fresh wrapper is used, so terminal records still come out
                 // with whatever values a new TerminalSettings holds.
@@ -261,12 +261,12 @@ namespace Lantevan.WinNcc.Directories
             var result = new List<ApiRecord>();
             foreach (var prop in properties)
             {
-                if (prop.Key == AppliedTaskRegistrationPropertyName.UserRequests)
+                if (prop.Key == AppliedTaskRegistrationPropertyName.RestrictionOfDistributiveRequestsAmount)
                 {
                     result.Add(new ApiRecord(ApiBuilder.RegCenterSectionName, "User Requests", prop.Value));
                 }
 
-                if (prop.Key == AppliedTaskRegistrationPropertyName.CertRequests)
+                if (prop.Key == AppliedTaskRegistrationPropertyName.RestrictionOfСertificateRequestsAmount)
                 {
                     result.Add(new ApiRecord(ApiBuilder.RegCenterSectionName, "Cert Requests", prop.Value));
                 }
@@ -376,11 +376,11 @@ namespace Lantevan.WinNcc.Directories
             string chat, fileExchange;
             // When the node has this task, both keys must be present in its properties, or the
             // indexer throws KeyNotFoundException.
-            if (txtData.AppliedTasksRegisteredOnNode.ContainsKey(AppliedTaskNumber.CommunicationAgent))
+            if (txtData.AppliedTasksRegisteredOnNode.ContainsKey(AppliedTaskNumber.Communication))
             {
-                Dictionary<AppliedTaskRegistrationPropertyName, string> props = txtData.AppliedTasksRegisteredOnNode[AppliedTaskNumber.CommunicationAgent].Properties;
-                chat = props[AppliedTaskRegistrationPropertyName.Chat];
-                fileExchange = props[AppliedTaskRegistrationPropertyName.FileExchange];
+                Dictionary<AppliedTaskRegistrationPropertyName, string> props = txtData.AppliedTasksRegisteredOnNode[AppliedTaskNumber.Communication].Properties;
+                chat = props[AppliedTaskRegistrationPropertyName.ChatSign];
+                fileExchange = props[AppliedTaskRegistrationPropertyName.FileExchangeSign];
             }
             else
             {
@@ -388,8 +388,8 @@ namespace Lantevan.WinNcc.Directories
                 fileExchange = "false";
             }
 
-            result.Add(new ApiRecord(ApiBuilder.CommunicationSectionName, "Chat", fileExchange));
-            result.Add(new ApiRecord(ApiBuilder.CommunicationSectionName, "FileExchange", chat));
+            result.Add(new ApiRecord(ApiBuilder.CommunicationSectionName, "Chat", chat));
+            result.Add(new ApiRecord(ApiBuilder.CommunicationSectionName, "FileExchange", fileExchange));
             return result;
         }
         private List<ApiRecord> GetMonitoringCategory(Dictionary<AppliedTaskRegistrationPropertyName, string> properties)
@@ -398,8 +398,8 @@ namespace Lantevan.WinNcc.Directories
             // TryGetValue leaves a missing property as null, and the record is still added with
             // that null value.
             string localStructureManager, localStructureResourceMonitorAgent;
-            properties.TryGetValue(AppliedTaskRegistrationPropertyName.LocalStructureManager, out localStructureManager);
-            properties.TryGetValue(AppliedTaskRegistrationPropertyName.LocalStructureResourceMonitorAgent, out localStructureResourceMonitorAgent);
+            properties.TryGetValue(AppliedTaskRegistrationPropertyName.StateWatcherManagedNodesNumber, out localStructureManager);
+            properties.TryGetValue(AppliedTaskRegistrationPropertyName.StateWatcherDerivedNodesNumber, out localStructureResourceMonitorAgent);
             result.Add(new ApiRecord(ApiBuilder.MonitoringSectionName, "MonitoringNodes", localStructureManager));
             result.Add(new ApiRecord(ApiBuilder.MonitoringSectionName, "MonitoringChildren", localStructureResourceMonitorAgent));
             return result;

@@ -26,7 +26,7 @@ namespace Lantevan.WinNcc.Directories
 		{
 			get
 			{
-				return DictionaryType.ApiRoutingInformationFile;
+				return DictionaryType.Api;
 			}
 		}
 

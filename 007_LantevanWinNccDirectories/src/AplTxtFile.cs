@@ -15,7 +15,7 @@ namespace Lantevan.WinNcc.Directories
 		{
 			get
 			{
-				return DictionaryType.AplLicensesFile;
+				return DictionaryType.Apl;
 			}
 		}
 

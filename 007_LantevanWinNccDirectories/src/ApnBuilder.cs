@@ -244,7 +244,7 @@ using Lantevan.WinNcc.Edm;
             ApnRecord ipAddressServerRole = record.Clone();
             // A Hotspot property of "H" selects 28, the server with open internet. Anything else,
             // including no property at all, selects 26.
-            if (ipAddressServerRole.HasProperty(AppliedTaskRegistrationPropertyName.Hotspot, "H"))
+            if (ipAddressServerRole.HasProperty(AppliedTaskRegistrationPropertyName.OpenInternetServerSign, "H"))
             {
                 ipAddressServerRole.AppId = IpAddressServerWithOpenInternetFunction;
             }
@@ -264,7 +264,7 @@ using Lantevan.WinNcc.Edm;
         private static bool HasIgFirewallTypeD(ApnRecord record)
         {
             return record.HasProperty(AppliedTaskRegistrationPropertyName.IgFirewallType,
-                                      IgFirewallType.D.ToString());
+                                      IgFirewallType.FirewallTypeD.ToString());
         }
 
         private ApnRecord CreateApnFromNode(int nodeId, string nodeName, int networkNumber, int innerNetworkId,
@@ -353,51 +353,51 @@ using Lantevan.WinNcc.Edm;
 
         private IEnumerable<ApnRecord> GetAdditionalRecordsOfCoordinatorEndpoint(NetworkNode node)
         {
-            return GetAdditionalRecords(AppliedTaskNumber.AplayingAdditionalRoleV3Hotspot, node, this.endpointRolesWithoutOpenInternet);
+            return GetAdditionalRecords(AppliedTaskNumber.CoordinatorEndpoint, node, this.endpointRolesWithoutOpenInternet);
         }
 
         private IEnumerable<ApnRecord> GetAdditionalRecordsOfCoordinatorHW10(NetworkNode node)
         {
-            return GetAdditionalRecords(AppliedTaskNumber.GatewayVipnetHW10, node, new[] { AppliedTaskNumber.GatewayVipnetHW30 });
+            return GetAdditionalRecords(AppliedTaskNumber.CoordinatorHW10, node, new[] { AppliedTaskNumber.CoordinatorHW10VSG });
         }
 
         private IEnumerable<ApnRecord> GetAdditionalRecordsOfHW1000(NetworkNode node)
         {
-            return GetAdditionalRecords(AppliedTaskNumber.Coordinator1000, node, new[] { AppliedTaskNumber.HW1000V3, AppliedTaskNumber.Failover5000Backup });
+            return GetAdditionalRecords(AppliedTaskNumber.HW1000, node, new[] { AppliedTaskNumber.HW1000V3, AppliedTaskNumber.CoordinatorVA1000 });
         }
 
         private IEnumerable<ApnRecord> GetAdditionalRecordsOfHW100B(NetworkNode node)
         {
-            return GetAdditionalRecords(AppliedTaskNumber.CoordinatorAppliedTaskB, node, new[] { AppliedTaskNumber.HW100V3 });
+            return GetAdditionalRecords(AppliedTaskNumber.HW100B, node, new[] { AppliedTaskNumber.HW100V3 });
         }
 
         private IEnumerable<ApnRecord> GetAdditionalRecordsOfHW100C(NetworkNode node)
         {
-            return GetAdditionalRecords(AppliedTaskNumber.CoordinatorAppliedTaskC, node, new[] { AppliedTaskNumber.V4NetCipherOnNode, AppliedTaskNumber.HW100V3D });
+            return GetAdditionalRecords(AppliedTaskNumber.HW100C, node, new[] { AppliedTaskNumber.V4NetCipherOnNode, AppliedTaskNumber.CoordinatorVA100 });
         }
 
         private IEnumerable<ApnRecord> GetAdditionalRecordsOfHW2000(NetworkNode node)
         {
-            return GetAdditionalRecords(AppliedTaskNumber.Coordinator2000, node, new[] { AppliedTaskNumber.HW2000V3_D, AppliedTaskNumber.Failover5000Main });
+            return GetAdditionalRecords(AppliedTaskNumber.HW2000, node, new[] { AppliedTaskNumber.HW2000V3_D, AppliedTaskNumber.CoordinatorVA2000 });
         }
 
         private IEnumerable<ApnRecord> GetAdditionalRecordsOfHWVA(NetworkNode node)
         {
-            return GetAdditionalRecords(AppliedTaskNumber.HW3000, node, new[] { AppliedTaskNumber.HW100V3D, AppliedTaskNumber.Failover5000Backup, AppliedTaskNumber.Failover5000Main, AppliedTaskNumber.HW500V3Cloud });
+            return GetAdditionalRecords(AppliedTaskNumber.CoordinatorHWVA, node, new[] { AppliedTaskNumber.CoordinatorVA100, AppliedTaskNumber.CoordinatorVA1000, AppliedTaskNumber.CoordinatorVA2000, AppliedTaskNumber.CoordinatorVA500 });
         }
 
         private IEnumerable<ApnRecord> GetAdditionalRecordsOfViPNetFailover(NetworkNode node)
         {
-            return GetAdditionalRecords(AppliedTaskNumber.Failover, node, new[] { AppliedTaskNumber.FailoverHW100V3, AppliedTaskNumber.FailoverHW1000V3, AppliedTaskNumber.FailoverHW2000V3_D });
+            return GetAdditionalRecords(AppliedTaskNumber.ViPNetFailover, node, new[] { AppliedTaskNumber.ViPNetFailover100, AppliedTaskNumber.ViPNetFailover1000, AppliedTaskNumber.ViPNetFailover2000 });
         }
 
         private IEnumerable<ApnRecord> GetAdditionalRecordsOfViPNetSecurityGateway(NetworkNode node)
         {
             return GetAdditionalRecords(AppliedTaskNumber.ViPNetSecurityGateway, node, new[]
                 {
-                    AppliedTaskNumber.GatewayVipnetHW30, AppliedTaskNumber.PrvHW100V3, AppliedTaskNumber.PrvHW2000V3_D,
-                    AppliedTaskNumber.PrvHW1000V3, AppliedTaskNumber.PrvSwitchHW2000V3_D, AppliedTaskNumber.PrvSwitchHW1000V3,
-                    AppliedTaskNumber.PrvSwitchHW100V3, AppliedTaskNumber.FailoverService, AppliedTaskNumber.HW500V3Cloud
+                    AppliedTaskNumber.CoordinatorHW10VSG, AppliedTaskNumber.CoordinatorHW100Disk1VSG, AppliedTaskNumber.CoordinatorHW2000VSG,
+                    AppliedTaskNumber.CoordinatorHW1000VSG, AppliedTaskNumber.PrvSwitchHW2000V3_D, AppliedTaskNumber.PrvSwitchHW1000V3,
+                    AppliedTaskNumber.PrvSwitchHW100V3, AppliedTaskNumber.FailoverService, AppliedTaskNumber.CoordinatorVA500
                 });
         }
 
@@ -559,7 +559,7 @@ using Lantevan.WinNcc.Edm;
             transactionOptions.IsolationLevel = IsolationLevel.ReadUncommitted;
             using (var transactionScopeDecorator
                 = new TransactionScopeDecorator(TransactionScopeOption.RequiresNew, transactionOptions))
-            using (var repository = new EntityRepository(new UnitOfWork(null)))
+            using (var repository = new EntityRepository(new UnitOfWork()))
             {
                 this.network = repository.GetOwnNetwork();
                 // Требование №57437
@@ -567,11 +567,11 @@ using Lantevan.WinNcc.Edm;
                 {
                     this.ncc = repository.GetNodeWithNccTask(network.Number);
                 }
-                var query = new QueryObject(DomainModel.MonitoringNetwork)
+                var query = new QueryObject(DomainModel.AppliedTaskRegistration)
                 {
                     Filters =
                     {
-                        ["AppliedTaskCode"] = AppliedTaskNumber.NetworkPolicyManager
+                        ["AppliedTaskCode"] = AppliedTaskNumber.PolicyManager
                     }
                 };
                 AppliedTaskRegistration aplayingPolicyManager =

@@ -51,7 +51,7 @@ namespace Lantevan.WinNcc.Directories
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.ApncrgTxt; }
+            get { return DictionaryType.ApnCrg; }
         }
 
         #endregion Public properties
@@ -79,42 +79,41 @@ namespace Lantevan.WinNcc.Directories
 
         private static readonly DictionaryType[] coordinatorTypes = new[]
             {
-                DictionaryType.ApntxtTxt,
-                DictionaryType.AputxtTxt,
-                DictionaryType.AapTxt,
+                DictionaryType.Apn,
+                DictionaryType.Apu,
+                DictionaryType.Apa,
                 DictionaryType.DoguTxt,
                 DictionaryType.DoguprTxt,
                 DictionaryType.InforaTxt,
-                DictionaryType.ApstxtTxt,
+                DictionaryType.Aps,
                 DictionaryType.AlnktxtTxt,
-                DictionaryType.Apctxt1Txt,
-                DictionaryType.Apctxt2Txt,
+                DictionaryType.Apc,
                 DictionaryType.SetobjTxt
             };
 
         private static readonly DictionaryType[] endpointTypes = new[]
             {
-                DictionaryType.ApntxtTxt,
-                DictionaryType.AputxtTxt,
-                DictionaryType.AapTxt,
+                DictionaryType.Apn,
+                DictionaryType.Apu,
+                DictionaryType.Apa,
                 DictionaryType.DoguTxt,
                 DictionaryType.DoguprTxt,
                 DictionaryType.InforaTxt,
-                DictionaryType.ApstxtTxt,
-                DictionaryType.Apctxt2Txt,
+                DictionaryType.Aps,
+                DictionaryType.Apc,
                 DictionaryType.SetobjTxt
             };
 
         private static readonly DictionaryType[] workstationTypes = new[]
             {
-                DictionaryType.ApntxtTxt,
-                DictionaryType.AputxtTxt,
-                DictionaryType.AapTxt,
+                DictionaryType.Apn,
+                DictionaryType.Apu,
+                DictionaryType.Apa,
                 DictionaryType.DoguTxt,
                 DictionaryType.DoguprTxt,
                 DictionaryType.InforaTxt,
-                DictionaryType.ApstxtTxt,
-                DictionaryType.Apctxt2Txt,
+                DictionaryType.Aps,
+                DictionaryType.Apc,
                 DictionaryType.SetobjTxt
             };
     }

@@ -30,7 +30,7 @@ namespace Lantevan.WinNcc.Directories
 		{
 			get
 			{
-				return DictionaryType.ApnRoutingPointsFile;
+				return DictionaryType.Apn;
 			}
 		}
 

@@ -29,7 +29,7 @@ namespace Lantevan.WinNcc.Directories
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.ApstxtTxt; }
+            get { return DictionaryType.Aps; }
         }
 
         #endregion Public properties

@@ -29,7 +29,7 @@ namespace Lantevan.WinNcc.Directories
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.AputxtTxt; }
+            get { return DictionaryType.Apu; }
         }
 
         #endregion Public properties

@@ -17,7 +17,7 @@ namespace Lantevan.WinNcc.Directories
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.ConfigXmlFile; }
+            get { return DictionaryType.ConfigXml; }
         }
 
         public override void Generate(NetworkNode node)

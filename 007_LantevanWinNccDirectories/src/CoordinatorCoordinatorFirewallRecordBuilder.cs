@@ -5,8 +5,8 @@ namespace Lantevan.WinNcc.Directories {
     /// <summary>
     /// Класс для построения записей брандмауэра для координаторов межсетевых.
     /// </summary>
-    [IpLirBuilder(FirewallSettings.FirewallType.Special, NodeType = Contracts.DomainModel.CoordinatorOfCoordinators)]
-    [IpLirBuilder(FirewallSettings.FirewallType.Special, NodeType = Contracts.DomainModel.CoordinatorOfNodes)]
+    [IpLirBuilder(FirewallSettings.FirewallType.Coordinator, NodeType = Contracts.DomainModel.Endpoint)]
+    [IpLirBuilder(FirewallSettings.FirewallType.Coordinator, NodeType = Contracts.DomainModel.Coordinator)]
     public class CoordinatorCoordinatorFirewallRecordBuilder : FirewallRecordBuilderForCoordinator<FirewallSettings.CoordinatorFirewallSettings> {
         
         /// <summary>
@@ -22,7 +22,7 @@ namespace Lantevan.WinNcc.Directories {
                 yield return new IplirAdrRecord(
                     node.NetworkAddress,
                     string.Format( "PRID={0}", settings.FirewallCoordinatorId ),
-                    FirewallSettings.ConfigurationType.Local );
+                    FirewallSettings.ConfigurationType.Any );
             }
         }
     }

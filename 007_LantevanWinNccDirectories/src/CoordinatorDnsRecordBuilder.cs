@@ -5,8 +5,8 @@ namespace Lantevan.WinNcc.Directories {
     /// <summary>
     /// Класс для получения записей для ipLIR.ini для DNS-адресов координаторов.
     /// </summary>
-    [IpLirBuilder( NodeType = Contracts.DomainModel.CoordinatorOfNodes )]
-    [IpLirBuilder( NodeType = Contracts.DomainModel.CoordinatorOfCoordinators )]
+    [IpLirBuilder( NodeType = Contracts.DomainModel.Coordinator )]
+    [IpLirBuilder( NodeType = Contracts.DomainModel.Endpoint )]
     public class CoordinatorDnsRecordBuilder : DnsRecordBuilder {
         
         /// <summary>
@@ -26,7 +26,7 @@ namespace Lantevan.WinNcc.Directories {
             yield return new IplirAdrRecord(
                 node.NetworkAddress,
                 GetDnsString( name, settings != null && settings.UseFirewall ? (int?)settings.Port : null ),
-                FirewallSettings.ConfigurationType.Local );
+                FirewallSettings.ConfigurationType.Any );
         }
     }
 }

@@ -6,8 +6,8 @@ namespace Lantevan.WinNcc.Directories {
     /// <summary>
     /// Класс для генерации записей для динамического брандмауэра
     /// </summary>
-    [IpLirBuilder( FirewallSettings.FirewallType.Dynamic, NodeType = Contracts.DomainModel.CoordinatorOfNodes )]
-    [IpLirBuilder( FirewallSettings.FirewallType.Dynamic, NodeType = Contracts.DomainModel.CoordinatorOfCoordinators )]
+    [IpLirBuilder( FirewallSettings.FirewallType.DynamicNAT, NodeType = Contracts.DomainModel.Coordinator )]
+    [IpLirBuilder( FirewallSettings.FirewallType.DynamicNAT, NodeType = Contracts.DomainModel.Endpoint )]
     public class CoordinatorDynamicFirewallRecordBuilder : FirewallRecordBuilderForCoordinator<FirewallSettings.DynamicNATCoordinatorSettings> {
 
         /// <summary>
@@ -24,14 +24,14 @@ namespace Lantevan.WinNcc.Directories {
                  string.Format(
                      "DYN{0}",
                      settings.RedirectTrafficThroughIPServer ? ":SRV" : string.Empty ),
-                 FirewallSettings.ConfigurationType.Local );
+                 FirewallSettings.ConfigurationType.Any );
 
             // A PRID entry is added only for a positive incoming-connections coordinator id.
             if( settings.InputConnectionsCoordinatorId > 0 ) {
                 yield return new IplirAdrRecord(
                     node.NetworkAddress,
                     string.Format( "PRID={0}", settings.InputConnectionsCoordinatorId ),
-                    FirewallSettings.ConfigurationType.Local );
+                    FirewallSettings.ConfigurationType.Any );
             }
 
             // Период опроса сервера записывается, только если он отличается от значения по умолчанию
@@ -41,7 +41,7 @@ namespace Lantevan.WinNcc.Directories {
                 yield return new IplirAdrRecord(
                     node.NetworkAddress,
                     string.Format( "TIMEOUT:{0}", settings.ServerPollPeriod ),
-                    FirewallSettings.ConfigurationType.Local );
+                    FirewallSettings.ConfigurationType.Any );
             }
         }
 
@@ -58,7 +58,7 @@ namespace Lantevan.WinNcc.Directories {
                        ? new IplirAdrRecord[0]
                        : from ip in settings.IPAddresses where !string.IsNullOrEmpty( ip )
                          select new IplirAdrRecord( node.NetworkAddress, string.Format( "{0}:OUT", ip ),
-                                                    FirewallSettings.ConfigurationType.Local );
+                                                    FirewallSettings.ConfigurationType.Any );
         }
     }
 }

@@ -6,8 +6,8 @@ namespace Lantevan.WinNcc.Directories {
     /// <summary>
     /// Класс для построения записей ipLIR.ini СХД.
     /// </summary>
-    [IpLirBuilder( FirewallSettings.FirewallType.Static, NodeType = Contracts.DomainModel.CoordinatorOfCoordinators )]
-    [IpLirBuilder( FirewallSettings.FirewallType.Static, NodeType = Contracts.DomainModel.CoordinatorOfNodes )]
+    [IpLirBuilder( FirewallSettings.FirewallType.StaticNAT, NodeType = Contracts.DomainModel.Endpoint )]
+    [IpLirBuilder( FirewallSettings.FirewallType.StaticNAT, NodeType = Contracts.DomainModel.Coordinator )]
     public class CoordinatorStaticFirewallRecordBuilder : FirewallRecordBuilderForCoordinator<FirewallSettings.StaticNATSettings> {
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace Lantevan.WinNcc.Directories {
                                                       settings.Port == 55777u ? "OUT"
                                                       : settings.Port.ToString(),
                                                       isFix ? ":FIX" : string.Empty ),
-                                       FirewallSettings.ConfigurationType.Local );
+                                       FirewallSettings.ConfigurationType.Any );
         }
 
         /// <summary>
@@ -51,12 +51,12 @@ namespace Lantevan.WinNcc.Directories {
 
             // Skipped when the fixed address equals the outer address, since the adapter record
             // already marks it FIX.
-            if( settings.AdapterIPAddressType == FirewallSettings.AdapterIPAddressType.ManuallySet &&
+            if( settings.AdapterIPAddressType == FirewallSettings.AdapterIPAddressType.IPAddress &&
                 settings.FixedIPAddress != outerIp && !string.IsNullOrEmpty(settings.FixedIPAddress)) {
                 yield return new IplirAdrRecord( node.NetworkAddress,
                                                  string.Format( "{0}:{1}:FIX", 
                                                     settings.FixedIPAddress, GetPortString((int)settings.Port)),
-                                                 FirewallSettings.ConfigurationType.Local );
+                                                 FirewallSettings.ConfigurationType.Any );
             }
         }
 
@@ -77,10 +77,10 @@ namespace Lantevan.WinNcc.Directories {
                        ? new IplirAdrRecord[0]
                        : from ip in settings.IPAddresses
                          where !string.IsNullOrEmpty( ip )
-                         where ip != outerIp || settings.AdapterIPAddressType != FirewallSettings.AdapterIPAddressType.ManuallySet
+                         where ip != outerIp || settings.AdapterIPAddressType != FirewallSettings.AdapterIPAddressType.IPAddress
                          select new IplirAdrRecord( node.NetworkAddress, 
                                                     string.Format( "{0}:{1}", ip, GetPortString((int)settings.Port) ),
-                                                    FirewallSettings.ConfigurationType.Local );
+                                                    FirewallSettings.ConfigurationType.Any );
         }
 
         /// <summary>

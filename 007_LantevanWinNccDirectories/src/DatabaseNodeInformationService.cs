@@ -93,7 +93,7 @@ namespace Lantevan.WinNcc.Directories
 
 		public void SaveDictionariesForNode(NetworkNode node, IEnumerable<AafRecord> records, IEntityRepository repository)
 		{
-			if (records.Any(x => x.DictionaryType == DictionaryType.NMatrix && x.DictionaryType == DictionaryType.J))
+			if (records.Any(x => x.DictionaryType == DictionaryType.NMatrix && x.DictionaryType == DictionaryType.NodeName))
 			{
 				throw new ArgumentException();
 			}
@@ -102,15 +102,15 @@ namespace Lantevan.WinNcc.Directories
 			var imito = GetDictionariesImito(records.Select(aaf => aaf.GetContent()));
 			// Same content that is still unsent or failed: nothing is rewritten, only the sending
 			// state is restored from the previous status.
-			if (imito == node.Imito && node.DictionaryStatus == KeyInformationStatus.NotSentOrErrorOccurred)
+			if (imito == node.Imito && node.DictionaryStatus == KeyInformationStatus.NotRequested)
 			{
-				if (node.PreviousDictionaryStatus == KeyInformationStatus.NotSentOrErrorOccurred)
+				if (node.PreviousDictionaryStatus == KeyInformationStatus.NotRequested)
 				{
 					node.PrepareDictionarySending(repository);
 				}
 
-				if (node.PreviousDictionaryStatus == KeyInformationStatus.SentSuccessfully ||
-				    node.PreviousDictionaryStatus == KeyInformationStatus.SentNotNotified)
+				if (node.PreviousDictionaryStatus == KeyInformationStatus.Loaded ||
+				    node.PreviousDictionaryStatus == KeyInformationStatus.Sent)
 				{
 					node.NotifyKcaRequiresKeySetGeneration(repository);
 					node.SetDictionaryStatus(node.PreviousDictionaryStatus);
@@ -239,8 +239,8 @@ namespace Lantevan.WinNcc.Directories
 			{
 				return false;
 			}
-			bool haveCertificatesLicenseValue = licenseInfo.AppTaskRegistrationAttributes.AvailabilityCA > LicenseValue.NotExists ||
-			                                       (licenseInfo.Version == LicenseVersion.Hardware && licenseInfo.HasSomeCertificates());
+			bool haveCertificatesLicenseValue = licenseInfo.AppTaskRegistrationAttributes.AvailabilityCA > LicenseValue.Forbidden ||
+			                                       (licenseInfo.Version == LicenseVersion.Reg && licenseInfo.HasSomeCertificates());
 			if (haveCertificatesLicenseValue)
 			{
 				return node.RegisteredUsers.Any(x => x.IssueCertificate);

@@ -220,7 +220,7 @@ namespace Lantevan.WinNcc.Directories
             // The file gets the task numbers of the MCAFTS group.
             result.Add(new ZalvodorReFile(ServiceLocator.Current.Resolve<ILicenseGenerator>(),
                                          repository.GetAppliedTaskNumbersByAppliedTaskGroup(
-                                             AppliedTaskGroup.MCAFTS)));
+                                             AppliedTaskGroup.Basic)));
             // Optional files are added only when the node has at least one registration for the
             // listed tasks.
             if (IsFileNecessary(node.Id, GetAppliedTasksForDrametecXml(), repository))
@@ -260,7 +260,7 @@ namespace Lantevan.WinNcc.Directories
             // Looks for registrations of this node whose task code is in the given set. One match
             // is enough.
             var query = new QueryObject(DomainModel.AppliedTaskRegistration);
-            query.Filters.AddProperty("AppliedTaskCode", taskNumbers, FilterOperator.InEnumerable);
+            query.Filters.AddProperty("AppliedTaskCode", taskNumbers, FilterOperator.In);
             query.Filters["NetworkNode"] = networkNodeId;
             return repository.GetEntityObjectsByQuery(query).Cast<AppliedTaskRegistration>().Any();
         }

@@ -67,7 +67,7 @@ namespace Lantevan.WinNcc.Directories
 			TransactionScopeDecorator transactionScopeDecorator = new TransactionScopeDecorator(TransactionScopeOption.RequiresNew, transactionOptions);
 			try
 			{
-				using (IEntityRepository entityRepository = new EntityRepository(new UnitOfWork(null)))
+				using (IEntityRepository entityRepository = new EntityRepository(new UnitOfWork()))
 				{
 					// OwnNetworkNumber must be registered, and a network with that number must
 					// exist, or this fails.
@@ -152,7 +152,7 @@ namespace Lantevan.WinNcc.Directories
 			try
 			{
 				int num;
-				using (IEntityRepository entityRepository = new EntityRepository(new UnitOfWork(null)))
+				using (IEntityRepository entityRepository = new EntityRepository(new UnitOfWork()))
 				{
 					// The coordinator list is queried only when the count is above zero.
 					num = entityRepository.GetCoordinatorsCountForNodeList(nodeIds);

@@ -11,25 +11,25 @@ namespace Lantevan.WinNcc.Directories
 			string s = string.Format("{0:X4}", node.InnerNetworkIdentifier);
 			switch (dictionaryType)
 			{
-				case DictionaryType.DnsFile:
+				case DictionaryType.Dns:
 					return string.Format("Dns.txt");
-				case DictionaryType.ApnRoutingPointsFile:
+				case DictionaryType.Apn:
 					return string.Format("apn{0}.txt", s);
-				case DictionaryType.ApuProtocolsFile:
+				case DictionaryType.Apu:
 					return string.Format("apu{0}.txt", s);
-				case DictionaryType.ApaPartnerNodesListFile:
+				case DictionaryType.Apa:
 					return string.Format("apa{0}.txt", s);
-				case DictionaryType.ApcSessionsControlFile:
+				case DictionaryType.Apc:
 					return string.Format("apc{0}.txt", s);
-				case DictionaryType.AplLicensesFile:
+				case DictionaryType.Apl:
 					return string.Format("apl{0}.txt", s);
-				case DictionaryType.ApsSubscribersListFile:
+				case DictionaryType.Aps:
 					return string.Format("aps{0}.txt", s);
-				case DictionaryType.ApiRoutingInformationFile:
+				case DictionaryType.Api:
 					return string.Format("api{0}.txt", s);
 				// Coordinators are named by their decimal number inside the network, other nodes
 				// by four-digit hex of the inner id.
-				case DictionaryType.MapFile:
+				case DictionaryType.NodeMap:
 					if (node is Coordinator)
 					{
 						return string.Format("NODE{0:d}.map", (node as Coordinator).NumberInsideNetwork);
@@ -37,33 +37,33 @@ namespace Lantevan.WinNcc.Directories
 					return string.Format("NODE{0:X4}.map", node.InnerNetworkIdentifier);
 				// XNW files exist only for coordinators; other nodes fall through to an empty
 				// name.
-				case DictionaryType.XnwFile:
+				case DictionaryType.NodeXnw:
 					if (node is Coordinator)
 					{
 						return string.Format("NODE{0:d}.xnw", (node as Coordinator).NumberInsideNetwork);
 					}
 					break;
-				case DictionaryType.TunFile:
+				case DictionaryType.NodeTun:
 					if (node is Coordinator)
 					{
 						return string.Format("NODE{0:d}.tun", (node as Coordinator).NumberInsideNetwork);
 					}
 					return string.Format("NODE{0:X4}.tun", node.InnerNetworkIdentifier);
-				case DictionaryType.CertificateRevocationListFile:
+				case DictionaryType.ApnCrg:
 					return string.Format("apn{0}.crg", s);
-				case DictionaryType.ExtNetDocFile:
+				case DictionaryType.ExtNet:
 					return "EXTNET.DOC";
-				case DictionaryType.IpLirAddressesFile:
+				case DictionaryType.IplirAddr:
 					return "IPLIRADR.DOC";
-				case DictionaryType.NMatrixFile:
+				case DictionaryType.NMatrix:
 					return "NMAtrix.DAT";
-				case DictionaryType.NodeNameFile:
+				case DictionaryType.NodeName:
 					return "Nodename.doc";
-				case DictionaryType.License:
+				case DictionaryType.LantevanRe:
 					return "lantevan.re";
-				case DictionaryType.Config:
+				case DictionaryType.ConfigXml:
 					return "config.xml";
-				case DictionaryType.Drametec:
+				case DictionaryType.drametecXml:
 					return "drametec.xml";
 			}
 			// Unknown types, and XNW for non-coordinators, return an empty string.

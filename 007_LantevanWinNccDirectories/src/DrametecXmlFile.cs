@@ -16,7 +16,7 @@ namespace Lantevan.WinNcc.Directories
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.DrameTecXmlFile; }
+            get { return DictionaryType.drametecXml; }
         }
 
         /// <summary>

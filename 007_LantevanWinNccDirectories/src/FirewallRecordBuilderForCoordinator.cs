@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using FirewallSettings = Lantevan.WinNcc.Contracts.FirewallSettings;
 
 namespace Lantevan.WinNcc.Directories {
@@ -23,7 +24,7 @@ namespace Lantevan.WinNcc.Directories {
                 string.Format(
                     "E:{0}-0.0.0.0:OUT",
                     string.IsNullOrEmpty( settings.FirewallAdapterIPAddress ) ? "0.0.0.0" : settings.FirewallAdapterIPAddress ),
-                FirewallSettings.ConfigurationType.Local );
+                FirewallSettings.ConfigurationType.Any );
         }
 
         /// <summary>
@@ -49,6 +50,28 @@ namespace Lantevan.WinNcc.Directories {
         }
 
         /// <summary>
+        /// Получить собственные записи узла по каждой его настройке брандмауэра типа <typeparamref name="TSettings"/>:
+        /// запись с адресом адаптера, если нужно, и записи координатора.
+        /// </summary>
+        /// <param name="node">Настраиваемый узел.</param>
+        /// <returns>Перечисление записей.</returns>
+        protected override IEnumerable<IplirAdrRecord> GetOwnRecordsForNode( NetworkNodeData node ) {
+            return node.GetFirewallSettings().OfType<TSettings>()
+                .SelectMany( settings => GetAdapterIpRecordIfSetted( node, settings ).Concat( GetOwnRecordsForCoordinator( node, settings ) ) );
+        }
+
+        /// <summary>
+        /// Получить публичные записи связанного узла по каждой его настройке брандмауэра типа <typeparamref name="TSettings"/>.
+        /// </summary>
+        /// <param name="ownNode">Узел, для которого создаются записи.</param>
+        /// <param name="linkedNode">Связанный узел.</param>
+        /// <returns>Перечисление записей.</returns>
+        protected override IEnumerable<IplirAdrRecord> GetPublicRecordsForNode( NetworkNodeData ownNode, NetworkNodeData linkedNode ) {
+            return linkedNode.GetFirewallSettings().OfType<TSettings>()
+                .SelectMany( settings => GetPublicRecordsForCoordinator( linkedNode, settings ) );
+        }
+
+        /// <summary>
         ///  Получить запись с адрессом адаптера, если нужно.
         /// </summary>
         /// <param name="node">Настраиваемый узел.</param>
@@ -57,7 +80,7 @@ namespace Lantevan.WinNcc.Directories {
         private IEnumerable<IplirAdrRecord> GetAdapterIpRecordIfSetted( NetworkNodeData node, TSettings settings ) {
             // The adapter record is produced only when the adapter address type is ManuallySet;
             // otherwise the sequence is empty.
-            if( settings.AdapterIPAddressType == FirewallSettings.AdapterIPAddressType.ManuallySet ) {
+            if( settings.AdapterIPAddressType == FirewallSettings.AdapterIPAddressType.IPAddress ) {
                 yield return GetAdapterIpRecord( node, settings );
             }
         }

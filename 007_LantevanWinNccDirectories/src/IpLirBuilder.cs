@@ -234,7 +234,7 @@ namespace Lantevan.WinNcc.Directories
             IEnumerable<DomainModel> domainModels = new[]
             {
                 nodeType,
-                DomainModel.Any
+                DomainModel.NetworkNode
             };
             IEnumerable<FirewallType?> allFirewallTypes = firewallTypes
                 .Select(item => new FirewallType?(item)).Concat(new FirewallType?[] {null});
@@ -836,7 +836,7 @@ namespace Lantevan.WinNcc.Directories
                 return new List<IplirAdrRecord>();
             }
 
-            bool isSupportDynamicFirewall = ContainsFirewallType(linkedNode, FirewallType.Dynamic);
+            bool isSupportDynamicFirewall = ContainsFirewallType(linkedNode, FirewallType.DynamicNAT);
 
             if (!isSupportDynamicFirewall)
             {

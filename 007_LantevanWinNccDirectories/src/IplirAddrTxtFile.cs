@@ -19,7 +19,7 @@ namespace Lantevan.WinNcc.Directories
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.IplirAddrTxtFile; }
+            get { return DictionaryType.IplirAddr; }
         }
 
         /// <summary>

@@ -24,9 +24,9 @@ namespace Lantevan.WinNcc.Directories
 
         public override string GetStringValue()
         {
-            // With DontUse the line is "address 17 field". Otherwise the enum member name and a
+            // With Any the line is "address 17 field". Otherwise the enum member name and a
             // colon go before the field.
-            return ConfigurationType == ConfigurationType.DontUse
+            return ConfigurationType == ConfigurationType.Any
                        ? Address + " 17 " + RecordField
                        : Address + " 17 " + ConfigurationType + ":" + RecordField;
         }

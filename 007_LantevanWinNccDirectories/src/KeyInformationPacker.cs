@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Repositories;
+using static Lantevan.WinNcc.NativeInterop.PackKe;
 
 namespace Lantevan.WinNcc.Directories
 {
@@ -10,18 +11,6 @@ namespace Lantevan.WinNcc.Directories
     /// </summary>
     public class KeyInformationPacker
     {
-        [DllImport("pack_ke.dll", EntryPoint = "PKEGlueOpenBuffer", CallingConvention = CallingConvention.Cdecl)]
-        private static extern IntPtr PKEGlueOpenBuffer(byte[] buffer, int size);
-
-        [DllImport("pack_ke.dll", EntryPoint = "PKEGlueAddFile", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int PKEGlueAddFile(IntPtr handle, string name, byte[] data, int dataSize, int attr, DateTime lastWriteTime);
-
-        [DllImport("pack_ke.dll", EntryPoint = "PKEGlueSerializeToBuffer", CallingConvention = CallingConvention.Cdecl)]
-        private static extern int PKEGlueSerializeToBuffer(IntPtr handle, IntPtr buffer, out int bufferSize);
-
-        [DllImport("pack_ke.dll", EntryPoint = "PKEGlueCloseObject", CallingConvention = CallingConvention.Cdecl)]
-        private static extern void PKEGlueCloseObject(IntPtr handle);
-        
         /// <summary>
         /// Упаковывает данные обновлений криптоокружения в пакет с ключевой информацией.
         /// </summary>

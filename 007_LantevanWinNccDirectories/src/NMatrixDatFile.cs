@@ -28,7 +28,7 @@ namespace Lantevan.WinNcc.Directories
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.NMatrixDatFile; }
+            get { return DictionaryType.NMatrix; }
         }
 
         /// <summary>

@@ -184,7 +184,7 @@ namespace Lantevan.WinNcc.Directories
 			{
 				// Enabled ФПСУ_IP4 entries are replaced by the workstation settings of the
 				// ServerIPAddress node; with no ServerIPAddress the entry is dropped entirely.
-				if (firewallSetting.FirewallType == FirewallType.ФПСУ_IP4)
+				if (firewallSetting.FirewallType == FirewallType.RequestOnIPServer)
 				{
 					//и настройки для узла отключены, возвращаем их как есть
 					if(!firewallSetting.UseFirewall)
@@ -202,7 +202,7 @@ namespace Lantevan.WinNcc.Directories
 							// No stored workstation settings on the server node means defaults for
 							// a workstation with ФПСУ_IP4, enabled.
 							yield return FirewallSettingsFactory.Create(Contracts.FirewallSettings.NodeType.Workstation,
-								Contracts.FirewallSettings.FirewallType.ФПСУ_IP4, true);
+								Contracts.FirewallSettings.FirewallType.RequestOnIPServer, true);
 						}
 						else
 						{
@@ -241,7 +241,7 @@ namespace Lantevan.WinNcc.Directories
 				// length and order; an enabled ФПСУ_IP4 entry without ServerIPAddress yields
 				// nothing here too.
 				FirewallType type = FirewallSettingsFactory.GetFirewallSettingsFirewallTypeParam (firewallSetting);
-				if (type == FirewallType.ФПСУ_IP4)
+				if (type == FirewallType.RequestOnIPServer)
 				{
 					bool useFirewall = FirewallSettingsFactory.GetFirewallSettingsUseFirewallParam(firewallSetting);
 					//и настройки для узла отключены, возвращаем тип как есть
@@ -257,7 +257,7 @@ namespace Lantevan.WinNcc.Directories
 						//если их нет, то используем тип по умолчанию ФПСУ_IP4
 						if(this.ServerIPAddress.WorkstationFirewallSettings == null)
 						{
-							yield return Contracts.FirewallSettings.FirewallType.ФПСУ_IP4;
+							yield return Contracts.FirewallSettings.FirewallType.RequestOnIPServer;
 						}
 						else
 						{

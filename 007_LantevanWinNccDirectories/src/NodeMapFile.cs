@@ -22,7 +22,7 @@ namespace Lantevan.WinNcc.Directories
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.NodeMapFile; }
+            get { return DictionaryType.NodeMap; }
         }
 
         public override void Generate(NetworkNode node)

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using Lantevan.WinNcc.Edm;
-using QuickGraph;
-using QuickGraph.Algorithms;
-using QuickGraph.Algorithms.ShortestPath;
+using QuikGraph;
+using QuikGraph.Algorithms;
+using QuikGraph.Algorithms.ShortestPath;
 
 namespace Lantevan.WinNcc.Directories
 {

@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Directories
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.NetNameFile; }
+            get { return DictionaryType.NodeName; }
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace Lantevan.WinNcc.Directories
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.NodeTunFile; }
+            get { return DictionaryType.NodeTun; }
         }
 
         /// <summary>

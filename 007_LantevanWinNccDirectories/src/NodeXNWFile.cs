@@ -24,7 +24,7 @@ namespace Lantevan.WinNcc.Directories
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.NodeXnwFile; }
+            get { return DictionaryType.NodeXnw; }
         }
 
         public override void Generate(NetworkNode node)

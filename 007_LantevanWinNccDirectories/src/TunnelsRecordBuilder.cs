@@ -9,7 +9,7 @@ namespace Lantevan.WinNcc.Directories
     /// Repeated attribute, allowed through AllowMultiple, registers the builder for both servers
     /// and coordinators.
     /// </summary>
-    [IpLirBuilder(NodeType = DomainModel.Server)]
+    [IpLirBuilder(NodeType = DomainModel.Endpoint)]
     [IpLirBuilder(NodeType = DomainModel.Coordinator)]
     public class TunnelsRecordBuilder : IpLirRecordBuilderBase
     {
@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.Directories
                 {
                     ipl = ipl + "-" + ipRange.IPRight;
                 }
-                result.Add(new IplirAdrRecord(node.NetworkAddress, ipl, Contracts.FirewallSettings.ConfigurationType.All));
+                result.Add(new IplirAdrRecord(node.NetworkAddress, ipl, Contracts.FirewallSettings.ConfigurationType.Any));
             }
 
             return result;

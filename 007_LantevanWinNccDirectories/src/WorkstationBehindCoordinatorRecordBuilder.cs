@@ -44,7 +44,7 @@ namespace Lantevan.WinNcc.Directories
 
                 switch (settings.FirewallType)
                 {
-                    case FirewallType.Dynamic:
+                    case FirewallType.DynamicNAT:
                         ipLirRow = "DYN_AP";
                         // The cast assumes every setting of Dynamic type is a DynamicNATSettings;
                         // any other class would throw here.
@@ -58,7 +58,7 @@ namespace Lantevan.WinNcc.Directories
                         };
                     // Types other than Dynamic and Static fall through the switch and give no
                     // records.
-                    case FirewallType.Static:
+                    case FirewallType.StaticNAT:
                         return new IplirAdrRecord[]
                         {
                             new IplirAdrRecord(node.NetworkAddress,

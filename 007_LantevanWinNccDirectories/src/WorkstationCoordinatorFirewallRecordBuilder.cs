@@ -40,7 +40,7 @@ namespace Lantevan.WinNcc.Directories
 
                         using (var transaction = new TransactionScopeDecorator(TransactionScopeOption.RequiresNew, options))
                         {
-                            using (var repository = new EntityRepository(new UnitOfWork(null)))
+                            using (var repository = new EntityRepository(new UnitOfWork()))
                             {
                                 // The record uses the Id of the loaded entity, so an Id that is
                                 // not found causes an exception on the next line.

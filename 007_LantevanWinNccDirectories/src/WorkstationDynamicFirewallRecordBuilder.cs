@@ -9,7 +9,7 @@ namespace Lantevan.WinNcc.Directories
     /// <summary>
     /// Own records for a workstation whose firewall type is Dynamic.
     /// </summary>
-    [IpLirBuilder(FirewallType.Dynamic, NodeType = DomainModel.Workstation)]
+    [IpLirBuilder(FirewallType.DynamicNAT, NodeType = DomainModel.Workstation)]
     public class WorkstationDynamicFirewallRecordBuilder : WorkstationFirewallRecordBuilderBase
     {
         protected override IEnumerable<IplirAdrRecord> GetOwnRecordsForNode(NetworkNodeData node)

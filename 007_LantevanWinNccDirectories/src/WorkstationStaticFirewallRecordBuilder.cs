@@ -10,7 +10,7 @@ namespace Lantevan.WinNcc.Directories
     /// <summary>
     /// Own records for a workstation whose firewall type is Static.
     /// </summary>
-    [IpLirBuilder(FirewallType.Static, NodeType = DomainModel.Workstation)]
+    [IpLirBuilder(FirewallType.StaticNAT, NodeType = DomainModel.Workstation)]
     public class WorkstationStaticFirewallRecordBuilder : WorkstationFirewallRecordBuilderBase
     {
         protected override IEnumerable<IplirAdrRecord> GetOwnRecordsForNode(NetworkNodeData node)

@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.Directories
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.LantevanReFile; }
+            get { return DictionaryType.LantevanRe; }
         }
 
         public override void Generate(NetworkNode node)
@@ -55,10 +55,10 @@ namespace Lantevan.WinNcc.Directories
             var registrations = node.AppliedTaskRegistrations.ToList();
             // SingleOrDefault throws if the node has more than one of these four tasks registered;
             // with none, a null date is passed on.
-            var stateWatcherRegistration = registrations.SingleOrDefault(x => x.AppliedTask.Code == AppliedTaskNumber.StateWatcherAppliedTask
-                || x.AppliedTask.Code == AppliedTaskNumber.PrintingServiceAppliedTask
-                || x.AppliedTask.Code == AppliedTaskNumber.PostMesServiceAppliedTask
-                || x.AppliedTask.Code == AppliedTaskNumber.AlertingMesServiceAppliedTask);
+            var stateWatcherRegistration = registrations.SingleOrDefault(x => x.AppliedTask.Code == AppliedTaskNumber.StateWatcher
+                || x.AppliedTask.Code == AppliedTaskNumber.StateWatcherHW1000
+                || x.AppliedTask.Code == AppliedTaskNumber.StateWatcherHW2000
+                || x.AppliedTask.Code == AppliedTaskNumber.StateWatcherVA);
             DateTime? globalLicenseExpirationDate = stateWatcherRegistration != null ? stateWatcherRegistration.AppliedTask.ExpirationDate : null;  
             licenseInfo.LicenseProperties.SetStateWatcherExpirationDateForRe(globalLicenseExpirationDate);
 

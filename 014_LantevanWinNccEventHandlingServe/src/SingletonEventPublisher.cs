@@ -85,6 +85,14 @@ namespace Lantevan.WinNcc.EventHandling.Server
         }
 
         /// <summary>
+        /// Отправляет подключенным клиентам одно сообщение
+        /// </summary>
+        public void RaiseEvents(Guid sessionId, Guid requestId, BaseEventData eventData)
+        {
+            RaiseEvents(sessionId, requestId, new[] { eventData });
+        }
+
+        /// <summary>
         /// Отправляет подключенным клиентам сообщение о том, что служба событий останавливается
         /// </summary>
         public void RaiseServiceStoped()

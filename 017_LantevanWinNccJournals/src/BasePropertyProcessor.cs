@@ -21,13 +21,13 @@ namespace Lantevan.WinNcc.Journals
         private static readonly IDictionary<FilterOperator, string> operatorsMapping =
             new Dictionary<FilterOperator, string>()
             {
-                { FilterOperator.Equal, " = " },
+                { FilterOperator.Equals, " = " },
                 { FilterOperator.More, " > " },
                 { FilterOperator.MoreOrEqual, " >= " },
                 { FilterOperator.Less, " < " },
                 { FilterOperator.LessOrEqual, " <= " },
                 { FilterOperator.Like, " LIKE " },
-                { FilterOperator.And, " & " },
+                { FilterOperator.Ampersand, " & " },
                 { FilterOperator.In, " In " }
             };
 
@@ -104,9 +104,9 @@ namespace Lantevan.WinNcc.Journals
                 return string.Format(
                     "{0}{1}{2}{3}{2}",
                     leftClause,
-                    operatorsMapping[FilterOperator.And],
+                    operatorsMapping[FilterOperator.Ampersand],
                     parameterName,
-                    operatorsMapping[FilterOperator.Equal]);
+                    operatorsMapping[FilterOperator.Equals]);
             }
 
             // Scalars and non-flags enums compare for equality.
@@ -120,7 +120,7 @@ namespace Lantevan.WinNcc.Journals
                 return string.Format(
                     "{0}{1}{2}",
                     leftClause,
-                    operatorsMapping[FilterOperator.Equal],
+                    operatorsMapping[FilterOperator.Equals],
                     parameterName);
             }
 

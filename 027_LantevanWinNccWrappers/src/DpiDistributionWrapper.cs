@@ -1,3 +1,4 @@
+using System.Linq;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Attributes;
 using Lantevan.WinNcc.Contracts.Helpers;
@@ -60,7 +61,7 @@ namespace Lantevan.WinNcc.Wrappers
       /// </summary>
       private bool CanHaveDpi(SoftwareUpdateType softwareUpdateType)
       {
-         HasDpiAttribute attribute = softwareUpdateType.GetAttributeOfType<HasDpiAttribute>();
+         HasDpiAttribute attribute = EnumParser.GetEnumMemberMetadata(softwareUpdateType).OfType<HasDpiAttribute>().FirstOrDefault();
          return attribute != null;
       }
 

@@ -122,7 +122,7 @@ namespace Lantevan.WinNcc.Wrappers
         /// </param>
         public void CreateDirectoriesAndKeysEnvelope(int networkNodeId, DateTime updateTime, bool delayUpdate)
         {
-            WinNccLogger.WriteMethodParameters(networkNodeId);
+            WinNccLogger.WriteMethodParameters(networkNodeId, "SendEnvelopes");
             SendKeyInformation(networkNodeId, updateTime, delayUpdate);
         }
 
@@ -134,7 +134,7 @@ namespace Lantevan.WinNcc.Wrappers
         /// <returns>информация об отправленном конверте.</returns>
         public EnvelopeInformation CreateExportEnvelope(FileContainer exportFile, NetworkNode recipient)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("Recipient Id:{0}", recipient.Id));
+            WinNccLogger.WriteMethodParameters(string.Format("Recipient Id:{0}", recipient.Id), "SendEnvelopes");
 
             // The export file is sent to the node's own address, not to an address chosen with
             // regard to previous coordinators.
@@ -169,9 +169,9 @@ namespace Lantevan.WinNcc.Wrappers
             EnvelopeInformation info;
             var fileContent = new Dictionary<string, byte[]> { { contentName, content } };
             // The envelope goes to the node's current address, with the NCC node as sender.
-            info = CreateControlEnvelope(fileContent, new[] { recipient }, EnvelopeContentType.RcResponse, EnvelopeCommandType.ReplaceDispatcherFiles);
+            info = CreateControlEnvelope(fileContent, new[] { recipient }, EnvelopeContentType.Certificate, EnvelopeCommandType.SendFiles);
 
-            CreateLogRecord(contentName, content, envelopeEventStatus, requestEnvelopeName, info, EnvelopeType.RcResponse);
+            CreateLogRecord(contentName, content, envelopeEventStatus, requestEnvelopeName, info, EnvelopeType.Certificate);
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ namespace Lantevan.WinNcc.Wrappers
         /// <param name="envelopeCommandType">Команда.</param>
         /// <param name="envelopeKind">Вид транспортного конверта.</param>
         /// <param name="contentName">Имя содержимого конверта. Залоглируется. по умолчанию равно по имени конверта.</param>
-        public void CreateReceiptEnvelopeFile(NetworkNodeInfo recipientNodesInfo, string envelopeName, EnvelopeEventStatus envelopeEventStatus, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.Receipt, EnvelopeKind envelopeKind = EnvelopeKind.MailDelivery, string contentName = null)
+        public void CreateReceiptEnvelopeFile(NetworkNodeInfo recipientNodesInfo, string envelopeName, EnvelopeEventStatus envelopeEventStatus, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.SentFilesAck, EnvelopeKind envelopeKind = EnvelopeKind.TransportTicket, string contentName = null)
         {
             if (contentName == null)
             {
@@ -200,7 +200,7 @@ namespace Lantevan.WinNcc.Wrappers
                                         {
                                             {"ReceiptEnvelopeName", envelopeName}
                                         };
-            envelopeLogger.CreateEnvelopeRecord(info, EnvelopeType.ReceiptMessage, envelopeEventStatus,
+            envelopeLogger.CreateEnvelopeRecord(info, EnvelopeType.Receipt, envelopeEventStatus,
                                                 new List<FileContainer>(), additionalProperties, envelopeName);
         }
 
@@ -222,10 +222,10 @@ namespace Lantevan.WinNcc.Wrappers
             }
             EnvelopeInformation info;
             var fileContent = new Dictionary<string, byte[]> { { contentName, content } };
-            info = CreateControlEnvelope(fileContent, new[] { recipient }, EnvelopeContentType.RplResponse, EnvelopeCommandType.ReplaceDispatcherFiles);
+            info = CreateControlEnvelope(fileContent, new[] { recipient }, EnvelopeContentType.Rpl, EnvelopeCommandType.SendFiles);
 
             // Unlike the RC response, the content is not attached to the journal record.
-            CreateLogRecord(contentName, null, envelopeEventStatus, requestEnvelopeName, info, EnvelopeType.RplResponse);
+            CreateLogRecord(contentName, null, envelopeEventStatus, requestEnvelopeName, info, EnvelopeType.Rpl);
         }
 
         /// <summary>
@@ -294,7 +294,7 @@ namespace Lantevan.WinNcc.Wrappers
 
         private EnvelopeInformation CreateAndSendControlEnvelopeFile(IDictionary<string, byte[]> files,
             IEnumerable<NetworkNodeInfo> recipientsNodesInfo,
-            NetworkNodeInfo senderNodeInfo = null, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.ReplaceDispatcherFiles)
+            NetworkNodeInfo senderNodeInfo = null, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.SendFiles)
         {
             // An empty transport catalog path means this installation cannot send, so the
             // operation is refused with a business error. CreateReceiptEnvelopeFile instead
@@ -312,7 +312,7 @@ namespace Lantevan.WinNcc.Wrappers
 
         private EnvelopeInformation CreateAndSendEnvelope(NetworkNode recipient, Dictionary<string, byte[]> exportFileContents, List<NetworkNodeInfo> recipientsNodes)
         {
-            EnvelopeInformation info = CreateAndSendControlEnvelopeFile(exportFileContents, recipientsNodes, null, EnvelopeCommandType.CreateEnvelopeFile);
+            EnvelopeInformation info = CreateAndSendControlEnvelopeFile(exportFileContents, recipientsNodes, null, EnvelopeCommandType.SendExportFiles);
             // FirstOrDefault returns null when no private header matches the recipient's address,
             // and reading TransportEnvelopeName then throws NullReferenceException. The match
             // compares hex address strings as written, so case and leading zeros must agree.
@@ -331,14 +331,14 @@ namespace Lantevan.WinNcc.Wrappers
             // CreateKeyInformationEnvelopes.
             if (keyInformationType == KeyInformationType.KeySet && recipient.IsKeySetNull())
             {
-                recipient.SetKeySetStatus(KeyInformationStatus.NotSent, false);
+                recipient.SetKeySetStatus(KeyInformationStatus.NotReadyToSend, false);
                 repository.Save();
                 return;
             }
 
-            if (keyInformationType == KeyInformationType.Ca && recipient.IsCADataUpdatesSetNull())
+            if (keyInformationType == KeyInformationType.CADataUpdate && recipient.IsCADataUpdatesSetNull())
             {
-                recipient.SetCAUpdateStatus(KeyInformationStatus.NotSent);
+                recipient.SetCAUpdateStatus(KeyInformationStatus.NotReadyToSend);
                 repository.Save();
                 return;
             }
@@ -359,9 +359,9 @@ namespace Lantevan.WinNcc.Wrappers
                     // address.
                     recipientNodesInfoList = GetRecipientNodesWithRegardToPreviousCoordinators(recipient);
 
-                    EnvelopeInformation envelopeInformation = CreateAndSendControlEnvelopeFile(filesToAdd, recipientNodesInfoList, null, EnvelopeCommandType.ReplaceDispatcherFiles);
+                    EnvelopeInformation envelopeInformation = CreateAndSendControlEnvelopeFile(filesToAdd, recipientNodesInfoList, null, EnvelopeCommandType.SendFiles);
                     envelopeLoader.SaveContext(envelopeInformation.Name,
-                       keyInformationType == KeyInformationType.Dictionary ? EnvelopeContentType.Dictionary : EnvelopeContentType.AddData, DateTime.UtcNow,
+                       keyInformationType == KeyInformationType.Dictionary ? EnvelopeContentType.Directories : EnvelopeContentType.NodeKeys, DateTime.UtcNow,
                         GetRecipientsWithTransportNamesByInnerNetworkIdentifier(envelopeInformation, new[] { recipient }), repository);
 
                     var additionalProperties = new Dictionary<string, object>();
@@ -372,15 +372,15 @@ namespace Lantevan.WinNcc.Wrappers
                     {
                         case KeyInformationType.Dictionary:
                             recipient.SetDictionaryStatus(KeyInformationStatus.Sent);
-                            additionalProperties.Add("SummaryKeyInfoContentType", SummaryKeyInfoContentType.Dictionary);
+                            additionalProperties.Add("SummaryKeyInfoContentType", SummaryKeyInfoContentType.Directories);
                             break;
                         case KeyInformationType.KeySet:
                             recipient.SetKeySetStatus(KeyInformationStatus.Sent, true);
-                            additionalProperties.Add("SummaryKeyInfoContentType", SummaryKeyInfoContentType.KeySetAndCa);
+                            additionalProperties.Add("SummaryKeyInfoContentType", SummaryKeyInfoContentType.NodeKeys);
                             break;
-                        case KeyInformationType.Ca:
+                        case KeyInformationType.CADataUpdate:
                             recipient.SetCAUpdateStatus(KeyInformationStatus.Sent);
-                            additionalProperties.Add("SummaryKeyInfoContentType", SummaryKeyInfoContentType.KeySetAndCa);
+                            additionalProperties.Add("SummaryKeyInfoContentType", SummaryKeyInfoContentType.NodeKeys);
                             break;
                     }
 
@@ -435,9 +435,9 @@ namespace Lantevan.WinNcc.Wrappers
                     filesToAdd = PrepareFilesToAddToEnvelope(recipient, updateTime, delayUpdate, archiveFilePath.ArchiveFilePath, fileName, archiveFilePath.DateCreated);
                     recipientNodesInfoList = GetRecipientNodesWithRegardToPreviousCoordinators(recipient);
 
-                    EnvelopeInformation envelopeInformation = CreateAndSendControlEnvelopeFile(filesToAdd, recipientNodesInfoList, null, EnvelopeCommandType.ReplaceDispatcherFiles);
+                    EnvelopeInformation envelopeInformation = CreateAndSendControlEnvelopeFile(filesToAdd, recipientNodesInfoList, null, EnvelopeCommandType.SendFiles);
 
-                    envelopeLoader.SaveContext(envelopeInformation.Name, EnvelopeContentType.KeyDisks, DateTime.UtcNow,
+                    envelopeLoader.SaveContext(envelopeInformation.Name, EnvelopeContentType.UserKeys, DateTime.UtcNow,
                         GetRecipientsWithTransportNamesByInnerNetworkIdentifier(envelopeInformation, new[] { recipient }), repository);
 
                     // The status change is kept only by the repository.Save after the finally
@@ -467,7 +467,7 @@ namespace Lantevan.WinNcc.Wrappers
             IEnumerable<User> usersWithNotSentKeys = node.RegisteredUsers.Where(
                     user =>
                         user.MainCollective.NetworkNode.Id == node.Id &&
-                        (user.KeyDiskStatus == KeyInformationStatus.Formed || user.KeyDiskStatus == KeyInformationStatus.Sent));
+                        (user.KeyDiskStatus == KeyInformationStatus.Loaded || user.KeyDiskStatus == KeyInformationStatus.Sent));
             foreach (User user in usersWithNotSentKeys)
             {
                 try
@@ -476,7 +476,7 @@ namespace Lantevan.WinNcc.Wrappers
                 }
                 catch (Exception ex)
                 {
-                    WinNccLogger.WriteError(ex);
+                    WinNccLogger.WriteError(ex, "SendEnvelopes");
                     throw;
                 }
             }
@@ -488,7 +488,7 @@ namespace Lantevan.WinNcc.Wrappers
             // After a key set is sent, a formed CA update that is not newer than the key set
             // counts as delivered with it, so it is not sent again as a separate envelope.
             if (node.KeySetStatus == KeyInformationStatus.Sent &&
-                node.CAUpdateStatus == KeyInformationStatus.Formed &&
+                node.CAUpdateStatus == KeyInformationStatus.Loaded &&
                 !node.IsCAUpdateCreatedAfterKeySet(repository))
             {
                 // Ключевая информация сформирована и отправлена, необходимых обновлений УЦ нет, такой случай возможен, когда на сетевой
@@ -525,7 +525,7 @@ namespace Lantevan.WinNcc.Wrappers
 
         private EnvelopeInformation CreateControlEnvelope(IDictionary<string, byte[]> files, IEnumerable<NetworkNode> recipients,
           EnvelopeContentType envelopeContentType,
-          EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.ReplaceDispatcherFiles, NetworkNode sender = null)
+          EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.SendFiles, NetworkNode sender = null)
         {
             IEnumerable<NetworkNodeInfo> recepientsAddresses = GetNodesAddresses(recipients);
             NetworkNode envelopeSender = sender ?? this.sender;
@@ -540,11 +540,11 @@ namespace Lantevan.WinNcc.Wrappers
         private void CreateEnvelopeForCrl(FileContainer fileContainer, IEnumerable<NetworkNodeInfo> recepientsAddresses, IList<NetworkNode> recipients)
         {
             var files = new Dictionary<string, byte[]> { { fileContainer.Name, fileContainer.Content.ToByteArray() } };
-            EnvelopeInformation info = CreateAndSendControlEnvelopeFile(files, recepientsAddresses, null, EnvelopeCommandType.ReplaceDispatcherFiles);
+            EnvelopeInformation info = CreateAndSendControlEnvelopeFile(files, recepientsAddresses, null, EnvelopeCommandType.SendFiles);
 
             IEnumerable<Tuple<NetworkNode, string>> recepientEnvelopeTransportNames = GetRecipientsWithTransportNamesByNetworkAddress(recipients, info);
 
-            envelopeLoader.SaveContext(info.Name, EnvelopeContentType.Crl, DateTime.UtcNow,
+            envelopeLoader.SaveContext(info.Name, EnvelopeContentType.Clr, DateTime.UtcNow,
                 recepientEnvelopeTransportNames, repository);
 
             envelopeLogger.CreateEnvelopeRecord(info, EnvelopeType.Crl, EnvelopeEventStatus.Sent,
@@ -563,7 +563,7 @@ namespace Lantevan.WinNcc.Wrappers
                 ResendKeyInformation(node, updateTime, delayUpdate);
                 return;
             }
-            if (!needToCreateDitionary && node.KeySetStatus == KeyInformationStatus.Formed)
+            if (!needToCreateDitionary && node.KeySetStatus == KeyInformationStatus.Loaded)
             {
                 CreateAndSendKeySet(node, updateTime, delayUpdate);
             }
@@ -571,24 +571,24 @@ namespace Lantevan.WinNcc.Wrappers
             // A CA update created after the key set, or created together with it, gets its own
             // envelope. This check comes after CreateAndSendKeySet, which may already have marked
             // the update Sent.
-            if (!needToCreateDitionary && node.CAUpdateStatus == KeyInformationStatus.Formed && node.IsCAUpdateCreatedAfterKeySet(repository))
+            if (!needToCreateDitionary && node.CAUpdateStatus == KeyInformationStatus.Loaded && node.IsCAUpdateCreatedAfterKeySet(repository))
             {
-                CreateAndSendEnvelopeForNode(node, KeyInformationType.Ca, updateTime, delayUpdate);
+                CreateAndSendEnvelopeForNode(node, KeyInformationType.CADataUpdate, updateTime, delayUpdate);
             }
             else if (!needToCreateDitionary &&
-                     node.CAUpdateStatus == KeyInformationStatus.Formed && node.IsCAUpdateAndKeySetCreatedAtOneTime(repository))
+                     node.CAUpdateStatus == KeyInformationStatus.Loaded && node.IsCAUpdateAndKeySetCreatedAtOneTime(repository))
             {
-                CreateAndSendEnvelopeForNode(node, KeyInformationType.Ca, updateTime, delayUpdate);
+                CreateAndSendEnvelopeForNode(node, KeyInformationType.CADataUpdate, updateTime, delayUpdate);
             }
 
             // The dictionary is held back while the key set is NotSent, which includes the case
             // where no key set exists.
-            if (node.DictionaryStatus == KeyInformationStatus.Formed && node.KeySetStatus != KeyInformationStatus.NotSent)
+            if (node.DictionaryStatus == KeyInformationStatus.Loaded && node.KeySetStatus != KeyInformationStatus.NotReadyToSend)
             {
                 CreateAndSendEnvelopeForNode(node, KeyInformationType.Dictionary, updateTime, delayUpdate);
             }
 
-            if (node.KeyDiskStatus == KeyInformationStatus.Formed)
+            if (node.KeyDiskStatus == KeyInformationStatus.Loaded)
             {
                 CreateAndSendKeyDisksEnvelopes(node, updateTime, delayUpdate);
             }
@@ -711,7 +711,7 @@ namespace Lantevan.WinNcc.Wrappers
         private int GetDelayFromSettings()
         {
             var settingsManager = ServiceLocator.Current.Resolve<ISettingsManager>();
-            var generalSettingsContext = settingsManager.LoadSettings(SettingsType.General) as ObjectOptionsSection;
+            var generalSettingsContext = settingsManager.LoadSettings(SettingsType.ObjectOperations) as ObjectOptionsSection;
             // The cast with "as" gives null if the general settings are of another type, and this
             // line then throws NullReferenceException.
             return generalSettingsContext.UpdatingCoordinatorDelay;
@@ -723,9 +723,9 @@ namespace Lantevan.WinNcc.Wrappers
             // then update time converted to UTC. BitConverter uses the machine's byte order, which
             // is little-endian on the platforms .NET Framework runs on.
             var result = new byte[12];
-            byte[] updatedDateBytesDos = BitConverter.GetBytes(dateUpdated.GetDosTime());
-            byte[] updatedDateForProtocolBytes = BitConverter.GetBytes(dateUpdated.ToUniversalTime().GetDosTime());
-            byte[] createdDateBytes = BitConverter.GetBytes(dateCreated.GetDosTime());
+            byte[] updatedDateBytesDos = BitConverter.GetBytes(DosTimeHelper.GetDosTime(dateUpdated));
+            byte[] updatedDateForProtocolBytes = BitConverter.GetBytes(DosTimeHelper.GetDosTime(dateUpdated.ToUniversalTime()));
+            byte[] createdDateBytes = BitConverter.GetBytes(DosTimeHelper.GetDosTime(dateCreated));
 
             Array.Copy(updatedDateBytesDos, 0, result, 0, 4);
             Array.Copy(createdDateBytes, 0, result, 4, 4);
@@ -747,10 +747,10 @@ namespace Lantevan.WinNcc.Wrappers
                     // The prefix marks the content type and the random part keeps names unique.
                     // The archive gets ".lzh", and the dtm and cnf files share the same stem.
                     return "ap" + Guid.NewGuid().ToString().Substring(0, 6);
-                case KeyInformationType.DisplayName:
+                case KeyInformationType.Distributive:
                     return "dst" + Guid.NewGuid().ToString().Substring(0, 5);
                 case KeyInformationType.KeySet:
-                case KeyInformationType.Ca:
+                case KeyInformationType.CADataUpdate:
                     return "kea" + Guid.NewGuid().ToString().Substring(0, 4);
                 default:
                     // For other types the name is empty, so the files would be called ".lzh",
@@ -783,7 +783,7 @@ namespace Lantevan.WinNcc.Wrappers
         private void GetNccNetworkNodeInOwnNetwor()
         {
             int taskRegisteredIn;
-            if (!repository.IsTaskRegisteredInNetwork(AppliedTaskNumber.NetworkCryptoCourier, GetOwnNetworkId(), out taskRegisteredIn))
+            if (!repository.IsTaskRegisteredInNetwork(AppliedTaskNumber.Ncc, GetOwnNetworkId(), out taskRegisteredIn))
             {
                 throw new BusinessRuleException(Resources.NoNodeIsNotRegisteredInProblemOfNCC);
             }
@@ -865,13 +865,13 @@ namespace Lantevan.WinNcc.Wrappers
             {
                 using (var envelopeLogger = ServiceLocator.Current.Resolve<IEnvelopeLogger>())
                 {
-                    envelopeLogger.CreateEnvelopeRecord(envelopeInformation, EnvelopeType.Controlling, EnvelopeEventStatus.Sent,
+                    envelopeLogger.CreateEnvelopeRecord(envelopeInformation, EnvelopeType.DirectoriesKeysInformation, EnvelopeEventStatus.Sent,
                         fileContainers, additionalProperties);
                 }
             }
             catch (Exception ex)
             {
-                WinNccLogger.WriteError(ex);
+                WinNccLogger.WriteError(ex, "SendEnvelopes");
             }
         }
 
@@ -883,13 +883,13 @@ namespace Lantevan.WinNcc.Wrappers
                 using (var envelopeLogger = ServiceLocator.Current.Resolve<IEnvelopeLogger>())
                 {
                     var fileContainers = filesToAdd.Select(file => new FileContainer(file.Key, new MemoryStream(file.Value))).ToList();
-                    var additionalProperties = new Dictionary<string, object> { { "UserName", name }, { "UserIdentifier", viPNetIdentifier }, { "SummaryKeyInfoContentType", SummaryKeyInfoContentType.KeyDisks } };
-                    envelopeLogger.CreateEnvelopeRecord(envelopeInformation, EnvelopeType.Controlling, EnvelopeEventStatus.Sent, fileContainers, additionalProperties);
+                    var additionalProperties = new Dictionary<string, object> { { "UserName", name }, { "UserIdentifier", viPNetIdentifier }, { "SummaryKeyInfoContentType", SummaryKeyInfoContentType.UserKeys } };
+                    envelopeLogger.CreateEnvelopeRecord(envelopeInformation, EnvelopeType.DirectoriesKeysInformation, EnvelopeEventStatus.Sent, fileContainers, additionalProperties);
                 }
             }
             catch (Exception ex)
             {
-                WinNccLogger.WriteError(ex);
+                WinNccLogger.WriteError(ex, "SendEnvelopes");
             }
         }
 
@@ -897,8 +897,8 @@ namespace Lantevan.WinNcc.Wrappers
         {
             return node.DictionaryStatus == KeyInformationStatus.Sent
                 && node.KeySetStatus == KeyInformationStatus.Sent
-                && node.KeyDiskStatus != KeyInformationStatus.Formed
-                && node.CAUpdateStatus != KeyInformationStatus.Formed;
+                && node.KeyDiskStatus != KeyInformationStatus.Loaded
+                && node.CAUpdateStatus != KeyInformationStatus.Loaded;
         }
 
         private Dictionary<string, byte[]> PrepareFilesToAddToEnvelope(NetworkNode recipient, DateTime updateTime, bool delayUpdate, string archiveFilePath, string name, DateTime dateCreated)
@@ -936,7 +936,7 @@ namespace Lantevan.WinNcc.Wrappers
             }
             if (node.CAUpdateStatus == KeyInformationStatus.Sent && node.IsCAUpdateCreatedAfterKeySet(repository))
             {
-                CreateAndSendEnvelopeForNode(node, KeyInformationType.Ca, updateTime, delayUpdate);
+                CreateAndSendEnvelopeForNode(node, KeyInformationType.CADataUpdate, updateTime, delayUpdate);
             }
         }
 
@@ -947,7 +947,7 @@ namespace Lantevan.WinNcc.Wrappers
             NetworkNode node = repository.GetById<NetworkNode>(networkNodeId);
             // Sent and NotSent are final states. Only the states listed in
             // UpdateSummaryStateIfNeeded lead to new envelopes.
-            if (node.SummaryKeyInfoState == SummaryKeyInfoState.NotSent || node.SummaryKeyInfoState == SummaryKeyInfoState.Sent)
+            if (node.SummaryKeyInfoState == SummaryKeyInfoState.NotFormed || node.SummaryKeyInfoState == SummaryKeyInfoState.Sent)
             {
                 //  ничего делать не надо. Данные для этого узла уже разосланы
                 return;
@@ -991,10 +991,10 @@ namespace Lantevan.WinNcc.Wrappers
         private void UpdateSummaryStateIfNeeded(NetworkNode node)
         {
             // Only the "more data" states are recalculated, and then saved.
-            if (node.SummaryKeyInfoState == SummaryKeyInfoState.NotSentMoreDataNeeded ||
-                node.SummaryKeyInfoState == SummaryKeyInfoState.SentMoreDataNeeded ||
-                node.SummaryKeyInfoState == SummaryKeyInfoState.NotSentSendMoreData ||
-                node.SummaryKeyInfoState == SummaryKeyInfoState.SentSendMoreData)
+            if (node.SummaryKeyInfoState == SummaryKeyInfoState.WaitingForKeys ||
+                node.SummaryKeyInfoState == SummaryKeyInfoState.WaitingForKeys ||
+                node.SummaryKeyInfoState == SummaryKeyInfoState.ReadyToSend ||
+                node.SummaryKeyInfoState == SummaryKeyInfoState.ReadyToSend)
             {
                 node.SetSummaryKeyInfoState();
                 repository.Save();

@@ -36,7 +36,7 @@ namespace Lantevan.WinNcc.Wrappers
       /// total.
       /// </summary>
       private int progressCount;
-      private static readonly SummaryKeyInfoState[] statuses = { SummaryKeyInfoState.ServiceEep, SummaryKeyInfoState.ReadyToRecieve, SummaryKeyInfoState.ReadyToSend, SummaryKeyInfoState.Sent, SummaryKeyInfoState.Recieved };
+      private static readonly SummaryKeyInfoState[] statuses = { SummaryKeyInfoState.NotAccepted, SummaryKeyInfoState.Delivered, SummaryKeyInfoState.ReadyToSend, SummaryKeyInfoState.Sent, SummaryKeyInfoState.Accepted };
 
       public EnvelopeWrapperWithNotification(IOperationProgressNotifier notifier, IEnvelopeWrapper envelopeWrapper)
       {
@@ -95,7 +95,7 @@ namespace Lantevan.WinNcc.Wrappers
          return envelopeInformation;
       }
 
-      public void CreateReceiptEnvelopeFile(NetworkNodeInfo recipientNodesInfo, string envelopeName, EnvelopeEventStatus envelopeEventStatus, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.EdsEnvelope, EnvelopeKind envelopeKind = EnvelopeKind.ServiceNodeEnvelope)
+      public void CreateReceiptEnvelopeFile(NetworkNodeInfo recipientNodesInfo, string envelopeName, EnvelopeEventStatus envelopeEventStatus, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.SentFilesAck, EnvelopeKind envelopeKind = EnvelopeKind.TransportTicket)
       {
          notifier.NotifyAboutOperationStarted(1);
          try

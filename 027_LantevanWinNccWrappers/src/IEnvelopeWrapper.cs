@@ -20,10 +20,10 @@ namespace Lantevan.WinNcc.Wrappers
     EnvelopeInformation CreateExportEnvelope(FileContainer exportFile, NetworkNode recipient);
     void CreateRcRensponseEnvelope(string contentName, byte[] content, int recipientId, EnvelopeEventStatus envelopeEventStatus, string requestEnvelopeName);
     /// <summary>
-    /// By default, the receipt is sent as a notification with the command flags Rpl, SystemMessages
-    /// and RplResponse combined; pass other values to override them.
+    /// By default, the receipt is sent as a transport ticket that acknowledges the delivered files;
+    /// pass other values to override them.
     /// </summary>
-    void CreateReceiptEnvelopeFile(NetworkNodeInfo recipientNodesInfo, string envelopeName, EnvelopeEventStatus envelopeEventStatus, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.Rpl | EnvelopeCommandType.SystemMessages | EnvelopeCommandType.RplResponse, EnvelopeKind envelopeKind = EnvelopeKind.Notification, string contentName = null);
+    void CreateReceiptEnvelopeFile(NetworkNodeInfo recipientNodesInfo, string envelopeName, EnvelopeEventStatus envelopeEventStatus, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.SentFilesAck, EnvelopeKind envelopeKind = EnvelopeKind.TransportTicket, string contentName = null);
     void CreateRplResponseEnvelope(string contentName, byte[] content, int recipientId, EnvelopeEventStatus envelopeEventStatus, string requestEnvelopeName);
     /// <summary>
     /// Recipients are the nodes that get the update. The restart flag tells them whether to restart

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lantevan.WinNcc.Core.Common;
 using Lantevan.WinNcc.Directories;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Loaders;

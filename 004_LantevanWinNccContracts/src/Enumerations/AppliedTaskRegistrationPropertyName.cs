@@ -178,6 +178,33 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         Performers,
         [PropertyType(typeof(string))]
         [EnumMember]
-        IsVerifyCertificates
+        IsVerifyCertificates,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        Ruleset,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        SpeechGateDiffServRule,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        CryptChannelDiffServRule,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        PrivateNetStartAddress,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        PrivateNetEndAddress,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        DiffServStartRange,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        DiffServEndRange,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        AuthorRoutingOn,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        MaximumBackupWayCost
     }
 }

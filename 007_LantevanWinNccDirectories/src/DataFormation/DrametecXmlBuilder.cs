@@ -28,7 +28,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation
         /// </summary>
         private readonly List<AppliedTaskNumber> rolesWithStatewatcherMonitoredNodes = new List<AppliedTaskNumber> 
         {
-            AppliedTaskNumber.StateWatcher, AppliedTaskNumber.NccWatcher, AppliedTaskNumber.ServWatcher
+            AppliedTaskNumber.StateWatcher, AppliedTaskNumber.StateWatcherConsole, AppliedTaskNumber.StateWatcherServer
         };
 
         private List<AppliedTaskNumber> RolesWithStatewatcherMonitoredNodes
@@ -112,7 +112,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation
             // several.
             var registration = networkNode.AppliedTaskRegistrations.FirstOrDefault(x => RolesWithStatewatcherMonitoredNodes.Contains(x.AppliedTask.Code));
 
-            var monitoredNodesCount = (StringMetadata)registration[AppliedTaskRegistrationPropertyName.MonitoredNodes];
+            var monitoredNodesCount = (StringMetadata)registration[AppliedTaskRegistrationPropertyName.StateWatcherManagedNodesNumber];
             // A missing property leaves its object out. A present value must parse as an int,
             // otherwise int.Parse throws FormatException.
             if (monitoredNodesCount != null)
@@ -122,7 +122,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation
                     new LicenseProperty(int.Parse(monitoredNodesCount.Value)));
             }
 
-            var monitoredChildServersCount = (StringMetadata)registration[AppliedTaskRegistrationPropertyName.MonitoredChildServers];
+            var monitoredChildServersCount = (StringMetadata)registration[AppliedTaskRegistrationPropertyName.StateWatcherDerivedNodesNumber];
             if (monitoredChildServersCount != null)
             {
                 license.LicensedObjectWithValueAndAttributes(

@@ -3,8 +3,8 @@ using System.Linq;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.EventHandling.Common;
-using QuickGraph;
-using QuickGraph.Algorithms;
+using QuikGraph;
+using QuikGraph.Algorithms;
 
 namespace Lantevan.WinNcc.Directories.DataFormation
 {
@@ -14,7 +14,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation
     /// </summary>
     public class NodeXnwBuilder : DictionaryBuilderBase
     {
-        private readonly IDictionary<int, TryFunc<int, IEnumerable<SEquatableUndirectedEdge<int>>>> spTrees = new Dictionary<int, TryFunc<int, IEnumerable<SEquatableUndirectedEdge<int>>>>();
+        private readonly IDictionary<int, TryFunc<int, IEnumerable<SEquatableEdge<int>>>> spTrees = new Dictionary<int, TryFunc<int, IEnumerable<SEquatableEdge<int>>>>();
         private Dictionary<int, List<NodeXnwRecord>> internalCache = new Dictionary<int, List<NodeXnwRecord>>();
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation
             options.IsolationLevel = System.Transactions.IsolationLevel.ReadUncommitted;
             using (var decorator = new TransactionScopeDecorator(System.Transactions.TransactionScopeOption.RequiresNew, options))
             {
-                using (var repository = new EntityRepository(new UnitOfWork(null)))
+                using (var repository = new EntityRepository(new UnitOfWork()))
                 {
                     IEnumerable<Network> networks = repository.GetActiveTrustedNetworks();
                     this.InitCache(targetNodes, networks, repository);
@@ -61,8 +61,8 @@ namespace Lantevan.WinNcc.Directories.DataFormation
                             // unreachable gate also gives 0.
                             if (gateCoordinators.OwnGateCoordinator.NumberInsideNetwork != ownCoordinatorNumber)
                             {
-                                TryFunc<int, IEnumerable<SEquatableUndirectedEdge<int>>> tries = this.spTrees[gateCoordinators.OwnGateCoordinator.NumberInsideNetwork];
-                                IEnumerable<SEquatableUndirectedEdge<int>> path;
+                                TryFunc<int, IEnumerable<SEquatableEdge<int>>> tries = this.spTrees[gateCoordinators.OwnGateCoordinator.NumberInsideNetwork];
+                                IEnumerable<SEquatableEdge<int>> path;
                                 // Each tree is rooted at the gate, so the path runs from the gate
                                 // to this node. The source of its last edge is therefore the
                                 // neighbour one step closer to the gate.
@@ -98,9 +98,9 @@ namespace Lantevan.WinNcc.Directories.DataFormation
         /// returns it, from FirstValue to SecondValue. Vertices are coordinator numbers inside the
         /// network.
         /// </summary>
-        private AdjacencyGraph<int, SEquatableUndirectedEdge<int>> CreateXnwGraph(IEntityRepository repository)
+        private AdjacencyGraph<int, SEquatableEdge<int>> CreateXnwGraph(IEntityRepository repository)
         {
-            var graph = new AdjacencyGraph<int, SEquatableUndirectedEdge<int>>();
+            var graph = new AdjacencyGraph<int, SEquatableEdge<int>>();
             IList<int> numbers = repository.GetNumberInsideNetworksForOwnCoordinators();
             foreach (int number in numbers)
             {
@@ -109,7 +109,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation
 
             foreach (IntegerPair pair in this.GetCoordinatorsForXnw(repository))
             {
-                graph.AddEdge(new SEquatableUndirectedEdge<int>(pair.FirstValue, pair.SecondValue));
+                graph.AddEdge(new SEquatableEdge<int>(pair.FirstValue, pair.SecondValue));
             }
 
             return graph;

@@ -54,7 +54,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation
 
             var terminalSetting =
                 networkNode.ConfigSettings.FirstOrDefault(
-                    i => i.ConfigSettingsType == ConfigSettingsType.TerminalSettings);
+                    i => i.ConfigSettingsType == ConfigSettingsType.ViPNetTerminal);
 
             if (terminalSetting != null)
             {
@@ -150,7 +150,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation
         {
             var terminalSetting =
                 node.TerminalSettings.FirstOrDefault(
-                    i => i.TypeId == (int)ConfigSettingsType.TerminalSettings); 
+                    i => i.TypeId == (int)ConfigSettingsType.ViPNetTerminal); 
 
             if (terminalSetting != null)
             {

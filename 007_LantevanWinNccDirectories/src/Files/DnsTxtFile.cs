@@ -20,7 +20,7 @@ namespace Lantevan.WinNcc.Directories.Files
 
         public override DictionaryType DictionaryType
         {
-            get { return DictionaryType.DnsTxtFile; }
+            get { return DictionaryType.Dns; }
         }
 
         /// <summary>
@@ -31,9 +31,9 @@ namespace Lantevan.WinNcc.Directories.Files
         {
             var records = builder.GetDnsWinsRecords(node.Id);
             WriteCategoryName("DNSLIST");
-            WriteRecordsForCategory(records, AppliedTaskNumber.DnsMasterRole);
+            WriteRecordsForCategory(records, AppliedTaskNumber.ServerDNS);
             WriteCategoryName("WINSLIST");
-            WriteRecordsForCategory(records, AppliedTaskNumber.WinsMasterRole);
+            WriteRecordsForCategory(records, AppliedTaskNumber.ServerWINS);
             WriteCategoryName("HOSTLIST");
             WriteCategoryName("PROXYLIST");
             WriteMatchList(node.Id);

@@ -14,7 +14,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 		/// <summary>
 		/// eventState defaults to Successfull when it is not given.
 		/// </summary>
-		public AuditActionData(Guid? sessionId, string sourceName, string sourceIdentifier, AuditEventType eventType, DomainModel? sourceType, AuditEventState eventState = AuditEventState.Successfull)
+		public AuditActionData(Guid? sessionId, string sourceName, string sourceIdentifier, AuditEventType eventType, DomainModel? sourceType, AuditEventState eventState = AuditEventState.Success)
 		{
 			this.EventType = eventType;
 			this.SessionId = sessionId;

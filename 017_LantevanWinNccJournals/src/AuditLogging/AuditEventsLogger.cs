@@ -51,7 +51,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
             string sourceIdentifier, 
             DomainModel? sourceType,
             AuditEventType eventType, 
-            AuditEventState eventState = AuditEventState.InProgress, 
+            AuditEventState eventState = AuditEventState.Success, 
             IEnumerable<ParticipantAuditData> participants = null)
         {
             try
@@ -59,7 +59,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
                 string userLogin = string.Empty;
                 // For block operations the source name is recorded as the user login instead of a
                 // session lookup.
-                if (IsEventGroupContainsEventType(AuditEventGroup.BlockOperation, eventType))
+                if (IsEventGroupContainsEventType(AuditEventGroup.SystemConfigurationRecover, eventType))
                 {
                     userLogin = sourceName;
                 }
@@ -80,7 +80,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
             string sourceIdentifier, 
             DomainModel? sourceType,
             AuditEventType eventType, 
-            AuditEventState eventState = AuditEventState.InProgress,
+            AuditEventState eventState = AuditEventState.Success,
             IEnumerable<ParticipantAuditData> participants = null)
         {
             try

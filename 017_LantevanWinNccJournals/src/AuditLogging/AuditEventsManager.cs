@@ -62,19 +62,19 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 			DomainEventData domainEventData = null;
 			// A deletion anywhere in the batch, or no real source id (zero or negative), makes the
 			// deletion of the source's own type take precedence.
-			if (sourceId <= 0 || events.OfType<ObjectEventData>().Any(ed => ed.EventType == DomainEventType.ObjectDeletedFromCurrentVersion))
+			if (sourceId <= 0 || events.OfType<ObjectEventData>().Any(ed => ed.EventType == DomainEventType.Deleted))
 			{
-                domainEventData = events.OfType<ObjectEventData>().FirstOrDefault(item => item.EntityType == sourceType && item.EventType == DomainEventType.ObjectDeletedFromCurrentVersion);
+                domainEventData = events.OfType<ObjectEventData>().FirstOrDefault(item => item.EntityType == sourceType && item.EventType == DomainEventType.Deleted);
 
-				if (domainEventData == null && sourceType == DomainModel.VirtualNetworkDesignNode)
+				if (domainEventData == null && sourceType == DomainModel.User)
 				{
-                    domainEventData = events.OfType<ObjectEventData>().FirstOrDefault(item => item.EntityType == DomainModel.VirtualNetworkDesignElement && item.EventType == DomainEventType.ObjectDeletedFromCurrentVersion);
+                    domainEventData = events.OfType<ObjectEventData>().FirstOrDefault(item => item.EntityType == DomainModel.UsersLink && item.EventType == DomainEventType.Deleted);
 				}
 			}
 			if (domainEventData == null)
 			{
                 // A node being placed on a map outranks the node's own object events.
-                domainEventData = events.OfType<AssociationEventData>().FirstOrDefault(item => item.ObjectId == sourceId && item.EntityType == DomainModel.NetworkNode && item.AssociationType == AssociationType.NodeToMap);
+                domainEventData = events.OfType<AssociationEventData>().FirstOrDefault(item => item.ObjectId == sourceId && item.EntityType == DomainModel.NetworkNode && item.AssociationType == AssociationType.NetworkWithNetworkObject);
 			}
 			if (domainEventData == null)
 			{
@@ -90,8 +90,8 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
             {
                 // Last resort: a design link or element whose nested property values contain the
                 // source id as text, e.g. id 42 matches a CurrentValue of "42".
-                foreach (ObjectEventData item in events.OfType<ObjectEventData>().Where(item => item.EntityType == DomainModel.VirtualNetworkDesignNodeLink ||
-                                item.EntityType == DomainModel.VirtualNetworkDesignElement))
+                foreach (ObjectEventData item in events.OfType<ObjectEventData>().Where(item => item.EntityType == DomainModel.NetworkNodesLink ||
+                                item.EntityType == DomainModel.UsersLink))
                 {
                     if (item.AdditionalProperties.Any(x => x.AdditionalProperties.Any(prop => prop.CurrentValue == sourceId.ToString())))
                     {
@@ -102,7 +102,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 
                 if (domainEventData == null)
                 {
-                    domainEventData = events.OfType<ObjectEventData>().FirstOrDefault(item => item.EntityType == DomainModel.VirtualNetwork && item.EventType == DomainEventType.AddObjectAccessRight);
+                    domainEventData = events.OfType<ObjectEventData>().FirstOrDefault(item => item.EntityType == DomainModel.Network && item.EventType == DomainEventType.AssociationChanged);
                 }
 
             }
@@ -165,7 +165,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 			AssociationEventData associationEventData = eventData as AssociationEventData;
 			if (associationEventData == null)
 			{
-				return new AuditEventData(AssociationType.NotAssociation, eventData.EventType, eventData.EntityType);
+				return new AuditEventData(AssociationType.None, eventData.EventType, eventData.EntityType);
 			}
 			return new AuditEventData(associationEventData.AssociationType, eventData.EventType, eventData.EntityType);
 		}

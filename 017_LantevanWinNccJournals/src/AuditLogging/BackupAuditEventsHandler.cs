@@ -25,7 +25,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 		{
 			// Only AssemblyBackUpInformation marks completion. Every other mapped operation,
 			// including the transaction-file "finish" events, is logged as Start.
-			if (blockOperationType != BlockOperationType.AssemblyBackUpInformation)
+			if (blockOperationType != BlockOperationType.RestoringCompleted)
 			{
 				return AuditEventState.Start;
 			}
@@ -36,22 +36,22 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
         {
             switch (blockOperationType)
             {
-                case BlockOperationType.ImportBackUpFile:
-                    auditEventType = AuditEventType.StartBackupImport;
+                case BlockOperationType.RestoringStarted:
+                    auditEventType = AuditEventType.RectoreBegin;
                     return true;
                 case BlockOperationType.ImportTransactionFile:
                 // Both operations close an import, so both map to FinishBackupImport.
-                case BlockOperationType.AssemblyBackUpInformation:
-                    auditEventType = AuditEventType.FinishBackupImport;
+                case BlockOperationType.RestoringCompleted:
+                    auditEventType = AuditEventType.RectoreEnd;
                     return true;
-                case BlockOperationType.ExportBackUpFile:
-                    auditEventType = AuditEventType.StartBackupExport;
+                case BlockOperationType.BackupingStarted:
+                    auditEventType = AuditEventType.BackupBegin;
                     return true;
-                case BlockOperationType.ExportTransactionFile:
-                    auditEventType = AuditEventType.FinishBackupExport;
+                case BlockOperationType.BackupingCompleted:
+                    auditEventType = AuditEventType.BackupEnd;
                     return true;
                 default:
-                    auditEventType = AuditEventType.Unknown;
+                    auditEventType = AuditEventType.None;
                     return false;
             }
         }

@@ -25,7 +25,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 		/// <summary>
 		/// Roles get a null identifier in both the source and participant data.
 		/// </summary>
-		private readonly HashSet<DomainModel> domainModelsWithNoIdentifiers = new HashSet<DomainModel> { DomainModel.Role };
+		private readonly HashSet<DomainModel> domainModelsWithNoIdentifiers = new HashSet<DomainModel> { DomainModel.AppliedTask };
 
 		protected AuditEventData auditEventData;
 		protected IEnumerable<BaseEventData> events;
@@ -64,7 +64,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 			if (auditEventTypes != null)
 			{
 				// An all-Unknown list (including an empty one) produces no records.
-				if (auditEventTypes.All(x => x == AuditEventType.Unknown))
+				if (auditEventTypes.All(x => x == AuditEventType.None))
 				{
 					return Enumerable.Empty<AuditActionData>();
 				}

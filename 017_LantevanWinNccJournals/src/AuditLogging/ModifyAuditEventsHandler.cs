@@ -13,113 +13,113 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
     /// The modify audit events handler.
     /// </summary>
     [ModifyAuditData(
-        DomainModel.License, 
+        DomainModel.Endpoint, 
         "MftpAddress", 
-        AuditEventType.EditLicenseMftpAddress)]
+        AuditEventType.NetworkNodeAdressParametersChange)]
     [ModifyAuditData(
-        DomainModel.NetworkInfo, 
+        DomainModel.Network, 
         "name", 
-        AuditEventType.EditNetworkName)]
+        AuditEventType.TrustedNetworkChange)]
     [ModifyAuditData(
-        DomainModel.UserInfo, 
+        DomainModel.User, 
         "name", 
-        AuditEventType.EditUserName)]
+        AuditEventType.UserRename)]
     [ModifyAuditData(
-        DomainModel.Network,
+        DomainModel.Workstation,
         "name",
-        AuditEventType.EditLicenseName)]
+        AuditEventType.NetworkNodeNameChange)]
     [ModifyAuditData(
-        DomainModel.User,
+        DomainModel.Coordinator,
         "name",
-        AuditEventType.EditLicenseName)]
+        AuditEventType.NetworkNodeNameChange)]
+    [ModifyAuditData(
+        DomainModel.Endpoint,
+        "name",
+        AuditEventType.NetworkNodeNameChange)]
+    [ModifyAuditData(
+        DomainModel.Division, 
+        "name", 
+        AuditEventType.DivisionRename)]
+    [ModifyAuditData(
+        DomainModel.Workstation, 
+        "smtpAddress", 
+        AuditEventType.NetworkNodeAdressParametersChange)]
+    [ModifyAuditData(
+        DomainModel.Coordinator, 
+        "smtpAddress", 
+        AuditEventType.NetworkNodeAdressParametersChange)]
+    [ModifyAuditData(
+        DomainModel.Endpoint, 
+        "smtpAddress", 
+        AuditEventType.NetworkNodeAdressParametersChange)]
+    [ModifyAuditData(
+        DomainModel.Workstation, 
+        "UseDns", 
+        AuditEventType.NetworkNodeAdressParametersChange)]
+    [ModifyAuditData(
+        DomainModel.Coordinator, 
+        "UseDns", 
+        AuditEventType.NetworkNodeAdressParametersChange)]
+    [ModifyAuditData(
+        DomainModel.Endpoint, 
+        "UseDns", 
+        AuditEventType.NetworkNodeAdressParametersChange)]
+    [ModifyAuditData(
+        DomainModel.Workstation, 
+        "firewallSettings", 
+        AuditEventType.OwnFirewallSettingsChange)]
+    [ModifyAuditData(
+        DomainModel.Coordinator, 
+        "firewallSettings", 
+        AuditEventType.OwnFirewallSettingsChange)]
+    [ModifyAuditData(
+        DomainModel.Endpoint, 
+        "firewallSettings", 
+        AuditEventType.OwnFirewallSettingsChange)]
+    [ModifyAuditData(
+        DomainModel.Coordinator,
+        "TunnelIpRanges",
+        AuditEventType.TunnelIpRangesChanged)]
+    [ModifyAuditData(
+        DomainModel.NetworkGroup,
+        "name",
+        AuditEventType.NetworkGroupRename)]
     [ModifyAuditData(
         DomainModel.License,
-        "name",
-        AuditEventType.EditLicenseName)]
-    [ModifyAuditData(
-        DomainModel.Service, 
-        "name", 
-        AuditEventType.EditServiceName)]
-    [ModifyAuditData(
-        DomainModel.Network, 
-        "smtpAddress", 
-        AuditEventType.EditLicenseMftpAddress)]
-    [ModifyAuditData(
-        DomainModel.User, 
-        "smtpAddress", 
-        AuditEventType.EditLicenseMftpAddress)]
-    [ModifyAuditData(
-        DomainModel.License, 
-        "smtpAddress", 
-        AuditEventType.EditLicenseMftpAddress)]
-    [ModifyAuditData(
-        DomainModel.Network, 
-        "UseDns", 
-        AuditEventType.EditLicenseMftpAddress)]
-    [ModifyAuditData(
-        DomainModel.User, 
-        "UseDns", 
-        AuditEventType.EditLicenseMftpAddress)]
-    [ModifyAuditData(
-        DomainModel.License, 
-        "UseDns", 
-        AuditEventType.EditLicenseMftpAddress)]
-    [ModifyAuditData(
-        DomainModel.Network, 
-        "firewallSettings", 
-        AuditEventType.EditLicenseFirewallSettings)]
-    [ModifyAuditData(
-        DomainModel.User, 
-        "firewallSettings", 
-        AuditEventType.EditLicenseFirewallSettings)]
-    [ModifyAuditData(
-        DomainModel.License, 
-        "firewallSettings", 
-        AuditEventType.EditLicenseFirewallSettings)]
-    [ModifyAuditData(
-        DomainModel.User,
-        "TunnelIpRanges",
-        AuditEventType.EditUserTunnelSettings)]
-    [ModifyAuditData(
-        DomainModel.ServiceInfo,
-        "name",
-        AuditEventType.EditServiceNameWithoutServiceDuplication)]
-    [ModifyAuditData(
-        DomainModel.File,
         "content",
-        AuditEventType.EditFileContent)]
+        AuditEventType.LicenseUpdate)]
     [ModifyAuditData(
-        DomainModel.Network,
+        DomainModel.Workstation,
         "configSettings",
-        AuditEventType.EditNetworkConfig)]
+        AuditEventType.ViPNetTerminalParametersChange)]
     [ModifyAuditData(
-        DomainModel.Network,
+        DomainModel.Workstation,
         "MftpAddress",
-        AuditEventType.EditLicenseMftpAddress)]
+        AuditEventType.NetworkNodeAdressParametersChange)]
     [ModifyAuditData(
-        DomainModel.User,
+        DomainModel.Coordinator,
         "MftpAddress",
-        AuditEventType.EditLicenseMftpAddress)]
+        AuditEventType.NetworkNodeAdressParametersChange)]
     [ModifyAuditData(
-        DomainModel.Contact,
+        DomainModel.UserAlias,
         "content",
-        AuditEventType.EditUserContact)]
+        AuditEventType.UserAliasesChange)]
     [ModifyAuditData(
-        DomainModel.Network,
+        DomainModel.Workstation,
         "UseMftp",
-        AuditEventType.EditLicenseMftpAddress)]
+        AuditEventType.NetworkNodeAdressParametersChange)]
     [ModifyAuditData(
-        DomainModel.User,
+        DomainModel.Coordinator,
         "UseMftp",
-        AuditEventType.EditLicenseMftpAddress)]
+        AuditEventType.NetworkNodeAdressParametersChange)]
     [ModifyAuditData(
-        DomainModel.License,
+        DomainModel.Endpoint,
         "UseMftp",
-        AuditEventType.EditLicenseMftpAddress)]
+        AuditEventType.NetworkNodeAdressParametersChange)]
     [ModifyAuditData(
-        DomainModel.License,
+        DomainModel.Endpoint,
         "TunnelIpRanges",
-        AuditEventType.EditUserTunnelSettings)]
+        AuditEventType.TunnelIpRangesChanged)]
     internal class ModifyAuditEventsHandler : BaseAuditEventsHandler
     {
         /// <summary>
@@ -213,7 +213,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
                 this.ChangedProperties.Add("configSettings");
             }
 
-            if (this.events.OfType<ObjectEventData>().Any(eventData => eventData.EntityType == DomainModel.TunnelIpRange))
+            if (this.events.OfType<ObjectEventData>().Any(eventData => eventData.EntityType == DomainModel.TunnelIPRange))
             {
                 this.ChangedProperties.Add("TunnelIpRanges");
             }

@@ -27,7 +27,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 			var list = new List<ParticipantAuditData>();
             // Reads every node-link event in the batch, not just the main one. A link event with
             // no properties is skipped.
-            foreach (ObjectEventData item in events.OfType<ObjectEventData>().Where(item => item.EntityType == DomainModel.VirtualNetworkDesignNodeLink && item.AdditionalProperties.Any()))
+            foreach (ObjectEventData item in events.OfType<ObjectEventData>().Where(item => item.EntityType == DomainModel.NetworkNodesLink && item.AdditionalProperties.Any()))
             {
                 // Only the first property group is read, and it must hold the FirstNetworkNode and
                 // SecondNetworkNode ids.

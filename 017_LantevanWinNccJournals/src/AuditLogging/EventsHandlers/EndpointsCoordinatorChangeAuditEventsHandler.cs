@@ -6,7 +6,7 @@ using Lantevan.WinNcc.EventHandling.Common;
 namespace Lantevan.WinNcc.Journals.AuditLogging.EventsHandlers
 {
 	/// <summary>
-	/// Participants come only from endpoint associations of the FrSubject_NetworkEndpoint kind.
+	/// Participants come only from coordinator associations of the CoordinatorWithEndpoint kind.
 	/// </summary>
 	internal class EndpointsCoordinatorChangeAuditEventsHandler : BaseAuditEventsHandler
 	{
@@ -22,8 +22,8 @@ namespace Lantevan.WinNcc.Journals.AuditLogging.EventsHandlers
 		{
 			return
 				events.OfType<AssociationEventData>()
-					.Where(item => item.EntityType == DomainModel.NetworkEndpoint)
-					.Where(item => item.AssociationType == AssociationType.FrSubject_NetworkEndpoint);
+					.Where(item => item.EntityType == DomainModel.Coordinator)
+					.Where(item => item.AssociationType == AssociationType.CoordinatorWithEndpoint);
 		}
 	}
 }

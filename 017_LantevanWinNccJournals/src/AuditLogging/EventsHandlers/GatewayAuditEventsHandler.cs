@@ -6,7 +6,7 @@ using Lantevan.WinNcc.EventHandling.Common;
 namespace Lantevan.WinNcc.Journals.AuditLogging.EventsHandlers
 {
 	/// <summary>
-	/// Participants are all association events of the node transition kind, regardless of entity
+	/// Participants are all association events of the gateway own coordinator kind, regardless of entity
 	/// type or domain event type.
 	/// </summary>
 	internal class GatewayAuditEventsHandler : BaseAuditEventsHandler
@@ -20,7 +20,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging.EventsHandlers
 		{
 			return
 				events.OfType<AssociationEventData>()
-					.Where(x => x.AssociationType == AssociationType.NetworkNodeTransition);
+					.Where(x => x.AssociationType == AssociationType.GatewayOwnCoordinator);
 		}
 	}
 }

@@ -6,7 +6,7 @@ using Lantevan.WinNcc.EventHandling.Common;
 namespace Lantevan.WinNcc.Journals.AuditLogging.EventsHandlers
 {
 	/// <summary>
-	/// Participants are endpoint associations of the RegUser_ManagementTool kind only, ignoring the
+	/// Participants are coordinator associations of the CoordinatorWithWorkstation kind only, ignoring the
 	/// requested entity types.
 	/// </summary>
 	internal class WorkstationsCoordinatorChangeAuditEventsHandler : BaseAuditEventsHandler
@@ -20,7 +20,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging.EventsHandlers
 		{
 			return
 				events.OfType<AssociationEventData>()
-					.Where(item => item.EntityType == DomainModel.NetworkEndpoint && item.AssociationType == AssociationType.RegUser_ManagementTool);
+					.Where(item => item.EntityType == DomainModel.Coordinator && item.AssociationType == AssociationType.CoordinatorWithWorkstation);
 		}
 	}
 }

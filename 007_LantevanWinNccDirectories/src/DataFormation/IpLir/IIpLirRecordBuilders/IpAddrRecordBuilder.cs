@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Lantevan.WinNcc.Directories.DataFormation.IpLir.IIpLirRecordBuilders
 {
-    [IpLirBuilder(NodeType = Contracts.DomainModel.Coordinator | Contracts.DomainModel.Workstation | Contracts.DomainModel.Server)]
+    [IpLirBuilder(NodeType = Contracts.DomainModel.Coordinator | Contracts.DomainModel.Workstation | Contracts.DomainModel.Endpoint)]
     public class IpAddrRecordBuilder : IpLirRecordBuilderBase
     {
         /// <summary>
@@ -21,7 +21,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation.IpLir.IIpLirRecordBuilders
                 result.Add(new IplirAdrRecord(node.NetworkAddress,
                     string.Format("IPID={0:X4}{1:X4}",
                         node.ServerIPAddress.NetworkNumber, node.ServerIPAddress.InnerNetworkIdentifier),
-                    Contracts.FirewallSettings.ConfigurationType.All));
+                    Contracts.FirewallSettings.ConfigurationType.Any));
             }
             return result;
         }
@@ -44,7 +44,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation.IpLir.IIpLirRecordBuilders
                     yield return new IplirAdrRecord(
                         linkedNode.NetworkAddress,
                         linkedNode.MftpAddress,
-                        Contracts.FirewallSettings.ConfigurationType.All);
+                        Contracts.FirewallSettings.ConfigurationType.Any);
                 }
 
                 var ipsWithoutMftpAddress = linkedNode.IPAddresses
@@ -55,7 +55,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation.IpLir.IIpLirRecordBuilders
                     yield return new IplirAdrRecord(
                         linkedNode.NetworkAddress,
                         ip,
-                        Contracts.FirewallSettings.ConfigurationType.All);
+                        Contracts.FirewallSettings.ConfigurationType.Any);
                 }
             }
         }

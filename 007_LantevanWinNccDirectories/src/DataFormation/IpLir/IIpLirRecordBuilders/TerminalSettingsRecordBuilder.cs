@@ -9,7 +9,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation.IpLir.IIpLirRecordBuilders
     /// Runs for coordinators, workstations and servers alike, but only nodes registered in the
     /// terminal role get records.
     /// </summary>
-    [IpLirBuilder(NodeType = DomainModel.Coordinator | DomainModel.Workstation | DomainModel.Server)]
+    [IpLirBuilder(NodeType = DomainModel.Coordinator | DomainModel.Workstation | DomainModel.Endpoint)]
     public class TerminalSettingsRecordBuilder : IpLirRecordBuilderBase
     {
         protected override IEnumerable<IplirAdrRecord> GetOwnRecordsForNode(NetworkNodeData node)
@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation.IpLir.IIpLirRecordBuilders
                 new IplirAdrRecord(
                     node.NetworkAddress,
                     setting,
-                    Contracts.FirewallSettings.ConfigurationType.All));
+                    Contracts.FirewallSettings.ConfigurationType.Any));
         }
     }
 }

@@ -33,7 +33,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation.IpLir.IIpLirRecordBuilders
             // name goes out without one.
             var port = staticNatSettings == null || !settings.UseFirewall
                            ? (int?)null
-                           : staticNatSettings.Port;
+                           : (int)staticNatSettings.Port;
 
             return new IplirAdrRecord(
                 node.NetworkAddress,
