@@ -1311,5 +1311,134 @@ namespace Lantevan.WinNcc.Contracts
         CryptoUtilsRemoteControl = 1281,
         [EnumMember]
         AdministrationClient = 1282,
+        [EnumMember]
+        VipNetCard = 1283,
+        [EnumMember]
+        VipNetCardDns = 1284,
+        [EnumMember]
+        VipNetCardChangeGateway = 1285,
+        [EnumMember]
+        VipNetCardOpenServices = 1286,
+        [EnumMember]
+        VipNetCardResetFromTask = 1287,
+        [EnumMember]
+        VipNetCardRestart = 1288,
+        [EnumMember]
+        VipNetCardUpdate = 1289,
+        [EnumMember]
+        Address = 1290,
+        [EnumMember]
+        SetIgatePersonality = 1291,
+        [EnumMember]
+        Openload = 1292,
+        [EnumMember]
+        UnOpenload = 1293,
+        [EnumMember]
+        SetAccessServer = 1294,
+        [EnumMember]
+        DisableAccessServer = 1295,
+        [EnumMember]
+        SetForwardSettings = 1296,
+        [EnumMember]
+        SetFirewallRules = 1297,
+        [EnumMember]
+        StopServices = 1298,
+        [EnumMember]
+        StartServices = 1299,
+        [EnumMember]
+        OpenRoutes = 1300,
+        [EnumMember]
+        WaitCheckServicesEnabled = 1301,
+        [EnumMember]
+        IpSecFirewall = 1302,
+        [EnumMember]
+        IgateCompletioncordinator = 1303,
+        [EnumMember]
+        EnableAppRules = 1304,
+        [EnumMember]
+        RemoveFirewallRules = 1305,
+        [EnumMember]
+        ColdStart = 1306,
+        [EnumMember]
+        OpenNetworksFromApplication = 1307,
+        [EnumMember]
+        TurnOffAndTurnOnBridge = 1308,
+        [EnumMember]
+        GateFirewall = 1309,
+        [EnumMember]
+        GateRouting = 1310,
+        [EnumMember]
+        Ig10TrafficCompliance = 1311,
+        [EnumMember]
+        Ig10TrafficGuardCompliance = 1312,
+        [EnumMember]
+        SystemStateCompliance = 1313,
+        [EnumMember]
+        StatewatcherCompliance = 1314,
+        [EnumMember]
+        Ig10TrafficControl = 1315,
+        [EnumMember]
+        Ig10TrafficGuardControl = 1316,
+        [EnumMember]
+        SystemStateControl = 1317,
+        [EnumMember]
+        StatewatcherControl = 1318,
+        [EnumMember]
+        ComponentRightControl = 1319,
+        [EnumMember]
+        DhcpAndDnsSettingsControl = 1320,
+        [EnumMember]
+        NetworkSettingsControl = 1321,
+        [EnumMember]
+        Version = 1322,
+        [EnumMember]
+        Excerpt = 1323,
+        [EnumMember]
+        SafeDiskReadOnlyServer = 1324,
+        [EnumMember]
+        CommunicationSecurityOfficerRole = 1325,
+        [EnumMember]
+        GrantingAccessToAddress = 1326,
+        [EnumMember]
+        RegisterNetworkNode = 1327,
+        [EnumMember]
+        RemoteManagementInternalDevices = 1328,
+        [EnumMember]
+        SetObjectImportantInfo = 1329,
+        [EnumMember]
+        SetDefaultTrafficLimiterThresholds = 1330,
+        [EnumMember]
+        GiveSubscriberPermissionToAccessSubNetwork = 1331,
+        [EnumMember]
+        GiveSubscriberPermissionOnExecutingTaskWithNumpad = 1332,
+        [EnumMember]
+        RegisterDhcpOptionDhcpServerDnsServerIpAddressList = 1333,
+        [EnumMember]
+        RegisterDhcpOptionDhcpServerWinsIpAddressList = 1334,
+        [EnumMember]
+        RD_PO = 1335,
+        // Коды задач, которые не переносятся из импорта доверенной сети (AppliedTaskRegistrationAnalyzer).
+        [EnumMember]
+        Authentification256 = 2,
+        [EnumMember]
+        Mac = 6,
+        [EnumMember]
+        GeneralEssense = 7,
+        [EnumMember]
+        MirrorDbms = 10,
+        [EnumMember]
+        ReserveKs = 11,
+        [EnumMember]
+        CryptoProDigitalSignature = 22,
+        [EnumMember]
+        ForceStubSs = 34,
+        [EnumMember]
+        MirrorReserveKs = 35,
+        [EnumMember]
+        CASU = 36,
+        [EnumMember]
+        NetworkDgmeh = 39,
+        [EnumMember]
+        GostStrongStamp = 43,
     }
 }

@@ -20,6 +20,18 @@ namespace Lantevan.WinNcc.Contracts
         /// Отправка пакета экспорта через МФТП
         /// </summary>
         [EnumMember]
-        SendViaMftp = 0x04
+        SendViaMftp = 0x04,
+
+        /// <summary>
+        /// Первоначальная выгрузка данных для сети назначения
+        /// </summary>
+        [EnumMember]
+        InitialUpload = 0x08,
+
+        /// <summary>
+        /// Отложенная отправка обновления классификатора
+        /// </summary>
+        [EnumMember]
+        PostponedClassifierUpdateSending = 0x10
     }
 }

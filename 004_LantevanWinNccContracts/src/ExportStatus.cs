@@ -86,5 +86,16 @@ namespace Lantevan.WinNcc.Contracts
         [EnumMember]
         [ResourceDescription("RequiredToCreate")]
         RequireCreating = 6,
+        /// <summary>
+        /// Ошибка создания пакета экспорта
+        /// </summary>
+        [EnumMember]
+        Error = 7,
+
+        /// <summary>
+        /// Ошибка транспорта при отправке экспорта
+        /// </summary>
+        [EnumMember]
+        TransportError = 8,
     }
 }

@@ -60,7 +60,7 @@ namespace Lantevan.WinNcc.Edm
                     value,
                     AssociationType.EndpointFirewallSettings,
                     RelationType.ManyToOne,
-                    DomainEventType.Modified);
+                    DomainEventType.AssociationChanged);
             }
         }
 

@@ -208,6 +208,101 @@ namespace Lantevan.WinNcc.EventHandling.Common
         /// <summary>
         /// Удаление сегмента DNS-серверов
         /// </summary>
-        DnsSegmentDeleting
+        DnsSegmentDeleting,
+
+        /// <summary>
+        /// Рассылка ключей с загрузкой
+        /// </summary>
+        KeyCastingWithLoading,
+
+        /// <summary>
+        /// Выпуск сертификатов или списка отзыва
+        /// </summary>
+        CertificateIssuingOrCrlCreating,
+
+        /// <summary>
+        /// Активация базы партнером
+        /// </summary>
+        ActivateBaseByPartner,
+
+        /// <summary>
+        /// Отправка активной базы партнеру
+        /// </summary>
+        ActiveBaseSendingToPartner,
+
+        /// <summary>
+        /// Обновление матрицы межсетевого экрана
+        /// </summary>
+        UpdateFirewallMatrix,
+
+        /// <summary>
+        /// Проверка сервера
+        /// </summary>
+        ChekingServer,
+
+        /// <summary>
+        /// Открытие отладочного соединения
+        /// </summary>
+        OpenDebugConnection,
+
+        /// <summary>
+        /// Получение статистики отладочного соединения
+        /// </summary>
+        GetDebugConnectionStatistics,
+
+        /// <summary>
+        /// Обновление задачи ЦУС
+        /// </summary>
+        UpdateNccTask,
+
+        /// <summary>
+        /// Создание домена
+        /// </summary>
+        CreateDomain,
+
+        /// <summary>
+        /// Удаление домена
+        /// </summary>
+        RemoveDomain,
+
+        /// <summary>
+        /// Создание сети
+        /// </summary>
+        CreateNetwork,
+
+        /// <summary>
+        /// Обновление DSMS
+        /// </summary>
+        DsmsUpdate,
+
+        /// <summary>
+        /// Сохранение сети
+        /// </summary>
+        SaveNetworkAsOperation,
+
+        /// <summary>
+        /// Разбор файла конфигурации доверенных сетей
+        /// </summary>
+        TrustedNetworksConfigurationFileParsingOperation,
+
+        /// <summary>
+        /// Обновление доверенных сетей
+        /// </summary>
+        UpdateTrustedNetworksOperation,
+
+        /// <summary>
+        /// Запись доверенных сетей
+        /// </summary>
+        WriteTrustedNetworksOperation,
+
+        /// <summary>
+        /// Обработка компонентов модели
+        /// </summary>
+        ProcessingModelComponents,
+
+        /// <summary>
+        /// Сохранение настроек
+        /// </summary>
+        SaveSettings,
     }
 }

@@ -66,6 +66,72 @@ namespace Lantevan.WinNcc.EventHandling.Common
         /// Ошибка формирования отчета о структуре Сети
         /// </summary>
         [EnumMember]
-        NetworkReportStructureError = 9
+        NetworkReportStructureError = 9,
+
+        /// <summary>
+        /// Предупреждение
+        /// </summary>
+        [EnumMember]
+        Warning = 10,
+
+        /// <summary>
+        /// Операция отменена
+        /// </summary>
+        [EnumMember]
+        OperationCanceled = 11,
+
+        /// <summary>
+        /// Ошибка внешнего приложения
+        /// </summary>
+        [EnumMember]
+        ExternalApplicationError = 12,
+
+        /// <summary>
+        /// Ошибка подключения к LDAP
+        /// </summary>
+        [EnumMember]
+        LdapConnectionError = 13,
+
+        /// <summary>
+        /// Доступность сервера
+        /// </summary>
+        [EnumMember]
+        ServerAvailability = 14,
+
+        /// <summary>
+        /// Импорт не содержит изменений
+        /// </summary>
+        [EnumMember]
+        ImportNoChanges = 15,
+
+        /// <summary>
+        /// Разорванное соединение восстановлено
+        /// </summary>
+        [EnumMember]
+        BrokenConnectionRestored = 16,
+
+        /// <summary>
+        /// Не удалось получить версию сервера
+        /// </summary>
+        [EnumMember]
+        UnableToGetServerVersion = 17,
+
+        /// <summary>
+        /// Операция выполнена успешно
+        /// </summary>
+        [EnumMember]
+        OperationSucceeded = 18,
+
+        /// <summary>
+        /// Начало настройки созданного объекта
+        /// </summary>
+        [EnumMember]
+        ConfigurationStart = 19,
+
+        /// <summary>
+        /// Координаты объектов совпадают
+        /// </summary>
+        [EnumMember]
+        ObjectCoordinatesAreEqual = 20,
     }
 }

@@ -9,7 +9,7 @@ namespace Lantevan.WinNcc.KcaNotification
 	/// <summary>
 	/// Обработчик события обновления сертификата.
 	/// </summary>
-	[KcaInformationTypeToEventProcessor(InformationType.NewCertificateRevocationList)]
+	[KcaInformationTypeToEventProcessor(InformationType.Certificate)]
 	public class CertificateKcaEventProcessor : KcaEventProcessorBase
 	{
 		/// <summary>

@@ -8,7 +8,7 @@ namespace Lantevan.WinNcc.KcaNotification
 	/// <summary>
 	/// Обработчик события компрометации.
 	/// </summary>
-	[KcaInformationTypeToEventProcessor(InformationType.CompromiseInformation)]
+	[KcaInformationTypeToEventProcessor(InformationType.Compromise)]
 	public class CompromiseKcaEventProcessor : KcaEventProcessorBase
 	{
 		/// <summary>
@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.KcaNotification
 			var nodeToCompromise = repository.GetById<NetworkNode>((int)eventToProcess.ObjectID);
 			if (nodeToCompromise != null)
 			{
-				nodeToCompromise.SetKeySetStatus(KeyInformationStatus.Expired, false);
+				nodeToCompromise.SetKeySetStatus(KeyInformationStatus.ComponentsForUnAvailableNetworkNodeChanged, false);
 				foreach (var network in nodeToCompromise.ExportedNetworks)
 				{
 					network.ChangeExportStatusToRequireCreating();
@@ -49,7 +49,7 @@ namespace Lantevan.WinNcc.KcaNotification
 				var user = repository.GetById<User>((int)eventToProcess.ObjectID);
 				if (user != null)
 				{
-					user.SetKeyDiskStatus(KeyInformationStatus.Expired);
+					user.SetKeyDiskStatus(KeyInformationStatus.FilledIn);
 					foreach (var network in user.ExportedNetworks)
 					{
 						network.ChangeExportStatusToRequireCreating();

@@ -45,7 +45,7 @@ namespace Lantevan.WinNcc.KcaNotification
             // A missing security settings section is replaced by a default one, so UpdateKc2 never
             // receives null from this call.
             var securitySettings =
-                (SecuritySettingsSection)settingsManager.LoadSettings(SettingsType.SecuritySettings)
+                (SecuritySettingsSection)settingsManager.LoadSettings(SettingsType.Security)
                 ?? new SecuritySettingsSection();
 
             // Settings are saved and the gateway dictionaries reset only when UpdateKc2 reports a
@@ -59,7 +59,7 @@ namespace Lantevan.WinNcc.KcaNotification
                 // argument.
                 resetDictionaryProcessor.Execute(
                         Guid.Empty,
-                        new[] {NetworkNodeType.Gateway});
+                        new[] {NetworkNodeType.Coordinator});
             }
 		}
 	}

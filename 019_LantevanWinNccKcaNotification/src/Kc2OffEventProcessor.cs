@@ -2,7 +2,6 @@ namespace Lantevan.WinNcc.KcaNotification
 {
     using System;
     using Lantevan.WinNcc.Contracts.Enumerations;
-    using Lantevan.WinNcc.Contracts.NotificationService;
     using Lantevan.WinNcc.Contracts.Settings;
     using Lantevan.WinNcc.Core;
     using Lantevan.WinNcc.KcaNotification;

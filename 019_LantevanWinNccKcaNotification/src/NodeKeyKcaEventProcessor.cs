@@ -9,7 +9,7 @@ namespace Lantevan.WinNcc.KcaNotification
 	/// <summary>
 	/// Обработчик события создания КН.
 	/// </summary>
-	[KcaInformationTypeToEventProcessor(InformationType.Key)]
+	[KcaInformationTypeToEventProcessor(InformationType.NodeKey)]
 	public class NodeKeyKcaEventProcessor : KcaEventProcessorBase
 	{
 		/// <summary>
@@ -33,7 +33,7 @@ namespace Lantevan.WinNcc.KcaNotification
 			if (node != null && !node.IsKeySetNull())
 			{
 				// The status is set only for an existing node that has key set data.
-				node.SetKeySetStatus(KeyInformationStatus.Created, true);
+				node.SetKeySetStatus(KeyInformationStatus.Loaded, true);
 			}
 		}
 	}

@@ -9,7 +9,7 @@ namespace Lantevan.WinNcc.KcaNotification
 	/// <summary>
 	/// Обработчик события обновления КН.
 	/// </summary>
-	[KcaInformationTypeToEventProcessor(InformationType.KeyUpdate)]
+	[KcaInformationTypeToEventProcessor(InformationType.NodeKeyUpdate)]
 	public class NodeKeyUpdateKcaEventProcessor : KcaEventProcessorBase
 	{
 		/// <summary>
@@ -33,7 +33,7 @@ namespace Lantevan.WinNcc.KcaNotification
 			if (node != null && !node.IsCADataUpdatesSetNull())
 			{
 				// Only the update data status changes; the key set status is left as it is.
-				node.SetCAUpdateStatus(KeyInformationStatus.Created);
+				node.SetCAUpdateStatus(KeyInformationStatus.Loaded);
 			}
 		}
 	}

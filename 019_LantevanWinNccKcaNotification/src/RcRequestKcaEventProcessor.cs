@@ -11,7 +11,7 @@ namespace Lantevan.WinNcc.KcaNotification
 	/// <summary>
 	/// Обработчик события получения ответа на запрос списка отозванных сертификатов.
 	/// </summary>
-	[KcaInformationTypeToEventProcessor(InformationType.RevocationCertificatesRequest)]
+	[KcaInformationTypeToEventProcessor(InformationType.RcRequest)]
 	public class RcRequestKcaEventProcessor : KcaEventProcessorBase
 	{
 		/// <summary>
@@ -58,12 +58,12 @@ namespace Lantevan.WinNcc.KcaNotification
 			if (repository.IsCertificateRejectedInKCA(request.Id))
 			{
 				this.envelopeWrapper.CreateRcRensponseEnvelope(
-					request.FileName, response.Content, node.Id, EnvelopeEventStatus.EsysKcaCertificateRejectedByKcaRcProcessed, request.EnvelopeName);
+					request.FileName, response.Content, node.Id, EnvelopeEventStatus.RejectedInKCA, request.EnvelopeName);
 			}
 			else
 			{
 				this.envelopeWrapper.CreateRcRensponseEnvelope(
-						request.FileName, response.Content, node.Id, EnvelopeEventStatus.EsysKcaRcResponseStoredInDatabase, request.EnvelopeName);
+						request.FileName, response.Content, node.Id, EnvelopeEventStatus.Published, request.EnvelopeName);
 			}
 
 			// The request is deleted and saved here, before the base class deletes the event and

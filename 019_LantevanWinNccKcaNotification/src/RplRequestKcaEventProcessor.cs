@@ -12,6 +12,7 @@ namespace Lantevan.WinNcc.KcaNotification
 	using Lantevan.WinNcc.EventHandling.Common;
 	using Lantevan.WinNcc.KcaNotification.Attributes;
 	using Lantevan.WinNcc.Journals.AuditLogging;
+	using Lantevan.WinNcc.ServerAuthentication;
 	using Lantevan.WinNcc.ServiceLocation;
 	using Lantevan.WinNcc.Wrappers;
 
@@ -59,7 +60,7 @@ namespace Lantevan.WinNcc.KcaNotification
 				// statistics are still written.
 				switch (response.RplKcaStatus)
 				{
-					case RplKcaStatus.Approved:
+					case RplKcaStatus.Processed:
 						this.ProcessApprovedStatus(response, repository);
 						break;
 
@@ -83,8 +84,8 @@ namespace Lantevan.WinNcc.KcaNotification
 			// This is resolved through the service locator, not injected, so the container must
 			// have it registered when the event runs.
 			var statisticsController = ServiceLocator.Current.Resolve<IStatisticsController<StatisticsKeyForNccService>>();
-			statisticsController.Pulse(response.RplRequest.EnvelopeName, StatisticsKeyForNccService.EsysKcaCreatingRplResonseEnvelope);
-			statisticsController.Pulse(response.RplRequest.EnvelopeName, StatisticsKeyForNccService.EnveloperResonseStoredInUcFileName, response.RplRequest.FileName);
+			statisticsController.Pulse(response.RplRequest.EnvelopeName, StatisticsKeyForNccService.ReplyToRcSent);
+			statisticsController.Pulse(response.RplRequest.EnvelopeName, StatisticsKeyForNccService.RplFileName, response.RplRequest.FileName);
 		}
 
 		/// <summary>
@@ -117,12 +118,12 @@ namespace Lantevan.WinNcc.KcaNotification
 		}
 
 		/// <summary>
-		/// Обрабатывает вариант ответа "Подтверждается". (<see cref="RplKcaStatus.Approved"/>).
+		/// Обрабатывает вариант ответа "Подтверждается". (<see cref="RplKcaStatus.Processed"/>).
 		/// </summary>
 		/// <param name="response">Полученный ответ.</param>
 		private void ProcessApprovedStatus(RplForKca response, IEntityRepository repository)
 		{
-			this.CreateAndSendReplyToRC(response.RplRequest.FileName, response.Content, EnvelopeEventStatus.EsysKcaRplResponseStoredInDatabase, response);
+			this.CreateAndSendReplyToRC(response.RplRequest.FileName, response.Content, EnvelopeEventStatus.SendAnswer, response);
 			this.DeleteRplRelatedEntities(response, repository);
 
 			repository.Save();
@@ -143,14 +144,14 @@ namespace Lantevan.WinNcc.KcaNotification
 
 				// A rejection answers with empty content and the certificate-rejected status.
 				this.CreateAndSendReplyToRC(
-					request.FileName, new byte[0], EnvelopeEventStatus.EsysKcaCertificateRejectedByKcaRcProcessed, response);
+					request.FileName, new byte[0], EnvelopeEventStatus.RejectedInKCA, response);
 				this.DeleteRplRelatedEntities(response, repository);
 
 				// The first Save commits the removal of the request and response inside the
 				// transaction; the owner objects are then read through the already loaded request.
 				repository.Save();
 
-				if (request.RequestType == RplRequestType.CreationCollectiveOwner)
+				if (request.RequestType == RplRequestType.AddUser)
 				{
 					// For a collective owner request, the linked network object of the collective
 					// is deleted.
@@ -158,7 +159,7 @@ namespace Lantevan.WinNcc.KcaNotification
 					repository.Delete(collective);
 				}
 
-				if (request.RequestType == RplRequestType.CreationIndividualOwner)
+				if (request.RequestType == RplRequestType.CreateUserAndNode)
 				{
 					// For an individual owner request, every network object attached to the
 					// request is deleted.
@@ -201,6 +202,26 @@ namespace Lantevan.WinNcc.KcaNotification
 		private void LogNodeDeletion(IEnumerable<BaseEventData> events, IAuditEventsLogger auditEventsLogger)
 		{
 			this.LogObjectDeletion(DomainModel.NetworkNode, events, auditEventsLogger);
+		}
+
+		/// <summary>
+		/// Логирует удаление объектов заданного типа: одна запись журнала аудита на каждый удаленный объект.
+		/// </summary>
+		/// <param name="domainModel"> Тип объектов (для узлов - любой из типов сетевого узла). </param>
+		/// <param name="events"> The events. </param>
+		/// <param name="auditEventsLogger"> The audit events logger. </param>
+		private void LogObjectDeletion(DomainModel domainModel, IEnumerable<BaseEventData> events, IAuditEventsLogger auditEventsLogger)
+		{
+			// Удаление пришло из обработки запроса РПЛ, поэтому запись идет от имени точки регистрации.
+			var deleted = events.OfType<ObjectEventData>()
+				.Where(x => x.EventType == DomainEventType.Deleted && (domainModel & x.EntityType) == x.EntityType)
+				.Select(x => new { x.ObjectId, x.EntityType })
+				.Distinct()
+				.ToList();
+			foreach (var item in deleted)
+			{
+				auditEventsLogger.CreateRecord(item.ObjectId, item.EntityType, UserSessionManager.RegPointSession, events);
+			}
 		}
 
 		/// <summary>

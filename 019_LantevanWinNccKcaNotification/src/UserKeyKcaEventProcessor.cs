@@ -8,7 +8,7 @@ namespace Lantevan.WinNcc.KcaNotification
 	/// <summary>
 	/// Обработчик события обновления КД.
 	/// </summary>
-	[KcaInformationTypeToEventProcessor(InformationType.KeyDisk)]
+	[KcaInformationTypeToEventProcessor(InformationType.UserKey)]
 	public class UserKeyKcaEventProcessor : KcaEventProcessorBase
 	{
 		/// <summary>
@@ -31,7 +31,7 @@ namespace Lantevan.WinNcc.KcaNotification
 			// current status.
 			if (user != null && user.GetKeyDisk(repository) != null)
 			{
-				user.SetKeyDiskStatus(KeyInformationStatus.Created);
+				user.SetKeyDiskStatus(KeyInformationStatus.Loaded);
 			}
 		}
 	}

@@ -134,7 +134,7 @@ namespace Lantevan.WinNcc.UICommon
             // A window already shown modally cannot also be shown modelessly through this path.
             if (IsModal)
             {
-                throw new InvalidOperationException(Resources.CanNotDisplayModalWindowAsModeless);
+                throw new InvalidOperationException(Properties.Resources.CanNotDisplayModalWindowAsModeless);
             }
 
             // Showing the same model again skips re-initialization, so the bindings, size and

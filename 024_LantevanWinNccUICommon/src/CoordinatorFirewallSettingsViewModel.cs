@@ -21,7 +21,7 @@ namespace Lantevan.WinNcc.UICommon
 		private bool isFixedIpIncorrect;
 		/// <summary>
 		/// This text is the first item of IPAddresses and stands for
-		/// AdapterIPAddressType.NetworkNode in SelectedIPAddress.
+		/// AdapterIPAddressType.SetOnNode in SelectedIPAddress.
 		/// </summary>
 		private static readonly string SetOnNode = Resources.AccordingToParametersFromViPNetCoordinatorNetworkNode;
 		private BaseFirewallSettings loadedSettings;
@@ -55,10 +55,10 @@ namespace Lantevan.WinNcc.UICommon
 			get 
 			{
 				int? result = null;
-				if (FirewallSettings.FirewallType == Contracts.FirewallSettings.FirewallType.Advanced)
+				if (FirewallSettings.FirewallType == Contracts.FirewallSettings.FirewallType.Coordinator)
 					result = ((CoordinatorFirewallSettings)FirewallSettings).FirewallCoordinatorId;
 
-				if (FirewallSettings.FirewallType == Contracts.FirewallSettings.FirewallType.Dynamic && FirewallSettings is DynamicNATCoordinatorSettings)
+				if (FirewallSettings.FirewallType == Contracts.FirewallSettings.FirewallType.DynamicNAT && FirewallSettings is DynamicNATCoordinatorSettings)
                     result = ((DynamicNATCoordinatorSettings)FirewallSettings).InputConnectionsCoordinatorId;
 
 				return result;
@@ -166,9 +166,9 @@ namespace Lantevan.WinNcc.UICommon
 			{
 				switch (AdapterIPAddressType)
 				{
-					case AdapterIPAddressType.NetworkNode:
+					case AdapterIPAddressType.SetOnNode:
 						return SetOnNode;
-					case AdapterIPAddressType.Specified:
+					case AdapterIPAddressType.IPAddress:
 						return FirewallSettings.FirewallAdapterIPAddress;
 					default:
 						return string.Empty;
@@ -181,11 +181,11 @@ namespace Lantevan.WinNcc.UICommon
 				// Picking the node option stores an empty address. Any other text is stored as a
 				// specified address.
 				if (value == SetOnNode)
-					FirewallSettings.AdapterIPAddressType = AdapterIPAddressType.NetworkNode;
+					FirewallSettings.AdapterIPAddressType = AdapterIPAddressType.SetOnNode;
 				else
 				{
 					newValue = value;
-                    FirewallSettings.AdapterIPAddressType = AdapterIPAddressType.Specified;
+                    FirewallSettings.AdapterIPAddressType = AdapterIPAddressType.IPAddress;
 				}
 
 				FirewallSettings.FirewallAdapterIPAddress = newValue;
@@ -227,10 +227,10 @@ namespace Lantevan.WinNcc.UICommon
 			// coordinator. Without one, it loads only the current node.
 			if (CoordinatorId != null)
 				query.Filters.AddProperty("Id",
-					new[] { CurrentCoordinator.Id, CoordinatorId.Value }, Enumerations.FilterOperator.Includes);
+					new[] { CurrentCoordinator.Id, CoordinatorId.Value }, Contracts.Enumerations.FilterOperator.In);
 			else
 				query.Filters.AddProperty("Id", CurrentCoordinator.Id,
-					Enumerations.FilterOperator.IsEqualTo);
+					Contracts.Enumerations.FilterOperator.Equals);
 
 			return query;
 		}
@@ -274,7 +274,7 @@ namespace Lantevan.WinNcc.UICommon
 				FirewallSettings = loadedSettings;
 			else
 			{
-				var settings = service.CreateFirewallSettings(FirewallType.GetFirewallType(), NodeType.Client);
+				var settings = service.CreateFirewallSettings(FirewallType.GetFirewallType(), NodeType.Coordinator);
 				SetFirewallType(settings, FirewallType);
 				IPAddress value;
 				// SelectedIPAddress still reads the old settings here. The address carries over
@@ -297,7 +297,7 @@ namespace Lantevan.WinNcc.UICommon
 			{
 				// A node with no settings gets StateCheck settings, so FirewallSettings is never
 				// null afterwards.
-				var settings = FirewallSettingsFactory.Create(NodeType.Client, Contracts.FirewallSettings.FirewallType.StateCheck, true);
+				var settings = FirewallSettingsFactory.Create(NodeType.Coordinator, Contracts.FirewallSettings.FirewallType.StaticNAT, true);
 				CurrentCoordinator.CoordinatorFirewallSettings = new FirewallSettingsDto { Settings = settings };
 			}
 			else

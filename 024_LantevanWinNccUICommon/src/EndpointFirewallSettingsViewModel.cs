@@ -66,7 +66,7 @@ namespace Lantevan.WinNcc.UICommon
             get
             {
                 int? coordinatorId = null;
-                if (FirewallSettings.FirewallType == ContractsFirewallType.Static)
+                if (FirewallSettings.FirewallType == ContractsFirewallType.StaticNAT)
                 {
                     // For Static settings this cast assumes the object is
                     // CoordinatorFirewallSettings. DynamicNAT settings are type-checked first, and
@@ -101,7 +101,7 @@ namespace Lantevan.WinNcc.UICommon
 
                 // The node is looked up by ID on every read, so each CoordinatorName notification
                 // makes a service query.
-                var query = new QueryObject(DomainModel.Net | DomainModel.Endpoint);
+                var query = new QueryObject(DomainModel.Coordinator | DomainModel.Endpoint);
                 query.Filters["ID"] = id.Value;
                 var coordinator = service.GetEntityObjectsByQuery(query).OfType<NetworkNodeDto>().FirstOrDefault();
                 return coordinator != null ? coordinator.Name : null;
@@ -217,9 +217,9 @@ namespace Lantevan.WinNcc.UICommon
                 // empty selection.
                 switch (AdapterIPAddressType)
                 {
-                    case AdapterIPAddressType.CoordinatorNode:
+                    case AdapterIPAddressType.SetOnNode:
                         return SetOnNode;
-                    case AdapterIPAddressType.UseCustomValue:
+                    case AdapterIPAddressType.IPAddress:
                         return FirewallSettings.FirewallAdapterIPAddress;
                     default:
                         return string.Empty;
@@ -233,12 +233,12 @@ namespace Lantevan.WinNcc.UICommon
                 // CoordinatorNode. Any other string is stored as a custom address.
                 if (value == SetOnNode)
                 {
-                    FirewallSettings.AdapterIPAddressType = AdapterIPAddressType.CoordinatorNode;
+                    FirewallSettings.AdapterIPAddressType = AdapterIPAddressType.SetOnNode;
                 }
                 else
                 {
                     SelectedIpAddress = value;
-                    FirewallSettings.AdapterIPAddressType = AdapterIPAddressType.UseCustomValue;
+                    FirewallSettings.AdapterIPAddressType = AdapterIPAddressType.IPAddress;
                 }
 
                 FirewallSettings.FirewallAdapterIPAddress = SelectedIpAddress;
@@ -319,7 +319,7 @@ namespace Lantevan.WinNcc.UICommon
             }
             else
             {
-                var newFirewallSettings = service.CreateFirewallSettings(FirewallType.GetFirewallType(), NodeType.AdministratorConsole);
+                var newFirewallSettings = service.CreateFirewallSettings(FirewallType.GetFirewallType(), NodeType.Endpoint);
                 SetFirewallType(newFirewallSettings, FirewallType);
                 IPAddress result;
                 // This runs before FirewallSettings is replaced, so SelectedIPAddress still reads
@@ -351,7 +351,7 @@ namespace Lantevan.WinNcc.UICommon
             // going through the FirewallType setter, so no new settings are created during load.
             if (CurrentEndpoint.CoordinatorFirewallSettings == null)
             {
-                var settings = FirewallSettingsFactory.Create(NodeType.AdministratorConsole, ContractsFirewallType.Custom, true);
+                var settings = FirewallSettingsFactory.Create(NodeType.Endpoint, ContractsFirewallType.StaticNAT, true);
                 CurrentEndpoint.CoordinatorFirewallSettings = new BaseFirewallSettingsDto { Settings = settings };
             }
             else

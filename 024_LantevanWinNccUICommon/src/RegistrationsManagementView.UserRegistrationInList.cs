@@ -6,7 +6,6 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.UICommon.Attributes;
 using Lantevan.WinNcc.UICommon.ViewModels;
-using Lantevan.WinNcc.UICommon.ViewModels.ServicesRelated;
 using Lantevan.WinNcc.ModelContracts.Enumerations;
 
 namespace Lantevan.WinNcc.UICommon

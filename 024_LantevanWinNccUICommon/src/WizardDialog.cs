@@ -46,7 +46,7 @@ namespace Lantevan.WinNcc.UICommon
 
             // Owning the dialog by the active window is what makes CenterOwner work and keeps the
             // dialog above that window.
-            this.Owner = DialogBase.GetActiveWindow();
+            this.Owner = GetActiveWindow();
             this.ShowInTaskbar = false;
 
             this.Icon = ResourceHelper.GetResource<ImageSource>(model.DialogIcon);

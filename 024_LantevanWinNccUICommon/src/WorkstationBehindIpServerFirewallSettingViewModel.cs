@@ -99,13 +99,13 @@ namespace Lantevan.WinNcc.UICommon
 
         protected override QueryObject GetQuery()
         {
-            var query = new QueryObject(DomainModel.FirewallSettingsCoordinator, false, false);
+            var query = new QueryObject(DomainModel.Coordinator, false, false);
 
             // Without a coordinator id the query has no filter and covers all coordinator firewall
             // settings.
             if (this.CoordinatorId != null)
             {
-                query.Filters.AddProperty("Id", this.CoordinatorId.Value, FilterOperator.Equal);
+                query.Filters.AddProperty("Id", this.CoordinatorId.Value, FilterOperator.Equals);
             }
 
             return query;

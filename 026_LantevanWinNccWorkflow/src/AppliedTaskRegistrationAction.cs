@@ -38,7 +38,7 @@ namespace Lantevan.WinNcc.Workflow
             // The parameters are logged before the existence check, so a failed lookup still
             // leaves the id in the log.
             var networkNode = repository.GetById<NetworkNode>(networkNodeId);
-            WinNccLogger.WriteMethodParameters(string.Format("Node Id:{0}", networkNodeId)); 
+            WinNccLogger.WriteMethodParameters(string.Format("Node Id:{0}", networkNodeId), "DomainLogic"); 
             if (networkNode == null)
                 throw new ArgumentException(string.Format(Resources.NetworkNodeWithIdNotExist, networkNodeId));
             return taskRegistrationFactory.GetAppliedTaskList(networkNode);
@@ -85,7 +85,7 @@ namespace Lantevan.WinNcc.Workflow
         public ICollection<int> GetNetworkNodeIds(int taskId)
         {
             var role = repository.GetById<AppliedTask>(taskId);
-            WinNccLogger.WriteMethodParameters(string.Format("Task Id:{0}", taskId));
+            WinNccLogger.WriteMethodParameters(string.Format("Task Id:{0}", taskId), "DomainLogic");
             if (role == null)
                 throw new ArgumentException(string.Format(Resources.RoleWithIdNotExists, taskId));
             // The current network is the one whose number the licence reports; without it no nodes

@@ -12,7 +12,6 @@ using Lantevan.WinNcc.Journals.AuditLogging;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Common.Contracts;
 using Lantevan.WinNcc.Core;
-using Lantevan.WinNcc.EventHandling.Common.Serialization;
 
 namespace Lantevan.WinNcc.Workflow
 {
@@ -303,12 +302,12 @@ namespace Lantevan.WinNcc.Workflow
                         sessionId,
                         network.Name,
                         network.GetIdentifierForAuditLog(),
-                        DomainModel.Workflow,
-                        AuditEventType.DeleteNetwork,
-                        AuditEventState.Successful);
+                        DomainModel.Network,
+                        AuditEventType.TrustedNetworkDeletion,
+                        AuditEventState.Success);
 
                     // The removal event is cached only when the network was removed without error.
-                    this.eventsCache.Add(new ObjectEventData(network.Id, DomainModel.Workflow, DomainEventType.Remove));
+                    this.eventsCache.Add(new ObjectEventData(network.Id, DomainModel.Network, DomainEventType.Deleted));
                 }
                 catch (Exception ex)
                 {
@@ -318,11 +317,11 @@ namespace Lantevan.WinNcc.Workflow
                         sessionId,
                         network != null ? network.Name : networkNumber.ToString(),
                         JournalHelper.GetNetworkIdentifier(networkNumber),
-                        DomainModel.Workflow,
-                        AuditEventType.DeleteNetwork,
-                        AuditEventState.Failed);
+                        DomainModel.Network,
+                        AuditEventType.TrustedNetworkDeletion,
+                        AuditEventState.Fault);
 
-                    WinNccLogger.WriteError(ex, OperationSectionType.DomainLogic.ToString());
+                    WinNccLogger.WriteError(ex, WinNccCategory.DomainLogic.ToString());
                 }
                 finally
                 {

@@ -110,7 +110,7 @@ namespace Lantevan.WinNcc.Workflow
 		{
 			return new OperationProgressNotifier(SingletonEventPublisher.Instance,
 				ServiceLocator.Current.Resolve<IEventsCache>(), sessionId, requestId,
-				LongRunningOperationType.DictionaryReset);
+				LongRunningOperationType.ResetDictionaries);
 		}
 
 		/// <summary>
@@ -121,12 +121,12 @@ namespace Lantevan.WinNcc.Workflow
 		{
 			switch (networkNodeType)
 			{
-			case NetworkNodeType.Template:
-				return DomainModel.Templates;
-			case NetworkNodeType.Workplace:
-				return DomainModel.NetworkNodesWorkstations;
-			case NetworkNodeType.User:
-				return DomainModel.NetworkNodesUsers;
+			case NetworkNodeType.Coordinator:
+				return DomainModel.Coordinator;
+			case NetworkNodeType.Workstation:
+				return DomainModel.Workstation;
+			case NetworkNodeType.Endpoint:
+				return DomainModel.Endpoint;
 			default:
 				throw new ArgumentException("Неопределенный тип узла.", "networkNodeType");
 			}
@@ -149,7 +149,7 @@ namespace Lantevan.WinNcc.Workflow
 				// The pre-increment makes progress count from 1, so it always equals the number of
 				// nodes handled so far.
 				notifier.NotifyAboutOperationProgress(string.Empty, ++progress);
-				var eventData = new ObjectEventData(node.Key, ConvertNodeTypeToDomainModel(node.Value), DomainEventType.ObjectRemoved);
+				var eventData = new ObjectEventData(node.Key, ConvertNodeTypeToDomainModel(node.Value), DomainEventType.Deleted);
 				groupedEvents.Add(eventData);
 
 				if (progress%BatchSize != 0)

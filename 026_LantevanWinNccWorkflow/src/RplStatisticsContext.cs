@@ -78,28 +78,28 @@ namespace Lantevan.WinNcc.Workflow
 			// operations.
 			PuilseOperationStatistics(
 				RplOperations.WorkstationCreation,
-				StatisticsKeyForNccService.StartRplEnvelopeWorkstationCreation,
-				StatisticsKeyForNccService.FinishRplEnvelopeWorkstationCreation);
+				StatisticsKeyForNccService.WorkstationCreationStarted,
+				StatisticsKeyForNccService.WorkstationCreationCompleted);
 
 			PuilseOperationStatistics(
 				RplOperations.UserCreation,
-				StatisticsKeyForNccService.StartRplEnvelopeUserCreation,
-				StatisticsKeyForNccService.FinishRplEnvelopeUserCreation);
+				StatisticsKeyForNccService.UserCreationStarted,
+				StatisticsKeyForNccService.UserCreationCompleted);
 
 			PuilseOperationStatistics(
 				RplOperations.UserRegistrationOnNode,
-				StatisticsKeyForNccService.StartRplEnvelopeUserRegistrationOnNode,
-				StatisticsKeyForNccService.FinishRplEnvelopeUserRegistrationOnNode);
+				StatisticsKeyForNccService.UserRegistrationOnNodeStarted,
+				StatisticsKeyForNccService.UserRegistrationOnNodeCompleted);
 
 			PuilseOperationStatistics(
 				RplOperations.RegistrationInRoles,
-				StatisticsKeyForNccService.StartRplEnvelopeRegistrationInRoles,
-				StatisticsKeyForNccService.FinishRplEnvelopeRegistrationInRoles);
+				StatisticsKeyForNccService.RegistrationInRolesStarted,
+				StatisticsKeyForNccService.RegistrationInRolesCompleted);
 
 			PuilseOperationStatistics(
 				RplOperations.NetworkNodeLinksCreation,
-				StatisticsKeyForNccService.StartRplEnvelopeNetworkNodeLinksCreation,
-				StatisticsKeyForNccService.FinishRplEnvelopeNetworkNodeLinksCreation);
+				StatisticsKeyForNccService.NetworkNodeLinksCreationStarted,
+				StatisticsKeyForNccService.NetworkNodeLinksCreationCompleted);
 		}
 
 		/// <summary>

@@ -13,7 +13,7 @@ namespace Lantevan.WinNcc.Workflow
 	/// <summary>
 	/// Механизм для управления настройками сервера.
 	/// </summary>
-	public class ServerSettingsManager : ISettingsManager
+	public class ServerSettingsManager : ISettingsManager, IDisposable
 	{
 		private readonly IEntityRepository repository;
 	    private static readonly Dictionary<SettingsType, Type> SettingsTypes;

@@ -77,14 +77,14 @@ namespace Lantevan.WinNcc.Workflow
                 // Nodes the loop visited but that did not succeed are logged as failed. A node the
                 // loop never reached because of an exception is handled by the catch block
                 // instead.
-                LogTemplateApplyingAction(templateContainer, networkNodes.Except(allProcessedNetworkNodes), AuditEventState.Fail);
+                LogTemplateApplyingAction(templateContainer, networkNodes.Except(allProcessedNetworkNodes), AuditEventState.Fault);
             }
             catch (Exception ex)
             {
                 WinNccLogger.WriteError(ex, "ProcessTemplates");
                 // An exception here marks every requested node as failed, even ones already logged
                 // as successful above.
-                LogTemplateApplyingAction(templateContainer, networkNodes, AuditEventState.Fail);
+                LogTemplateApplyingAction(templateContainer, networkNodes, AuditEventState.Fault);
                 notifier.NotifyAboutError(ex);
             }
             finally
@@ -131,12 +131,12 @@ namespace Lantevan.WinNcc.Workflow
                     }
 
                     LogTemplateApplyingAction(container, processedNetworkNodes, AuditEventState.Success);
-                    LogTemplateApplyingAction(container, processingNodes.Except(processedNetworkNodes), AuditEventState.Fail);
+                    LogTemplateApplyingAction(container, processingNodes.Except(processedNetworkNodes), AuditEventState.Fault);
                 }
                 catch (Exception ex)
                 {
                     WinNccLogger.WriteError(ex, "ProcessTemplates");
-                    LogTemplateApplyingAction(container, processingNodes, AuditEventState.Fail);
+                    LogTemplateApplyingAction(container, processingNodes, AuditEventState.Fault);
                     notifier.NotifyAboutError(ex);
                 }
                 templateIndex++;
@@ -165,8 +165,8 @@ namespace Lantevan.WinNcc.Workflow
                 auditEventsLogger.CreateRecord(sessionId,
                     templateContainer.Name,
                     null,
-                    DomainModel.TrafficEncryptionKeyTemplateContainer,
-                    AuditEventType.Apply,
+                    DomainModel.TemplateContainer,
+                    AuditEventType.ViPNetTemplateApplying,
                     auditEventState,
                     participants);
         }

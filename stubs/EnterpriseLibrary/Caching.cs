@@ -199,7 +199,18 @@ namespace Microsoft.Practices.EnterpriseLibrary.Caching
             // Как и в Enterprise Library, действие вызывается асинхронно, вне блокировок кэша.
             if (item.RefreshAction != null)
             {
-                ThreadPool.QueueUserWorkItem(_ => item.RefreshAction.Refresh(key, item.Value, reason));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    // Как и в Enterprise Library, ошибка действия не прерывает работу кэша, а только протоколируется.
+                    try
+                    {
+                        item.RefreshAction.Refresh(key, item.Value, reason);
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Diagnostics.Trace.TraceError(ex.ToString());
+                    }
+                });
             }
         }
 

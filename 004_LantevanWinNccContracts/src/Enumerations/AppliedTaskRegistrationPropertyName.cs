@@ -205,6 +205,18 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         AuthorRoutingOn,
         [PropertyType(typeof(string))]
         [EnumMember]
-        MaximumBackupWayCost
+        MaximumBackupWayCost,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        ServerRole,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        CryptoServiceRole,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        SafeDiskServerRole,
+        [PropertyType(typeof(string))]
+        [EnumMember]
+        OperationMode,
     }
 }

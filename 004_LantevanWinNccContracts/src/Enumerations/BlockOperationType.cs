@@ -41,6 +41,21 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
 		KcaModifyCompleted=10,
 		/// импорт файла транзакций при восстановлении
 		[EnumMember]
-		ImportTransactionFile=11
+		ImportTransactionFile=11,
+		/// установка обновлений из файла
+		[EnumMember]
+		InstallingUpdatesFromFile = 12,
+		/// обновление программы
+		[EnumMember]
+		UpdatingApplication = 13,
+		/// замена программы при обновлении
+		[EnumMember]
+		AppReplacingUpdating = 14,
+		/// смена домена
+		[EnumMember]
+		ChangeDomain = 15,
+		/// удаление неподтвержденных изменений
+		[EnumMember]
+		DeleteUncommitted = 16,
 	}
 }

@@ -23,6 +23,9 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         EnabledInOwnNetwork = 4,
         /// Не установлены (абсолютостоящие)
         [EnumMember]
-        NotSet = 5
+        NotSet = 5,
+        /// Пользователь зарегистрирован (связь задана регистрацией)
+        [EnumMember]
+        UserIsRegistered = 6,
     }
 }

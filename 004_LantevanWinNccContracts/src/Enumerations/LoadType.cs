@@ -11,7 +11,10 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
 		MFTP=1,
 		/// Загрузка узла пользователя
 		[EnumMember]
-		User=2
+		User=2,
+		/// Первоначальная загрузка данных доверенной сети
+		[EnumMember]
+		InitialImport=3
 
 	}
 }

@@ -18,6 +18,9 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         AddUser=2,
 		/// удаление
         [EnumMember]
-        Delete=3
+        Delete=3,
+		/// отказ
+        [EnumMember]
+        Rejection=4
 	}
 }

@@ -28,6 +28,11 @@ namespace Lantevan.WinNcc.Contracts.Enumerations
         /// </summary>
         [EnumMember]
         [ResourceDescription("DeleteObject")]
-        Delete = 4
+        Delete = 4,
+        /// <summary>
+        /// Отказ.
+        /// </summary>
+        [EnumMember]
+        Rejection = 2
     }
 }

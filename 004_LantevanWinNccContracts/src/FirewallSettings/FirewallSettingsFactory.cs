@@ -15,7 +15,7 @@ namespace Lantevan.WinNcc.Contracts.FirewallSettings
 		private static readonly DataContractSerializer Serializer = new DataContractSerializer(typeof(BaseFirewallSettings));
 
 		/// <summary>
-		/// Создать настройки по умолчанию с включенным TCP-туннелем.
+		/// Создать настройки по умолчанию; TCP-туннель включается там, где он допустим: статический NAT координатора или узла.
 		/// </summary>
 		/// <param name="nodeType">Тип узла</param>
 		/// <param name="firewallType">Тип МЭ</param>
@@ -23,7 +23,7 @@ namespace Lantevan.WinNcc.Contracts.FirewallSettings
 		public static BaseFirewallSettings Create(NodeType nodeType, FirewallType firewallType, bool useUDPTunnel = true)
 		{
 			var settings = CreateWithoutTcpTunnel(nodeType, firewallType, useUDPTunnel);
-			settings.UseTcpTunnel = true;
+			settings.UseTcpTunnel = firewallType == FirewallType.StaticNAT && (nodeType == NodeType.Coordinator || nodeType == NodeType.Endpoint);
 			return settings;
 		}
 

@@ -62,5 +62,11 @@ namespace Lantevan.WinNcc.Contracts.QueryObjects
         /// </summary>
         [EnumMember]
         RenameUserToMatchNetworkNode = 0x00000040,
+
+        /// <summary>
+        /// Применить к созданным узлам шаблон по умолчанию.
+        /// </summary>
+        [EnumMember]
+        ApplyDefaultTemplate = 0x00000080,
     }
 }

@@ -5,6 +5,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
     using System.Linq;
 
     using Lantevan.WinNcc.Contracts;
+    using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Journal;
     using Lantevan.WinNcc.EventHandling.Common;
     using Lantevan.WinNcc.EventHandling.Common.Contracts;
@@ -16,6 +17,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
     /// <summary>
     /// The modify applied task registration audit events handler.
     /// </summary>
+    [AuditEventsHandler(AssociationType.None, DomainEventType.Modified, DomainModel.AppliedTaskRegistration, AuditEventType.RolePropertiesOnNetworkNodeChange, new[] { DomainModel.AppliedTask })]
     internal class ModifyAppliedTaskRegistrationAuditEventsHandler : BaseAuditEventsHandler
     {
         #region Fields

@@ -120,6 +120,15 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
         DomainModel.Endpoint,
         "TunnelIpRanges",
         AuditEventType.TunnelIpRangesChanged)]
+    // Типы событий журнала для изменений берутся из строк [ModifyAuditData].
+    [AuditEventsHandler(AssociationType.None, DomainEventType.Modified, DomainModel.Coordinator, AuditEventType.None, new DomainModel[0])]
+    [AuditEventsHandler(AssociationType.None, DomainEventType.Modified, DomainModel.Workstation, AuditEventType.None, new DomainModel[0])]
+    [AuditEventsHandler(AssociationType.None, DomainEventType.Modified, DomainModel.Endpoint, AuditEventType.None, new DomainModel[0])]
+    [AuditEventsHandler(AssociationType.None, DomainEventType.Modified, DomainModel.User, AuditEventType.None, new DomainModel[0])]
+    [AuditEventsHandler(AssociationType.None, DomainEventType.Modified, DomainModel.Division, AuditEventType.None, new DomainModel[0])]
+    [AuditEventsHandler(AssociationType.None, DomainEventType.Modified, DomainModel.NetworkGroup, AuditEventType.None, new DomainModel[0])]
+    [AuditEventsHandler(AssociationType.None, DomainEventType.Modified, DomainModel.Network, AuditEventType.None, new DomainModel[0])]
+    [AuditEventsHandler(AssociationType.None, DomainEventType.Modified, DomainModel.UserAlias, AuditEventType.None, new DomainModel[0])]
     internal class ModifyAuditEventsHandler : BaseAuditEventsHandler
     {
         /// <summary>

@@ -4,6 +4,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
     using System.Linq;
 
     using Lantevan.WinNcc.Contracts;
+    using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Helpers;
     using Lantevan.WinNcc.Contracts.Journal;
     using Lantevan.WinNcc.EventHandling.Common.Contracts;
@@ -13,6 +14,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
     /// <summary>
     /// The modify license audit events handler.
     /// </summary>
+    [AuditEventsHandler(AssociationType.None, DomainEventType.Modified, DomainModel.License, AuditEventType.None, new DomainModel[0])]
     internal class ModifyLicenseAuditEventsHandler : ModifyAuditEventsHandler
     {
         #region Constructors and Destructors

@@ -5,6 +5,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
     using System.Linq;
 
     using Lantevan.WinNcc.Contracts;
+    using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Journal;
     using Lantevan.WinNcc.EventHandling.Common;
     using Lantevan.WinNcc.EventHandling.Common.Contracts;
@@ -15,6 +16,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
     /// <summary>
     /// The modify link audit events handler.
     /// </summary>
+    [AuditEventsHandler(AssociationType.None, DomainEventType.Modified, DomainModel.UsersLink, AuditEventType.UserLinkStatusChange, new[] { DomainModel.NetworkNodesLink })]
     internal class ModifyLinkAuditEventsHandler : BaseAuditEventsHandler
     {
         #region Constructors and Destructors

@@ -8,6 +8,7 @@ using Lantevan.WinNcc.EventHandling.Common.Contracts;
 using System.Collections.Generic;
 using System.Linq;
 using Lantevan.WinNcc.Contracts;
+using Lantevan.WinNcc.Contracts.Enumerations;
 using System;
 
 namespace Lantevan.WinNcc.Journals.AuditLogging
@@ -16,6 +17,8 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 	/// Journals node-link events by naming the source node and, as participants, the node at the
 	/// far end of each link.
 	/// </summary>
+	[AuditEventsHandler(AssociationType.None, DomainEventType.Added, DomainModel.NetworkNodesLink, AuditEventType.NetworkNodeLinkAddition, new[] { DomainModel.NetworkNodesLink })]
+	[AuditEventsHandler(AssociationType.None, DomainEventType.Deleted, DomainModel.NetworkNodesLink, AuditEventType.NetworkNodeLinkDeletion, new[] { DomainModel.NetworkNodesLink })]
 	internal class NodeLinkAuditEventsHandler : BaseAuditEventsHandler
 	{
 		public NodeLinkAuditEventsHandler(AuditEventData auditEventData) : base(auditEventData)

@@ -12,6 +12,20 @@ namespace Lantevan.WinNcc.UICommon.Actions
     /// </summary>
     public static class ActionManager
     {
+        /// <summary>
+        /// Binds the gesture to the command with a fixed parameter (null by default), as used for the
+        /// OK command of a dialog page.
+        /// </summary>
+        public static InputBinding CreateAction(InputGesture gesture, ICommand command, object commandParameter = null)
+        {
+            return new ExtendedInputBinding
+            {
+                Gesture = gesture,
+                Command = command,
+                CommandParameter = commandParameter
+            };
+        }
+
         public static InputBinding CreateAction(InputGesture gesture, ICommand command, object parameterSource, string parameterPath)
         {
             var binding = new ExtendedInputBinding

@@ -17,6 +17,13 @@ namespace Lantevan.WinNcc.UICommon.Attributes
             }
         }
 
+        public ObjectOperationModelAttribute(string dialogTitleResourceKey, OperationType operationType, Type objectType)
+            : this(dialogTitleResourceKey)
+        {
+            OperationType = operationType;
+            ObjectType = objectType;
+        }
+
         public Type ObjectType { get; set; }
 
         public OperationType OperationType { get; set; }

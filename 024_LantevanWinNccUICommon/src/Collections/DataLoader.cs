@@ -3,15 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Lantevan.WinNcc.ModelContracts;
-using Lantevan.WinNcc.ProxyEntityModels.Interfaces;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Contracts.Templates;
-using Lantevan.WinNcc.Core.ExtensionMethods;
 using Lantevan.WinNcc.Factories;
-using Lantevan.WinNcc.UICommon.Filtration;
 using Unity;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.UICommon.Properties;
@@ -275,7 +272,7 @@ namespace Lantevan.WinNcc.UICommon.Collections
         {
             // The query is created here, so GetObjects never meets the null-query check for this
             // loader.
-            Query = new QueryObject((DomainModel)DomainModel.Role);
+            Query = new QueryObject((DomainModel)DomainModel.AppliedTask);
             this.section = section;
         }
 
@@ -606,7 +603,7 @@ namespace Lantevan.WinNcc.UICommon.Collections
         /// <summary>
         /// Состояния ключевой информации, по которым отбираются объекты.
         /// </summary>
-        private readonly SummaryKeyInfoState[] statuses = { SummaryKeyInfoState.AllCompleted, SummaryKeyInfoState.CompletedWithErrors, SummaryKeyInfoState.Failed, SummaryKeyInfoState.Waiting, SummaryKeyInfoState.InProcess };
+        private readonly SummaryKeyInfoState[] statuses = { SummaryKeyInfoState.Accepted, SummaryKeyInfoState.NotAccepted, SummaryKeyInfoState.CannotBeAccepted, SummaryKeyInfoState.ReadyToSend, SummaryKeyInfoState.WaitingForKeys };
         
         /// <summary>
         /// Идентификатор сети, в которой производиться поиск узлов.
@@ -634,22 +631,22 @@ namespace Lantevan.WinNcc.UICommon.Collections
         {
             // A fresh query is built on every call so the current BooleanFilter and Filter values
             // always apply; it replaces Query before the base loader runs.
-            var query = new QueryObject((DomainModel)(DomainModel.Node | DomainModel.NodeGroup)) { IsDeepLoad = false };
+            var query = new QueryObject((DomainModel)(DomainModel.NetworkNode | DomainModel.NetworkGroup)) { IsDeepLoad = false };
             query.Filters["Network.Id"] = this.ownNetworkId;
             // With BooleanFilter set, only objects whose key information is fully completed are
             // returned; otherwise any of the listed states is accepted.
             if (BooleanFilter)
             {
-                query.Filters.AddProperty("SummaryKeyInfoState", SummaryKeyInfoState.AllCompleted, FilterOperator.Equal);
+                query.Filters.AddProperty("SummaryKeyInfoState", SummaryKeyInfoState.Accepted, FilterOperator.Equals);
             }
             else
             {
-                query.Filters.AddProperty("SummaryKeyInfoState", statuses, FilterOperator.InArray);                
+                query.Filters.AddProperty("SummaryKeyInfoState", statuses, FilterOperator.In);                
             }
 
             if (!string.IsNullOrWhiteSpace(Filter))
             {
-                query.Filters.AddProperty("Name", Filter, FilterOperator.Contains);
+                query.Filters.AddProperty("Name", Filter, FilterOperator.Like);
             }
 
             this.Query = query;

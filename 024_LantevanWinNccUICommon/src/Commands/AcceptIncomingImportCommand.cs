@@ -31,13 +31,11 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // The parameter is the selected network; a null here throws before the check below, so
             // CanAcceptImport's null test never sees a null.
             var network = (NetworkDto)parameter;
-            var query = new QueryObject(DomainModel.RawData,
-                                        refreshCache: false,
-                                        includeRelatedEntities: false);
+            var query = new QueryObject(DomainModel.Import) { IsDeepLoad = false };
             // Only an import for this network that passed verification counts; any other status is
             // treated as nothing to accept.
             query.Filters["Id"] = network.Id;
-            query.Filters["ImportStatus"] = (int)LoadState.VerifiedOk;
+            query.Filters["ImportStatus"] = (int)ImportStatus.RequireProcessing;
             query.TakeFirst();
             // Despite the name this holds the first matching ImportDto or null, not a count.
             var importObjectsCount = Service.GetEntityObjectsByQuery(query)
@@ -63,19 +61,19 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // page's next page is chosen.
             importWizardContext.ErrorData.Clear();
             importWizardContext.ErrorData.AddRange(Service.VerifyImport(network.Number,
-                                                                        LoadType.FullLoad));
+                                                                        LoadType.MFTP));
 
             // Any verification error routes the wizard to the conflict page instead of the changes
             // page.
             if (importWizardContext.ErrorData.Any())
             {
                 startPage.NextPage = new NetworkInteractionShowImportConflictInconsistentDataViewModel(network.Number,
-                                                                                                       LoadType.FullLoad);
+                                                                                                       LoadType.MFTP);
             }
             else
             {
                 startPage.NextPage = new NetworkInteractionShowImportChangesPageViewModel(network.Number,
-                                                                                          LoadType.FullLoad);
+                                                                                          LoadType.MFTP);
             }
 
             // The context must be set before showing, since the pages read ErrorData from it.

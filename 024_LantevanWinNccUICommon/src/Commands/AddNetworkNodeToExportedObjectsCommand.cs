@@ -105,7 +105,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			var networkNodes = this.Service.GetNetworkNodesWithRegistredUsers();
 			var networkNodesAlreadyAdded = this.Service.GetExportedNodes(this.TrustedNetworkDto.Id);
 			var comparer = new NetworkObjectDtoEqualityComparer();
-			return networkNodes.Except(networkNodesAlreadyAdded, comparer);
+			return networkNodes.Except<NetworkNodeDto>(networkNodesAlreadyAdded, comparer);
 		}
 	}
 }

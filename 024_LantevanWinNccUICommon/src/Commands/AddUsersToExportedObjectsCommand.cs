@@ -126,7 +126,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			var comparer = new NetworkObjectDtoEqualityComparer();
 			var exportedUsers = this.Service.GetExportedUsers(this.network.Id);
 
-			return usersRegistredOnNode.Except(exportedUsers, comparer);
+			return usersRegistredOnNode.Except<UserDto>(exportedUsers, comparer);
 		}
 
 

@@ -35,7 +35,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             }
 
             var view = new ChooseObjectsViewModel<NetworkObjectDto, Contracts.QueryObjects.QueryObject>(ContextFactory.GetCopyContext(), null);
-            view.DomainModelToSelectViewModel = DomainModel.NetworkNodeInList;
+            view.DomainModelToSelectViewModel = DomainModel.NetworkNode;
             Contracts.QueryObjects.QueryObject queryObject = CreateQueryObjectForTemplateNodeType(template);
             var loader = new QueryObjectDataLoader<NetworkObjectDto, QueryObject>() { Query = queryObject };
             view.AddDataLoader(loader);
@@ -114,13 +114,13 @@ namespace Lantevan.WinNcc.UICommon.Commands
         private QueryObject CreateQueryObjectForTemplateNodeType(TemplateContainerDto template)
         {
             // Templates of any other node type search all three node kinds.
-            var queryObject = new QueryObject(DomainModel.Node | DomainModel.NetworkHost | DomainModel.NetworkDevice, false);
-            if (template.NodeType == TemplateNodeType.Ip)
-                queryObject = new QueryObject(DomainModel.NetworkHost, false);
-            if (template.NodeType == TemplateNodeType.Switch)
-                queryObject = new QueryObject(DomainModel.Node, false);
-            if (template.NodeType == TemplateNodeType.IpConfiguration)
-                queryObject = new QueryObject(DomainModel.NetworkDevice, false);
+            var queryObject = new QueryObject(DomainModel.Coordinator | DomainModel.Workstation | DomainModel.Endpoint, false);
+            if (template.NodeType == TemplateNodeType.Workstation)
+                queryObject = new QueryObject(DomainModel.Workstation, false);
+            if (template.NodeType == TemplateNodeType.Coordinator)
+                queryObject = new QueryObject(DomainModel.Coordinator, false);
+            if (template.NodeType == TemplateNodeType.Endpoint)
+                queryObject = new QueryObject(DomainModel.Endpoint, false);
             // Only nodes of the own network are offered.
             queryObject.Filters["Network.Id"] = Service.GetOwnNetwork().Id;
 

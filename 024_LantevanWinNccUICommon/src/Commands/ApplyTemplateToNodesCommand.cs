@@ -9,6 +9,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
     using Contracts.QueryObjects;
     using Contracts.Requests;
     using Models;
+    using Lantevan.WinNcc.Models;
     using Properties;
     using ViewModels;
     using ViewModels.Dialogs;

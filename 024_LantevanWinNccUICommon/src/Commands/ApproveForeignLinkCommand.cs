@@ -19,7 +19,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
         protected override bool CanProcessItem(BaseLinkViewModel item)
         {
-            return item.CanBeDeleted && (item.LinkStatus == LinkStatus.NotConfirmed);
+            return item.CanBeDeleted && (item.LinkStatus == LinkStatus.EnabledInTrustedNetwork);
         }
 
         protected override bool GetConfirmBoxStrings(ref string dialogTitle, ref string mainMessage,
@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
         protected override void ProcessItem(BaseLinkViewModel item)
         {
-            item.SetLinkStatus(LinkStatus.Ok);
+            item.SetLinkStatus(LinkStatus.Enabled);
         }
 
         #endregion Methods 

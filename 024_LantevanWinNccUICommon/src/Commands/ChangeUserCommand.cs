@@ -32,7 +32,13 @@ namespace Lantevan.WinNcc.UICommon.Commands
             dialogViewModel.ShowGradientBackground = true;
             dialogViewModel.ContextView = page;
 
-            DialogService.ShowDialog(dialogViewModel);
+            if (DialogService.ShowDialog(dialogViewModel) == true)
+            {
+                // Another user logs in through the client's start-up login screen: the client is
+                // started again and this instance closes, which ends its session on exit.
+                System.Diagnostics.Process.Start(System.Windows.Application.ResourceAssembly.Location);
+                System.Windows.Application.Current.Shutdown();
+            }
         }
     }
 }

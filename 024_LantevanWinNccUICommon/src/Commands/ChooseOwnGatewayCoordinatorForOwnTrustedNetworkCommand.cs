@@ -29,7 +29,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			var context = parameter as NetworkInteractionWizardContextBase;
 			// Query limited to coordinators of the own network through the "Network.Id" filter set
 			// below.
-			var ownNetworkCoordinators = new QueryObject(DomainModel.OwnNetwork, false, false);
+			var ownNetworkCoordinators = new QueryObject(DomainModel.Coordinator, false, false);
 			var network = this.Service.GetOwnNetwork();
 			ownNetworkCoordinators.Filters["Network.Id"] = network.Id;
 			var view = new ChooseObjectsViewModel<CoordinatorDto, QueryObject>(network) 

@@ -26,7 +26,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
     /// <summary>
     ///     Базовая реализация ICommand
     /// </summary>
-    public abstract class CommandBase : ICommandBase
+    public abstract class CommandBase : ICommandBase, IWeakEventListener
     {
         /// <summary>
         ///     Иконка для всех команд в случае если она не задана в наследуемом классе
@@ -505,8 +505,9 @@ namespace Lantevan.WinNcc.UICommon.Commands
         /// <returns></returns>
         public bool ReceiveWeakEvent(Type managerType, object sender, EventArgs e)
         {
-            // Only events delivered through SpecificEventProviderEventManager are dispatched.
-            // Events from any other manager are ignored but still reported as handled.
+            // Events of SpecificEventProviderEventManager go to the handlers by argument type;
+            // PropertyChangedEventManager events (the global parameters) go to
+            // OnGlobalParamsPropertyChanged.
             if (managerType == typeof(SpecificEventProviderEventManager))
             {
                 if (e is MessageRecievedEventArgs)
@@ -530,13 +531,12 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 {
                     this.OnProgressChanged(sender, (WorkProgressChangedEventArgs)e);
                 }
+            }
 
-                // Данное событие будет вызываться при каждом вызове OnPropertyChanged. 
-                if (managerType == typeof(PropertyChangedEventManager))
-                {
-                    this.OnGlobalParamsPropertyChanged();
-                }
-
+            // Данное событие будет вызываться при каждом вызове OnPropertyChanged. 
+            if (managerType == typeof(PropertyChangedEventManager))
+            {
+                this.OnGlobalParamsPropertyChanged();
             }
 
             // The result is true for every event, including ones that no branch handles.

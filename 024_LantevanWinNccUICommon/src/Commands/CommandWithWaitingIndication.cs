@@ -7,9 +7,7 @@ using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels.MessageBoxViewModels;
-using Lantevan.WinNcc.UICommon.Messages;
 using System.Windows.Threading;
-using Lantevan.WinNcc.UICommon.GlobalParams;
 using System.Windows;
 
 namespace Lantevan.WinNcc.UICommon.Commands

@@ -8,12 +8,9 @@ using System.Windows;
 using Lantevan.WinNcc.Communication.Client;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Core.Extensions;
-using Lantevan.WinNcc.UICommon.Events;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.Services;
 using Lantevan.WinNcc.UICommon.Settings;
-using Lantevan.WinNcc.UICommon.Settings.Interfaces;
 using Lantevan.WinNcc.UICommon.ViewModels;
 
 

@@ -82,7 +82,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 		{
 			// Runs once the conflict check finishes; with conflicts present, creation goes on only
 			// when the operator confirms the conflicts dialog.
-			if(args.RequestId == requestId && args.WorkState == WorkState.Finished && args.OperationType == LongRunningOperationType.CheckConflicts)
+			if(args.RequestId == requestId && args.WorkState == WorkState.WorkCompleted && args.OperationType == LongRunningOperationType.CheckConflicts)
 			{
 				OnOperationDone();
 				var conflicts = Service.GetConflicts();
@@ -109,7 +109,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			 * после логического завершения всех ответов на запрос.
 			 * Поэтому достаточно просто поставить признак, что соединение завершилось, и диалог можно закрывать.
 			 */
-			if(args.RequestId == createDictionariesRequestId && !shouldExecute && args.OperationType == LongRunningOperationType.EnterSynchronization)
+			if(args.RequestId == createDictionariesRequestId && !shouldExecute && args.OperationType == LongRunningOperationType.DictionariesCreation)
 			{
 				shouldExecute = true;
 			}
@@ -189,7 +189,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 		{
 			// For example, a blocking conflict on nodes 3 and 5 plus a warning on 5 gives the ids
 			// 3 and 5.
-			var nodesWithConflictsIds = Service.GetConflicts().Where(x => x.ConflictType.ConflictSeverity == ConflictSeverity.Blocking ||
+			var nodesWithConflictsIds = Service.GetConflicts().Where(x => x.ConflictType.ConflictSeverity == ConflictSeverity.Error ||
 																   x.ConflictType.ConflictSeverity == ConflictSeverity.Warning)
 													.SelectMany(x => x.Participants,
 													(x, y) => y.Id).Distinct();
@@ -221,7 +221,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			};
 			summaryQueryObject.Filters["Network.Id"] = Service.GetOwnNetwork().Id;
 			// The dialog lists only own-network nodes with no summary key info state.
-			summaryQueryObject.Filters["SummaryKeyInfoState"] = SummaryKeyInfoState.No;
+			summaryQueryObject.Filters["SummaryKeyInfoState"] = SummaryKeyInfoState.NotFormed;
 			view.RemoveAllDataLoaders();
 			view.AddDataLoader(new QueryObjectDataLoader<NetworkObjectDto, QueryObject> { Query = summaryQueryObject });
 			view.Filter = (dtoModel) =>	{

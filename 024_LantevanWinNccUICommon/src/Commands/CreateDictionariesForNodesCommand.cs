@@ -81,8 +81,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // Progress events are filtered by request id and by operation type, so events from
             // other requests or from other long operations are ignored.
             var finished = args.RequestId == requestId
-                && args.WorkState == WorkState.Ok
-                && args.OperationType == LongRunningOperationType.GetConflictsForCreateDictionaries;
+                && args.WorkState == WorkState.WorkCompleted
+                && args.OperationType == LongRunningOperationType.CheckConflicts;
 
             if (!finished)
                 return;
@@ -118,7 +118,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // Nodes with a blocking conflict are skipped even after the user confirms the
             // conflicts dialog.
             var conflictNodesIds = ConflictsViewModel.GetNodesIdsWithBlockingConflict(conflicts);
-            var nullKeyInCoordStatus = SummaryKeyInfoState.NullKeyInCoord;
+            var nullKeyInCoordStatus = SummaryKeyInfoState.NotFormed;
             Func<NetworkNodeDto, bool> nodesWithNullKeyInCoordStatus = node => node.SummaryKeyInfoState == nullKeyInCoordStatus;
 
             // Only selected nodes in the NullKeyInCoord state and without a blocking conflict

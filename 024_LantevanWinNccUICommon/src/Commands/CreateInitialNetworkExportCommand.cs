@@ -83,7 +83,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 		{
 			// Responds only to the completion of this command's own export conflict check,
 			// ignoring other requests' progress events.
-			if (args.RequestId == this.requestId && args.WorkState == WorkState.Finished && args.OperationType == LongRunningOperationType.CheckConflictsForExport)
+			if (args.RequestId == this.requestId && args.WorkState == WorkState.WorkCompleted && args.OperationType == LongRunningOperationType.CheckConflicts)
 			{
 				this.OnOperationDone();
 				var conflictDtos = this.GetConflicts().ToList();

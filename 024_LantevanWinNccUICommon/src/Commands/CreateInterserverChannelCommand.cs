@@ -4,7 +4,6 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Edm;
-using Lantevan.WinNcc.Entities;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using System.Windows.Input;
@@ -54,7 +53,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // Excludes the source coordinator itself so it cannot be linked to itself.
             queryForView.Filters.SetProperty(nameof(EndpointDto.Id), model.Id, Contracts.Enumerations.FilterOperator.NotEquals);
             // Restricts the list to coordinators of the own network.
-            queryForView.Filters[nameof(EndpointDto.Network) + "." + nameof(NetworkDto.Id)] = Service.GetOwnNetwork().Id;
+            queryForView.Filters["Network." + nameof(NetworkDto.Id)] = Service.GetOwnNetwork().Id;
             // A fixed key so the chooser keeps the same identity for this list on every call.
             view.GetHashStringDelegate = () => HashCodeStringForNodes;
             view.QueryOfDefaultDataLoader = queryForView;
@@ -147,7 +146,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                     column.ShowInContextMenu = true;
                     column.TemplateName = "NodeNameTemplate";
                 }
-                else if (column.Name == nameof(DtoObject.InnerNetworkId) || column.Name == nameof(DtoObject.NetworkAddress))
+                else if (column.Name == nameof(NetworkNodeInListViewModelBase.InnerNetworkId) || column.Name == nameof(NetworkNodeDto.NetworkAddress))
                 {
                     column.IsVisible = false;
                     column.CanChangeVisibility = true;

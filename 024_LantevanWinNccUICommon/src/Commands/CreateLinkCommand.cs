@@ -46,6 +46,36 @@ namespace Lantevan.WinNcc.UICommon.Commands
             return parameter is TSource;
         }
 
+        protected override void ExecuteCommand(object parameter)
+        {
+            var model = parameter as TSource;
+            if (model == null)
+            {
+                return;
+            }
+
+            // Blank instances of the two generic types give the domain types of the query, so a
+            // coordinator passed as NetworkNodeDto is queried as a network node.
+            var tmpModel = Activator.CreateInstance<TSource>();
+            var target = Activator.CreateInstance<TLinkType>();
+            var query = CreateQueryLinkObject(tmpModel, target, model);
+            if (ShowWarningMessage(query, target.DomainType))
+            {
+                return;
+            }
+
+            var view = CreateNetworkNodesView(model, query);
+            if (OverrideViewReadOnly)
+            {
+                view.ReadOnly = ReadOnly;
+            }
+
+            var page = CreateNetworkNodesPage(view);
+            IDialog dialog = DialogService.CreateDialog(page);
+            page.OkCommand.ExecuteDelegate = o => CreateLinkOperation(page, dialog, view, model);
+            dialog.ShowDialog(page);
+        }
+
         protected virtual void CreateLinkOperation(DialogPageViewModel page, IDialog dialog, ChooseObjectsViewModel<TLinkType, QueryLinkObject> view, TSource model)
         {
             // Guards against a second link request while one is still running, for example from a
@@ -124,12 +154,12 @@ namespace Lantevan.WinNcc.UICommon.Commands
         protected virtual QueryLinkObject CreateQueryLinkObject(TSource tmpModel, TLinkType target, TSource model)
         {
             var query = new QueryLinkObject(
-                tmpModel.DomainType,
                 target.DomainType,
-                GetLinkAssociationType(tmpModel.DomainType, target.DomainType),
-                false,
-                model.Id)
+                tmpModel.DomainType,
+                GetLinkAssociationType(tmpModel.DomainType, target.DomainType))
             {
+                IsLinked = false,
+                SourceId = model.Id,
                 IsDeepLoad = false
             };
 

@@ -6,12 +6,8 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Lantevan.WinNcc.Contracts.Security;
 using Lantevan.WinNcc.EventHandling.Common;
-using Lantevan.WinNcc.UICommon.Commands.Actions;
-using Lantevan.WinNcc.UICommon.Commands.View;
 using Lantevan.WinNcc.UICommon.Presenters;
-using Lantevan.WinNcc.UICommon.Validation;
 using Lantevan.WinNcc.UICommon.ViewModels;
 
 namespace Lantevan.WinNcc.UICommon.Commands
@@ -65,7 +61,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
         protected override CrossType? GetLinkAssociationType(DomainModel first, DomainModel second)
         {
             // Always returns NetworkGroupsOnNodes, whatever models are passed.
-            return CrossType.NetworkGroupsOnNodes;
+            return CrossType.NetworkGroupNodeLink;
         }
     }
 

@@ -113,8 +113,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // Progress events from other requests or operation types are ignored, so only the
             // completion of this command's own conflict check continues the flow.
             if (args.RequestId == requestId && 
-                args.WorkState == WorkState.Completed &&
-                args.OperationType == LongRunningOperationType.ConflictsCheck)
+                args.WorkState == WorkState.WorkCompleted &&
+                args.OperationType == LongRunningOperationType.CheckConflicts)
             {
                 OnOperationDone();
 
@@ -124,7 +124,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 if (conflicts.Any())
                 {
                     var page = new ConflictsDialogPageViewModel(ConflictCheckType.Export, ConflictCheckReasonType.None);
-                    page.ContextView.InitConflicts(conflicts);
+                    ((ConflictsViewModel)page.ContextView).InitConflicts(conflicts);
                     var dialog = DialogService.CreateDialog(page);
                     var dialogResult = dialog.ShowDialog(page);
                     // A null dialog result, as when the window is closed without a choice, counts
@@ -152,7 +152,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // The licence block applies only when every selected network is an internetwork; one
             // network of another type skips it. All() is also true for an empty licence set, so
             // networks with no licences at all are blocked too.
-            if (selectedNetworks.All(network => network.NetworkType == NetworkType.Internetwork) && IsAllLicensesNotDistributed(networkNumbers))
+            if (selectedNetworks.All(network => network.NetworkType == NetworkType.Dependent) && IsAllLicensesNotDistributed(networkNumbers))
             {
                  var errorMessage = new MessageBoxViewModel()
                 {
@@ -226,8 +226,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
                                                            var networkType =
                                                                viewModel.ShouldSendNetworkExportAfterCreating
-                                                                   ? ExportOperationType.CreateAndSendNetworkExport
-                                                                   : ExportOperationType.CreateNetworkExport;
+                                                                   ? ExportOperationType.Create | ExportOperationType.SendViaMftp
+                                                                   : ExportOperationType.Create;
                                                            Service.CreateExportForNetwork(
                                                                new NetworkExportRequest(
                                                                    Service.SessionId,

@@ -4,6 +4,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
     using Contracts.Dto;
     using Contracts.Enumerations;
     using Models;
+    using Lantevan.WinNcc.Models;
     using Properties;
     using ViewModels;
 

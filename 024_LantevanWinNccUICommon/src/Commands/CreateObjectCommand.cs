@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using LantevanInformation;
 
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
@@ -132,7 +131,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			// Picks the first CommonDialog that owns no other windows, i.e. the innermost open
 			// dialog, so a message box or nested window opened from the creation dialog is not
 			// closed by mistake. Setting DialogResult to true closes that dialog.
-			var ownedWindow = Application.Current.Windows.OfType
+			var ownedWindow = System.Windows.Application.Current.Windows.OfType
 				<CommonDialog>().FirstOrDefault(w => w.OwnedWindows.Count == 0);
 			// Re-enables the OK button even when no dialog is found, so a later creation attempt
 			// is not left permanently blocked.
@@ -253,7 +252,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 		protected InformationData[] GetErrorMessages(VipNetEventArgs args)
 		{
 			var errorMessages = args.EventsData.OfType<InformationData>()
-				.Where(item => item.MessageType == MessageType.ObjectCreationError || item.MessageType == MessageType.SecretsNetworkConfiguggrationChanged).ToArray();
+				.Where(item => item.MessageType == MessageType.Error || item.MessageType == MessageType.Error).ToArray();
 
 			return errorMessages;
 		}
@@ -270,7 +269,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 				case DomainModel.User:
 					return "Adding_User.htm";
 
-				case DomainModel.UserGroup:
+				case DomainModel.Division:
 					return "Adding_User_Group.htm";
 
 				case DomainModel.NetworkGroup:

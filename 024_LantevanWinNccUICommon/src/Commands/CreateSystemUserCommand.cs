@@ -11,7 +11,6 @@ using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Factories;
-using Lantevan.WinNcc.Helpers;
 using Lantevan.WinNcc.Models;
 using Lantevan.WinNcc.UICommon.Actions;
 using Lantevan.WinNcc.UICommon.Attributes;
@@ -150,7 +149,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // creation event has not arrived.
             var systemUserEventArgs = args.EventsData.OfType<CompositeObjectEventData>().Where(arg =>
                 arg.EntityType == model.DomainType &&
-                arg.EventType == DomainEventType.Add).SelectMany(arg => arg.ObjectIdentifiers).ToList();
+                arg.EventType == DomainEventType.Added).SelectMany(arg => arg.ObjectIdentifiers).ToList();
             if (systemUserEventArgs.Count == 0)
             {
                 return;

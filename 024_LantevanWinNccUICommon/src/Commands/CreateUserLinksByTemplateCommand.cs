@@ -29,7 +29,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
         {
             // Templates start out as WithoutAutomatically; a caller can assign DefaultTemplateType
             // before running the command to preselect a different type in the dialog.
-            DefaultTemplateType = LinkTemplateType.WithoutAutomatically;
+            DefaultTemplateType = LinkTemplateType.All;
         }
 
         /// <summary>
@@ -63,8 +63,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 // Candidate templates are the other users in the same network, so the user being
                 // edited never appears as its own template.
                 var query = new QueryObject(model.DomainType, false, false);
-                query.Filters.AddProperty("Id", dto.Id, FilterOperator.NotEqual);
-                query.Filters.AddProperty("Network.Id", dto.NetworkId, FilterOperator.Equal);
+                query.Filters.AddProperty("Id", dto.Id, FilterOperator.NotEquals);
+                query.Filters.AddProperty("Network.Id", dto.NetworkId, FilterOperator.Equals);
                 
                 // When no other user exists in the network, a message is shown and the selection
                 // dialog is never opened.
@@ -110,8 +110,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
         {
             // Only the completion of this command's own ApplyLinksTemplate request finishes the
             // operation; progress from other requests or intermediate states is ignored.
-            if (args.RequestId != requestId || args.WorkState != WorkState.Completed ||
-                args.OperationType != LongRunningOperationType.ApplyLinksTemplate) return;
+            if (args.RequestId != requestId || args.WorkState != WorkState.WorkCompleted ||
+                args.OperationType != LongRunningOperationType.LinkByTemplate) return;
             OnOperationDone();
         }
 

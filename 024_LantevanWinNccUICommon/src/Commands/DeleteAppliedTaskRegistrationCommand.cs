@@ -81,9 +81,9 @@ namespace Lantevan.WinNcc.UICommon.Commands
         private static bool HasDnsAndWinsRoles(List<AppliedTaskRegistrationDto> appliedTaskRegistrations)
         {
             return appliedTaskRegistrations
-                .Any(x => x.AppliedTask.Code == AppliedTaskNumber.DnsRole) &&
+                .Any(x => x.AppliedTask.Code == AppliedTaskNumber.ServerDNS) &&
                    appliedTaskRegistrations
-                       .Any(x => x.AppliedTask.Code == AppliedTaskNumber.WinsRole);
+                       .Any(x => x.AppliedTask.Code == AppliedTaskNumber.ServerWINS);
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             {
                 //Проверяем есть ли роль DNS 
                 if (res
-                        .Any(x => x.AppliedTask.Code == AppliedTaskNumber.DnsRole))
+                        .Any(x => x.AppliedTask.Code == AppliedTaskNumber.ServerDNS))
                 {
                     //В таком случае удаляем все службы DNS из узла 
                     networkNodeDetailsViewModel.DeleteDnsServer(node.Id);
@@ -114,7 +114,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             {
                 //Проверяем есть ли роль WINS
                 if (res
-                       .Any(x => x.AppliedTask.Code == AppliedTaskNumber.WinsRole))
+                       .Any(x => x.AppliedTask.Code == AppliedTaskNumber.ServerWINS))
                 {
                     //В таком случае удаляем все службы WINS из узла 
                     networkNodeDetailsViewModel.DeleteWinsServer(node.Id);
@@ -211,8 +211,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 {
                     warnings.Add(Resources.UnregisterDnsWinRoleLeadToDnsWinsServerRemoval);
                     // Фильтруем для удаления роли DnsWinsServer в следующем циклеб если только роли DNS или WINS не были выбраны
-                    appliedTaskRegistrations = appliedTaskRegistrations.Where(x => x.AppliedTask.Code != AppliedTaskNumber.DnsRole
-                        && x.AppliedTask.Code != AppliedTaskNumber.WinsRole).ToList();
+                    appliedTaskRegistrations = appliedTaskRegistrations.Where(x => x.AppliedTask.Code != AppliedTaskNumber.ServerDNS
+                        && x.AppliedTask.Code != AppliedTaskNumber.ServerWINS).ToList();
                 }
 
 

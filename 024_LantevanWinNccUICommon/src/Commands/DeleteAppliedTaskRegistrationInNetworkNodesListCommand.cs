@@ -41,7 +41,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // on how the server treats an empty BelongsToArray filter.
             var query = new QueryObject(DomainModel.AppliedTaskRegistration, false);
             query.Filters.AddProperty("AppliedTask", appliedTaskId);
-            query.Filters.AddProperty("NetworkNode", selectedNetworkNodeIds, FilterOperator.BelongsToArray);
+            query.Filters.AddProperty("NetworkNode", selectedNetworkNodeIds, FilterOperator.In);
             var registrations = Service.GetEntityObjectsByQuery(query).Cast<AppliedTaskRegistrationDto>().ToList();
             return registrations;
         }

@@ -5,12 +5,9 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Models;
-using Lantevan.WinNcc.ServiceLocator;
-using Lantevan.WinNcc.SystemLog;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.MessageBoxViewModels;
-using Lantevan.WinNcc.UICommon.Windows;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
@@ -51,7 +48,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
             // Proceeds only if at least one node is neither in the network nor used in
             // applications; otherwise all selected items are reported as not removable.
-            if (resultCoordinatorsCheck.Any(coord => !coord.Value.HasFlag(UsageCheckResult.CoordinatorInNetwork) && !coord.Value.HasFlag(UsageCheckResult.UseInApplications)))
+            if (resultCoordinatorsCheck.Any(coord => !coord.Value.HasFlag(UsageCheckResult.GateCoordinator) && !coord.Value.HasFlag(UsageCheckResult.Ncc)))
             {
                 string message = Properties.Resources.SelectedCoordinatorsWillBeRemovedPermanently;
 
@@ -80,12 +77,12 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 }
                 // The check box in the confirmation decides whether the server checks status and
                 // attached nodes.
-                var parameterType = view.DeleteSingleUsers ? ActionParameter.CheckStatusAndAttachingNodes : ActionParameter.NotCheck;
+                var parameterType = view.DeleteSingleUsers ? ActionParameter.DeleteUserOnNetworkNode : ActionParameter.None;
 
-                var warningCoordinatorsId = resultCoordinatorsCheck.Where(c => c.Value.HasFlag(UsageCheckResult.Firewall) || c.Value.HasFlag(UsageCheckResult.Server)).Select(c => c.Key).ToList();
+                var warningCoordinatorsId = resultCoordinatorsCheck.Where(c => c.Value.HasFlag(UsageCheckResult.FirewallSettingsNode) || c.Value.HasFlag(UsageCheckResult.ServerIpAddress)).Select(c => c.Key).ToList();
                 // A node can carry both warning and error flags; the error wins because it is
                 // removed from the set first.
-                var errorCoordinatorsId = resultCoordinatorsCheck.Where(c => c.Value.HasFlag(UsageCheckResult.CoordinatorInNetwork) || c.Value.HasFlag(UsageCheckResult.UseInApplications)).Select(c => c.Key).ToList();
+                var errorCoordinatorsId = resultCoordinatorsCheck.Where(c => c.Value.HasFlag(UsageCheckResult.GateCoordinator) || c.Value.HasFlag(UsageCheckResult.Ncc)).Select(c => c.Key).ToList();
                 
                 var showWarningMessage = ShowWarningMessage(gridViewModel.SelectedItemContexts.OfType<NetworkNodeInListViewModelBase>().Where(node => warningCoordinatorsId.Contains((int)node.DtoProxy.Id)));
                 IEnumerable<int> resultCoordinatorsToRemove = resultCoordinatorsCheck.Select(coord => coord.Key).Except(errorCoordinatorsId);

@@ -1,7 +1,6 @@
 using System.Linq;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.ViewModels.ServerTaskParameters;
 
 namespace Lantevan.WinNcc.UICommon.Commands
 {

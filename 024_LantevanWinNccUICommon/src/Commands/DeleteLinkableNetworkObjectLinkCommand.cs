@@ -85,8 +85,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
         /// </summary>
         private List<NetworkDto> GetNetworksWithOldImportVersion(List<int> networkIdsOfSelectedObjects)
         {
-            var networkQueryObject = new QueryObject(DomainModel.Networks);
-            networkQueryObject.Filters.AddProperty("Id", networkIdsOfSelectedObjects, FilterOperator.Equal);
+            var networkQueryObject = new QueryObject(DomainModel.Network);
+            networkQueryObject.Filters.AddProperty("Id", networkIdsOfSelectedObjects, FilterOperator.Equals);
             networkQueryObject.Filters.AddProperty("MaxVer", 2, FilterOperator.Less);
             var networkDtos = Service.GetEntityObjectsByQuery(networkQueryObject)
                 .OfType<NetworkDto>()
@@ -96,7 +96,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
         private bool IsBelongToNetworkWithOldImportVersion(NetworkObjectDto source)
         {
-            var networkQueryObject = new QueryObject(DomainModel.Networks);
+            var networkQueryObject = new QueryObject(DomainModel.Network);
             networkQueryObject.Filters.AddProperty("Id", source.NetworkId);
             var networkDto = Service.GetEntityObjectsByQuery(networkQueryObject)
                 .OfType<NetworkDto>()

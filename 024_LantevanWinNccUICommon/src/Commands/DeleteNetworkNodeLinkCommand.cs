@@ -47,7 +47,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
         {
             var networkNodeLinksViewModels = view.SelectedItemContexts.OfType<NetworkNodeLinksViewModel>();
             return networkNodeLinksViewModels.Any()
-                       ? networkNodeLinksViewModels.Any(x => x.IsOwnNetworkLink && x.LinkStatus == LinkStatus.Exist && !x.HasTechnicalReason)
+                       ? networkNodeLinksViewModels.Any(x => x.IsOwnNetworkLink && x.LinkStatus == LinkStatus.Enabled && !x.HasTechnicalReason)
                        : true;
         }
 

@@ -1,6 +1,5 @@
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Models;
-using Lantevan.WinNcc.OperationHandling;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using System.Linq;
 using System.Windows.Input;

@@ -50,7 +50,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
             // When the operator ticks the option, the users are deleted with the workstation flag;
             // otherwise no extra action is requested.
-            var actionFlags = messageBoxModel.DeleteSingleNodes ? ActionParameter.DeleteAsWorkstation : ActionParameter.None;
+            var actionFlags = messageBoxModel.DeleteSingleNodes ? ActionParameter.DeleteNetworkNodeOnUser : ActionParameter.None;
 
             var viewModel = parameter as ICollectionViewModel;
             var objects = viewModel.SelectedItems.Cast<BaseDto>().ToList();

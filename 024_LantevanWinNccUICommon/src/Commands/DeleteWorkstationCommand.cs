@@ -44,9 +44,9 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 {
                     // Counts this program's own tasks bound to the station; a count above zero
                     // blocks the deletion before any confirmation is shown.
-                    var query = new QueryObject(DomainModel.Task, false, false);
+                    var query = new QueryObject(DomainModel.AppliedTaskRegistration, false, false);
                     query.Filters.AddProperty("NetworkNode", workStationDto.Id);
-                    query.Filters.AddProperty("AppliedTaskCode", AppliedTaskNumber.NccTask);
+                    query.Filters.AddProperty("AppliedTaskCode", AppliedTaskNumber.Ncc);
 
                     if (Service.GetObjectsCountByQuery(query) > 0)
                     {
@@ -86,7 +86,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
                 // The option chosen in the confirmation dialog decides whether the station's users
                 // are deleted as single users.
-                var actionFlags = messageBoxViewModel.DeleteSingleUsers ? ActionParameter.DeleteAsSingleUsers : ActionParameter.None;
+                var actionFlags = messageBoxViewModel.DeleteSingleUsers ? ActionParameter.DeleteUserOnNetworkNode : ActionParameter.None;
 
                 requestId = Service.DeleteObjects(objects, actionFlags);
             }

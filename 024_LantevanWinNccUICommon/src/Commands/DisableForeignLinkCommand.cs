@@ -22,9 +22,9 @@ namespace Lantevan.WinNcc.UICommon.Commands
         /// </summary>
         private static readonly HashSet<LinkStatus> CanProcessStatusSet = new HashSet<LinkStatus>
                                                                           {
-                                                                              LinkStatus.Ok,
-                                                                              LinkStatus.NotConfirmed,
-                                                                              LinkStatus.Established
+                                                                              LinkStatus.Enabled,
+                                                                              LinkStatus.EnabledInTrustedNetwork,
+                                                                              LinkStatus.EnabledInOwnNetwork
                                                                           };
 
         #endregion Fields 
@@ -51,7 +51,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
         protected override void ProcessItem(BaseLinkViewModel item)
         {
-            item.SetLinkStatus(LinkStatus.Disable);
+            item.SetLinkStatus(LinkStatus.DisabledInOwnNetwork);
         }
 
         #endregion Methods 

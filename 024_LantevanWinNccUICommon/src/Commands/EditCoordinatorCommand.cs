@@ -1,5 +1,4 @@
 using System.Windows;
-using Lantevan.WinNcc.Client.Tabs;
 using Lantevan.WinNcc.Common;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
@@ -8,10 +7,6 @@ using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.Actions;
 using Lantevan.WinNcc.UICommon.Collections;
 using Lantevan.WinNcc.UICommon.Models;
-using Lantevan.WinNcc.Availability;
-using Lantevan.WinNcc.UICommon.Globalization;
-using Lantevan.WinNcc.UICommon.Model;
-using Lantevan.WinNcc.UICommon.Plugins;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels;
 

@@ -2,13 +2,15 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
+using System.Windows.Media;
 using Lantevan.WinNcc.Contracts.Dto;
+using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm;
-using Lantevan.WinNcc.Edm.EdmModels.ConfigurationStorageModel;
 using Lantevan.WinNcc.ModelContracts;
 using Lantevan.WinNcc.Models;
 using Lantevan.WinNcc.UICommon.Attributes;
 using Lantevan.WinNcc.UICommon.Enums;
+using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.EndpointViewModels;
 using Unity;
@@ -152,6 +154,51 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // This is also a type filter: a selection of another DTO type, or null, leaves the
             // command disabled. That is why one generic class can serve many object types.
             return parameter is T;
+        }
+
+        /// <summary>Открывает диалог свойств объекта.</summary>
+        /// <param name="parameter">Объект, свойства которого редактируются.</param>
+        protected override void ExecuteCommand(object parameter)
+        {
+            var dto = parameter as T;
+            if (dto == null)
+            {
+                return;
+            }
+
+            Type modelType = GetModelType(parameter);
+            if (modelType == null)
+            {
+                WinNccLogger.WriteWarning(string.Format("Не найден тип модели вида для типа {0}", typeof(T)), "Command");
+                return;
+            }
+
+            var attr = modelType.GetCustomAttributes(typeof(ObjectOperationModelAttribute), true)
+                .OfType<ObjectOperationModelAttribute>()
+                .FirstOrDefault();
+            // The view model edits a copy of the object's context, so the cached object stays
+            // unchanged until ModifyObjectCommand saves the changes.
+            var dataModel = (DtoObjectViewModel)Activator.CreateInstance(modelType, ContextFactory.GetCopyContext(dto));
+            dataModel.ViewModelTemplate = "ObjectDetailsTemplate";
+
+            var named = dto as NamedDto;
+            var page = new EditObjectDialogPageViewModel
+            {
+                ContextView = dataModel,
+                ShowMaximizeButton = true,
+                ShowMinimizeButton = false,
+                DialogTitle = (attr != null && attr.DialogTitle != null ? attr.DialogTitle : DialogTitle) + (named != null ? named.Name : string.Empty),
+                Icon = attr != null && !string.IsNullOrEmpty(attr.ImageName)
+                    ? ResourceHelper.GetResource<ImageSource>(attr.ImageName)
+                    : ResourceHelper.GetImageByObjectType(dto.DomainType)
+            };
+            SetPageSize(page);
+            page.AcceptCommand.IsVisible = true;
+
+            using (new ContextValueUpdatedHandler(page, Service))
+            {
+                DialogService.ShowDialog(page);
+            }
         }
 
         /// <summary>Задает размер страницы диалога.</summary>

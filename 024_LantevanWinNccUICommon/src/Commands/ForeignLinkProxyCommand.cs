@@ -55,7 +55,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 switch (value.Value)
                 {
                     // Links with users: all three commands get the linksWithUsers caption.
-                    case DomainModel.InterNetworkLinks:
+                    case DomainModel.UsersLink:
                     {
                         if (IsForOwnNetwork)
                         {
@@ -97,7 +97,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                         break;
                     // Links with divisions: the caption is still linksWithUsers, and the offer
                     // message reuses the wording for users.
-                    case DomainModel.InterAreaLinks:
+                    case DomainModel.UserDivisionLink:
                     {
                         if (IsForOwnNetwork)
                         {
@@ -139,7 +139,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                         break;
                     // Links with nodes: no dialog title is passed. Each command keeps its current
                     // DialogTitle, which is the base default unless an earlier context changed it.
-                    case DomainModel.AdditionalInterNetworkLinks:
+                    case DomainModel.NetworkNodesLink:
                     {
                         if (IsForOwnNetwork)
                         {

@@ -41,7 +41,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
         public LicenseContraintsForOwnNetworkReportCommand()
         {
             // Only host group, main role and client role categories are reported, in this order.
-            categories = new[] { LicenseCategory.HostGroup, LicenseCategory.MainRoles, LicenseCategory.ClientRoles };
+            categories = new[] { LicenseCategory.NetworkObjectsLimitCount, LicenseCategory.NodeInRolesLimitCount, LicenseCategory.ParametersAdditionRoles };
         }
         #endregion
 

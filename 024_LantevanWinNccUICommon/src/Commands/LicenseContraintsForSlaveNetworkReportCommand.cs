@@ -110,7 +110,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
         {
             // Only these three categories take part in the report.
             categories = new[]
-                {LicenseCategory.Licensed, LicenseCategory.LicensingDefault, LicenseCategory.LicensingPurchased};
+                {LicenseCategory.NetworkObjectsLimitCount, LicenseCategory.NodeInRolesLimitCount, LicenseCategory.ParametersAdditionRoles};
         }
 
         private SaveFileDialog CreateSaveFileDialog(string initialDirectory)

@@ -87,18 +87,18 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // pair, including any involving a group, null is returned.
             if ((first == DomainModel.User && second == DomainModel.User))
             {
-                return CrossType.UserUser;
+                return CrossType.UsersLink;
             }
 
             if (first == DomainModel.NetworkNode && second == DomainModel.NetworkNode)
             {
-                return CrossType.NetworkNodeNetworkNode;
+                return CrossType.NetworkNodesLink;
             }
 
             if ((first == DomainModel.User && second == DomainModel.Division)
                 || (first == DomainModel.Division && second == DomainModel.User))
             {
-                return CrossType.UserDivision;
+                return CrossType.UserDivisionLink;
             }
 
             return null;
@@ -170,11 +170,11 @@ namespace Lantevan.WinNcc.UICommon.Commands
                               select link.DivisionId;
 
             // запрос на выборку объектов из базы данных
-            var query = new QueryObject(DomainModel.UserDivision, false);
+            var query = new QueryObject(DomainModel.UserDivisionLink, false);
             // The same query both checks which candidate divisions are already stored for this
             // user and supplies the count for the test below.
-            query.Filters.AddProperty("Division", divisionIds.ToArray(), FilterOperator.BelongsToArray);
-            query.Filters.AddProperty("User", userId, FilterOperator.EqualTo);
+            query.Filters.AddProperty("Division", divisionIds.ToArray(), FilterOperator.In);
+            query.Filters.AddProperty("User", userId, FilterOperator.Equals);
 
             // фильтрация. Возвращается только тот список id, которые точно не будут связаны.
             if (!divisionIds.Any() || divisionIds.Count() != Service.GetObjectsCountByQuery(query))
@@ -202,7 +202,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                     return Properties.Resources.NetworkGroups;
                 case DomainModel.Coordinator:
                     return Properties.Resources.Coordinators;
-                case DomainModel.Client:
+                case DomainModel.Workstation:
                     return Properties.Resources.Clients;
                 case DomainModel.NetworkNode:
                     return Properties.Resources.NetworkNodes;
@@ -237,7 +237,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             var query = new QueryObject(
                 DomainModel.User | DomainModel.NetworkNode | DomainModel.Division | DomainModel.NetworkGroup, false);
 
-            query.Filters.AddProperty("Id", ids, FilterOperator.BelongsToArray);
+            query.Filters.AddProperty("Id", ids, FilterOperator.In);
 
             var networkObjects = Service.GetEntityObjectsByQuery(query).OfType<NetworkObjectDto>();
             return networkObjects;
@@ -260,18 +260,18 @@ namespace Lantevan.WinNcc.UICommon.Commands
                           where link.DivisionId == divisionId
                           select link.UserId)
                           .Concat(from link in objectList.OfType<UserUserLinkDto>()
-                                  where link.LinkStatus != LinkStatus.OnDelete && link.LinkStatus != LinkStatus.Added
+                                  where link.LinkStatus != LinkStatus.NotSet && link.LinkStatus != LinkStatus.EnabledInOwnNetwork
                                   select link.FirstLinkedUser == sourceIdentifier
                                              ? link.SecondLinkedUser
                                              : link.FirstLinkedUser);
 
             // запрос на выборку объектов из базыданных
-            var query = new QueryObject(DomainModel.UserDivision, false);
-            query.Filters.AddProperty("Division", divisionId, FilterOperator.EqualTo);
+            var query = new QueryObject(DomainModel.UserDivisionLink, false);
+            query.Filters.AddProperty("Division", divisionId, FilterOperator.Equals);
             // The server count covers only user-division rows, but userIds also holds ids taken
             // from user-user links. So whenever any user-user id is present, the count comparison
             // below can differ.
-            query.Filters.AddProperty("User", userIds.ToArray(), FilterOperator.BelongsToArray);
+            query.Filters.AddProperty("User", userIds.ToArray(), FilterOperator.In);
 
             // фильтрация. Возвращается только тот список id, которые точно не будут связаны.
             if (!userIds.Any() || userIds.Count() != Service.GetObjectsCountByQuery(query))
@@ -292,7 +292,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // Link records that are themselves NetworkObjectDto are left out, so that only real
             // network objects are passed on. Their ends are resolved separately by the identifier
             // methods.
-            var domainsForDeleching = new[] { DomainModel.NetworkGroupNode, DomainModel.DivisionUserLink, DomainModel.UserUserLink };
+            var domainsForDeleching = new[] { DomainModel.NetworkGroupNodeLink, DomainModel.UserDivisionLink, DomainModel.UsersLink };
 
             var networkObjectsList = new List<NetworkObjectDto>();
             networkObjectsList.AddRange(objectList.OfType<NetworkObjectDto>().Where(networkObjectDto => !domainsForDeleching.Contains(networkObjectDto.DomainType)));

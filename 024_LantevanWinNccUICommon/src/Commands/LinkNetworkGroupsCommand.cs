@@ -42,14 +42,14 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // Excludes groups whose inner network identifier is 0.
             query.Filters.SetProperty("InnerNetworkIdentifier",
                                      0,
-                                     FilterOperator.NotEqualTo);
+                                     FilterOperator.NotEquals);
             return query;
         }
 
         protected override CrossType? GetLinkAssociationType(DomainModel first, DomainModel second)
         {
             // The association is always group to group, whatever the domain types are.
-            return CrossType.GroupToGroup;
+            return CrossType.NetworkGroupsLink;
         }
 
         protected override void SetColumnsFunc(ColumnModelCollection columns) {

@@ -6,11 +6,8 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Lantevan.WinNcc.Contracts.Security;
 using Lantevan.WinNcc.EventHandling.Common;
-using Lantevan.WinNcc.UICommon.Commands.Actions;
 using Lantevan.WinNcc.UICommon.Presenters;
-using Lantevan.WinNcc.UICommon.Validation;
 using Lantevan.WinNcc.UICommon.ViewModels;
 
 namespace Lantevan.WinNcc.UICommon.Commands
@@ -51,7 +48,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
         {
             // This is the same association type as the node-side link command. The arguments are
             // ignored.
-            return CrossType.NetworkGroupsOnNodes;
+            return CrossType.NetworkGroupNodeLink;
         }
 
         #endregion 

@@ -91,7 +91,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 		{
 			// Only a CommonDialog with no owned windows is closed, meaning the topmost one, which
 			// is this update dialog.
-			var wnd = Application.Current.Windows.OfType<CommonDialog>().FirstOrDefault(w => w.OwnedWindows.Count == 0);
+			var wnd = System.Windows.Application.Current.Windows.OfType<CommonDialog>().FirstOrDefault(w => w.OwnedWindows.Count == 0);
 			if (wnd != null)
 			{
 				wnd.DialogResult = true;
@@ -120,7 +120,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
 		private void RefreshMainWindow()
 		{
-			var wnd = Application.Current.Windows.OfType<Window>().FirstOrDefault(win => win.DataContext is MainView);
+			var wnd = System.Windows.Application.Current.Windows.OfType<Window>().FirstOrDefault(win => win.DataContext is MainView);
 			if (wnd != null)
 			{
 				var context = wnd.DataContext as MainView;
@@ -148,26 +148,26 @@ namespace Lantevan.WinNcc.UICommon.Commands
 		{
 			// These checks run in order. MuEnabled may ask first, and then only the first matching
 			// main/dependent conversion asks; after that question the method returns its answer.
-			if (checkResult.ConversionType.HasFlag(LicenseConversionType.MuEnabled))
+			if (checkResult.ConversionType.HasFlag(LicenseConversionType.FromRegToItcLicense))
 			{
 				var model = GetMessageBoxViewModel(checkResult);
 				model.Message = checkResult.IsMainLicense ? Properties.Resources.UpdateMainLicenseFromRegToItc : Properties.Resources.FromRegToItclic;
 				model.Description = Properties.Resources.FromRegToItclic;
 				// The Yes/No box is treated as always returning a value; Value would throw on
 				// null.
-				if (!CustomMessageBox.Show(model, sizeToContent: 400).Value)
+				if (!CustomMessageBox.Show(model, width: 400).Value)
 				{
 					return false;
 				}
 			}
 
-			if (checkResult.ConversionType.HasFlag(LicenseConversionType.FromDependentToMain))
+			if (checkResult.ConversionType.HasFlag(LicenseConversionType.FromNoHierarchicalToMain))
 			{
 				var result = CustomMessageBox.Show(Properties.Resources.ContinueAfterUpdateNetworkLicenseWillBeMain, Properties.Resources.UpdateLicense, MessageBoxButton.YesNo);
 				return result.Value;
 			}
 
-			if (checkResult.ConversionType.HasFlag(LicenseConversionType.FromMainToDependent))
+			if (checkResult.ConversionType.HasFlag(LicenseConversionType.FromNoHierarchicalToDependent))
 			{
 				var result = CustomMessageBox.Show(Properties.Resources.ContinueAfterUpdateNetworkLicenseWillBeDependent, Properties.Resources.UpdateLicense, MessageBoxButton.YesNo);
 				return result.Value;

@@ -42,7 +42,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
             // First page of the wizard. Going back is disabled here, and the wizard's back button
             // is hidden below, because there is no earlier page.
-            var wizardPageViewModel = new NetworkInteractionChooseFilesPageViewModel(LoadNetworkInteractionWizardPageType.ChooseFiles)
+            var wizardPageViewModel = new NetworkInteractionChooseFilesPageViewModel()
             {
                 AllowBack = false
             };

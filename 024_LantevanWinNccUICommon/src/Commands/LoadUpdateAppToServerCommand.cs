@@ -113,7 +113,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // other-software message.
             if (containerToSend.PossibleSoftwareUpdateType != contextView.SoftwareUpdateType)
             {
-                var message = containerToSend.PossibleSoftwareUpdateType == SoftwareUpdateType.Undefined
+                var message = containerToSend.PossibleSoftwareUpdateType == SoftwareUpdateType.None
                     ? string.Format(Resources.FileNameDoesNotMatchAnyKnownTypeOfUpdateFiles,
                         containerToSend.Name)
                     : Resources.ThisFileContainsUpdateOtherSoftware;

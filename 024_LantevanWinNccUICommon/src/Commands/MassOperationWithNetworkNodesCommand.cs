@@ -40,14 +40,14 @@ namespace Lantevan.WinNcc.UICommon.Commands
             var view = new MassOperationWithNetworkNodesViewModel(ContextFactory.GetCopyContext(null))
             {
                 DomainModelToSelectViewModel =
-                    DomainModel.NetworkObjects | DomainModel.AdditionalNetworkObjects | DomainModel.TrustedNetworks
+                    DomainModel.NetworkObject | DomainModel.NetworkObject | DomainModel.Network
             };
             // The networks query is loaded into the view so the networks filter refreshed next has
             // data.
             var loader =
                 new QueryObjectDataLoader<NetworkObjectDto, QueryObject>
                 {
-                    Query = new QueryObject(DomainModel.Networks, false)
+                    Query = new QueryObject(DomainModel.Network, false)
                 };
             view.AddDataLoader(loader);
             // Called after the loader is added so the filter works from the networks query.

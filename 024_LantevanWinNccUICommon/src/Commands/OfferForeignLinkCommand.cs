@@ -4,7 +4,6 @@ using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Wizards;
-using Lantevan.WinNcc.UICommon.ViewModels.Wizards.LinkWizard;
 
 namespace Lantevan.WinNcc.UICommon.Commands
 {
@@ -25,7 +24,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
         {
             // Only forbidden links qualify, so this command and the forbid command never act on
             // the same link.
-            return item.CanBeDeleted && (item.LinkStatus == LinkStatus.Disable);
+            return item.CanBeDeleted && (item.LinkStatus == LinkStatus.DisabledInOwnNetwork);
         }
 
         protected override bool GetConfirmBoxStrings(ref string dialogTitle, ref string mainMessage, ref string additionalMessage, ref string actionTitle)
@@ -36,7 +35,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
         protected override void ProcessItem(BaseLinkViewModel item)
         {
-            item.SetLinkStatus(LinkStatus.Established);
+            item.SetLinkStatus(LinkStatus.EnabledInOwnNetwork);
         }
 
         #endregion Methods 

@@ -50,7 +50,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			// Only imports with the InQueue status count; the command stops with a message when
 			// none are queued.
 			queryObject = new QueryObject(DomainModel.Import);
-			queryObject.Filters["ImportStatus"] = (int)ImportStatus.InQueue;
+			queryObject.Filters["ImportStatus"] = (int)ImportStatus.RequireProcessing;
 
 			var imports = Service.GetEntityObjectsByQuery(queryObject).OfType<ImportDto>().ToArray();
 			if (!imports.Any())
@@ -85,7 +85,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			// The network list is filtered by the ids of the queued imports, so an import's Id is
 			// matched against network Id here.
 			networkViewModel.QueryOfDefaultDataLoader = new QueryObject(DomainModel.Network);
-			networkViewModel.QueryOfDefaultDataLoader.Filters.AddProperty("Id", imports.Select(import => import.Id).ToArray(), FilterOperator.IsEqual);
+			networkViewModel.QueryOfDefaultDataLoader.Filters.AddProperty("Id", imports.Select(import => import.Id).ToArray(), FilterOperator.In);
 			networkViewModel.Refresh();
 
 			dialog.ContextView = networkViewModel;
@@ -104,7 +104,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
 				// AutoAcceptLinks follows the common filter checkbox, which starts checked, so
 				// offered links are confirmed unless the user clears it.
-				var processRequest = new ProcessImportRequest(networkIds, LoadType.PackFiles)
+				var processRequest = new ProcessImportRequest(networkIds, LoadType.MFTP)
 				{
 					AutoAcceptLinks = networkViewModel.CommonFilter
 				};
@@ -126,7 +126,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 				{
 					// Selection may hold non-network items; only NetworkDto entries are sent.
 					var networksIds = networkViewModel.SelectedItems.OfType<NetworkDto>().Select(net => net.Number);
-					var processRequest = new ProcessImportRequest(networksIds, LoadType.PackFiles)
+					var processRequest = new ProcessImportRequest(networksIds, LoadType.MFTP)
 					{
 						AutoAcceptLinks = networkViewModel.CommonFilter
 					};

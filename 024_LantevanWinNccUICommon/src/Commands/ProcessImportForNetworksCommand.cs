@@ -45,7 +45,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			}
 
 			var	queryObject = new QueryObject(DomainModel.Import);
-			queryObject.Filters["ImportStatus"] = (int)ImportStatus.InQueue;
+			queryObject.Filters["ImportStatus"] = (int)ImportStatus.RequireProcessing;
 
 			var imports = Service.GetEntityObjectsByQuery(queryObject).OfType<ImportDto>().ToArray();
 			// Selected networks are matched against queued imports by BaseDtoComparer, so a
@@ -82,7 +82,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
 			// Only selected networks that have queued import are sent, even if other selected
 			// networks are trusted.
-			var processRequest = new ProcessImportRequest(networksWithImport.Select(net => net.Number), LoadType.PackFiles)
+			var processRequest = new ProcessImportRequest(networksWithImport.Select(net => net.Number), LoadType.MFTP)
 			{
 				AutoAcceptLinks = viewModel.IsApproved
 			};

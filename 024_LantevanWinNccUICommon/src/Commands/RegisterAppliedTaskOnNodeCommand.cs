@@ -7,18 +7,13 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.UICommon.Actions;
 using Lantevan.WinNcc.UICommon.Collections;
 using Lantevan.WinNcc.UICommon.Models;
-using Lantevan.WinNcc.UICommon.Availability;
-using Lantevan.WinNcc.UICommon.Globalization;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
-using Lantevan.WinNcc.Client.Tabs;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using System.Windows;
 using Lantevan.WinNcc.UICommon.Helpers;
-using Lantevan.WinNcc.Models.ClientModels;
 using System.Windows.Threading;
-using Lantevan.WinNcc.Edm.Tasks;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.Dialogs;
@@ -58,7 +53,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // keeps only these.
             List<int> allowedTasks = Service.GetNotRegisteredTasksByNode(ownerNode.Id)
                 .OfType<AppliedTaskDto>()
-                .Where(a => a.Code != AppliedTaskNumber.CustomTask)
+                .Where(a => a.Code != AppliedTaskNumber.IgnoredTaskCode)
                 .Select(c => c.Id)
                 .ToList();
 
@@ -98,8 +93,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
         {
             QueryLinkObject queryLink = new QueryLinkObject()
                                             {
-                                                AssociationType = CrossType.One2Many, 
-                                                SourceType = DomainModel.WincNetworkNode, 
+                                                AssociationType = CrossType.AppliedTaskRegistration, 
+                                                SourceType = DomainModel.NetworkNode, 
                                                 TargetType = DomainModel.AppliedTask, 
                                                 IsLinked = false, 
                                                 SourceId = networkNodeDto.Id
@@ -113,7 +108,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // as failures.
             if (args.RequestId == requestId)
             {
-                return args.EventsData.OfType<InformationData>().Any(item => item.MessageType == MessageType.Error || item.MessageType == MessageType.ErrorService);
+                return args.EventsData.OfType<InformationData>().Any(item => item.MessageType == MessageType.Error || item.MessageType == MessageType.Error);
             }
             return false;
         }
@@ -132,12 +127,12 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 registrationDto.NetworkNodeId = model.Id;
                 // Roles with the enum's default code, the configurator, embedded monitoring and
                 // updater roles get permission level '2'. Other codes keep the factory's value.
-                if (new[] { default(AppliedTaskNumber), AppliedTaskNumber.ApplicationConfigurator, AppliedTaskNumber.EmbeddedNodeMonitoring, AppliedTaskNumber.VipnetUpdater }.Contains(item.Code))
+                if (new[] { default(AppliedTaskNumber), AppliedTaskNumber.ConfigurationSettings, AppliedTaskNumber.MonitoringAgent, AppliedTaskNumber.SoftwareUpdateWithReboot }.Contains(item.Code))
                 {
                     registrationDto.PermissionLevel = '2';
                 }
                 // CryptoAdmin always ends with no permission level.
-                if (item.Code == AppliedTaskNumber.CryptoAdmin)
+                if (item.Code == AppliedTaskNumber.KcaAdministrator)
                 {
                     registrationDto.PermissionLevel = null;
                 }

@@ -6,12 +6,9 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Lantevan.WinNcc.Contracts.Security;
 using Lantevan.WinNcc.EventHandling.Common;
-using Lantevan.WinNcc.UICommon.Commands.Actions;
 using Lantevan.WinNcc.UICommon.Presenters;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.Validation;
 using Lantevan.WinNcc.UICommon.ViewModels;
 
 namespace Lantevan.WinNcc.UICommon.Commands

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
-using Lantevan.WinNcc.Client.DataSource;
-using Lantevan.WinNcc.Client.ServiceClient;
-using Lantevan.WinNcc.Client.Tabs;
 using Lantevan.WinNcc.Common;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
@@ -15,30 +12,18 @@ using Lantevan.WinNcc.EventHandling.Client;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.Models;
-using Lantevan.WinNcc.Models.ClientModels;
-using Lantevan.WinNcc.UI.Menu.Base;
 using Lantevan.WinNcc.UICommon.Actions;
 using Lantevan.WinNcc.UICommon.Collections;
 using Lantevan.WinNcc.UICommon.Dialogs;
-using Lantevan.WinNcc.UICommon.Globalization;
 using Lantevan.WinNcc.UICommon.Helpers;
-using Lantevan.WinNcc.UICommon.Model;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.Services;
-using Lantevan.WinNcc.UICommon.ServicesMocks;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using System.Windows;
 using System.Windows.Input;
-using Lantevan.WinNcc.UICommon.ViewModels.SubsidiaryModels;
-using Lantevan.WinNcc.UICommon.Wizards;
 using Unity;
 using System.Windows.Threading;
-using Lantevan.WinNcc.ServiceLocator;
 using Lantevan.WinNcc.UICommon.Models;
-using Lantevan.WinNcc.Edm.Tasks;
-using Lantevan.WinNcc.Globalization;
-using Lantevan.WinNcc.UICommon.Ioc;
 
 namespace Lantevan.WinNcc.UICommon.Commands
 {
@@ -76,9 +61,9 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // Lists nodes of this role's one-to-many link that are not yet linked to it.
             view.QueryOfDefaultDataLoader = new QueryLinkObject()
                                             {
-                                                AssociationType = CrossType.One2Many,                            
+                                                AssociationType = CrossType.AppliedTaskRegistration,                            
                                                 SourceType = DomainModel.AppliedTask, 
-                                                TargetType = DomainModel.WincNetworkNode,                                   
+                                                TargetType = DomainModel.NetworkNode,                                   
                                                 SourceId = task.Id,
                                                 IsLinked = false
                                             };
@@ -144,7 +129,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
         {
             // The operation ends only when an event for this request reports a registration being
             // created. Base handling still runs for every event.
-            if (requestId == vipNetEventArgs.RequestId && vipNetEventArgs.EventsData.OfType<CompositeObjectEventData>().Any(arg => arg.EntityType == DomainModel.AppliedTaskRegistration && arg.EventType == DomainEventType.Create))
+            if (requestId == vipNetEventArgs.RequestId && vipNetEventArgs.EventsData.OfType<CompositeObjectEventData>().Any(arg => arg.EntityType == DomainModel.AppliedTaskRegistration && arg.EventType == DomainEventType.Added))
             {
                 OnOperationDone();
             }
@@ -181,7 +166,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 registrationDto.NetworkNodeId = model.Id;
                 // CryptoAdmin gets no permission level. Other roles get '2' if they define any
                 // permission levels, otherwise none.
-                if (task.Code == AppliedTaskNumber.CryptoAdmin)
+                if (task.Code == AppliedTaskNumber.KcaAdministrator)
                 {
                     registrationDto.PermissionLevel = null;
                 }

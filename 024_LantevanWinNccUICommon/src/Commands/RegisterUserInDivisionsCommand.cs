@@ -61,7 +61,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // Asks for divisions not yet linked to this user, limited below to the own network.
             var query = new QueryLinkObject
             {
-                AssociationType = CrossType.many_many,
+                AssociationType = CrossType.UserDivisionRegistration,
                 SourceType = DomainModel.User,
                 TargetType = DomainModel.Division,
                 IsLinked = false,
@@ -142,7 +142,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             UserDto model, ChooseObjectsViewModel<DivisionDto, QueryLinkObject> view)
         {
             var userDivisionRegistrationDtos = new List<UserDivisionRegistrationDto>();
-            foreach (var division in view.SelectedItems)
+            foreach (DivisionDto division in view.SelectedItems)
             {
                 var newItem = Factories.ModelsFactory.Create<UserDivisionRegistrationDto>();
                 newItem.DivisionId = division.Id;

@@ -68,8 +68,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
             var query = new QueryLinkObject
             {
                 SourceType = DomainModel.User,
-                TargetType = DomainModel.Work_station_5 | DomainModel.Server_6,
-                AssociationType = CrossType.one_many,
+                TargetType = DomainModel.Workstation | DomainModel.Coordinator,
+                AssociationType = CrossType.Collective,
                 IsLinked = false,
                 SourceId = model.Id,
             };

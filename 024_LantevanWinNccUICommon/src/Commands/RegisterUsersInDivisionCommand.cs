@@ -5,7 +5,6 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Factories;
-using Lantevan.WinNcc.ServiceLocator;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.Actions;
@@ -13,12 +12,10 @@ using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.EventHandling.Client;
 using Lantevan.WinNcc.EventHandling;
-using Lantevan.WinNcc.EventHandling.Data;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.UICommon.Helpers;
 using System.Windows.Media;
 using Lantevan.WinNcc.Models;
-using Lantevan.WinNcc.UICommon.Views.CommonViews;
 
 namespace Lantevan.WinNcc.UICommon.Commands
 {
@@ -62,7 +59,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // достаем пользователей, которые пока не входят в выбранный отдел
             var query = new QueryLinkObject
             {
-                AssociationType = CrossType.DivisionUser,
+                AssociationType = CrossType.UserDivisionRegistration,
                 SourceType = DomainModel.Division,
                 TargetType = DomainModel.User,
                 SourceId = model.Id,

@@ -10,11 +10,9 @@ using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.EventHandling.Client;
 using Lantevan.WinNcc.EventHandling;
-using Lantevan.WinNcc.EventHandling.Data;
 using Lantevan.WinNcc.UICommon.Helpers;
 using System.Windows.Media;
 using Lantevan.WinNcc.Models;
-using Lantevan.WinNcc.UICommon.Views.CommonViews;
 
 namespace Lantevan.WinNcc.UICommon.Commands
 {
@@ -61,7 +59,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             {
                 SourceType = DomainModel.NetworkNode,
                 TargetType = DomainModel.User,
-                AssociationType = CrossType.CoordinatorUser,
+                AssociationType = CrossType.Collective,
                 SourceId = model.Id,
                 IsLinked = false
             };

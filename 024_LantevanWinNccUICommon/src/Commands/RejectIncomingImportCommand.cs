@@ -29,7 +29,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             query.Filters["Id"] = network.Id;
             // Only imports in the PreLoaded state can be rejected, and TakeFirst limits the fetch
             // to a single one.
-            query.Filters["ImportStatus"] = (int)ImportStatus.PreLoaded;
+            query.Filters["ImportStatus"] = (int)ImportStatus.RequireProcessing;
             query.TakeFirst();
             var import = Service.GetEntityObjectsByQuery(query).OfType<ImportDto>().FirstOrDefault();
             // Rejecting also requires that the network has an own gate coordinator; without one

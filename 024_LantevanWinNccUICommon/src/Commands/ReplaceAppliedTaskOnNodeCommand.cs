@@ -5,11 +5,9 @@ using System.Windows.Controls;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Lantevan.WinNcc.Contracts.Security;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.UICommon.Actions;
 using Lantevan.WinNcc.UICommon.Collections;
-using Lantevan.WinNcc.UICommon.Data;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.Properties;
@@ -101,7 +99,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             if (args.RequestId == requestId)
             {
                 return args.EventsData.OfType<InformationData>()
-                    .Any(item => item.MessageType == MessageType.Error || item.MessageType == MessageType.LocalModificationError);
+                    .Any(item => item.MessageType == MessageType.Error || item.MessageType == MessageType.Error);
             }
 
             return false;

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using Lantevan.WinNcc.Core;
-using Lantevan.WinNcc.Core.CustomControllers;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.Models;
 using Lantevan.WinNcc.Contracts.Dto;
@@ -131,7 +130,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             query.Filters["Id"] = network.Id;
 
             var export = Service.GetEntityObjectsByQuery(query).OfType<ExportDto>().FirstOrDefault();
-            bool visible = export != null && export.ExportStatus != Contracts.ExportStatus.DoesNotExists;
+            bool visible = export != null && export.ExportStatus != Contracts.ExportStatus.NoExport;
 
             return visible;
         }

@@ -75,11 +75,10 @@ namespace Lantevan.WinNcc.UICommon.Commands
 							// same column layout.
 							messageType = "         ";
 							break;
-						case Lantevan.WinNcc.EventHandling.Common.MessageType.Exception:
-						case Lantevan.WinNcc.EventHandling.Common.MessageType.WcfException:
+						case Lantevan.WinNcc.EventHandling.Common.MessageType.Error:
 							messageType = Resources.ErrorOperationLog;
 							break;
-						case Lantevan.WinNcc.EventHandling.Common.MessageType.Validation:
+						case Lantevan.WinNcc.EventHandling.Common.MessageType.ValidationMessage:
 							messageType = Resources.ValidationMessageOperationLog;
 							break;
 						default:

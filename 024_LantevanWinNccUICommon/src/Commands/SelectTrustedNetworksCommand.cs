@@ -60,7 +60,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             view.CollectionUpdated += OnViewCollectionUpdated;
             view.QueryOfDefaultDataLoader = new QueryObject(DomainModel.Network, false, false);
             // The own network is filtered out, so it can never be chosen as trusted.
-            view.QueryOfDefaultDataLoader.Filters.AddProperty("Id", Service.GetOwnNetwork().Id, FilterOperator.NotEqual);
+            view.QueryOfDefaultDataLoader.Filters.AddProperty("Id", Service.GetOwnNetwork().Id, FilterOperator.NotEquals);
             view.Refresh();
             dialogViewModel.StatusView = view.StatusView;
             view.SetColumnsDelegate = OnChooseNetworksColumnsDelegate;

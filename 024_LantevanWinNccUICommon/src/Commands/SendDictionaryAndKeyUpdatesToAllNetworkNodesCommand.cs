@@ -16,7 +16,6 @@ using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Conflicts;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
-using Lantevan.WinNcc.UICommon.ViewModels.NotProtectedObjectsViewModels;
 
 namespace Lantevan.WinNcc.UICommon.Commands
 {
@@ -45,7 +44,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			// Conflict types _23 and _28 are left out of this check.
 			var checkConflictsRequ = new CheckConflictsRequest
 			{
-				ConflictsToExclude = new[] { ConflictTypeNumber._23, ConflictTypeNumber._28 }
+				ConflictsToExclude = new[] { ConflictTypeNumber.ExportedNodesWithoutAppliedTask, ConflictTypeNumber.SetDnsSegmentsForDnsServers }
 			};
 
 			// The request id is stored so that OnProgressChanged reacts only to the progress of
@@ -205,7 +204,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 		private bool IsCheckConflictsDone(WorkProgressChangedEventArgs args)
 		{
 			return args.RequestId == requestId
-			&& args.WorkState == WorkState.Done
+			&& args.WorkState == WorkState.WorkCompleted
 			&& args.OperationType == LongRunningOperationType.CheckConflicts;
 		}
 

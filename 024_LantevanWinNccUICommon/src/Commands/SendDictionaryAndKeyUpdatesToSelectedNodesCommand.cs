@@ -54,11 +54,11 @@ namespace Lantevan.WinNcc.UICommon.Commands
         /// <summary>Запрашиваемые статусы состояния обновленных схем</summary>
         private readonly SummaryKeyInfoState[] statuses =
             {
-                SummaryKeyInfoState.PartiallyUpdated,
-                SummaryKeyInfoState.Invalid,
-                SummaryKeyInfoState.FailedToUpdate,
-                SummaryKeyInfoState.Updating,
-                SummaryKeyInfoState.Disconnected
+                SummaryKeyInfoState.ReadyToSend,
+                SummaryKeyInfoState.NotAccepted,
+                SummaryKeyInfoState.CannotBeAccepted,
+                SummaryKeyInfoState.Sent,
+                SummaryKeyInfoState.NotFormed
             };
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // Progress events for other requests, unfinished work and other operation types are
             // ignored. Sending happens only once the conflict check for this command has
             // completed.
-            if (args.RequestId == this.requestId && args.WorkState == WorkState.Completed
+            if (args.RequestId == this.requestId && args.WorkState == WorkState.WorkCompleted
                 && args.OperationType == LongRunningOperationType.CheckConflicts)
             {
                 this.OnOperationDone();

@@ -1,4 +1,3 @@
-using Lantevan.WinNcc.Commands;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.QueryObjects;
@@ -36,13 +35,13 @@ namespace Lantevan.WinNcc.UICommon.Commands
             IEnumerable<NetworkDto> networks = (parameter as ICollectionViewModel).SelectedItems.Cast<NetworkDto>();
 
             QueryObject query = new QueryObject(DomainModel.Export, false, false);
-            query.Filters.AddProperty("Id", networks.Select(network => network.Id).ToArray(), FilterOperator.ExactMatchByOne);
+            query.Filters.AddProperty("Id", networks.Select(network => network.Id).ToArray(), FilterOperator.In);
             var exportStatuses = Service.GetEntityObjectsByQuery(query).OfType<ExportDto>().ToList();
 
             MessageBoxViewModel mbvm;
             // When no selected network has a prepared export, only an information box is shown and
             // nothing is sent.
-            if (exportStatuses.All(export => export.ExportStatus == ExportStatus.None || export.ExportStatus == ExportStatus.DoesNotExists))
+            if (exportStatuses.All(export => export.ExportStatus == ExportStatus.NoExport || export.ExportStatus == ExportStatus.NoExport))
             {
                 mbvm = new MessageBoxViewModel
                 {
@@ -90,7 +89,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 // The dialog result is set before the request is created, so the dialog is closed
                 // as confirmed even if the request fails.
                 page.SetDialogResut(true);
-                var exportsToSend = exportStatuses.Where(export => export.ExportStatus != ExportStatus.None && export.ExportStatus != ExportStatus.DoesNotExists).Select(export => export.Id);
+                var exportsToSend = exportStatuses.Where(export => export.ExportStatus != ExportStatus.NoExport && export.ExportStatus != ExportStatus.NoExport).Select(export => export.Id);
                 // Only networks with a ready export and their own gateway coordinator are sent;
                 // the others in the selection are silently skipped.
                 var networkNumbers = networks
@@ -99,7 +98,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                     .Select(model => model.Number).ToArray();
 
                 requestId = Service.CreateExportForNetwork(new NetworkExportRequest(Service.SessionId, networkNumbers),
-                                ExportOperationType.ExportCreatedBySystemOfAccessMechanisms);
+                                ExportOperationType.SendViaMftp);
             };
 
             DialogService.ShowDialog(page);

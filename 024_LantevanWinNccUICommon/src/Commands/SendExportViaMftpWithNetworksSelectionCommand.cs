@@ -65,7 +65,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			massOperationWithNetworksViewModel.Icon = ResourceHelper.GetResource<ImageSource>("imgLoadNetworkInteraction");
 
 			//получаем экспорты для сетей
-			var exportQuery = new QueryObject(DomainModel.ExportObject);
+			var exportQuery = new QueryObject(DomainModel.Export);
 			// Exports are keyed by Id and matched against network Ids, so a network shows in the
 			// list only if an export with its Id exists.
 			var exports = Service.GetEntityObjectsByQuery(exportQuery).OfType<ExportDto>().ToDictionary(obj => obj.Id, obj => obj.ExportStatus);
@@ -93,11 +93,11 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			                                            		}
 
 			                                            		if (!massOperationWithNetworksViewModel.CommonFilter)
-			                                            			return exports[key] == ExportStatus.Ready;
+			                                            			return exports[key] == ExportStatus.RequireSending;
 
-			                                            		return exports[key] == ExportStatus.Ready ||
-			                                            		       exports[key] == ExportStatus.Sending ||
-			                                            		       exports[key] == ExportStatus.WaitingTransport;
+			                                            		return exports[key] == ExportStatus.RequireSending ||
+			                                            		       exports[key] == ExportStatus.Sent ||
+			                                            		       exports[key] == ExportStatus.Sent;
 			                                            	};
 
 			massOperationWithNetworksViewModel.SetColumnsDelegate = SetColumnsProperties;
@@ -118,8 +118,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
 			//Проверяем наличие экспортов готовых к отправке или отправляемых
 
-			var existExportReadyOrSending = exports.Any(ex => networks[ex.Key].HasValue && (ex.Value == ExportStatus.Ready || ex.Value == ExportStatus.Sending) ||
-			                                                  ex.Value == ExportStatus.WaitingTransport);
+			var existExportReadyOrSending = exports.Any(ex => networks[ex.Key].HasValue && (ex.Value == ExportStatus.RequireSending || ex.Value == ExportStatus.Sent) ||
+			                                                  ex.Value == ExportStatus.Sent);
 
 			if (!existExportReadyOrSending)
 			{
@@ -151,7 +151,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			                                      	// filter, not the user's selection, and closes the
 			                                      	// dialog with a true result.
 			                                      	var networkNumbers = massOperationWithNetworksViewModel.FilteredObjects.Select(item => (int)item.DtoProxy.Number).ToList();
-			                                      	Service.CreateExportForNetwork(new NetworkExportRequest(Service.SessionId, networkNumbers), ExportOperationType.NetworkInteractionInformation);
+			                                      	Service.CreateExportForNetwork(new NetworkExportRequest(Service.SessionId, networkNumbers), ExportOperationType.Create | ExportOperationType.SendViaMftp);
 			                                      	((Window)obj).DialogResult = true;
 			                                      };
 
@@ -174,7 +174,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 					                  		// it apart from Cancel by the dialog result.
 					                  		var networkNumbers = massOperationWithNetworksViewModel.SelectedItems.OfType<NetworkDto>().Select(item => item.Number).ToList();
 					                  		Service.CreateExportForNetwork(new NetworkExportRequest(Service.SessionId, networkNumbers),
-					                  		                               ExportOperationType.NetworkInteractionInformation);
+					                  		                               ExportOperationType.Create | ExportOperationType.SendViaMftp);
 					                  		((Window)obj).DialogResult = false;
 					                  	},
 					Name = Resources.SendSelected,

@@ -65,7 +65,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			                                 		// is sent.
 			                                 		page.SetDialogResut(true);
 
-			                                 		var parameters = new QueryObject(DomainModel.ExportObject);
+			                                 		var parameters = new QueryObject(DomainModel.Export);
 			                                 		// The export is looked up by the network's Id, which
 			                                 		// assumes exports share Ids with their networks;
 			                                 		// First throws if none is found.
@@ -94,7 +94,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			                                 		else
 			                                 		{
 			                                 			requestId = Service.CreateExportForNetwork(new NetworkExportRequest(Service.SessionId, model.Number),
-			                                 			                                           ExportOperationType.NetworkInteractionInformation);
+			                                 			                                           ExportOperationType.Create | ExportOperationType.SendViaMftp);
 			                                 		}
 			                                 	};
 

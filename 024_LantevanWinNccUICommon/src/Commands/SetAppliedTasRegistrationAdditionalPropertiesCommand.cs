@@ -31,7 +31,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
         /// Roles whose extra settings may still be opened for nodes of another network; for any
         /// other role on such a node the dialog is refused.
         /// </summary>
-        private static readonly List<AppliedTaskNumber> rolesWithAdditionalPropertiesForDependenetNodes = new List<AppliedTaskNumber> { AppliedTaskNumber.Number24, AppliedTaskNumber.Number90, AppliedTaskNumber.Number91 };
+        private static readonly List<AppliedTaskNumber> rolesWithAdditionalPropertiesForDependenetNodes = new List<AppliedTaskNumber> { AppliedTaskNumber.IPAddrServer, AppliedTaskNumber.ServerDNS, AppliedTaskNumber.ServerWINS };
         public SetAppliedTasRegistrationAdditionalPropertiesCommand()
         {
             ParameterType = CommandParameterType.CollectionSelectedItem;
@@ -195,17 +195,17 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
                 // Дополнительные действия для свойств с общим типом DNS-сервера и WINS-сервера.
                 // В реестре они представлены общей Задачей без привязки к роли.
-                if (appliedTaskRegistration.AdditionalProperties.ContainsKey(AppliedTaskRegistrationPropertyName.DnsIpAddressList))
+                if (appliedTaskRegistration.AdditionalProperties.ContainsKey(AppliedTaskRegistrationPropertyName.IpAddress))
                 {
-                    string ip = (StringMetadata)appliedTaskRegistration.AdditionalProperties[AppliedTaskRegistrationPropertyName.DnsIpAddressList];
+                    string ip = (StringMetadata)appliedTaskRegistration.AdditionalProperties[AppliedTaskRegistrationPropertyName.IpAddress];
                     // для 90
-                    if (GetEditingNetworkNode() != null && appliedTaskRegistration.AppliedTask.Code == AppliedTaskNumber.Number90)
+                    if (GetEditingNetworkNode() != null && appliedTaskRegistration.AppliedTask.Code == AppliedTaskNumber.ServerDNS)
                     {
                         NetworkNodeDetailsViewModel networkNodeDetailsViewModel = CommandContext.Parent as NetworkNodeDetailsViewModel;
                         networkNodeDetailsViewModel.DeleteDnsServer(appliedTaskRegistration.NetworkNodeId, ip);
                     }
                     // для 91
-                    if (GetEditingNetworkNode() != null && appliedTaskRegistration.AppliedTask.Code == AppliedTaskNumber.Number91)
+                    if (GetEditingNetworkNode() != null && appliedTaskRegistration.AppliedTask.Code == AppliedTaskNumber.ServerWINS)
                     {
                         NetworkNodeDetailsViewModel networkNodeDetailsViewModel = CommandContext.Parent as NetworkNodeDetailsViewModel;
                         networkNodeDetailsViewModel.DeleteWinsServer(appliedTaskRegistration.NetworkNodeId, ip);

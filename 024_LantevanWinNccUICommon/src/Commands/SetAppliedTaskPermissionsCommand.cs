@@ -5,7 +5,6 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.UserControlDialogs;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedTaskRegistration;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
@@ -37,7 +36,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 		{
 			var currentTaskDto = parameter as AppliedTaskRegistrationDto;
 
-            var query = new QueryObject(DomainModel.Node);
+            var query = new QueryObject(DomainModel.NetworkNode);
 			query.Filters["Id"] = currentTaskDto.AppliedTaskId;
 			var appliedTask = Service.GetEntityObjectsByQuery(query).OfType<AppliedTaskDto>().FirstOrDefault();
 

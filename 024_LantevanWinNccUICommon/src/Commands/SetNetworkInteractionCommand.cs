@@ -50,7 +50,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			// Verification runs before the pages are built, because its result decides whether the
 			// conflict page is added.
 			wizardContext.ErrorData.Clear();
-			wizardContext.ErrorData.AddRange(Service.VerifyImport(networkNumber, LoadType.ManualNormal));
+			wizardContext.ErrorData.AddRange(Service.VerifyImport(networkNumber, LoadType.User));
 			wizardContext.Number = networkNumber;
 			wizardContext.IsMainNetwork = false;
 			wizardContext.Name = string.Format(Resources.NetworkWithNumberDescription, networkNumber);
@@ -59,11 +59,11 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			// changes, loading; otherwise the conflict page is left out.
 			if (wizardContext.ErrorData.Any())
 			{
-				importSettingViewModel.NextPage = new NetworkInteractionShowImportConflictInconsistentDataViewModel(networkNumber, LoadType.ManualNormal)
+				importSettingViewModel.NextPage = new NetworkInteractionShowImportConflictInconsistentDataViewModel(networkNumber, LoadType.User)
 					{
 						HelpTopicIdentifier = "Processing_Partner_Network_Information_for_Single_Network.htm"
 					};
-				importSettingViewModel.NextPage.NextPage = new NetworkInteractionShowImportChangesPageViewModel(networkNumber, LoadType.ManualNormal)
+				importSettingViewModel.NextPage.NextPage = new NetworkInteractionShowImportChangesPageViewModel(networkNumber, LoadType.User)
 					{
 						HelpTopicIdentifier = "Processing_Partner_Network_Information_for_Single_Network.htm"
 					};
@@ -74,7 +74,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			}
 			else
 			{
-				importSettingViewModel.NextPage = new NetworkInteractionShowImportChangesPageViewModel(networkNumber, LoadType.ManualNormal)
+				importSettingViewModel.NextPage = new NetworkInteractionShowImportChangesPageViewModel(networkNumber, LoadType.User)
 					{
 						HelpTopicIdentifier = "Processing_Partner_Network_Information_for_Single_Network.htm"
 					};

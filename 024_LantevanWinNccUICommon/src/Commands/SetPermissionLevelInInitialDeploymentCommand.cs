@@ -10,7 +10,6 @@ using Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedTaskR
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment;
 using Lantevan.WinNcc.UICommon.Extensions;
-using Lantevan.WinNcc.UICommon.UserControlDialogs;
 using System.Windows;
 using System.Linq;
 using Lantevan.WinNcc.Contracts.Enumerations;
@@ -109,7 +108,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			dtoModel.AppliedTask = GetAppliedTaskDto(model);
 			// A VPN coordinator role with no additional properties yet gets a single ServerRole
 			// entry of "P"; existing properties are passed on as given.
-			if (model.AdditionalProperties == null && model.TaskCode == AppliedTaskNumber.VpnCoordinator)
+			if (model.AdditionalProperties == null && model.TaskCode == AppliedTaskNumber.IPAddrServer)
 			{
 				dtoModel.AdditionalProperties = new Dictionary
 					<AppliedTaskRegistrationPropertyName, BaseMetadata>();
@@ -126,7 +125,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 		/// <returns>AppliedTaskDto</returns>
 		private AppliedTaskDto GetAppliedTaskDto(AppliedTaskRegistrationDeploymentSettings model)
 		{
-			var query = new QueryObject(DomainModel.Node);
+			var query = new QueryObject(DomainModel.NetworkNode);
 			query.Filters["Id"] = model.AppliedTaskId;
 			// First throws when no applied task matches the id, so the model's AppliedTaskId must
 			// refer to an existing entry.

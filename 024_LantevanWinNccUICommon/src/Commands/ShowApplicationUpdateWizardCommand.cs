@@ -1,5 +1,4 @@
 using System.Windows.Media;
-using Lantevan.WinNcc.UICommon.Contracts;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.Models;
 using Lantevan.WinNcc.UICommon.Properties;

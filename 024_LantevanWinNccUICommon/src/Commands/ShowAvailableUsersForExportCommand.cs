@@ -8,7 +8,6 @@ namespace Lantevan.WinNcc.UICommon.Commands
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Dto;
     using Lantevan.WinNcc.Contracts.Enumerations;
-    using Lantevan.WinNcc.Contracts.ExchangeEntities;
     using Lantevan.WinNcc.Contracts.QueryObjects;
     using Lantevan.WinNcc.UICommon.Collections;
     using Lantevan.WinNcc.UICommon.Helpers;
@@ -67,7 +66,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // Links still waiting for the other side's decision are hidden from the list.
             linkedUsers.Filter = dtoModel =>
                 {
-                    if (dtoModel.LinkStatus == LinkStatus.WaitingPeerDecision)
+                    if (dtoModel.LinkStatus == LinkStatus.EnabledInOwnNetwork)
                     {
                         return false;
                     }
@@ -79,7 +78,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // CommandContext.
             createUsersLinkCommand = InitializeUsersLinkCommand(user.Name);
             createUsersLinkByTemplateUser = InitializeUsersLinkCommandByTemplate();
-            createUsersLinkByTemplateUser.DefaultTemplateType = LinkTemplateType.Users;
+            createUsersLinkByTemplateUser.DefaultTemplateType = LinkTemplateType.User;
 
             createUsersLinkCommand.Name = Resources.linksWithUsers2;
             createUsersLinkByTemplateUser.Name = Resources.CommunicationModel2;

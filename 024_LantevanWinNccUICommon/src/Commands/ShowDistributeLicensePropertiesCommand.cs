@@ -31,13 +31,13 @@ namespace Lantevan.WinNcc.UICommon.Commands
 		bool isSaveOnlyChangedLicenses = true;
 
 		/// <see cref="CommandBase"/>
-		public override string ModelHash
+		public virtual string ModelHash
 		{
 			get { return "80EС333F-8C77-4DF9-1F05-C213CBFC17A9"; }
 		}
 
 		/// <see cref="CommandWithDialogBase"/>
-		public override string ViewModalDialogTitle
+		public virtual string ViewModalDialogTitle
 		{
 			get { return Properties.Resources.DistributeLicense; }
 		}
@@ -68,7 +68,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
 			LicensePoolDto dto = service.GetLicensePool();
 			var license = new LicensePool(dto);
-			LicenseInfo freeLicense = license.GetFreeLicenses();
+			LicenseInfo freeLicense = license.GetFreeLicenses(null);
 
 			var ownNetworkDto = service.GetOwnNetwork();
 
@@ -101,7 +101,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			List<AppliedTaskDto> appliedTasks = service.GetEntityObjectsByQuery(queryObject).OfType<AppliedTaskDto>().ToList();
 
 			// Only applied tasks of these three license categories can have limits distributed.
-			var allowTaskTypes = new[] { LicenseCategory.Csp, LicenseCategory.CustomerVpn, LicenseCategory.SiteVpn };
+			var allowTaskTypes = new[] { LicenseCategory.NetworkObjectsLimitCount, LicenseCategory.NodeInRolesLimitCount, LicenseCategory.ParametersAdditionRoles };
 
 			return new DistributeAllLicenseConstraintsViewModel(licenseInfoDescriptions, appliedTasks, allowTaskTypes)
 			{
@@ -188,7 +188,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
 			// Only LicensePool Updated events matter. A batch without one is ignored, even if its
 			// request id matches.
-			var eventsCount = args.EventsData.OfType<CompositeObjectEventData>().Count(arg => arg.EntityType == DomainModel.LicensePool && arg.EventType == DomainEventType.Updated);
+			var eventsCount = args.EventsData.OfType<CompositeObjectEventData>().Count(arg => arg.EntityType == DomainModel.License && arg.EventType == DomainEventType.Modified);
 
 			if (eventsCount == 0) return;
 
@@ -224,7 +224,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			// When the user answers Yes, the close is cancelled even if validation fails, so the
 			// dialog stays open to show errors or wait for the save. When the user answers No,
 			// changes are discarded and the dialog closes.
-			if (CustomMessageBox.Show(model, sizeToContent: 400d) == true)
+			if (CustomMessageBox.Show(model, width: 400d) == true)
 			{
 				if (!viewModel.Validate(true).Any())
 				{

@@ -1,13 +1,11 @@
 using System.Windows;
 using System.Linq;
-using Lantevan.WinNcc.UICommon.Views;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Core;
 using System.Linq.Expressions;
 using System.Windows.Controls;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
-using Lantevan.WinNcc.UICommon.Services;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Unity;
 using Lantevan.WinNcc.UICommon.Properties;

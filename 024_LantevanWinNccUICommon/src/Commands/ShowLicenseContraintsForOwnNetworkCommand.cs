@@ -10,7 +10,6 @@ namespace Lantevan.WinNcc.UICommon.Commands
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.Factories;
     using Lantevan.WinNcc.ModelContracts;
-    using Lantevan.WinNcc.ModelContracts.Exceptions;
     using Lantevan.WinNcc.UICommon.Properties;
     using Lantevan.WinNcc.UICommon.ViewModels;
     using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
@@ -63,7 +62,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             var ownNetwork = modelsService.GetOwnNetwork();
 
             // берем свободную лицензию
-            LicenseInfo freeLicense = licensePool.GetFreeLicenses();
+            LicenseInfo freeLicense = licensePool.GetFreeLicenses(null);
 
             // Three columns: General is free plus own, Value is the free part alone, and the
             // network column is the part already given to the own network. For example, 10 free
@@ -74,7 +73,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
                     freeLicense + licensePool.OwnLicense,
                     LicenseInfoType.None,
                     "General",
-                    columnVisible: true)
+                    null,
+                    isVisible: true)
                 {
                     // The general total may show an unlimited value, matching the free column.
                     AllowInfinite = true
@@ -102,9 +102,9 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // Only these three categories are offered for editing limits on the own network.
             var licenseCategories = new[]
             {
-                LicenseCategory.NetworkUsers,
-                LicenseCategory.Workstations,
-                LicenseCategory.CAPlugin
+                LicenseCategory.NetworkObjectsLimitCount,
+                LicenseCategory.NodeInRolesLimitCount,
+                LicenseCategory.ParametersAdditionRoles
             };
 
             return new DistributeLicenseConstraintsForOwnNetworkViewModel(ownNetwork.Number, actuaLicenseInfoDescriptions, appliedTasks, licenseCategories)

@@ -3,6 +3,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
     using System.Windows;
 
     using Lantevan.WinNcc.UICommon.Properties;
+    using Lantevan.WinNcc.UICommon.ViewModels;
     using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
     using Lantevan.WinNcc.UICommon.ViewModels.License;
 

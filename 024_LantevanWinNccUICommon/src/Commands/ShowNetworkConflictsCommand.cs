@@ -50,7 +50,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 return;
             }
 
-            if (args.WorkState != WorkState.Successfully)
+            if (args.WorkState != WorkState.WorkCompleted)
             {
                 return;
             }

@@ -132,13 +132,13 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // Only events with an empty SessionId count, and both backup and restore completion
             // are recognised by the UnlockBackuping type.
             if (vipNetEventArgs.SessionId == Guid.Empty)
-                return vipNetEventArgs.EventsData.OfType<BlockOperationEventData>().Any(i => i.BlockOperationType == BlockOperationType.UnlockBackuping);
+                return vipNetEventArgs.EventsData.OfType<BlockOperationEventData>().Any(i => i.BlockOperationType == BlockOperationType.Completed);
             return false;
         }
 
         private bool IsBackupingStartEvent(VipNetEventArgs vipNetEventArgs)
         {
-            return vipNetEventArgs.EventsData.OfType<BlockOperationEventData>().Any(i => i.BlockOperationType == BlockOperationType.LockBackuping);
+            return vipNetEventArgs.EventsData.OfType<BlockOperationEventData>().Any(i => i.BlockOperationType == BlockOperationType.BackupingStarted);
         }
 
         private bool IsNetworkReportStructureErrorEvent(VipNetEventArgs vipNetEventArgs)
@@ -148,14 +148,14 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
         private bool IsRestoringStartEvent(VipNetEventArgs vipNetEventArgs)
         {
-            return vipNetEventArgs.EventsData.OfType<BlockOperationEventData>().Any(i => i.BlockOperationType == BlockOperationType.LockRestoring);
+            return vipNetEventArgs.EventsData.OfType<BlockOperationEventData>().Any(i => i.BlockOperationType == BlockOperationType.RestoringStarted);
         }
 
         protected override void OnProgressChanged(object sender, WorkProgressChangedEventArgs args)
         {
             // Only a successful completion of this operation type saves the file; other progress
             // notices are ignored.
-            if (OperationStarted && args.WorkState == WorkState.Succeeded && args.OperationType == LongRunningOperationType.CreateNetworkStructureReport)
+            if (OperationStarted && args.WorkState == WorkState.WorkCompleted && args.OperationType == LongRunningOperationType.NetworkStructureReportCreating)
             {
                 try
                 {

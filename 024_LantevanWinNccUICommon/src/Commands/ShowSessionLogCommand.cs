@@ -4,9 +4,7 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.UICommon.Enums;
 using Lantevan.WinNcc.UICommon.Presenters;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.Services;
 using Lantevan.WinNcc.UICommon.ViewModels;
-using Lantevan.WinNcc.UICommon.Views;
 using Unity;
 
 namespace Lantevan.WinNcc.UICommon.Commands

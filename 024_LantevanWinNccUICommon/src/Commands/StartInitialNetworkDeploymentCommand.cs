@@ -9,6 +9,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
     using Lantevan.WinNcc.UICommon.Helpers;
     using Lantevan.WinNcc.UICommon.Properties;
     using Lantevan.WinNcc.UICommon.ViewModels;
+    using Lantevan.WinNcc.UICommon.ViewModels.Wizards;
     using Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment;
 
     /// <summary>

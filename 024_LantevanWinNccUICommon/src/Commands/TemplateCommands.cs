@@ -132,7 +132,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             var systemUserEventArgs = args.EventsData
                                             .OfType<CompositeObjectEventData>()
                                             .Where(arg => arg.EntityType == model.DomainType &&
-                                                   arg.EventType == DomainEventType.Create)
+                                                   arg.EventType == DomainEventType.Added)
                                             .SelectMany(arg => arg.ObjectIdentifiers)
                                             .ToList();
             // No created identifiers means the create failed, so warnings and errors are joined
@@ -182,7 +182,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
         private void OnTemplateCreate(TemplateContainerDto model, IEnumerable<int> systemUserEventArgs)
         {
             var queryObject = new QueryObject(model.DomainType);
-            queryObject.Filters.AddProperty("Id", systemUserEventArgs, FilterOperator.Equal);
+            queryObject.Filters.AddProperty("Id", systemUserEventArgs, FilterOperator.Equals);
             model = Service.GetEntityObjectsByQuery(queryObject)
                 .OfType<TemplateContainerDto>()
                 .FirstOrDefault();

@@ -8,7 +8,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
     using System.Windows.Media;
 
     using Lantevan.WinNcc.Contracts.Dto;
-    using Lantevan.WinNcc.Annotations;
+    using JetBrains.Annotations;
     using Lantevan.WinNcc.Models;
     using Lantevan.WinNcc.UICommon.Helpers;
 

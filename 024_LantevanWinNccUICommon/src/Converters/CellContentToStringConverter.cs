@@ -100,7 +100,7 @@ namespace Lantevan.WinNcc.UICommon.Converters
                             journalRowDtoProxy.Properties["ParticipantDomainModel"].GetValue().ToString());
 
                     // A participant of type Rtm1 shows only the ray, as in "0034".
-                    if (participantDomainModel == DomainModel.Rtm1)
+                    if (participantDomainModel == DomainModel.SystemUser)
                     {
                         return String.Format("{0:X4}", rayNumber);
                     }
@@ -174,7 +174,7 @@ namespace Lantevan.WinNcc.UICommon.Converters
 
             if (data is Enum)
             {
-                return EnumHelper.GetResourceDescription(data);
+                return EnumHelper.GetResourceDescription((Enum)data);
             }
 
             // The type tests above are all false for null, so a null value reaches this point and

@@ -131,25 +131,25 @@ namespace Lantevan.WinNcc.UICommon.Enums
         /// <summary>
         /// Статический NAT
         /// </summary>
-        [Description(ViewModels.FirewallSettings.StaticFirewallViewModel.Mode)]
+        [Description("Статический NAT")]
         StaticNAT = 101,
 
         /// <summary>
         /// Динамический NAT
         /// </summary>
-        [Description(ViewModels.FirewallSettings.DynamicFirewallViewModel.Mode)]
+        [Description("Динамический NAT")]
         DynamicNAT = 102,
 
         /// <summary>
         /// Координатор
         /// </summary>
-        [Description(ViewModels.FirewallSettings.CoordinatorFirewallViewModel.Mode)]
+        [Description("Координатор")]
         Coordinator = 103,
 
         /// <summary>
         /// Запрос на IP-сервер
         /// </summary>
-        [Description(ViewModels.FirewallSettings.RequestOnIPServerFirewallViewModel.Mode)]
+        [Description("Запрос на IP-сервер")]
         RequestOnIPServer = 104
     }
 }

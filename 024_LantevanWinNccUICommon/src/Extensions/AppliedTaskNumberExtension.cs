@@ -39,12 +39,12 @@ namespace Lantevan.WinNcc.UICommon.Extensions
             #region Internal
             // TerminalSettings is the only entry whose second constructor argument is true. All
             // other entries pass false.
-            additionalProperties[AppliedTaskNumber.TerminalSettings] = new AppliedTaskRegistrationAdditionalProperties(typeof(TerminalSettingsViewModel), true);
+            additionalProperties[AppliedTaskNumber.VipNetTerminal] = new AppliedTaskRegistrationAdditionalProperties(typeof(TerminalSettingsViewModel), true);
 
-            additionalProperties[AppliedTaskNumber.VpnCoordinator] = new AppliedTaskRegistrationAdditionalProperties(typeof(VpnCoorinatorAppliedTaskRegistrationViewModel), false);
+            additionalProperties[AppliedTaskNumber.IPLir] = new AppliedTaskRegistrationAdditionalProperties(typeof(VpnCoorinatorAppliedTaskRegistrationViewModel), false);
 
             additionalProperties[AppliedTaskNumber.Communication] = new AppliedTaskRegistrationAdditionalProperties(typeof(CommunicationAppliedTaskRegistrationViewModel), false);
-            additionalProperties[AppliedTaskNumber.Rc] = new AppliedTaskRegistrationAdditionalProperties(typeof(RcAppliedTaskRegistrationViewModel), false);
+            additionalProperties[AppliedTaskNumber.RC] = new AppliedTaskRegistrationAdditionalProperties(typeof(RcAppliedTaskRegistrationViewModel), false);
 
             additionalProperties[AppliedTaskNumber.StateWatcher] = new AppliedTaskRegistrationAdditionalProperties(typeof(StateWatcherAppliedTaskRegistrationViewModel), false);
             additionalProperties[AppliedTaskNumber.WebGate] = new AppliedTaskRegistrationAdditionalProperties(typeof(WebGateAppliedTaskRegistrationViewModel), false);
@@ -62,11 +62,11 @@ namespace Lantevan.WinNcc.UICommon.Extensions
             // The two DomainModel values are passed as extra arguments. ServerRoleOnly below
             // passes only EditMode, so the same view model is created for both tasks but set up
             // differently.
-            additionalProperties[AppliedTaskNumber.ServerDnsAndWins] =
+            additionalProperties[AppliedTaskNumber.ServerDNS] =
                 new AppliedTaskRegistrationAdditionalProperties(typeof(ServerDnsAndWinsAppliedTaskRegistrationViewModel),
-                    false, DomainModel.EditMode,
-                    DomainModel.MultipleDomainMode);
-            additionalProperties[AppliedTaskNumber.ServerRoleOnly] = new AppliedTaskRegistrationAdditionalProperties(typeof(ServerDnsAndWinsAppliedTaskRegistrationViewModel), false, DomainModel.EditMode);
+                    false, DomainModel.Coordinator,
+                    DomainModel.Workstation);
+            additionalProperties[AppliedTaskNumber.ServerWINS] = new AppliedTaskRegistrationAdditionalProperties(typeof(ServerDnsAndWinsAppliedTaskRegistrationViewModel), false, DomainModel.Coordinator);
             additionalProperties[AppliedTaskNumber.Communication] = new AppliedTaskRegistrationAdditionalProperties(typeof(CommunicationAppliedTaskRegistrationViewModel), false);
             // The tasks from here to the end of the region all share
             // HwAppliedTaskRegistrationViewModel. Adding a task of the same kind only needs
@@ -126,8 +126,8 @@ namespace Lantevan.WinNcc.UICommon.Extensions
             #endregion IG 1.0
 
             // The warning texts come from Resources, so they follow the UI culture.
-            removalWarnings[AppliedTaskNumber.ServerDnsAndWins] = Resources.UnregisterDnsRoleLeadToDnsServerRemoval;
-            removalWarnings[AppliedTaskNumber.ServerRoleOnly] = Resources.UnregisterWinsRoleLeadToWinsServerRemoval;
+            removalWarnings[AppliedTaskNumber.ServerDNS] = Resources.UnregisterDnsRoleLeadToDnsServerRemoval;
+            removalWarnings[AppliedTaskNumber.ServerWINS] = Resources.UnregisterWinsRoleLeadToWinsServerRemoval;
         }
 
         /// <summary>

@@ -26,12 +26,12 @@ namespace Lantevan.WinNcc.UICommon.Extensions
 
             switch (settings.FirewallType)
             {
-                case FirewallType.Static:
+                case FirewallType.StaticNAT:
                     {
                         return SelectedFirewall.StaticNAT;
                     }
 
-                case FirewallType.Dynamic:
+                case FirewallType.DynamicNAT:
                     {
                         return SelectedFirewall.DynamicNAT;
                     }
@@ -41,7 +41,7 @@ namespace Lantevan.WinNcc.UICommon.Extensions
                         return SelectedFirewall.Coordinator;
                     }
 
-                case FirewallType.ProxyServer:
+                case FirewallType.RequestOnIPServer:
                     {
                         return SelectedFirewall.RequestOnIPServer;
                     }
@@ -80,12 +80,12 @@ namespace Lantevan.WinNcc.UICommon.Extensions
             {
                 case SelectedFirewall.StaticNAT:
                     {
-                        return FirewallType.Static;
+                        return FirewallType.StaticNAT;
                     }
 
                 case SelectedFirewall.DynamicNAT:
                     {
-                        return FirewallType.Dynamic;
+                        return FirewallType.DynamicNAT;
                     }
 
                 case SelectedFirewall.Coordinator:
@@ -95,7 +95,7 @@ namespace Lantevan.WinNcc.UICommon.Extensions
 
                 case SelectedFirewall.RequestOnIPServer:
                     {
-                        return FirewallType.ProxyServer;
+                        return FirewallType.RequestOnIPServer;
                     }
 
                 // None has no FirewallType of its own, so Static is stored instead. Reading the
@@ -103,7 +103,7 @@ namespace Lantevan.WinNcc.UICommon.Extensions
                 // UseFirewall true comes back as StaticNAT.
                 case SelectedFirewall.None:
                     {
-                        return FirewallType.Static;
+                        return FirewallType.StaticNAT;
                     }
                 // Undefined enum values cast to SelectedFirewall end up here and throw.
                 default:

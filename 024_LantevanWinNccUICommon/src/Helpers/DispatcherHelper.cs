@@ -39,6 +39,17 @@ namespace Lantevan.WinNcc.UICommon.Helpers
         }
         
         /// <summary>
+        /// Выполнить действие в диспетчере
+        /// </summary>
+        /// <param name="method">Действие.</param>
+        /// <param name="priority">Приоритет (по умолчанию обычный).</param>
+        /// <returns>Результат выполнения.</returns>
+        public static object Invoke(Action method, DispatcherPriority priority = DispatcherPriority.Normal)
+        {
+            return Invoke(CurrentDispatcher, method, priority);
+        }
+
+        /// <summary>
         /// Метод очищения очереди диспетчера
         /// </summary>
         public static void PushDispatcher()

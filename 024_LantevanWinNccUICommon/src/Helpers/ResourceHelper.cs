@@ -26,18 +26,17 @@ namespace Lantevan.WinNcc.UICommon.Helpers
                     return GetResource<ImageSource>("imgCoordinator");
                 case DomainModel.Workstation:
                     return GetResource<ImageSource>("imgWorkstation");
-                case DomainModel.NetworkUsersGroup:
+                case DomainModel.Division:
                     return GetResource<ImageSource>("imgNetworkUsersGroup");
                 case DomainModel.NetworkGroup:
                     return GetResource<ImageSource>("imgNetworkGroup");
                 case DomainModel.Network:
-                case DomainModel.ExternalNetwork:
                     return GetResource<ImageSource>("imgNetwork");
                 case DomainModel.SystemUser:
                     return GetResource<ImageSource>("imgSystemUser");
-                case DomainModel.Task:
+                case DomainModel.AppliedTask:
                     return GetResource<ImageSource>("imgTasks");
-                case DomainModel.Template:
+                case DomainModel.TemplateContainer:
                     return GetResource<ImageSource>("imgTemplate");
                 case DomainModel.Endpoint:
                     return GetResource<ImageSource>("imgEndpoint");
@@ -50,7 +49,7 @@ namespace Lantevan.WinNcc.UICommon.Helpers
         public static T GetResource<T>(string name) where T : class
         {
             // Without a running Application there is nothing to look up, and null is returned.
-            if (Application.Current == null)
+            if (System.Windows.Application.Current == null)
             {
                 return default(T);
             }
@@ -65,7 +64,7 @@ namespace Lantevan.WinNcc.UICommon.Helpers
             // every call. If two threads race, TryAdd keeps the first value.
             if (!resources.TryGetValue(name, out resource))
             {
-                resource = Application.Current.TryFindResource(name);
+                resource = System.Windows.Application.Current.TryFindResource(name);
                 if (resource != null)
                 {
                     resources.TryAdd(name, resource);

@@ -1,8 +1,7 @@
 using System;
 using System.Linq;
 using Lantevan.WinNcc.Contracts;
-using Lantevan.WinNcc.ModelContracts.Wizards.TaskRegistration;
-using Microsoft.Practices.ObjectBuilder2;
+using Microsoft.Practices.EnterpriseLibrary.Common.Utility;
 
 namespace Lantevan.WinNcc.UICommon.Models
 {

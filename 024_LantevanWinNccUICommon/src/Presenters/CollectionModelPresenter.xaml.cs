@@ -17,7 +17,6 @@ using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels;
 using Lantevan.WinNcc.UICommon.WeakEvents;
-using Lantevan.WinNcc.UICommon.WeakEvents.PropertyChanged;
 
 namespace Lantevan.WinNcc.UICommon.Presenters
 {

@@ -23,7 +23,7 @@ namespace Lantevan.WinNcc.UICommon.Presenters
 		/// Текст, который указывается в случае, если в грид не приходят данные
 		/// </summary>
 		public static readonly DependencyProperty OverlayTextProperty = DependencyProperty.Register("OverlayText", typeof(string), typeof(LicenseModelPresenter),
-			new UIPropertyMetadata(Resources.LicencesNotFound));
+			new UIPropertyMetadata(Properties.Resources.LicencesNotFound));
 
 		/// <summary>
 		/// Отображение фильтра (по умолчанию отображается)
@@ -262,7 +262,7 @@ namespace Lantevan.WinNcc.UICommon.Presenters
 			var caAvailability = datagrid.Items.OfType<CustomLicenseProperty>().FirstOrDefault(x => x.IsCAAvailability);
 			// In Features rows, a column whose value in the CA availability row has the string
 			// form "0" cannot be edited.
-			if (caAvailability != null && customLicenseProperty != null && caAvailability.Members[columnModel.Name].ToString() == "0" && customLicenseProperty.Category == LicenseCategory.Features)
+			if (caAvailability != null && customLicenseProperty != null && caAvailability.Members[columnModel.Name].ToString() == "0" && customLicenseProperty.Category == LicenseCategory.ParametersAdditionRoles)
 			{
 				e.Cancel = true;
 			}

@@ -130,7 +130,7 @@ namespace Lantevan.WinNcc.UICommon.Presenters
 						loginAttemptsCount = 0;
                         this.Dispatcher.Invoke(() =>
 						{
-                            this.ContinueButton.Content = Resources.btnContinue;
+                            this.ContinueButton.Content = Properties.Resources.btnContinue;
 							this.isBlockContinueCommandByFailedAttempts = false;
 							CommandManager.InvalidateRequerySuggested();
 						});
@@ -138,14 +138,14 @@ namespace Lantevan.WinNcc.UICommon.Presenters
 					}
 
                     // Content shows the remaining seconds while the button is disabled.
-                    this.Dispatcher.Invoke(() => { this.ContinueButton.Content = string.Format(Resources.Continue, timeout); });
+                    this.Dispatcher.Invoke(() => { this.ContinueButton.Content = string.Format(Properties.Resources.Continue, timeout); });
                 };
 
             blockTimer.Start();
             // The timer is already running, so the countdown continues while this modal message is
             // open.
-            var message = Resources.TooMuchAuthAttemptions + Environment.NewLine + string.Format(Resources.TooMuchAuthAttemptions2, timeout);
-			MessageBox.Show(message, Resources.ApplicationTitle, MessageBoxButton.OK);
+            var message = Properties.Resources.TooMuchAuthAttemptions + Environment.NewLine + string.Format(Properties.Resources.TooMuchAuthAttemptions2, timeout);
+			MessageBox.Show(message, Properties.Resources.ApplicationTitle, MessageBoxButton.OK);
 		}
 
         private void BlockContinueExecutionIfNeeded()
@@ -155,7 +155,7 @@ namespace Lantevan.WinNcc.UICommon.Presenters
             // lockout longer. Startup throws instead.
             if (now < timeOfLastFailedAttempts)
             {
-                throw new ApplicationException(Resources.SystemTimeError);
+                throw new ApplicationException(Properties.Resources.SystemTimeError);
             }
 
             var interval = DateTime.Now - timeOfLastFailedAttempts;
@@ -198,9 +198,9 @@ namespace Lantevan.WinNcc.UICommon.Presenters
             loginAttemptsCount++;
             string error;
 	        var result = helper.Login(helper.GetHostName(), UserNameInvariantCase.ToLowerInvariant(), PasswordBlock.SecurePassword, out error);
-            if (result == TestConnectionResult.AccountIsCurrentlyUsed)
+            if (result == TestConnectionResult.UsersSesionExists)
             {
-                MessageBox.Show(Resources.AccountIsCurrentlyUsed, Resources.ApplicationTitle, MessageBoxButton.OK);
+                MessageBox.Show(Properties.Resources.AccountIsCurrentlyUsed, Properties.Resources.ApplicationTitle, MessageBoxButton.OK);
                 // With maxLoginAttempts at 3, the third counted attempt ending in this result
                 // starts the lockout.
                 if (loginAttemptsCount >= maxLoginAttempts)
@@ -214,14 +214,14 @@ namespace Lantevan.WinNcc.UICommon.Presenters
 
                 return;
             }
-            if (result == TestConnectionResult.ServerIsNotAvailable)
+            if (result == TestConnectionResult.CommunicationException)
             {
-                MessageBox.Show(Resources.connectionFailed, Resources.ApplicationTitle, MessageBoxButton.OK);
+                MessageBox.Show(Properties.Resources.connectionFailed, Properties.Resources.ApplicationTitle, MessageBoxButton.OK);
 				return;
             }
             if (result != TestConnectionResult.Success)
             {
-                MessageBox.Show(Resources.LoginOrPasswordIsIncorrect, Resources.ApplicationTitle, MessageBoxButton.OK);
+                MessageBox.Show(Properties.Resources.LoginOrPasswordIsIncorrect, Properties.Resources.ApplicationTitle, MessageBoxButton.OK);
                 if (loginAttemptsCount >= maxLoginAttempts)
                 {
                     ApplicationSettingsHelper.SaveBinarySettings<object>(DateTime.Now, FileTimeOfLastFailedAttempts);

@@ -7,7 +7,6 @@ using Lantevan.WinNcc.UICommon.Commands.HelpCommands;
 using Lantevan.WinNcc.UICommon.CustomControl;
 using Lantevan.WinNcc.UICommon.Settings;
 using Lantevan.WinNcc.UICommon.ViewModels;
-using Lantevan.WinNcc.UICommon.Views;
 
 namespace Lantevan.WinNcc.UICommon.Presenters
 {

@@ -66,7 +66,7 @@ namespace Lantevan.WinNcc.UICommon.Presenters
         {
             OuterIPAddressDialogModel outerIPDialogModel = new OuterIPAddressDialogModel()
                                                {
-                                                   DialogTitle = Resources.IPAddress2,
+                                                   DialogTitle = Properties.Resources.IPAddress2,
                                                    CanResize = false,
                                                    SizeToContent = SizeToContent.WidthAndHeight,
                                                    ShowMaximizeButton = false

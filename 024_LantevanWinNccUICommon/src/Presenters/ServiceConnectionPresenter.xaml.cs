@@ -88,8 +88,8 @@ namespace Lantevan.WinNcc.UICommon.Presenters
             // Only the failure results below roll the saved host back; any other result keeps the
             // new host and closes with true.
             var result = helper.TestConnection();
-            if (result == Communication.Client.TestConnectionResult.ConnectionTestFailed ||
-                result == Communication.Client.TestConnectionResult.UnableToWorkWithServer)
+            if (result == Communication.Client.TestConnectionResult.CommunicationException ||
+                result == Communication.Client.TestConnectionResult.TimeoutException)
             {
                 MessageBox.Show(Properties.Resources.connectionFailed,
                                 Properties.Resources.ApplicationTitle, MessageBoxButton.OK);

@@ -23,7 +23,7 @@ namespace Lantevan.WinNcc.UICommon.TemplateSelectors
             var conflictItemViewModel = item as ConflictItemViewModel;
             // Anything that is not a segment conflict, including a null or foreign item, gets the
             // general tree template.
-            if (conflictItemViewModel != null && conflictItemViewModel.ConflictTypeNumber == ConflictTypeNumber.Segment)
+            if (conflictItemViewModel != null && conflictItemViewModel.ConflictTypeNumber == ConflictTypeNumber.UnlinkedSegments)
             {
                 return (DataTemplate)element.FindResource("ConflictsSigmentsTreeTemplate");
             }

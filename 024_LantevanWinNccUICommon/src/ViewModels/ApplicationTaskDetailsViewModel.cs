@@ -52,7 +52,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         { 
             //проверяем, затрагивают ли события связи сетевых узлов с данным приложением
             bool idsContainsInRegisteredNodes= args.EventsData.OfType<CompositeAssociationEventData>().
-                Where(arg => arg.AssociationType == AssociationType.NetworkNodeToAppliedTask).SelectMany(arg => arg.ObjectIdentifiers).
+                Where(arg => arg.AssociationType == AssociationType.AppliedTaskRegistration).SelectMany(arg => arg.ObjectIdentifiers).
                 Any(id => id == DtoProxy.Id);
             //если получено событие об изменении связей зарегистрированных узлов, то перезагружаем их
             if (idsContainsInRegisteredNodes)
@@ -71,7 +71,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             // The node list loads without deep loading, so each registered node arrives without
             // its nested data.
-            registeredNodes.QueryOfDefaultDataLoader = new QueryObject(DomainModel.NetworkAppliedTask | DomainModel.NetworkNode, false, false){ IsDeepLoad = false };
+            registeredNodes.QueryOfDefaultDataLoader = new QueryObject(DomainModel.AppliedTaskRegistration | DomainModel.NetworkNode, false, false){ IsDeepLoad = false };
             // Перезагрузить коллекцию зарегистрированных узлов в приложении
             registeredNodes.Refresh();
 
@@ -81,7 +81,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             registeredNodes.Actions.Add(ActionManager.CreateAction(new MouseGesture(MouseAction.LeftDoubleClick), new SetAppliedTasRegistrationAdditionalPropertiesCommand {CommandContext = registeredNodes.SelectedItem}, registeredNodes, string.Empty));
 
             // Команды для зарегистрированных узлов...
-            if (DtoProxy.Code != AppliedTaskNumber.Firewall)
+            if (DtoProxy.Code != AppliedTaskNumber.FWServer)
             {
                 // For the firewall application there are no add, properties or remove commands, so
                 // its node registrations cannot be changed from this view.

@@ -4,7 +4,6 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
     using Lantevan.WinNcc.Contracts.Dto;
     using Lantevan.WinNcc.Contracts.QueryObjects;
-    using Lantevan.WinNcc.Contracts.ViewModels;
     using Lantevan.WinNcc.UICommon.Properties;
 
     /// <summary>

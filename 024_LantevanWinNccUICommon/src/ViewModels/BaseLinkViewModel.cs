@@ -1,10 +1,8 @@
-using Lantevan.WinNcc.Attributes;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.EventHandling;
 using Lantevan.WinNcc.EventHandling.Client;
-using Lantevan.WinNcc.Mvvm;
 using Lantevan.WinNcc.UICommon.Attributes;
 using Lantevan.WinNcc.UICommon.Properties;
 
@@ -43,8 +41,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 // Attention is only raised for links across networks that are still waiting on a
                 // decision: proposed by, or not yet confirmed by, the trusted network.
                 return !IsOwnNetworkLink &&
-                       (LinkStatus == LinkStatus.ProposedByTrustedNetwork ||
-                        LinkStatus == LinkStatus.NotConfirmedByTrustedNetwork);
+                       (LinkStatus == LinkStatus.EnabledInTrustedNetwork ||
+                        LinkStatus == LinkStatus.EnabledInOwnNetwork);
             }
         }
 
@@ -91,19 +89,19 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                     case LinkStatus.NotSet:
                         return Resources.NotSet2;
 
-                    case LinkStatus.Confirmed:
+                    case LinkStatus.Enabled:
                         return Resources.Confirmed;
 
-                    case LinkStatus.ProposedByTrustedNetwork:
+                    case LinkStatus.EnabledInTrustedNetwork:
                         return Resources.ProposedByTrustedNetwork;
 
-                    case LinkStatus.NotConfirmedByTrustedNetwork:
+                    case LinkStatus.EnabledInOwnNetwork:
                         return Resources.NotConfirmedByTrustedNetwork;
 
-                    case LinkStatus.ForbiddenByOwnNetwork:
+                    case LinkStatus.DisabledInOwnNetwork:
                         return Resources.ForbiddenByOwnNetwork;
 
-                    case LinkStatus.ForbiddenByTrustedNetwork:
+                    case LinkStatus.DisabledInTrustedNetwork:
                         return Resources.ForbiddenByTrustedNetwork;
 
                     default:
@@ -120,7 +118,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
         protected abstract int GetLinkedObjectId();
 
-        public object Proxy
+        public dynamic Proxy
         {
             get { return Context.Proxy; }
         }

@@ -67,9 +67,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </summary>
         protected override void NotifyQuerySet()
         {
-            // Without a default data loader query the target type falls back to DomainModel.All,
+            // Without a default data loader query the target type falls back to DomainModel.None,
             // whose name is used as the text.
-            var objectType = GetObjectType(QueryOfDefaultDataLoader?.TargetType ?? DomainModel.All);
+            var objectType = GetObjectType(QueryOfDefaultDataLoader?.TargetType ?? DomainModel.None);
             OperationDescription = OperationDescription ?? ((QueryOfDefaultDataLoader?.TargetType == DomainModel.User)
                 ? Resources.selectUsersThatShouldBeAddedInList
                 : string.Format(Resources.ChooseWhichHasToBeAddedInList, objectType));
@@ -87,13 +87,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             {
                 case DomainModel.Network: return Resources.Networks;
                 case DomainModel.Coordinator: return Resources.Coordinators;
-                case DomainModel.Client: return Resources.Clients;
+                case DomainModel.Workstation: return Resources.Clients;
                 case DomainModel.NetworkNode: return Resources.NetworkNodes;
                 case DomainModel.User: return Resources.Users;
                 case DomainModel.Division: return Resources.Divisions;
-                case DomainModel.NodeGroup: return Resources.NodeGroups2;
-                case DomainModel.Role: return Resources.Roles2;
-                case DomainModel.Template: return Resources.Templates;
+                case DomainModel.NetworkGroup: return Resources.NodeGroups2;
+                case DomainModel.AppliedTask: return Resources.Roles2;
+                case DomainModel.TemplateContainer: return Resources.Templates;
                 default:
                     return domainType.ToString();
             }

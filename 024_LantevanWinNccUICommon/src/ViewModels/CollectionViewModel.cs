@@ -14,15 +14,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Attributes;
     using Lantevan.WinNcc.Contracts.Dto;
-    using Lantevan.WinNcc.Contracts.Dto.MessageParameters;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Core;
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.EventHandling.Common;
     using Lantevan.WinNcc.UICommon.Attributes;
     using Lantevan.WinNcc.UICommon.Helpers;
-    using Lantevan.WinNcc.UICommon.Mapping;
-    using Lantevan.WinNcc.UICommon.Services;
     using Lantevan.WinNcc.UICommon.WeakEvents;
 
     #endregion
@@ -251,7 +248,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
              var creationIdentifiers = args.EventsData.OfType<CompositeObjectEventData>()
                     .Where(
                         c =>
-                        c.EventType == DomainEventType.Create
+                        c.EventType == DomainEventType.Added
                         && domainModel.HasFlag(c.EntityType))
                     .SelectMany(arg => arg.ObjectIdentifiers)
                     .ToArray();
@@ -382,7 +379,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// <returns>Отфильтрованные сущности.</returns>
         private IEnumerable<BaseDto> FilterObjects(IEnumerable<TModel> objects)
         {
-            foreach (BaseDto dtoObject in objects ?? Enumerable.Empty<TModel>())
+            foreach (TModel dtoObject in objects ?? Enumerable.Empty<TModel>())
             {
                 if (filterProps == null)
                 {
@@ -423,7 +420,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             var domainModelType = (DomainModel)((ovm as DtoObjectViewModel).DtoProxy.DomainType);
 
             // A missing Application is only logged; the icon lookup still runs afterwards.
-            if (Application.Current == null)
+            if (System.Windows.Application.Current == null)
             {
                 WinNccLogger.WriteDebug("Не найден объект Application.Метод SetModelIcon не выполняется", "Presentation");
             }

@@ -19,7 +19,6 @@ using Lantevan.WinNcc.UICommon.Collections;
 using Lantevan.WinNcc.UICommon.Extensions;
 using Lantevan.WinNcc.UICommon.WeakEvents;
 using Lantevan.WinNcc.ModelContracts;
-using Lantevan.WinNcc.ModelContracts.Core;
 
 using Unity;
 

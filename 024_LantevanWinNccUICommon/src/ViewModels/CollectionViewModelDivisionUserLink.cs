@@ -2,7 +2,6 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 {
     using Lantevan.WinNcc.Contracts.Dto;
     using Lantevan.WinNcc.Contracts.QueryObjects;
-    using Lantevan.WinNcc.Contracts.ViewModels;
 
     /// <summary>
     /// Коллекция видимых элементов только для работы с прикладыванием объектов к сетевым сегментам.
@@ -30,7 +29,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// <returns>
         /// Наименоване свойства по которому необходимо фильтровать.
         /// </returns>
-        protected override string GetFilterPropertyName() => nameof(UserQueryObject.UserNetwork);
+        protected override string GetFilterPropertyName() => "UserNetwork";
 
         #endregion
     }

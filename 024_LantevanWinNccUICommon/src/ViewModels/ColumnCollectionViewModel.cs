@@ -1,6 +1,5 @@
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {
-    using Lantevan.WinNcc.Contracts.ViewModels;
 
     /// <summary>
     /// Представляет состояние визуального представления коллекции колонок.

@@ -3,9 +3,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
     using System.Collections.Generic;
     using System.Linq;
     using Lantevan.WinNcc.Contracts.Dto;
-    using Lantevan.WinNcc.Contracts.Entities;
     using Lantevan.WinNcc.Contracts.Helpers;
-    using Lantevan.WinNcc.Contracts.PropertySets;
     using Lantevan.WinNcc.Contracts.Templates;
 
     /// <summary>
@@ -69,7 +67,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 return null;
             }
             
-            var sections = source.TemplateContent.FromXml();
+            var sections = TemplateSerializer.FromXml(source.TemplateContent);
             // The section with the same type as the current value, or null if the parsed content
             // has none.
             var result = sections.Sections.FirstOrDefault(s => s.SectionType == this.Value.SectionType);

@@ -172,7 +172,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // A change to administrator roles reloads only the linked network groups tab. The
             // other lists are reloaded only for their own association types.
             if (args.EventsData.OfType<CompositeObjectEventData>()
-                .Any(a => a.EntityType == DomainModel.AdministratorRole))
+                .Any(a => a.EntityType == DomainModel.NetworkGroupNodeLink))
             {
                 linkedNetworkGroups.ClearCheckedItemsWithRefresh();
             }
@@ -184,29 +184,29 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 .ToArray();
 
             // обработка добавления связей через меню параметров самих связей
-            if (associatedEvents.Any(x => x.AssociationType == AssociationType.NetworkNodeNetworkLink))
+            if (associatedEvents.Any(x => x.AssociationType == AssociationType.NetworkNodeWithNetworkNode))
             {
                 // ClearCheckedItemsWithRefresh drops the current check marks along with the
                 // reload. Checked rows that no longer exist then cannot stay selected.
                 interServerChannels.ClearCheckedItemsWithRefresh();
             }
 
-            if (associatedEvents.Any(x => x.AssociationType == AssociationType.UserNetworkNode))
+            if (associatedEvents.Any(x => x.AssociationType == AssociationType.Collective))
             {
                 registeredUsers.ClearCheckedItemsWithRefresh();
             }
 
-            if (associatedEvents.Any(x => x.AssociationType == AssociationType.NodeEndpointLink))
+            if (associatedEvents.Any(x => x.AssociationType == AssociationType.CoordinatorWithEndpoint))
             {
                 endpointNodes.ClearCheckedItemsWithRefresh();
             }
 
-            if (associatedEvents.Any(x => x.AssociationType == AssociationType.CoordinatorWorkstationLink))
+            if (associatedEvents.Any(x => x.AssociationType == AssociationType.CoordinatorWithWorkstation))
             {
                 workstations.ClearCheckedItemsWithRefresh();
             }
 
-            if (associatedEvents.Any(x => x.AssociationType == AssociationType.NodeNetworkGroupLink))
+            if (associatedEvents.Any(x => x.AssociationType == AssociationType.NetworkNodeWithNetworkGroup))
             {
                 networkGroups.ClearCheckedItemsWithRefresh();
             }
@@ -259,15 +259,15 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             registeredUsers.QueryOfDefaultDataLoader = new QueryLinkObject
             {
-                AssociationType = CrossType.None,
-                SourceType = DomainModel.Node,
+                AssociationType = CrossType.Collective,
+                SourceType = DomainModel.NetworkNode,
                 TargetType = DomainModel.User,
                 SourceId = DtoProxy.Id,
                 IsLinked = true
             };
             // Only users from the coordinator's own network are listed. The query asks for users
             // already linked to this node.
-            registeredUsers.QueryOfDefaultDataLoader.Filters.SetProperty("Network", DtoProxy.NetworkId, FilterOperator.Equal);
+            registeredUsers.QueryOfDefaultDataLoader.Filters.SetProperty("Network", DtoProxy.NetworkId, FilterOperator.Equals);
             registeredUsers.Refresh();
 
             interServerChannels.QueryOfDefaultDataLoader = new QueryLinkObject
@@ -281,7 +281,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // Не берем внутренние сети.
             interServerChannels.QueryOfDefaultDataLoader.Filters["Network"] = ViewModel.service.GetOwnNetwork().Id;
             // The coordinator itself is excluded, so it never appears as a channel to itself.
-            interServerChannels.QueryOfDefaultDataLoader.Filters.SetProperty("Id", DtoProxy.Id, FilterOperator.NotEqual);
+            interServerChannels.QueryOfDefaultDataLoader.Filters.SetProperty("Id", DtoProxy.Id, FilterOperator.NotEquals);
             interServerChannels.Refresh();
 
             // Связи с узлами.
@@ -290,8 +290,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // SecondNetworkNode, with this coordinator's id. Links stored with the coordinator on
             // either side are covered.
             var networkNodesLinkFilters = new Filter(true, false);
-            networkNodesLinkFilters.SetProperty("FirstNetworkNode", DtoProxy.Id, FilterOperator.Equal);
-            networkNodesLinkFilters.SetProperty("SecondNetworkNode", DtoProxy.Id, FilterOperator.Equal);
+            networkNodesLinkFilters.SetProperty("FirstNetworkNode", DtoProxy.Id, FilterOperator.Equals);
+            networkNodesLinkFilters.SetProperty("SecondNetworkNode", DtoProxy.Id, FilterOperator.Equals);
             linkedNodesDto.Filters.SubFiltersList.Add(networkNodesLinkFilters);
             linkedNodes.QueryOfDefaultDataLoader = linkedNodesDto;
             linkedNodes.RefreshNetworksFilter();
@@ -328,7 +328,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             // Межсетевые каналы на шлюзе
             trustedNetworks.RemoveAllDataLoaders();
-            trustedNetworks.DomainModelToSelectViewModel = DomainModel.Gateway;
+            trustedNetworks.DomainModelToSelectViewModel = DomainModel.Network;
             // A delegate loader is used for this tab instead of a query. The service call returns
             // the networks whose own gateway is this coordinator.
             var commonDataLoaderBasedOnDelegate = new CommonDataLoaderBasedOnDelegate<NetworkDto>
@@ -556,7 +556,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 var settings = current.CoordinatorFirewallSettings.Settings;
 
                 // для екрана
-                coordinatorFirewallSettingsViewModel.HasError = settings.UseFirewall && settings.FirewallType == FirewallType.AllowInNeighbourTunnel
+                coordinatorFirewallSettingsViewModel.HasError = settings.UseFirewall && settings.FirewallType == FirewallType.Coordinator
                     && string.IsNullOrWhiteSpace(coordinatorFirewallSettingsViewModel.CoordinatorName);
                 return !coordinatorFirewallSettingsViewModel.HasError && coordinatorFirewallSettingsViewModel.ChangedProperties.Any();
             };
@@ -591,7 +591,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 var settings = current.WorkstationFirewallSettings.Settings;
 
                 // для екрана
-                workstationBehindIpServerFirewallSettingViewModel.HasError = settings.UseFirewall && settings.FirewallType == FirewallType.AllowInNeighbourTunnel
+                workstationBehindIpServerFirewallSettingViewModel.HasError = settings.UseFirewall && settings.FirewallType == FirewallType.Coordinator
                     && string.IsNullOrWhiteSpace(workstationBehindIpServerFirewallSettingViewModel.CoordinatorName);
                 return !workstationBehindIpServerFirewallSettingViewModel.HasError && workstationBehindIpServerFirewallSettingViewModel.ChangedProperties.Any();
             };
@@ -810,7 +810,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // Links with status Deleted are hidden from the grid. All other statuses are shown.
             this.linkedNodes.Filter = dtoModel =>
             {
-                if (dtoModel.LinkStatus == LinkStatus.Deleted)
+                if (dtoModel.LinkStatus == LinkStatus.NotSet)
                 {
                     return false;
                 }

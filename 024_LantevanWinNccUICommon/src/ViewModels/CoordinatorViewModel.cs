@@ -12,7 +12,6 @@ using Lantevan.WinNcc.ModelContracts;
 using Lantevan.WinNcc.UICommon.Attributes;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.Settings;
-using Lantevan.WinNcc.Utils;
 using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
@@ -83,12 +82,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 		{
 			// A user is created only for a new coordinator; in edit mode the flag is ignored even
 			// when set.
-			return CreateUserOnCreation && !IsInEditMode ? ActionParameter.CreateAccessPoint : ActionParameter.None;
+			return CreateUserOnCreation && !IsInEditMode ? ActionParameter.CreateUserOnNetworkNode : ActionParameter.None;
 		}
 
 		protected override TemplateNodeType GetTemplateNodeType()
 		{
-			return TemplateNodeType.CoordinatorTemplate;
+			return TemplateNodeType.Coordinator;
 		}
 
 		protected override string ValidateProperty(string columnName)
@@ -102,13 +101,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 		/// </summary>
 		private bool GetTemplateContainerExists()
 		{
-			var query = new QueryObject(DomainModel.TemplateNode, false, false);
-			query.Filters["NodeType"] = TemplateNodeType.CoordinatorTemplate;
+			var query = new QueryObject(DomainModel.TemplateContainer, false, false);
+			query.Filters["NodeType"] = TemplateNodeType.Coordinator;
 			if (ViewModel.service.GetObjectsCountByQuery(query) != 0)
 			{
 				return true;
 			}
-			query.Filters["NodeType"] = TemplateNodeType.AbonentRouterTemplate;
+			query.Filters["NodeType"] = TemplateNodeType.Endpoint;
 			if (ViewModel.service.GetObjectsCountByQuery(query) != 0)
 			{
 				return true;

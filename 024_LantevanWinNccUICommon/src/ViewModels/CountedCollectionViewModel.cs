@@ -99,7 +99,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             if (args.EventsData.OfType<CompositeObjectEventData>().Any(
                     arg => arg.EventType != DomainEventType.Deleted && this.IsLoadersContainDomainModelType(arg.EntityType)) ||
                 args.EventsData.OfType<BaseCompositeEvent>().Any(
-                    compositeEvent => compositeEvent.EntityType == DomainModel.IpResourceRecord) ||
+                    compositeEvent => compositeEvent.EntityType == DomainModel.OwnIPAddress) ||
                 args.EventsData.OfType<BlockOperationEventData>().Any(
                     blockOperationData => blockOperationData.BlockOperationType == BlockOperationType.DeleteUncommitted))
             {
@@ -126,10 +126,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             base.OnProgressChanged(sender, args);
             // The count is refreshed only when the long operation completes, and not on
             // intermediate progress.
-            var isDsmsCountChanged = args.WorkState == WorkState.Complete &&
+            var isDsmsCountChanged = args.WorkState == WorkState.WorkCompleted &&
                                      args.OperationType == LongRunningOperationType.DsmsUpdate;
-            var isDnsTablesChanged = args.WorkState == WorkState.Complete &&
-                                     args.OperationType == LongRunningOperationType.DnsTableApply;
+            var isDnsTablesChanged = args.WorkState == WorkState.WorkCompleted &&
+                                     args.OperationType == LongRunningOperationType.DnsSegmentApplying;
             if (isDsmsCountChanged || isDnsTablesChanged)
             {
                 this.totalCount = 0;

@@ -39,7 +39,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // A change in the link between a node and its DNS servers changes the coordinator
             // rows, so the list is reloaded even though the count may stay the same.
             if (args.EventsData.OfType<CompositeAssociationEventData>().Any(
-                x => x.AssociationType == AssociationType.NetworkNodeDnsServerAssociation))
+                x => x.AssociationType == AssociationType.NetworkNodeDnsServer))
             {
                 this.NeedsRefresh = true;
             }

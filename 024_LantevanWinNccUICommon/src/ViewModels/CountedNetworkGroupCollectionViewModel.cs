@@ -37,7 +37,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 				// Only changes to links between host groups and network nodes mark the list for
 				// refresh; object changes alone do not.
 				if (args.EventsData.OfType<CompositeAssociationEventData>().Any(
-					arg => arg.AssociationType == AssociationType.NetworkGroupNetworkNode))
+					arg => arg.AssociationType == AssociationType.NetworkNodeWithNetworkGroup))
 				{
 					NeedsRefresh = true;
 				}

@@ -13,7 +13,6 @@ using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.EventHandling.Client;
 using Lantevan.WinNcc.UICommon.Enums;
-using Lantevan.WinNcc.UICommon.Services;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {
@@ -94,7 +93,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </summary>
         protected override void OnEventsOccured(object sender, VipNetEventArgs args)
         {
-            if(args.EventsData.OfType<CompositeAssociationEventData>().Any(arg => arg.ObjectIdentifiers.Contains(Context.Value.Id) && arg.EntityType == DomainModel.Division && arg.AssociationType == AssociationType.RegisteredUsersAssociation))
+            if(args.EventsData.OfType<CompositeAssociationEventData>().Any(arg => arg.ObjectIdentifiers.Contains(Context.Value.Id) && arg.EntityType == DomainModel.Division && arg.AssociationType == AssociationType.UserDivisionRegistration))
                 Notify("RegisteredUsersCount");
         }
 

@@ -30,10 +30,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             Sections = new List<DnsSegmentChangingItemSectionViewModel>();
 
-            var clients = nodes.Where(x => (x.DomainType == DomainModel.Client)).ToList();
+            var clients = nodes.Where(x => (x.DomainType == DomainModel.Workstation)).ToList();
             // Both VipNetCoordinator and Node count as coordinators, so nodes of any other domain
             // type besides Client appear in no section.
-            var coordinators = nodes.Where(x => x.DomainType == DomainModel.VipNetCoordinator || x.DomainType == DomainModel.Node).ToList();
+            var coordinators = nodes.Where(x => x.DomainType == DomainModel.Coordinator || x.DomainType == DomainModel.NetworkNode).ToList();
 
             if(coordinators.Any())
                 Sections.Add(new DnsSegmentChangingItemSectionViewModel(Resources.Coordinators2,

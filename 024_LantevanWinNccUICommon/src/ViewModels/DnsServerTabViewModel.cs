@@ -36,7 +36,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             DnsWinsCollectionViewModel.GetHashStringDelegate = () => "F2797783-47C4-43B3-9A41-C268EF5D14C4";
             // Resolving counts as possible whenever the stored mode is anything but None, so both
             // Enable and Other start with CanUseResolving true.
-            canUseResolving = NetworkNode.DnsResolving != DnsResolving.None;
+            canUseResolving = NetworkNode.DnsResolving != DnsResolving.Unavailable;
             // Every user edit of the server list recomputes whether resolving is available, which
             // may reset DnsResolving through the CanUseResolving setter.
             UserHasChangedCollection += UpdateResolving;
@@ -64,7 +64,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                     this.canUseResolving = value;
                     // Gaining availability always switches resolving on, and losing it sets None;
                     // the Other value chosen by the user is overwritten here.
-                    NetworkNode.DnsResolving = this.canUseResolving ? DnsResolving.Enable : DnsResolving.None;
+                    NetworkNode.DnsResolving = this.canUseResolving ? DnsResolving.Use : DnsResolving.Unavailable;
                     this.Notify("CanUseResolving");
                     // UseResolving reads DnsResolving, which this setter has just changed, so
                     // bindings to it must be refreshed too.
@@ -86,14 +86,14 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             get
             {
-                return NetworkNode.DnsResolving == DnsResolving.Enable;
+                return NetworkNode.DnsResolving == DnsResolving.Use;
             }
 
             set
             {
                 // Switching off stores Other rather than None, so CanUseResolving, which treats
                 // only None as unavailable, stays true.
-                var newValue = value ? DnsResolving.Enable : DnsResolving.Other;
+                var newValue = value ? DnsResolving.Use : DnsResolving.DoNotUse;
                 if (NetworkNode.DnsResolving != newValue)
                 {
                     NetworkNode.DnsResolving = newValue;

@@ -208,8 +208,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// <param name="dnsWinsServerDto">Сервер DNS/WINS</param>
         private static bool IsCoordinatorWithTunnel(DnsWinsServerDto dnsWinsServerDto)
         {
-            return ((dnsWinsServerDto.Type == DomainModel.NetworkVpnCoordinator) ||
-                    (dnsWinsServerDto.Type == DomainModel.Q1NetworkVpnCoordinator)) &&
+            return ((dnsWinsServerDto.Type == DomainModel.Coordinator) ||
+                    (dnsWinsServerDto.Type == DomainModel.Coordinator)) &&
                    ! string.IsNullOrWhiteSpace(dnsWinsServerDto.Address);
         }
 
@@ -230,7 +230,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                     OperationDescription = Resources.ChooseDnsServersDialogDescription,
                     IsNetworkSelectionEnabled = true,
                     IsSearchPanelEnabled = true,
-                    DomainModelToSelectViewModel = DomainModel.Address,
+                    DomainModelToSelectViewModel = DomainModel.DnsWinsServer,
                     HelpTopicIdentifier = "DNS_WINS_servers_settings.htm",
                     UseTrustedNetworksFilter = true,
                 };

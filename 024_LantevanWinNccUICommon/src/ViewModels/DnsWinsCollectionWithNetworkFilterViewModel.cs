@@ -176,7 +176,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             var query = new QueryObject(DomainModel.Network, false, false);
             // The own network is excluded by the query, so counts such as "2 of 5" refer to other
             // networks only.
-            query.Filters.AddProperty("Id", own.Id, FilterOperator.NotEqual);
+            query.Filters.AddProperty("Id", own.Id, FilterOperator.NotEquals);
             query.IsDeepLoad = false;
             networks = service.GetEntityObjectsByQuery(query).Select(item => item.Id).ToList();
         }

@@ -6,9 +6,7 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.UICommon.Collections;
 using Lantevan.WinNcc.UICommon.Commands;
-using Lantevan.WinNcc.UICommon.Common;
 using Lantevan.WinNcc.UICommon.Comparers;
-using Lantevan.WinNcc.UICommon.Controls;
 using Unity;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
@@ -104,7 +102,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // Only over-tunnel coordinators that carry an address form groups; when the address is
             // blank, the coordinator is handled as an ordinary row.
-            return (dnsWinsServerDto.Type == DomainModel.TypeDnsCoordinatorOverTunnel || dnsWinsServerDto.Type == DomainModel.TypeWinsCoordinatorOverTunnel)
+            return (dnsWinsServerDto.Type == DomainModel.Coordinator || dnsWinsServerDto.Type == DomainModel.Coordinator)
                    && !String.IsNullOrWhiteSpace(dnsWinsServerDto.Address);
         }
 
@@ -218,7 +216,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 OperationDescription = ChooseDialogDescription,
                 IsNetworkSelectionEnabled = true,
                 IsSearchPanelEnabled = true,
-                DomainModelToSelectViewModel = DomainModel.TypeReal,
+                DomainModelToSelectViewModel = DomainModel.DnsWinsServer,
                 HelpTopicIdentifier = "DNS_WINS_servers_settings.htm",
                 UseTrustedNetworksFilter = true
             };

@@ -14,7 +14,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
     /// </summary>
     [DefaultViewForType(ModelType = DomainModel.DnsServer)]
     [DefaultViewForType(ModelType = DomainModel.WinsServer)]
-    [DefaultViewForType(ModelType = DomainModel.DnsWinsTunnelGroup)]
+    [DefaultViewForType(ModelType = DomainModel.DnsWinsServer)]
     public class DnsWinsServerViewModel : ItemInListViewModel
     {
         /// <summary>

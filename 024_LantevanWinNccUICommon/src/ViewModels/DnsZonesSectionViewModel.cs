@@ -11,8 +11,6 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
     using Commands;
     using Lantevan.WinNcc.Contracts.Dto;
-    using Lantevan.WinNcc.Contracts.Model;
-    using Services;
     using ViewModels.DnsSegments;
     using Factories;
     using Dialogs;

@@ -7,7 +7,6 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.EventHandling.Common;
-using Lantevan.WinNcc.EventHandling.EventArgs;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ModelContracts;
 using Unity;
@@ -51,7 +50,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         private static QueryObject CreateQuery(int[] idsToLoad, DomainModel entityType)
         {
             var result = new QueryObject();
-            result.Filters.AddProperty("Id", idsToLoad, FilterOperator.Contains);
+            result.Filters.AddProperty("Id", idsToLoad, FilterOperator.In);
             result.IsDeepLoad = true;
             result.TargetType = entityType;
 
@@ -66,7 +65,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // Only attach events are handled; other event types in the same args are skipped.
             var compositeEventDatas = vipNetEventArgs.EventsData.OfType<CompositeObjectEventData>()
-                .Where(x => x.EventType == DomainEventType.Attached).ToList();
+                .Where(x => x.EventType == DomainEventType.Added).ToList();
             if (!compositeEventDatas.Any())
             {
                 return;
@@ -78,8 +77,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
                 // Attaching action records or group policies also refreshes loaded network node
                 // contexts, using the same identifiers from the event.
-                if (compositeEventData.EntityType == DomainModel.ActionRecord
-                    || compositeEventData.EntityType == DomainModel.GroupPolicy)
+                if (compositeEventData.EntityType == DomainModel.AppliedTaskRegistration
+                    || compositeEventData.EntityType == DomainModel.NetworkGroupNodeLink)
                 {
                     this.UpdateContexts(compositeEventData, DomainModel.NetworkNode, vipNetEventArgs.SessionId);
                 }
@@ -116,7 +115,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
                 // The service call runs on the worker thread; context updates are queued to the UI
                 // dispatcher without waiting, so batches may still be applying when the loop ends.
-                Application.Current.Dispatcher.InvokeAsync(() =>
+                System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
                 {
                     foreach (BaseDto response in responses)
                     {

@@ -49,9 +49,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // Maps each DTO type to a query object for its domain type. Static Add throws if a
             // type is registered twice.
             Cache.Add(typeof(AppliedTaskDto),
-                        new QueryObject { TargetType = DomainModel.AppliedEventType });
+                        new QueryObject { TargetType = DomainModel.AppliedTask });
             Cache.Add(typeof(AppliedTaskRegistrationDto),
-                        new QueryObject { TargetType = DomainModel.AppliedEventTypeRegistration });
+                        new QueryObject { TargetType = DomainModel.AppliedTaskRegistration });
             Cache.Add(typeof(UserDto), new QueryObject { TargetType = DomainModel.User });
             Cache.Add(typeof(CoordinatorDto),
                         new QueryObject { TargetType = DomainModel.Coordinator });
@@ -64,9 +64,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             Cache.Add(typeof(NetworkNodeDto),
                         new QueryObject { TargetType = DomainModel.NetworkNode });
             Cache.Add(typeof(UserDivisionRegistrationDto),
-                        new QueryObject { TargetType = DomainModel.DivisionUserRegistration });
+                        new QueryObject { TargetType = DomainModel.UserDivisionRegistration });
             Cache.Add(typeof(UserDivisionLinkDto), new QueryObject { TargetType = DomainModel.UserDivisionLink });
-            Cache.Add(typeof(SoftwareUpdateDto), new QueryObject { TargetType = DomainModel.SoftwareUpdateObject });
+            Cache.Add(typeof(SoftwareUpdateDto), new QueryObject { TargetType = DomainModel.SoftwareUpdate });
             Cache.Add(typeof(ImportDto), new QueryObject { TargetType = DomainModel.Import });
             Cache.Add(typeof(ExportDto), new QueryObject { TargetType = DomainModel.Export });
             Cache.Add(typeof(ImportContentDto), new QueryObject { TargetType = DomainModel.ImportContent });
@@ -108,7 +108,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// <summary>
         /// Получает прокси объекта Dto.
         /// </summary>
-        public object DtoProxy
+        public dynamic DtoProxy
         {
             // Returns null before a context exists, so bindings see no proxy instead of an
             // exception.
@@ -223,6 +223,19 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         }
 
         /// <summary>
+        /// Загружает с сервера объект заданного типа по идентификатору.
+        /// </summary>
+        /// <typeparam name="T">Тип Dto-объекта (из кэша query-object).</typeparam>
+        /// <param name="id">Идентификатор объекта.</param>
+        /// <returns>Объект или null, если он не найден.</returns>
+        protected T GetObject<T>(int id) where T : BaseDto
+        {
+            var query = new QueryObject(Cache[typeof(T)].TargetType);
+            query.Filters["Id"] = id;
+            return service.GetEntityObjectsByQuery(query).OfType<T>().FirstOrDefault();
+        }
+
+        /// <summary>
         /// Возвращает список свойств, были изменены от момента создания контекста.
         /// </summary>
         /// <returns>Список свойств, были изменены от момента создания контекста.</returns>
@@ -298,19 +311,19 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 return;
             }
 
-            if (receivedEventData.EventType == DomainEventType.Delete)
+            if (receivedEventData.EventType == DomainEventType.Deleted)
             {
                 ProcessObjectDeletion();
             }
 
-            if (receivedEventData.EventType == DomainEventType.Update && args.SessionId != service.SessionId)
+            if (receivedEventData.EventType == DomainEventType.Modified && args.SessionId != service.SessionId)
             {
                 ProcessObjectModification();
             }
 
             // An update from this client's own session is the echo of its own save, so the edits
             // are now on the server and the model counts as clean again.
-            if (receivedEventData.EventType == DomainEventType.Update && args.SessionId == service.SessionId)
+            if (receivedEventData.EventType == DomainEventType.Modified && args.SessionId == service.SessionId)
             {
                 IsDirty = false;
             }
@@ -340,7 +353,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // Only the first open CommonDialog is closed. The lookup is not tied to this view
             // model's own window.
-            Window obj = Application.Current.Windows.Cast<Window>().Where(win => win is CommonDialog).FirstOrDefault();
+            Window obj = System.Windows.Application.Current.Windows.Cast<Window>().Where(win => win is CommonDialog).FirstOrDefault();
             if (obj != null)
             {
                 // The dialog is closed and the user is told only when this model sits inside a

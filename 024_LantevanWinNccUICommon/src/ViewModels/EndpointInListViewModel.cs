@@ -121,7 +121,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // this endpoint's id.
             bool updated = eventsData
                 .OfType<CompositeAssociationEventData>()
-                .Any(arg => (bool)(arg.ObjectIdentifiers.Contains(DtoProxy.Id) && arg.AssociationType == AssociationType.EndpointConnection));
+                .Any(arg => (bool)(arg.ObjectIdentifiers.Contains(DtoProxy.Id) && arg.AssociationType == AssociationType.CoordinatorWithEndpoint));
                 
             if (updated)
                 Notify(() => RegisteredInNcc);
@@ -142,14 +142,14 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // anyway.
             if (coordinatorContext != null)
             {
-                const AssociationType coordinatorAssociationType = AssociationType.Coordinator;
+                const AssociationType coordinatorAssociationType = AssociationType.CoordinatorWithEndpoint;
                 if (HasAssociationEvent(coordinatorAssociationType, new int[] { DtoProxy.CoordinatorId }, eventsData))
                 {
                     // The new coordinator id is the first identifier of the first Coordinator
                     // association event in the batch.
                     int newCoordinatorId = eventsData
                         .OfType<CompositeAssociationEventData>()
-                        .Where(arg => arg.AssociationType == AssociationType.Coordinator)
+                        .Where(arg => arg.AssociationType == AssociationType.CoordinatorWithEndpoint)
                         .SelectMany(x => x.ObjectIdentifiers)
                         .ToArray()[0];
 

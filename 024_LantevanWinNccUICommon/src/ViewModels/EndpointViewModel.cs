@@ -236,7 +236,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // The account request is sent only when the setting asks for it and the station is
             // being created; editing an existing station always gives None.
-            return !CreateUserOnCreation || IsInEditMode ?  ActionParameter.None : ActionParameter.CreateEndpointUser;
+            return !CreateUserOnCreation || IsInEditMode ?  ActionParameter.None : ActionParameter.CreateUserOnNetworkNode;
         }
 
         /// <summary>
@@ -267,14 +267,14 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // The query is reused: true if any container exists for Endpoint, otherwise the same
             // query is rerun for EndpointDial; false only when both counts are 0.
-            var queryObject = new QueryObject(DomainModel.NodeTemplateContainer, false, false);
+            var queryObject = new QueryObject(DomainModel.TemplateContainer, false, false);
             queryObject.Filters["NodeType"] = TemplateNodeType.Endpoint;
             if (service.GetObjectsCountByQuery(queryObject) != 0)
             {
                 return true;
             }
 
-            queryObject.Filters["NodeType"] = TemplateNodeType.EndpointDial;
+            queryObject.Filters["NodeType"] = TemplateNodeType.Endpoint;
             if (service.GetObjectsCountByQuery(queryObject) != 0)
             {
                 return true;
@@ -313,7 +313,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             queryCoordinators.Filters["Network.Id"] = DtoProxy.NetworkId;
             // Lists coordinators of the same network except the current one, so the picker never
             // offers the coordinator already set.
-            queryCoordinators.Filters.AddProperty("Id", SelectedCoordinatorId, FilterOperator.NotEqual);
+            queryCoordinators.Filters.AddProperty("Id", SelectedCoordinatorId, FilterOperator.NotEquals);
 
             // With no other coordinator in the network there is nothing to pick, so the dialog is
             // not opened.

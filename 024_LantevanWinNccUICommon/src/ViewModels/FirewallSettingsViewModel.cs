@@ -8,7 +8,6 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.FirewallSettings;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Lantevan.WinNcc.Edm.EntityObjects;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.Actions;
 using Lantevan.WinNcc.UICommon.Collections;
@@ -16,8 +15,6 @@ using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Enums;
 using Lantevan.WinNcc.UICommon.Extensions;
-using Lantevan.WinNcc.UICommon.Interfaces;
-using Lantevan.WinNcc.UICommon.Notifications;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Unity;
 using Lantevan.WinNcc.UICommon.Properties;
@@ -69,7 +66,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 // a coordinator.
                 var option = ((Contracts.FirewallSettings.DynamicNATCoordinatorSettings) settings).InputConnectionsCoordinatorId;
 
-				var query = new QueryObject(DomainModel.NetworkNode| DomainModel.EntityObjectDerivative_NetworkNodeDto);
+				var query = new QueryObject(DomainModel.NetworkNode| DomainModel.NetworkNode);
 				query.Filters["ID"] = option;
 
 				var coordinator = service.GetEntityObjectsByQuery(query).OfType<NetworkNodeDto>().FirstOrDefault();
@@ -88,7 +85,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 				var settings = this.FirewallSettings;
 
 				int? coordinatorId = null;
-				if (settings.FirewallType == FirewallType.FirewallCoordinator)
+				if (settings.FirewallType == FirewallType.Coordinator)
 				{
 					coordinatorId = ((Contracts.FirewallSettings.CoordinatorFirewallSettings)settings).FirewallCoordinatorId;
 				}
@@ -111,7 +108,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 					return string.Empty;
 				}
 
-                var query = new QueryObject(DomainModel.NetworkNode | DomainModel.EntityObjectDerivative_NetworkNodeDto);
+                var query = new QueryObject(DomainModel.NetworkNode | DomainModel.NetworkNode);
                 query.Filters["ID"] = CoordinatorId;
 
 				var coordinator = service.GetEntityObjectsByQuery(query).OfType<NetworkNodeDto>().FirstOrDefault();
@@ -166,7 +163,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 				// is not a gateway.
 				if (CoordinatorId != null && CoordinatorId > 0)
 				{
-					var context = ContextFactory.GetContext(CoordinatorId.Value, DomainModel.NetworkNode | DomainModel.EntityObjectDerivative_NetworkNodeDto);
+					var context = ContextFactory.GetContext(CoordinatorId.Value, DomainModel.NetworkNode | DomainModel.NetworkNode);
 
 					// Not every node proxy exposes IsGateway; reading it is skipped when the
 					// member is absent or false, which avoids a failure on the dynamic read below.
@@ -255,7 +252,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			// was never called.
 			switch (nodeType)
 			{
-				case NodeType.EndpointUser:
+				case NodeType.Endpoint:
 					this.firewallTypesList = new ArrayList
 										{
 											new KeyValuePair<string, SelectedFirewall>(Resources.DoNotUse, SelectedFirewall.None),
@@ -264,7 +261,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 											new KeyValuePair<string, SelectedFirewall>(Resources.WithStaticNAT, SelectedFirewall.StaticNAT)
 										};
 					break;
-				case NodeType.WorkstationUser:
+				case NodeType.Workstation:
 					this.firewallTypesList = new ArrayList
 					                         	{						
 															new KeyValuePair<string, SelectedFirewall>(Resources.DoNotUse, SelectedFirewall.None),
@@ -273,7 +270,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 															new KeyValuePair<string, SelectedFirewall>(Resources.WithStaticNAT, SelectedFirewall.StaticNAT)
 					                         	};
 					break;
-				case NodeType.CoordinatorUser:
+				case NodeType.Coordinator:
 					this.firewallTypesList = new ArrayList
 					                         	{
 					                         		new KeyValuePair<string, SelectedFirewall>(Resources.DoNotUse, SelectedFirewall.None),
@@ -306,7 +303,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
 		protected virtual QueryObject GetQuery()
 		{
-			var query = new QueryObject(DomainModel.EntityObjectDerivative_CoordinatorDto);
+			var query = new QueryObject(DomainModel.Coordinator);
 
 			if (CoordinatorId != null)
 			{
@@ -328,15 +325,15 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 				// refresh after any context change.
 				switch (FirewallSettingsDto.Settings.NodeType)
 				{
-					case NodeType.WorkstationUser:
+					case NodeType.Workstation:
 						Notify("WorkstationChildPropertyChanged");
 						break;
 
-					case NodeType.CoordinatorUser:
+					case NodeType.Coordinator:
 						Notify("CoordinatorChildPropertyChanged");
 						break;
 
-					case NodeType.EndpointUser:
+					case NodeType.Endpoint:
 						Notify("EndpointChildPropertyChanged");
 						break;
 				}
@@ -370,7 +367,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 		protected void SetSelectedCoordinator(int coordinatorId)
 		{
 			var firewallSettings = this.FirewallSettings;
-			if (firewallSettings.FirewallType == FirewallType.FirewallCoordinator)
+			if (firewallSettings.FirewallType == FirewallType.Coordinator)
 			{
 				((Contracts.FirewallSettings.CoordinatorFirewallSettings)firewallSettings).FirewallCoordinatorId = coordinatorId;
 			}
@@ -414,7 +411,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			var firewallSettings = FirewallSettingsDto.Settings;
 			// An empty or whitespace name also counts as missing, so an id with no matching node
 			// fails the check.
-			if (firewallSettings.UseFirewall && firewallSettings.FirewallType == FirewallType.FirewallCoordinator && string.IsNullOrWhiteSpace(this.CoordinatorName))
+			if (firewallSettings.UseFirewall && firewallSettings.FirewallType == FirewallType.Coordinator && string.IsNullOrWhiteSpace(this.CoordinatorName))
 			{
 				return Resources.SpecifyCoordinatorFirewallCoordinator;
 			}
@@ -528,13 +525,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
 			var coordinatorsQuery = new QueryObject
 			                        	{
-			                        		TargetType = DomainModel.EntityObjectDerivative_CoordinatorDto,
+			                        		TargetType = DomainModel.Coordinator,
 											IsDeepLoad = false
 			                        	};
 
 			var endPointQuery = new QueryObject
 			                    	{
-			                    		TargetType = DomainModel.EntityObjectDerivative_EndpointDto,
+			                    		TargetType = DomainModel.Endpoint,
 			                    		IsDeepLoad = false
 			                    	};
 
@@ -547,8 +544,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			}
 			else
 			{
-				coordinatorsQuery.Filters.AddProperty("Id", networkId, FilterOperator.NotEqual);
-				endPointQuery.Filters.AddProperty("Id", networkId, FilterOperator.NotEqual);
+				coordinatorsQuery.Filters.AddProperty("Id", networkId, FilterOperator.NotEquals);
+				endPointQuery.Filters.AddProperty("Id", networkId, FilterOperator.NotEquals);
 			}
 
 			return new List<QueryObject>{coordinatorsQuery, endPointQuery};

@@ -33,7 +33,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// <summary>
         /// Прокси
         /// </summary>
-        object Proxy { get; }
+        dynamic Proxy { get; }
         /// <summary>
         /// Значение контекста данных
         /// </summary>

@@ -21,6 +21,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// Выбор только удаляемых объектов.
         /// </summary>
         OnlyDeletable,
+        /// <summary>
+        /// Выбор одного объекта (независимо от возможности удаления).
+        /// </summary>
+        Single,
     }
     /// <summary>
     /// View model interface.

@@ -102,15 +102,15 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             switch (args.WorkState)
             {
                 // операция запускется
-                case WorkState.Starting:
+                case WorkState.WorkStarted:
                     {
                         string starting = String.Format(Properties.Resources.StartingOperation, WindowTitle);
 
-                        return new OperationProgressLogMessage(starting, args.MessageType);
+                        return new OperationProgressLogMessage(starting, MessageType.Information);
                     }
 
                 // процесс работы операции
-                case WorkState.Progress:
+                case WorkState.ProgressChanged:
                     {
                         // BUG с всего 1 записью для отправки в Маус некорректно показывается прогресса и надо принудительно выводить процент выполнения
                         PercentageOperation = args.Percentage;
@@ -120,11 +120,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
                         // Progress entries are always logged as Info, whatever message type the
                         // event carries.
-                        return new OperationProgressLogMessage(String.Format(Properties.Resources.ProcessingNetworkInfoForNetwork, args.Message), MessageType.Info);
+                        return new OperationProgressLogMessage(String.Format(Properties.Resources.ProcessingNetworkInfoForNetwork, args.Message), MessageType.Information);
                     }
 
                 // операция закончилась - либо успешно, либо с ошибками
-                case WorkState.Finished:
+                case WorkState.WorkCompleted:
                     {
                         // Despite its name, this holds the processed count: Total minus the
                         // failures. For example, Total 10 with 3 errors gives 7, so the message
@@ -138,7 +138,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                           ? TemplateOfMessageAboutFinishedWork
                           : String.Format(TemplateOfMessageAboutErrorCount, errorsCount, Total, GetCorrectDeclensionItemTitleForInformationHeader(OperationProgressViewModel.GetTwoLastDigitsOfNumber(Total)));
                         string message = String.Format(Properties.Resources.OperationIsFinished, templateMessage);
-                        return new OperationProgressLogMessage(message, args.MessageType);
+                        return new OperationProgressLogMessage(message, args.ErrorsCount == 0 ? MessageType.Information : MessageType.Error);
                     }
 
                 default:

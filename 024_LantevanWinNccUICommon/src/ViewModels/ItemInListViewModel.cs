@@ -111,7 +111,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // Only Changed events are considered, so creation or deletion of the given objects is
             // not reported here.
-            return eventsData.OfType<CompositeObjectEventData>().Any(arg => arg.EntityType == modelType && arg.ObjectIdentifiers.Intersect(objectIds).Any() && arg.EventType == DomainEventType.Changed);
+            return eventsData.OfType<CompositeObjectEventData>().Any(arg => arg.EntityType == modelType && arg.ObjectIdentifiers.Intersect(objectIds).Any() && arg.EventType == DomainEventType.Modified);
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // The query is deferred, so the dynamic DomainType is read again for each event while
             // Contains enumerates it.
             var ids = args.EventsData.OfType<CompositeObjectEventData>().
-                Where(arg => arg.EventType == DomainEventType.Changed && arg.EntityType == ((dynamic)DtoProxy).DomainType).
+                Where(arg => arg.EventType == DomainEventType.Modified && arg.EntityType == ((dynamic)DtoProxy).DomainType).
                 SelectMany(ev => ev.ObjectIdentifiers);
 
             // The object's own id is looked up among Changed events of its domain type; when it

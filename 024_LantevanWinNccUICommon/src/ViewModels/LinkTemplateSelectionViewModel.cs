@@ -40,7 +40,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             SelectionMode = DataGridSelectionMode.Single;
             // The default is all link types with node links created, which maps to index 0 in
             // TepmplateTypeSelection.
-            templateType = LinkTemplateType.UsersAndDivisions | LinkTemplateType.CreateLinksWithNodes;
+            templateType = LinkTemplateType.All | LinkTemplateType.Node;
             HelpText = Resources.InListTheraAreSpecifiedUsersWhichSetAtLeastOneLinkOfSelectedType;
 
             // A template change replaces the list contents, so the old selection is not restored.
@@ -54,13 +54,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </summary>
         public bool CreateLinksWithNodes
         {
-            get { return templateType.HasFlag(LinkTemplateType.CreateLinksWithNodes); }
+            get { return templateType.HasFlag(LinkTemplateType.Node); }
             set
             {
                 // Only the node-links flag changes; the user and division bits stay as they were.
                 LinkTemplateType templateFlags = value
-                    ? LinkTemplateType.CreateLinksWithNodes : LinkTemplateType.DoNotCreateLinksWithNodes;
-                SetTemplateTypeFlags(LinkTemplateType.CreateLinksWithNodes, templateFlags);
+                    ? LinkTemplateType.Node : default(LinkTemplateType);
+                SetTemplateTypeFlags(LinkTemplateType.Node, templateFlags);
                 Notify(() => TemplateType);
                 Notify(() => CreateLinksWithNodes);
             }
@@ -101,12 +101,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             {
                 // Any value other than exactly OnlyUsers or OnlyDivisions maps to index 0,
                 // including a value with no bits under the mask.
-                var templateMask = GetTemplateTypeFlags(LinkTemplateType.UsersAndDivisions);
+                var templateMask = GetTemplateTypeFlags(LinkTemplateType.All);
                 switch (templateMask)
                 {
-                    case LinkTemplateType.OnlyUsers:
+                    case LinkTemplateType.User:
                         return TemplateTypeIndexUser;
-                    case LinkTemplateType.OnlyDivisions:
+                    case LinkTemplateType.Division:
                         return TemplateTypeIndexDivision;
                     default:
                         return TemplateTypeIndexAll;
@@ -117,16 +117,16 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 switch (value)
                 {
                     case TemplateTypeIndexUser:
-                        SetTemplateTypeFlags(LinkTemplateType.UsersAndDivisions, LinkTemplateType.OnlyUsers);
+                        SetTemplateTypeFlags(LinkTemplateType.All, LinkTemplateType.User);
                         break;
 
                     case TemplateTypeIndexDivision:
-                        SetTemplateTypeFlags(LinkTemplateType.UsersAndDivisions, LinkTemplateType.OnlyDivisions);
+                        SetTemplateTypeFlags(LinkTemplateType.All, LinkTemplateType.Division);
                         break;
 
                     // Any index other than 1 or 2 selects users and divisions.
                     default:
-                        SetTemplateTypeFlags(LinkTemplateType.UsersAndDivisions, LinkTemplateType.UsersAndDivisions);
+                        SetTemplateTypeFlags(LinkTemplateType.All, LinkTemplateType.All);
                         break;
                 }
                 Notify(() => TemplateType);
@@ -149,12 +149,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
               
                 // For users and divisions both flags match, so the one filter requires both
                 // HasLinkedUser and HasDivisionLinks.
-                if (TemplateType.HasFlag(LinkTemplateType.OnlyUsers))
+                if (TemplateType.HasFlag(LinkTemplateType.User))
                 {
                     filter["HasLinkedUser"] = true;
                 }
 
-                if (TemplateType.HasFlag(LinkTemplateType.OnlyDivisions))
+                if (TemplateType.HasFlag(LinkTemplateType.Division))
                 {
                     filter["HasDivisionLinks"] = true;
                 }

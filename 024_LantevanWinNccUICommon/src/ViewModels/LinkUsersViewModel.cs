@@ -44,7 +44,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // The checkbox state becomes the optional action parameter passed with the link
             // action.
-            return createLinksWithNodes ? ActionParameter.CreateLinksWithNodes : ActionParameter.None;
+            return createLinksWithNodes ? ActionParameter.LinkNetworkNodes : ActionParameter.None;
         }
 
         protected override void Notify([CallerMemberName] string propertyName = null)

@@ -39,8 +39,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             ChooseFileCommand = new DelegateCommand { ExecuteDelegate = OnChooseFile }; 
 
             // исключить тип обновления "Обновление без эксплутационной архитектуры" и "Неизвестное обновление"
-            List<SoftwareUpdateType> unusedSoftwareUpdateTypes = new List<SoftwareUpdateType>{SoftwareUpdateType.UpdateWithoutOperational,
-                                                                                              SoftwareUpdateType.Unknown};
+            List<SoftwareUpdateType> unusedSoftwareUpdateTypes = new List<SoftwareUpdateType>{SoftwareUpdateType.None,
+                                                                                              SoftwareUpdateType.None};
             // Items are sorted by localized description, not enum value, so order changes with the
             // resource culture. None, Unknown and UpdateWithoutOperational never appear in the
             // list.

@@ -11,7 +11,6 @@ using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ModelContracts.WeakEvents;
-using Lantevan.WinNcc.UICommon.Controls;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Enums;
@@ -205,7 +204,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             QueryObject queryObject = new QueryObject
                                       {
-                                          TargetType = DomainModel.Connection
+                                          TargetType = DomainModel.NetworkNodesLink
                                       };
 
             // When no own network is returned, the network with id 1 is counted instead.
@@ -252,12 +251,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 // with a positive result; all other information messages in the same event are
                 // ignored here and skipped again in ProcessErrors.
                 if (eventArgs.EventsData.OfType<InformationData>().Any(
-                    message => message.MessageType == MessageType.InformationMessage))
+                    message => message.MessageType == MessageType.Information))
                 {
                     var dialogService = new DialogService();
                     dialogService.SetDialogResultForActiveWindow(true);
                     var message = eventArgs.EventsData.OfType<InformationData>().FirstOrDefault(
-                        infoMessage => infoMessage.MessageType == MessageType.InformationMessage).Message;
+                        infoMessage => infoMessage.MessageType == MessageType.Information).Message;
 
                     CustomMessageBox.Show(message, Resources.ServerInformationMessage);
                 }
@@ -326,7 +325,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // service cache is cleared rather than individual entries.
             if (args.EventsData
                 .OfType<BaseCompositeEvent>()
-                .Any(compositeEvent => compositeEvent.EntityType == (DomainModel.All | DomainModel.CompositeFlag)))
+                .Any(compositeEvent => compositeEvent.EntityType == DomainModel.None))
             {
                 service.ClearCache();
             }
@@ -346,7 +345,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 (args.SessionId == Guid.Empty && args.OperationType == LongRunningOperationType.ChekingServer))
             {
                 if (!RequestIdentifierCache.RequestIdentifiers.Contains(args.RequestId) &&
-                    args.WorkState == WorkState.Started)
+                    args.WorkState == WorkState.WorkStarted)
                 {
                     RequestIdentifierCache.RequestIdentifiers.Add(args.RequestId);
                     WinNccLogger.WriteDebug(
@@ -371,11 +370,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 if(args.OperationType == LongRunningOperationType.OpenDebugConnection ||
                     args.OperationType == LongRunningOperationType.GetDebugConnectionStatistics)
                 {
-                    if(args.WorkState == WorkState.Started)
+                    if(args.WorkState == WorkState.WorkStarted)
                     {
                         ShowBlockingDialog();
                     }
-                    if(args.WorkState == WorkState.Completed)
+                    if(args.WorkState == WorkState.WorkCompleted)
                     {
                         CloseBlockingDialog();
                     }
@@ -416,9 +415,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // waits, unlocks, closes the blocking dialog and then checks that the current user
             // still exists, aborting the session if not.
             if (blockOperationType == BlockOperationType.InstallingUpdatesFromFile ||
-                blockOperationType == BlockOperationType.AppMakingBackup ||
-                blockOperationType == BlockOperationType.AppRecoveryFromBackup ||
-                blockOperationType == BlockOperationType.HandlingBackup ||
+                blockOperationType == BlockOperationType.BackupingCompleted ||
+                blockOperationType == BlockOperationType.RestoringCompleted ||
+                blockOperationType == BlockOperationType.Completed ||
                 blockOperationType == BlockOperationType.UpdatingApplication ||
                 blockOperationType == BlockOperationType.AppReplacingUpdating)
             {
@@ -434,13 +433,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             {
                 // Configuration handling locks the console; any other defined type shows the
                 // blocking dialog, and NotDefined only sets the NCC lock.
-                if (blockOperationType == BlockOperationType.HandlingConfiguration)
+                if (blockOperationType == BlockOperationType.KcaModifyData)
                 {
                     GlobalParams.SetInterfaceBlock(true, InterfaceBlockType.Kca);
                 }
                 else
                 {
-                    if (blockOperationType != BlockOperationType.NotDefined)
+                    if (blockOperationType != BlockOperationType.None)
                     {
                         ShowBlockingDialog();
                     }
@@ -519,8 +518,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // which it is cleared; BlockHandler then applies the type-specific handling.
             GlobalParams.SetInterfaceBlock(
                                        BlockOperationType.AppReplacingUpdating != serverStatusDto.BlockOperationType &&
-                                       BlockOperationType.AppMakingBackup != serverStatusDto.BlockOperationType &&
-                                       BlockOperationType.AppRecoveryFromBackup !=
+                                       BlockOperationType.BackupingCompleted != serverStatusDto.BlockOperationType &&
+                                       BlockOperationType.RestoringCompleted !=
                                        serverStatusDto.BlockOperationType &&
                                        BlockOperationType.UpdatingApplication !=
                                        serverStatusDto.BlockOperationType &&
@@ -551,7 +550,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                                       {
                                           IsDeepLoad = false
                                       };
-            queryObject.Filters["Code"] = AppliedTaskNumber.Task4;
+            queryObject.Filters["Code"] = AppliedTaskNumber.Ncc;
 
             // Single throws unless exactly one applied task has this code, so a missing or
             // duplicated task breaks construction of the main window.
@@ -620,12 +619,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                     {
                         switch (kvp.Key)
                         {
-                            case MessageType.InformationMessage:
+                            case MessageType.Information:
                                 break;
                             case MessageType.OperationCanceled:
-                            case MessageType.ApplicationError:
+                            case MessageType.Error:
                             case MessageType.ExternalApplicationError:
-                            case MessageType.LicenseError:       
+                            case MessageType.License:       
                             case MessageType.ServerAvailability:
                             case MessageType.LdapConnectionError:
                                 // The busy indicator is suppressed and the wait cursor removed
@@ -660,12 +659,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 // The own-network flag is recomputed when the NCC task's associations change, a
                 // network is deleted, or an NCC-task update or debug-statistics operation
                 // completes.
-                if (eventArgs.EventsData.OfType<CompositeAssociationEventData>().Any(i => i.AssociationType == AssociationType.AppliedTask && 
+                if (eventArgs.EventsData.OfType<CompositeAssociationEventData>().Any(i => i.AssociationType == AssociationType.AppliedTaskRegistration && 
                     i.EntityType == DomainModel.AppliedTask && i.ObjectIdentifiers.Contains(nccTaskDto.Id)) ||
                     eventArgs.EventsData.OfType<CompositeObjectEventData>().Any(i => i.EventType == DomainEventType.Deleted && i.EntityType == DomainModel.Network) ||
                     eventArgs.EventsData.OfType<ProgressChangedEventData>().Any(i => (i.OperationType == LongRunningOperationType.UpdateNccTask ||
                     i.OperationType == LongRunningOperationType.GetDebugConnectionStatistics) && 
-                    i.WorkState == WorkState.Completed))
+                    i.WorkState == WorkState.WorkCompleted))
                 {
                     GlobalParams.IsOwnNetworkCreated = NetworkContainsObjects();
                 }
@@ -703,9 +702,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// <param name="blockOperationType"></param>
         private void WaitingAfterBackupingCompleted(BlockOperationType blockOperationType)
         {
-            if (blockOperationType == BlockOperationType.AppRecoveryFromBackup ||
-                blockOperationType == BlockOperationType.AppMakingBackup ||
-                blockOperationType == BlockOperationType.HandlingBackup)
+            if (blockOperationType == BlockOperationType.RestoringCompleted ||
+                blockOperationType == BlockOperationType.BackupingCompleted ||
+                blockOperationType == BlockOperationType.Completed)
             {
                 // Blocks the calling thread for 8 seconds after backup, recovery or backup
                 // handling before the interface is unlocked.

@@ -2,8 +2,6 @@ using System;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.ModelContracts;
-using Lantevan.WinNcc.Services.Filter;
-using Lantevan.WinNcc.UICommon.Views;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

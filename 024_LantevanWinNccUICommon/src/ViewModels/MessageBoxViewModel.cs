@@ -4,7 +4,6 @@ using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.Factories;
-using Lantevan.WinNcc.ServiceLocator;
 using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels

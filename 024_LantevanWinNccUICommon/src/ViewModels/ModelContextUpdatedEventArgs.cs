@@ -4,8 +4,6 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.EventHandling;
 using Lantevan.WinNcc.EventHandling.Client;
-using Lantevan.WinNcc.EventHandling.Data;
-using Lantevan.WinNcc.Mvvm;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

@@ -98,7 +98,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 					SourceType = DomainModel.NetworkGroup,
 					TargetType = DomainModel.NetworkNode,
 					IsLinked = true,
-					AssociationType = CrossType.NodeLinkedToGroup
+					AssociationType = CrossType.NetworkGroupNodeLink
 				}
 			};
 			linkedNetworkNodes.QueryOfDefaultDataLoader.SourceId = DtoProxy.Id;
@@ -113,7 +113,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 					SourceType = DomainModel.NetworkGroup,
 					TargetType = DomainModel.NetworkGroup,
 					IsLinked = true,
-					AssociationType = CrossType.GroupLinkedToGroup
+					AssociationType = CrossType.NetworkGroupsLink
 				}
 			};
 			linkedNetworkGroups.QueryOfDefaultDataLoader.SourceId = DtoProxy.Id;
@@ -277,7 +277,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			}
 
 			// добавление/удаление сетевых узлов из группы
-			if (args.EventsData.OfType<CompositeAssociationEventData>().Any(arg => arg.ObjectIdentifiers.Contains(DtoProxy.Id) && arg.EntityType == DomainModel.NetworkGroup && arg.AssociationType == AssociationType.NetworkGroupMember))
+			if (args.EventsData.OfType<CompositeAssociationEventData>().Any(arg => arg.ObjectIdentifiers.Contains(DtoProxy.Id) && arg.EntityType == DomainModel.NetworkGroup && arg.AssociationType == AssociationType.NetworkNodeWithNetworkGroup))
 			{
 				// Only membership events for this group refresh the member list. Link events
 				// refresh their list on any link change, whichever group it concerns.
@@ -291,7 +291,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			}
 
 			// добавление/удаление связей с сетевыми группами
-			if (args.EventsData.OfType<CompositeObjectEventData>().Any(arg => arg.EntityType == DomainModel.NetworkGroupLink))
+			if (args.EventsData.OfType<CompositeObjectEventData>().Any(arg => arg.EntityType == DomainModel.NetworkGroupsLink))
 			{
 				linkedNetworkGroups.ClearCheckedItemsWithRefresh();
 			}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Core.Extension;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.ModelContracts;
 using Lantevan.WinNcc.ModelContracts.Enumerations;
@@ -131,7 +130,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // A missing gateway id becomes 0 through GetValueOrDefault, so the check never gets a
             // null id.
-            if (HasObjectEvent(DomainModel.NetworkGateway, new[] { ((int?)DtoProxy.TrustedGateCoordinator).GetValueOrDefault(), ((int?)DtoProxy.OwnGateCoordinator).GetValueOrDefault() }, eventsData))
+            if (HasObjectEvent(DomainModel.Coordinator, new[] { ((int?)DtoProxy.TrustedGateCoordinator).GetValueOrDefault(), ((int?)DtoProxy.OwnGateCoordinator).GetValueOrDefault() }, eventsData))
             {
                 // The view model is replaced before the notifications so bindings read the new
                 // names.

@@ -103,8 +103,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             switch (eventData.AssociationType)
             {
-                case Contracts.AssociationType.TNRegUsersComputers:
-                case Contracts.AssociationType.TNOutRegUsersComputers:
+                case Contracts.AssociationType.NetworkWithExportedObject:
+                case Contracts.AssociationType.NetworkNetwork:
                     // Only the exported counts are re-announced; totals change in the list but
                     // bound views are not notified.
                     FillStatistic();

@@ -1,24 +1,17 @@
 using Lantevan.WinNcc.Communication.Client;
-using Lantevan.WinNcc.Communication.Client.RemotingProxy;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Helpers;
-using Lantevan.WinNcc.Contracts.KeysHelper.Enums;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Lantevan.WinNcc.Contracts.Services;
-using Lantevan.WinNcc.Contracts.Types;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ModelContracts;
+using Lantevan.WinNcc.ModelContracts.Enumerations;
 using Lantevan.WinNcc.UICommon.Attributes;
 using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Dialogs;
-using Lantevan.WinNcc.UICommon.Editors;
-using Lantevan.WinNcc.UICommon.Editors.Signature.UI;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.Reports;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
-using Lantevan.WinNcc.UICommon.ViewModels.Logs;
 using Unity;
 using System;
 using System.Collections.Generic;
@@ -29,7 +22,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
     /// One view model serves coordinators, both endpoint kinds and generic network objects, so the
     /// properties below branch on DomainType.
     /// </summary>
-    [DefaultViewForType(ModelType = DomainModel.Coordinator | DomainModel.NetworkEndpoint | DomainModel.NetworkEndpointUsbBefore4_0)]
+    [DefaultViewForType(ModelType = DomainModel.Coordinator | DomainModel.Endpoint | DomainModel.Workstation)]
     [DefaultViewForType(ModelType = DomainModel.NetworkObject)]
     public class NetworkNodeInListViewModelBase : NetworkObjectInListViewModel
     {
@@ -56,7 +49,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 { SummaryKeyInfoState.WaitingForKeys, Resources.WaitingForKeysState},
                 { SummaryKeyInfoState.Delivered, Resources.DeliveredState},
                 { SummaryKeyInfoState.Accepted, Resources.AcceptedState},
-                { SummaryKeyInfoState.NotDelivered, Resources.NotAcceptedState},
+                { SummaryKeyInfoState.CannotBeAccepted, Resources.NotAcceptedState},
                 { SummaryKeyInfoState.NotAccepted, Resources.NotAcceptedState},
             };
         }
@@ -181,7 +174,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         public DateTime? ReadableLastStateChange
         {
             // Groups have no state-change date, so the cell stays empty for them.
-            get { return this.DtoProxy.DomainType == DomainModel.GroupOfNodes ? (DateTime?)null : (DateTime)this.DtoProxy.LastStateChange; }
+            get { return this.DtoProxy.DomainType == DomainModel.NetworkGroup ? (DateTime?)null : (DateTime)this.DtoProxy.LastStateChange; }
         }
 
         /// <summary>
@@ -198,7 +191,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             get
             {
-                if (this.DtoProxy.DomainType == DomainModel.GroupOfNodes)
+                if (this.DtoProxy.DomainType == DomainModel.NetworkGroup)
                 {
                     return String.Empty;
                 }
@@ -240,7 +233,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             get   
             {   
                 // Groups have no update status; a null status becomes an empty string.
-                var status = this.DtoProxy.DomainType == DomainModel.GroupOfNodes ? null : (Contracts.Enumerations.SoftwareUpdateStatus?)DtoProxy.SoftwareUpdateStatus;
+                var status = this.DtoProxy.DomainType == DomainModel.NetworkGroup ? null : (Contracts.Enumerations.SoftwareUpdateStatus?)DtoProxy.SoftwareUpdateStatus;
                 if(status!=null)
                     return EnumHelper.GetResourceDescription(status.Value);
                 return String.Empty;
@@ -253,7 +246,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         [Column("SoftwareUpdateStatusDate", DisplayIndex = 64, IsVisible = false, CanChangeVisibility = true, ShowInContextMenu = true, DateTimeFormatRequired = true)]
         public DateTime? SoftwareUpdateStatusDate
         {
-            get { return this.DtoProxy.DomainType == DomainModel.GroupOfNodes ? null : (DateTime?)DtoProxy.SoftwareStatusDateUpdated; }
+            get { return this.DtoProxy.DomainType == DomainModel.NetworkGroup ? null : (DateTime?)DtoProxy.SoftwareStatusDateUpdated; }
         }
 
         /// <summary>
@@ -264,7 +257,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             get
             {
-                var softwareUpdateType = this.DtoProxy.DomainType == DomainModel.GroupOfNodes ? null : (Contracts.SoftwareUpdateType?)DtoProxy.SoftwareUpdateType;
+                var softwareUpdateType = this.DtoProxy.DomainType == DomainModel.NetworkGroup ? null : (Contracts.SoftwareUpdateType?)DtoProxy.SoftwareUpdateType;
                 // None is shown as an empty cell, the same as for groups.
                 return (softwareUpdateType != null && softwareUpdateType != Contracts.SoftwareUpdateType.None) ? EnumHelper.GetResourceDescription(softwareUpdateType.Value) : String.Empty;
             }
@@ -279,7 +272,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             get
             {
                 // Groups show an empty version instead of the DTO value.
-                return this.DtoProxy.DomainType == DomainModel.GroupOfNodes ? String.Empty : DtoProxy.SoftwareUpdateVersion;
+                return this.DtoProxy.DomainType == DomainModel.NetworkGroup ? String.Empty : DtoProxy.SoftwareUpdateVersion;
             }
         }      
         
@@ -293,7 +286,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             {
                 // Groups report NotFormed here, while ReadableSummaryKeyInfoState shows an empty
                 // string for them.
-                return this.DtoProxy.DomainType == DomainModel.GroupOfNodes
+                return this.DtoProxy.DomainType == DomainModel.NetworkGroup
                            ? SummaryKeyInfoState.NotFormed
                            : (SummaryKeyInfoState)this.DtoProxy.SummaryKeyInfoState;
             }
@@ -345,8 +338,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             {
                 case DomainModel.Coordinator:
                     return GetCoordinatorNetworkAddress();                
-                case DomainModel.NetworkEndpoint:
-                case DomainModel.NetworkEndpointUsbBefore4_0:
+                case DomainModel.Endpoint:
+                case DomainModel.Workstation:
                     return GetNetworkAddressBehindCoordinator();
             }
 
@@ -386,7 +379,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             var viewModel = new QueryCollectionViewModel<NetworkNodeDto, QueryLinkObject>(Context as DtoContext);
             // Loads the coordinators and endpoints of either kind that are linked to this group,
             // with this row's Id as the link source.
-            viewModel.QueryOfDefaultDataLoader = new QueryLinkObject { SourceType = DomainModel.GroupOfNodes, TargetType = DomainModel.Coordinator | DomainModel.NetworkEndpoint | DomainModel.NetworkEndpointUsbBefore4_0, IsLinked = true, SourceId = this.DtoProxy.Id };
+            viewModel.QueryOfDefaultDataLoader = new QueryLinkObject { SourceType = DomainModel.NetworkGroup, TargetType = DomainModel.Coordinator | DomainModel.Endpoint | DomainModel.Workstation, IsLinked = true, SourceId = this.DtoProxy.Id };
             // Restricts the composition list to nodes of the own network.
             viewModel.QueryOfDefaultDataLoader.Filters["Network.Id"] = ViewModel.service.GetOwnNetwork().Id;
             viewModel.Refresh();

@@ -19,7 +19,7 @@ using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {
-    [DefaultViewForType(ModelType = DomainModel.RelationnetworkNetworknodeLink)]
+    [DefaultViewForType(ModelType = DomainModel.NetworkNodesLink)]
     public class NetworkNodeLinksViewModel : BaseLinkViewModel
     {
         private readonly IDialogService dialogService = ModelsFactory.Container.Resolve<IDialogService>();
@@ -45,7 +45,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
         public bool HasNetworkGroupTechnicalReason
         {
-            get { return TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.LinkThroughNetworkGroup); }
+            get { return TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.NetworkGroup); }
         }
 
         [Column("Description", DisplayIndex = 6, TemplateName = "DescriptionTemplate")]
@@ -75,7 +75,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
         public bool IsGateway
         {
-            get { return TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.LinkThroughGatewayCoordinator); }
+            get { return TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.NetworkGateway); }
         }
 
         public bool LinkHasMoreThanOneStatus
@@ -204,7 +204,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // A change to the linked node, under either model type, refreshes only the displayed
             // name.
             if (HasObjectEvent(DomainModel.NetworkNode, new[] { LinkedObjectId }, eventsData)
-                || HasObjectEvent(DomainModel.NetworkzND, new[] { LinkedObjectId }, eventsData))
+                || HasObjectEvent(DomainModel.NetworkNode, new[] { LinkedObjectId }, eventsData))
             {
                 Notify(() => NodeName);
             }
@@ -214,30 +214,30 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // Yielded first and then excluded from LinkStatusesString; LinkStatusesFullString puts
             // the plural network-groups text in front instead.
-            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.LinkThroughNetworkGroup))
+            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.NetworkGroup))
                 yield return Resources.LinkThroughNetworkGroup;
 
-            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.LinkBetweenNccAndNode))
+            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.NccToNode))
                 yield return Resources.LinkBetweenNccAndNode;
-            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.LinkBetweenNodeAndCoordinator))
+            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.ClientToCoordinator))
                 yield return Resources.LinkBetweenNodeAndCoordinator;
-            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.LinkBetweenNodeAndAnotherNode))
+            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.EndpointToCoordinator))
                 yield return Resources.LinkBetweenNodeAndCoordinator;
             if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.InterserverChannel))
                 yield return Resources.InterserverChannel;
-            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.LinkBetweenNccs))
+            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.NccToNcc))
                 yield return Resources.LinkBetweenNccs;
-            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.LinkThroughGatewayCoordinator))
+            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.NetworkGateway))
                 yield return Resources.LinkThroughGatewayCoordinator;
-            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.LinkThroughNodeAndIPServer))
+            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.IpServerToClient))
                 yield return Resources.LinkThroughNodeAndIPServer;
-            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.LinkThrougNccAndIPServer))
+            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.IpServerToEndpoint))
                 yield return Resources.LinkThroughNodeAndIPServer;
-            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.LinkBetweenFirewall))
+            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.FirewallSettings))
                 yield return Resources.LinkBetweenFirewall;
-            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.LinkBetweenNodeAndDnsServer))
+            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.DnsServer))
                 yield return Resources.LinkBetweenNodeAndDnsServer;
-            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.LinkBetweenNodeAndWinsServer))
+            if (TechnicalLinkReasons.HasFlag(TechnicalLinkReasons.WinsServer))
                 yield return Resources.LinkBetweenNodeAndWinsServer;
 
             // Read once so the same value drives both the yield and the fallback check below.

@@ -10,7 +10,6 @@ using Lantevan.WinNcc.Contracts.Helpers;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.UICommon.Actions;
 using Lantevan.WinNcc.UICommon.Commands;
-using Lantevan.WinNcc.UICommon.Utils;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels.Templates;
 using Lantevan.WinNcc.UICommon.Properties;
@@ -168,7 +167,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             // The node name is also checked against users and divisions only when the operation
             // will create a user with that same name.
-            if (GetOptionalParameters() == ActionParameter.CreateUser &&
+            if (GetOptionalParameters() == ActionParameter.CreateUserOnNetworkNode &&
                 ViewModel.service.IsUserOrDivisionNameUniqueInNetwork(DtoProxy.Name, Context.Value.Id, networkId) == false)
             {
                 CustomMessageBox.Show(Resources.CannotCreateUserWithNameBecauseUserWithNameAlreadyExists);
@@ -210,7 +209,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 {
                     // The flag is added with OR and is never cleared here, so a second save still
                     // carries RenameUser.
-                    optionalParameters |= ActionParameter.RenameUser;
+                    optionalParameters |= ActionParameter.RenameUserToMatchNetworkNode;
                 }
             }
             return base.SaveData();
@@ -414,7 +413,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             var query = new QueryLinkObject
             {
-                AssociationType = CrossType.Network,
+                AssociationType = CrossType.Collective,
                 SourceType = DomainModel.User,
                 TargetType = DomainModel.NetworkNode,
                 IsLinked = true,
@@ -435,7 +434,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             var user = usersOnNetworkNode.First();
             query = new QueryLinkObject
             {
-                AssociationType = CrossType.Network,
+                AssociationType = CrossType.Collective,
                 SourceType = DomainModel.NetworkNode,
                 TargetType = DomainModel.User,
                 IsLinked = true,

@@ -62,7 +62,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             {
                 if (network == null)
                 {
-                    network = ContextFactory.GetContext(typeof(NetworkDto), DtoProxy.NetworkId, DomainModel.Dislocator);
+                    network = ContextFactory.GetContext(DtoProxy.NetworkId, DomainModel.Network);
                 }
 
                 return network;
@@ -79,7 +79,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // Nothing is cached until NetworkName has been read, so there is nothing to refresh.
             if (network != null)
             {
-                DomainModel domainModel = DomainModel.Dislocator;
+                DomainModel domainModel = DomainModel.Network;
                 int networkId = network.Proxy.Id;
                 if (HasObjectEvent(domainModel, new int[] { networkId }, eventsData))
                 {

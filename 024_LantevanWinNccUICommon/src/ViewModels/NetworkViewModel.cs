@@ -9,7 +9,6 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.EventHandling.Common;
-using Lantevan.WinNcc.Services.Resources;
 using Lantevan.WinNcc.UICommon.Actions;
 using Lantevan.WinNcc.UICommon.Collections;
 using Lantevan.WinNcc.UICommon.Commands;
@@ -727,7 +726,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             var serverCoordinatorQuery = new QueryObject()
             {
-                TargetType = DomainModel.ServerCoordinator,
+                TargetType = DomainModel.Coordinator,
                 IsDeepLoad = false
             };
 

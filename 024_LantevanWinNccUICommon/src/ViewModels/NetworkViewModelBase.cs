@@ -46,7 +46,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 // With no external gateway coordinator, this export status is shown as a request
                 // to save to file rather than as its enum description.
                 if (this.Network.TrustedGateCoordinator == null &&
-                    this.ExportStatus == ExportStatus.UnableExportingTargetGateCoordinatorInformation)
+                    this.ExportStatus == ExportStatus.RequireSending)
                 {
                     return Resources.SavingToFileIsRequired;
                 }
@@ -106,7 +106,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
                 // None stands in when the network has no export record, so bindings never read
                 // through a null Export.
-                return ExportStatus.None;
+                return ExportStatus.NoExport;
             }
         }
 
@@ -159,7 +159,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 }
 
                 // None stands in when the network has no import record.
-                return ImportStatus.None;
+                return ImportStatus.NoImport;
             }
         }
 
@@ -183,7 +183,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// <summary>
         ///     Получает признак того, что сеть не является основной и координатор внутреннего КШ не задан.
         /// </summary>
-        public bool IsDependentAndUntrusted => this.DtoProxy.NetworkType != Lantevan.WinNcc.Contracts.Enumerations.NetworkType.Primary && OwnGateCoordinator == null;
+        public bool IsDependentAndUntrusted => this.DtoProxy.NetworkType != Lantevan.WinNcc.Contracts.Enumerations.NetworkType.Main && OwnGateCoordinator == null;
 
         /// <summary>
         ///     Возвращает максимальную версию контрольной информации.

@@ -47,7 +47,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // The flag is stored because event handling branches on it; it fixes which networks
             // the query returns for the life of this instance.
             this.isOwnNetworksList = isOwnNetworksList;
-            networksQuery = new QueryObject(DomainModel.Nm, false, false);
+            networksQuery = new QueryObject(DomainModel.Network, false, false);
             // Own and trusted networks are listed by two separate instances; this filter keeps
             // each query to one kind.
             networksQuery.Filters["IsOwnNetwork"] = isOwnNetworksList;
@@ -148,8 +148,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // rebuilds only the trusted list; the own list ignores these.
             var shouldUpdate = RestoreCompleted(args)
                 || args.EventsData.OfType<CompositeObjectEventData>()
-                    .Any(arg => arg.EntityType == DomainModel.Nm
-                            && arg.EventType == DomainEventType.Modify)
+                    .Any(arg => arg.EntityType == DomainModel.Network
+                            && arg.EventType == DomainEventType.Modified)
                 || args.EventsData.OfType<DnsOrWinsWasServerAddedFromTrustedNetwork>().Any();
 
             if (shouldUpdate && !isOwnNetworksList)
@@ -161,8 +161,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // so one batch can rebuild the trusted list twice.
             var networkListChanged =
                 args.EventsData.OfType<ProgressChangedEventData>().Any(arg =>
-                    arg.WorkState == WorkState.Completed &&
-                    (arg.OperationType == LongRunningOperationType.EditDnsOrWins
+                    arg.WorkState == WorkState.WorkCompleted &&
+                    (arg.OperationType == LongRunningOperationType.DnsSegmentApplying
                     || arg.OperationType == LongRunningOperationType.CreateDomain
                     || arg.OperationType == LongRunningOperationType.RemoveDomain));
 
@@ -178,9 +178,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 // rebuilds on it.
                 var domainListChanged =
                     args.EventsData.OfType<ProgressChangedEventData>().Any(arg =>
-                        arg.WorkState == WorkState.Completed &&
+                        arg.WorkState == WorkState.WorkCompleted &&
                         (arg.OperationType == LongRunningOperationType.CreateNetwork
-                         || arg.OperationType == LongRunningOperationType.RemoveNetwork));
+                         || arg.OperationType == LongRunningOperationType.RemoveTrustedNetwork));
                 
                 if (domainListChanged)
                 {
@@ -192,7 +192,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // Adapter property changes only refresh the flattened items and do not rebuild
             // children.
             if (args.EventsData.OfType<BaseCompositeEvent>()
-                .Any(compositeEvent => compositeEvent.EntityType == DomainModel.AdapterProperties))
+                .Any(compositeEvent => compositeEvent.EntityType == DomainModel.OwnIPAddress))
             {
                 Notify(() => Items);
             }
@@ -210,7 +210,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // True if any event in the batch reports a completed restore from archive.
             return args.EventsData.OfType<BlockOperationEventData>()
                 .Any(blockOperationData =>
-                    blockOperationData.BlockOperationType == BlockOperationType.RestoreFromArchive);
+                    blockOperationData.BlockOperationType == BlockOperationType.RestoringCompleted);
         }
 
         #endregion

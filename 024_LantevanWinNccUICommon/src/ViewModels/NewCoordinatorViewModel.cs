@@ -17,7 +17,6 @@ using Lantevan.WinNcc.UICommon.Settings;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels.Templates;
 using Lantevan.WinNcc.Factories;
-using Lantevan.WinNcc.ServiceLocator;
 using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
@@ -142,7 +141,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // edited; 0 means no extra parameters.
             if (CreateUserOnCreation && !IsInEditMode)
             {
-                return ActionParameter.CreateUserOnNetworkNodeCreation;
+                return ActionParameter.CreateUserOnNetworkNode;
             }
 
             return 0;
@@ -156,7 +155,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             if (WithoutVpnServerFunction)
             {
-                return TemplateNodeType.VpnServer;
+                return TemplateNodeType.Coordinator;
             }
 
             return TemplateNodeType.Endpoint;
@@ -174,12 +173,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
         private QueryObject BuildAvailableCoordinatorsQuery()
         {
-            var query = new QueryObject(DomainModel.Coordinators, false, false);
+            var query = new QueryObject(DomainModel.Coordinator, false, false);
             query.Filters["Network.Id"] = DtoProxy.NetworkId;
             
             // The current peer is excluded, so the chooser only offers a different gateway; with
             // no peer yet, the id is 0.
-            query.Filters.AddProperty("Id", SelectedCoordinatorId, FilterOperator.Inequality);
+            query.Filters.AddProperty("Id", SelectedCoordinatorId, FilterOperator.NotEquals);
 
             return query;
         }
@@ -229,7 +228,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </summary>
         private bool GetTemplateContainerExists()
         {
-            var query = new QueryObject(DomainModel.Templates, false, false);
+            var query = new QueryObject(DomainModel.TemplateContainer, false, false);
 
             query.Filters["NodeType"] = TemplateNodeType.Endpoint;
             if (service.GetObjectsCountByQuery(query) != 0)
@@ -237,7 +236,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 return true;
             }
 
-            query.Filters["NodeType"] = TemplateNodeType.VpnServer;
+            query.Filters["NodeType"] = TemplateNodeType.Coordinator;
             if (service.GetObjectsCountByQuery(query) != 0)
             {
                 return true;

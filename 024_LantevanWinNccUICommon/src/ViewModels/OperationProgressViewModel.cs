@@ -118,7 +118,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // Cancel stays enabled in every state except Completed and Canceled, including
             // Starting and unknown states.
-            get { return WorkState != WorkState.Completed && WorkState != WorkState.Canceled; }
+            get { return WorkState != WorkState.WorkCompleted && WorkState != WorkState.WorkAborted; }
         }
 
 
@@ -129,13 +129,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // Exactly the complement of IsCancelButtonEnabled: one of Cancel or Close is always
             // usable.
-            get { return (WorkState == WorkState.Completed) || (WorkState == WorkState.Canceled); }
+            get { return (WorkState == WorkState.WorkCompleted) || (WorkState == WorkState.WorkAborted); }
         }
 
 
         public virtual bool IsReportButtonEnabled
         {
-            get { return WorkState == WorkState.Completed; }
+            get { return WorkState == WorkState.WorkCompleted; }
         }
 
 
@@ -173,7 +173,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             {
                 // The percentage appears in the title only while in progress and only if one was
                 // reported; otherwise just the plain title.
-                return ((WorkState == WorkState.InProgress) && PercentageOperation.HasValue)
+                return ((WorkState == WorkState.ProgressChanged) && PercentageOperation.HasValue)
                     ? String.Format("{0} ({1}%)", WindowTitle, PercentageOperation.Value)
                     : WindowTitle;
             }
@@ -289,10 +289,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             if (args.OperationType == LongRunningOperationType.None)
                 throw new ArgumentException(Resources.OperationTypeIsNotSet, "args");
 
-            if (args.OperationType == LongRunningOperationType.CreatingSites)
+            if (args.OperationType == LongRunningOperationType.DictionariesCreation)
                 return new DictionariesCreationOperationProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.SendingEvelope)
+            if (args.OperationType == LongRunningOperationType.EnvelopesCreation)
                 return new EvelopeShippingOperationProgressViewModel(args);
 
             if (args.OperationType == LongRunningOperationType.ImportProcessing)
@@ -304,37 +304,37 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             if (args.OperationType == LongRunningOperationType.ExportCreation)
                 return new ExportCreationOperationProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.ExportSaving)
+            if (args.OperationType == LongRunningOperationType.SaveOnDisk)
                 return new ExportSavingOperationProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.ExportSendingViaMftp)
+            if (args.OperationType == LongRunningOperationType.SendViaMftp)
                 return new ExportSendingViaMftpOperationProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.UploadApplication)
+            if (args.OperationType == LongRunningOperationType.SaveSoftwareUpdate)
                 return new UploadAppProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.CreateLinksByTamplate)
+            if (args.OperationType == LongRunningOperationType.LinkByTemplate)
                 return new CreateLinksByTemplateOperationProgressViewModel(args);
 
             if (args.OperationType == LongRunningOperationType.RemoveTrustedNetwork)
                 return new RemoveTrustedNetworkOperationProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.CreatingAndSendingExports)
+            if (args.OperationType == LongRunningOperationType.CreateAndSendExport)
                 return new ExportCreationAndSendingProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.ApplyingTemplateToCoordinators)
+            if (args.OperationType == LongRunningOperationType.ApplyTemplateToCoordinators)
                 return new ApplyingTemplateToCoordinatorsProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.ApplyingTemplateToWorkstations)
+            if (args.OperationType == LongRunningOperationType.ApplyTemplateToWorkstations)
                 return new ApplyingTemplateToWorkstationsProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.ApplyingTemplateToEndpoints)
+            if (args.OperationType == LongRunningOperationType.ApplyTemplateToEndpoint)
                 return new ApplyingTemplateToEndpointsProgressViewModel(args);
             
-            if (args.OperationType == LongRunningOperationType.ApplyingTemplateToNetworkObjects)
+            if (args.OperationType == LongRunningOperationType.ApplyTemplateToNetworkObjects)
                 return new ApplyingTemplateToNetworkObjectsProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.ApplyingTemplates)
+            if (args.OperationType == LongRunningOperationType.ApplyTemplates)
                 return new ApplyingTemplatesProgressViewModel(args);
 
             if (args.OperationType == LongRunningOperationType.CreateLinks)
@@ -343,34 +343,34 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             if (args.OperationType == LongRunningOperationType.DeleteLinks)
                 return new DeletingLinksProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.PlaceNodeToGroup)
+            if (args.OperationType == LongRunningOperationType.RegisterNodeInNetworkGroup)
                 return new RegisterNodeInGroupProgressViewModel(args);
             
-            if (args.OperationType == LongRunningOperationType.PlaceNetworkGroupToGroup)
+            if (args.OperationType == LongRunningOperationType.RegisterNetworkGroupInNode)
                 return new RegisterNetworkGroupInNodeProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.DeleteGroup)
+            if (args.OperationType == LongRunningOperationType.NetworkGroupRemoving)
                 return new DeleteNetworkGroupViewModel(args);
             
-            if (args.OperationType == LongRunningOperationType.RemoveNodeFromGroup)
+            if (args.OperationType == LongRunningOperationType.DeletingNodeFromGroup)
                 return new DeleteNodeFromGroupViewModel(args);
             
-            if (args.OperationType == LongRunningOperationType.RemoveNetworkGroupFromNode)
+            if (args.OperationType == LongRunningOperationType.DeletingGroupFromNode)
                 return new DeletingGroupFromNodeViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.CreateLinksBetweenGroups)
+            if (args.OperationType == LongRunningOperationType.CreateLinksBetweenNetworkGroups)
                 return new CreatingLinksBetweenGroupsProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.DeleteLinksBetweenGroups)
+            if (args.OperationType == LongRunningOperationType.DeleteLinksBetweenNetworkGroups)
                 return new DeleteLinksBetweenGroupsProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.CreateLinksBetweenGroupsAndNodes)
+            if (args.OperationType == LongRunningOperationType.CreateLinkBetweenNetworkGroupAndNode)
                 return new CreateLinksBetweenGroupsAndNodesProgressViewModel(args);
 
             if (args.OperationType == LongRunningOperationType.CreateLinkBetweenNetworkGroupAndNodeAtNodeSide)
                 return new CreateLinkBetweenNetworkGroupAndNodeAtNodeSideProgressViewModel(args);
 
-            if (args.OperationType == LongRunningOperationType.DeleteLinksBetweenGroupsAndNodes)
+            if (args.OperationType == LongRunningOperationType.DeleteLinkBetweenNetworkGroupAndNode)
                 return new DeleteLinksBetweenGroupsAndNodesProgressViewModel(args);
 
             if (args.OperationType == LongRunningOperationType.DeleteLinkBetweenNetworkGroupAndNodeAtNodeSide)
@@ -448,13 +448,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             switch (args.WorkState)
             {
-                case WorkState.Starting:
+                case WorkState.WorkStarted:
                     var startMessage =
                         String.Format(Resources.StartingOperation, WindowTitle);
 
                     return new OperationProgressLogMessage(startMessage, MessageType.Information);
 
-                case WorkState.InProgress:
+                case WorkState.ProgressChanged:
                     // Only updates the percentage and title; returning null means progress ticks
                     // are not logged.
                     PercentageOperation = args.Percentage.HasValue ? (uint?)args.Percentage : null;
@@ -462,7 +462,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                     Notify(() => TitleWithPercent);
                     return null;
 
-                case WorkState.Completed:
+                case WorkState.WorkCompleted:
                     // Successful count is Total minus errors in uint; more errors than Total wraps
                     // around.
                     var count = Total - args.ErrorsCount;
@@ -511,11 +511,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // Total and CurrentIndex.
             InitializeProperties(args);
 
-            if (args.WorkState == WorkState.InProgress)
+            if (args.WorkState == WorkState.ProgressChanged)
                 SetProgressChangedProperties(args);
-            else if (args.WorkState == WorkState.Canceled)
+            else if (args.WorkState == WorkState.WorkAborted)
                 DialogService.SetDialogResultForWindow(DialogId, true);
-            else if (args.WorkState == WorkState.Completed)
+            else if (args.WorkState == WorkState.WorkCompleted)
                 SetProgressCompletedProperties(args);
 
             // The log message is built after the properties are set, so it sees the updated Total.
@@ -575,7 +575,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // follows IsReportButtonEnabled, which in the base is the same condition but can be
             // overridden.
             operationLogViewModel.CanSaveEvents = IsCancelButtonVisible
-                ? WorkState == WorkState.Completed
+                ? WorkState == WorkState.WorkCompleted
                 : IsReportButtonEnabled;
 
             // A missing percentage keeps the last value rather than clearing it.

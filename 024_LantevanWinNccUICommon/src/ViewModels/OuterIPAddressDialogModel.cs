@@ -2,7 +2,6 @@ using System.Linq;
 using System.Windows;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.UICommon.Commands;
-using Lantevan.WinNcc.UICommon.Localization;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 

@@ -138,28 +138,28 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // While this view is not selected, every event is ignored unless it touches the
             // licence information, so a deselected view still picks up licence changes.
-            if (!IsSelected && !HasEventForDomainModels(args, DomainModel.LicenseInformation))
+            if (!IsSelected && !HasEventForDomainModels(args, DomainModel.License))
             {
                 return;
             }
 
             if (HasEventForDomainModels(args,
                                         DomainModel.AppliedTask,
-                                        DomainModel.LicenseInformation,
-                                        DomainModel.ApplicationTaskRegistration,
-                                        DomainModel.DependentNetworks))
+                                        DomainModel.License,
+                                        DomainModel.AppliedTaskRegistration,
+                                        DomainModel.Network))
             {
                 UpdateLicenseDependentProperties(true);
             }
 
             var domainModelsForUpdateStatistics = new[]
                                                       {
-                                                          DomainModel.Host,
-                                                          DomainModel.NetAddress,
-                                                          DomainModel.DeviceDescriptor,
-                                                          DomainModel.Host,
-                                                          DomainModel.Template,
-                                                          DomainModel.NetNode
+                                                          DomainModel.Workstation,
+                                                          DomainModel.OwnIPAddress,
+                                                          DomainModel.Endpoint,
+                                                          DomainModel.Workstation,
+                                                          DomainModel.TemplateContainer,
+                                                          DomainModel.NetworkNode
                                                       };
 
             if (args.EventsData.OfType<BaseCompositeEvent>().Any(compositeEvent => domainModelsForUpdateStatistics.Contains(compositeEvent.EntityType)))
@@ -172,9 +172,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // An association event of type All counts here only together with a NetNode event that
             // is not a modification, meaning a node was added or removed. Only then are the
             // statistics reloaded a second time.
-            if (args.EventsData.OfType<CompositeAssociationEventData>().Any(associationEventData => associationEventData.AssociationType == AssociationType.All))
+            if (args.EventsData.OfType<CompositeAssociationEventData>().Any(associationEventData => associationEventData.AssociationType == AssociationType.NetworkWithNetworkObject))
             {
-                if (compositeObjectEvents.Any(compositeObjectEventData => compositeObjectEventData.EntityType == DomainModel.NetNode &&
+                if (compositeObjectEvents.Any(compositeObjectEventData => compositeObjectEventData.EntityType == DomainModel.NetworkNode &&
                                                                           compositeObjectEventData.EventType != DomainEventType.Modified))
                 {
                     UpdateNetworkStatistics();
@@ -187,7 +187,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // A finished model-components processing run may have changed roles and registrations,
             // so everything derived from the licence is reloaded.
             if (args.OperationType == LongRunningOperationType.ProcessingModelComponents &&
-                args.WorkState == WorkState.Complete)
+                args.WorkState == WorkState.WorkCompleted)
             {
                 UpdateLicenseDependentProperties(true);
             }
@@ -265,7 +265,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         private void InitTemplates()
         {
             templates = new CountedCollectionViewModel<TemplateContainerDto, QueryObject>(Context);
-            templates.QueryOfDefaultDataLoader = new QueryObject(DomainModel.NetNodeTemplate, false, false);
+            templates.QueryOfDefaultDataLoader = new QueryObject(DomainModel.TemplateContainer, false, false);
             // The templates load once here, right after their query is set. Later changes come
             // through the collection's own refreshes.
             Templates.Refresh();

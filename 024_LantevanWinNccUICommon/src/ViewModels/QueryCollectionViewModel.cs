@@ -42,7 +42,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </summary>
         /// <param name="model">Объект, связанный с вьюмоделью.</param>
         public QueryCollectionViewModel(BaseDto model)
-            : this(ContextFactory.GetContextForDto(model, null))
+            : this(ContextFactory.GetContextForDto(model))
         {
         }
 
@@ -250,13 +250,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // reload is requested. Changes and association events affect only order, so a resort
             // is enough.
             if (objectEvents.Any(
-                arg => arg.EventType == DomainEventType.Created || arg.EventType == DomainEventType.Deleted))
+                arg => arg.EventType == DomainEventType.Added || arg.EventType == DomainEventType.Deleted))
             {
                 ClearCheckedItems();
                 NeedsRefresh = true;
             }
             else if (objectEvents.Any(
-                arg => arg.EventType == DomainEventType.Changed) || associationEvents.Any())
+                arg => arg.EventType == DomainEventType.Modified) || associationEvents.Any())
             {
                 NeedResort = true;
             }

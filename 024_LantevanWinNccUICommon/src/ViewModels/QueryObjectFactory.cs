@@ -1,7 +1,6 @@
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {
     using Contracts;
-    using Contracts.Entities;
     using Contracts.Enumerations;
     using Contracts.QueryObjects;
 
@@ -15,13 +14,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                              {
                                  SourceType = DomainModel.NetworkNode,
                                  TargetType = DomainModel.NetworkGroup,
-                                 AssociationType = CrossType.NetAndNetnode,
+                                 AssociationType = CrossType.NetworkGroupNodeLink,
                                  IsLinked = true,
                                  SourceId = networkNodeId
                              };
 
             // Groups whose inner network identifier is 0 are excluded from the result.
-            entity.Filters.SetProperty("InnerNetworkIdentifier", 0, FilterOperator.NotEqual);
+            entity.Filters.SetProperty("InnerNetworkIdentifier", 0, FilterOperator.NotEquals);
             // Set through the indexer here, while the sibling method uses SetProperty with its
             // default operator.
             entity.Filters["Network"] = networkId;
@@ -39,8 +38,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 SourceId = networkNodeId
             };
 
-            entity.Filters.SetProperty("InnerNetworkIdentifier", 0, FilterOperator.NotEqual);
-            entity.Filters.SetProperty("Network", networkId);
+            entity.Filters.SetProperty("InnerNetworkIdentifier", 0, FilterOperator.NotEquals);
+            entity.Filters.SetProperty("Network", networkId, FilterOperator.Equals);
 
             return entity;
         }
@@ -54,7 +53,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             };
             // No source or network filter, so this returns all groups with a nonzero inner network
             // identifier, without deep loading.
-            entity.Filters.SetProperty("InnerNetworkIdentifier", 0, FilterOperator.NotEqual);
+            entity.Filters.SetProperty("InnerNetworkIdentifier", 0, FilterOperator.NotEquals);
 
             return entity;
         }

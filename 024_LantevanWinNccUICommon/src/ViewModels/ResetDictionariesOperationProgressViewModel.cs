@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             get
             {
-                return WorkState == WorkState.Completed;
+                return WorkState == WorkState.WorkCompleted;
             }
         }
 

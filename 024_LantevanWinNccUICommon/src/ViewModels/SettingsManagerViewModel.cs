@@ -102,12 +102,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // Only security settings are reloaded after a save, presumably because they may differ
             // from what was sent.
-            if (args.OperationType == LongRunningOperationType.SaveSettings && args.WorkState == WorkState.Finished)
+            if (args.OperationType == LongRunningOperationType.SaveSettings && args.WorkState == WorkState.WorkCompleted)
             {
                 SecuritySettingViewModel securityModel = Children.OfType<SecuritySettingViewModel>().FirstOrDefault();
                 if (securityModel != null)
                 {
-                    manager.LoadSettings(SettingsType.SecuritySettings);
+                    manager.LoadSettings(SettingsType.Security);
                     securityModel.Refresh();
                 }
             }
@@ -147,7 +147,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
         private void NotifyOnPasswordSettingsChanged()
         {
-            var viewModel = Children.OfType<SettingsViewModel>().FirstOrDefault(x => x.SettingsType == SettingsType.SecuritySettings);
+            var viewModel = Children.OfType<SettingsViewModel>().FirstOrDefault(x => x.SettingsType == SettingsType.Security);
             if (viewModel == null)
             {
                 return;

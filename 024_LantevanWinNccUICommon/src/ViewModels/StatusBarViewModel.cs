@@ -7,6 +7,7 @@ using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
+using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 
 #endregion
@@ -41,11 +42,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 // error is logged, the getter returns -1, and the next read tries again.
                 if (changedNodesCount == -1) try
                 {
-                    var query = new QueryObject {TargetType = DomainModel.Node};
+                    var query = new QueryObject {TargetType = DomainModel.NetworkNode};
 
                     // Counts only Modified nodes that belong to this view model's network.
                     query.Filters["Network.Id"] = DtoProxy.Id;
-                    query.Filters["SummaryKeyInfoState"] = Status.Modified;
+                    query.Filters["SummaryKeyInfoState"] = SummaryKeyInfoState.NotFormed;
                     changedNodesCount = ViewModel.service.GetObjectsCountByQuery(query);
                 }
                 catch (Exception e)
@@ -65,7 +66,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 .Where(
                     arg =>
                         new[]
-                        {DomainModel.Node, DomainModel.Connection, DomainModel.Network}.Contains(arg.EntityType))
+                        {DomainModel.NetworkNode, DomainModel.NetworkNodesLink, DomainModel.Network}.Contains(arg.EntityType))
                 .Count() > 0)
             {
                 changedNodesCount = -1;

@@ -9,8 +9,6 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
     using Lantevan.WinNcc.Contracts.Dto;
     using Lantevan.WinNcc.UICommon.Commands;
     using Lantevan.WinNcc.UICommon.Attributes;
-    using Lantevan.WinNcc.UICommon.ObjectModel;
-    using Lantevan.WinNcc.UICommon.ViewModels.ObjectCreationModels.ParameterAttributes.GUIData;
     using Lantevan.WinNcc.Contracts.QueryObjects;
     using Lantevan.WinNcc.Core;
     using Lantevan.WinNcc.UICommon.Properties;

@@ -8,7 +8,7 @@ using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.ViewModels.MessageBoxViewModels;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
-using Microsoft.Practices.ObjectBuilder2;
+using Microsoft.Practices.EnterpriseLibrary.Common.Utility;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

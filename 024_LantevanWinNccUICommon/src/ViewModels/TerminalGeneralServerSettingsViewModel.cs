@@ -583,7 +583,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			{
 				// Gateway and NCC flags are only updated for the matching node type. For other
 				// types they keep their previous values.
-				if (node.DomainType == DomainModel.Gateway)
+				if (node.DomainType == DomainModel.Coordinator)
 				{
 					IsGateway = (node as CoordinatorDto).IsGateway;
 				}

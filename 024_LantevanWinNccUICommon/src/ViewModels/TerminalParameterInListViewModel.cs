@@ -3,7 +3,6 @@ using System.Linq;
 using Lantevan.WinNcc.Contracts.Terminal;
 using Lantevan.WinNcc.UICommon.Attributes;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.ViewModels.ModelWrappers.Dto;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

@@ -6,7 +6,6 @@ using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Terminal;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.UICommon.Collections;
-using Lantevan.WinNcc.UICommon.ViewModels.ModelWrappers.Dto;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

@@ -4,7 +4,6 @@ using Lantevan.WinNcc.Contracts.Terminal;
 using System.Collections.Generic;
 using System.Linq;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.ViewModels.ModelWrappers.Dto;
 using Lantevan.WinNcc.Edm;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
@@ -62,7 +61,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                     // Only the first Terminal-type entry is used; any further entries of that type
                     // are ignored.
                     this.terminalSettings = configSettings.FirstOrDefault(
-                        item => item.SettingsType == ConfigSettingsType.Terminal);
+                        item => item.SettingsType == ConfigSettingsType.ViPNetTerminal);
                 }
                 return terminalSettings;
             }
@@ -134,7 +133,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             var newTerminalSettings = new ConfigurationSettingsForNetworkNodeDto
             {
                 NetworkNodeId = this.DtoProxy.Id,
-                SettingsType = ConfigSettingsType.Terminal,
+                SettingsType = ConfigSettingsType.ViPNetTerminal,
                 Settings = terminalSettings
             };
             // Throws if ConfigurationSettings is null, because the cast property returned null.

@@ -6,7 +6,6 @@ using Lantevan.WinNcc.Contracts.ConfigSettings.Terminal;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Terminal;
 using Lantevan.WinNcc.Core.Extensions;
-using Lantevan.WinNcc.ServiceLocator;
 using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Helpers;

@@ -203,7 +203,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // items, since they can change which users and nodes are shared.
             if (args.EventsData.OfType<CompositeAssociationEventData>()
                     .Where(tmpArg => tmpArg.ObjectIdentifiers.Contains(DtoProxy.Id))
-                    .Any(tmpArg => (AssociationType.NccOwner == tmpArg.AssociationType)))
+                    .Any(tmpArg => (AssociationType.NetworkWithExportedObject == tmpArg.AssociationType)))
             {
                 // linkedUsers and exportedNodes are created in the constructor, so they are never
                 // null here after construction.
@@ -262,7 +262,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 return;
             }
 
-            var queryOwn = new QueryObject(DomainModel.LicenseFunctionality);
+            var queryOwn = new QueryObject(DomainModel.License);
             queryOwn.Filters["Network.Id"] = DtoProxy.Id;
             var queryAppliedTasks = new QueryObject(DomainModel.AppliedTask);
 
@@ -270,9 +270,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 ViewModel.service.GetEntityObjectsByQuery(queryAppliedTasks).OfType<AppliedTaskDto>().ToList();
             var mandatoryConstraints = new[]
                                            {
-                                               LicenseCategory.LicenseNetworkLimit, 
-                                               LicenseCategory.LicenseHostLimit, 
-                                               LicenseCategory.LicenseUserLimit
+                                               LicenseCategory.NetworkObjectsLimitCount, 
+                                               LicenseCategory.NetworkObjectsLimitCount, 
+                                               LicenseCategory.NetworkObjectsLimitCount
                                            };
             // A null argument is passed to get the limits still free for distribution.
             var networkLicenseDto = ViewModel.service.GetAvailableLicenseConstraints(null);

@@ -66,15 +66,15 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             get
             {
-                if (ImportStatus == ImportStatus.Yes)
+                if (ImportStatus == ImportStatus.RequireProcessing)
                 {
                     return NetworkInteractionStatus.HasImport;
                 }
-                if (ExportStatus == ExportStatus.Yes)
+                if (ExportStatus == ExportStatus.RequireSending)
                 {
                     return NetworkInteractionStatus.HasExport;
                 }
-                if (ExportStatus == ExportStatus.ReadyToCreate)
+                if (ExportStatus == ExportStatus.RequireCreating)
                 {
                     return NetworkInteractionStatus.HasToCreateExport;
                 }
@@ -119,9 +119,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </summary>
         protected override bool CheckShouldGetUserAttention()
         {
-            return this.ImportStatus == ImportStatus.Yes
-                || this.ExportStatus == ExportStatus.Yes
-                || this.ExportStatus == ExportStatus.ReadyToCreate;
+            return this.ImportStatus == ImportStatus.RequireProcessing
+                || this.ExportStatus == ExportStatus.RequireSending
+                || this.ExportStatus == ExportStatus.RequireCreating;
         }
 
         #endregion
@@ -135,7 +135,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             base.OnEventsOccured(sender, args);
             if (args.EventsData.Any((item) => 
-                item is ProgressChangedEventData && (item as ProgressChangedEventData).WorkState == WorkState.Completed))
+                item is ProgressChangedEventData && (item as ProgressChangedEventData).WorkState == WorkState.WorkCompleted))
             {
                 Notify(() => NetworkStatistics);
             }
@@ -144,12 +144,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 arg.EntityType == DomainModel.Network))
             {
                 if (args.EventsData.OfType<CompositeObjectEventData>().Any(
-                    arg => arg.EntityType == DomainModel.Network && arg.EventType == DomainEventType.PropertyChanged && arg.ObjectIdentifiers.Contains(this.DtoProxy.Id)))
+                    arg => arg.EntityType == DomainModel.Network && arg.EventType == DomainEventType.Modified && arg.ObjectIdentifiers.Contains(this.DtoProxy.Id)))
                 {
                     return;
                 }
                 if (args.EventsData.OfType<CompositeAssociationEventData>().Any(
-                    arg => arg.AssociationType == AssociationType.NetworkCoordinator && arg.ObjectIdentifiers.Contains(this.DtoProxy.Id)))
+                    arg => arg.AssociationType == AssociationType.GatewayOwnCoordinator && arg.ObjectIdentifiers.Contains(this.DtoProxy.Id)))
                 {
                     this.Context.Refresh();
                 }

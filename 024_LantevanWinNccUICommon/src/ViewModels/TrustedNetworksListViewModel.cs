@@ -30,7 +30,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             var ownNetwork = service.GetOwnNetwork();
 
             QueryOfDefaultDataLoader = new QueryObject(DomainModel.Network);
-            QueryOfDefaultDataLoader.Filters.AddProperty("Id", ownNetwork.Id, FilterOperator.NotEqual);
+            QueryOfDefaultDataLoader.Filters.AddProperty("Id", ownNetwork.Id, FilterOperator.NotEquals);
 
             // Loads the list only after the filter above is set; otherwise the own network would
             // appear in it.
@@ -54,7 +54,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             {
                 NeedResort = true;
             }
-            else if (args.EventsData.OfType<ProgressChangedEventData>().Any(arg => arg.WorkState == WorkState.Finished &&
+            else if (args.EventsData.OfType<ProgressChangedEventData>().Any(arg => arg.WorkState == WorkState.WorkCompleted &&
                 (arg.OperationType == LongRunningOperationType.TrustedNetworksConfigurationFileParsingOperation ||
                 arg.OperationType == LongRunningOperationType.SaveNetworkAsOperation ||
                 arg.OperationType == LongRunningOperationType.WriteTrustedNetworksOperation ||

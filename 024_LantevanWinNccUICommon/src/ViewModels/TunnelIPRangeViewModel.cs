@@ -3,9 +3,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
     using System.Net;
 
     using Lantevan.WinNcc.Contracts.Dto;
-    using Lantevan.WinNcc.UICommon.ObjectModel;
     using Lantevan.WinNcc.UICommon.Properties;
-    using Lantevan.WinNcc.UICommon.ViewModels.ObjectCreationModels.ParameterAttributes.GUIData;
 
     /// <summary>
     /// Определяет поведение модели представления для отображения информации об одном диапазоне ip адресов.

@@ -10,14 +10,10 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Core;
-using Lantevan.WinNcc.Core.ContractEnumerations;
-using Lantevan.WinNcc.Core.Diagnostics;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.ModelContracts;
 using Lantevan.WinNcc.UICommon.Commands;
-using Lantevan.WinNcc.UICommon.ContractHelpers.Validation;
-using Lantevan.WinNcc.UICommon.Modeling;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 
@@ -259,14 +255,15 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             get
             {
-                return NodeDto.TunnelsCount;
+                // Число туннелей есть у координатора и у Endpoint, но не в базовом NetworkNodeDto.
+                return ((dynamic)NodeDto).TunnelsCount;
             }
 
             set
             {
-                if (NodeDto.TunnelsCount != value)
+                if (((dynamic)NodeDto).TunnelsCount != value)
                 {
-                    NodeDto.TunnelsCount = value;
+                    ((dynamic)NodeDto).TunnelsCount = value;
 
                     Notify("TunnelsCount");
                     Notify("MaximumTunnelsCount");
@@ -321,7 +318,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
                 // A warning in the reply means the server did not take the change as sent, so the
                 // context is reloaded from the server.
-                if (operations.Any(x => x.MessageType == MessageType.Exclamation))
+                if (operations.Any(x => x.MessageType == MessageType.Warning))
                 {
                     Context.Refresh();
                     OnContextRefreshed();
@@ -379,7 +376,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             // The registered property value holds addresses separated by semicolons; empty parts
             // are dropped.
-            var ipAddresses = atrs.Select(atr => atr.AdditionalProperties[AppliedTaskRegistrationPropertyName.PropertyValue])
+            var ipAddresses = atrs.Select(atr => atr.AdditionalProperties[AppliedTaskRegistrationPropertyName.IpAddress])
                                   .SelectMany(adrs => (adrs.GetValue() as string).Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries));
 
             var areInTunnel = ipAddresses.Select(ipAddress => vmToRemove.Any(tunnelIpRange => tunnelIpRange.UseSingleIPAddress ?

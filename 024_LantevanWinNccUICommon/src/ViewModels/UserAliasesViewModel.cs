@@ -187,7 +187,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 Id = aliasViewModel.DtoProxy.Id
             };
 
-            var model = new UserAliasViewModel(ContextFactory.GetCopyContext<UserAliasDto>(aliasDto))
+            var model = new UserAliasViewModel(ContextFactory.GetCopyContext(aliasDto))
             {
                 ViewModelTemplate = "UserAliasPresenterTemplate",
                 CheckUniqueness = () =>

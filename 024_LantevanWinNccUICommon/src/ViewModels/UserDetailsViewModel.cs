@@ -102,9 +102,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
 			// Matches links where the user is on either side; the filter is built with true, and
 			// both properties compare against the same id.
-			var userFilters = new Filter(true);
-			userFilters.SetProperty("FirstLinkedUserId", context.Value.Id, FilterOperator.Equal);
-			userFilters.SetProperty("SecondLinkedUserId", context.Value.Id, FilterOperator.Equal);
+			var userFilters = new Filter(false, true);
+			userFilters.SetProperty("FirstLinkedUserId", context.Value.Id, FilterOperator.Equals);
+			userFilters.SetProperty("SecondLinkedUserId", context.Value.Id, FilterOperator.Equals);
 			this.linkedUsers.QueryOfDefaultDataLoader.Filters.SubFiltersList.Add(userFilters);
 			// Reapplies the network filter after the user sub-filter is added so the next load
 			// uses both.
@@ -156,7 +156,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 				arg => arg.ObjectIdentifiers.Contains(this.DtoProxy.Id)
 				       && arg.EntityType == DomainModel.User);
 			if (associationEvents.Any(
-				ed => ed.AssociationType == AssociationType.UsersInNetworkNodes || ed.AssociationType == AssociationType.UsersInDivisions))
+				ed => ed.AssociationType == AssociationType.Collective || ed.AssociationType == AssociationType.UserWithDivision))
 			{
 				// A change in node or division membership for this user clears checked node rows
 				// and reloads them.
@@ -180,7 +180,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 					linkedUsers.QueryOfDefaultDataLoader = new QueryLinkObject(
 						DomainModel.User,
 						DomainModel.User,
-						CrossType.All);
+						CrossType.UsersLink);
 					linkedUsers.OverlayText = Resources.CantSetLinksForUser;
 
 					foreach (CommandBase command in linkedUsers.Commands.OfType<CommandBase>())
@@ -211,7 +211,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 		{
 			// RefreshNetworksFilter may replace the query object, so it is read back before it is
 			// handed to the data loader.
-			var sharedQuery = new QueryObject { TargetType = DomainModel.UserLink };
+			var sharedQuery = new QueryObject { TargetType = DomainModel.UsersLink };
 
 			this.linkedUsers.QueryOfDefaultDataLoader = sharedQuery;
 			this.linkedUsers.RefreshNetworksFilter();
@@ -224,7 +224,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 				this.DtoProxy.Id,
 				sharedQuery));
 
-			linkedDivisions.QueryOfDefaultDataLoader = new QueryObject(DomainModel.DivisionLink, false, false);
+			linkedDivisions.QueryOfDefaultDataLoader = new QueryObject(DomainModel.UserDivisionLink, false, false);
 			// Limits division links to this user by id.
 			linkedDivisions.QueryOfDefaultDataLoader.Filters["User"] = this.DtoProxy.Id;
 			linkedDivisions.RefreshNetworksFilter();
@@ -237,8 +237,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			registeredOnNodes.QueryOfDefaultDataLoader = new QueryLinkObject
 				{
 					SourceType = DomainModel.User,
-					TargetType = DomainModel.Node,
-					AssociationType = CrossType.One,
+					TargetType = DomainModel.NetworkNode,
+					AssociationType = CrossType.Collective,
 					IsLinked = true,
 					SourceId = this.DtoProxy.Id
 				};
@@ -320,7 +320,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			this.linkedDivisions.EnabledInReadOnlyState = false;
 			// Overwritten in the constructor by the registration filter once the sections are
 			// built.
-			this.linkedDivisions.Filter = dtoModel => dtoModel.LinkStatus != LinkStatus.Deleted;
+			this.linkedDivisions.Filter = dtoModel => dtoModel.LinkStatus != LinkStatus.NotSet;
 			// A link cannot be removed while the user is registered in that division; such rows
 			// are flagged with HasTechnicalReason instead.
 			this.linkedDivisions.CanDelete = dto =>
@@ -344,7 +344,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 				};
 
 			var createLinkWithUserCommand = InitializeUsersLinkCommandByTemplate();
-			createLinkWithUserCommand.DefaultTemplateType = LinkTemplateType.LinkUserAndUserGroup;
+			createLinkWithUserCommand.DefaultTemplateType = LinkTemplateType.All;
 
 			createLinkCommand.Name = Resources.DivisionLinks2;
 			createLinkWithUserCommand.Name = Resources.CommunicationModel2;
@@ -363,7 +363,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 							EnabledInReadOnlyState = true,
 							WarningDescription = Resources.LinksWithSelectedUserGroupsWillBeDeleted
 						},
-					new ForeignLinkProxyCommand { Name = Resources.Links2, DomainContext = DomainModel.DivisionLink }
+					new ForeignLinkProxyCommand { Name = Resources.Links2, DomainContext = DomainModel.UserDivisionLink }
 				};
 
 			// Only the listed columns can be shown; every other column is hidden and left out of
@@ -434,7 +434,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			this.linkedUsers.Filter =
 				dtoModel =>
 					{
-						if (dtoModel.LinkStatus == LinkStatus.Deleted)
+						if (dtoModel.LinkStatus == LinkStatus.NotSet)
 						{
 							return false;
 						}
@@ -445,7 +445,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			// delegates.
 			this.createUsersLinkCommand = InitializeUsersLinkCommand();
 			this.createUsersLinkByTemplateUser = InitializeUsersLinkCommandByTemplate();
-			this.createUsersLinkByTemplateUser.DefaultTemplateType = LinkTemplateType.LinkUserAndUser;
+			this.createUsersLinkByTemplateUser.DefaultTemplateType = LinkTemplateType.User;
 			this.createUsersLinkByTemplateUser.AutomationId = "CreateUsersLinkByTemplateUser";
 
 			this.createUsersLinkCommand.Name = Resources.linksWithUsers2;
@@ -471,7 +471,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 							EnabledInReadOnlyState = true,
 							WarningDescription = Resources.LinkesWithSelectedUsersWillBeDeleted
 						},
-					new ForeignLinkProxyCommand { Name = Resources.Links2, DomainContext = DomainModel.UserLink }
+					new ForeignLinkProxyCommand { Name = Resources.Links2, DomainContext = DomainModel.UsersLink }
 				};
 
 			this.linkedUsers.SetColumnsDelegate = columns =>

@@ -5,7 +5,6 @@ using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.ModelContracts.Enumerations;
 using Lantevan.WinNcc.UICommon.Attributes;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.ViewModelContract;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {

@@ -4,7 +4,6 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.ModelContracts.Enumerations;
 using Lantevan.WinNcc.UICommon.Attributes;
-using Lantevan.WinNcc.UICommon.ModelExtenderContracts;
 using Lantevan.WinNcc.UICommon.Properties;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
@@ -15,7 +14,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 	/// <remarks>
 	/// Требует наличия Context в качестве контекста моделей связей пользователей с пользователем.
 	/// </remarks>
-	[DefaultViewForType(ModelType = DomainModel.UserUserLink)]
+	[DefaultViewForType(ModelType = DomainModel.UsersLink)]
 	public class UserUserLinkViewModel : BaseLinkViewModel
 	{
 		#region Fields

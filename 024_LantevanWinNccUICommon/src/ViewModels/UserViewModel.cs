@@ -9,7 +9,6 @@ using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
-using Lantevan.WinNcc.Utils;
 using Unity;
 using System;
 using System.Collections.Generic;
@@ -39,7 +38,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         public UserViewModel(IModelContext<BaseDto> model) : base(model)
         {
             ViewModelTemplate = "UserTemplate";
-            ownNetwork = this.ViewModel.service.GetOwnNetwork();
+            ownNetwork = ViewModel.service.GetOwnNetwork();
             ShowNetworkNodes = new DelegateCommand { ExecuteDelegate = ExecuteSetNetworkNode };
             // Only Name and Description changes mark the view dirty; choosing a network node alone
             // does not.
@@ -183,10 +182,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // The own network is fetched again here rather than taken from the cached ownNetwork
             // field.
-            var ownNetworkId = this.ViewModel.service.GetOwnNetwork().Id;
+            var ownNetworkId = ViewModel.service.GetOwnNetwork().Id;
             // The current object's id is passed so the user is not reported as clashing with its
             // own name.
-            if (!this.ViewModel.service.IsUserOrDivisionNameUniqueInNetwork(this.UserName, this.Context.Value.Id, ownNetworkId))
+            if (!ViewModel.service.IsUserOrDivisionNameUniqueInNetwork(this.UserName, this.Context.Value.Id, ownNetworkId))
             {
                 CustomMessageBox.Show(Resources.CannotCreateUserWithNameBecauseUserWithNameAlreadyExists);
                 return false;
@@ -203,7 +202,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // Read as an extra save parameter, so it reflects the answer given in the latest
             // SaveData call that asked.
-            return renameWorkstationAction ? ActionParameter.RenameWorkstation : ActionParameter.None;
+            return renameWorkstationAction ? ActionParameter.RenameWorkstationToMatchUser : ActionParameter.None;
         }
 
         /// <summary>
@@ -299,7 +298,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             var query = new QueryLinkObject
             {
-                AssociationType = CrossType.UserToNetworkNode,
+                AssociationType = CrossType.Collective,
                 SourceType = DomainModel.User,
                 TargetType = DomainModel.NetworkNode,
                 IsLinked = true
@@ -309,7 +308,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             // Only NetworkNodeDto results are counted, so other linked object types do not affect
             // the single-node test.
-            var networkNodes = this.ViewModel.service.GetEntityObjectsByQuery(query).OfType<NetworkNodeDto>();
+            var networkNodes = ViewModel.service.GetEntityObjectsByQuery(query).OfType<NetworkNodeDto>();
             if (networkNodes.Count() == 1)
             {
                 var networkNode = networkNodes.First();
@@ -321,7 +320,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 // Reverse query: from the found node to its users, limited to the same network.
                 query = new QueryLinkObject
                 {
-                    AssociationType = CrossType.UserToNetworkNode,
+                    AssociationType = CrossType.Collective,
                     SourceType = DomainModel.NetworkNode,
                     TargetType = DomainModel.User,
                     IsLinked = true
@@ -329,7 +328,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 query.SourceId = networkNode.Id;
                 query.Filters["Network.Id"] = ownNetwork.Id;
 
-                var users = this.ViewModel.service.GetEntityObjectsByQuery(query);
+                var users = ViewModel.service.GetEntityObjectsByQuery(query);
                 if (users.Count() == 1)
                 {
                     return true;

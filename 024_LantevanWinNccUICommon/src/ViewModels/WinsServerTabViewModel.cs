@@ -71,7 +71,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </returns>
         protected override bool? ShowWarning(string caption)
         {
-            return this.CustomMessageBox.Show(Resources.LinksWithWinsServerUsersWillBeCreatedWarning, caption, MessageBoxButton.YesNo);
+            return CustomMessageBox.Show(Resources.LinksWithWinsServerUsersWillBeCreatedWarning, caption, MessageBoxButton.YesNo);
         }
 
         /// <summary>

@@ -18,7 +18,6 @@ using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.DataLoaders;
 using Lantevan.WinNcc.UICommon.Enums;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.ValueConverters;
 using Lantevan.WinNcc.UICommon.ViewModels.AppliedTaskTemplateViewModels;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
@@ -87,7 +86,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 // Only client-type firewall settings are re-bound. Children holding other DTOs or
                 // other node types keep their current context.
                 IEnumerable<DtoObjectViewModel> childModels = firewallSettingsViewModel.Children.OfType<DtoObjectViewModel>()
-                    .Where(mdl => mdl.DtoProxy is FirewallSettingsDto && ((FirewallSettingsDto)mdl.DtoProxy).Settings.NodeType == NodeType.Client);
+                    .Where(mdl => mdl.DtoProxy is FirewallSettingsDto && ((FirewallSettingsDto)mdl.DtoProxy).Settings.NodeType == NodeType.Workstation);
 
                 foreach (var childModel in childModels)
                 {
@@ -117,7 +116,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             // Any event about groups not registered in a node refreshes the linked-groups list and
             // clears its checked items. The event's identifiers are not compared with this node.
-            if (args.EventsData.OfType<CompositeObjectEventData>().Any(arg => arg.EntityType == DomainModel.NetworkGroupsNotRegisteredInNetworkNode))
+            if (args.EventsData.OfType<CompositeObjectEventData>().Any(arg => arg.EntityType == DomainModel.NetworkGroupNodeLink))
             {
                 linkedNetworkGroups.ClearCheckedItemsWithRefresh();
             }
@@ -126,9 +125,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // considered for the lists below.
             var links = args.EventsData.OfType<CompositeAssociationEventData>().Where(arg =>
                 ((BaseCompositeEvent)arg).ObjectIdentifiers.Contains(this.DtoProxy.Id)
-                && ((BaseCompositeEvent)arg).EntityType == DomainModel.NetworkNodeAssociation).ToArray();
+                && ((BaseCompositeEvent)arg).EntityType == DomainModel.NetworkNodesLink).ToArray();
 
-            var updatedLinks = links.Where(x => x.AssociationType == AssociationType.UserAtNetworkNodeRegistration).ToList();
+            var updatedLinks = links.Where(x => x.AssociationType == AssociationType.Collective).ToList();
             // A user-registration change on this node reloads the registered users and drops their
             // checked items.
             if (updatedLinks.Any())
@@ -137,7 +136,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             }
 
             //добавить можно только к выбранному узлу, поэтому из полученных связей можно взять только первую (она будет одна)
-            var networkGroupAssociation = links.FirstOrDefault(x => x.AssociationType == AssociationType.NetworkGroupAtNetworkNode);
+            var networkGroupAssociation = links.FirstOrDefault(x => x.AssociationType == AssociationType.NetworkNodeWithNetworkGroup);
             // The result is only tested for null, so a single matching association is enough to
             // reload the node groups.
             if (networkGroupAssociation != null)
@@ -175,8 +174,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // node's own network.
             registeredUsers.QueryOfDefaultDataLoader = new QueryLinkObject()
             {
-                AssociationType = CrossType.Straight,
-                SourceType = DomainModel.Users,
+                AssociationType = CrossType.Collective,
+                SourceType = DomainModel.User,
                 TargetType = DomainModel.NetworkNode,
                 IsLinked = true,
                 SourceId = DtoProxy.Id
@@ -186,11 +185,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             registeredUsers.Refresh();
 
             var netnodeQuery = new QueryObject() { TargetType = DomainModel.NetworkNodesLink };
-            var filter = new Filter(use: true);
+            var filter = new Filter(false, true);
             // Both link ends are tested against this node's id. How the two conditions combine is
             // decided by Filter.
-            filter.SetProperty("FirstNetworkNode", DtoProxy.Id, FilterOperator.Is);
-            filter.SetProperty("SecondNetworkNode", DtoProxy.Id, FilterOperator.Is);
+            filter.SetProperty("FirstNetworkNode", DtoProxy.Id, FilterOperator.Equals);
+            filter.SetProperty("SecondNetworkNode", DtoProxy.Id, FilterOperator.Equals);
 
             netnodeQuery.Filters.SubFiltersList.Add(filter);
 
@@ -211,7 +210,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             appliedTasks.QueryOfDefaultDataLoader = new QueryObject
             {
-                TargetType = DomainModel.NetworkNodeAppliedTask
+                TargetType = DomainModel.AppliedTaskRegistration
             };
             // The applied-tasks list is limited to tasks of this node by its id.
             appliedTasks.QueryOfDefaultDataLoader.Filters["NetworkNode"] = DtoProxy.Id;
@@ -391,7 +390,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             {
                 // Links in the Inconsistent status are filtered out of this list. All other
                 // statuses are shown.
-                if (dtoModel.LinkStatus == LinkStatus.Inconsistent) //не отображем в текущем мониторе
+                if (dtoModel.LinkStatus == LinkStatus.NotSet) //не отображем в текущем мониторе
                 {
                     return false;
                 }

@@ -51,10 +51,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			{
 				var settingsDto =
 					workstation.FirewallSettings.FirstOrDefault(
-						s => s.Settings.ConfigurationType == ConfigurationType.Client);
+						s => s.Settings.ConfigurationType == ConfigurationType.K0);
 				SelectedConfigurationType = settingsDto != null
 					? settingsDto.Settings.ConfigurationType
-					: ConfigurationType.Workstation;
+					: ConfigurationType.Any;
 			}
 
 			UpdateSettingsViewModels();
@@ -68,12 +68,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			{
 				if (UseIndependentConfigurations)
 				{
-					yield return ConfigurationType.Client;
-					yield return ConfigurationType.Client1;
+					yield return ConfigurationType.K0;
+					yield return ConfigurationType.K1;
 				}
 				else
 				{
-					yield return ConfigurationType.Workstation;
+					yield return ConfigurationType.Any;
 				}
 			}
 		}
@@ -148,11 +148,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 				{
 					firewallSettingsObjectViewModels.Clear();
 					CurrentWorkstation.FirewallSettings.Clear();
-					CreateSettings(ConfigurationType.Client);
-					CreateSettings(ConfigurationType.Client1);
+					CreateSettings(ConfigurationType.K0);
+					CreateSettings(ConfigurationType.K1);
 					// This must run after CreateSettings, so that CurrentSettings finds the new
 					// Client entry when bindings re-read it.
-					SelectedConfigurationType = ConfigurationType.Client;
+					SelectedConfigurationType = ConfigurationType.K0;
 					// ConfigurationList is computed from the settings count, so it has to be
 					// re-announced after the count changes.
 					Notify(() => ConfigurationList);
@@ -164,8 +164,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 				{
 					firewallSettingsObjectViewModels.Clear();
 					CurrentWorkstation.FirewallSettings.Clear();
-					CreateSettings(ConfigurationType.Workstation);
-					SelectedConfigurationType = ConfigurationType.Workstation;
+					CreateSettings(ConfigurationType.Any);
+					SelectedConfigurationType = ConfigurationType.Any;
 					Notify(() => ConfigurationList);
 				}
 
@@ -208,7 +208,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			}
 
 			var settings = CurrentSettings.Settings;
-			if (settings.UseFirewall && settings.FirewallType == FirewallType.EndPointFirewall &&
+			if (settings.UseFirewall && settings.FirewallType == FirewallType.Coordinator &&
 				string.IsNullOrWhiteSpace(CoordinatorName))
 			{
 				return Resources.SpecifyClientFirewallCoordinator;
@@ -220,17 +220,17 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 		private void CreateSettings(ConfigurationType configurationType)
 		{
 			var firewallSettingsDto = ModelsFactory.Container.Resolve<FirewallSettingsDto>();
-			firewallSettingsDto.Settings = service.CreateFirewallSettings(FirewallType.Default, NodeType.Client);
+			firewallSettingsDto.Settings = service.CreateFirewallSettings(FirewallType.StaticNAT, NodeType.Workstation);
 			firewallSettingsDto.Settings.ConfigurationType = configurationType;
 			// Only the shared configuration starts with the firewall enabled. Both independent
 			// configurations start disabled.
-			firewallSettingsDto.Settings.UseFirewall = configurationType == ConfigurationType.Workstation;
+			firewallSettingsDto.Settings.UseFirewall = configurationType == ConfigurationType.Any;
 			CurrentWorkstation.FirewallSettings.Add(firewallSettingsDto);
 			var newSettingsViewModel = new FirewallSettingsObjectViewModel(firewallSettingsDto);
 			var coordFirewallSettings = firewallSettingsDto.Settings as CoordinatorFirewallSettings;
 			// The initial error flag is set for a client firewall that has no positive coordinator
 			// id.
-			if (coordFirewallSettings != null) newSettingsViewModel.HasError = newSettingsViewModel.FirewallType == SelectedFirewall.Client && !(coordFirewallSettings.FirewallCoordinatorId > 0);
+			if (coordFirewallSettings != null) newSettingsViewModel.HasError = newSettingsViewModel.FirewallType == SelectedFirewall.Coordinator && !(coordFirewallSettings.FirewallCoordinatorId > 0);
 
 			// Child edits are forwarded as a workstation-level change so the owning editor sees
 			// the settings as modified.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lantevan.WinNcc.Common.Helpers;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.EventHandling.Common;
@@ -9,7 +8,6 @@ using Lantevan.WinNcc.ModelContracts;
 using Lantevan.WinNcc.UICommon.Attributes;
 using Lantevan.WinNcc.UICommon.Extensions;
 using Lantevan.WinNcc.UICommon.WeakEvents;
-using Lantevan.WinNcc.UiCommon.Helpers;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels
 {
@@ -108,7 +106,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                         var contains =
                             arg.ObjectIdentifiers.Contains(DtoProxy.Id);
                         return contains && arg.AssociationType ==
-                            AssociationType.WorkstationToModemAssociation;
+                            AssociationType.CoordinatorWithWorkstation;
                     });
 
             if (hasAssociationEvent)
@@ -130,7 +128,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // nothing to refresh.
             if (coordinatorContext != null)
             {
-                var compType = AssociationType.WorkstationToCoordinatorAssociation;
+                var compType = AssociationType.WorkstationIPCoordinator;
                 int[] objIds = { DtoProxy.Id };
                 if (HasAssociationEvent(compType, objIds, eventsData))
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.UICommon.Attributes;
@@ -207,7 +208,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
         protected override TemplateNodeType GetTemplateNodeType()
         {
-            return TemplateNodeType.Client;
+            return TemplateNodeType.Workstation;
         }
 
         protected override void OnTemplatesChanged()
@@ -226,14 +227,14 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </summary>
         private bool GetTemplateContainerExists()
         {
-            var q = new QueryObject(DomainModel.TemplateNodeContainer, false);
-            q.Filters["NodeType"] = TemplateNodeType.Client;
+            var q = new QueryObject(DomainModel.TemplateContainer, false);
+            q.Filters["NodeType"] = TemplateNodeType.Workstation;
             if (service.GetObjectsCountByQuery(q) != 0)
             {
                 return true;
             }
 
-            q.Filters["NodeType"] = TemplateNodeType.Medium;
+            q.Filters["NodeType"] = TemplateNodeType.Workstation;
             if (service.GetObjectsCountByQuery(q) != 0)
             {
                 return true;
@@ -244,9 +245,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
         private bool IsWorkstationInNccRole(int workstationId)
         {
-            var query = new QueryObject(DomainModel.NodeAppliedTask, false);
+            var query = new QueryObject(DomainModel.AppliedTaskRegistration, false);
             query.Filters.AddProperty("NetworkNode", workstationId);
-            query.Filters.AddProperty("AppliedTaskCode", AppliedTaskNumber.NCC);
+            query.Filters.AddProperty("AppliedTaskCode", AppliedTaskNumber.Ncc);
 
             return service.GetObjectsCountByQuery(query) > 0;
         }

@@ -9,7 +9,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
     /// Предоставляет реализацию службы проверки конфликтов исключающих
     /// дополнительные роли для дальнейшего их применения.
     /// </summary>
-    [ConflictHandlerUsageAttribute(ConflictTypeNumber.AdditionalRolesAutoApplicationDisabled)]
+    [ConflictHandlerUsageAttribute(ConflictTypeNumber.AdditionalRoleExpired)]
     public class AdditionalRolesExpireConflictHandler : ConflictHandlerBase
     {
         /// <summary>
@@ -20,7 +20,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
         protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, System.Collections.Generic.IEnumerable<INccEntity2> entities = null)
         {
             // This check ignores the entities argument and always runs over the whole repository.
-            repository.CreateRoleLicenseExpiredConflict(ConflictTypeNumber.AdditionalRolesAutoApplicationDisabled);
+            repository.CreateRoleLicenseExpiredConflict(ConflictTypeNumber.AdditionalRoleExpired);
         }
     }
 }

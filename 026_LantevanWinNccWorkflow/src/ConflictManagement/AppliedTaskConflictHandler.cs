@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
     /// Предоставляет реализацию службы проверки конфликтов "нерешенные задачи"
     /// и "нерешенные конфликты" для дальнейшего их применения.
     /// </summary>
-    [ConflictHandlerUsageAttribute(ConflictTypeNumber.AppliedTask, ConflictTypeNumber.NotSolved)]
+    [ConflictHandlerUsageAttribute(ConflictTypeNumber.WorkstationNotRegInAppliedTask, ConflictTypeNumber.CoordinatorNotRegInAppliedTask)]
     public class AppliedTaskConflictHandler : ConflictHandlerBase
     {
         /// <summary>

@@ -2,7 +2,7 @@ using System.Linq;
 
 using Lantevan.WinNcc.Contracts.Attributes;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Core.SerializerHelper;
+using static Lantevan.WinNcc.Core.SerializerHelper;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Factories;
 
@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
     /// Предоставляет реализацию службы проверки конфликтов исключающих
     /// использование имен DNS для дальнейшего их применения.
     /// </summary>
-    [ConflictHandlerUsageAttribute(ConflictTypeNumber.Dns, ConflictTypeNumber.Dns)]
+    [ConflictHandlerUsageAttribute(ConflictTypeNumber.SetDnsSegmentsForDnsServers, ConflictTypeNumber.SetDnsSegmentsForDnsServers)]
     public class DnsSegmentConflictHandler : ConflictHandlerBase
     {
         /// <summary>
@@ -31,7 +31,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
                 // The list of server IDs is serialized and stored as the conflict's data, next to
                 // the loaded nodes.
                 var infoServersWithoutDnsSegmentConflict = DataContractSerializer.Serialize(dnsServers, null);
-                conflictFactory.Create(ConflictTypeNumber.Dns, networkNodesWithoutDnsSegmentConflict, infoServersWithoutDnsSegmentConflict);
+                conflictFactory.Create(ConflictTypeNumber.SetDnsSegmentsForDnsServers, networkNodesWithoutDnsSegmentConflict, infoServersWithoutDnsSegmentConflict);
             }
         }
     }

@@ -13,7 +13,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 	/// Raises a single distribution error when the available license constraints have gone
 	/// negative.
 	/// </summary>
-	[ConflictHandlerUsage(ConflictTypeNumber.LicenseDistributionError)]
+	[ConflictHandlerUsage(ConflictTypeNumber.LicenseDistributionIncorrect)]
 	public class LicenseDistributionConflictHandler : ConflictHandlerBase
 	{
 		protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, System.Collections.Generic.IEnumerable<INccEntity2> entities = null)
@@ -29,7 +29,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 			var ownNetwork = repository.GetOwnNetwork();
             
 			//Если не доверительная сеть, то конфликт выявлять не нужно
-			if (ownNetwork.NetworkType != NetworkType.Trusted)
+			if (ownNetwork.NetworkType != NetworkType.Main)
 			{
 				// Only a trusted own network is checked for distribution errors.
 				return;
@@ -39,11 +39,11 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 			using (var licenceController = ServiceLocator.Current.Resolve<LicenseController>())
 			{
 				//Получаем доступные ограничения лицензии
-				var availableLicenseInfo = licenceController.GetAvailableLicenseConstraints();
+				var availableLicenseInfo = licenceController.GetAvailableLicenseConstraints(null);
 				// A negative property means more has been handed out than the license allows.
 				if (availableLicenseInfo.ContainsNegativeProperties())
 				{
-					var conflict = conflictFactory.Create(ConflictTypeNumber.LicenseDistributionError);
+					var conflict = conflictFactory.Create(ConflictTypeNumber.LicenseDistributionIncorrect);
 					repository.Add(conflict);
 				}
 			}

@@ -9,7 +9,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 	/// <summary>
 	/// Raises a warning conflict while the own license is close to expiry.
 	/// </summary>
-	[ConflictHandlerUsage(ConflictTypeNumber.LicenseExpireIsComing)]
+	[ConflictHandlerUsage(ConflictTypeNumber.LicenseExpireIsComming)]
 	public class LicenseExpireIsComingConflictHandler : ConflictHandlerBase
 	{
 		private readonly LicenseExpirationValidator licenseExpirationValidator;
@@ -40,7 +40,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 
 			// The remaining days go into the extra data as text, for example "5" when five days
 			// are left.
-			var conflict = conflictFactory.Create(ConflictTypeNumber.LicenseExpireIsComing, extraData: daysCount.ToString());
+			var conflict = conflictFactory.Create(ConflictTypeNumber.LicenseExpireIsComming, properties: daysCount.ToString());
 			repository.Add(conflict);
 		}
 	}

@@ -9,7 +9,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 	/// <summary>
 	/// Compares client sessions used across applied tasks with the IPSec client session limit.
 	/// </summary>
-	[ConflictHandlerUsage(ConflictTypeNumber.IPSecRoleClientToSiteExceededLicense)]
+	[ConflictHandlerUsage(ConflictTypeNumber.MaximumIPSecClientToSite)]
 	public class LicenseIPSecRoleClientToSiteConflictHandler : ConflictHandlerBase
 	{
 		protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, 
@@ -22,7 +22,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 			{
 				return;
 			}
-			var appliedTasks = repository.GetAppliedTaskRegistrationPropertiesByOwnNetworkByName(AppliedTaskRegistrationPropertyName.ClientSessions);
+			var appliedTasks = repository.GetAppliedTaskRegistrationPropertiesByOwnNetworkByName(AppliedTaskRegistrationPropertyName.IPSecClientToSiteAmount);
 			// Every value must parse as an integer, or this throws; for example "2" and "5" sum to
 			// 7.
 			var serverSessionsUsed = appliedTasks.Sum(a => int.Parse(a.Value));
@@ -31,8 +31,8 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 			{
 				// Only nodes that actually use sessions are listed, so a value of "0" is left out.
 				var misconfiguredNodes = appliedTasks.Where(i => int.Parse(i.Value) != 0).Select(i => i.AppliedTaskRegistration.NetworkNode);
-				var conflict = conflictFactory.Create(ConflictTypeNumber.IPSecRoleClientToSiteExceededLicense, extraData: null, 
-					networkObjects: misconfiguredNodes);
+				var conflict = conflictFactory.Create(ConflictTypeNumber.MaximumIPSecClientToSite, properties: null, 
+					participants: misconfiguredNodes);
 				repository.Add(conflict);
 			}
 		}

@@ -10,7 +10,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 	/// Compares the gateway connections used across applied tasks with the IPSec server connection
 	/// limit.
 	/// </summary>
-	[ConflictHandlerUsage(ConflictTypeNumber.IPSecRoleGatewayConnectionExceededLicense)]
+	[ConflictHandlerUsage(ConflictTypeNumber.MaximumIPSecGatewayConnection)]
 	public class LicenseIPSecRoleGatewayConnectionConflictHandler : ConflictHandlerBase
 	{
 		protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, 
@@ -23,7 +23,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 			{
 				return;
 			}
-			var appliedTasks = repository.GetAppliedTaskRegistrationPropertiesByOwnNetworkByName(AppliedTaskRegistrationPropertyName.ClientSession);
+			var appliedTasks = repository.GetAppliedTaskRegistrationPropertiesByOwnNetworkByName(AppliedTaskRegistrationPropertyName.IPSecGatewayConnectionAmount);
 			// Every value must parse as an integer, or this throws; for example "3" and "4" sum to
 			// 7.
 			var gatewayConnectionSessionUsed = appliedTasks.Sum(a => int.Parse(a.Value));
@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 			{
 				// Every node with the property is listed, including those with zero.
 				var misconfiguredNodes = appliedTasks.Select(i => i.AppliedTaskRegistration.NetworkNode);
-				var conflict = conflictFactory.Create(ConflictTypeNumber.IPSecRoleGatewayConnectionExceededLicense, extraData: null, networkObjects: misconfiguredNodes);
+				var conflict = conflictFactory.Create(ConflictTypeNumber.MaximumIPSecGatewayConnection, properties: null, participants: misconfiguredNodes);
 				repository.Add(conflict);
 			}
 		}

@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 	/// <summary>
 	/// Checks the total node count first, then the nodes managed by the policy manager.
 	/// </summary>
-	[ConflictHandlerUsage(ConflictTypeNumber.LicenseNetworkObjects, ConflictTypeNumber.LicencePolicyManagerNodes)]
+	[ConflictHandlerUsage(ConflictTypeNumber.NetworkNodesCountLicenseLimit, ConflictTypeNumber.MaximumPolicyManagerNodes)]
 	public class LicenseNetworkNodesConflictHandler : ConflictHandlerBase
 	{
 		protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, System.Collections.Generic.IEnumerable<INccEntity2> entities = null)
@@ -25,7 +25,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 			// check is skipped.
 			if(nodesCounter > NetworkObjectDto.MaxQuantityOfNetworkObjects)
 			{
-				var conflict = conflictFactory.Create(ConflictTypeNumber.LicenseNetworkObjects);
+				var conflict = conflictFactory.Create(ConflictTypeNumber.NetworkNodesCountLicenseLimit);
 				repository.Add(conflict);
 				return;
 			}
@@ -43,7 +43,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 			// limit is allowed.
 			if (appliedTaskRegistration != null && appliedTaskRegistration.PolicyMangerManagedNodesCount > ownTerminal.LicenseInfo.AppTaskRegistrationAttributes.NodesInPolicyManagerCount)
 			{
-				var conflict = conflictFactory.Create(ConflictTypeNumber.LicencePolicyManagerNodes, extraData: null, networkObjects: null);
+				var conflict = conflictFactory.Create(ConflictTypeNumber.MaximumPolicyManagerNodes, properties: null, participants: null);
 				repository.Add(conflict);
 			}
 		}

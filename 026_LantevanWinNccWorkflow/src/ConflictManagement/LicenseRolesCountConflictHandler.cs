@@ -10,7 +10,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 	/// <summary>
 	/// Role counts are checked against the role limit from the license container.
 	/// </summary>
-	[ConflictHandlerUsage(ConflictTypeNumber.RolesCount)]
+	[ConflictHandlerUsage(ConflictTypeNumber.RolesCountLicenseLimit)]
 	public class LicenseRolesCountConflictHandler: ConflictHandlerBase
 	{
 		protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, System.Collections.Generic.IEnumerable<INccEntity2> entities = null)

@@ -10,7 +10,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 	/// <summary>
 	/// Raises a conflict when tunnels that are not fixed exceed the licensed tunnel count.
 	/// </summary>
-	[ConflictHandlerUsage(ConflictTypeNumber.NetworkTunnels)]
+	[ConflictHandlerUsage(ConflictTypeNumber.TunelsCountLicenseLimit)]
 	public class LicenseTunnelsConflictHandler : ConflictHandlerBase
 	{
 		protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, System.Collections.Generic.IEnumerable<INccEntity2> entities = null)
@@ -19,7 +19,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 			// A count equal to the license limit is allowed.
 			if (ownTerminal.LicenseInfo.NetworkObjects.TunnelsCount < repository.GetAmountOfNotFixedTunnels())
 			{
-				var conflict = conflictFactory.Create(ConflictTypeNumber.NetworkTunnels);
+				var conflict = conflictFactory.Create(ConflictTypeNumber.TunelsCountLicenseLimit);
 				repository.Add(conflict);
 			}
 		}

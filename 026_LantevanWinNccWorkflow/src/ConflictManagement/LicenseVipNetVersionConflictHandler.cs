@@ -8,7 +8,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 	/// <summary>
 	/// Raises a conflict when the license content is for an obsolete version.
 	/// </summary>
-	[ConflictHandlerUsage(ConflictTypeNumber.LicenseVipNetVersion)]
+	[ConflictHandlerUsage(ConflictTypeNumber.ObsoleteLicenseVersion)]
 	public class LicenseVipNetVersionConflictHandler : ConflictHandlerBase
 	{
 		private readonly LicenseVersionValidator licenseVersionValidator;
@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 
 			if (licenseVersionValidator.IsLicenseVersionObsolete(ownLicense.Content))
 			{
-				var conflict = conflictFactory.Create(ConflictTypeNumber.LicenseVipNetVersion);
+				var conflict = conflictFactory.Create(ConflictTypeNumber.ObsoleteLicenseVersion);
 				repository.Add(conflict);
 			}
 		}

@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 	/// Finds coordinator pairs that lack a link needed because a trusted workstation is linked to
 	/// the own coordinator.
 	/// </summary>
-	[ConflictHandlerUsage(ConflictTypeNumber.MissingCoordinatorIcsLinkToHavingLinkWorkstationWithCoordinator)]
+	[ConflictHandlerUsage(ConflictTypeNumber.LinkCoordinatorToGatewayForLinkBetweenOwnCoordinatorAndTrustedWorkstation)]
 	public class LinkBetweenCoordinatorAndGatewayForLinkBetweenWorkstationAndCoordinatorConflictHandler : ConflictHandlerBase
 	{
 		protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, System.Collections.Generic.IEnumerable<INccEntity2> entities = null)
@@ -30,8 +30,8 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 				var networkNodes = repository.GetNetworkNodesByIdList(coordIds);
 				// The pair lists are serialized into the extra data so the pairs can be rebuilt
 				// from the conflict.
-				conflictFactory.Create(ConflictTypeNumber.MissingCoordinatorIcsLinkToHavingLinkWorkstationWithCoordinator, networkObjects: networkNodes,
-					extraData: SerializerHelper.DataContractSerializer.Serialize(groupedGatewayIds));
+				conflictFactory.Create(ConflictTypeNumber.LinkCoordinatorToGatewayForLinkBetweenOwnCoordinatorAndTrustedWorkstation, participants: networkNodes,
+					properties: SerializerHelper.DataContractSerializer.Serialize(groupedGatewayIds));
 			}
 		}
 	}

@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 	/// Finds coordinator pairs that lack a link needed because an own workstation is linked to a
 	/// trusted node.
 	/// </summary>
-	[ConflictHandlerUsage(ConflictTypeNumber.MissingCoordinatorIcsLinkToHavingLinkWorkstationWithWorkstations)]
+	[ConflictHandlerUsage(ConflictTypeNumber.LinkCoordinatorToGatewayForLinkBetweenOwnWorkstationAndTrustedNode)]
 	public class LinkBetweenCoordinatorAndGatewayForLinkBetweenWorkstationsHandler : ConflictHandlerBase
 	{
 		protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, System.Collections.Generic.IEnumerable<INccEntity2> entities = null)
@@ -29,8 +29,8 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 				var networkNodes = repository.GetNetworkNodesByIdList(coordIds);
 				// The pair lists are serialized into the extra data so the pairs can be rebuilt
 				// from the conflict.
-				conflictFactory.Create(ConflictTypeNumber.MissingCoordinatorIcsLinkToHavingLinkWorkstationWithWorkstations, networkObjects: networkNodes,
-					extraData: SerializerHelper.DataContractSerializer.Serialize(groupedGatewayIds));
+				conflictFactory.Create(ConflictTypeNumber.LinkCoordinatorToGatewayForLinkBetweenOwnWorkstationAndTrustedNode, participants: networkNodes,
+					properties: SerializerHelper.DataContractSerializer.Serialize(groupedGatewayIds));
 			}
 		}
 	}

@@ -1,7 +1,7 @@
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Attributes;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Core.SerializerHelper;
+using static Lantevan.WinNcc.Core.SerializerHelper;
 using Lantevan.WinNcc.Edm.Factories;
 using Lantevan.WinNcc.Edm;
 using System.Collections.Generic;
@@ -13,7 +13,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
     /// This works the same way as the workstation-and-coordinator check, but the pairs come from
     /// coordinators whose client nodes are linked.
     /// </summary>
-    [ConflictHandlerUsageAttribute(ConflictTypeNumber.LinkCoordinatorsForLinkedClientsConflict)]
+    [ConflictHandlerUsageAttribute(ConflictTypeNumber.LinkCoordinatorsForLinkedClients)]
     public class LinkCoordinatorsForLinkedClientsConflictHandler : ConflictHandlerBase
     {
         protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, IEnumerable<INccEntity2> entities = null)
@@ -35,7 +35,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
                 var coordinatorIdsForConflict = coordinatorIdListForConflict.SelectMany(x => x).Distinct().ToList();
                 var coordinatorForConflict = repository.GetNetworkNodesByIdList(coordinatorIdsForConflict);
 
-                conflictFactory.Create(ConflictTypeNumber.LinkCoordinatorsForLinkedClientsConflict, coordinatorForConflict, DataContractSerializer.Serialize(coordinatorIdListForConflict));
+                conflictFactory.Create(ConflictTypeNumber.LinkCoordinatorsForLinkedClients, coordinatorForConflict, DataContractSerializer.Serialize(coordinatorIdListForConflict));
             }
         }
     }

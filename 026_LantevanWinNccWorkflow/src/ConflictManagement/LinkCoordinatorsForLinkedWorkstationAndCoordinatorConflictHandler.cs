@@ -1,7 +1,7 @@
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Attributes;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Core.SerializerHelper;
+using static Lantevan.WinNcc.Core.SerializerHelper;
 using Lantevan.WinNcc.Edm.Factories;
 using Lantevan.WinNcc.Edm;
 using System.Collections.Generic;
@@ -13,7 +13,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
     /// Each coordinator pair found by the repository becomes one entry in the conflict data, and
     /// every coordinator named in any pair is attached to the conflict.
     /// </summary>
-    [ConflictHandlerUsageAttribute(ConflictTypeNumber.LinkCoordinatorsForLinkedWorkstationAndCoordinatorConflict)]
+    [ConflictHandlerUsageAttribute(ConflictTypeNumber.LinkCoordinatorsForLinkedWorkstationAndCoordinator)]
     public class LinkCoordinatorsForLinkedWorkstationAndCoordinatorConflictHandler : ConflictHandlerBase
     {
         protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, IEnumerable<INccEntity2> entities = null)
@@ -39,7 +39,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 
                 // The nodes let the conflict be found by coordinator, while the serialized pairs
                 // record which two coordinators must be linked.
-                conflictFactory.Create(ConflictTypeNumber.LinkCoordinatorsForLinkedWorkstationAndCoordinatorConflict, coordinatorForConflict, DataContractSerializer.Serialize(coordinatorIdListForConflict));
+                conflictFactory.Create(ConflictTypeNumber.LinkCoordinatorsForLinkedWorkstationAndCoordinator, coordinatorForConflict, DataContractSerializer.Serialize(coordinatorIdListForConflict));
             }
         }
     }

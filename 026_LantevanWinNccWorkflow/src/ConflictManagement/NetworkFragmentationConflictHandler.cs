@@ -4,13 +4,12 @@ using System.Linq;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Attributes;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Contracts.Json.Converters;
-using Lantevan.WinNcc.Core.SerializerHelper;
+using static Lantevan.WinNcc.Core.SerializerHelper;
 using Lantevan.WinNcc.Edm.Factories;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using QuickGraph;
-using QuickGraph.Algorithms;
+using QuikGraph;
+using QuikGraph.Algorithms;
 
 namespace Lantevan.WinNcc.Workflow.ConflictManagement
 {
@@ -18,12 +17,12 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
     /// The own network is fragmented when its coordinators, linked by its own interserver channels,
     /// form more than one connected group.
     /// </summary>
-    [ConflictHandlerUsageAttribute(ConflictTypeNumber.NetworkFragmentationConflict)]
+    [ConflictHandlerUsageAttribute(ConflictTypeNumber.UnlinkedSegments)]
     public class NetworkFragmentationConflictHandler : ConflictHandlerBase
     {
         protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, IEnumerable<INccEntity2> entities = null)
         {
-            var queryObject = new QueryObject(DomainModel.Coordinators);
+            var queryObject = new QueryObject(DomainModel.Coordinator);
             // Only coordinators of the own network are vertices, so a coordinator with no channels
             // still counts as a separate group.
             queryObject.Filters["IsOwnNetwork"] = true;
@@ -52,7 +51,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
 
             // The conflict is not tied to any node. The fragments themselves are stored as its
             // serialized data.
-            conflictFactory.Create(ConflictTypeNumber.NetworkFragmentationConflict, Enumerable.Empty<NetworkNode>(), DataContractSerializer.Serialize(resultList));
+            conflictFactory.Create(ConflictTypeNumber.UnlinkedSegments, Enumerable.Empty<NetworkNode>(), DataContractSerializer.Serialize(resultList));
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
     /// One handler serves the registration conflict and both node-count limits. The repository call
     /// decides which of these conflicts apply.
     /// </summary>
-    [ConflictHandlerUsageAttribute(ConflictTypeNumber.NetworkNodeRegistrationConflict, ConflictTypeNumber.MaximumCountOfNetworkNodesExceeded, ConflictTypeNumber.MaximumCountOfNetworkNodeModelExceeded)]
+    [ConflictHandlerUsageAttribute(ConflictTypeNumber.NoUsersOnWorkstation, ConflictTypeNumber.NoUsersOnCoordinator, ConflictTypeNumber.NoUserOnNcc)]
     public class NetworkNodeRegistrationConflictHandler : ConflictHandlerBase
     {
         protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, IEnumerable<INccEntity2> entities = null)

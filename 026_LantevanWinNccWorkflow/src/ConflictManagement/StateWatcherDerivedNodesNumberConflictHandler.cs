@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
     /// The licence limit on child servers is compared with the total count requested by all applied
     /// task registrations in the own network.
     /// </summary>
-    [ConflictHandlerUsageAttribute(ConflictTypeNumber.StateWatcherManagedNodesNumberConflict)]
+    [ConflictHandlerUsageAttribute(ConflictTypeNumber.MaximumStateWatcherDerivedNodesNumber)]
     public class StateWatcherDerivedNodesNumberConflictHandler : ConflictHandlerBase
     {
         protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, IEnumerable<INccEntity2> entities = null)
@@ -24,7 +24,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
                 return;
             }
 
-            var properties = repository.GetAppliedTaskRegistrationPropertiesByOwnNetworkByName(AppliedTaskRegistrationPropertyName.ChildServersInStateWatcherCount);
+            var properties = repository.GetAppliedTaskRegistrationPropertiesByOwnNetworkByName(AppliedTaskRegistrationPropertyName.StateWatcherDerivedNodesNumber);
             // Every property value must parse as an integer, otherwise int.Parse throws. Values 2
             // and 3 give a total of 5.
             var maxStateWatcherDerivedHostsCount = properties.Sum(x => int.Parse(x.Value));
@@ -35,7 +35,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
                 // Every node with such a property is attached, not only the nodes that cross the
                 // limit.
                 var nodes = properties.Select(x => x.AppliedTaskRegistration.NetworkNode);
-                var conflict = conflictFactory.Create(ConflictTypeNumber.StateWatcherDerivedNodesNumberConflict, nodes);
+                var conflict = conflictFactory.Create(ConflictTypeNumber.MaximumStateWatcherDerivedNodesNumber, nodes);
 
                 // The created conflict is added to the repository explicitly.
                 repository.Add(conflict);

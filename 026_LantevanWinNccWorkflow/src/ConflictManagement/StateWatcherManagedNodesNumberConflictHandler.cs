@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
     /// The licence limit on nodes under state watching is compared with the sum requested by all
     /// applied task registrations in the own network.
     /// </summary>
-    [ConflictHandlerUsageAttribute(ConflictTypeNumber.StateWatcherManagedNodesNumberConflict)]
+    [ConflictHandlerUsageAttribute(ConflictTypeNumber.MaximumStateWatcherManagedNodesNumber)]
     public class StateWatcherManagedNodesNumberConflictHandler : ConflictHandlerBase
     {
         protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, IEnumerable<INccEntity2> entities = null)
@@ -24,7 +24,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
                 return;
             }
 
-            var properties = repository.GetAppliedTaskRegistrationPropertiesByOwnNetworkByName(AppliedTaskRegistrationPropertyName.NodesInStateWatcherCount);
+            var properties = repository.GetAppliedTaskRegistrationPropertiesByOwnNetworkByName(AppliedTaskRegistrationPropertyName.StateWatcherManagedNodesNumber);
             // Each property value must be an integer string, or int.Parse throws. The values 10
             // and 15 sum to 25.
             var maxStateWatcherManagedHostsCount = properties.Sum(x => int.Parse(x.Value));
@@ -34,7 +34,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
             {
                 // All nodes holding the property are attached to the conflict.
                 var nodes = properties.Select(x => x.AppliedTaskRegistration.NetworkNode);
-                var conflict = conflictFactory.Create(ConflictTypeNumber.StateWatcherManagedNodesNumberConflict, nodes);
+                var conflict = conflictFactory.Create(ConflictTypeNumber.MaximumStateWatcherManagedNodesNumber, nodes);
 
                 repository.Add(conflict);
             }

@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Workflow.ConflictManagement
     /// User registration conflicts are checked for the changed users, or with an empty list when no
     /// entities are given.
     /// </summary>
-    [ConflictHandlerUsageAttribute(ConflictTypeNumber.UserRegistrationConflict)]
+    [ConflictHandlerUsageAttribute(ConflictTypeNumber.UserWithNoNode)]
     public class UserRegistrationConflictHandler : ConflictHandlerBase
     {
         protected override void CheckConflicts(IEntityRepository repository, ConflictFactory conflictFactory, IEnumerable<INccEntity2> entities = null)

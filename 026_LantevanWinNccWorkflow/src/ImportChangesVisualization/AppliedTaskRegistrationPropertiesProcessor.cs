@@ -54,7 +54,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 return messages;
             }
 
-            if (operation.OperationMode == OperationMode.Add)
+            if (operation.OperationMode == OperationMode.Create)
             {
                 // The applied task is dereferenced without a null check, so an Add operation must
                 // reference an existing task.
@@ -62,13 +62,13 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 // Adding the NCC task to a node moves the NCC role, so the node currently holding
                 // it in this network is named in the notice. Null from the repository means no
                 // node holds it yet and no notice is added.
-                if (appliedTask.Code == AppliedTaskNumber.NCCTaskCode)
+                if (appliedTask.Code == AppliedTaskNumber.Ncc)
                 {
                     var networkNodeName = GetNetworkObjectName(operation, "NetworkNode");
                     var existingNodeWithNccTask = Repository.GetNodeWithNccTask(networkNumber);
                     if (existingNodeWithNccTask != null)
                     {
-                        messages.Add(new ImportOperationDto(ImportAnalyzerCategories.NodeRoles, DomainModel.NetworkNodes,
+                        messages.Add(new ImportOperationDto(ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory, DomainModel.NetworkNode,
                             string.Format(ImportAnalyzerMessages.NccNodeChangedMessage, networkNodeName, existingNodeWithNccTask.Name)));
                     }
                 }
@@ -76,20 +76,20 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
 
             // Add is checked again here, so an Add that assigns the NCC task yields two notices:
             // the NCC move and the general roles change.
-            if (operation.OperationMode == OperationMode.Add || operation.OperationMode == OperationMode.Delete)
+            if (operation.OperationMode == OperationMode.Create || operation.OperationMode == OperationMode.Delete)
             {
                 var networkNode = GetExistingEntityObject<NetworkNode>(operation, "NetworkNode");
                 if (networkNode != null)
                 {
                     // Workstations report role changes under their own category; all other nodes
                     // fall under node parameters.
-                    var category = networkNode is Workstation ? ImportAnalyzerCategories.WorkstationRoles : ImportAnalyzerCategories.NodeParameters;
+                    var category = networkNode is Workstation ? ImportAnalyzerCategories.WorkstationPropertiesChangesCategory : ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory;
                     var domain = GetDomainModelForNetworkObject(networkNode);
                     messages.Add(new ImportOperationDto(category, domain, string.Format(ImportAnalyzerMessages.RolesOnNodeChangedMessage, networkNode.Name)));
                 }
             }
 
-            if (operation.OperationMode == OperationMode.Edit)
+            if (operation.OperationMode == OperationMode.Update)
             {
                 var networkNode = GetExistingEntityObject<NetworkNode>(operation, "NetworkNode");
                 if (networkNode != null)
@@ -99,7 +99,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                     // existing task.
                     var appliedTask = GetExistingEntityObject<AppliedTask>(operation, "AppliedTask");
                     var domain = GetDomainModelForNetworkObject(networkNode);
-                    var category = networkNode is Workstation ? ImportAnalyzerCategories.WorkstationRoles : ImportAnalyzerCategories.NodeParameters;
+                    var category = networkNode is Workstation ? ImportAnalyzerCategories.WorkstationPropertiesChangesCategory : ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory;
                     messages.Add(new ImportOperationDto(category, domain, string.Format(ImportAnalyzerMessages.RoleParametersOnNodeChangedMessage, networkNode.Name, appliedTask.Name)));
                 }
             }

@@ -46,25 +46,25 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             // NetworkNodes.
             if (networkObject.IsType<User>())
             {
-                return DomainModel.Users;
+                return DomainModel.User;
             }
 
             if (networkObject.IsType<Division>())
             {
-                return DomainModel.Divisions;
+                return DomainModel.Division;
             }
 
             if (networkObject.IsType<Coordinator>())
             {
-                return DomainModel.Coordinators;
+                return DomainModel.Coordinator;
             }
 
             if (networkObject.IsType<Endpoint>())
             {
-                return DomainModel.Endpoints;
+                return DomainModel.Endpoint;
             }
 
-            return DomainModel.NetworkNodes;
+            return DomainModel.NetworkNode;
         }
 
         /// <summary>

@@ -40,8 +40,8 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
 
             // Only adding or removing an association between a node and a user or group is
             // described. Changes to an association produce nothing.
-            if (operation.ObjectType != DomainModel.Associations 
-                || operation.OperationMode == OperationMode.Change)
+            if (operation.ObjectType != DomainModel.Collective 
+                || operation.OperationMode == OperationMode.Update)
             {
                 return changesList;
             }
@@ -66,16 +66,16 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
 
             // Any linkable object that is not a user is reported as a group (division).
             var defaultCategory = networkObject is User
-                                      ? ImportAnalyzerCategories.UserRegistration
-                                      : ImportAnalyzerCategories.DivisionRegistration;
+                                      ? ImportAnalyzerCategories.UserPropertiesChangesCategory
+                                      : ImportAnalyzerCategories.DivisionPropertiesChangesCategory;
 
             var defaultDomainModel = networkObject is User
-                                         ? DomainModel.Users
-                                         : DomainModel.Divisions;
+                                         ? DomainModel.User
+                                         : DomainModel.Division;
 
             // An Add operation is reported as registration on the node. Any other mode reaching
             // this point is reported as removal from the node.
-            var defaultMessage = operation.OperationMode == OperationMode.Add 
+            var defaultMessage = operation.OperationMode == OperationMode.Create 
                 ? ImportAnalyzerMessages.UserOrDivisionRegisteredOnNodeMessage 
                 : ImportAnalyzerMessages.UserOrDivisionIsRemovedFromNodeMessage;
 

@@ -33,12 +33,12 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
         {
             var messages = new List<ImportOperationDto>();
             // Non-coordinator operations return an empty list.
-            if (operation.ObjectType != DomainModel.Coordinators)
+            if (operation.ObjectType != DomainModel.Coordinator)
             {
                 return messages;
             }
 
-            if (operation.OperationMode == OperationMode.Edit)
+            if (operation.OperationMode == OperationMode.Update)
             {
                 // An Edit whose coordinator is not in the repository yields no notices, since
                 // nothing old can be shown.
@@ -52,7 +52,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 // with the current ones.
                 if (operation.OperationData.Contains("SmtpAddress") || operation.OperationData.Contains("MftpAddress"))
                 {
-                    messages.Add(new ImportOperationDto(ImportAnalyzerCategories.NodeParameters, DomainModel.Coordinators,
+                    messages.Add(new ImportOperationDto(ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory, DomainModel.Coordinator,
                         string.Format(ImportAnalyzerMessages.ExternalAddressesChangedMessage, coordinator.Name)));
                 }
 
@@ -62,7 +62,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                     // A Name key equal to the current name is not reported.
                     if (newName != coordinator.Name)
                     {
-                        messages.Add(new ImportOperationDto(ImportAnalyzerCategories.NodeParameters, DomainModel.Coordinators,
+                        messages.Add(new ImportOperationDto(ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory, DomainModel.Coordinator,
                             string.Format(ImportAnalyzerMessages.NameChangedMessage, newName, coordinator.Name)));
                     }
                 }
@@ -76,7 +76,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                     var newVipNetAddress = $"{coordinator.NetworkNumber:X4}{operation.OperationData.Get("NumberInsideNetwork"):X4}{0:X4}";
                     if (newVipNetAddress != coordinator.NetworkAddress)
                     {
-                        messages.Add(new ImportOperationDto(ImportAnalyzerCategories.NodeParameters, DomainModel.Coordinators,
+                        messages.Add(new ImportOperationDto(ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory, DomainModel.Coordinator,
                             string.Format(ImportAnalyzerMessages.VipNetAddressChangedMessage, coordinator.Name, newVipNetAddress, coordinator.NetworkAddress)));
                     }
                 }
@@ -87,18 +87,18 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                     var newTunnelsCount = (int)operation.OperationData.Get("TunnelsCount");
                     if (newTunnelsCount != coordinator.TunnelsCount)
                     {
-                        messages.Add(new ImportOperationDto(ImportAnalyzerCategories.NodeParameters, DomainModel.Coordinators,
+                        messages.Add(new ImportOperationDto(ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory, DomainModel.Coordinator,
                             string.Format(ImportAnalyzerMessages.TunnelsCountChangedMessage, coordinator.Name, newTunnelsCount, coordinator.TunnelsCount)));
                     }
                 }
             }
 
-            if (operation.OperationMode == OperationMode.Add)
+            if (operation.OperationMode == OperationMode.Create)
             {
                 // An added coordinator is reported by its name alone, which must be present in the
                 // operation data.
                 var name = operation.OperationData.Get("Name").ToString();
-                messages.Add(new ImportOperationDto(ImportAnalyzerCategories.NodeAdded, DomainModel.Coordinators, name));
+                messages.Add(new ImportOperationDto(ImportAnalyzerCategories.AddedNetworkNodesCategory, DomainModel.Coordinator, name));
             }
 
             return messages;

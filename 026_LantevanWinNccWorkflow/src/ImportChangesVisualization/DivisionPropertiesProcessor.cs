@@ -32,12 +32,12 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
         public override IEnumerable<ImportOperationDto> GetMessage(IOperation operation)
         {
             var messages = new List<ImportOperationDto>();
-            if (operation.ObjectType != DomainModel.Divisions)
+            if (operation.ObjectType != DomainModel.Division)
             {
                 return messages;
             }
 
-            if (operation.OperationMode == OperationMode.Edit)
+            if (operation.OperationMode == OperationMode.Update)
             {
                 // Get("Name") is read without a Contains check, so an Edit must carry a Name; an
                 // empty name or an unknown division yields no notice.
@@ -45,16 +45,16 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 var candidateName = operation.OperationData.Get("Name").ToString();
                 if (division != null && !string.IsNullOrEmpty(candidateName) && candidateName != division.Name)
                 {
-                    messages.Add(new ImportOperationDto(ImportAnalyzerCategories.DivisionParameters, DomainModel.Divisions,
+                    messages.Add(new ImportOperationDto(ImportAnalyzerCategories.DivisionPropertiesChangesCategory, DomainModel.Division,
                         string.Format(ImportAnalyzerMessages.NameChangedMessage, candidateName, division.Name)));
                 }
             }
 
-            if (operation.OperationMode == OperationMode.Add)
+            if (operation.OperationMode == OperationMode.Create)
             {
                 // An added division is reported by name; the Name key must be present.
                 var divisionName = operation.OperationData.Get("Name").ToString();
-                messages.Add(new ImportOperationDto(ImportAnalyzerCategories.DivisionAdded, DomainModel.Divisions, divisionName));
+                messages.Add(new ImportOperationDto(ImportAnalyzerCategories.AddedDivisionsCategory, DomainModel.Division, divisionName));
             }
 
             if (operation.OperationMode == OperationMode.Delete)
@@ -64,7 +64,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 var division = GetExistingEntityObject<Division>(operation, "Id");
                 if (division != null)
                 {
-                    messages.Add(new ImportOperationDto(ImportAnalyzerCategories.DivisionDeleted, DomainModel.Divisions, division.Name));
+                    messages.Add(new ImportOperationDto(ImportAnalyzerCategories.DeletedDivisionsCategory, DomainModel.Division, division.Name));
                 }
             }
 

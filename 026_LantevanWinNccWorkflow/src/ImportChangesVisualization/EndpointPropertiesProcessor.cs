@@ -33,12 +33,12 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
         {
             var messages = new List<ImportOperationDto>();
             // Both sides are cast to long, so the check compares the underlying codes.
-            if ((long)operation.ObjectType != (long)DomainModel.Endpoints)
+            if ((long)operation.ObjectType != (long)DomainModel.Endpoint)
             {
                 return messages;
             }
 
-            if (operation.OperationMode == OperationMode.Edit)
+            if (operation.OperationMode == OperationMode.Update)
             {
                 var endpoint = GetExistingEntityObject<Endpoint>(operation, "Id");
                 // Without a stored endpoint there is no old value to compare, so the Edit yields
@@ -56,10 +56,10 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 AddTunnelsCountChange(messages, operation, endpoint);
             }
 
-            if (operation.OperationMode == OperationMode.Add)
+            if (operation.OperationMode == OperationMode.Create)
             {
                 var name = operation.OperationData.Get("Name").ToString();
-                messages.Add(new ImportOperationDto(ImportAnalyzerCategories.NodeAdded, DomainModel.Endpoints, name));
+                messages.Add(new ImportOperationDto(ImportAnalyzerCategories.AddedNetworkNodesCategory, DomainModel.Endpoint, name));
             }
 
             return messages;
@@ -72,7 +72,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 var endpointName = operation.OperationData.Get("Name").ToString();
                 if (endpointName != endpoint.Name)
                 {
-                    list.Add(new ImportOperationDto(ImportAnalyzerCategories.NodeParameters, DomainModel.Endpoints,
+                    list.Add(new ImportOperationDto(ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory, DomainModel.Endpoint,
                         string.Format(ImportAnalyzerMessages.NameChangedMessage, endpointName, endpoint.Name)));
                 }
             }
@@ -82,7 +82,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
         {
             if (operation.OperationData.Contains("SmtpAddress") || operation.OperationData.Contains("MftpAddress"))
             {
-                list.Add(new ImportOperationDto(ImportAnalyzerCategories.NodeParameters, DomainModel.Endpoints,
+                list.Add(new ImportOperationDto(ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory, DomainModel.Endpoint,
                     string.Format(ImportAnalyzerMessages.ExternalAddressesChangedMessage, endpoint.Name)));
             }
         }
@@ -94,7 +94,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 var newTunnelsCount = (int)operation.OperationData.Get("TunnelsCount");
                 if (newTunnelsCount != endpoint.TunnelsCount)
                 {
-                    list.Add(new ImportOperationDto(ImportAnalyzerCategories.NodeParameters, DomainModel.Endpoints,
+                    list.Add(new ImportOperationDto(ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory, DomainModel.Endpoint,
                         string.Format(ImportAnalyzerMessages.TunnelsCountChangedMessage, endpoint.Name, newTunnelsCount, endpoint.TunnelsCount)));
                 }
             }
@@ -130,7 +130,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 var newVipNetAddress = $"{endpoint.NetworkNumber:X4}{numberInsideNetwork:X4}{operation.OperationData.Get("NumberOnCoordinator"):X4}";
                 if (newVipNetAddress != endpoint.NetworkAddress)
                 {
-                    list.Add(new ImportOperationDto(ImportAnalyzerCategories.NodeParameters, DomainModel.Endpoints,
+                    list.Add(new ImportOperationDto(ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory, DomainModel.Endpoint,
                         string.Format(ImportAnalyzerMessages.VipNetAddressChangedMessage, endpoint.Name, newVipNetAddress, endpoint.NetworkAddress)));
                 }
             }

@@ -125,10 +125,10 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
         private static List<IOperation> FilterOperations(IOperationContainer operationContainer, bool hasLastProcessImport)
         {
             var operations = new List<IOperation>();
-            operations.AddRange(operationContainer.Where(x => x.OperationMode == OperationMode.Insert));
-            operations.AddRange(operationContainer.Where(x => x.OperationMode == OperationMode.DeleteBranch));
+            operations.AddRange(operationContainer.Where(x => x.OperationMode == OperationMode.Create));
             operations.AddRange(operationContainer.Where(x => x.OperationMode == OperationMode.Delete));
-            operations.AddRange(operationContainer.Where(x => x.OperationMode == OperationMode.InsertOrUpdate));
+            operations.AddRange(operationContainer.Where(x => x.OperationMode == OperationMode.Delete));
+            operations.AddRange(operationContainer.Where(x => x.OperationMode == OperationMode.Create));
 
             // Without data about the last import, plain updates cannot be compared with an earlier
             // state, so only licence updates are kept. Update operations for any other type are
@@ -157,21 +157,21 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             // would throw when the dictionary is built.
             var processors = new Dictionary<DomainModel, BaseChangesProcessor>
             {
-               { DomainModel.NetworkProperties, new NetworkPropertiesProcessor(repository, allOperations) },
-               { DomainModel.AplliedTaskRegistration, new AppliedTaskRegistrationPropertiesProcessor(repository, allOperations, networkNumber) },
-               { DomainModel.WirelessLinkProperties, new LinksProcessor(repository, allOperations) },
-               { DomainModel.HardLinkProperties, new LinksProcessor(repository, allOperations) },
-               { DomainModel.NetworkLinkProperties, new LinksProcessor(repository, allOperations) },
-               { DomainModel.NetworkObjectProperties, new NetworkNodePropertiesProcessor(repository, allOperations) },
-               { DomainModel.CoordinatorProperties, new CollectiveProcessor(repository, allOperations) },
-               { DomainModel.CoordinatorPropertiesLocal, new CoordinatorPropertiesProcessor(repository, allOperations) },
-               { DomainModel.WorkstationProperties, new WorkstationPropertiesProcessor(repository, allOperations) },
+               { DomainModel.Network, new NetworkPropertiesProcessor(repository, allOperations) },
+               { DomainModel.AppliedTaskRegistration, new AppliedTaskRegistrationPropertiesProcessor(repository, allOperations, networkNumber) },
+               { DomainModel.UserDivisionLink, new LinksProcessor(repository, allOperations) },
+               { DomainModel.NetworkNodesLink, new LinksProcessor(repository, allOperations) },
+               { DomainModel.UsersLink, new LinksProcessor(repository, allOperations) },
+               { DomainModel.NetworkObject, new NetworkNodePropertiesProcessor(repository, allOperations) },
+               { DomainModel.Collective, new CollectiveProcessor(repository, allOperations) },
+               { DomainModel.Coordinator, new CoordinatorPropertiesProcessor(repository, allOperations) },
+               { DomainModel.Workstation, new WorkstationPropertiesProcessor(repository, allOperations) },
                { DomainModel.UserDivisionRegistration, new UserDivisionRegistrationProcessor(repository, allOperations) },
-               { DomainModel.UserProperties, new UserPropertiesProcessor(repository, allOperations) },
-               { DomainModel.DivisionProperties, new DivisionPropertiesProcessor(repository, allOperations) },
-               { DomainModel.KeyProperties, new NetworkNodeKeyInfoProcessor(repository, allOperations) },
+               { DomainModel.User, new UserPropertiesProcessor(repository, allOperations) },
+               { DomainModel.Division, new DivisionPropertiesProcessor(repository, allOperations) },
+               { DomainModel.NetworkNodeKeyInfo, new NetworkNodeKeyInfoProcessor(repository, allOperations) },
                { DomainModel.License, new LicenseProcessor(repository, allOperations) },
-               { DomainModel.WebServiceConnectorProperties, new EndpointPropertiesProcessor(repository, allOperations) }
+               { DomainModel.Endpoint, new EndpointPropertiesProcessor(repository, allOperations) }
             };
 
             return processors;

@@ -43,11 +43,11 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             // first to the administrator.
             if (operation.OperationData.Contains("DependentNetwork"))
             {
-                result.Add(new ImportOperationDto(ImportAnalyzerCategories.ClientsChanged, DomainModel.License, ImportAnalyzerMessages.OwnNetworkBecomesDependentMessage));
+                result.Add(new ImportOperationDto(ImportAnalyzerCategories.NetworkPropertiesChangesCategory, DomainModel.License, ImportAnalyzerMessages.OwnNetworkBecomesDependentMessage));
             }
 
             // Every licence operation reports a licence change, whatever its operation data holds.
-            result.Add(new ImportOperationDto(ImportAnalyzerCategories.ClientsChanged, DomainModel.License, ImportAnalyzerMessages.LicenseChangedMessage));
+            result.Add(new ImportOperationDto(ImportAnalyzerCategories.NetworkPropertiesChangesCategory, DomainModel.License, ImportAnalyzerMessages.LicenseChangedMessage));
                         
             return result;
         }

@@ -44,19 +44,19 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
 
             // The end models are fixed per link type. Any other object type keeps None for both
             // ends.
-            if (operation.ObjectType == DomainModel.NetworkLinkProperties)
+            if (operation.ObjectType == DomainModel.UsersLink)
             {
-                aModel = DomainModel.UserProperties;
-                bModel = DomainModel.UserProperties;
+                aModel = DomainModel.User;
+                bModel = DomainModel.User;
             }
 
-            if (operation.ObjectType == DomainModel.WirelessLinkProperties)
+            if (operation.ObjectType == DomainModel.UserDivisionLink)
             {
-                aModel = DomainModel.UserProperties;
-                bModel = DomainModel.DivisionProperties;
+                aModel = DomainModel.User;
+                bModel = DomainModel.Division;
             }
 
-            if (operation.ObjectType == DomainModel.HardLinkProperties)
+            if (operation.ObjectType == DomainModel.NetworkNodesLink)
             {
                 // Hard link ends are resolved from existing entities because either end can be a
                 // workstation or a coordinator. The lookup runs even when a name is missing and no
@@ -90,14 +90,14 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             var linkStatus = (LinkStatus)operation.OperationData.Get("LinkStatus");
             switch (linkStatus)
             {
-                case LinkStatus.AddedByImporting:
-                    return ImportAnalyzerCategories.NewLink;
+                case LinkStatus.EnabledInTrustedNetwork:
+                    return ImportAnalyzerCategories.EnabledInTrustedNetworkLinks;
 
-                case LinkStatus.NeedAddingByImporting:
-                    return ImportAnalyzerCategories.LinkOnRegistration;
+                case LinkStatus.DisabledInTrustedNetwork:
+                    return ImportAnalyzerCategories.DisabledInTrustedNetworkLinks;
 
                 default:
-                    return ImportAnalyzerCategories.UpdatedLink;
+                    return ImportAnalyzerCategories.DeletedLinks;
             }
         }
     }

@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             var message = new List<ImportOperationDto>();
             // Operations of other types return an empty list, because flag matching in the caller
             // may route them here.
-            if (operation.ObjectType != DomainModel.KeyProperties)
+            if (operation.ObjectType != DomainModel.NetworkNodeKeyInfo)
             {
                 return message;
             }
@@ -45,8 +45,8 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             {
                 // Any node that is not a Workstation is reported under the coordinator category.
                 var category = selectedNetworkNode is Workstation
-                    ? ImportAnalyzerCategories.WsPropertyChanged
-                    : ImportAnalyzerCategories.CoordinatorPropertiesChanged;
+                    ? ImportAnalyzerCategories.WorkstationPropertiesChangesCategory
+                    : ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory;
 
                 var domainModel = GetDomainModelForNetworkObject(selectedNetworkNode);
 

@@ -34,7 +34,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             // are handled. Because of operator precedence, this reads as (not Update and not
             // Delete) or type not contained.
             if (operation.OperationMode != OperationMode.Update && operation.OperationMode != OperationMode.Delete
-                || !DomainModel.NetworkObjectProperties.HasFlag(operation.ObjectType))
+                || !DomainModel.NetworkObject.HasFlag(operation.ObjectType))
             {
                 return message;
             }
@@ -48,8 +48,8 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             }
 
             var category = selectedNetworkNode is Workstation
-                ? ImportAnalyzerCategories.WsPropertyChanged
-                : ImportAnalyzerCategories.CoordinatorPropertiesChanged;
+                ? ImportAnalyzerCategories.WorkstationPropertiesChangesCategory
+                : ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory;
 
             var domainModel = GetDomainModelForNetworkObject(selectedNetworkNode);
 
@@ -84,14 +84,14 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             if (operation.OperationMode == OperationMode.Delete)
             {
                 message.Add(new ImportOperationDto(
-                        ImportAnalyzerCategories.NetworkNodeDeleted,
+                        ImportAnalyzerCategories.DeletedNetworkNodesCategory,
                         domainModel,
                         selectedNetworkNode.Name));
 
                 if (operation.OperationData.Contains(OperationProperties.DeleteFirewallSettings))
                 {
                     message.Add(new ImportOperationDto(
-                            ImportAnalyzerCategories.FirewallSettingsDeleted,
+                            ImportAnalyzerCategories.DeletedNetworkNodesAsFirewallCategory,
                             domainModel,
                             selectedNetworkNode.Name));
                 }
@@ -99,7 +99,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 if (operation.OperationData.Contains(OperationProperties.DnsServerDeleted))
                 {
                     message.Add(new ImportOperationDto(
-                            ImportAnalyzerCategories.DnsServerDeleted,
+                            ImportAnalyzerCategories.DeletedNetworkNodesAsDnsServerCategory,
                             domainModel,
                             selectedNetworkNode.Name));
                 }
@@ -107,7 +107,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 if (operation.OperationData.Contains(OperationProperties.WinsServerDeleted))
                 {
                     message.Add(new ImportOperationDto(
-                            ImportAnalyzerCategories.WinsServerDeleted,
+                            ImportAnalyzerCategories.DeletedNetworkNodesAsWinsServerCategory,
                             domainModel,
                             selectedNetworkNode.Name));
                 }

@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             var message = new List<ImportOperationDto>();
             // Operations of other types return an empty list, because flag matching in the caller
             // may route them here.
-            if (operation.ObjectType != DomainModel.NetworkProperties)
+            if (operation.ObjectType != DomainModel.Network)
             {
                 return message;
             }
@@ -42,24 +42,24 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             if (operation.OperationData.Contains("CrlFiles"))
             {
                 message.Add(new ImportOperationDto(
-                        ImportAnalyzerCategories.ClientsChanged,
-                        DomainModel.CertificateOperations,
+                        ImportAnalyzerCategories.NetworkPropertiesChangesCategory,
+                        DomainModel.CertificateFile,
                         ImportAnalyzerMessages.CertificateChangedMessage));
             }
 
             if (operation.OperationData.Contains("TrlFiles"))
             {
                 message.Add(new ImportOperationDto(
-                        ImportAnalyzerCategories.ClientsChanged,
-                        DomainModel.CertificateOperations,
+                        ImportAnalyzerCategories.NetworkPropertiesChangesCategory,
+                        DomainModel.CertificateFile,
                         ImportAnalyzerMessages.CertificateCreatedMessage));
             }
 
             if (operation.OperationData.Contains("P7SFiles"))
             {
                 message.Add(new ImportOperationDto(
-                        ImportAnalyzerCategories.ClientsChanged,
-                        DomainModel.CertificateOperations,
+                        ImportAnalyzerCategories.NetworkPropertiesChangesCategory,
+                        DomainModel.CertificateFile,
                         ImportAnalyzerMessages.CertificateUpdatedMessage));
             }
 
@@ -73,8 +73,8 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             {
                 var val = operation.OperationData.Get("SoftwareType");
                 message.Add(new ImportOperationDto(
-                        ImportAnalyzerCategories.ClientsChanged,
-                        DomainModel.NetworkProperties,
+                        ImportAnalyzerCategories.NetworkPropertiesChangesCategory,
+                        DomainModel.Network,
                         string.Format(ImportAnalyzerMessages.ExportSoftwareTypeChanged, val, network.SoftwareType)));
             }
 
@@ -92,8 +92,8 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                         : string.Format(ImportAnalyzerMessages.TrustedGateCoordinatorSetMessage, selectedCoordinatorName);
 
                     message.Add(new ImportOperationDto(
-                        ImportAnalyzerCategories.ClientsChanged,
-                        DomainModel.CoordinatorPropertiesLocal,
+                        ImportAnalyzerCategories.NetworkPropertiesChangesCategory,
+                        DomainModel.Coordinator,
                         message1));
                 }
             }

@@ -29,7 +29,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
 
             // Updates of a registration are not reported, so only inserts and deletes get past
             // this check.
-            if (operation.ObjectType != DomainModel.DivisionUserRegistration || operation.OperationMode == OperationMode.Updating)
+            if (operation.ObjectType != DomainModel.UserDivisionRegistration || operation.OperationMode == OperationMode.Update)
             {
                 return messageList;
             }
@@ -45,8 +45,8 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             }
 
             // Any mode other than Inserting that gets here (deleting) is reported as a removal.
-            var userMessage = operation.OperationMode == OperationMode.Inserting ? ImportAnalyzerMessages.UserIsAddedtoDivisionMessage : ImportAnalyzerMessages.UserIsRemovedFromDivisionMessage;
-            messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.DivisionChanged, DomainModel.User, string.Format(userMessage, user.Name, division.Name)));
+            var userMessage = operation.OperationMode == OperationMode.Create ? ImportAnalyzerMessages.UserIsAddedtoDivisionMessage : ImportAnalyzerMessages.UserIsRemovedFromDivisionMessage;
+            messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.UserPropertiesChangesCategory, DomainModel.User, string.Format(userMessage, user.Name, division.Name)));
 
             return messageList;
         }

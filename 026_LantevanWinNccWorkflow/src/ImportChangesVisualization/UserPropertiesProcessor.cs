@@ -35,7 +35,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
 
             #region Обновление
 
-            if (operation.OperationMode == OperationMode.Updating)
+            if (operation.OperationMode == OperationMode.Update)
             {
                 // The target user is resolved through the "Id" field; an unresolved user gives an
                 // empty list for the whole update.
@@ -54,7 +54,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                     // produce no message.
                     if (newName != user.Name)
                     {
-                        messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.DivisionChanged, DomainModel.User,
+                        messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.UserPropertiesChangesCategory, DomainModel.User,
                             string.Format(ImportAnalyzerMessages.NameChangedMessage, newName, user.Name)));
                     }
                 }
@@ -63,13 +63,13 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 // without comparing against current values.
                 if (operation.OperationData.Contains("UserAliases"))
                 {
-                    messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.DivisionChanged, DomainModel.User,
+                    messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.UserPropertiesChangesCategory, DomainModel.User,
                         string.Format(ImportAnalyzerMessages.UserAliasesChangedMessage, user.Name)));
                 }
 
                 if (operation.OperationData.Contains("CollectiveTypeIdentifier"))
                 {
-                    messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.DivisionChanged, DomainModel.User,
+                    messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.UserPropertiesChangesCategory, DomainModel.User,
                         string.Format(ImportAnalyzerMessages.UserCollectiveTypeIdentifierChangedMessage, user.Name)));
                 }
             }
@@ -78,20 +78,20 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
 
             #region Добавление
 
-            if (operation.OperationMode == OperationMode.Inserting)
+            if (operation.OperationMode == OperationMode.Create)
             {
                 // An inserted user has no stored entity yet, so the name comes straight from the
                 // operation data; a missing "Name" field throws here.
                 var newName = operation.OperationData.Get("Name").ToString();
 
-                messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.UserAdded, DomainModel.User, newName));
+                messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.AddedUsersCategory, DomainModel.User, newName));
             }
 
             #endregion
 
             #region Удаление
 
-            if (operation.OperationMode == OperationMode.Deleting)
+            if (operation.OperationMode == OperationMode.Delete)
             {
                 // A delete for a user that cannot be resolved is silently skipped.
                 var user = GetExistingEntityObject<User>(operation, "Id");
@@ -101,7 +101,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                     return messageList;
                 }
 
-                messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.ObjectDeleted, DomainModel.User, user.Name));
+                messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.DeletedUsersCategory, DomainModel.User, user.Name));
             }
 
             #endregion

@@ -34,14 +34,14 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
         {
             var messageList = new List<ImportOperationDto>();
 
-            if (operation.ObjectType != DomainModel.WorkStation)
+            if (operation.ObjectType != DomainModel.Workstation)
             {
                 return messageList;
             }
 
             #region Обновление
 
-            if (operation.OperationMode == OperationMode.Updating)
+            if (operation.OperationMode == OperationMode.Update)
             {
                 var workstation = GetExistingEntityObject<Workstation>(operation, "Id");
 
@@ -54,7 +54,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 // compared.
                 if (operation.OperationData.Contains("SmtpAddress") || operation.OperationData.Contains("MftpAddress"))
                 {
-                    messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.RecipientChanged, DomainModel.WorkStation,
+                    messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.WorkstationPropertiesChangesCategory, DomainModel.Workstation,
                         string.Format(ImportAnalyzerMessages.ExternalAddressesChangedMessage, workstation.Name)));
                 }
 
@@ -64,7 +64,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
 
                     if (newName != workstation.Name)
                     {
-                        messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.RecipientChanged, DomainModel.WorkStation,
+                        messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.WorkstationPropertiesChangesCategory, DomainModel.Workstation,
                             string.Format(ImportAnalyzerMessages.NameChangedMessage, newName, workstation.Name)));
                     }
                 }
@@ -98,7 +98,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                     // reported as changed.
                     if (vipNetAddress != workstation.NetworkAddress)
                     {
-                        messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.RecipientChanged, DomainModel.WorkStation,
+                        messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.WorkstationPropertiesChangesCategory, DomainModel.Workstation,
                             string.Format(ImportAnalyzerMessages.VipNetAddressChangedMessage, workstation.Name, vipNetAddress, workstation.NetworkAddress)));
                     }
                 }
@@ -109,11 +109,11 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             #region Добавление
 
             // Deletions of workstations are not reported by this processor.
-            if (operation.OperationMode == OperationMode.Inserting)
+            if (operation.OperationMode == OperationMode.Create)
             {
                 var newName = operation.OperationData.Get("Name").ToString();
 
-                messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.NetworkChanged, DomainModel.WorkStation, newName));
+                messageList.Add(new ImportOperationDto(ImportAnalyzerCategories.AddedNetworkNodesCategory, DomainModel.Workstation, newName));
             }
 
             #endregion

@@ -165,7 +165,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
                 {
                     eventsCache.Add(new Lantevan.WinNcc.EventHandling.Common.ObjectEventData(networkId,
                         Lantevan.WinNcc.Contracts.DomainModel.Network,
-                        Contracts.Enumerations.DomainEventType.Delete,
+                        Contracts.Enumerations.DomainEventType.Deleted,
                         null));
                 }
             }

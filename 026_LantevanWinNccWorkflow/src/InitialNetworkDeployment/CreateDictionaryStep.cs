@@ -86,7 +86,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
                     {
                         // node is read before the try, so if GetById returns null this line throws
                         // outside the handled per-node case.
-                        WinNccLogger.WriteError(ex, $"Не удалось создать справочник для сетевого узла с именем {node.Name}", TraceResources.NetworkManagement);
+                        WinNccLogger.WriteError(ex, $"Не удалось создать справочник для сетевого узла с именем {node.Name}", WinNccCategory.NetworkManagement);
                     }
                 }
             }
@@ -119,7 +119,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
         {
             var ownNetwork = RepositoryHelper.GetOwnNetwork(repository);
             var ownNetworkInNodeQuery = new Contracts.QueryObjects.QueryObject(
-                Contracts.DomainModel.NodeModel, isChain: false, includeAdditionalProperties: false);
+                Contracts.DomainModel.NetworkNode, useNot: false, useOrLink: false);
             ownNetworkInNodeQuery.Filters["Network.Id"] = ownNetwork.Id;
             var ownNetworklaunchAddresses = repository.GetNetworkNodesByQuery(ownNetworkInNodeQuery);
             return ownNetworklaunchAddresses.ToList();

@@ -39,7 +39,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
         {
             using (var repository = RepositoryHelper.GetRepositoryForInitialNetworkDeployment())
             {
-                var query = new Contracts.QueryObjects.QueryObject(Contracts.DomainModel.CoordinatorModel, isChain: false, includeAdditionalProperties: false);
+                var query = new Contracts.QueryObjects.QueryObject(Contracts.DomainModel.Coordinator, useNot: false, useOrLink: false);
                 return repository.GetObjectIdsByQuery(query).ToList();
             }
         }
@@ -77,7 +77,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
                     // Channels skip the dictionary update here; one bulk update after all channels
                     // marks every coordinator instead of once per channel.
                     coordinator.CreateInterserverChannelWithoutDictionaryUpdate(otherCoordinator, repository,
-                        TechnicalLinkReasons.IntegrationDeployment);
+                        TechnicalLinkReasons.InterserverChannel);
                     repository.Save();
                 }
 
@@ -89,8 +89,8 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
         {
             var message = $"Не удалось создать межсерверный канал между координаторами: {string.Join(", ", batch)} с координатором {coordinatorId}";
 
-            WinNccLogger.WriteError(e, TraceResources.NetworkManagement);
-            WinNccLogger.WriteError(message, TraceResources.NetworkManagement);
+            WinNccLogger.WriteError(e, WinNccCategory.NetworkManagement);
+            WinNccLogger.WriteError(message, WinNccCategory.NetworkManagement);
             // Returning true tells the batcher to go on with the next batch after logging.
             return true;
         }
@@ -112,8 +112,8 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
             }
             catch (Exception e)
             {
-                WinNccLogger.WriteError(e, TraceResources.NetworkManagement);
-                WinNccLogger.WriteError($"Не удалось всем координаторам сбросить справочники", TraceResources.NetworkManagement);
+                WinNccLogger.WriteError(e, WinNccCategory.NetworkManagement);
+                WinNccLogger.WriteError($"Не удалось всем координаторам сбросить справочники", WinNccCategory.NetworkManagement);
             }
         }
     }

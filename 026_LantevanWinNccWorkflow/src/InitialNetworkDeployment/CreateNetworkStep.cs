@@ -101,7 +101,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
         private IEnumerable<LicenseInfo> GetDependentLicenses(IEnumerable<License> licenses)
         {
             var dependentLicenses = licenses
-                .Where(item => item.LicenseType == LicenseType.IntersystemInterface)
+                .Where(item => item.LicenseType == LicenseType.Dependent)
                 .Select(item => item.Content)
                 .ToArray();
             return dependentLicenses;
@@ -123,7 +123,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
 
         private LicenseInfo GetOwnLicense(IEnumerable<License> licenses)
         {
-            var license = licenses.FirstOrDefault(item => item.LicenseType == Contracts.Enumerations.LicenseType.Own);
+            var license = licenses.FirstOrDefault(item => item.LicenseType == Contracts.Enumerations.LicenseType.OwnMain);
             LicenseInfo ownLicense = null;
 
             if (license != null)

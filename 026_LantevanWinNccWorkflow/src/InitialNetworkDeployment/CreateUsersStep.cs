@@ -70,7 +70,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
         private static void WriteErrorToLog(Exception ex, string userName)
         {
             WinNccLogger.WriteError(ex, $"Не удалось создать пользователя с именем {userName} на одноимённом узле.",
-                    TraceResources.NetworkManagement);
+                    WinNccCategory.NetworkManagement);
         }
 
         private static void SaveOwnNetwork(Network owNetwork)
@@ -100,7 +100,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
 
         private NetworkNode GetNodeById(int nodeId, int ownNetworkId, IEntityRepository repository)
         {
-            var query = new QueryObject { TargetType = Contracts.DomainModel.NodeModel };
+            var query = new QueryObject { TargetType = Contracts.DomainModel.NetworkNode };
             query.Filters.AddProperty(nameof(NetworkNode.Network), ownNetworkId);
             query.Filters.AddProperty(nameof(NetworkNode.Id), nodeId);
             var node = repository.GetEntityObjectsByQuery<NetworkNode>(query).FirstOrDefault();
@@ -142,7 +142,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
             {
                 var ownNetwork = RepositoryHelper.GetOwnNetwork(repository);
 
-                var query = new QueryObject { TargetType = Contracts.DomainModel.NodeModel };
+                var query = new QueryObject { TargetType = Contracts.DomainModel.NetworkNode };
                 query.Filters.AddProperty(nameof(NetworkNode.Network), ownNetwork.Id);
                 // Returned ids are used after the repository is disposed, so the result must not
                 // depend on the open repository.

@@ -169,9 +169,9 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
 				}
 				// Only this client is registered in the base task, and also as antivirus policy
 				// owner when the license allows it.
-				RegisterWorkstationInAppliedTask(workstation, AppliedTaskNumber.NccBaseFunction, repository);
+				RegisterWorkstationInAppliedTask(workstation, AppliedTaskNumber.Ncc, repository);
 				if (repository.GetOwnLicense().Content.HasPolicyManagerLicense())//если есть владелец политики антивирусов, то регсируем его
-					RegisterWorkstationInAppliedTask(workstation, AppliedTaskNumber.AntivirusPolicyOwner, repository);
+					RegisterWorkstationInAppliedTask(workstation, AppliedTaskNumber.PolicyManager, repository);
 
 				repository.Save();
 				uow.Complete();
@@ -221,7 +221,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
 			var factory = CreateRepositoryDependentObject<AppliedTaskRegistrationFactory>(repository);
 
 			// isForceCreate is always true here.
-			factory.Create(workstation, nccBaseFuncAppliedTask, isForceCreate: true);
+			factory.Create(workstation, nccBaseFuncAppliedTask, checkLicenseConstraints: true);
 		}
 
 		/// <summary>

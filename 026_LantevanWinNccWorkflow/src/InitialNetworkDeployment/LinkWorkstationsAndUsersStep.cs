@@ -46,13 +46,13 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
 			// then fails when it calls it.
 			switch (deployParams.WorkstationsLinkage)
 			{
-				case NewlyCreatedWorkstationsLinkage.AllToAllNodes:
+				case NewlyCreatedWorkstationsLinkage.LinkToAllNodes:
 					workstationsAndUsersLinker = new AllWorkstationsToAllNodesLinker(deployParams.LinkUsersOnLinkedNodes);
 					break;
-				case NewlyCreatedWorkstationsLinkage.ToSiblingNodes:
+				case NewlyCreatedWorkstationsLinkage.LinkToSiblings:
 					workstationsAndUsersLinker = new SiblingsWorkstationsLinker(deployParams.LinkUsersOnLinkedNodes);
 					break;
-				case NewlyCreatedWorkstationsLinkage.ToOwnCoordinator:
+				case NewlyCreatedWorkstationsLinkage.LinkToCoordinator:
 					workstationsAndUsersLinker = new WorkstationsToOwnCoordinatorLinker(deployParams.LinkUsersOnLinkedNodes);
 					break;
 			}

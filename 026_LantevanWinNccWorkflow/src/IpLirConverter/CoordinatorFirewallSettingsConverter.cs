@@ -38,7 +38,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             // does not throw.
             return FirewallSettingsFactory.CreateWithoutTcpTunnel(
                 NodeType.Coordinator,
-                FirewallType.Dynamic,
+                FirewallType.DynamicNAT,
                 true) as DynamicNATSettings;
         }
 
@@ -58,7 +58,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             {
                 return FirewallSettingsFactory.CreateWithoutTcpTunnel(
                 NodeType.Coordinator,
-                FirewallType.PortSettings,
+                FirewallType.StaticNAT,
                 true);
             }
 

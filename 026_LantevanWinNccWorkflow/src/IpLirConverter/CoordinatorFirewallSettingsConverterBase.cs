@@ -248,7 +248,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 				}
 				else
 				{
-					WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Import,
+					WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.General,
 						ConverterMessageType.Warning, Resources.TimeoutIsNotNumber));
 				}
 			}
@@ -276,12 +276,12 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 			firewallSettings.FirewallAdapterIPAddress = ownIp;
 			// Settings of any type other than None are returned with only the external address
 			// changed; port, inner address and FIX are not applied to them.
-			if (firewallSettings.FirewallType != FirewallType.None)
+			if (firewallSettings.FirewallType != FirewallType.StaticNAT)
 			{
 				return firewallSettings;
 			}
 			firewallSettings.UseFirewall = true;
-			firewallSettings.AdapterIPAddressType = AdapterIPAddressType.Static;
+			firewallSettings.AdapterIPAddressType = AdapterIPAddressType.IPAddress;
 			// This cast assumes settings of type None are StaticNATSettings; any other runtime
 			// type throws InvalidCastException.
 			var staticNat = (StaticNATSettings) firewallSettings;
@@ -388,7 +388,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 				(firewallSettings as CoordinatorFirewallSettings).Port = portNumber;								
 			}
 			firewallSettings.FirewallAdapterIPAddress = ownIp;
-			firewallSettings.AdapterIPAddressType = AdapterIPAddressType.Static;
+			firewallSettings.AdapterIPAddressType = AdapterIPAddressType.IPAddress;
 			// Addresses are written before the settings, and both are saved together below.
 			node.SetIpAddresses(newIpList, repository);
 
@@ -404,7 +404,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 		/// <param name="repository">Репозиторий</param>
 		private void ProcessOwnAddressesFromRoutingStatic(NetworkNode node, string record, IEntityRepository repository)
 		{
-			var objectEventProxy = new ObjectEventProxy(node.Name, node.NetworkAddress, DomainModel.WorkingNetwork);
+			var objectEventProxy = new ObjectEventProxy(node.Name, node.NetworkAddress, DomainModel.Coordinator);
 			var regex = new Regex(
 				@"[Ee]:(?<OwnIp>\d{1,3}(?:\.\d{1,3}){3})-(?<InnerIp>\d{1,3}(?:\.\d{1,3}){3})(?::(?<Port>(OUT|\d{1,5}|out)))?(?<FIX>:FIX)?",
 				RegexOptions.IgnoreCase | RegexOptions.Compiled);
@@ -425,7 +425,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 
 			repository.Save();
 
-			WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.Import, ConverterObjectType.Param, null,
+			WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.General, ConverterObjectType.IplirRecord, null,
 				ConverterObjectType.Network, String.Format(Resources.CoordinatorFor, node.Name), objectEventProxy));
 		}
 
@@ -506,7 +506,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 			// В случае любого firewall кроме Dynamic NAT необходимо добавить предупреждение в журнал о невозможности разбора записи.
 			if (firewallSettings.Settings.FirewallType != FirewallType.DynamicNAT)
 			{
-				WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Import, ConverterMessageType.Warning,
+				WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.General, ConverterMessageType.Warning,
 					Resources.RecordTypeTIMEOUTIsValidForSitesNotHavingTypeOfMSIOtherThanDynamicNAT));
 				return false;
 			}
@@ -526,13 +526,13 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 		/// <returns></returns>
 		private bool ValidateAddressesFromRouting(NetworkNode node, string record, Match match)
 		{
-			var objectEventProxy = new ObjectEventProxy(node.Name, node.NetworkAddress, DomainModel.WorkingNetwork);
+			var objectEventProxy = new ObjectEventProxy(node.Name, node.NetworkAddress, DomainModel.Coordinator);
 			// проверка того, что например E:ip-0.0.0.0, и также IP адрес станции на которой происходит сейчас Import
 			// станция NCC, но программа FireWall
 			if (!match.Success || node is Workstation)
 			{
-				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Import, ConverterMessageType.Warning,
-					ConverterObjectType.Param, MessageBuilder.Quote(record), null, objectEventProxy));
+				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Warning,
+					ConverterObjectType.IplirRecord, MessageBuilder.Quote(record), null, objectEventProxy));
 				return false;
 			}
 
@@ -540,9 +540,9 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 			// проверка того что тип FireWall на сайте координатора - Динамический NAT и None
 			// перед заданием адреса межсетевого экрана проверяется его тип станции
 			if ((firewallSettings.FirewallType != FirewallType.DynamicNAT) &&
-				(firewallSettings.FirewallType != FirewallType.None))
+				(firewallSettings.FirewallType != FirewallType.StaticNAT))
 			{
-				WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Import, ConverterMessageType.Warning,
+				WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.General, ConverterMessageType.Warning,
 					String.Format(Resources.NcorrectFirewallConfigurationForCoordinator, node.Name), objectEventProxy));
 				return false;
 			}

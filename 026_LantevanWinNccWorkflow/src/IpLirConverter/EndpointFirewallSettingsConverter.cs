@@ -38,7 +38,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             // cast yields null if the result is not DynamicNATSettings.
             return FirewallSettingsFactory.CreateWithoutTcpTunnel(
                 NodeType.Endpoint,
-                FirewallType.Dynamic,
+                FirewallType.DynamicNAT,
                 true) as DynamicNATSettings;
         }
 
@@ -58,7 +58,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             {
                 return FirewallSettingsFactory.CreateWithoutTcpTunnel(
                 NodeType.Endpoint,
-                FirewallType.PortSettings,
+                FirewallType.StaticNAT,
                 true);
             }
 

@@ -171,7 +171,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
                     var message = string.Format(Resources.FailedToParseSubstringForNodeWithId,
                         substring, node.Name, node.NetworkNumber, node.InnerNetworkIdentifier);
 
-                    WriteMessage(node, ConverterOperationType.ObjectSkipping, message);
+                    WriteMessage(node, ConverterOperationType.General, message);
                     WinNccLogger.WriteError(ex, "Converter");
                 }
             }
@@ -194,8 +194,8 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             endpoint.SetIpAddressServer(coordinator, repository);
             repository.Save();
             WriteMessage(MessageBuilder.SuccessMessage(
-                            ConverterOperationType.ConfigureReferencedWorkstation,
-                            ConverterObjectType.IpAddressServer,
+                            ConverterOperationType.Apply,
+                            ConverterObjectType.IpServer,
                             MessageBuilder.Quote(coordinator.Name),
                             ConverterObjectType.Endpoint,
                             MessageBuilder.Quote(endpoint.Name)));
@@ -217,8 +217,8 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             workstation.SetIPAddressServer(coordinator, repository);
             repository.Save();
             WriteMessage(MessageBuilder.SuccessMessage(
-                            ConverterOperationType.ConfigureReferencedWorkstation,
-                            ConverterObjectType.IpAddressServer,
+                            ConverterOperationType.Apply,
+                            ConverterObjectType.IpServer,
                             MessageBuilder.Quote(coordinator.Name),
                             ConverterObjectType.Workstation,
                             MessageBuilder.Quote(workstation.Name)));
@@ -248,8 +248,8 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
                 return;
             }
 
-            const DomainModel domainModel = DomainModel.IplirConvertedToDataTable |
-                                            DomainModel.IplirConvertedToNetDom;
+            const DomainModel domainModel = DomainModel.NetworkNode |
+                                            DomainModel.NetworkNode;
 
             var proxy = new ObjectEventProxy(node.Name, node.NetworkAddress, domainModel);
 
@@ -276,7 +276,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
                     node.Name, node.ViPNetIdentifier);
 
                 WriteMessage(MessageBuilder.CustomMessage(
-                    ConverterOperationType.ObjectSkipping,
+                    ConverterOperationType.General,
                     ConverterMessageType.Warning,
                     message));
             }
@@ -284,7 +284,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             foreach (var dnsName in dnsNames)
             {
                 WriteMessage(MessageBuilder.SuccessMessage(
-                                ConverterOperationType.ConfigureObject, ConverterObjectType.DnsName,
+                                ConverterOperationType.Apply, ConverterObjectType.DnsRecord,
                                 MessageBuilder.Quote(dnsName.Value), proxy));
             }
         }
@@ -312,7 +312,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
                 if (node.Network.IsOwnNetwork)
                 {
                     WriteMessage(MessageBuilder.ErrorMessage(
-                                    ConverterOperationType.Identify,
+                                    ConverterOperationType.Find,
                                     ConverterMessageType.Warning,
                                     ConverterObjectType.Coordinator,
                                     string.Format(Resources.WithIdentifier, idStr)));
@@ -334,8 +334,8 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
         /// <param name="repository">Репозиторий.</param>
         private void ProcessOwnIpAddresses(NetworkNode node, IEnumerable<string> ipStrings, IEntityRepository repository)
         {
-            var domainModel = DomainModel.IplirConvertedToDataTable |
-                              DomainModel.IplirConvertedToNetDom;
+            var domainModel = DomainModel.NetworkNode |
+                              DomainModel.NetworkNode;
 
             var proxy = new ObjectEventProxy(node.Name, node.NetworkAddress, domainModel);
 
@@ -348,8 +348,8 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             repository.Save();
 
             WriteMessage(MessageBuilder.SuccessMessage(
-                            ConverterOperationType.ConfigureObject,
-                            ConverterObjectType.OwnIpAddress,
+                            ConverterOperationType.Apply,
+                            ConverterObjectType.OwnIpAddrList,
                             null,
                             proxy));
         }
@@ -381,13 +381,13 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             node.SetTunnelIPRanges(tunnels, repository);
             repository.Save();
 
-            var proxy = new ObjectEventProxy(node.Name, node.NetworkAddress, DomainModel.IplirConvertedToNetDom);
+            var proxy = new ObjectEventProxy(node.Name, node.NetworkAddress, DomainModel.NetworkNode);
 
             WriteMessage(MessageBuilder.SuccessMessage(
-                         ConverterOperationType.ConfigureObject,
+                         ConverterOperationType.Apply,
                          ConverterObjectType.Tunneling,
                          null,
-                         ConverterObjectType.TunnelIPRange,
+                         ConverterObjectType.Tunneling,
                          null,
                          proxy));
         }

@@ -161,8 +161,8 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             }
             catch (Exception ex)
             {
-                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.CannotDefine, ConverterMessageType.AttentionError,
-                    ConverterObjectType.NotDefined, null, ConverterObjectType.NetworkNode,
+                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error,
+                    ConverterObjectType.IplirRecord, null, ConverterObjectType.NetworkNode,
                     MessageBuilder.Quote(node.Name), ex.Message));
             }
         }
@@ -186,10 +186,10 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
         {
             // The checks ignore case, so "k0:" also gives KT; anything else is NotDefined.
             if (record.StartsWith(K0ConfigType, StringComparison.InvariantCultureIgnoreCase))
-                return ConfigurationType.KT;
+                return ConfigurationType.K0;
             if (record.StartsWith(K1ConfigType, StringComparison.InvariantCultureIgnoreCase))
-                return ConfigurationType.OT;
-            return ConfigurationType.NotDefined;
+                return ConfigurationType.K1;
+            return ConfigurationType.Any;
         }
 
         /// <summary>
@@ -206,8 +206,8 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
                 // through characters that lie between 'Z' and 'a' in ASCII.
                 if (!Regex.IsMatch(address, @"^[0-9a-fA-f]{8}([0-9a-fA-f]{4})*$"))
                 {
-                    WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.ParsingDataFromFile,
-                        ConverterMessageType.AttentionWarning,
+                    WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Parse,
+                        ConverterMessageType.Warning,
                         String.Format(Resources.InvalidFormatStringAddress, address)));
                     return null;
                 }
@@ -228,8 +228,8 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             }
             catch (Exception ex)
             {
-                WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.DetermineNode,
-                    ConverterMessageType.AttentionError,
+                WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Find,
+                    ConverterMessageType.Error,
                     String.Format(Resources.FailureToGetNetworkNodeToNetworkAddress, ex.Message)));
             }
             return node;
@@ -268,13 +268,13 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
         {
             // Errors go to both the error log and the error event; every message, of any type,
             // also goes to the general event.
-            if (message.MessageType == ConverterMessageType.AttentionError)
+            if (message.MessageType == ConverterMessageType.Error)
             {
                 WinNccLogger.WriteError(message.ToString(), "Converter");
                 if (ConvertorErrorMessageGenerated != null)
                     ConvertorErrorMessageGenerated(this, message);
             }
-            if (message.MessageType == ConverterMessageType.AttentionMessage)
+            if (message.MessageType == ConverterMessageType.Information)
             {
                 WinNccLogger.WriteDebug(message.ToString(), "Converter");
             }

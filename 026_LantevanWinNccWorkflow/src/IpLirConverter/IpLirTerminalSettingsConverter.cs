@@ -81,7 +81,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 
         private IEnumerable<Workstation> GetWorkstationsWithTerminalRole(List<Workstation> workstations)
         {
-            return workstations.Where(x => x.IsAppliedTaskRegistered(AppliedTaskNumber.Terminal));
+            return workstations.Where(x => x.IsAppliedTaskRegistered(AppliedTaskNumber.VipNetTerminal));
         }
         
         private void HandleWorkstationSettings(IEntityRepository repository, Dictionary<string, List<string>> sections, Workstation workstation)
@@ -95,7 +95,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
                     // for this workstation and does not stop the remaining sections.
                     handlers[key].Handle(sections[key], workstation, repository)
                                 .ForEach(record =>
-                                                    WriteMessage(workstation, ConverterOperationType.InEntityFormat, 
+                                                    WriteMessage(workstation, ConverterOperationType.Parse, 
                                                     string.Format(Resources.FailedToParseSubstringForNodeWithId, record, workstation.Name, workstation.NetworkNumber, workstation.InnerNetworkIdentifier)));
                 }
             }

@@ -41,7 +41,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             // Разбиваем строки для каждого контура и попытаемся применить для каждого контура
 
             // Обрабатываем строки тип видимости К0
-            var incomingStrings = stringsToParse.Where(item => GetConfigurationTypeForRecord(item) == ConfigurationType.Br10);
+            var incomingStrings = stringsToParse.Where(item => GetConfigurationTypeForRecord(item) == ConfigurationType.K0);
             // Visibility groups are tried in order: K0, then K1, then unprefixed records. The
             // first group that yields settings wins. A group with records that match none of the
             // known types yields null and falls through to the next group.
@@ -50,17 +50,17 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             if (coordinatorFirewallSettings == null)
             {
                 // Обрабатываем строки тип видимости К1
-                incomingStrings = stringsToParse.Where(item => GetConfigurationTypeForRecord(item) == ConfigurationType.Br11);
+                incomingStrings = stringsToParse.Where(item => GetConfigurationTypeForRecord(item) == ConfigurationType.K1);
                 coordinatorFirewallSettings = GetFirewallSettings(coordinator, incomingStrings);
             }
             if (coordinatorFirewallSettings == null)
             {
                 // Обрабатываем строки без префиксов
-                incomingStrings = stringsToParse.Where(item => GetConfigurationTypeForRecord(item) == ConfigurationType.BrCommon);
+                incomingStrings = stringsToParse.Where(item => GetConfigurationTypeForRecord(item) == ConfigurationType.Any);
                 coordinatorFirewallSettings = GetFirewallSettings(coordinator, incomingStrings);                
             }
 
-            var proxy = new ObjectEventProxy(node.Name, node.NetworkAddress, DomainModel.BC);
+            var proxy = new ObjectEventProxy(node.Name, node.NetworkAddress, DomainModel.Workstation);
             // Settings are applied and saved even when no group produced any, and the success
             // message is written in either case.
             coordinator.SetFirewallSettings(coordinatorFirewallSettings, repository, true);
@@ -68,8 +68,8 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             repository.Save();
             WriteMessage(
                 MessageBuilder.SuccessMessage(
-                    ConverterOperationType.AssignParameter,
-                    ConverterObjectType.NodeSettings,
+                    ConverterOperationType.Set,
+                    ConverterObjectType.FirewallSettings,
                     null,
                     ConverterObjectType.Coordinator,
                     MessageBuilder.Quote(coordinator.Name),
@@ -104,7 +104,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             else if (incomingStrings.FirstOrDefault(item => Regex.IsMatch(item, @"^(K[0-1]:)?(REQUEST_AP)$", RegexOptions.IgnoreCase)) != null)
             {
                 // Hiding mode points at the coordinator itself as the firewall coordinator.
-                settings = FirewallSettingsFactory.CreateWithoutTcpTunnel(NodeType.Coordinator, FirewallType.Hiding, useUDPTunnel: true
+                settings = FirewallSettingsFactory.CreateWithoutTcpTunnel(NodeType.Coordinator, FirewallType.Coordinator, useUDPTunnel: true
                 );
                 ((CoordinatorFirewallSettings)settings).FirewallCoordinatorId = coordinator.Id;
             }
@@ -112,12 +112,12 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             else if (incomingStrings.FirstOrDefault(item => Regex.IsMatch(item, @"^(?<Kgroup>K[0-1]:)?(?<Type>PROXY)$", RegexOptions.IgnoreCase)) !=
                     null)
             {
-                settings = FirewallSettingsFactory.CreateWithoutTcpTunnel(NodeType.Coordinator, FirewallType.Hiding, useUDPTunnel: true
+                settings = FirewallSettingsFactory.CreateWithoutTcpTunnel(NodeType.Coordinator, FirewallType.Coordinator, useUDPTunnel: true
                 );
                 ((CoordinatorFirewallSettings)settings).FirewallCoordinatorId = coordinator.Id;
                 // Only PROXY marks the settings explicitly as K0 visibility, whichever group it
                 // came from.
-                settings.ConfigurationType = ConfigurationType.Br10;
+                settings.ConfigurationType = ConfigurationType.K0;
             }
                 // К0:DYN_AP(:SRV)? - тип Динамический NAT
             else

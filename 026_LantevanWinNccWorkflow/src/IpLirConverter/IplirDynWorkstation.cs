@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Lantevan.WinNcc.Contracts.FirewallSettings;
 using Lantevan.WinNcc.Edm;
-using ContractFirewallTunnel = Lantevan.WinNcc.Contracts.FirewallSettings.FirewallTunnel;
 
 namespace Lantevan.WinNcc.Workflow.IpLirConverter
 {

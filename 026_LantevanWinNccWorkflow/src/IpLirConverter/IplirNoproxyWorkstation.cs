@@ -7,7 +7,6 @@ using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Edm;
 
-using RuleTunnel = Lantevan.WinNcc.Contracts.Tcp.RuleTunnel;
 using Lantevan.WinNcc.Workflow.Properties;
 
 namespace Lantevan.WinNcc.Workflow.IpLirConverter

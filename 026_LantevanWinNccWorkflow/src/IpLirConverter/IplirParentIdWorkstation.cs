@@ -10,8 +10,6 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Edm;
 
-using RuleTunnel = Lantevan.WinNcc.Contracts.Tcp.RuleTunnel;
-using ContractFirewallTunnel = Lantevan.WinNcc.Contracts.FirewallSettings.FirewallTunnel;
 
 namespace Lantevan.WinNcc.Workflow.IpLirConverter
 {
@@ -30,23 +28,23 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
         {
             // Each configuration is built from its own records only, so a PROXY and a PRID under
             // the same prefix combine into one setting.
-            var proxyResults = matchResults.Where(item => GetConfigurationType(item) == ConfigurationType.Primary);
-            var proxyIdResults = matchResults.Where(item => GetConfigurationType(item) == ConfigurationType.Secondary);
-            var emergencyProxyResults = matchResults.Where(item => GetConfigurationType(item) == ConfigurationType.Emergency);
+            var proxyResults = matchResults.Where(item => GetConfigurationType(item) == ConfigurationType.K0);
+            var proxyIdResults = matchResults.Where(item => GetConfigurationType(item) == ConfigurationType.K1);
+            var emergencyProxyResults = matchResults.Where(item => GetConfigurationType(item) == ConfigurationType.Any);
 
             if (proxyResults.Any())
             {
-                SetSettingsForCurrentConfigurationType(proxyResults, repository, workstation, ConfigurationType.Primary);
+                SetSettingsForCurrentConfigurationType(proxyResults, repository, workstation, ConfigurationType.K0);
             }
 
             if (proxyIdResults.Any())
             {
-                SetSettingsForCurrentConfigurationType(proxyIdResults, repository, workstation, ConfigurationType.Secondary);
+                SetSettingsForCurrentConfigurationType(proxyIdResults, repository, workstation, ConfigurationType.K1);
             }
 
             if (emergencyProxyResults.Any())
             {
-                SetSettingsForCurrentConfigurationType(emergencyProxyResults, repository, workstation, ConfigurationType.Emergency);
+                SetSettingsForCurrentConfigurationType(emergencyProxyResults, repository, workstation, ConfigurationType.Any);
             }
         }
 
@@ -77,7 +75,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
                     int networkNumber = int.Parse(parentId.Substring(0, 4), NumberStyles.HexNumber);
                     int innerNetworkIdentifier = int.Parse(parentId.Substring(4, 4), NumberStyles.HexNumber);
 
-                    var query = new QueryObject(DomainModel.NccNetwork);
+                    var query = new QueryObject(DomainModel.Network);
 
                     query.Filters["NetworkNumber"] = networkNumber;
                     query.Filters["InnerNetworkIdentifier"] = innerNetworkIdentifier;
@@ -98,13 +96,13 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
                         // сообщение не показываем для клиента
                         if (workstation.Network.IsOwnNetwork)
                         {
-                            var sett = new ObjectEventProxy(workstation.Name, workstation.NetworkAddress, DomainModel.NccCoordinator);
+                            var sett = new ObjectEventProxy(workstation.Name, workstation.NetworkAddress, DomainModel.Coordinator);
                             WriteMessage(MessageBuilder.ErrorMessage(
-                                    ConverterOperationType.FirewallCoordinator,
-                                    ConverterMessageType.NotFoundCoordinator,
+                                    ConverterOperationType.Find,
+                                    ConverterMessageType.Warning,
                                     ConverterObjectType.Workstation,
                                     null,
-                                    ConverterObjectType.Block,
+                                    ConverterObjectType.Coordinator,
                                     parentId,
                                     null,
                                     sett,

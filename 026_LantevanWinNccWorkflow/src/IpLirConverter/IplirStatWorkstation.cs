@@ -7,7 +7,6 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.FirewallSettings;
 using Lantevan.WinNcc.Edm;
 
-using ContractFirewallTunnel = Lantevan.WinNcc.Contracts.FirewallSettings.FirewallTunnel;
 
 namespace Lantevan.WinNcc.Workflow.IpLirConverter
 {

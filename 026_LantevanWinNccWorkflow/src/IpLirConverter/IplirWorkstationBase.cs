@@ -37,15 +37,15 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             var kGroupValue = matchResult.Groups["Kgroup"].Value;
             if (kGroupValue.Equals("K0:", StringComparison.OrdinalIgnoreCase))
             {
-                return ConfigurationType.Default;
+                return ConfigurationType.K0;
             }
 
             if (kGroupValue.Equals("K1:", StringComparison.OrdinalIgnoreCase))
             {
-                return ConfigurationType.Ram;
+                return ConfigurationType.K1;
             }
 
-            return ConfigurationType.Normal;
+            return ConfigurationType.Any;
         }
 
         /// <summary>
@@ -58,8 +58,8 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
         protected override void ParseStringsProtected(
             IEnumerable<string> stringsToParse, NetworkNode node, IEntityRepository repository, bool mergingFlag)
         {
-            var proxy = new ObjectEventProxy(node.Name, node.NetworkAddress, DomainModel.IplirConvertedToDataTable |
-                                                                             DomainModel.IplirConvertedToNetDom);
+            var proxy = new ObjectEventProxy(node.Name, node.NetworkAddress, DomainModel.NetworkNode |
+                                                                             DomainModel.NetworkNode);
             // Only workstations receive firewall settings; for any other node type nothing is
             // parsed and no message is written.
             if (!(node is Workstation)) return;
@@ -90,7 +90,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
                 repository.Save();
 
                 WriteMessage(MessageBuilder.SuccessMessage(
-                                ConverterOperationType.ConfigureObjectProperty,
+                                ConverterOperationType.Set,
                                 ConverterObjectType.NetworkNode, MessageBuilder.Quote(node.Name),
                                 ConverterObjectType.FirewallSettings, null, proxy));
             }
@@ -99,7 +99,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
                 var message = string.Format(Resources.ForNetworkNodeDoesNotMatchAnyRecordSuccessfullyDisassembled, node.Name);
 
                 WriteMessage(MessageBuilder.CustomMessage(
-                                ConverterOperationType.ConfigureObjectProperty,
+                                ConverterOperationType.Set,
                                 ConverterMessageType.Warning, message));
             }
         }

@@ -100,7 +100,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             // must make sure that entry exists before this runs.
             var ccs =
                 workstation.ConfigSettings.First(
-                    x => x.ConfigSettingsType == Contracts.Enumerations.ConfigSettingsType.Окно_терминального_клиента);
+                    x => x.ConfigSettingsType == Contracts.Enumerations.ConfigSettingsType.ViPNetTerminal);
             var terminalWrapper = TerminalWrapper.CreateFromXml(ccs.Settings);
 
             foreach (var s in stringsToParse)

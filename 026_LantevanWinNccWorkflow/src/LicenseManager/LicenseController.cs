@@ -107,7 +107,7 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
                 RequestId = licenseContent.RequestId,
                 SessionId = licenseContent.SessionId,
                 IsMainLicense = (currentLicenseInfo ?? licenseInfo).IsMain(),
-                ConversionType = currentLicenseInfo != null ? GetLicenseInfoDirection(currentLicenseInfo, licenseInfo) : LicenseConversionType.None,
+                ConversionType = currentLicenseInfo != null ? GetLicenseInfoDirection(currentLicenseInfo, licenseInfo) : LicenseConversionType.NoConversion,
             };
         }
 
@@ -132,9 +132,9 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
             licenseContainer.LicensePool.CheckLicenseVersion(licenseInfo);
             // The parsed AvailabilityCA is capped at DependentLicense, so a license offering more
             // CA availability is reported here with DependentLicense as its limit.
-            if (licenseInfo.AppTaskRegistrationAttributes.AvailabilityCA > LicenseValue.DependentLicense)
+            if (licenseInfo.AppTaskRegistrationAttributes.AvailabilityCA > LicenseValue.LicenseAllowed)
             {
-                licenseInfo.AppTaskRegistrationAttributes.AvailabilityCA = LicenseValue.DependentLicense;
+                licenseInfo.AppTaskRegistrationAttributes.AvailabilityCA = LicenseValue.LicenseAllowed;
             }
 
             return new LicenseInfoAfterCheck
@@ -191,7 +191,7 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
 
                 // Only V31 licenses get the extra LANTEVAN.RE file, and it is added ahead of the
                 // license file.
-                if (licenseContent.Version == LicenseVersion.V31)
+                if (licenseContent.Version == LicenseVersion.Reg)
                 {
                     var lantevanRe = new MemoryStream();
                     generator.GenerateLantevanRe(licenseContent, lantevanRe);
@@ -383,7 +383,7 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
         private static LicenseConversionType GetLicenseConversionType(LicenseInfo currentLicenseInfo, LicenseInfo newLicenseInfo, LicenseConversionType conversionType)
         {
             return IsConversionToItc(currentLicenseInfo, newLicenseInfo)
-                       ? LicenseConversionType.ConvertToItcLicense | conversionType
+                       ? LicenseConversionType.FromRegToItcLicense | conversionType
                        : conversionType;
         }
 
@@ -394,7 +394,7 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
         /// <param name="newLicenseInfo">Целевая версия</param>
         private static bool IsConversionToItc(LicenseInfo currentLicenseInfo, LicenseInfo newLicenseInfo)
         {
-            return currentLicenseInfo.Version == LicenseVersion.V31 && newLicenseInfo.Version == LicenseVersion.V10;
+            return currentLicenseInfo.Version == LicenseVersion.Reg && newLicenseInfo.Version == LicenseVersion.Drametec1;
         }
 
         private static bool IsRolesForRPChanged(LicenseInfo license, LicenseInfo otherLicense)
@@ -403,7 +403,7 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
             // RP role change.
             var rolesForRP = new[]
                              {
-                                 default(AppliedTaskNumber), Ca, Soft, Ra
+                                 default(AppliedTaskNumber), CertificationAuthority, KeyCenter, RegistrationAuthority
                              };
             IEnumerable<AppliedTaskNumber> changedRoles = license.GetChangedRoles(otherLicense);
             return rolesForRP.Intersect(changedRoles).Any();
@@ -466,11 +466,11 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
         /// <param name="newLicenseInfo">Новая лицензия.</param>
         private LicenseConversionType GetLicenseInfoDirection(LicenseInfo currentLicenseInfo, LicenseInfo newLicenseInfo)
         {
-            var conversionType = LicenseConversionType.None;
+            var conversionType = LicenseConversionType.NoConversion;
 
             if (IsConversionToItc(currentLicenseInfo, newLicenseInfo))
             {
-                conversionType = LicenseConversionType.ConvertToItcLicense;
+                conversionType = LicenseConversionType.FromRegToItcLicense;
             }
 
             // These checks run in order and a later match overwrites an earlier one, so
@@ -482,7 +482,7 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
                 {
                     // Flags combine with bitwise OR. A V31 simple license replaced by a main V10
                     // one yields ConvertToItcLicense | ConvertToDependent.
-                    conversionType = GetLicenseConversionType(currentLicenseInfo, newLicenseInfo, LicenseConversionType.ConvertToDependent);
+                    conversionType = GetLicenseConversionType(currentLicenseInfo, newLicenseInfo, LicenseConversionType.FromNoHierarchicalToMain);
                 }
             }
 
@@ -490,7 +490,7 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
             // plus ConvertToItcLicense when going from V31 to V10.
             if (currentLicenseInfo.IsSimple() && newLicenseInfo.IsDependant())
             {
-                conversionType = GetLicenseConversionType(currentLicenseInfo, newLicenseInfo, LicenseConversionType.ConvertSimpleToDependent);
+                conversionType = GetLicenseConversionType(currentLicenseInfo, newLicenseInfo, LicenseConversionType.FromNoHierarchicalToDependent);
             }
 
             return conversionType;
@@ -501,7 +501,7 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
         {
             int ownNetworkId = repository.GetOwnNetwork().Id;
             // Only nodes of the own network that carry the Rp applied task are returned.
-            return repository.GetNetworkNodesWithAppliedTask(ownNetworkId, Rp).ToList();
+            return repository.GetNetworkNodesWithAppliedTask(ownNetworkId, RC).ToList();
         }
 
         /// <summary>
@@ -519,7 +519,7 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
             foreach (NetworkNode registrationPointNode in GetRegistrationPointNodes())
             {
                 // First throws if a returned node has no Rp registration.
-                AppliedTaskRegistration rpRegistration = registrationPointNode.AppliedTaskRegistrations.First(x => x.AppliedTask.Code == Rp);
+                AppliedTaskRegistration rpRegistration = registrationPointNode.AppliedTaskRegistrations.First(x => x.AppliedTask.Code == RC);
                 var isVerifyCertificatesValue = "0";
                 // The property is compared as a string, so only the exact text "0" counts as
                 // switched off. Only nodes that change get marked for a dictionary update.

@@ -222,7 +222,7 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
             if (context.ShouldResetAllDictionaries)
             {
                 // Про старым правилам изменяем статус всех узлов на "Не готов", кроме из состояния "Основной"
-                var query = new QueryObject(DomainModel.NetworkNodes, false, false);
+                var query = new QueryObject(DomainModel.NetworkNode, false, false);
                 query.Filters["Network.Id"] = network.Id;
 
                 foreach (var node in repository.GetEntityObjectsByQuery<NetworkNode>(query))
@@ -263,7 +263,7 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
             foreach (var templateContainer in containers)
             {
                 var template = templateContainer.GetTemplate();
-                var rolesSection = (Contracts.Templates.RolesSection)template.GetSection(Contracts.Templates.TemplateSectionType.Role);
+                var rolesSection = (Contracts.Templates.RolesSection)template.GetSection(Contracts.Templates.TemplateSectionType.Roles);
                 // Templates without a role section are left untouched and are not written back.
                 if (rolesSection != null)
                 {
@@ -374,7 +374,7 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
             {
                 // A missing main network is created as a trusted network in convergence mode and
                 // saved at once, so it has an id before it is used as a parent.
-                parentNetwork = networkFactory.CreateTrustedNetwork(mainNetworkNumber, repository, convergenceMode: true);
+                parentNetwork = networkFactory.CreateTrustedNetwork(mainNetworkNumber, repository, isUnique: false);
                 repository.Save(parentNetwork);
             }
 
@@ -462,7 +462,7 @@ namespace Lantevan.WinNcc.Workflow.LicenseManager
                 // not renamed.
                 if (!String.IsNullOrEmpty(networkName) && ownNetwork.Name != networkName)
                 {
-                    ownNetwork.SetName(networkName, repository, changeRelatedObjects: false);
+                    ownNetwork.SetName(networkName, repository);
                 }
             }
 

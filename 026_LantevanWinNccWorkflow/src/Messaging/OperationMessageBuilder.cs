@@ -41,13 +41,13 @@ namespace Lantevan.WinNcc.Workflow.Messaging
             if (objectType == DomainModel.NetworkNode)
                 return string.Format(Resources.UnsuccessOperationOnNodeRegistrationInRoleWithName, GetOperationModeName(operationMode), firstName, secondName);
 
-            if (objectType == DomainModel.UserRegistrationOrUserGroupInNodeRegistration)
+            if (objectType == DomainModel.Collective)
                 return string.Format(Resources.UnsuccessUserRegistrationOrUserGroupWithNameOnNodeWithName, GetOperationModeName(operationMode), firstName, secondName);
 
-            if (objectType == DomainModel.DirectUsersLink)
+            if (objectType == DomainModel.UsersLink)
                 return string.Format(Resources.UnsuccessUserLinkWithUser, GetOperationModeName(operationMode), firstName, secondName);
 
-            if (objectType == DomainModel.UserGroupAndUsersLink)
+            if (objectType == DomainModel.UserDivisionLink)
                 return string.Format(Resources.UnsuccessUserLinkWithUserGroup, GetOperationModeName(operationMode), firstName, secondName);
 
             return null;
@@ -60,11 +60,11 @@ namespace Lantevan.WinNcc.Workflow.Messaging
         /// </summary>
         public string GetErrorMessageByOperation(AssociationType asssociationType, string firstName, string secondName, OperationMode operationMode)
         {
-            if (asssociationType != AssociationType.NetworkAssociation)
+            if (asssociationType != AssociationType.NetworkNodeWithNetworkGroup)
                 return null;
-            if (operationMode == OperationMode.Add)
+            if (operationMode == OperationMode.CreateAssociation)
                 return string.Format(Resources.UnsuccessNodeWithNameAdditionToNetworkGroupWithName, firstName, secondName);
-            if (operationMode == OperationMode.Remove)
+            if (operationMode == OperationMode.DeleteAssociation)
                 return string.Format(Resources.NodeWithNameNotFoundInNetworkGoupWithName, firstName, secondName);
             return null;
         }
@@ -73,9 +73,9 @@ namespace Lantevan.WinNcc.Workflow.Messaging
         /// </summary>
         public string GetErrorMessageForLinkOperation(DomainModel objectType, string firstCollectiveNumber, string secondCollectiveNumber, OperationMode operationMode)
         {
-            if (objectType == DomainModel.DirectUsersLink)
+            if (objectType == DomainModel.UsersLink)
                 return string.Format(Resources.UnsuccessUsersLinkOperation, GetOperationModeName(operationMode), firstCollectiveNumber, secondCollectiveNumber);
-            if (objectType == DomainModel.UserGroupAndUsersLink)
+            if (objectType == DomainModel.UserDivisionLink)
                 return string.Format(Resources.UnsuccessLinkOperatinBetweenUserAndUserGroup, GetOperationModeName(operationMode), firstCollectiveNumber, secondCollectiveNumber);
             return null;
         }
@@ -85,9 +85,9 @@ namespace Lantevan.WinNcc.Workflow.Messaging
         /// </summary>
         public string GetErrorMessageForLinkOperation(DomainModel objectType, int firstLinkableObjectId, int secondLinkableObjectId, OperationMode operationMode)
         {
-            if (objectType == DomainModel.DirectUsersLink)
+            if (objectType == DomainModel.UsersLink)
                 return string.Format(Resources.UnsuccessUsersLinkingOperation, GetOperationModeName(operationMode), firstLinkableObjectId, secondLinkableObjectId);
-            if (objectType == DomainModel.UserGroupAndUsersLink)
+            if (objectType == DomainModel.UserDivisionLink)
                 return string.Format(Resources.UnsuccessLinkOperationBetweenUserWithIdAndUserGoupeWithId, GetOperationModeName(operationMode), firstLinkableObjectId, secondLinkableObjectId);
             return null;
         }
@@ -103,7 +103,7 @@ namespace Lantevan.WinNcc.Workflow.Messaging
             if (objectType == DomainModel.NetworkNode)
                 return string.Format(Resources.NetworkNodeNotRegistredInRole, firstName, secondName);
 
-            if (objectType == DomainModel.UserRegistrationOrUserGroupInNodeRegistration)
+            if (objectType == DomainModel.Collective)
                 return string.Format(Resources.UserRegistrationOnNodeNotFound, firstName, secondName);
             return string.Empty;
         }

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Lantevan.WinNcc.Contracts.Actions;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Contracts.Settings;
@@ -13,7 +12,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
     /// <summary>
     /// Both creating and copying a coordinator run this action.
     /// </summary>
-    [ObjectAction(ActionType.Create, typeof(CoordinatorDto))]
+    [ObjectAction(ActionType.Add, typeof(CoordinatorDto))]
     [ObjectAction(ActionType.Copy, typeof(CoordinatorDto))]
     public class CoordinatorCreationAction : NetworkNodeCreationAction
     {
@@ -24,7 +23,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
 
         protected override IEnumerable<AppliedTaskElement> LoadTasks(NetworkNode entity, ISettingsManager manager)
         {
-            AppliedTasksSettingsSection section = manager.LoadSettings(SettingsType.SubsystemSpecific) as AppliedTasksSettingsSection;
+            AppliedTasksSettingsSection section = manager.LoadSettings(SettingsType.AppliedTasks) as AppliedTasksSettingsSection;
             // The as-cast gives null when the section is missing or of another type; then no tasks
             // apply.
             if (section == null)

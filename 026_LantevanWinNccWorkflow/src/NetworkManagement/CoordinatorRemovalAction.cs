@@ -15,7 +15,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
 	/// <summary>
 	/// Действие удаления координатора
 	/// </summary>
-	[ObjectAction(ActionType.Remove, typeof(CoordinatorDto))]
+	[ObjectAction(ActionType.Delete, typeof(CoordinatorDto))]
 	public class CoordinatorRemovalAction : NetworkNodeRemovalAction
 	{
 		/// <summary>
@@ -78,7 +78,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
 				}
 				catch (Exception ex)
 				{
-					ex.AddExceptionInfoInEventsData(EventsCache);
+					ExceptionHandlerHelper.AddExceptionInfoInEventsData(ex, EventsCache);
 				}
 			}
 		}
@@ -98,7 +98,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
 				}
 				catch (Exception ex)
 				{
-					ex.AddExceptionInfoInEventsData(EventsCache);
+					ExceptionHandlerHelper.AddExceptionInfoInEventsData(ex, EventsCache);
 				}
 			}
 		}

@@ -11,8 +11,8 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
 	/// <summary>
 	/// Действие создания оконечного узла.
 	/// </summary>
-	[ObjectAction(ActionType.Clone, typeof(EndpointDto))]
-	[ObjectAction(ActionType.Create, typeof(EndpointDto))]
+	[ObjectAction(ActionType.Copy, typeof(EndpointDto))]
+	[ObjectAction(ActionType.Add, typeof(EndpointDto))]
 	public class EndpointCreationAction : NetworkNodeCreationAction
 	{
 		/// <summary>

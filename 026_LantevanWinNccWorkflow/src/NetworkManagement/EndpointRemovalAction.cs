@@ -8,7 +8,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
 	/// <summary>
 	/// Действие удаления оконечного узла.
 	/// </summary>
-	[ObjectAction(ActionType.Remove, typeof(EndpointDto))]
+	[ObjectAction(ActionType.Delete, typeof(EndpointDto))]
 	public class EndpointRemovalAction : NetworkNodeRemovalAction
 	{
 		/// <summary>

@@ -9,7 +9,6 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
     using Lantevan.WinNcc.Contracts.Settings;
     using Lantevan.WinNcc.EventHandling.Common;
     using Lantevan.WinNcc.Edm;
-    using Lantevan.WinNcc.Edm.Entities.NetworkObjects;
     using Lantevan.WinNcc.Core;
     using Unity;
 
@@ -78,7 +77,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
             // Task registration always runs. A user is created only when the CreatingNetworkNode
             // flag is set in the parameter bits.
             this.RegisterNodeInAppliedTask(entity);
-            if ((actionParameter & ActionParameter.CreatingNetworkNode) == ActionParameter.CreatingNetworkNode)
+            if ((actionParameter & ActionParameter.CreateUserOnNetworkNode) == ActionParameter.CreateUserOnNetworkNode)
             {
                 this.CreateAndRegisterUser(entity);
             }
@@ -126,7 +125,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
                     // The NCC task is not looked up by code like the others; the repository's
                     // dedicated NCC task is registered with no value, no special symbol and no
                     // extra properties.
-                    if (appliedTasks.Any(task => task.TaskCode == AppliedTaskNumber.NccTaskCode))
+                    if (appliedTasks.Any(task => task.TaskCode == AppliedTaskNumber.Ncc))
                     {
                         AppliedTask nccTask = this.Repository.GetNccAppliedTask();
                         this.taskRegistrationFactory.Create(
@@ -141,7 +140,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
                     // Each remaining element is paired with the default task for its code and
                     // registered in ascending task priority.
                     var taskElements = from item in appliedTasks
-                        where item.TaskCode != AppliedTaskNumber.NccTaskCode
+                        where item.TaskCode != AppliedTaskNumber.Ncc
                         select new
                         {
                             Task = this.Repository.GetDefaultAppliedTaskByCode(item.TaskCode),

@@ -67,7 +67,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
             // Without the DeleteNetworkObject flag the result is an empty array, so the later loop
             // does nothing. With it, only users registered in exactly this one node qualify, and
             // ToList fixes the set before the node is removed.
-            return (actionParameter & ActionParameter.DeleteNetworkObject) == ActionParameter.DeleteNetworkObject
+            return (actionParameter & ActionParameter.DeleteUserOnNetworkNode) == ActionParameter.DeleteUserOnNetworkNode
                        ? networkNode.RegisteredObjects.OfRealType<User>().Where(user => user.NetworkNodes.Count() == 1).ToList()
                        : new User[0];
         }
@@ -102,7 +102,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
         {
             // The flag is checked again here, so this method never deletes users unless
             // DeleteNetworkObject is set, whatever list is passed in.
-            if ((actionParameter & ActionParameter.DeleteNetworkObject) != ActionParameter.DeleteNetworkObject)
+            if ((actionParameter & ActionParameter.DeleteUserOnNetworkNode) != ActionParameter.DeleteUserOnNetworkNode)
             {
                 return;
             }
@@ -145,7 +145,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
 
                 return new[]
                            {
-                               new InformationData { Message = exception.ToString(), MessageType = MessageType.Warning }
+                               new InformationData { Message = exception.ToString(), MessageType = MessageType.Error }
                            };
             }
             finally

@@ -16,7 +16,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
     /// <summary>
     /// Действие, предназначенное для удаления средств пользовательского доступа.
     /// </summary>
-    [ObjectAction(ActionType.Remove, typeof(Contracts.Dto.UserDto))]
+    [ObjectAction(ActionType.Delete, typeof(Contracts.Dto.UserDto))]
     public class UserRemovalAction : ActionWithSingleObject<User>
     {
         #region Constructors
@@ -105,7 +105,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
         {
             // This repeats the DeleteNetworkNode check from ModifyDomain. When the flag is absent
             // the list is empty in any case.
-            if ((actionParameter & ActionParameter.DeleteNetworkNode) == ActionParameter.DeleteNetworkNode)
+            if ((actionParameter & ActionParameter.DeleteNetworkNodeOnUser) == ActionParameter.DeleteNetworkNodeOnUser)
             {
                 this.DeleteWorkstationsWhereUserIsRegistered(stationsToDelete);
             }
@@ -119,7 +119,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
             // Workstations are gathered only when the DeleteNetworkNode flag is set. This must
             // happen before the user is deleted, because afterwards the user's NetworkNodes no
             // longer describe the links.
-            if ((actionParameter & ActionParameter.DeleteNetworkNode) == ActionParameter.DeleteNetworkNode)
+            if ((actionParameter & ActionParameter.DeleteNetworkNodeOnUser) == ActionParameter.DeleteNetworkNodeOnUser)
             {
                 workstations.AddRange(GetWorkstationsWhereThisUserIsSingle(entity));
             }

@@ -8,7 +8,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
 	/// <summary>
 	/// Действие удаления рабочей станции
 	/// </summary>
-	[ObjectAction(ActionType.Remove, typeof(WorkstationDto))]
+	[ObjectAction(ActionType.Delete, typeof(WorkstationDto))]
 	public class WorkstationRemovalAction : NetworkNodeRemovalAction
 	{
 		/// <summary>

@@ -29,9 +29,9 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 
 		static CertificateFileOperationExecutor()
 		{
-			fileTypeMap[".CRL"] = CertificateFileType.TrustedNetworkCRL;
-			fileTypeMap[".TRL"] = CertificateFileType.TrustedNetworkTRLCRL;
-			fileTypeMap[".P7S"] = CertificateFileType.TrustedNetworkPkcs7;
+			fileTypeMap[".CRL"] = CertificateFileType.Crl;
+			fileTypeMap[".TRL"] = CertificateFileType.Trl;
+			fileTypeMap[".P7S"] = CertificateFileType.P7s;
 		}
 
 		protected override OperationResult ExecuteOperation(IOperation operation, IOperationContainerHandlerCache cache, IEntityRepository repository)
@@ -50,7 +50,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 						IEnumerable<Tuple<string, byte[], CertificateFileType>> filesContentFromDatabase = GetFilesContentFromDatabase(newRepository, trustedNetwork.Number);
 						// SingleOrDefault throws if the import holds more than one file that maps
 						// to the signed bundle type.
-						Tuple<string, byte[], CertificateFileType> pkcsFileContent = filesContentFromDatabase.SingleOrDefault(item => item.Item3 == CertificateFileType.TrustedNetworkPkcs7);
+						Tuple<string, byte[], CertificateFileType> pkcsFileContent = filesContentFromDatabase.SingleOrDefault(item => item.Item3 == CertificateFileType.P7s);
 						// When a signed bundle is present, only it is stored and any revocation or
 						// trust lists in the same import are ignored.
 						if (pkcsFileContent != null)
@@ -59,11 +59,11 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 						}
 						else
 						{
-							foreach (Tuple<string, byte[], CertificateFileType> fileContent in filesContentFromDatabase.Where(item => item.Item3 != CertificateFileType.TrustedNetworkPkcs7))
+							foreach (Tuple<string, byte[], CertificateFileType> fileContent in filesContentFromDatabase.Where(item => item.Item3 != CertificateFileType.P7s))
 							{
 								// Files whose extension is not in the map come back as the enum
 								// default and are skipped.
-								if (fileContent.Item3 != CertificateFileType.UnknownFile)
+								if (fileContent.Item3 != CertificateFileType.Unknown)
 									AddCertificateFile(trustedNetwork, fileContent, newRepository);
 							}
 						}
@@ -125,7 +125,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 			// No import content, or no files in it, yields an empty sequence rather than null.
 			if (importContent != null && importContent.ImportFiles != null)
 				files = importContent.ImportFiles
-					.Where(importFile => importFile.ImportFileType == ImportFileType.CertificateFileContent)
+					.Where(importFile => importFile.ImportFileType == ImportFileType.Binary)
 					.Select(importFile => new Tuple<string, byte[], CertificateFileType>(
 																														importFile.Name,
 																														importFile.Content,

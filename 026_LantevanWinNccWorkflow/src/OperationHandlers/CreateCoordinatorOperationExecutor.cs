@@ -9,7 +9,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     /// <summary>
     /// Provides methods for operation of creation of the coordinator.
     /// </summary>
-    [OperationExecutor(ObjectType = DomainModel.Coordinator, OperationMode = OperationMode.Creation)]
+    [OperationExecutor(ObjectType = DomainModel.Coordinator, OperationMode = OperationMode.Create)]
     public class CreateCoordinatorOperationExecutor : OperationExecutorBase
     {
         /// <summary>
@@ -36,7 +36,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             var coordinatorName = string.Empty;
             try
             {
-                if (operation.OperationMode != OperationMode.Creation)
+                if (operation.OperationMode != OperationMode.Create)
                 {
                     throw new ArgumentException(Resources.ImpossibleProcessOperationOfOtherTypesInCoordinatorCreation);
                 }

@@ -3,7 +3,6 @@ using System.Linq;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Operations;
 using Lantevan.WinNcc.EventHandling.Common;
-using Lantevan.WinNcc.Contracts.Sorting;
 using Lantevan.WinNcc.Edm;
 
 namespace Lantevan.WinNcc.Workflow.OperationHandlers
@@ -24,22 +23,22 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 			var divisionName = string.Empty;
 			try
 			{
-				divisionName = GetValueFromOperationData<string>(PropertyCode.Name, operation);
+				divisionName = GetValueFromOperationData<string>(OperationProperties.Name, operation);
 
 				Division division;
 				// Create mode needs Network; Update mode needs Id and only renames.
 				if (operation.OperationMode == OperationMode.Create)
 				{
 					var divisionFactory = CreateRepositoryDependentObject<DivisionFactory>(repository);
-					var network = GetValueFromCacheByParameterName<Network>(PropertyCode.Network, operation,
+					var network = GetValueFromCacheByParameterName<Network>(OperationProperties.Network, operation,
 						cache, repository);
 
 					// With a collective type id, an existing division in the same network with
 					// that id is reused instead of creating a duplicate; the new name is then not
 					// applied.
-					if (operation.OperationData.Contains(PropertyCode.CollectiveTypeIdentifier))
+					if (operation.OperationData.Contains(OperationProperties.CollectiveTypeIdentifier))
 					{
-						var collectiveTypeIdentifier = GetValueFromOperationData<int>(PropertyCode.CollectiveTypeIdentifier, operation);
+						var collectiveTypeIdentifier = GetValueFromOperationData<int>(OperationProperties.CollectiveTypeIdentifier, operation);
 
 						division = GetExistingDivision(collectiveTypeIdentifier, network.Id, repository);
 
@@ -55,7 +54,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 				}
 				else
 				{
-					division = GetValueFromCacheByParameterName<Division>(PropertyCode.Id, operation, cache, repository);
+					division = GetValueFromCacheByParameterName<Division>(OperationProperties.Id, operation, cache, repository);
 					division.SetName(divisionName, repository);
 				}
 
@@ -79,7 +78,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 		{
 			var query = new Contracts.QueryObjects.QueryObject(DomainModel.Division);
 			query.Filters["Network.Id"] = networkId;
-			query.Filters[PropertyCode.CollectiveTypeIdentifier] = collectiveTypeId;
+			query.Filters[OperationProperties.CollectiveTypeIdentifier] = collectiveTypeId;
 			return repository.GetEntityObjectsByQuery<Division>(query).FirstOrDefault();
 		}
 	}

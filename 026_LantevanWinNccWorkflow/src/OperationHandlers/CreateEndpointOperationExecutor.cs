@@ -11,8 +11,8 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     ///     Обработчик операции создания конечного узла.
     /// </summary>
     [OperationExecutor(
-        ObjectType = DomainModel.Endpoint | DomainModel.EntityContainer,
-        OperationMode = OperationMode.Creation)]
+        ObjectType = DomainModel.Endpoint | DomainModel.None,
+        OperationMode = OperationMode.Create)]
     public class CreateEndpointOperationExecutor : NetworkNodeOperationExecutorBase
     {
         /// <summary>

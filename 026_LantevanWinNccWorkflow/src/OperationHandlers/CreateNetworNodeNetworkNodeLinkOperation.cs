@@ -10,7 +10,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     /// <summary>
     /// Provides methods for operation of creation of link between network nodes.
     /// </summary>
-    [OperationExecutor(ObjectType = DomainModel.NetworkNodesLink, OperationMode = OperationMode.Creation)]
+    [OperationExecutor(ObjectType = DomainModel.NetworkNodesLink, OperationMode = OperationMode.Create)]
     public class CreateNetworNodeNetworkNodeLinkOperation : OperationExecutorBase
     {
         /// <summary>
@@ -41,7 +41,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             var networkNodesLink = firstNetworkNode.CreateLinkWithNetworkNode(
                 secondNetworkNode,
                 repository,
-                TechnicalLinkReasons.NotDefined);
+                TechnicalLinkReasons.None);
 
             // The node link is saved before the user links are made, so it is persisted even if a
             // later user link fails.

@@ -13,7 +13,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     /// <summary>
     /// Provides methods for operation of creation of network group.
     /// </summary>
-    [OperationExecutor(ObjectType = DomainModel.NetworkGroup, OperationMode = OperationMode.Creation)]
+    [OperationExecutor(ObjectType = DomainModel.NetworkGroup, OperationMode = OperationMode.Create)]
     public class CreateNetworkGroupOperationExecutor : OperationExecutorBase
     {
         /// <summary>
@@ -33,7 +33,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             var networkGroupName = string.Empty;
             try
             {
-                if (operation.OperationMode != OperationMode.Creation)
+                if (operation.OperationMode != OperationMode.Create)
                 {
                     throw new ArgumentException(Resources.ImpossibleProcessOperationOfOtherTypesInNetworkGroup);
                 }

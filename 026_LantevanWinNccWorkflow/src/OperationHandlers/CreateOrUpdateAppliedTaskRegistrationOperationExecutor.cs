@@ -3,7 +3,6 @@ using System;
 using System.Data;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Contracts.Extensions;
 using Lantevan.WinNcc.Contracts.Metadata;
 using Lantevan.WinNcc.Contracts.Operations;
 using Lantevan.WinNcc.Contracts.Terminal;
@@ -18,7 +17,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     /// </summary>
     [OperationExecutor(
         ObjectType = DomainModel.AppliedTaskRegistration,
-        OperationMode = OperationMode.Remoting)]
+        OperationMode = OperationMode.Update)]
     [OperationExecutor(
         ObjectType = DomainModel.AppliedTaskRegistration,
         OperationMode = OperationMode.Create)]
@@ -41,9 +40,9 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
         static CreateOrUpdateAppliedTaskRegistrationOperationExecutor()
         {
             additionalParameters.Add("OpenInternetServerSign",
-                AppliedTaskRegistrationPropertyName.ExclusionImpossibilitySignOfOpenInternetServer);
+                AppliedTaskRegistrationPropertyName.OpenInternetServerSign);
             additionalParameters.Add("IpAddresses",
-                AppliedTaskRegistrationPropertyName.IpAddresses);
+                AppliedTaskRegistrationPropertyName.IpAddress);
         }
 
         #endregion
@@ -61,7 +60,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                 // Only Create and Remoting are accepted, matching the two registrations on the
                 // class.
                 if (operation.OperationMode != OperationMode.Create
-                    && operation.OperationMode != OperationMode.Remoting)
+                    && operation.OperationMode != OperationMode.Update)
                 {
                     throw new ArgumentException(Resources.OperationTypeShouldBeCreationOrUpdate);
                 }
@@ -293,7 +292,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                     DomainModel.AppliedTaskRegistration,
                     node.Name,
                     task.Name,
-                    OperationMode.Remoting);
+                    OperationMode.Update);
                 RaiseMessageGenerated(message);
                 throw new ObjectNotFoundException(message);
             }

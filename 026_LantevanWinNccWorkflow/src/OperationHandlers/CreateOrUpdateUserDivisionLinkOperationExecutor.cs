@@ -4,7 +4,6 @@ using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Contracts.Operations;
 using Lantevan.WinNcc.Edm;
-using Lantevan.WinNcc.Edm.Services;
 using Lantevan.WinNcc.Workflow.Properties;
 using System;
 
@@ -19,7 +18,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
         OperationMode = OperationMode.Create)]
     [OperationExecutor(
         ObjectType = DomainModel.UserDivisionLink,
-        OperationMode = OperationMode.Remoting)]
+        OperationMode = OperationMode.Update)]
     public class CreateOrUpdateUserDivisionLinkOperationExecutor : BaseLinkOperationExecutor
     {
         protected override OperationResult ExecuteOperation(IOperation operation, IOperationContainerHandlerCache cache,
@@ -30,7 +29,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             try
             {
                 if (operation.OperationMode != OperationMode.Create
-                    && operation.OperationMode != OperationMode.Remoting)
+                    && operation.OperationMode != OperationMode.Update)
                 {
                     throw new ArgumentException(Resources.OperationTypeShouldBeCreationOrUpdate);
                 }
@@ -44,7 +43,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                     proposedStatus = (LinkStatus)statusValue;
                 }
 
-                if (!isSucceded && operation.OperationMode == OperationMode.Remoting)
+                if (!isSucceded && operation.OperationMode == OperationMode.Update)
                 {
                     throw new ArgumentException(Resources.StatusNotFoundInOperationParameters);
                 }
@@ -63,8 +62,8 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                 catch (ObjectNotFoundException e)
                 {
                     // Если связь удаляется, а один из объектов уже не существует, операция пропускается.
-                    if (operation.OperationMode == OperationMode.Remoting
-                        && proposedStatus == LinkStatus.Deleted)
+                    if (operation.OperationMode == OperationMode.Update
+                        && proposedStatus == LinkStatus.NotSet)
                     {
                         WinNccLogger.WriteWarning(e.Message, "DomainLogic");
                         // A null result means nothing was done and nothing was saved.
@@ -76,7 +75,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                 var link = GetUserDivisionLink(user, division, proposedStatus, repository, operation);
                 // A link whose status ends up Deleted is removed from the store, not kept with
                 // that status.
-                if (link.LinkStatus == LinkStatus.Deleted)
+                if (link.LinkStatus == LinkStatus.NotSet)
                 {
                     repository.Delete(link);
                 }
@@ -120,7 +119,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             if (isInnerLink && proposedStatus.HasValue)
             {
                 // A missing link counts as Deleted, so the recalculation starts from "no link".
-                var currentStatus = link == null ? LinkStatus.Deleted : link.LinkStatus;
+                var currentStatus = link == null ? LinkStatus.NotSet : link.LinkStatus;
                 linkStatus = CalculateLinkStatus(currentStatus, proposedStatus.Value);
             }
 
@@ -132,7 +131,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             {
                 // With auto-accept a Requested status becomes None, so the request is treated as
                 // already accepted.
-                link.SetLinkStatus(autoAcceptLink && linkStatus.Value == LinkStatus.Requested ? LinkStatus.None : linkStatus.Value, repository);
+                link.SetLinkStatus(autoAcceptLink && linkStatus.Value == LinkStatus.EnabledInTrustedNetwork ? LinkStatus.Enabled : linkStatus.Value, repository);
             }
             return link;
         }

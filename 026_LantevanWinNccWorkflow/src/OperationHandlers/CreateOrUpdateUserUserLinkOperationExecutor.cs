@@ -10,7 +10,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     /// <summary>
     /// Provides methods for operation of creation of link between users or changing of the link between users.
     /// </summary>
-    [OperationExecutor(ObjectType = DomainModel.UsersLink, OperationMode = OperationMode.Creation)]
+    [OperationExecutor(ObjectType = DomainModel.UsersLink, OperationMode = OperationMode.Create)]
     [OperationExecutor(ObjectType = DomainModel.UsersLink, OperationMode = OperationMode.Update)]
     public class CreateOrUpdateUserUserLinkOperationExecutor : BaseLinkOperationExecutor
     {
@@ -40,7 +40,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             {
                 // The class serves both Creation and Update through two attributes, so both modes
                 // pass this guard.
-                if (operation.OperationMode != OperationMode.Creation && operation.OperationMode != OperationMode.Update)
+                if (operation.OperationMode != OperationMode.Create && operation.OperationMode != OperationMode.Update)
                 {
                     throw new ArgumentException(Resources.OperationTypeShouldBeCreationOrUpdate);
                 }
@@ -67,7 +67,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                 {
                     // If the users are gone and the request is to delete their link, there is
                     // nothing left to do, so null is returned instead of an error.
-                    if (operation.OperationMode == OperationMode.Update && linkStatus == LinkStatus.Deleted)
+                    if (operation.OperationMode == OperationMode.Update && linkStatus == LinkStatus.NotSet)
                     {
                         return null;
                     }
@@ -79,9 +79,9 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 
                 // A Deleted status also removes the user-to-user relation; saveChanges false
                 // defers persistence to the Save below.
-                if (link.LinkStatus == LinkStatus.Deleted)
+                if (link.LinkStatus == LinkStatus.NotSet)
                 {
-                    user.RemoveLinkWithUser(relatedUser, repository, saveChanges: false);
+                    user.RemoveLinkWithUser(relatedUser, repository);
                 }
 
                 repository.Save();
@@ -132,7 +132,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             {
                 // A missing link counts as Deleted, so the new status is worked out as a change
                 // from no link at all.
-                var currentLinkStatus = existigUsersLink == null ? LinkStatus.Deleted : existigUsersLink.LinkStatus;
+                var currentLinkStatus = existigUsersLink == null ? LinkStatus.NotSet : existigUsersLink.LinkStatus;
                 // For links inside the own network linkStatus stays null, so the proposed status
                 // is not applied to an existing link.
                 linkStatus = CalculateLinkStatus(currentLinkStatus, proposedStatus.Value);
@@ -146,7 +146,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             {
                 // With auto-accept, a computed Protected status is promoted straight to Used;
                 // every other status is applied as is.
-                existigUsersLink.SetLinkStatus(autoAcceptLink && linkStatus.Value == LinkStatus.Protected ? LinkStatus.Used : linkStatus.Value, repository);
+                existigUsersLink.SetLinkStatus(autoAcceptLink && linkStatus.Value == LinkStatus.EnabledInTrustedNetwork ? LinkStatus.Enabled : linkStatus.Value, repository);
             }
 
             return existigUsersLink;

@@ -2,7 +2,6 @@ using System;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Operations;
 using Lantevan.WinNcc.Edm;
-using Lantevan.WinNcc.Edm.Exceptions;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow.Properties;
 using Unity;
@@ -13,10 +12,10 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     /// Create and Remoting share one path; CreateOrUpdateKeyInfo decides whether the key info is
     /// added or changed.
     /// </summary>
-    [OperationExecutor(ObjectType = DomainModel.KeyInfo,
+    [OperationExecutor(ObjectType = DomainModel.NetworkNodeKeyInfo,
         OperationMode = OperationMode.Create)]
-    [OperationExecutor(ObjectType = DomainModel.KeyInfo,
-        OperationMode = OperationMode.Remoting)]
+    [OperationExecutor(ObjectType = DomainModel.NetworkNodeKeyInfo,
+        OperationMode = OperationMode.Update)]
     public class CreateOrUpdateVariantOperationExecutor : OperationExecutorBase
     {
         protected override OperationResult ExecuteOperation(IOperation operation, IOperationContainerHandlerCache cache,
@@ -26,7 +25,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             try
             {
                 if (operation.OperationMode != OperationMode.Create
-                    && operation.OperationMode != OperationMode.Remoting)
+                    && operation.OperationMode != OperationMode.Update)
                 {
                     throw new ArgumentException(Resources.TypeOfOperationShouldBeCreationOrUpdateOfKeyInfo);
                 }

@@ -14,7 +14,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     /// <summary>
     /// Operation executor for creating user division registration.
     /// </summary>
-    [OperationExecutor(ObjectType = DomainModel.UserDivisionRegistration, OperationMode = OperationMode.Creation)]
+    [OperationExecutor(ObjectType = DomainModel.UserDivisionRegistration, OperationMode = OperationMode.Create)]
     public class CreateUserDivisionRegistrationOperationExecutor : OperationExecutorBase
     {
         /// <summary>
@@ -33,7 +33,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             var divisionName = string.Empty;
             try
             {
-                if (operation.OperationMode != OperationMode.Creation)
+                if (operation.OperationMode != OperationMode.Create)
                 {
                     throw new ArgumentException(Resources.OperationTypeShouldBeCreation);
                 }

@@ -5,13 +5,12 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Operations;
     using Lantevan.WinNcc.Edm;
-    using Lantevan.WinNcc.KcaIntegration.Common;
     using Properties;
 
     /// <summary>
     /// Provides methods for operation of creation of the workstation.
     /// </summary>
-    [OperationExecutor(ObjectType = DomainModel.Workstation, OperationMode = OperationMode.Creation)]
+    [OperationExecutor(ObjectType = DomainModel.Workstation, OperationMode = OperationMode.Create)]
     public class CreateWorkstationOperationExecutor : NetworkNodeOperationExecutorBase
     {
         /// <summary>

@@ -12,8 +12,8 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     ///     Обработчик операции удаления регистрации выполняемого приложением задания.
     /// </summary>
     [OperationExecutor(
-        ObjectType = DomainModel.AppliedTaskRegistration | DomainModel.EntityContainer,
-        OperationMode = OperationMode.Deletion)]
+        ObjectType = DomainModel.AppliedTaskRegistration | DomainModel.None,
+        OperationMode = OperationMode.Delete)]
     public class DeleteAppliedTaskRegistrationOperationExecutor : OperationExecutorBase
     {
         /// <summary>
@@ -31,7 +31,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             {
                 // Guards against the executor being invoked for a mode other than the one it is
                 // registered for.
-                if (operation.OperationMode != OperationMode.Deletion)
+                if (operation.OperationMode != OperationMode.Delete)
                 {
                     throw new ArgumentException(Resources.OperationTypeShouldBeDeletion);
                 }

@@ -12,8 +12,8 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     ///     Обработчик операции удаления коллектива.
     /// </summary>
     [OperationExecutor(
-        ObjectType = DomainModel.Collective | DomainModel.EntityContainer,
-        OperationMode = OperationMode.Deletion)]
+        ObjectType = DomainModel.Collective | DomainModel.None,
+        OperationMode = OperationMode.Delete)]
     public class DeleteCollectiveOperationExecutor : OperationExecutorBase
     {
         /// <summary>
@@ -28,7 +28,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             var objectName = string.Empty;
             try
             {
-                if (operation.OperationMode != OperationMode.Deletion)
+                if (operation.OperationMode != OperationMode.Delete)
                 {
                     throw new ArgumentException(Resources.ImpossibleInOperationOfDeletionOfCollectiveProcessOperationOfAnotherType);
                 }

@@ -13,7 +13,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     /// <summary>
     /// Provides methods for operation of deletion of the entity object with specified type.
     /// </summary>
-    [OperationExecutor(ObjectType = DomainModel.Coordinator | DomainModel.Workstation | DomainModel.User | DomainModel.Division | DomainModel.NetinetObject | DomainModel.NetworkGroup, OperationMode = OperationMode.Deletion)]
+    [OperationExecutor(ObjectType = DomainModel.Coordinator | DomainModel.Workstation | DomainModel.User | DomainModel.Division | DomainModel.Endpoint | DomainModel.NetworkGroup, OperationMode = OperationMode.Delete)]
     public class DeleteEntityObjectOperationExecutor : OperationExecutorBase
     {
         /// <summary>
@@ -31,7 +31,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             string message;
             try
             {
-                if (operation.OperationMode != OperationMode.Deletion)
+                if (operation.OperationMode != OperationMode.Delete)
                 {
                     throw new ArgumentException(Resources.ImpossibleInOperationOfDeletionOfObjectProcessOperationOfOtherType);
                 }

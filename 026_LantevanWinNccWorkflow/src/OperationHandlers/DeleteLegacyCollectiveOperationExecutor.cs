@@ -10,8 +10,8 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     ///     Обработчик операции удаления устаревшего коллектива.
     /// </summary>
     [OperationExecutor(
-        ObjectType = DomainModel.Collective | DomainModel.EntityContainer,
-        OperationMode = OperationMode.Deletion,
+        ObjectType = DomainModel.Collective | DomainModel.None,
+        OperationMode = OperationMode.Delete,
         Tag = "Legacy")]
     public class DeleteLegacyCollectiveOperationExecutor : OperationExecutorBase
     {
@@ -29,7 +29,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             int collectiveId = (int) operation.OperationData.Get("Id");
             try
             {
-                if (operation.OperationMode != OperationMode.Deletion)
+                if (operation.OperationMode != OperationMode.Delete)
                 {
                     throw new ArgumentException(Resources.ImpossibleInOperationOfDeletionOfCollectiveProcessOperationOfAnotherType);
                 }

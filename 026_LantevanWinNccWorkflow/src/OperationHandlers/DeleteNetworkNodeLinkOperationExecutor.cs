@@ -9,8 +9,8 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     ///     Обработчик операции удаления связи между сетевыми узлами.
     /// </summary>
     [OperationExecutor(
-        ObjectType = DomainModel.NetworkNodesLink | DomainModel.EntityContainer,
-        OperationMode = OperationMode.Deletion)]
+        ObjectType = DomainModel.NetworkNodesLink | DomainModel.None,
+        OperationMode = OperationMode.Delete)]
     public class DeleteNetworkNodeLinkOperationExecutor : BaseLinkOperationExecutor
     {
         /// <summary>

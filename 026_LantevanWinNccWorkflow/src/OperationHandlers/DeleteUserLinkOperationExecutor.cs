@@ -9,8 +9,8 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     ///     Обработчик операции удаления связи между пользователями.
     /// </summary>
     [OperationExecutor(
-        ObjectType = DomainModel.UsersLink | DomainModel.EntityContainer,
-        OperationMode = OperationMode.Deletion)]
+        ObjectType = DomainModel.UsersLink | DomainModel.None,
+        OperationMode = OperationMode.Delete)]
     public class DeleteUserLinkOperationExecutor : BaseLinkOperationExecutor
     {
         /// <summary>

@@ -11,7 +11,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     /// <summary>
     /// Operation for getting information about one entity by specified criteria.
     /// </summary>
-    [OperationExecutor(ObjectType = DomainModel.All, OperationMode = OperationMode.Get)]
+    [OperationExecutor(ObjectType = DomainModel.None, OperationMode = OperationMode.Retrieve)]
     public class GetEntityObjectOperation : OperationExecutorBase
     {
         /// <summary>

@@ -11,10 +11,10 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     /// </summary>
     [OperationExecutor(
         ObjectType = DomainModel.None,
-        OperationMode = OperationMode.Associate)]
+        OperationMode = OperationMode.CreateAssociation)]
     [OperationExecutor(
         ObjectType = DomainModel.None,
-        OperationMode = OperationMode.Disassociate)]
+        OperationMode = OperationMode.DeleteAssociation)]
     public class NetworkNodeOnNetworkGroupRegistrationOperationExecutor : OperationExecutorBase
     {
         /// <inheritdoc />
@@ -29,7 +29,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             var groupName = string.Empty;
             try
             {
-                if (operation.OperationMode != OperationMode.Associate && operation.OperationMode != OperationMode.Disassociate)
+                if (operation.OperationMode != OperationMode.CreateAssociation && operation.OperationMode != OperationMode.DeleteAssociation)
                 {
                     throw new ArgumentException(Resources.IncorrectTypeOfOperation, "operation");
                 }
@@ -53,7 +53,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                 nodeName = networkNode != null ? networkNode.Name : null;
                 groupName = networkGroup != null ? networkGroup.Name : null;
 
-                if (associationType == AssociationType.NetworkNodeSNetworkGroup)
+                if (associationType == AssociationType.NetworkNodeWithNetworkGroup)
                 {
                     RegisterNetworkNodeOnNetworkGroup(networkNode, networkGroup, operation.OperationMode, repository);
                     repository.Save();
@@ -77,7 +77,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             OperationMode operationMode,
             IEntityRepository repository)
         {
-            if (operationMode == OperationMode.Associate)
+            if (operationMode == OperationMode.CreateAssociation)
             {
                 node.AddNetworkGroup(group);
             }

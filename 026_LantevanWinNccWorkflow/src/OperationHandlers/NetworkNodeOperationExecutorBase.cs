@@ -250,7 +250,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
         private IDictionary<AppliedTaskNumber, Tuple<char?, char?>> LoadTasks(IEntityRepository repository)
         {          
             var manager = new ServerSettingsManager(repository);
-            var taskSettings = manager.LoadSettings(SettingsType.AppliedTaskSettings) as AppliedTasksSettingsSection;
+            var taskSettings = manager.LoadSettings(SettingsType.AppliedTasks) as AppliedTasksSettingsSection;
 
             // Only enabled tasks are kept; two enabled entries with the same TaskCode make
             // ToDictionary throw.

@@ -226,7 +226,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
         private bool IsNetworkNodeLinkCreationOperation(IOperation operation)
         {
             return operation.OperationMode == OperationMode.Create
-                   && operation.ObjectType == DomainModel.NetworkNodeLink;
+                   && operation.ObjectType == DomainModel.NetworkNodesLink;
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 namespace Lantevan.WinNcc.Workflow.OperationHandlers
 {
     using System;
+    using System.Data.Entity.Core;
     using System.Linq;
 
     using Lantevan.WinNcc.Contracts;
@@ -264,6 +265,53 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
         }
 
         /// <summary>
+        /// Получает объект, созданный или полученный ранее операцией, ссылка на которую хранится в параметре операции.
+        /// </summary>
+        /// <typeparam name="T">Тип объекта.</typeparam>
+        /// <param name="parameterName">Имя параметра.</param>
+        /// <param name="operation">Операция.</param>
+        /// <param name="cache">Кэш результатов операций.</param>
+        /// <param name="repository">Репозитарий.</param>
+        /// <returns>Объект из репозитария.</returns>
+        protected T GetValueFromCacheByParameterName<T>(string parameterName, IOperation operation, IOperationContainerHandlerCache cache, IEntityRepository repository)
+            where T : EntityKeyObject
+        {
+            return this.GetEntity<T>(this.GetOperationResultFromCache(parameterName, operation, cache), operation, repository);
+        }
+
+        /// <summary>
+        /// Пытается получить объект, ссылка на операцию которого хранится в параметре операции.
+        /// </summary>
+        /// <returns><b>true</b>, если объект получен, иначе <b>false</b>.</returns>
+        protected bool TryGetValueFromCacheByParameterName<T>(string parameterName, IOperation operation, IOperationContainerHandlerCache cache, IEntityRepository repository, out T result)
+            where T : EntityKeyObject
+        {
+            Guid operationResultKey;
+            OperationResult operationResult;
+            result = this.TryGetValueFromOperationData(parameterName, operation, out operationResultKey)
+                     && (operationResult = cache.Get(operationResultKey)) != null
+                         ? repository.GetById(operationResult.Id, operationResult.Type) as T
+                         : null;
+            return result != null;
+        }
+
+        /// <summary>
+        /// Получает объект, созданный или полученный ранее переданной операцией.
+        /// </summary>
+        /// <param name="resultOperation">Операция, результат которой хранится в кэше.</param>
+        protected T GetOperationResult<T>(IOperation resultOperation, IOperationContainerHandlerCache cache, IEntityRepository repository)
+            where T : EntityKeyObject
+        {
+            OperationResult result = cache.Get(resultOperation.Id);
+            if (result == null)
+            {
+                throw new OperationContainerProcessingException(this.MessageBuilder.GetNotExistingValueFromOperationDataErrorMessage(resultOperation.Id.ToString(), resultOperation));
+            }
+
+            return this.GetEntity<T>(result, resultOperation, repository);
+        }
+
+        /// <summary>
         /// Извлекает элемент списка параметров операции по заданному имени ключа и пытается привести его к <see cref="OperationResult"/> (результат операции)
         /// </summary>
         /// <param name="parameterName">
@@ -295,6 +343,24 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Получает из репозитария объект, указанный в результате операции.
+        /// </summary>
+        /// <exception cref="ObjectNotFoundException">
+        /// Объект отсутствует в репозитарии или имеет другой тип.
+        /// </exception>
+        private T GetEntity<T>(OperationResult result, IOperation operation, IEntityRepository repository)
+            where T : EntityKeyObject
+        {
+            var entity = repository.GetById(result.Id, result.Type) as T;
+            if (entity == null)
+            {
+                throw new ObjectNotFoundException(this.MessageBuilder.GetNotExistingObjectErrorMessage<T>(operation));
+            }
+
+            return entity;
         }
 
         #endregion

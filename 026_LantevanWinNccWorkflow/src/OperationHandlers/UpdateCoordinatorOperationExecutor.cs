@@ -11,7 +11,6 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     using Lantevan.WinNcc.Contracts.Operations;
     using Lantevan.WinNcc.Contracts.QueryObjects;
     using Lantevan.WinNcc.Edm;
-    using Lantevan.WinNcc.KcaIntegration.Common;
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Workflow.Properties;
     using Unity;

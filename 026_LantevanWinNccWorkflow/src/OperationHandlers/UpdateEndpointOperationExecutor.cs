@@ -15,7 +15,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     /// <summary>
     /// Исполнитель операции на обновление координатора.
     /// </summary>
-    [OperationExecutor(ObjectType = DomainModel.Coordinator, OperationMode = OperationMode.Update)]
+    [OperationExecutor(ObjectType = DomainModel.Endpoint, OperationMode = OperationMode.Update)]
     public class UpdateEndpointOperationExecutor : NetworkNodeOperationExecutorBase
     {
         /// <inheritdoc />

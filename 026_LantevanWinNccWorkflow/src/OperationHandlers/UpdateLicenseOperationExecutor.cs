@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
     /// <summary>
     /// Исполнитель операции на обновление лицензии для сети.
     /// </summary>
-    [OperationExecutor(ObjectType = DomainModel.Network, OperationMode = OperationMode.Update)]
+    [OperationExecutor(ObjectType = DomainModel.License, OperationMode = OperationMode.Update)]
     public class UpdateLicenseOperationExecutor : OperationExecutorBase
     {
         /// <inheritdoc />
@@ -54,8 +54,8 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                         // Version4_4 uses the XML license file and Version4_6 the signed one. Any
                         // other version, or a missing file, makes First throw.
                         var licenseFiles = importContent.ImportFiles.First(i =>
-                            (i.ImportFileType == ImportFileType.XmlLicense && licenseVersion == LicenseVersion.Version4_4) ||
-                            (i.ImportFileType == ImportFileType.SignedLicense && licenseVersion == LicenseVersion.Version4_6));
+                            (i.ImportFileType == ImportFileType.LicenseItc && licenseVersion == LicenseVersion.Drametec1) ||
+                            (i.ImportFileType == ImportFileType.License && licenseVersion == LicenseVersion.Reg));
                         var licenseContent = new LicenseContent { Content = licenseFiles.Content };
                         licensesController.UpdateLicense(licenseContent);
                     }

@@ -4,14 +4,13 @@ using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Operations;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Edm;
-using Lantevan.WinNcc.EventHandling.Common.Filters;
 
 namespace Lantevan.WinNcc.Workflow.OperationHandlers
 {
 	/// <summary>
 	/// Операция обновления
 	/// </summary>
-	[OperationExecutor(ObjectType = DomainModel.LinkableNetworkObjectLink, OperationMode = OperationMode.Update)]
+	[OperationExecutor(ObjectType = DomainModel.NetworkNodesLink, OperationMode = OperationMode.Update)]
 	public class UpdateNetworkNodeLinkOperationExecutor : BaseLinkOperationExecutor
 	{
         /// <summary>

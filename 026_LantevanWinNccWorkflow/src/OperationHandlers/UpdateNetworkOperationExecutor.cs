@@ -25,17 +25,17 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 					throw new ArgumentException(Resources.ImpossibleInOperationOfNetworkUpdationProcessOperationOfAnotherType);
 				}
 
-				if (!operation.OperationData.Contains(PropertyCode.Id))
+				if (!operation.OperationData.Contains(OperationProperties.Id))
 				{
 					throw new ArgumentException(Resources.ImpossibleInOperationOfNetworkUpdationProcessDataWithoutId);
 				}
 
 				network =
-					GetValueFromCacheByParameterName<Network>(PropertyCode.Id, operation, cache, repository);
+					GetValueFromCacheByParameterName<Network>(OperationProperties.Id, operation, cache, repository);
 
-				if (operation.OperationData.Contains(PropertyCode.TrustedGateCoordinator))
+				if (operation.OperationData.Contains(OperationProperties.TrustedGateCoordinator))
 				{
-					var trustedCoordinator = GetValueFromCacheByParameterName<Coordinator>(PropertyCode.TrustedGateCoordinator, operation,
+					var trustedCoordinator = GetValueFromCacheByParameterName<Coordinator>(OperationProperties.TrustedGateCoordinator, operation,
 						cache, repository);
 
 					// A null coordinator is ignored, but Save still runs for this block.
@@ -53,9 +53,9 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 					repository.Save();
 				}
 
-				if (operation.OperationData.Contains(PropertyCode.OwnGateCoordinator))
+				if (operation.OperationData.Contains(OperationProperties.OwnGateCoordinator))
 				{
-					var ownCoordinator = GetValueFromCacheByParameterName<Coordinator>(PropertyCode.OwnGateCoordinator, operation,
+					var ownCoordinator = GetValueFromCacheByParameterName<Coordinator>(OperationProperties.OwnGateCoordinator, operation,
 						cache, repository);
 
 					if (ownCoordinator != null)
@@ -73,14 +73,14 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 				}
 
 				// MaxVer and SoftwareType are only assigned here; the final Save writes them.
-				if (operation.OperationData.Contains(PropertyCode.MaxVer))
+				if (operation.OperationData.Contains(OperationProperties.MaximumVersion))
 				{
-					network.MaxVer = GetValueFromOperationData<int>(PropertyCode.MaxVer, operation);
+					network.MaxVer = GetValueFromOperationData<int>(OperationProperties.MaximumVersion, operation);
 				}
 
-				if (operation.OperationData.Contains(PropertyCode.SoftwareType))
+				if (operation.OperationData.Contains(OperationProperties.SoftwareType))
 				{
-					network.SoftwareType = GetValueFromOperationData<string>(PropertyCode.SoftwareType, operation);
+					network.SoftwareType = GetValueFromOperationData<string>(OperationProperties.SoftwareType, operation);
 				}
 				
 				repository.Save();

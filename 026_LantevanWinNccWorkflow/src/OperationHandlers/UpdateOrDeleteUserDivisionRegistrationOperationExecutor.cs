@@ -5,7 +5,6 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Operations;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Lantevan.WinNcc.Contracts.Sorting;
 using Lantevan.WinNcc.Exceptions;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Workflow.Properties;
@@ -34,15 +33,15 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 					throw new ArgumentException(Resources.OperationTypeMustBeUpdateOrDelete);
 				}
 
-				var user = GetValueFromCacheByParameterName<User>(PropertyCode.User, operation, cache, repository);
-				var division = GetValueFromCacheByParameterName<Division>(PropertyCode.Division, operation, cache, repository);
+				var user = GetValueFromCacheByParameterName<User>(OperationProperties.User, operation, cache, repository);
+				var division = GetValueFromCacheByParameterName<Division>(OperationProperties.Division, operation, cache, repository);
 
 				userName = user.Name;
 				divisionName = division.Name;
 
 			    var query = new QueryObject(DomainModel.UserDivisionRegistration);
-				query.Filters.AddProperty(PropertyCode.User, user.Id);
-				query.Filters.AddProperty(PropertyCode.Division, division.Id);
+				query.Filters.AddProperty(OperationProperties.User, user.Id);
+				query.Filters.AddProperty(OperationProperties.Division, division.Id);
 
 				// Registrations are matched by the user and division ids; only the first match is
 				// used.
@@ -56,7 +55,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 				bool isOpen;
 				// A missing or unreadable IsOpen flag is not an error; the flag keeps its default
 				// of false, so an update without it sets IsOpen to false.
-				TryGetValueFromOperationData(PropertyCode.IsOpen, operation, out isOpen);
+				TryGetValueFromOperationData(OperationProperties.IsOpen, operation, out isOpen);
 
 				if (operation.OperationMode == OperationMode.Delete)
 				{

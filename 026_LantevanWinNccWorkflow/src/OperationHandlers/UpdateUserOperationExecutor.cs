@@ -31,14 +31,14 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 					throw new ArgumentException(Resources.ImpossibleInOperationOfUserUpdationProcessOperationOfOtherType);
 				}
 
-				if (!operation.OperationData.Contains(PropertyCode.Id))
+				if (!operation.OperationData.Contains(OperationProperties.Id))
 				{
 					throw new ArgumentException(Resources.ImpossibleInOperationOfUserUpdationProcessDataWithoutId);
 				}
 
 				// User is assigned here so that a failure in a later setter can still name the
 				// user in the error message.
-				user = GetValueFromCacheByParameterName<User>(PropertyCode.Id, operation, cache, repository);
+				user = GetValueFromCacheByParameterName<User>(OperationProperties.Id, operation, cache, repository);
 
 				// Name, collective type and aliases are each applied only when the data contains
 				// them; all changes are written by the single Save below.
@@ -64,9 +64,9 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 		/// </summary>
 		private void SetCollectiveTypeIdentifier(User user, IOperation operation)
 		{
-			if (operation.OperationData.Contains(PropertyCode.CollectiveTypeIdentifier))
+			if (operation.OperationData.Contains(OperationProperties.CollectiveTypeIdentifier))
 			{
-				var collectiveTypeIdentifier = GetValueFromOperationData<int>(PropertyCode.CollectiveTypeIdentifier, operation);
+				var collectiveTypeIdentifier = GetValueFromOperationData<int>(OperationProperties.CollectiveTypeIdentifier, operation);
 				user.CollectiveTypeIdentifier = collectiveTypeIdentifier;
 			}
 		}
@@ -77,10 +77,10 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
         /// </summary>
         private void SetUserAliases(User user, IOperation operation, IEntityRepository repository)
         {
-            if (operation.OperationData.Contains(PropertyCode.UserAliases))
+            if (operation.OperationData.Contains(OperationProperties.UserAliases))
             {
                 var userAliasFactory = CreateRepositoryDependentObject<UserAliasFactory>(repository);
-                var aliases = GetValueFromOperationData<IEnumerable<string>>(PropertyCode.UserAliases, operation).ToArray();
+                var aliases = GetValueFromOperationData<IEnumerable<string>>(OperationProperties.UserAliases, operation).ToArray();
                 user.SetUserAliases(userAliasFactory.Create(aliases, user).ToList(), repository);
             }
         }

@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 	/// <summary>
 	/// Выполнитель операции обновления WINS-сервера
 	/// </summary>
-	[OperationExecutor(ObjectType = DomainModel.WinsAddress, OperationMode = OperationMode.Update, Tag = "WinsServers")]
+	[OperationExecutor(ObjectType = DomainModel.WinsServer, OperationMode = OperationMode.Update, Tag = "WinsServers")]
 	public class UpdateWinsServerOperationExecutor : OperationExecutorBase
 	{
         /// <inheritdoc />
@@ -31,7 +31,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                 {
                     winsAddresses.AddRange(networkNode.WinsServers.ToList());
                 }
-                var operationWinsServers = GetValueFromOperationData<List<OperationBase>>(PropertyCode.WinsServer, operation);
+                var operationWinsServers = GetValueFromOperationData<List<OperationBase>>(OperationProperties.WinsServers, operation);
 				// Each nested operation is resolved to the WinsAddress it produced, through the
 				// cache and repository.
 				var newWinsAddress = operationWinsServers.Select(x => GetOperationResult<WinsAddress>(x, cache, repository));

@@ -28,13 +28,13 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 					throw new ArgumentException(Resources.ImpossibleInOperationOfAboUpdationProcessOperationOfAnotherType);
 				}
 
-				if (!operation.OperationData.Contains(PropertyCode.Id))
+				if (!operation.OperationData.Contains(OperationProperties.Id))
 				{
 					throw new ArgumentException(Resources.ImpossibleInOperationOfAboUpdationProcessDataWithoutId);
 				}
 
 				workstation =
-					GetValueFromCacheByParameterName<Workstation>(PropertyCode.Id, operation, cache, repository);
+					GetValueFromCacheByParameterName<Workstation>(OperationProperties.Id, operation, cache, repository);
 
 				// Setters run in this order on one tracked workstation, and all are saved together
 				// below.
@@ -76,7 +76,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 		{
 			if (IsTemplate(operation))
 			{
-				if (workstation.AppliedTasks.Any(task => task.Code == AppliedTaskNumber.ApplyingTemplateToNcc))
+				if (workstation.AppliedTasks.Any(task => task.Code == AppliedTaskNumber.Ncc))
 				{
 					return true;
 				}
@@ -96,22 +96,22 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 			}
 
 			// An explicit Coordinator takes precedence over CoordinatorNumber.
-			if (operation.OperationData.Contains(PropertyCode.Coordinator))
+			if (operation.OperationData.Contains(OperationProperties.Coordinator))
 			{
-				var newCoordinator = GetValueFromCacheByParameterName<Coordinator>(PropertyCode.Coordinator,
+				var newCoordinator = GetValueFromCacheByParameterName<Coordinator>(OperationProperties.Coordinator,
 					operation,
 					cache, repository);
 
 				workstation.SetCoordinator(newCoordinator, repository);
 			}
-			else if (operation.OperationData.Contains(PropertyCode.CoordinatorNumber))
+			else if (operation.OperationData.Contains(OperationProperties.CoordinatorNumber))
 			{
-				var coordinatorNumber = GetValueFromOperationData<int>(PropertyCode.CoordinatorNumber, operation);
+				var coordinatorNumber = GetValueFromOperationData<int>(OperationProperties.CoordinatorNumber, operation);
 				workstation.CoordinatorNumber = coordinatorNumber;
 
 				// In this branch Coordinator is never present, so a number alone always clears the
 				// coordinator link.
-				if (!operation.OperationData.Contains(PropertyCode.Coordinator))
+				if (!operation.OperationData.Contains(OperationProperties.Coordinator))
 				{
 					workstation.SetCoordinator(null, repository);
 				}
@@ -126,9 +126,9 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 			IOperation operation, IOperationContainerHandlerCache cache, IEntityRepository repository)
 		{
 			// Серверный адрес это инвалидный объект Coordinator
-			if (operation.OperationData.Contains(PropertyCode.IpAdressesServer))
+			if (operation.OperationData.Contains(OperationProperties.IpAdressesServer))
 			{
-				var newServerAddress = GetValueFromCacheByParameterName<Coordinator>(PropertyCode.IpAdressesServer,
+				var newServerAddress = GetValueFromCacheByParameterName<Coordinator>(OperationProperties.IpAdressesServer,
 					operation,
 					cache, repository);
 
@@ -138,9 +138,9 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 		
 		private void SetNumberOnCoordinator(Workstation workstation, IOperation operation)
 		{
-			if (operation.OperationData.Contains(PropertyCode.NumberOnCoordinator))
+			if (operation.OperationData.Contains(OperationProperties.NumberOnCoordinator))
 			{
-				workstation.NumberOnCoordinator = GetValueFromOperationData<int>(PropertyCode.NumberOnCoordinator, operation);
+				workstation.NumberOnCoordinator = GetValueFromOperationData<int>(OperationProperties.NumberOnCoordinator, operation);
 			}
 		}
 	}

@@ -34,7 +34,7 @@ namespace Lantevan.WinNcc.Workflow.Templates
             {
                 var nodeDomain = networkNode.GetDomainModel();
                 var retrieveWorkstationOperation = CreateRetrieveOperation(networkNode.Id, nodeDomain);
-                var retrieveCoordinatorOperation = CreateRetrieveOperation(coordinatorSection.CoordinatorId.Value, DomainModel.Coordination);
+                var retrieveCoordinatorOperation = CreateRetrieveOperation(coordinatorSection.CoordinatorId.Value, DomainModel.Coordinator);
                 // The update refers to both retrieve operations by their Ids, so they are yielded
                 // ahead of it.
                 var updateOperation = CreateUpdateOperation(nodeDomain, retrieveWorkstationOperation.Id, retrieveCoordinatorOperation.Id);
@@ -46,7 +46,7 @@ namespace Lantevan.WinNcc.Workflow.Templates
 
         private OperationBase CreateUpdateOperation(DomainModel nodeDomain, Guid retrieveWorkstationOperationId, Guid retrieveCoordinatorOperationId)
         {
-            var updateOperation = new OperationBase(nodeDomain, OperationMode.Template, null);
+            var updateOperation = new OperationBase(nodeDomain, OperationMode.Update, null);
             // "Id" and "Coordinator" hold retrieve operation Ids, not entity Ids.
             updateOperation.OperationData.Add("Id", retrieveWorkstationOperationId);
             updateOperation.OperationData.Add("IsTemplate", true);

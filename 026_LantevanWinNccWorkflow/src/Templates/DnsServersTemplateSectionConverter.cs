@@ -27,21 +27,21 @@ namespace Lantevan.WinNcc.Workflow.Templates
 
 			// операции по переносу
 			var sourceServerOperations = networkNodes
-				.Select(x => CreateRetrieveOperation(x.Id, DomainModel.NetworkNodes))
+				.Select(x => CreateRetrieveOperation(x.Id, DomainModel.NetworkNode))
 				.ToList<OperationBase>();
 
 			sourceServerOperations.ForEach(x => operations.Add(x));
 
 			// операции по переносу
 			var dnsOperations = template.DnsServers
-				.Select(x => CreateRetrieveOperation(x.Id, DomainModel.DnsServers))
+				.Select(x => CreateRetrieveOperation(x.Id, DomainModel.DnsServer))
 				.ToList<OperationBase>();
 
 			dnsOperations.ForEach(x => operations.Add(x));
 
 			foreach (var sourceOperation in sourceServerOperations)
 			{
-				var operation = new OperationBase(DomainModel.NetworkNodes, OperationMode.Create,
+				var operation = new OperationBase(DomainModel.DnsServer, OperationMode.Update,
 					"DnsServers");
 				// This stores the retrieve operation's Id, not the node id, linking the create
 				// operation to that retrieve.

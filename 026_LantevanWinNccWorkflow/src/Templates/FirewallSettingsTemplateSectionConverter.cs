@@ -44,7 +44,7 @@ namespace Lantevan.WinNcc.Workflow.Templates
             var result = new OperationBase(nodeType, OperationMode.Update);
             result.OperationData.Add("Id", retrieveOperationId);
             var firewallSettingsContent = FirewallSettingsFactory.WriteToXml(newSettings);
-            result.OperationData.Add(OperationDataConstants.FirewallSettingsContent, firewallSettingsContent);
+            result.OperationData.Add(OperationProperties.FirewallSettingsContent, firewallSettingsContent);
             return result;
         }
     }

@@ -23,7 +23,7 @@ namespace Lantevan.WinNcc.Workflow.Templates
                 var retrieveNetworkNodeOperation = CreateRetrieveOperation(networkNode.Id, nodeDomain);
                 // Throws when CoordinatorId has no value, but only once the sequence is
                 // enumerated. A separate coordinator retrieve from Central is made for every node.
-                var retrieveCoordinatorOperation = CreateRetrieveOperation(templateSection.CoordinatorId.Value, DomainModel.Central);
+                var retrieveCoordinatorOperation = CreateRetrieveOperation(templateSection.CoordinatorId.Value, DomainModel.Coordinator);
 
                 yield return retrieveNetworkNodeOperation;
                 yield return retrieveCoordinatorOperation;

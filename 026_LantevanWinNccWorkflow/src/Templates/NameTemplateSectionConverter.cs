@@ -38,7 +38,7 @@ namespace Lantevan.WinNcc.Workflow.Templates
         {
             var result = new OperationBase(nodeType, OperationMode.Update);
             result.OperationData.Add("Id", retrieveOperationId);
-            result.OperationData.Add(OperationDataConstants.Name, newName);
+            result.OperationData.Add(OperationProperties.Name, newName);
             return result;
         }
     }

@@ -49,7 +49,7 @@ namespace Lantevan.WinNcc.Workflow.Templates
         /// </summary>
         private IOperation CreateDeleteOperation(Guid retrieveNetworkNodeOperation, Guid retrieveAppliedTaskOperation)
         {
-            var deleteAppointedTaskOperation = new OperationBase(DomainModel.Roles, OperationMode.Delete);
+            var deleteAppointedTaskOperation = new OperationBase(DomainModel.AppliedTaskRegistration, OperationMode.Delete);
             deleteAppointedTaskOperation.OperationData.Add("NetworkNode", retrieveNetworkNodeOperation);
             deleteAppointedTaskOperation.OperationData.Add("AppliedTask", retrieveAppliedTaskOperation);
             return deleteAppointedTaskOperation;
@@ -125,7 +125,7 @@ namespace Lantevan.WinNcc.Workflow.Templates
         /// </summary>
         private OperationBase CreateUpdateOperation(Guid retrieveNetworkNodeOperation, Guid retrieveAppliedTaskOperation, RoleElement role)
         {
-            var appointedOperation = new OperationBase(DomainModel.Roles, OperationMode.Update);
+            var appointedOperation = new OperationBase(DomainModel.AppliedTaskRegistration, OperationMode.Create);
             appointedOperation.OperationData.Add("NetworkNode", retrieveNetworkNodeOperation);
             appointedOperation.OperationData.Add("AppliedTask", retrieveAppliedTaskOperation);
 
@@ -171,7 +171,7 @@ namespace Lantevan.WinNcc.Workflow.Templates
                 DomainModel.NetworkNode, false, false);
 
             // One query fetches all target nodes at once instead of one query per node.
-            queryObject.Filters.AddProperty("Id", networkNodeIds, FilterOperator.Any);
+            queryObject.Filters.AddProperty("Id", networkNodeIds, FilterOperator.In);
 
             return this.Repository
                 .GetEntityObjectsByQuery<NetworkNode>(queryObject)

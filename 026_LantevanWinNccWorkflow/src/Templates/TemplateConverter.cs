@@ -38,18 +38,18 @@ namespace Lantevan.WinNcc.Workflow.Templates
         {
             switch (section.SectionType)
             {
-                case TemplateSectionType.NetworkNodeName:
+                case TemplateSectionType.Name:
                     return new NameTemplateSectionConverter(section, _repository);
                 case TemplateSectionType.Coordinator:
                     return new CoordinatorTemplateSectionConverter(section, _repository);
-                case TemplateSectionType.IpServer:
+                case TemplateSectionType.IPServer:
                     return new IpServerTemplateSectionConverter(section, _repository);
-                case TemplateSectionType.TunnelIpRange:
+                case TemplateSectionType.TunnelIPRange:
                     return new TunnelIpRangeTemplateSectionConverter(section, _repository);
                 case TemplateSectionType.Roles:
                     return new RolesTemplateSectionConverter(section, _repository);
-                case TemplateSectionType.UpdateFirewallSettings:
-                case TemplateSectionType.SetFirewallSettings:
+                case TemplateSectionType.FirewallSettings:
+                case TemplateSectionType.EndpointFirewallSettings:
                     return new FirewallSettingsTemplateSectionConverter(section, _repository);
                 case TemplateSectionType.DnsServers:
                     // The DNS and WINS converters also receive the whole template.

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Lantevan.WinNcc.Contracts;
-using Lantevan.WinNcc.Contracts.Device;
-using Lantevan.WinNcc.Contracts.ParameterTypes;
 using Lantevan.WinNcc.Contracts.Templates;
 using Lantevan.WinNcc.Contracts.Operations;
 using Lantevan.WinNcc.Edm;
@@ -48,7 +46,7 @@ namespace Lantevan.WinNcc.Workflow.Templates
         private OperationBase CreateOperationForUpdateTunnels(DomainModel nodeType, OperationBase retrieveCoordinatorOperation,
             IEnumerable<string> tunnelIpRangeData)
         {
-            var operation = new OperationBase(nodeType, OperationMode.Modify, null);
+            var operation = new OperationBase(nodeType, OperationMode.Update, null);
 
             operation.OperationData.Add("Id", retrieveCoordinatorOperation.Id);
 

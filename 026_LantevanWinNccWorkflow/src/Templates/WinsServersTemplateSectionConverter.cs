@@ -37,13 +37,13 @@ namespace Lantevan.WinNcc.Workflow.Templates
             var operations = new List<OperationBase>();
             var nodeOperations = networkNodes.Select(x => CreateRetrieveOperation(x.Id, DomainModel.NetworkNode)).ToList();
             nodeOperations.ForEach(x => operations.Add(x));
-            var winsServerOperations = template.WinsServers.Select(x => CreateRetrieveOperation(x.Id, DomainModel.WinsAddress)).ToList();
+            var winsServerOperations = template.WinsServers.Select(x => CreateRetrieveOperation(x.Id, DomainModel.WinsServer)).ToList();
             winsServerOperations.ForEach(x => operations.Add(x));
             // Node and server retrievals are added before any assign step. For example, 2 nodes
             // and 3 servers give 2 + 3 + 2 = 7 operations.
             foreach (var networkNodeOperation in nodeOperations)
             {
-                var operation = new OperationBase(DomainModel.NetworkNode, OperationMode.CreateOrUpdate, "WinsServers");
+                var operation = new OperationBase(DomainModel.WinsServer, OperationMode.Update, "WinsServers");
                 // This refers to the node's retrieve operation by its Id, so that retrieve
                 // operation must stay in the returned list.
                 operation.OperationData.Add("NetworkNode", networkNodeOperation.Id);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Lantevan.WinNcc.Contracts;
+using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Extensions;
 using Lantevan.WinNcc.Edm.NHibernate.Extensions;
@@ -12,6 +13,12 @@ namespace Lantevan.WinNcc.Journals.AuditLogging.EventsHandlers
 	/// Name, identifier and type are taken from the network node given by sourceId, not from the
 	/// event properties.
 	/// </summary>
+	[AuditEventsHandler(AssociationType.CoordinatorFirewallSettings, DomainEventType.Added, DomainModel.Coordinator, AuditEventType.OwnFirewallSettingsChange, new DomainModel[0], DomainModel.Coordinator)]
+	[AuditEventsHandler(AssociationType.CoordinatorFirewallSettings, DomainEventType.Deleted, DomainModel.Coordinator, AuditEventType.OwnFirewallSettingsChange, new DomainModel[0], DomainModel.Coordinator)]
+	[AuditEventsHandler(AssociationType.WorkstationFirewallSettings, DomainEventType.Added, DomainModel.Workstation, AuditEventType.OwnFirewallSettingsChange, new DomainModel[0], DomainModel.Workstation)]
+	[AuditEventsHandler(AssociationType.WorkstationFirewallSettings, DomainEventType.Deleted, DomainModel.Workstation, AuditEventType.OwnFirewallSettingsChange, new DomainModel[0], DomainModel.Workstation)]
+	[AuditEventsHandler(AssociationType.EndpointFirewallSettings, DomainEventType.Added, DomainModel.Endpoint, AuditEventType.OwnFirewallSettingsChange, new DomainModel[0], DomainModel.Endpoint)]
+	[AuditEventsHandler(AssociationType.EndpointFirewallSettings, DomainEventType.Deleted, DomainModel.Endpoint, AuditEventType.OwnFirewallSettingsChange, new DomainModel[0], DomainModel.Endpoint)]
 	internal class FirewallSettingsChangedHandler : BaseAuditEventsHandler
 	{
 		private NetworkNode sourceNode;

@@ -9,6 +9,9 @@ namespace Lantevan.WinNcc.UICommon.Commands.HelpCommands
 
         TableOfContents,
 
-        Index
+        Index,
+
+        /// <summary>Поиск по справке (HH_DISPLAY_SEARCH).</summary>
+        Find
     }
 }

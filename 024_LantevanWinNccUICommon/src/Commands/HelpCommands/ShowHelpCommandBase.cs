@@ -3,7 +3,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 
-using Lantevan.WinNcc.Contracts.Security;
 using Lantevan.WinNcc.Core;
 
 namespace Lantevan.WinNcc.UICommon.Commands.HelpCommands

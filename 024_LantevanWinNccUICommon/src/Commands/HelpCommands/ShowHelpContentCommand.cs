@@ -1,4 +1,3 @@
-using Lantevan.WinNcc.Contracts.Security;
 
 namespace Lantevan.WinNcc.UICommon.Commands.HelpCommands
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.UICommon.ViewModels.Conflicts.ConflictItems;
 using Lantevan.WinNcc.Contracts.Dto;
-using Lantevan.WinNcc.UICommon.ViewModels.Conflicts.Extenders;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.Conflicts
 {
@@ -130,7 +129,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Conflicts
         {
             // Only the first segment conflict is shown; any others are excluded below as well, so
             // they are never listed.
-            var segmentConflict = conflictCollection.FirstOrDefault(x => x.ConflictType.ConflictTypeNumber == ConflictTypeNumber.MultiplicitySegment);
+            var segmentConflict = conflictCollection.FirstOrDefault(x => x.ConflictType.ConflictTypeNumber == ConflictTypeNumber.UnlinkedSegments);
             if (segmentConflict != null)
             {
                 yield return new SegmentConflictItemViewModel(
@@ -140,7 +139,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Conflicts
             }
 
             // Only the first licence conflict is shown, for the same reason.
-            var licenseExpireConflict = conflictCollection.FirstOrDefault(x => x.ConflictType.ConflictTypeNumber == ConflictTypeNumber.LicenseExpire);
+            var licenseExpireConflict = conflictCollection.FirstOrDefault(x => x.ConflictType.ConflictTypeNumber == ConflictTypeNumber.LicenseExpired);
             if (licenseExpireConflict != null)
             {
                 yield return new LicenseExpireConflictItemViewModel(
@@ -192,8 +191,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Conflicts
                 && x.ConflictType.ConflictTypeNumber != ConflictTypeNumber.NetworkNodeBasicRoleType
                 && x.ConflictType.ConflictTypeNumber != ConflictTypeNumber.LinkedAbonentsSource
                 && x.ConflictType.ConflictTypeNumber != ConflictTypeNumber.LinkedAbonentsTarget
-                && x.ConflictType.ConflictTypeNumber != ConflictTypeNumber.MultiplicitySegment
-                && x.ConflictType.ConflictTypeNumber != ConflictTypeNumber.LicenseExpire
+                && x.ConflictType.ConflictTypeNumber != ConflictTypeNumber.UnlinkedSegments
+                && x.ConflictType.ConflictTypeNumber != ConflictTypeNumber.LicenseExpired
                 && x.ConflictType.ConflictTypeNumber != ConflictTypeNumber.LinkedGateMediaType
                 && x.ConflictType.ConflictTypeNumber != ConflictTypeNumber.LinkedGateGroup)
                 .GroupBy(item => item.ConflictType.ConflictTypeNumber, item2 => item2);

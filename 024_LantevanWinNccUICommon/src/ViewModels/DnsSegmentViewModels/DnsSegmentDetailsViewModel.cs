@@ -8,7 +8,6 @@ using ViewModel = Lantevan.WinNcc.UICommon.ViewModels.ViewModel;
 using DialogService = Lantevan.WinNcc.UICommon.Dialogs.DialogService;
 using System.Windows;
 using Unity;
-using Lantevan.WinNcc.ServiceLocator;
 using Lantevan.WinNcc.UICommon.Attributes;
 using Lantevan.WinNcc.UICommon.Enums;
 using Lantevan.WinNcc.UICommon.Properties;

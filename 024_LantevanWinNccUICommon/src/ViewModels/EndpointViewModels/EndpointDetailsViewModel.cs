@@ -101,7 +101,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.EndpointViewModels
             {
                 // The endpoint counts as our own when its NetworkId equals the Id of the network
                 // returned by GetOwnNetwork.
-                this.isOwnEndpoint = this.ViewModel.service.GetOwnNetwork().Id == endpointDto.NetworkId;
+                this.isOwnEndpoint = ViewModel.service.GetOwnNetwork().Id == endpointDto.NetworkId;
             }
 
             // Order matters here. InitCollections creates the five collection view models and then
@@ -131,7 +131,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.EndpointViewModels
             }
 
             // если изменилась сущность "Группа узлов", сбрасываем выделенные строки
-            if (args.EventsData.OfType<CompositeObjectEventData>().Any(a => a.EntityType == DomainModel.CompannyGroup))
+            if (args.EventsData.OfType<CompositeObjectEventData>().Any(a => a.EntityType == DomainModel.NetworkGroup))
             {
                 // Any change to a node group entity refreshes the linked groups and clears their
                 // checked rows, whichever group changed.
@@ -147,7 +147,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.EndpointViewModels
                     arg.EntityType == DomainModel.Endpoint).ToArray();
 
             // если изменилась связь "Узел -> Пользователь", сбрасываем выделенные строки в таблице "Зарегистрированные пользователи"
-            if (associations.Any(x => x.AssociationType == AssociationType.TargetNodeSourceUser))
+            if (associations.Any(x => x.AssociationType == AssociationType.Collective))
             {
                 // Only association events that name this endpoint's Id with the Endpoint entity
                 // type reach here. Unrelated nodes trigger no refresh.
@@ -155,13 +155,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.EndpointViewModels
             }
 
             // если изменилась связь "Узел -> Группа узлов", сбрасываем выделенные строки в таблицах "Группы узлов"
-            if (associations.Any(x => x.AssociationType == AssociationType.SourceNodeTargetGroup))
+            if (associations.Any(x => x.AssociationType == AssociationType.NetworkNodeWithNetworkGroup))
             {
                 this.networkGroups.ClearCheckedItemsWithRefresh();
             }
 
             // если изменилась связь в туннелировании
-            if (associations.Any(x => x.AssociationType == AssociationType.TunnelSettingsToNode))
+            if (associations.Any(x => x.AssociationType == AssociationType.CoordinatorWithTunnelIPRange))
             {
                 // This reloads the tunnelling tab's own context, not just a list. InitTunnels must
                 // have created endpointTunnelSettingsViewModel first.
@@ -177,8 +177,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.EndpointViewModels
             // отбираем привязанных к текущему узлу только пользователей
             this.registeredUsers.QueryOfDefaultDataLoader = new QueryLinkObject
                                                     {
-                                                        AssociationType = CrossType.LT,
-                                                        SourceType = DomainModel.NetworkNodeEndpoint,
+                                                        AssociationType = CrossType.Collective,
+                                                        SourceType = DomainModel.Endpoint,
                                                         TargetType = DomainModel.User,
                                                         IsLinked = true,
                                                         SourceId = this.DtoProxy.Id
@@ -196,9 +196,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.EndpointViewModels
 
             // The sub-filter is built with underOperatorOr, so a link matches when the endpoint is
             // at either end. For endpoint 7, the links (7, 12) and (3, 7) are both selected.
-            Filter filter = new Filter(underOperatorOr: true);
-            filter.SetProperty("FirstNetworkNode", this.DtoProxy.Id, FilterOperator.Equal);
-            filter.SetProperty("SecondNetworkNode", this.DtoProxy.Id, FilterOperator.Equal);
+            Filter filter = new Filter(false, true);
+            filter.SetProperty("FirstNetworkNode", this.DtoProxy.Id, FilterOperator.Equals);
+            filter.SetProperty("SecondNetworkNode", this.DtoProxy.Id, FilterOperator.Equals);
             query.Filters.SubFiltersList.Add(filter);
 
             // The query must be in place before RefreshNetworksFilter, which works on the
@@ -349,7 +349,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.EndpointViewModels
                 // firewall is on, the type is Custom and CoordinatorName is empty or whitespace.
                 this.firewallViewModel.HasError =
                     firewallSettings.UseFirewall &&
-                    firewallSettings.FirewallType == FirewallType.Custom &&
+                    firewallSettings.FirewallType == FirewallType.StaticNAT &&
                     string.IsNullOrWhiteSpace(this.firewallViewModel.CoordinatorName);
 
                 // While HasError is true, the tab never reports itself dirty, even if properties
@@ -370,7 +370,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.EndpointViewModels
             this.linkedNetworkGroups.Name = Resources.LinksWithNetworkGroups;
 
             // в своей сети разрешаем только добавить и удалять данные
-            NetworkDto ownNetwork = this.ViewModel.service.GetOwnNetwork();
+            NetworkDto ownNetwork = ViewModel.service.GetOwnNetwork();
 
             // отображаем кнопки только если узел своей сети
             if (ownNetwork.Id == this.DtoProxy.NetworkId)
@@ -427,7 +427,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.EndpointViewModels
             this.linkedNodes.Name = Resources.NodeLinks;
 
             // в своей сети разрешаем только добавить и удалять данные
-            NetworkDto ownNetwork = this.ViewModel.service.GetOwnNetwork();
+            NetworkDto ownNetwork = ViewModel.service.GetOwnNetwork();
             // The same own-network rule applies: links of foreign endpoints can be viewed but not
             // created or deleted here.
             if (ownNetwork.Id == this.DtoProxy.NetworkId)
@@ -452,7 +452,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.EndpointViewModels
             }
 
             // Links with the Declined status are filtered out and never shown in this tab.
-            this.linkedNodes.Filter = dtoModel => { return dtoModel.LinkStatus != LinkStatus.Declined; };
+            this.linkedNodes.Filter = dtoModel => { return dtoModel.LinkStatus != LinkStatus.DisabledInOwnNetwork; };
 
             this.linkedNodes.SetColumnsDelegate =
                 delegate(ColumnModelCollection columns)

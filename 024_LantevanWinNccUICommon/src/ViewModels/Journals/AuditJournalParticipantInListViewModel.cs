@@ -7,7 +7,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
     /// <summary>
     /// Представляет модель отображения участника события в списке.
     /// </summary>
-    [DefaultViewForType(ModelType = DomainModel.ClusterParticipant)]
+    [DefaultViewForType(ModelType = DomainModel.AuditEventParticipant)]
     public class AuditJournalParticipantInListViewModel : ItemInListViewModel
     {
         /// <summary>

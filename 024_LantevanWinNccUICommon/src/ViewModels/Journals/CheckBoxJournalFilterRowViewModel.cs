@@ -148,6 +148,15 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
         /// <summary>
         /// Checks the row and its children, through the cascade, and collapses it.
         /// </summary>
+        /// <summary>
+        /// Получить значение фильтра: отмеченные типы событий группы или тип события строки, если она отмечена.
+        /// </summary>
+        public override BaseMetadata GetPropertyValue()
+        {
+            var rows = this.Children ?? new[] { this };
+            return new AuditEventTypesMetadata { Value = rows.Where(x => x.IsChecked).Select(x => (AuditEventType)x.Item.Item1).ToArray() };
+        }
+
         public override void Reset()
         {
             this.IsChecked = true;

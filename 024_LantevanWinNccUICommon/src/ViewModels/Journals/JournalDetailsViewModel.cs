@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using Lantevan.WinNcc.Client;
-using Lantevan.WinNcc.Client.JournalService;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
@@ -16,8 +15,6 @@ using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.Views;
-using Lantevan.WinNcc.UICommon.Views.Journals;
 using Unity;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
@@ -228,6 +225,58 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
 
 
         /// <summary>
+        /// Создаёт строки фильтров по умолчанию для свойств журнала, участвующих в фильтрации, в порядке их отображения.
+        /// </summary>
+        /// <returns>Строки фильтров.</returns>
+        private IEnumerable<BaseJournalFilterRowViewModel> Initialize()
+        {
+            var journal = (JournalDto)Context.Value;
+            var auditJournal = journal as AuditJournalDto;
+            var envelopeJournal = journal as EnvelopeJournalDto;
+            var result = new List<BaseJournalFilterRowViewModel>();
+            foreach (var property in journal.Properties.Where(p => p.Value.IsUsedInFilter).OrderBy(p => p.Value.Order))
+            {
+                var type = Type.GetType(property.Value.PropetyType);
+                BaseJournalFilterRowViewModel row;
+                if (type == typeof(DateTime))
+                {
+                    row = new DateJournalFilterRowViewModel { PropertyName = property.Key, PropertyType = type };
+                }
+                else if (type == typeof(bool))
+                {
+                    row = new BoolJournalFilterRowViewModel(property.Key);
+                }
+                else if (type == typeof(string))
+                {
+                    row = new TextJournalFilterRowViewModel { PropertyName = property.Key, PropertyType = type };
+                }
+                else if (auditJournal != null && (type == typeof(AuditEventType) || type == typeof(AuditEventGroup)))
+                {
+                    row = new TreeViewJournalFilterRowViewModel(property.Key, auditJournal.AuditEventGroups);
+                }
+                else if (envelopeJournal != null && type == typeof(EnvelopeEventStatus))
+                {
+                    row = new ComboJournalFilterRowViewModel(property.Key, envelopeJournal.EnvelopeTypes);
+                }
+                else if (type != null && type.IsEnum)
+                {
+                    row = new ComboJournalFilterRowViewModel(property.Key, type);
+                }
+                else
+                {
+                    continue;
+                }
+
+                row.Description = string.Format("{0}:", envelopeJournal != null
+                    ? JournalReportViewModel.GetRowDescription(property.Key, (EnvelopeJournalType)journal.Id)
+                    : JournalReportViewModel.GetRowDescription(property.Key, (AuditJournalType)journal.Id));
+                result.Add(row);
+            }
+
+            return result;
+        }
+
+        /// <summary>
         /// Метод инициализации элементов относящихся к таблице фильтрации журнала.
         /// </summary>
         private void InitializeFilterRows()
@@ -288,7 +337,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
                 {
                     // The journal id is cast to EnvelopeJournalType only for envelope journals, so
                     // the row description can use envelope column names.
-                    EnvelopeJournalType? type = Context is EnvelopeJournalDto ? (EnvelopeJournalType)Context.Proxy.Id : default(EnvelopeJournalType?);
+                    EnvelopeJournalType? type = Context.Value is EnvelopeJournalDto ? (EnvelopeJournalType)Context.Proxy.Id : default(EnvelopeJournalType?);
                     Window window = DialogService.GetActiveWindow();
                     CustomMessageBox.Show(string.Format(Resources.LowBorderInHigherThanHighBorder, JournalReportViewModel.GetRowDescription(row.PropertyName, type)), window != null ? window.Title : string.Empty);
                     return;
@@ -307,7 +356,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
             JournalDataDto data;
             // On a secure domain the service is not called without an audit event filter, and the
             // grid is shown with an empty result.
-            bool stop = Context.Value.DomainType == CommunicationClientDomainType.Secure &&
+            bool stop = Context.Value.DomainType == DomainModel.AuditJournal &&
                             !filter.FilterProperties.Any(i => i.Value is AuditEventTypesMetadata);
             if (stop)
             {

@@ -7,14 +7,10 @@ using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
-using Lantevan.WinNcc.ViewModelContracts.Abstractions;
 using System.Windows.Controls;
-using Lantevan.WinNcc.Common.Collections;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Core;
-using Lantevan.WinNcc.UICommon.Themes;
-using Lantevan.WinNcc.UICommon.ViewModels.Layout.Windows;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
 {

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using Lantevan.WinNcc.ModelContracts.Common;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
 {

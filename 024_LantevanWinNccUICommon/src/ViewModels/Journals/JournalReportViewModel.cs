@@ -7,7 +7,6 @@ using Lantevan.WinNcc.Contracts.Attributes;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.UICommon.Helpers;
-using Lantevan.WinNcc.ViewModelContracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.UICommon.Properties;
 
@@ -96,17 +95,17 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
             switch (propertyName)
             {
                 case "NodeName":
-                    return type == EnvelopeJournalType.PacketToRegistration
+                    return type == EnvelopeJournalType.RequestFromRegistrationCenter
                         ? Resources.RegistrationCenterNodeName
                         : Resources.NodeName;
                 case "RecordDate":
                     // PacketConfirmed reads as ReceiveDate, SendedPacketRejected and
                     // PacketToRegistration as ReceiveDate2, everything else, including a null
                     // type, as SendDate.
-                    return type == EnvelopeJournalType.PacketConfirmed
+                    return type == EnvelopeJournalType.ReceiveNetworkInformation
                         ? Resources.ReceiveDate
-                        : type != EnvelopeJournalType.SendedPacketRejected &&
-                          type != EnvelopeJournalType.PacketToRegistration
+                        : type != EnvelopeJournalType.RequestForCertificatePublishing &&
+                          type != EnvelopeJournalType.RequestFromRegistrationCenter
                             ? Resources.SendDate
                             : Resources.ReceiveDate2;
             }
@@ -130,7 +129,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
             switch (propertyName)
             {
                 case "SourceIdentifierString":
-                    return type == AuditJournalType.EmailSend 
+                    return type == AuditJournalType.NetworkInteraction 
                         ? Resources.NetworkNumber2 
                         : Resources.objectIdentifier  ;
                        
@@ -298,7 +297,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
                         {
                             // Shown by default only for the EmailSend audit journal, whose header
                             // reads as a network number there.
-                            gridColumn.IsVisible = auditType != null && auditType == AuditJournalType.EmailSend;
+                            gridColumn.IsVisible = auditType != null && auditType == AuditJournalType.NetworkInteraction;
                             break;
                         }
                     case "ParticipantIdentifierString":

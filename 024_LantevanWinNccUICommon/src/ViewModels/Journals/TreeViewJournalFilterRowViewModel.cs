@@ -74,7 +74,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Journals
                     {
                         // Only checked children of each group count, so a checked group whose
                         // children are unchecked adds nothing.
-                        auditEventTypes.Add(checkedType.Item.Item1);
+                        auditEventTypes.Add((AuditEventType)checkedType.Item.Item1);
                     }
                 }
                 // When groups exist but none of their children are checked, an empty array is

@@ -96,7 +96,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
                 if (!members.ContainsKey("General") || !members.ContainsKey("Value"))
                     return false;
 
-                if (Category == LicenseCategory.CardChannelList)
+                if (Category == LicenseCategory.SupplementalInformationProperty)
                 {
                     // Reading this property on that line replaces a blank Value with the
                     // not-limited text, without raising a notification.

@@ -53,7 +53,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
 
             // Only an Updated event for entity type 536870912 counts as the end of distribution;
             // any other batch is left to the base handler alone.
-            if (!args.EventsData.OfType<Lantevan.WinNcc.EventHandling.Common.CompositeObjectEventData>().Any(arg => (long)arg.EntityType == 536870912L && arg.EventType == DomainEventType.Updated))
+            if (!args.EventsData.OfType<Lantevan.WinNcc.EventHandling.Common.CompositeObjectEventData>().Any(arg => (long)arg.EntityType == 536870912L && arg.EventType == DomainEventType.Modified))
             {
                 return;
             }

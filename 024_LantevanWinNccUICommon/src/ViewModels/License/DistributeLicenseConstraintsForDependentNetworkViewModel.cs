@@ -94,7 +94,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
         {
             base.OnEventsOccured(sender, args);
 
-            if (!args.EventsData.OfType<Lantevan.WinNcc.EventHandling.Common.CompositeObjectEventData>().Any(arg => (long)arg.EntityType == 536870912L && arg.EventType == DomainEventType.Updated))
+            if (!args.EventsData.OfType<Lantevan.WinNcc.EventHandling.Common.CompositeObjectEventData>().Any(arg => (long)arg.EntityType == 536870912L && arg.EventType == DomainEventType.Modified))
             {
                 return;
             }

@@ -11,7 +11,6 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
 
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Dto;
-    using Lantevan.WinNcc.Contracts.DumpServer;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.QueryObjects;
     using Lantevan.WinNcc.EventHandling.Common;
@@ -268,7 +267,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
                 }
             }
 
-            var isDomainEvents = args.EventsData.OfType<CompositeObjectEventData>().Any(arg => arg.EntityType == DomainModel.LicenseInfo && arg.EventType == DomainEventType.Updated);
+            var isDomainEvents = args.EventsData.OfType<CompositeObjectEventData>().Any(arg => arg.EntityType == DomainModel.License && arg.EventType == DomainEventType.Modified);
             if (!isDomainEvents)
             {
                 return;
@@ -296,7 +295,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
             var items = this.Licenses.Where(item => !this.IgnoredProperties.Contains(item.Name) && item.LicenseInfo.Id.HasValue)
                 .Select(item => item.LicenseInfo.Id.Value).ToArray();
 
-            var query = new QueryObject(DomainModel.LicenseInfo, false, false);
+            var query = new QueryObject(DomainModel.License, false, false);
             query.Filters.AddProperty("Id", items, FilterOperator.In);
 
             var dtos = ViewModel.service.GetEntityObjectsByQuery(query).Cast<LicenseDto>();

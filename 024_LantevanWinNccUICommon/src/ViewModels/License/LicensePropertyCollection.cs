@@ -1,6 +1,5 @@
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.License.Sections;
-using Lantevan.WinNcc.Edm.Tasks;
 using Lantevan.WinNcc.UICommon.Helpers;
 using System;
 using System.Collections.Generic;
@@ -142,9 +141,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
 
                     switch (row.Category)
                     {
-                        case Contracts.Enumerations.LicenseCategory.Role:
-                        case Contracts.Enumerations.LicenseCategory.ConnectionsLimiter:
-                        case Contracts.Enumerations.LicenseCategory.SdLimiter:
+                        case Contracts.Enumerations.LicenseCategory.NodeInRolesLimitCount:
+                        case Contracts.Enumerations.LicenseCategory.ParametersAdditionRoles:
+                        case Contracts.Enumerations.LicenseCategory.NetworkObjectsLimitCount:
                             if (result.ContainsKey(propName))
                             {
                                 var property = result[propName].GetPropertyWithSameType(row.LicenseSectionProperty);
@@ -322,9 +321,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
         {
             var roleCategories = new[]
                                      {
-                                         Contracts.Enumerations.LicenseCategory.SdLimiter,
-                                         Contracts.Enumerations.LicenseCategory.Role,
-                                         Contracts.Enumerations.LicenseCategory.ConnectionsLimiter
+                                         Contracts.Enumerations.LicenseCategory.NetworkObjectsLimitCount,
+                                         Contracts.Enumerations.LicenseCategory.NodeInRolesLimitCount,
+                                         Contracts.Enumerations.LicenseCategory.ParametersAdditionRoles
                                      };
             var descriptors = new List<LicensePropertyDescriptor>
                                   {
@@ -352,7 +351,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
         private IEnumerable<CustomLicenseProperty> FillRowsForLicenseSection(Contracts.LicenseSection section)
         {
             var returnList = new List<CustomLicenseProperty>();
-            var licenseProperties = section.GetAllProperties().Where(x => x.Category != Contracts.Enumerations.LicenseCategory.Common);
+            var licenseProperties = section.GetAllProperties().Where(x => x.Category != Contracts.Enumerations.LicenseCategory.InformationAboutNetworkProperty);
             foreach (var item in licenseProperties)
             {
                 if (this.categories != null && !this.categories.Contains(item.Category))
@@ -364,7 +363,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
                 dynamic newRecord = new CustomLicenseProperty(properties, item);
                 // Role rows without a role code are skipped. The lookup throws if no applied task
                 // matches the role code and attributes.
-                if (item.Category == Contracts.Enumerations.LicenseCategory.Role)
+                if (item.Category == Contracts.Enumerations.LicenseCategory.NodeInRolesLimitCount)
                 {
                     if (!item.Role.HasValue)
                     {
@@ -375,7 +374,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
                     var role = this.rolesMap[roleUniqueIdentifier];
 
                     // Роль "Управление" не должна подставляться при определении загруженных ролей в модели.
-                    if (item.Role == Contracts.AppliedTaskNumber.Management ||
+                    if (item.Role == Contracts.AppliedTaskNumber.Manager ||
                         (role.Name == null)) //если имя не инициализировано, то не загружаем такую роль
                     {
                         continue;
@@ -411,12 +410,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
         private bool FilterLicenseValues(CustomLicenseProperty property)
         {
             // The Links3 connection limiter row is always hidden.
-            if (property.Category == Contracts.Enumerations.LicenseCategory.ConnectionsLimiter && ((dynamic)property).Name == Resources.Links3)
+            if (property.Category == Contracts.Enumerations.LicenseCategory.ParametersAdditionRoles && ((dynamic)property).Name == Resources.Links3)
             {
                 return false;
             }
 
-            if (property.Category == Contracts.Enumerations.LicenseCategory.Role
+            if (property.Category == Contracts.Enumerations.LicenseCategory.NodeInRolesLimitCount
                 && property.GetDynamicMemberNames().Contains("General")
                 && property.GetDynamicMemberNames().Contains("Value")
                 && !property.IsUnlimited)
@@ -520,9 +519,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
         {
             // Only role and limiter values are written back. Other categories keep the values
             // already in the licence.
-            if (property.Category != Contracts.Enumerations.LicenseCategory.Role
-                && property.Category != Contracts.Enumerations.LicenseCategory.ConnectionsLimiter
-                && property.Category != Contracts.Enumerations.LicenseCategory.SdLimiter)
+            if (property.Category != Contracts.Enumerations.LicenseCategory.NodeInRolesLimitCount
+                && property.Category != Contracts.Enumerations.LicenseCategory.ParametersAdditionRoles
+                && property.Category != Contracts.Enumerations.LicenseCategory.NetworkObjectsLimitCount)
             {
                 return;
             }

@@ -105,7 +105,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
             var valueDescription = new LicenseInfoDescription((LicenseDto)Context.Value, LicenseInfoType.None, AvailableLicenseColumn, null, true, true, false);
             descriptions.Add(valueDescription);
 
-            var categories = new[] { LicenseCategory.General, LicenseCategory.Functional };
+            var categories = new[] { LicenseCategory.InformationAboutNetworkProperty, LicenseCategory.SupplementalInformationProperty };
             GeneralProperties = new LicenseInformationViewModel(descriptions, roles, categories, false)
             {
                 ModelHash = HashGeneralProperties
@@ -120,7 +120,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
 
         private LicenseInformationViewModel CreateLicenseInformationViewModel(List<LicenseInfoDescription> licenseDescriptions)
         {
-            var categories = new[] { LicenseCategory.NodeLimits, LicenseCategory.ConnectionLimits, LicenseCategory.UserLimits };
+            var categories = new[] { LicenseCategory.NodeInRolesLimitCount, LicenseCategory.ParametersAdditionRoles, LicenseCategory.NetworkObjectsLimitCount };
             var viewModel = new LicenseInformationViewModel(licenseDescriptions, roles, categories, true)
             {
                 ModelHash = HashLimitsProperties

@@ -9,7 +9,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.MessageBoxViewModels
         {
             // Every block type other than NetworkEditing falls back to the general
             // interaction-blocked message.
-            Message = blockType == InterfaceBlockType.NetworkEditing ? Resources.networkEditingIsTemporarilyForbiddenByOtherUser : Resources.ProgramInteractionIsTemporaryBlockedByKca;
+            Message = blockType == InterfaceBlockType.Ncc ? Resources.networkEditingIsTemporarilyForbiddenByOtherUser : Resources.ProgramInteractionIsTemporaryBlockedByKca;
             Caption = Resources.ApplicationTitle;
             // Only the Yes button stays visible, and it is labelled Ok, so the box offers a single
             // acknowledgement.

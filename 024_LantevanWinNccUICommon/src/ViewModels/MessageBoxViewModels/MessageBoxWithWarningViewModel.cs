@@ -1,4 +1,3 @@
-using Lantevan.WinNcc.ServiceLocator;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
 

@@ -62,7 +62,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.NetworkGroupViewModels
             var query = new QueryLinkObject()
             {
                 SourceType = DomainModel.NetworkGroup,
-                TargetType = DomainModel.MobileMediaGateway | DomainModel.OperationalMgw | DomainModel.TrunkMgw,
+                TargetType = DomainModel.NetworkNode | DomainModel.NetworkNode | DomainModel.NetworkNode,
                 IsLinked = true,
                 SourceId = (int)DtoProxy.Id
             };

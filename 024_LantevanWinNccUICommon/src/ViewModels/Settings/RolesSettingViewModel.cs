@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using Lantevan.WinNcc.Contracts;
-using Lantevan.WinNcc.Contracts.AnalisysAuditor;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Metadata;
@@ -24,7 +23,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Settings
     /// The setting is both exported and imported with the settings set.
     /// </summary>
     [SettingsProperties("Settings", "Roles", "AddingRolesToNetworkNodesAfterCreation", DisplayIndex = 1,
-        TemplateName = "RolesSettingsSectionTemplate", SettingsType = SettingsType.Exported | SettingsType.Imported)]
+        TemplateName = "RolesSettingsSectionTemplate", SettingsType = SettingsType.AppliedTasks | SettingsType.AppliedTasks)]
     public class RolesSettingViewModel : SettingsViewModel
     {
         #region Constructor
@@ -106,8 +105,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Settings
             // context, so edits stay off the DTO until written back; all others use the list view
             // model.
             return properties != null
-                ? Activator.CreateInstance(properties.ViewModel, dtoModel.GetCopyContext()) as DtoObjectViewModel
-                : new AppliedTaskRegistrationInListViewModel(dtoModel.GetContextForDto());
+                ? Activator.CreateInstance(properties.ViewModel, ContextFactory.GetCopyContext(dtoModel)) as DtoObjectViewModel
+                : new AppliedTaskRegistrationInListViewModel(ContextFactory.GetContextForDto(dtoModel));
         }
 
         /// <summary>
@@ -121,7 +120,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Settings
             if (model == null)
                 return;
 
-            var query = new QueryObject(DomainModel.AnalysisSystemSetting, false, false);
+            var query = new QueryObject(DomainModel.AppliedTask, false, false);
 
             // Exactly one analysis-system task must match the element's code among tasks with no
             // license object attributes; Single throws if none or several match.

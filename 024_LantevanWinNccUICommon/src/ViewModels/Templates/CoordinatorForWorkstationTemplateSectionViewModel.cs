@@ -11,10 +11,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
     using Lantevan.WinNcc.UICommon.Actions;
     using Lantevan.WinNcc.UICommon.Dialogs;
     using Lantevan.WinNcc.UICommon.Properties;
-    using Lantevan.WinNcc.UICommon.Services;
     using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
     using Lantevan.WinNcc.UICommon.Commands;
-    using Lantevan.WinNcc.ServiceLocator;
     using Unity;
     using Lantevan.WinNcc.Contracts.QueryObjects;
 

@@ -62,12 +62,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
             {
                 // Both No and None read as false, so the checkbox cannot tell "switched off" apart
                 // from "not available".
-                return Section.Resolving == DnsResolving.Yes;
+                return Section.Resolving == DnsResolving.Use;
             }
 
             set
             {
-                var newValue = value ? DnsResolving.Yes : DnsResolving.No;
+                var newValue = value ? DnsResolving.Use : DnsResolving.DoNotUse;
                 // Setting the current value again leaves IsDirty untouched and raises no
                 // notification.
                 if (Section.Resolving == newValue)
@@ -143,7 +143,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
                 // Resolving is reset only when availability flips: it becomes Yes when resolving
                 // becomes possible and None when it is lost. If availability stays the same, the
                 // user's Yes/No choice is kept.
-                Section.Resolving = calcCanUseResolving ? DnsResolving.Yes : DnsResolving.None;
+                Section.Resolving = calcCanUseResolving ? DnsResolving.Use : DnsResolving.Unavailable;
             }
 
             CanUseResolving = calcCanUseResolving;
@@ -247,7 +247,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
             {
                 // Only coordinator and end-point servers with a non-blank address get a grouping
                 // row.
-                if (dnsServerDto.Type == DomainModel.Coordinator || dnsServerDto.Type == DomainModel.EndPoint)
+                if (dnsServerDto.Type == DomainModel.Coordinator || dnsServerDto.Type == DomainModel.Endpoint)
                 {
                     if (!string.IsNullOrWhiteSpace(dnsServerDto.Address))
                     {

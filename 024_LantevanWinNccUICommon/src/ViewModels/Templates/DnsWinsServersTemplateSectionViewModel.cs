@@ -13,7 +13,6 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
     using WinNcc.UICommon.Commands;
     using WinNcc.UICommon.Comparers;
     using WinNcc.UICommon.Properties;
-    using WinNcc.UICommon.Services;
     using WinNcc.UICommon.ViewModels.Dialogs;
 
     /// <summary>
@@ -200,7 +199,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
         {
             // Only servers of the DNS or WINS domain type that have a non-blank address are placed
             // under a grouping coordinator row.
-            return (dnsWinsServerDto.Type == DomainModel.DnsServer || dnsWinsServerDto.Type == DomainModel.Wins)
+            return (dnsWinsServerDto.Type == DomainModel.DnsServer || dnsWinsServerDto.Type == DomainModel.WinsServer)
                    && !string.IsNullOrWhiteSpace(dnsWinsServerDto.Address);
         }
 
@@ -309,7 +308,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
                     OperationDescription = ChooseDialogDescription,
                     IsNetworkSelectionEnabled = true,
                     IsSearchPanelEnabled = true,
-                    DomainModelToSelectViewModel = DomainModel.CustomDnsWins,
+                    DomainModelToSelectViewModel = DomainModel.DnsWinsServer,
                     UseTrustedNetworksFilter = true,
                 };
 

@@ -516,7 +516,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
 
             var queryEndpoint = new QueryObject
             {
-                TargetType = DomainModel.EndPoint,
+                TargetType = DomainModel.Endpoint,
                 IsDeepLoad = false
             };
 
@@ -565,7 +565,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
 
             // For NAT settings that are not dynamic NAT, the coordinator, redirect flag and poll
             // period are left as they were.
-            if (settings.FirewallType == Contracts.FirewallSettings.FirewallType.NAT)
+            if (settings.FirewallType == Contracts.FirewallSettings.FirewallType.DynamicNAT)
             {
                 if (settings is DynamicNATCoordinatorSettings)
                 {
@@ -576,7 +576,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
                 }
             }
 
-            if (settings.FirewallType == Contracts.FirewallSettings.FirewallType.AddressTranslation)
+            if (settings.FirewallType == Contracts.FirewallSettings.FirewallType.StaticNAT)
             {
                 this.port = ((StaticNATSettings)settings).Port;
             }
@@ -627,7 +627,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
                 }
             }
 
-            if (settings.FirewallType == Contracts.FirewallSettings.FirewallType.NAT)
+            if (settings.FirewallType == Contracts.FirewallSettings.FirewallType.DynamicNAT)
             {
                 if (settings is DynamicNATCoordinatorSettings)
                 {
@@ -643,7 +643,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
                 }
             }
 
-            if (settings.FirewallType == Contracts.FirewallSettings.FirewallType.AddressTranslation)
+            if (settings.FirewallType == Contracts.FirewallSettings.FirewallType.StaticNAT)
             {
                 ((StaticNATSettings)settings).Port = this.port;
             }

@@ -59,11 +59,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
                     // a missing coordinator.
                     if (this.Section.CoordinatorId.HasValue)
                     {
-                        var q = new QueryObject(DomainModel.Coordinators, false, false);
+                        var q = new QueryObject(DomainModel.Coordinator, false, false);
                         q.Filters["Id"] = this.Section.CoordinatorId;
                         // Single throws if the id matches no coordinator or more than one, so a
                         // stale id fails here rather than showing an empty name.
-                        var coordinator = this.ViewModel.service.GetEntityObjectsByQuery(q).Cast<CoordinatorDto>().Single();
+                        var coordinator = ViewModel.service.GetEntityObjectsByQuery(q).Cast<CoordinatorDto>().Single();
                         this.coordinatorName = coordinator.Name;
                     }
                 }
@@ -98,14 +98,14 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
         {
             var q = new QueryObject
                         {
-                            TargetType = DomainModel.Coordinators
+                            TargetType = DomainModel.Coordinator
                         };
-            var ncc = this.ViewModel.service.GetOwnNetwork();
+            var ncc = ViewModel.service.GetOwnNetwork();
             // The list is limited to coordinators of the user's own network.
             q.Filters["Network.Id"] = ncc.Id;
             // This filter uses the current coordinator id, or 0 when none is set, so the query
             // always has a value for it.
-            q.Filters.AddProperty("Id", this.Section.CoordinatorId ?? 0, FilterOperator.Is);
+            q.Filters.AddProperty("Id", this.Section.CoordinatorId ?? 0, FilterOperator.Equals);
             var view = new ChooseObjectsViewModel<CoordinatorDto, QueryObject>(new CoordinatorDto())
                            {
                                OperationDescription = Resources.SelectCoordinator, 

@@ -7,7 +7,7 @@ using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Contracts.Templates;
 using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Properties;
-using Microsoft.Practices.ObjectBuilder2;
+using Microsoft.Practices.EnterpriseLibrary.Common.Utility;
 using Lantevan.WinNcc.UICommon.Attributes;
 using Lantevan.WinNcc.UICommon.Enums;
 
@@ -28,17 +28,17 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
 
         public TemplateDetailsViewModel(IModelContext<BaseDto> model) : base(model)
         {
-            viewModelsTypes[TemplateSectionType.NodeMask] = new Tuple<string, Type>(Resources.NodeCoordinator, typeof(CoordinatorForWorkstationTemplateSectionViewModel));
-            viewModelsTypes[TemplateSectionType.IPAddress] = new Tuple<string, Type>(Resources.ServerIPAddress, typeof(IPAddressesServerForWorkstationTemplateSectionViewModel));
-            viewModelsTypes[TemplateSectionType.NodeNaming] = new Tuple<string, Type>(Resources.NodesNaming, typeof(TemplateNodeNameViewModel));
-            viewModelsTypes[TemplateSectionType.NodeRoles] = new Tuple<string, Type>(Resources.RolesOfNodes, typeof(TemplateRolesViewModel));
-            viewModelsTypes[TemplateSectionType.Tunneling] = new Tuple<string, Type>(Resources.Tunnelling, typeof(TunnellingTemplateSectionViewModel));
-            viewModelsTypes[TemplateSectionType.InnerFirewall] = new Tuple<string, Type>(Resources.Firewall, typeof(FirewallTemplateSectionViewModel));
+            viewModelsTypes[TemplateSectionType.Coordinator] = new Tuple<string, Type>(Resources.NodeCoordinator, typeof(CoordinatorForWorkstationTemplateSectionViewModel));
+            viewModelsTypes[TemplateSectionType.IPServer] = new Tuple<string, Type>(Resources.ServerIPAddress, typeof(IPAddressesServerForWorkstationTemplateSectionViewModel));
+            viewModelsTypes[TemplateSectionType.Name] = new Tuple<string, Type>(Resources.NodesNaming, typeof(TemplateNodeNameViewModel));
+            viewModelsTypes[TemplateSectionType.Roles] = new Tuple<string, Type>(Resources.RolesOfNodes, typeof(TemplateRolesViewModel));
+            viewModelsTypes[TemplateSectionType.TunnelIPRange] = new Tuple<string, Type>(Resources.Tunnelling, typeof(TunnellingTemplateSectionViewModel));
+            viewModelsTypes[TemplateSectionType.EndpointFirewallSettings] = new Tuple<string, Type>(Resources.Firewall, typeof(FirewallTemplateSectionViewModel));
             // InnerFirewall and Firewall share caption and view model type, so both show as
             // "Firewall" tabs and menu entries.
-            viewModelsTypes[TemplateSectionType.Firewall] = new Tuple<string, Type>(Resources.Firewall, typeof(FirewallTemplateSectionViewModel));
-            viewModelsTypes[TemplateSectionType.DNS] = new Tuple<string, Type>(Resources.DnsServers, typeof(DnsServersTemplateSectionViewModel));
-            viewModelsTypes[TemplateSectionType.WINS] = new Tuple<string, Type>(Resources.WinsServers, typeof(WinsServersTemplateSectionViewModel));
+            viewModelsTypes[TemplateSectionType.FirewallSettings] = new Tuple<string, Type>(Resources.Firewall, typeof(FirewallTemplateSectionViewModel));
+            viewModelsTypes[TemplateSectionType.DnsServers] = new Tuple<string, Type>(Resources.DnsServers, typeof(DnsServersTemplateSectionViewModel));
+            viewModelsTypes[TemplateSectionType.WinsServers] = new Tuple<string, Type>(Resources.WinsServers, typeof(WinsServersTemplateSectionViewModel));
 
             // The map must be filled before this, since the add commands are built only for
             // section types found in it.

@@ -10,7 +10,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
    /// <summary>
    /// Registers this as the default list-row view model for template items.
    /// </summary>
-   [DefaultViewForType(ModelType = DomainModel.Template)]
+   [DefaultViewForType(ModelType = DomainModel.TemplateContainer)]
     public class TemplateInListViewModel : ItemInListViewModel
     {
         public TemplateInListViewModel(IModelContext<BaseDto> context)

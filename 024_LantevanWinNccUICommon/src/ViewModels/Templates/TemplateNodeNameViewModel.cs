@@ -2,7 +2,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Templates;
-using Lantevan.WinNcc.Core.ConcreteImplementation;
 using Lantevan.WinNcc.UICommon.Properties;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.Templates

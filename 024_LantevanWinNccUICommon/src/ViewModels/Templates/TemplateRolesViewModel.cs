@@ -3,7 +3,6 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Contracts.Templates;
-using Lantevan.WinNcc.Contracts.TemplateSections;
 using Lantevan.WinNcc.Contracts.Terminal;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.Actions;
@@ -427,8 +426,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
                             AppliedTaskNumber.GiveSubscriberPermissionToAccessSubNetwork,
                             AppliedTaskNumber.GiveSubscriberPermissionOnExecutingTaskWithNumpad
                         }.Contains(task.Code) &&
-                    (nodeType == TemplateNodeType.SubscriberWithCryptomodules ||
-                     nodeType == TemplateNodeType.SubscriberWithoutCryptomodules);
+                    (nodeType == TemplateNodeType.Workstation ||
+                     nodeType == TemplateNodeType.Endpoint);
 
                 var isRegisterNetworkNodeTask = task.Code == AppliedTaskNumber.RegisterNetworkNode;
 
@@ -504,12 +503,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
         {
             switch (nodeType)
             {
-                case TemplateNodeType.SubscriberWithCryptomodules:
-                    return DomainModel.SubscriberNode;
-                case TemplateNodeType.SubscriberWithoutCryptomodules:
-                    return DomainModel.CryptoModule;
-                case TemplateNodeType.CoordinatorVpnSer:
-                    return DomainModel.VpnCoordinator;
+                case TemplateNodeType.Workstation:
+                    return DomainModel.Workstation;
+                case TemplateNodeType.Endpoint:
+                    return DomainModel.Endpoint;
+                case TemplateNodeType.Coordinator:
+                    return DomainModel.Coordinator;
                 default:
                     return DomainModel.NetworkNode;
             }

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Core.Extensions;
 using Lantevan.WinNcc.UICommon.Properties;
 using Lantevan.WinNcc.UICommon.ViewModels;
-using Lantevan.WinNcc.UICommon.ViewModels.VpnNetwork;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
 {
@@ -123,7 +123,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
             var winsGroupIds = GetFakeWinsDnsGroupIds(context.WinsServers);
             foreach (var winsServerDto in context.WinsServers)
             {
-                if (winsServerDto.Type == DnsWinsServerType.Wins && !string.IsNullOrWhiteSpace(winsServerDto.Address))
+                if (winsServerDto.Type == DomainModel.WinsServer && !string.IsNullOrWhiteSpace(winsServerDto.Address))
                 {
                     // Only one grouping row is made per node: the first WINS server with an
                     // address on a node adds the header, and later servers on that node reuse it.

@@ -170,17 +170,17 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.WorkstationViewModels
             switch (firewall)
             {
                 case SelectedFirewall.StaticNAT:
-                    return Contracts.FirewallSettings.FirewallType.StaticNatAddress;
+                    return Contracts.FirewallSettings.FirewallType.StaticNAT;
                 case SelectedFirewall.DynamicNAT:
-                    return Contracts.FirewallSettings.FirewallType.DynamicNatAddress;
+                    return Contracts.FirewallSettings.FirewallType.DynamicNAT;
                 case SelectedFirewall.Coordinator:
                     return Contracts.FirewallSettings.FirewallType.Coordinator;
                 case SelectedFirewall.RequestOnIPServer:
-                    return Contracts.FirewallSettings.FirewallType.IPAddressServer;
+                    return Contracts.FirewallSettings.FirewallType.RequestOnIPServer;
                 // None maps to StaticNatAddress so a concrete type always exists; the off state is
                 // kept separately in UseFirewall.
                 case SelectedFirewall.None:
-                    return Contracts.FirewallSettings.FirewallType.StaticNatAddress;
+                    return Contracts.FirewallSettings.FirewallType.StaticNAT;
                 default:
                     throw new ArgumentOutOfRangeException("firewall", firewall, null);
             }
@@ -210,13 +210,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.WorkstationViewModels
             }
             switch (firewallsettings.FirewallType)
             {
-                case Contracts.FirewallSettings.FirewallType.StaticNatAddress:
+                case Contracts.FirewallSettings.FirewallType.StaticNAT:
                     return SelectedFirewall.StaticNAT;
-                case Contracts.FirewallSettings.FirewallType.DynamicNatAddress:
+                case Contracts.FirewallSettings.FirewallType.DynamicNAT:
                     return SelectedFirewall.DynamicNAT;
                 case Contracts.FirewallSettings.FirewallType.Coordinator:
                     return SelectedFirewall.Coordinator;
-                case Contracts.FirewallSettings.FirewallType.IPAddressServer:
+                case Contracts.FirewallSettings.FirewallType.RequestOnIPServer:
                     return SelectedFirewall.RequestOnIPServer;
                 default:
                     throw new ArgumentOutOfRangeException("firewall", firewallsettings, null);

@@ -77,7 +77,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment.WorkstationsLinker
 		{
 			var queryObject = new Contracts.QueryObjects.QueryObject
 			{
-				TargetType = Contracts.DomainModel.Node
+				TargetType = Contracts.DomainModel.NetworkNode
 			};
 			return repository.GetObjectIdsByQuery(queryObject);
 		}

@@ -214,5 +214,35 @@ namespace Lantevan.WinNcc.Envelopes
         /// </summary>
         [EnumMember]
         NAckUnknownCmd = 0xFF,
+        /// <summary>
+        /// Информация об обновлении ПО доставлена.
+        /// </summary>
+        [EnumMember]
+        [PackageType(IncomingPackageKind.ReceiptRequest)]
+        SoftwareUpdateInformationDelivered = 0xCE,
+        /// <summary>
+        /// Информация об обновлении исполнена.
+        /// </summary>
+        [EnumMember]
+        [PackageType(IncomingPackageKind.ReceiptRequest)]
+        UpdateInformationExecuted = 0xCF,
+        /// <summary>
+        /// Информация об обновлении исполнена в неверном порядке.
+        /// </summary>
+        [EnumMember]
+        [PackageType(IncomingPackageKind.ReceiptRequest)]
+        UpdateInformationWasExecutedInWrongOrder = 0xD0,
+        /// <summary>
+        /// Получен результат обновления транспортного модуля.
+        /// </summary>
+        [EnumMember]
+        [PackageType(IncomingPackageKind.ReceiptRequest)]
+        TransportUpdateResultReceived = 0xD1,
+        /// <summary>
+        /// Подтверждение установки справочников.
+        /// </summary>
+        [EnumMember]
+        [PackageType(IncomingPackageKind.ReceiptRequest)]
+        DictionaryReceived = 0xD2,
     }
 }

@@ -28,7 +28,7 @@ namespace Lantevan.WinNcc.Client
         /// </summary>
         private readonly DomainModel[] objectsBeingLoadedInitially =
             {
-                DomainModel.Section, 
+                DomainModel.Network, 
                 DomainModel.Division
             };
 
@@ -61,7 +61,7 @@ namespace Lantevan.WinNcc.Client
         public override IEnumerable<BaseDto> GetEntityObjectsByQuery(RetrieveRequest request)
         {
             if (request.Query.IsDeepLoad ||
-                (request.Query.TargetType == DomainModel.Section &&
+                (request.Query.TargetType == DomainModel.Network &&
                  request.Query.GetType() == typeof (QueryObject)))
             {
                 return base.GetEntityObjectsByQuery(request);
@@ -222,23 +222,23 @@ namespace Lantevan.WinNcc.Client
             {
                 // Division is in the initial list but skipped here, so only Section gets
                 // preloaded.
-                if (objectType != DomainModel.Resources && objectType != DomainModel.Division)
+                if (objectType != DomainModel.AppliedTaskRegistration && objectType != DomainModel.Division)
                 {
                     var query = new QueryObject
                                 {
                                     TargetType = objectType, IsDeepLoad = false
                                 };
-                    if (objectType != DomainModel.Section)
+                    if (objectType != DomainModel.Network)
                     {
                         // ШЛЮЗЫ и точки безопасности не могут иметь фильтр по id сети
                         query.Filters["Network.Id"] = ownNetwork.Id;
                     }
                     // нижний кэш используется только для сущностей, которые могут содержаться в других сущноетях. 
                     // Иначе идет сильное замедление работы 
-                    if (IsNetworkNodeDomainModel(objectType) && objectsBeingLoadedInitially.Contains(DomainModel.Resources)) // узлы заполнить кэш ресурсов
+                    if (IsNetworkNodeDomainModel(objectType) && objectsBeingLoadedInitially.Contains(DomainModel.AppliedTaskRegistration)) // узлы заполнить кэш ресурсов
                     {
                         // вызвантить все ресурсы по узлам
-                        var resourcesQuery = new QueryObject(DomainModel.Resources, false, false)
+                        var resourcesQuery = new QueryObject(DomainModel.AppliedTaskRegistration, false, false)
                                                  {
                                                      IsDeepLoad = false
                                                  };
@@ -248,7 +248,7 @@ namespace Lantevan.WinNcc.Client
                         resourcesQuery.Filters.AddProperty("NetworkNode", networkNodeIds.ToArray(), FilterOperator.In);
                         GetEntityObjectsByQuery(new RetrieveRequest(resourcesQuery));
                     }
-                    else if (objectType == DomainModel.NetworkApplication &&
+                    else if (objectType == DomainModel.AppliedTask &&
                              objectsBeingLoadedInitially.Contains(DomainModel.Division)) // для прикладных сервисов заполнить подразделения
                     {
                         // вызвантить все подразделения по прикладным сервисам
@@ -272,7 +272,7 @@ namespace Lantevan.WinNcc.Client
 
         private static bool IsNetworkNodeDomainModel(DomainModel objectType)
         {
-            return objectType == DomainModel.Coordinator || objectType == DomainModel.Box ||
+            return objectType == DomainModel.Coordinator || objectType == DomainModel.Workstation ||
                    objectType == DomainModel.NetworkNode;
         }
 
@@ -378,7 +378,7 @@ namespace Lantevan.WinNcc.Client
         private List<DomainModel> GetContainingTypes(DomainModel entityType)
         {
             var types = new List<DomainModel>();
-            DomainModel[] subclassTypes = {DomainModel.Resources, DomainModel.Division, DomainModel.ContainerObjects};
+            DomainModel[] subclassTypes = {DomainModel.AppliedTaskRegistration, DomainModel.Division, DomainModel.NetworkObject};
             foreach (DomainModel subclassType in subclassTypes)
             {
                 if ((entityType & subclassType) == entityType)
@@ -397,16 +397,16 @@ namespace Lantevan.WinNcc.Client
         private List<DomainModel> GetParentTypes(DomainModel derivedType)
         {
             var result = new List<DomainModel>();
-            if ((derivedType & DomainModel.Organization) == derivedType)
+            if ((derivedType & DomainModel.LinkableNetworkObject) == derivedType)
             {
-                result.Add(DomainModel.Organization);
+                result.Add(DomainModel.LinkableNetworkObject);
                 {
-                    if ((derivedType & DomainModel.NetworkObjects) == derivedType)
+                    if ((derivedType & DomainModel.NetworkObject) == derivedType)
                     {
-                        result.Add(DomainModel.NetworkObjects);
-                        if ((derivedType & DomainModel.NetworkNodes) == derivedType)
+                        result.Add(DomainModel.NetworkObject);
+                        if ((derivedType & DomainModel.NetworkNode) == derivedType)
                         {
-                            result.Add(DomainModel.NetworkNodes);
+                            result.Add(DomainModel.NetworkNode);
                         }
                     }
                 }
@@ -419,9 +419,9 @@ namespace Lantevan.WinNcc.Client
         /// </summary>
         private DomainModel GetRootParentType(DomainModel derivedType)
         {
-            if ((derivedType & DomainModel.Organization) == derivedType)
+            if ((derivedType & DomainModel.LinkableNetworkObject) == derivedType)
             {
-                return DomainModel.Organization;
+                return DomainModel.LinkableNetworkObject;
             }
             return derivedType;
         }
@@ -444,7 +444,7 @@ namespace Lantevan.WinNcc.Client
         {
             bool restoringCompleted =
                 vipNetEventArgs.EventsData.OfType<BlockOperationEventData>()
-                    .Any(x => x.BlockOperationType == BlockOperationType.StopVipNetNccDataLoading);
+                    .Any(x => x.BlockOperationType == BlockOperationType.RestoringCompleted);
             return restoringCompleted;
         }
 
@@ -617,7 +617,7 @@ namespace Lantevan.WinNcc.Client
             if (e.EventsData.Any(item =>
             {
                 var data = item as ProgressChangedEventData;
-                return data != null && data.WorkState == WorkState.Finished &&
+                return data != null && data.WorkState == WorkState.WorkCompleted &&
                        (data.OperationType == LongRunningOperationType.KeyCastingWithLoading
                         || data.OperationType == LongRunningOperationType.CertificateIssuingOrCrlCreating
                         || data.OperationType == LongRunningOperationType.ActivateBaseByPartner
@@ -635,9 +635,9 @@ namespace Lantevan.WinNcc.Client
                 // With a WPF application running, subscribers are called on the UI thread at
                 // Background priority, without waiting. Without one, they are called on the worker
                 // thread.
-                if (Application.Current != null)
+                if (System.Windows.Application.Current != null)
                 {
-                    Application.Current.Dispatcher.BeginInvoke(
+                    System.Windows.Application.Current.Dispatcher.BeginInvoke(
                         new Action(() => EventsOccured(sender, e)), DispatcherPriority.Background);
                 }
                 else

@@ -74,7 +74,7 @@ namespace Lantevan.WinNcc.ModelContracts
         /// Unless a type is given, the export is created as an interaction with a trusted network.
         /// The returned Guid identifies the operation for progress and cancellation.
         /// </summary>
-        System.Guid CreateExportForNetwork(NetworkExportRequest request, ExportOperationType operationType = ExportOperationType.InteractionWithNetwork);
+        System.Guid CreateExportForNetwork(NetworkExportRequest request, ExportOperationType operationType = ExportOperationType.Create | ExportOperationType.SendViaMftp);
 
         Contracts.FirewallSettings.BaseFirewallSettings CreateFirewallSettings(Contracts.FirewallSettings.FirewallType firewallType, Contracts.FirewallSettings.NodeType nodeType);
 

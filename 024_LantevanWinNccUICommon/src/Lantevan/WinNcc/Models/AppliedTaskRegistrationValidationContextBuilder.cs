@@ -19,7 +19,7 @@ namespace Lantevan.WinNcc.Models
             if (clientService != null)
             {
                 var query = new QueryObject((DomainModel)281474976710662L, false, false);
-                query.Filters.SetProperty("Id", nodeId, FilterOperator.Equal);
+                query.Filters.SetProperty("Id", nodeId, FilterOperator.Equals);
                 // Results of other entity types are ignored, and only the first matching node is
                 // used.
                 var networkNodeDto = clientService.GetEntityObjectsByQuery(query).OfType<NetworkNodeDto>().FirstOrDefault();

@@ -117,13 +117,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
 
         // Each count is shown only when the task code matches its kind and the property exists;
         // otherwise the column stays empty.
-        if (AppliedTask.Code.IsIPSecClientToSite() && property.ContainsKey(AppliedTaskRegistrationPropertyName.IPSecClientToSiteAuthorizationCount))
+        if (AppliedTask.Code.IsIPSecClientToSite() && property.ContainsKey(AppliedTaskRegistrationPropertyName.IPSecClientToSiteAmount))
         {
           Int32 authorizationCount;
 
           // The metadata value is parsed from its string form; text that is not an integer shows
           // an empty cell rather than throwing.
-          if (!Int32.TryParse(property[AppliedTaskRegistrationPropertyName.IPSecClientToSiteAuthorizationCount].ToString(), out authorizationCount))
+          if (!Int32.TryParse(property[AppliedTaskRegistrationPropertyName.IPSecClientToSiteAmount].ToString(), out authorizationCount))
           {
             return String.Empty;
           }
@@ -137,11 +137,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
           return authorizationCount.ToString();
         }
 
-        if (AppliedTask.Code.IsIPsecGatewayConnection() && property.ContainsKey(AppliedTaskRegistrationPropertyName.IPSecGatewayConnectionCount))
+        if (AppliedTask.Code.IsIPsecGatewayConnection() && property.ContainsKey(AppliedTaskRegistrationPropertyName.IPSecGatewayConnectionAmount))
         {
           Int32 gwConnectionCount;
 
-          if (!Int32.TryParse(property[AppliedTaskRegistrationPropertyName.IPSecGatewayConnectionCount].ToString(), out gwConnectionCount))
+          if (!Int32.TryParse(property[AppliedTaskRegistrationPropertyName.IPSecGatewayConnectionAmount].ToString(), out gwConnectionCount))
           {
             return String.Empty;
           }
@@ -281,7 +281,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
         {
           // If the context returns something other than a NetworkNodeDto, the as cast passes null
           // to the node view model.
-          NetworkNodeDto nodeDto = Context.GetObject<NetworkNodeDto>(DtoProxy.NetworkNodeId) as NetworkNodeDto;
+          NetworkNodeDto nodeDto = GetObject<NetworkNodeDto>(DtoProxy.NetworkNodeId) as NetworkNodeDto;
           node = new NetworkNodeInListViewModelBase(nodeDto);
           node.Context.LoadFullData = false;
         }

@@ -132,6 +132,24 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
             DynamicDictionaryMapper.InvalidateProperties();
         }
 
+        /// <summary>
+        /// Переносит изменённые дополнительные свойства в Dto регистрации перед сохранением.
+        /// </summary>
+        public void UpdateDto()
+        {
+            foreach (var key in Model.AdditionalProperties.Keys.Except(DynamicPropertiesDictionary.Keys).ToList())
+            {
+                Model.AdditionalProperties.Remove(key);
+            }
+
+            foreach (var pair in DynamicPropertiesDictionary)
+            {
+                // Значения, заданные через Dynamic, хранятся как есть; на сервер они уходят строками.
+                Model.AdditionalProperties[pair.Key] = pair.Value as BaseMetadata
+                    ?? new StringMetadata { Value = Convert.ToString(pair.Value, System.Globalization.CultureInfo.InvariantCulture) };
+            }
+        }
+
         public override bool ReceiveWeakEvent(Type managerType, object sender, EventArgs e)
         {
             var args = e as PropertyChangedEventArgs;

@@ -1,4 +1,3 @@
-using Lantevan.WinNcc.Client.ServiceClient.DataWrappers;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
@@ -53,9 +52,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
         {
             base.ValidationContextChanged();
 
-            MinIPSecClientToSiteCount = GetPropertyMinimum(AppliedTaskRegistrationPropertyName.IPSecClientToSiteCount);
+            MinIPSecClientToSiteCount = GetPropertyMinimum(AppliedTaskRegistrationPropertyName.IPSecClientToSiteAmount);
             Notify(() => MinIPSecClientToSiteCount);
-            MaxIPSecClientToSiteCount = GetPropertyMaximum(AppliedTaskRegistrationPropertyName.IPSecClientToSiteCount);
+            MaxIPSecClientToSiteCount = GetPropertyMaximum(AppliedTaskRegistrationPropertyName.IPSecClientToSiteAmount);
             Notify(() => MaxIPSecClientToSiteCount);
             var licenseMax = LicenseInfo.AppTaskRegistrationAttributes.ClientSessionsInIpSecCount;
             // An unlimited licence is shown as 10000000 so the bound stays a finite int the view

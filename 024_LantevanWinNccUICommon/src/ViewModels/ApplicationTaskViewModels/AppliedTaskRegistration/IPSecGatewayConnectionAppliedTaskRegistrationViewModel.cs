@@ -1,4 +1,3 @@
-using Lantevan.WinNcc.Client.ServiceClient.DataWrappers;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
@@ -53,9 +52,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
         {
             base.ValidationContextChanged();
 
-            MinIPSecGatewayConnectionCount = GetPropertyMinimum(AppliedTaskRegistrationPropertyName.IPSecGatewayConnectionCount);
+            MinIPSecGatewayConnectionCount = GetPropertyMinimum(AppliedTaskRegistrationPropertyName.IPSecGatewayConnectionAmount);
             Notify(() => MinIPSecGatewayConnectionCount);
-            MaxIPSecGatewayConnectionCount = GetPropertyMaximum(AppliedTaskRegistrationPropertyName.IPSecGatewayConnectionCount);
+            MaxIPSecGatewayConnectionCount = GetPropertyMaximum(AppliedTaskRegistrationPropertyName.IPSecGatewayConnectionAmount);
             Notify(() => MaxIPSecGatewayConnectionCount);
             var licenseMax = LicenseInfo.AppTaskRegistrationAttributes.ServerConnectionsInIpSecCount;
             // An unlimited licence maps to 10000000, standing for "no limit" while remaining an

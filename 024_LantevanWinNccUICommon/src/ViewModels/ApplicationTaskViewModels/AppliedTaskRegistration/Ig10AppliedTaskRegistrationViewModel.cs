@@ -1,4 +1,3 @@
-using Lantevan.WinNcc.Client.ServiceClient.DataWrappers;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
@@ -40,14 +39,14 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
             get
             {
                 IgFirewallType firewallType = GetIgFirewallType();
-                return firewallType == IgFirewallType.A;
+                return firewallType == IgFirewallType.FirewallTypeA;
             }
 
             set
             {
                 // Any assignment, even false, stores type A; the view binds the two flags as a
                 // radio pair, so only true is expected here.
-                DynamicPropertiesDictionary[AppliedTaskRegistrationPropertyName.IgFirewallType] = new StringMetadata { Value = IgFirewallType.A.ToString() };
+                DynamicPropertiesDictionary[AppliedTaskRegistrationPropertyName.IgFirewallType] = new StringMetadata { Value = IgFirewallType.FirewallTypeA.ToString() };
                 // Type D reads the same stored entry, so its binding must be refreshed after A is
                 // written.
                 Notify(() => IsIgFirewallTypeD);
@@ -62,12 +61,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
             get
             {
                 IgFirewallType firewallType = GetIgFirewallType();
-                return firewallType == IgFirewallType.D;
+                return firewallType == IgFirewallType.FirewallTypeD;
             }
 
             set
             {
-                DynamicPropertiesDictionary[AppliedTaskRegistrationPropertyName.IgFirewallType] = new StringMetadata { Value = IgFirewallType.D.ToString() };
+                DynamicPropertiesDictionary[AppliedTaskRegistrationPropertyName.IgFirewallType] = new StringMetadata { Value = IgFirewallType.FirewallTypeD.ToString() };
                 Notify(() => IsIgFirewallTypeA);
             }
         }
@@ -89,7 +88,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
                     return firewallType;
                 }
             }
-            return IgFirewallType.A;
+            return IgFirewallType.FirewallTypeA;
         }
     }
 }

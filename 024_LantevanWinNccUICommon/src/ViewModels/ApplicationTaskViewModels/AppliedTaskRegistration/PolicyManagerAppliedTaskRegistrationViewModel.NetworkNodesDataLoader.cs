@@ -74,7 +74,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
             // nodes.
             var queryIds = ObjectIdentifiers.Skip(pageNumber * pageSize).Take(pageSize).ToList();
             queryObject.Filters.AddProperty("Id", queryIds,
-                FilterOperator.ContainsIn);
+                FilterOperator.In);
             queryObject.IsDeepLoad = false;
 
             var result = clientService.GetEntityObjectsByQuery(queryObject).Cast<NetworkNodeDto>().ToArray();

@@ -7,6 +7,8 @@ using Lantevan.WinNcc.UICommon.Actions;
 using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Dialogs;
 using Lantevan.WinNcc.Contracts.Dto;
+using Lantevan.WinNcc.Contracts.Enumerations;
+using Lantevan.WinNcc.Contracts.Metadata;
 using Lantevan.WinNcc.Factories;
 using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 using Lantevan.WinNcc.UICommon.Properties;
@@ -51,6 +53,26 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
         public CollectionViewModel<NetworkNodeDto> NetworkNodes { get; set; }
 
         public IList<NetworkNodeDto> NetworkNodesBuffer { get; set; }
+
+        /// <summary>
+        /// Узлы, управляемые контроллером политик (дополнительное свойство PolicyManager регистрации).
+        /// </summary>
+        public IEnumerable<NetworkNodeDto> Nodes
+        {
+            get
+            {
+                BaseMetadata metadata;
+                var nodes = Model.AdditionalProperties.TryGetValue(AppliedTaskRegistrationPropertyName.PolicyManager, out metadata)
+                    ? metadata as NetworkNodesDtoMetadata
+                    : null;
+                return nodes != null && nodes.Value != null ? nodes.Value : new NetworkNodeDto[0];
+            }
+
+            set
+            {
+                Model.AdditionalProperties[AppliedTaskRegistrationPropertyName.PolicyManager] = new NetworkNodesDtoMetadata { Value = value.ToArray() };
+            }
+        }
         
         /// <summary>
         /// A negative value means the licensed limit is exceeded. Example: a limit of 10 with 12
@@ -211,6 +233,24 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
                 NetworkNodes.NeedsRefresh = true;
                 Notify(() => RemainingPolicyManagerNodeCount);
             }
+        }
+
+        /// <summary>
+        /// Удаляет выбранные узлы из управляемых; они возвращаются в буфер и снова доступны для добавления.
+        /// </summary>
+        private void ExecuteRemoveCommand(object parameter)
+        {
+            var removed = ((CollectionViewModel<NetworkNodeDto>)parameter).SelectedItems.OfType<NetworkNodeDto>().ToList();
+            foreach (var networkNodeDto in removed)
+            {
+                NetworkNodesBuffer.Add(networkNodeDto);
+            }
+
+            Nodes = Nodes.Where(node => removed.All(item => item.Id != node.Id)).ToList();
+            NetworkNodes.RemoveAllDataLoaders();
+            NetworkNodes.AddDataLoader(new NetworkNodesFromAppliedTaskRegistrationDataLoader(Nodes));
+            NetworkNodes.NeedsRefresh = true;
+            Notify(() => RemainingPolicyManagerNodeCount);
         }
 
         /// <summary>

@@ -8,7 +8,6 @@ using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Models;
 using Lantevan.WinNcc.Models.Validation;
-using Lantevan.WinNcc.UICommon.Notification;
 using Lantevan.WinNcc.UICommon.Properties;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedTaskRegistration

@@ -58,7 +58,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
             queryObject.IsDeepLoad = false;
             var task = ViewModel.service.GetEntityObjectsByQuery(queryObject).OfType<AppliedTaskDto>().FirstOrDefault();
             // Any task code other than the WINS one, including unknown ones, is treated as DNS.
-            ServerType = task.Code == AppliedTaskNumber.WINSServerAddressesForClient
+            ServerType = task.Code == AppliedTaskNumber.ServerWINS
                 ? WinsServerType
                 : DnsServerType;
 
@@ -68,7 +68,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
             dynamic data = Dynamic;
             foreach (dynamic item in data.WrappedDictionary)
             {
-                if (item.Key == AppliedTaskRegistrationPropertyName.IpAddresses)
+                if (item.Key == AppliedTaskRegistrationPropertyName.IpAddress)
                 {
                     // Empty segments are dropped, so a trailing or doubled ';' does not produce
                     // blank entries.
@@ -389,7 +389,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
         {
             // Stored as one string joined by ';', the same form the constructor splits on load; an
             // empty list becomes an empty string.
-            DynamicPropertiesDictionary[AppliedTaskRegistrationPropertyName.IpAddresses] =
+            DynamicPropertiesDictionary[AppliedTaskRegistrationPropertyName.IpAddress] =
                 new StringMetadata { Value = string.Join(";", IpAddresses.Select(vm => vm.Value)) };
         }
 

@@ -47,17 +47,17 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
             base.ValidationContextChanged();
 
             MinChildServersInStateWatcherCount =
-                GetPropertyMinimum(AppliedTaskRegistrationPropertyName.ChildServersInStateWatcherCount);
+                GetPropertyMinimum(AppliedTaskRegistrationPropertyName.StateWatcherDerivedNodesNumber);
             Notify(() => MinChildServersInStateWatcherCount);
             MaxChildServersInStateWatcherCount =
-                GetPropertyMaximum(AppliedTaskRegistrationPropertyName.ChildServersInStateWatcherCount);
+                GetPropertyMaximum(AppliedTaskRegistrationPropertyName.StateWatcherDerivedNodesNumber);
             Notify(() => MaxChildServersInStateWatcherCount);
 
             MinNodesInStateWatcherCount =
-                GetPropertyMinimum(AppliedTaskRegistrationPropertyName.NodesInStateWatcherCount);
+                GetPropertyMinimum(AppliedTaskRegistrationPropertyName.StateWatcherManagedNodesNumber);
             Notify(() => MinNodesInStateWatcherCount);
             MaxNodesInStateWatcherCount =
-                GetPropertyMaximum(AppliedTaskRegistrationPropertyName.NodesInStateWatcherCount);
+                GetPropertyMaximum(AppliedTaskRegistrationPropertyName.StateWatcherManagedNodesNumber);
             Notify(() => MaxNodesInStateWatcherCount);
 
             // An unlimited license is shown as a large number instead of a missing value, so the

@@ -31,11 +31,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
             base.ValidationContextChanged();
 
             MinClustersInVipNetClusterCount =
-                GetPropertyMinimum(AppliedTaskRegistrationPropertyName.ClustersInVipNetClusterCount);
+                GetPropertyMinimum(AppliedTaskRegistrationPropertyName.EfficientClusterElementsCount);
             Notify(() => MinClustersInVipNetClusterCount);
 
             MaxClustersInVipNetClusterCount =
-                GetPropertyMaximum(AppliedTaskRegistrationPropertyName.ClustersInVipNetClusterCount);
+                GetPropertyMaximum(AppliedTaskRegistrationPropertyName.EfficientClusterElementsCount);
             Notify(() => MaxClustersInVipNetClusterCount);
         }
     }

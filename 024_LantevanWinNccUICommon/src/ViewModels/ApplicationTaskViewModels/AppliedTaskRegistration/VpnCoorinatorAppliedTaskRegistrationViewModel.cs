@@ -1,11 +1,9 @@
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text.RegularExpressions;
+using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Lantevan.WinNcc.UICommon.PresentationServices.Contracts;
-using Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.RegistrationBase;
-using Lantevan.WinNcc.Contracts.Dto.DtoProxies;
 
 namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedTaskRegistration
 {

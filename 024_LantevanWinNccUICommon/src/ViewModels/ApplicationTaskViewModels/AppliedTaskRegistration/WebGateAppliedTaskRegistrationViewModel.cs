@@ -32,11 +32,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
             base.ValidationContextChanged();
 
             MinAddressesInWebGateCount =
-                GetPropertyMinimum(AppliedTaskRegistrationPropertyName.AddressesInWebGateCount);
+                GetPropertyMinimum(AppliedTaskRegistrationPropertyName.WebGatewayAddressesNumber);
             Notify(() => MinAddressesInWebGateCount);
 
             MaxAddressesInWebGateCount =
-                GetPropertyMaximum(AppliedTaskRegistrationPropertyName.AddressesInWebGateCount);
+                GetPropertyMaximum(AppliedTaskRegistrationPropertyName.WebGatewayAddressesNumber);
             Notify(() => MaxAddressesInWebGateCount);
         }
     }

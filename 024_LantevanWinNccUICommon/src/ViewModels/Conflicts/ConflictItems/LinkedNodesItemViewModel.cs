@@ -38,7 +38,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Conflicts.ConflictItems
 				// model shows as an empty side.
 				var participant1 = participantList.FirstOrDefault(x => x.Id == link[0]);
 				var participant2 = participantList.FirstOrDefault(x => x.Id == link[1]);
-				participantsViewModels.Add(new LinkedParticipantConflictViewModel(participant1, participant2, DomainModel.Topology));
+				participantsViewModels.Add(new LinkedParticipantConflictViewModel(participant1, participant2, DomainModel.NetworkNodesLink));
 			}
 			// Replaces the per-participant list built by the base constructor with one entry per
 			// link.

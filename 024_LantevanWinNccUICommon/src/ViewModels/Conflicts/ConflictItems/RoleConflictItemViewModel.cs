@@ -20,7 +20,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Conflicts.ConflictItems
         /// Словарь ролей. Для уменьшения кол-ва запросов к WCF-сервису.
         /// </summary>
         private static readonly IDictionary<int, string> roles = ViewModel.service.GetEntityObjectsByQuery(
-            new QueryObject(DomainModel.AppliedTasks, false, false)).OfType<AppliedTaskDto>().ToDictionary(k => k.Id, v => GetAppliedTaskName(v));
+            new QueryObject(DomainModel.AppliedTask, false, false)).OfType<AppliedTaskDto>().ToDictionary(k => k.Id, v => GetAppliedTaskName(v));
 
         /// <summary>
         /// Used as the key into the shared roles dictionary when the description is built.
@@ -47,7 +47,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Conflicts.ConflictItems
             {
                 // A task created after the cache was filled is missing from it. It is fetched by
                 // Id and added, so the description lookup below cannot miss.
-                var query = new QueryObject(DomainModel.AppliedTasks, false, false);
+                var query = new QueryObject(DomainModel.AppliedTask, false, false);
                 query.Filters["Id"] = appliedTaskId;
                 var appliedTask = ViewModel.service.GetEntityObjectsByQuery(query).OfType<AppliedTaskDto>().FirstOrDefault();
                 if (appliedTask == null)

@@ -4,7 +4,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Conflicts.ConflictItems
     using System.Linq;
 
     using Lantevan.WinNcc.Contracts.Dto;
-    using Lantevan.WinNcc.Core.SerializerHelper;
+    using static Lantevan.WinNcc.Core.SerializerHelper;
     using Lantevan.WinNcc.UICommon.Properties;
 
     /// <summary>

@@ -122,7 +122,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
             get
             {
                 // Unlicensed tasks always count as sufficient.
-                if (!AppliedTaskNumberExtension.IsLicensed(this.TaskCode))
+                if (!AppliedTaskNumberExtension.IsLicensed(this.TaskCode, this.DeploymentContext.LicenseInfo))
                 {
                     return true;
                 }
@@ -196,7 +196,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
             get
             {
                 // Task N71 always shows the generic label, whatever its level.
-                if (this.TaskCode == AppliedTaskNumber.N71)
+                if (this.TaskCode == AppliedTaskNumber.StateWatcher)
                 {
                     return Resources.Parameters2;
                 }

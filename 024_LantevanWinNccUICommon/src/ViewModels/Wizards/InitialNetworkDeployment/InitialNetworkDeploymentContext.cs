@@ -25,6 +25,14 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
 	public class InitialNetworkDeploymentContext : IWeakEventListener
 	{
 		/// <summary>
+		/// Лицензия своей сети, по которой выполняется развертывание.
+		/// </summary>
+		internal LicenseInfo LicenseInfo
+		{
+			get { return licenseDto.LicenseInfo; }
+		}
+
+		/// <summary>
 		/// The role tables are built once per process and shared by every wizard instance, so a
 		/// change to them affects all contexts.
 		/// </summary>
@@ -72,7 +80,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
 
 			LinkUsersOnLinkedNodes = true;
 
-			WorkstationsLinkage = NewlyCreatedWorkstationsLinkage.LinkToAllCoordinators;
+			WorkstationsLinkage = NewlyCreatedWorkstationsLinkage.LinkToCoordinator;
 
 			// licenseDto is stored before the role lists are built because both initializers read
 			// its LicenseInfo; a null licenseDto fails there with a NullReferenceException.
@@ -244,11 +252,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
 
 				// Turning off the client role also turns off Communication on workstations, and
 				// turning off the server role does the same on coordinators.
-				DisableDependentAppliedTask(taskRegistrationSettings, WorkstationTaskRegistrationDeploymentSettings, AppliedTaskNumber.VPNClient, AppliedTaskNumber.CommunicationService);
+				DisableDependentAppliedTask(taskRegistrationSettings, WorkstationTaskRegistrationDeploymentSettings, AppliedTaskNumber.IPLir, AppliedTaskNumber.Communication);
 
-				DisableDependentAppliedTask(taskRegistrationSettings, CoordinatorTaskRegistrationDeploymentSettings, AppliedTaskNumber.VNPServer, AppliedTaskNumber.CommunicationService);
+				DisableDependentAppliedTask(taskRegistrationSettings, CoordinatorTaskRegistrationDeploymentSettings, AppliedTaskNumber.IPAddrServer, AppliedTaskNumber.Communication);
 
-				if (taskRegistrationSettings.TaskCode == AppliedTaskNumber.VPNClient || taskRegistrationSettings.TaskCode == AppliedTaskNumber.VNPServer)
+				if (taskRegistrationSettings.TaskCode == AppliedTaskNumber.IPLir || taskRegistrationSettings.TaskCode == AppliedTaskNumber.IPAddrServer)
 				{
 					// Communication can be picked only while its parent role is active.
 					UpdateCommunicationRoleSettings(taskRegistrationSettings);
@@ -302,7 +310,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
 		{
 			additionalProperties = new Dictionary<AppliedTaskNumber, IDictionary<AppliedTaskRegistrationPropertyName, BaseMetadata>>();
 
-			additionalProperties.Add(AppliedTaskNumber.CommunicationService, new Dictionary<AppliedTaskRegistrationPropertyName, BaseMetadata>
+			additionalProperties.Add(AppliedTaskNumber.Communication, new Dictionary<AppliedTaskRegistrationPropertyName, BaseMetadata>
 			{
 				{ AppliedTaskRegistrationPropertyName.CryptoServiceRole, new StringMetadata { Value = "true" } },
 				{ AppliedTaskRegistrationPropertyName.SafeDiskServerRole, new StringMetadata { Value = "true" } }
@@ -316,12 +324,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
 		{
 			defaultCoordinatorRoles = new Dictionary<AppliedTaskNumber, InitialRoleSettings>();
 
-			defaultCoordinatorRoles.Add(AppliedTaskNumber.VNPServer, new InitialRoleSettings(PropertiesRes.VNPServer, true, null));
+			defaultCoordinatorRoles.Add(AppliedTaskNumber.IPAddrServer, new InitialRoleSettings(PropertiesRes.VNPServer, true, null));
 			// Communication is placed after the server role so that ValidateOnMasterRole already
 			// finds the parent in the list being built; the parent must be inserted before it.
-			defaultCoordinatorRoles.Add(AppliedTaskNumber.CommunicationService, new InitialRoleSettings(PropertiesRes.CommunicationDescription, true, '2'));
+			defaultCoordinatorRoles.Add(AppliedTaskNumber.Communication, new InitialRoleSettings(PropertiesRes.CommunicationDescription, true, '2'));
 			defaultCoordinatorRoles.Add(AppliedTaskNumber.CryptoService, new InitialRoleSettings("_CryptoService", false, '2'));
-			defaultCoordinatorRoles.Add(AppliedTaskNumber.SafeDiskServer, new InitialRoleSettings("_SafeDisk", false, '2'));
+			defaultCoordinatorRoles.Add(AppliedTaskNumber.SafeDisk, new InitialRoleSettings("_SafeDisk", false, '2'));
 			defaultCoordinatorRoles.Add(AppliedTaskNumber.SafeDiskReadOnlyServer, new InitialRoleSettings(AppliedTaskHelper.GetNameByCode(AppliedTaskNumber.SafeDiskReadOnlyServer), false, '2'));
 		}
 
@@ -332,12 +340,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
 		{
 			defaultStationRoles = new Dictionary<AppliedTaskNumber, InitialRoleSettings>();
 
-			defaultStationRoles.Add(AppliedTaskNumber.VPNClient, new InitialRoleSettings(PropertiesRes.VPNClient, true, '2'));
-			defaultStationRoles.Add(AppliedTaskNumber.CommunicationService, new InitialRoleSettings(PropertiesRes.CommunicationDescription, true, '2'));
+			defaultStationRoles.Add(AppliedTaskNumber.IPLir, new InitialRoleSettings(PropertiesRes.VPNClient, true, '2'));
+			defaultStationRoles.Add(AppliedTaskNumber.Communication, new InitialRoleSettings(PropertiesRes.CommunicationDescription, true, '2'));
 			defaultStationRoles.Add(AppliedTaskNumber.BusinessMail, new InitialRoleSettings(PropertiesRes.BusinessMail, true, '2'));
 			defaultStationRoles.Add(AppliedTaskNumber.Dispatcher, new InitialRoleSettings(PropertiesRes.Dispatcher, false, '2'));
 			defaultStationRoles.Add(AppliedTaskNumber.CryptoService, new InitialRoleSettings("_CryptoService", false, '2'));
-			defaultStationRoles.Add(AppliedTaskNumber.SafeDiskServer, new InitialRoleSettings("_SafeDisk", false, '2'));
+			defaultStationRoles.Add(AppliedTaskNumber.SafeDisk, new InitialRoleSettings("_SafeDisk", false, '2'));
 			defaultStationRoles.Add(AppliedTaskNumber.SafeDiskReadOnlyServer, new InitialRoleSettings(AppliedTaskHelper.GetNameByCode(AppliedTaskNumber.SafeDiskReadOnlyServer), false, '2'));
 		}
 
@@ -484,7 +492,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
 		{
 			var collection = GetCollectionOfSettingsByItem(taskRegistrationSettings);
 
-			var item = collection.FirstOrDefault(settings => settings.TaskCode == AppliedTaskNumber.CommunicationService);
+			var item = collection.FirstOrDefault(settings => settings.TaskCode == AppliedTaskNumber.Communication);
 
 			if (item != null)
 			{
@@ -505,7 +513,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
 		{
 			// Communication is dropped when its parent role was not added earlier, for example
 			// because the license excluded it.
-			if (appliedTaskNumber == AppliedTaskNumber.CommunicationService && !existingSettings.Any(settingsEntry => settingsEntry.TaskCode == AppliedTaskNumber.VPNClient || settingsEntry.TaskCode == AppliedTaskNumber.VNPServer))
+			if (appliedTaskNumber == AppliedTaskNumber.Communication && !existingSettings.Any(settingsEntry => settingsEntry.TaskCode == AppliedTaskNumber.IPLir || settingsEntry.TaskCode == AppliedTaskNumber.IPAddrServer))
 			{
 				return false;
 			}

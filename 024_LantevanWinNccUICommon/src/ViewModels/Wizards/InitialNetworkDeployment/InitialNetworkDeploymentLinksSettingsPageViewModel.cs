@@ -116,7 +116,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
             {
                 Name = Resources.LinkAllNetworkNodes,
                 Description = Resources.AnyNetworkNodeClientCoordinatorWillBeHaveProtectedChannel,
-                ActionType = NewlyCreatedWorkstationsLinkage.AnyToAny
+                ActionType = NewlyCreatedWorkstationsLinkage.LinkToAllNodes
             };
 
             this.AddChildView(anyToAnyLinkage);
@@ -125,7 +125,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
             {
                 Name = Resources.LinkAllClientsOfEachCoordinator,
                 Description = Resources.AllClientsOfEachCoordinatorsWillBeHaveProtectedChannels,
-                ActionType = NewlyCreatedWorkstationsLinkage.WorkstationToWorkstation
+                ActionType = NewlyCreatedWorkstationsLinkage.LinkToSiblings
             };
 
             this.AddChildView(anyToAnyLinkage);
@@ -134,7 +134,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
             {
                 Name = Resources.LinkEachClientWithItsCoordinator,
                 Description = Resources.EachClientWillBeLinkedByProtectedChannelOnlyWithItsCoordinator,
-                ActionType = NewlyCreatedWorkstationsLinkage.WorkstationToCoordinator
+                ActionType = NewlyCreatedWorkstationsLinkage.LinkToCoordinator
             };
 
             this.AddChildView(anyToAnyLinkage);

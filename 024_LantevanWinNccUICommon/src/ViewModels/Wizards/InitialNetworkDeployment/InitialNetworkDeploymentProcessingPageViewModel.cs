@@ -109,7 +109,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
         {
             // Only Error and OperationFailed messages are handled here. Messages for other
             // requests are ignored because the request id must match.
-            if (e.MessageType == MessageType.Error || e.MessageType == MessageType.OperationFailed)
+            if (e.MessageType == MessageType.Error || e.MessageType == MessageType.Error)
             {
                 Guid receivedId = e.RequestId;
                 // Before the request is sent, requestId is null, so any message that arrives then
@@ -149,7 +149,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
 
                 // The main view is refreshed and Next is enabled only when the run finished and no
                 // error was shown. After a failure the user can only cancel.
-                if (args.WorkState == WorkState.Finished && !this.HasError)
+                if (args.WorkState == WorkState.WorkCompleted && !this.HasError)
                 {
                     // This finds the first open WPF window whose DataContext is a MainView. If
                     // there is none, the refresh is skipped.
@@ -212,7 +212,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
         {
             // When the work state is Finished, the service message is replaced by the localized
             // completion text.
-            if (args.WorkState == WorkState.Finished)
+            if (args.WorkState == WorkState.WorkCompleted)
             {
                 return Resources.OperationFinished;
             }

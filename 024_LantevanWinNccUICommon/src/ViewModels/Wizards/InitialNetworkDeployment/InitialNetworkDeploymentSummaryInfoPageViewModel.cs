@@ -59,11 +59,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
                 // the any-to-any text.
                 switch (this.Context.WorkstationsLinkage)
                 {
-                    case NewlyCreatedWorkstationsLinkage.WorkstationToWorkstation:
+                    case NewlyCreatedWorkstationsLinkage.LinkToSiblings:
                         {
                             return Resources.AllClientsOfCoordinatorsAreLinkedWithEachOther;
                         }
-                    case NewlyCreatedWorkstationsLinkage.WorkstationToCoordinator:
+                    case NewlyCreatedWorkstationsLinkage.LinkToCoordinator:
                         {
                             return Resources.EveryClientIsLinkedOnlyWithItsCoordinator;
                         }

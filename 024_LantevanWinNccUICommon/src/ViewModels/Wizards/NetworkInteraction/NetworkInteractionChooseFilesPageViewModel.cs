@@ -16,8 +16,6 @@ using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.Models;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.ViewModels.WizardNetworkItem;
-using Lantevan.WinNcc.UICommon.Wizards;
 using Microsoft.Win32;
 
 #endregion
@@ -213,7 +211,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
 		protected override void OnEventsOccured(object sender, VipNetEventArgs args)
 		{
 			var info = args.EventsData.OfType<CompositeObjectEventData>()
-				.Where(arg => arg.EntityType == DomainModel.ImportContent && arg.EventType == DomainEventType.Insert)
+				.Where(arg => arg.EntityType == DomainModel.ImportContent && arg.EventType == DomainEventType.Added)
 				.SelectMany(arg => arg.ObjectIdentifiers).ToList();
 
 			// Only events for this page's last upload are handled, and only when exactly one
@@ -241,16 +239,16 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
 					// ErrorData is cleared first so that results from an earlier file do not carry
 					// into the check for the new one.
 					modelContext.ErrorData.Clear();
-					modelContext.ErrorData.AddRange(ViewModel.service.VerifyImport(networkDto.Number, LoadType.Network));
+					modelContext.ErrorData.AddRange(ViewModel.service.VerifyImport(networkDto.Number, LoadType.User));
 					// Any verification errors send the wizard to the conflicts review; otherwise
 					// it goes to the changes review.
 					if (modelContext.ErrorData.Any())
 					{
-						NextPage = new NetworkInteractionShowImportConflictInconsistentDataViewModel(networkDto.Number, LoadType.Network);
+						NextPage = new NetworkInteractionShowImportConflictInconsistentDataViewModel(networkDto.Number, LoadType.User);
 					}
 					else
 					{
-						NextPage = new NetworkInteractionShowImportChangesPageViewModel(networkDto.Number, LoadType.Network);
+						NextPage = new NetworkInteractionShowImportChangesPageViewModel(networkDto.Number, LoadType.User);
 					}
 					AllowNext = true;
 				}
@@ -310,7 +308,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
 
 					var dto = new NetworkInteractionData
 					{
-						LoadType = LoadType.Network,
+						LoadType = LoadType.User,
 						RequiredNetworkNumber = requiredNetworkNumber,
 						Name = info.Name,
 						Content = memStream,

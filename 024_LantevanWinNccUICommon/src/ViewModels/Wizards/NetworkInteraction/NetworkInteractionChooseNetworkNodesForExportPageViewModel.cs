@@ -6,14 +6,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
     using System.Windows.Media;
 
     using Lantevan.WinNcc.Contracts.Dto;
-    using Lantevan.WinNcc.Contracts.ServiceProxy;
-    using Lantevan.WinNcc.Contracts.Tasks;
     using Lantevan.WinNcc.ModelContracts;
     using Lantevan.WinNcc.UICommon.Collections;
     using Lantevan.WinNcc.UICommon.Commands;
-    using Lantevan.WinNcc.UICommon.Events;
     using Lantevan.WinNcc.UICommon.Helpers;
-    using Lantevan.WinNcc.UICommon.Services;
     using Lantevan.WinNcc.UICommon.ViewModels.Dialogs;
 
     using Microsoft.Win32;
@@ -151,13 +147,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
                 return;
             }
 
-            var completedUsersCollection = this.ViewModel.service.GetUsersRegistredOnNetworkNodes(addedNetworkNodesIds);
+            var completedUsersCollection = ViewModel.service.GetUsersRegistredOnNetworkNodes(addedNetworkNodesIds);
             var usersToAdd = completedUsersCollection.Except(this.Context.CurrentUsersCollection, userComparer).ToArray();
             var usersRegisterdInRemovedNodes =
-                this.ViewModel.service.GetUsersRegistredOnNetworkNodes(
+                ViewModel.service.GetUsersRegistredOnNetworkNodes(
                     removedItems.Select(item => item.Id));
             var usersRegistredInOtherNodes =
-                 this.ViewModel.service.GetUsersRegistredOnNetworkNodes(
+                 ViewModel.service.GetUsersRegistredOnNetworkNodes(
                      this.Context.CurrentNetworkNodesCollection.Select(item => item.Id));
 
             var removingConflicts = this.Context.CurrentUsersCollection.Intersect(
@@ -320,7 +316,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
         /// </summary>
         private IEnumerable<NetworkNodeDto> GetNetworkNodesToAdd()
         {
-            var completedNodesCollection = this.ViewModel.service.GetNetworkNodesWithRegistredUsers();
+            var completedNodesCollection = ViewModel.service.GetNetworkNodesWithRegistredUsers();
             IEqualityComparer<NetworkNodeDto> nodeComparer = new NetworkObjectDtoEqualityComparer();
             return completedNodesCollection.Except(this.Context.CurrentNetworkNodesCollection, nodeComparer);
         }

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Requests;
 using Lantevan.WinNcc.EventHandling.Common;
-using Lantevan.WinNcc.UICommon.ChildWindows;
 using Lantevan.WinNcc.UICommon.Collections;
 using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Helpers;
@@ -157,7 +156,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
             // the own gateway coordinator and the network control centre are excluded so they are
             // never dropped even without users.
             var nodesWithoutRegisteredUsers =
-                    this.ViewModel.service.GetNetworkNodesWithoutRegisteredUsers(
+                    ViewModel.service.GetNetworkNodesWithoutRegisteredUsers(
                         Context.CurrentUsersCollection.Select(item => item.Id),
                         Context.CurrentNetworkNodesCollection.Select(item => item.Id))
                         .Where(id => id != Context.OwnGateCoordinatorId && id != Context.NccId)
@@ -388,7 +387,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
             // identity cannot be added twice.
             var result = users.Except(Context.CurrentUsersCollection, searchComparer);
 
-            return result;
+            return result.Cast<UserDto>();
         }
     }
 }

@@ -117,7 +117,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
         private string GetProgressDetails(WorkProgressChangedEventArgs args)
         {
             return
-                args.WorkState == WorkState.Complete
+                args.WorkState == WorkState.WorkCompleted
                     ? Resources.OperationFinished
                     : args.Message;
         }
@@ -194,7 +194,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
         {
             // Only errors for this page's own request are handled; messages for other requests are
             // ignored.
-            if (e.MessageType == MessageType.Error || e.MessageType == MessageType.Failue)
+            if (e.MessageType == MessageType.Error || e.MessageType == MessageType.Error)
             {
                 if (requestId != null && e.RequestId == requestId.GetValueOrDefault())
                 {
@@ -225,7 +225,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
                 // error messages for it are not missed.
                 RequestIdentifierCache.RequestIdentifiers.Add(requestId.Value);
 
-                this.ViewModel.service.CreateInitialExportForNetwork(request);
+                ViewModel.service.CreateInitialExportForNetwork(request);
             }
         }
 
@@ -240,7 +240,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
 
                 // The file is saved only once the work is complete and no error has been shown, so
                 // a failed request never writes a file.
-                if (args.WorkState == WorkState.Complete && !HasError)
+                if (args.WorkState == WorkState.WorkCompleted && !HasError)
                 {
                     this.SaveExportToTheFileAndModifyNetworkExportState();
                 }

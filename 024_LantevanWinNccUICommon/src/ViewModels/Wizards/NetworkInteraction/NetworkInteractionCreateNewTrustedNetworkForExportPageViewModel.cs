@@ -14,8 +14,6 @@ using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.CustomValidationRules;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.ViewModels.WizardNetworkItem;
-using Lantevan.WinNcc.UICommon.Wizards;
 using Unity;
 
 #endregion
@@ -112,7 +110,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
 			// adds it twice.
 			if (Context.CurrentNetworkNodesCollection.FirstOrDefault(item => item.Id == Context.OwnGateCoordinatorId) == null)
 			{
-				var query = new QueryObject(DomainModel.NetworkGateNode);
+				var query = new QueryObject(DomainModel.Coordinator);
 				query.Filters["Id"] = Context.OwnGateCoordinatorId;
 
 				// First throws if the service returns no gate node for the chosen id.
@@ -139,7 +137,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
 				ShowAdditionalInfo = true,
 			};
 
-			ValidationResult numberValidationResult = networkNumberValidationRule.Validate(NetworkNumberText, null);
+			System.Windows.Controls.ValidationResult numberValidationResult = networkNumberValidationRule.Validate(NetworkNumberText, null);
 
 			bool validNumber = int.TryParse(NetworkNumberText, out networkNumber);
 
@@ -235,7 +233,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
 		{
 			if (columnName == "NetworkNumberText" && CanEditNetworkNumber)
 			{
-				ValidationResult numberValidationResult = networkNumberValidationRule.Validate(NetworkNumberText, null);
+				System.Windows.Controls.ValidationResult numberValidationResult = networkNumberValidationRule.Validate(NetworkNumberText, null);
 				if (!numberValidationResult.IsValid)
 				{
 					return numberValidationResult.ErrorContent.ToString();

@@ -10,8 +10,6 @@ using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.UICommon.Commands;
 using Lantevan.WinNcc.UICommon.Helpers;
 using Lantevan.WinNcc.UICommon.Properties;
-using Lantevan.WinNcc.UICommon.ViewModels.WizardNetworkItem;
-using Lantevan.WinNcc.UICommon.Wizards;
 using System.Windows.Media;
 
 #endregion

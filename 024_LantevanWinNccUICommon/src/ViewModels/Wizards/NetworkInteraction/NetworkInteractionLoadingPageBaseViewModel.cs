@@ -188,9 +188,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
         {
             switch (args.WorkState)
             {
-                case WorkState.Start:
+                case WorkState.WorkStarted:
                     return Resources.StartOfLoading;
-                case WorkState.End:
+                case WorkState.WorkCompleted:
                     // The count is appended directly to the resource text, so with 3 errors the
                     // line is the resource string followed by "3".
                     return args.ErrorsCount > 0
@@ -218,14 +218,14 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
                 return;
             }
 
-            if (e.MessageType == MessageType.Error || e.MessageType == MessageType.FatalError)
+            if (e.MessageType == MessageType.Error || e.MessageType == MessageType.Error)
             {
                 Messages.Add(new Tuple<DateTime, string>(e.MessageSentDateTime,
                     String.Format(Resources.Error, e.MessageSentDateTime, e.Message)));
 
                 // Only a fatal error unlocks Back and Cancel; a plain error just adds a log line
                 // and leaves the page waiting for the End state.
-                if (e.MessageType == MessageType.FatalError)
+                if (e.MessageType == MessageType.Error)
                 {
                     Description = Resources.OperationExecutionTemporaryBlocked;
                     AllowBack = true;
@@ -254,13 +254,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
             Total = args.TotalCount;
             CurrentIndex = args.CurrentIndex;
 
-            Information = args.WorkState != WorkState.End
+            Information = args.WorkState != WorkState.WorkCompleted
                 ? Resources.WaitIncomingImportInformationIsProcessing
                 : String.Empty;
 
             // Inconsistency messages are logged once, at Start, ahead of the start message, so
             // they appear first in the saved log with the Start timestamp.
-            if (args.WorkState == WorkState.Start)
+            if (args.WorkState == WorkState.WorkStarted)
             {
                 // Сбор сообщений о несоответсвиях перед загрузкой
                 inconsistentDataMessages = BuildInconsistentDataMessages();
@@ -288,7 +288,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
 
             // The End state is the only place that enables Next and log saving; if End never
             // arrives, the page stays locked unless a fatal error unlocks Back and Cancel.
-            if (args.WorkState == WorkState.End)
+            if (args.WorkState == WorkState.WorkCompleted)
             {
                 AllowNext = true;
                 canSaveLog = true;

@@ -26,14 +26,14 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
 	    /// </summary>
 	    /// <param name="networkNumber">Номер сети</param>
 	    /// <param name="loadType">Тип загрузки</param>
-	    public NetworkInteractionLoadingPageViewModel(int networkNumber, LoadType loadType = LoadType.Objects)
+	    public NetworkInteractionLoadingPageViewModel(int networkNumber, LoadType loadType = LoadType.User)
 		{
 			this.networkNumber = networkNumber;
 			this.loadType = loadType;
 
-            // The first format argument is the loading text for LoadType.Objects and the
+            // The first format argument is the loading text for LoadType.User and the
             // processing text for any other load type.
-            DialogTitle = String.Format(Resources.NetworkInteractionOfNetwork, loadType == LoadType.Objects ? Resources.Loading : Resources.Processing, networkNumber);
+            DialogTitle = String.Format(Resources.NetworkInteractionOfNetwork, loadType == LoadType.User ? Resources.Loading : Resources.Processing, networkNumber);
 		}
 
 		#endregion

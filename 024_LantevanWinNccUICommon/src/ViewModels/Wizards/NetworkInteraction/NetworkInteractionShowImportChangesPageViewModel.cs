@@ -31,7 +31,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
         #endregion
         #region Constructors
          
-        public NetworkInteractionShowImportChangesPageViewModel(int networkNumber, LoadType loadType = LoadType.Load)
+        public NetworkInteractionShowImportChangesPageViewModel(int networkNumber, LoadType loadType = LoadType.User)
         {
             this.HelpTopicIdentifier = "Processing_Partner_Network_Information_for_Single_Network.htm";
             this.LoadType = loadType;
@@ -43,7 +43,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
             this.AllowBack = true;
             this.AllowNext = false;
             this.ViewModelTemplate = "NetworkInteractionShowChangesTemplate";
-            this.DialogTitle = string.Format(Properties.Resources.NetworkInteractionOfNetwork, loadType == LoadType.Load ? Properties.Resources.Loading : Properties.Resources.Processing, networkNumber);
+            this.DialogTitle = string.Format(Properties.Resources.NetworkInteractionOfNetwork, loadType == LoadType.User ? Properties.Resources.Loading : Properties.Resources.Processing, networkNumber);
             InitCommands();
         }
        
@@ -60,7 +60,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
                 // not queried for changes before the calculation completes.
                 if (this.view == null && !this.IsLoading)
                 {
-                    this.view = CollectionViewSource.GetDefaultView(this.ViewModel.service.GetChangesInImport(this.networkNumber, this.LoadType));
+                    this.view = CollectionViewSource.GetDefaultView(ViewModel.service.GetChangesInImport(this.networkNumber, this.LoadType));
 
                     // Deferring refresh applies the grouping, sorting and filter in a single pass
                     // instead of once per added description.
@@ -174,7 +174,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
             if (args.OperationType != LongRunningOperationType.CalculateChangesInImport)
                 return;
 
-            if (args.WorkState == WorkState.Succeeded)
+            if (args.WorkState == WorkState.WorkCompleted)
             {
                 // Clearing the cached view makes the next read of ImportChanges fetch the newly
                 // calculated changes.

@@ -28,7 +28,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
 
         #region Constructors
        
-        public NetworkInteractionShowImportConflictInconsistentDataViewModel(int networkNumber, LoadType loadType = LoadType.Load)
+        public NetworkInteractionShowImportConflictInconsistentDataViewModel(int networkNumber, LoadType loadType = LoadType.User)
         {
             this.HelpTopicIdentifier = "Processing_Partner_Network_Information_for_Single_Network.htm";
             this.LoadType = loadType;
@@ -40,7 +40,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
             this.AllowBack = true;
             this.AllowNext = false;
             this.ViewModelTemplate = "NetworkInteractionShowConflictInconsistentTemplate";
-            this.DialogTitle = string.Format(Properties.Resources.NetworkInteractionOfNetwork, loadType == LoadType.Load ? Properties.Resources.Loading : Properties.Resources.Processing, networkNumber);
+            this.DialogTitle = string.Format(Properties.Resources.NetworkInteractionOfNetwork, loadType == LoadType.User ? Properties.Resources.Loading : Properties.Resources.Processing, networkNumber);
 
             this.SaveLogCommand = new DelegateCommand()
             {
@@ -95,27 +95,27 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
 
                 switch (error.ErrorType)
                 {
-                    case ImportErrorType.AbsenceNetworkNodes:
+                    case ImportErrorType.ConflictNetworkNodesData:
                         isConflict = true;
                         message = Properties.Resources.NoInformationAboutNetworkNodes;
                         break;
 
-                    case ImportErrorType.AbsenceCoordinator:
+                    case ImportErrorType.ConflictGatewayData:
                         isConflict = true;
                         message = Properties.Resources.NoInformationAboutGatewayCoordinator;
                         break;
 
-                    case ImportErrorType.AbsenceRolesOfCoordinator:
+                    case ImportErrorType.ConflictAppliedTasksData:
                         isConflict = true;
                         message = Properties.Resources.NoInformationAboutRolesOfNetworkNodes;
                         break;
 
-                    case ImportErrorType.AbsenceNcc:
+                    case ImportErrorType.ConflictNccData:
                         isConflict = true;
                         message = Properties.Resources.NoInformationAboutNcc;
                         break;
 
-                    case ImportErrorType.IncompleteDataAboutUser:
+                    case ImportErrorType.InconsistentUserInfo:
                         string userInnerId, userName;
                         // A missing key leaves the out value null; the identifier is then
                         // formatted as empty and the name suffix is left out.
@@ -126,14 +126,14 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
                         message = string.Format(Properties.Resources.IncompleteInformationAboutUser, userInnerId, !string.IsNullOrEmpty(userName) ? string.Format(" ({0})", userName) : string.Empty);
                         break;
 
-                    case ImportErrorType.AbsenceUserAssignments:
+                    case ImportErrorType.InconsistentAppliedTasks:
                         string userId, userInnerNetworkName;
                         error.ObjectData.TryGetValue(UICommon.Helpers.HelperExtensions.GetMemberName<UserDto>(u => u.InnerNetworkIdentifier), out userId);
                         error.ObjectData.TryGetValue(UICommon.Helpers.HelperExtensions.GetMemberName<UserDto>(u => u.Name), out userInnerNetworkName);
                         message = string.Format(Properties.Resources.NoInformationAboutRolesAddedOnNode, userId, !string.IsNullOrEmpty(userInnerNetworkName) ? string.Format(" ({0})", userInnerNetworkName) : string.Empty);
                         break;
 
-                    case ImportErrorType.AbnormalNetworkNodeData:
+                    case ImportErrorType.InconsistentNodeInfo:
                         string nodeId, nodeName;
                         // Node data is read with the keys of the UserDto members, so these keys
                         // must match the ones the producer wrote for nodes.
@@ -142,15 +142,15 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
                         message = string.Format(Properties.Resources.IncompleteInformationAboutNetworkNode, nodeId, !string.IsNullOrEmpty(nodeName) ? string.Format(" ({0})", nodeName) : string.Empty);
                         break;
 
-                    case ImportErrorType.LicenseFileDamaged:
+                    case ImportErrorType.IncorrectLicense:
                         message = Properties.Resources.LicenseFileDamaged;
                         break;
 
-                    case ImportErrorType.CantWorkWithRegisrty:
+                    case ImportErrorType.IncorrectLicenseVersion:
                         message = Properties.Resources.UnableWorkWithReg;
                         break;
 
-                    case ImportErrorType.FileLicenseDamaged:
+                    case ImportErrorType.InconsistentLicense:
                         var defaultText = Properties.Resources.LicenseFileWhichIsInImportInformationIsForAnotherNetwork;
                         string selectedText;
                         // Text supplied under the "License" key takes priority over the default
@@ -158,13 +158,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
                         message = error.ObjectData.TryGetValue("License", out selectedText) ? selectedText : defaultText;
                         break;
 
-                    case ImportErrorType.AbnormalNodesGroupData:
+                    case ImportErrorType.InconsistentDivisionInfo:
                         string collectiveTypeIdentifier;
-                        error.ObjectData.TryGetValue(UICommon.Helpers.HelperExtensions.GetMemberName<RoleDto>(r => r.CollectiveTypeIdentifier), out collectiveTypeIdentifier);
+                        error.ObjectData.TryGetValue(UICommon.Helpers.HelperExtensions.GetMemberName<LinkableNetworkObjectDto>(r => r.CollectiveTypeIdentifier), out collectiveTypeIdentifier);
                         message = string.Format(Properties.Resources.IncompleteInformationAboutDivision, collectiveTypeIdentifier);
                         break;
 
-                    case ImportErrorType.ChangesNetworkNodeKeysVariants:
+                    case ImportErrorType.InconsistentVariant:
                         message = Properties.Resources.CantLoadInformationAboutChangesVariantsOfNetworkNodesKeys;
                         break;
                 }

@@ -54,7 +54,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.UpdateApplication
 			var error = args.EventsData
 				.OfType<InformationData>()
 				.FirstOrDefault(item =>
-					item.MessageType == MessageType.Error || item.MessageType == MessageType.FatalError);
+					item.MessageType == MessageType.Error || item.MessageType == MessageType.Error);
 
 			if (error != null)
 			{
@@ -98,7 +98,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.UpdateApplication
 		{
 			// Other kinds of long-running operation are ignored; only SendingSoftwareUpdates
 			// drives this page.
-			if (args.OperationType == LongRunningOperationType.SendingSoftwareUpdates && args.WorkState == WorkState.Start)
+			if (args.OperationType == LongRunningOperationType.DistributeSoftwareUpdate && args.WorkState == WorkState.WorkStarted)
 			{
 				AllowCancel = false;
 				AllowBack = false;
@@ -107,7 +107,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.UpdateApplication
 				ProcessInformation = String.Format(Resources.StartOfUpdating, DateTime.Now);				
 			}
 
-			if (args.OperationType == LongRunningOperationType.SendingSoftwareUpdates && args.WorkState == WorkState.End)
+			if (args.OperationType == LongRunningOperationType.DistributeSoftwareUpdate && args.WorkState == WorkState.WorkCompleted)
 			{
 				IsBusy = false;
 				AllowBack = false;

@@ -66,7 +66,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.UpdateApplication
             // and attaches the data loader.
             this.NetworkNodes =
                 new QueryCollectionViewModel<NetworkObjectDto, QueryObject>(
-                    ContextFactory.GetContextForDto(null, null), null);
+                    ContextFactory.GetContextForDto(null), null);
 
             this.InitUpdates();
         }
@@ -187,7 +187,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.UpdateApplication
         {
             this.NetworkNodes.ShowItemsContextMenu = false;
 
-            var queryObject = new QueryObject(DomainModel.Itcs, false, false);
+            var queryObject = new QueryObject(DomainModel.NetworkNode, false, false);
             // Only nodes of the administrator's own network are queried.
             queryObject.Filters["IsOwnNetwork"] = true;
 

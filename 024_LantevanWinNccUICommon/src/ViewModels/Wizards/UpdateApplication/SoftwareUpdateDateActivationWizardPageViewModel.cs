@@ -40,11 +40,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.UpdateApplication
 			// otherwise this throws NullReferenceException.
 			AllowRestartWindows = new[]
 			{
-                SoftwareUpdateType.server, 
-                SoftwareUpdateType.client, 
-                SoftwareUpdateType.client_new,
-                SoftwareUpdateType.verification, 
-                SoftwareUpdateType.ssr
+                SoftwareUpdateType.CoordinatorWithReverseFW, 
+                SoftwareUpdateType.ClientWithReverseFW, 
+                SoftwareUpdateType.ClientWithoutReverseFW,
+                SoftwareUpdateType.CoordinatorWithoutReverseFW, 
+                SoftwareUpdateType.CryptoService
 			}.Contains(context.SelectedSoftwareUpdate.SoftwareUpdateType);
 		}
 

@@ -139,8 +139,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.UpdateApplication
         {
             // A completed long-running query result signals that an upload has finished, so the
             // list is reloaded to show the new package.
-            if (args.OperationType == LongRunningOperationType.LongQueryResultCreatingOperation
-                && args.WorkState == WorkState.Complete)
+            if (args.OperationType == LongRunningOperationType.SaveSoftwareUpdate
+                && args.WorkState == WorkState.WorkCompleted)
             {
                 this.Updates.NeedsRefresh = true;
             }

@@ -166,7 +166,7 @@ namespace Lantevan.WinNcc.Models.Facade
         /// </summary>
         /// <param name="request"></param>
         /// <param name="operationType"></param>
-        public Guid CreateExportForNetwork(NetworkExportRequest request, ExportOperationType operationType = ExportOperationType.Transfer)
+        public Guid CreateExportForNetwork(NetworkExportRequest request, ExportOperationType operationType = ExportOperationType.Create | ExportOperationType.SendViaMftp)
         {
             // request.NetworkNumbers is read for the log line before the export is started, so it
             // must be set on the request.
@@ -282,7 +282,7 @@ namespace Lantevan.WinNcc.Models.Facade
             // ActionType is set to Create on every item before the empty check and before routing.
             // Each branch below therefore sends objects that are already marked, whichever request
             // type is chosen.
-            objects.ForEach(x => x.ActionType = ActionType.Create);
+            objects.ForEach(x => x.ActionType = ActionType.Add);
 
             // An empty list throws ArgumentException before any request is built or sent.
             if (!objects.Any())
@@ -347,7 +347,7 @@ namespace Lantevan.WinNcc.Models.Facade
         {
             // Unlike CreateObjects, this method has no empty check. An empty list passes the All
             // test below and sends a CreateWorkstationRequest with no workstations.
-            objects.ForEach(x => x.ActionType = ActionType.Create);
+            objects.ForEach(x => x.ActionType = ActionType.Add);
 
             if (objects.All(x => x.DomainType == DomainModel.Workstation))
             {
@@ -491,7 +491,7 @@ namespace Lantevan.WinNcc.Models.Facade
                 var request = new RemoveUserRequest
                               {
                                   Users = objects.OfType<UserDto>().ToList(),
-                                  DeleteNetworkNodeOnUser = parameters == ActionParameter.DeleteNetworkNode
+                                  DeleteNetworkNodeOnUser = parameters == ActionParameter.DeleteNetworkNodeOnUser
                               };
 
                 modificationClient.Execute(request);
@@ -501,7 +501,7 @@ namespace Lantevan.WinNcc.Models.Facade
             if (objects.All(x => x is UserDivisionRegistrationDto))
             {
                 var request = new RemoveUserFromDivisionRequest(objects.Cast<UserDivisionRegistrationDto>(),
-                    parameters == ActionParameter.DeletePersonalNetworkNode);
+                    parameters == ActionParameter.DeleteNetworkNodeOnUser);
 
                 modificationClient.Execute(request);
                 return request.RequestId;
@@ -1232,7 +1232,7 @@ namespace Lantevan.WinNcc.Models.Facade
             if ((linkFrom is UserDto) && (linkTo.All(i => i is UserDto)))
             {
                 var request = new LinkUserWithUserRequest((UserDto) linkFrom, linkTo.OfType<UserDto>(),
-                    parameters == ActionParameter.LinkUserToPN);
+                    parameters == ActionParameter.LinkNetworkNodes);
                 modificationClient.Execute(request);
                 return request.RequestId;
             }
@@ -1252,7 +1252,7 @@ namespace Lantevan.WinNcc.Models.Facade
             var query = new AssociationModificationQuery
                         {
                             Source = linkFrom,
-                            ActionType = ActionType.Create,
+                            ActionType = ActionType.Add,
                             Parameters = parameters
                         };
             modificationRequest.Add(query);
@@ -1310,7 +1310,7 @@ namespace Lantevan.WinNcc.Models.Facade
                 var request = new ModifyUserRequest
                 {
                     User = objects.OfType<UserDto>().First(),
-                    RenameWorkstation = parameters == ActionParameter.RenameWorkstation
+                    RenameWorkstation = parameters == ActionParameter.RenameWorkstationToMatchUser
                 };
                 // ActionType is set on the request's user after the request is built, because only
                 // that one object is sent.
@@ -1324,7 +1324,7 @@ namespace Lantevan.WinNcc.Models.Facade
                 objects.ForEach(x => x.ActionType = ActionType.Modify);
                 var request = new ModifyNetworkNodeRequest(objects)
                 {
-                    RenameUser = parameters.HasFlag(ActionParameter.RenameUser)
+                    RenameUser = parameters.HasFlag(ActionParameter.RenameUserToMatchNetworkNode)
                 };
                 modificationClient.Execute(request);
                 return request.RequestId;
