@@ -11,7 +11,7 @@ namespace Lantevan.WinNcc.DosNccConverter
     class AllowedLinksConverter : LinksConverterBase
     {
         public AllowedLinksConverter(string winNccConnectionString, SqlConnection winNccConnection, ILicenseContainer licenseContainer, ILocalCache localCache)
-            : base(winNccConnectionString, winNccConnection, licenseContainer, localCache, allowed: true)
+            : base(winNccConnectionString, winNccConnection, licenseContainer, localCache, shouldCreateLegacyCollectives: true)
         { }
 
         protected override string GetCommandText()

@@ -2,13 +2,11 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.ConfigSettings;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Metadata;
-using Lantevan.WinNcc.Contracts.SystemSettings;
 using Lantevan.WinNcc.Contracts.Terminal;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.DosNccConverter.DosRecords;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.NHibernate.Utils;
-using Lantevan.WinNcc.Edm.Utils;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Exceptions;
 using System;
@@ -18,7 +16,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
 using Lantevan.WinNcc.DosNccConverter.Properties;
-using Lantevan.WinNcc.Edm.Mapping;
 using Lantevan.WinNcc.ServiceLocation;
 using Unity;
 
@@ -71,7 +68,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 			UpdatePolicyManagerLicenses();
 			RegisterPolicyManagerNodes();
 
-			DeleteSkipped<AppliedTaskRegistration>(ConverterObjectType.AppliedTasksRegistrations);
+			DeleteSkipped<AppliedTaskRegistration>(ConverterObjectType.AppliedTaskRegistration);
 		}
 
 		#endregion BaseConverter overrides
@@ -79,7 +76,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 		private static TerminalWrapper GetTerminalWrapper(NetworkNode node)
 		{
 			var configSetting = node.ConfigSettings.FirstOrDefault(
-					i => i.ConfigSettingsType == ConfigSettingsType.ConnectionClientSettings);
+					i => i.ConfigSettingsType == ConfigSettingsType.ViPNetTerminal);
 
 			// When the node has no connection client settings, a new wrapper is started with
 			// defaults.
@@ -103,7 +100,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 			catch (Exception e)
 			{
 				WriteMessage(MessageBuilder.ErrorMessage(
-						ConverterOperationType.Creation,
+						ConverterOperationType.Create,
 						ConverterMessageType.Error,
 						ConverterObjectType.NetworkNode,
 						null, ConverterObjectType.AppliedTaskRegistration,
@@ -118,7 +115,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 		{
 			var eventObj =
 									new ObjectEventProxy(null, ((int)AppliedTaskNumber.PolicyManager).ToString("X4"),
-														 DomainModel.AppliedTasks);
+														 DomainModel.AppliedTask);
 
 			var repository = RepositoryFactory.CreateWithoutEvents();
 
@@ -133,12 +130,12 @@ namespace Lantevan.WinNcc.DosNccConverter
 			AppliedTask policyManagerTask = repository.GetPolicyManagerDefaultAppliedTask();
 			if (policyManagerTask == null)
 			{
-				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.FindingInTheTable, ConverterMessageType.Error, ConverterObjectType.AppliedTaskInDataBase,
+				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Find, ConverterMessageType.Error, ConverterObjectType.AppliedTask,
 														 $"'{(int)AppliedTaskNumber.PolicyManager:X4}'"));
 				return;
 			}
 
-			ObjectEventProxy[] objectEventArgses = new[] { new ObjectEventProxy(networkNode.Name, networkNode.Id.ToString(), DomainModel.NetworkNodes) };
+			ObjectEventProxy[] objectEventArgses = new[] { new ObjectEventProxy(networkNode.Name, networkNode.Id.ToString(), DomainModel.NetworkNode) };
 
 			AppliedTaskRegistration policyManagerAppliedTaskRegistration =
 					networkNode.AppliedTaskRegistrations.FirstOrDefault(reg => reg.AppliedTask.Id == policyManagerTask.Id);
@@ -155,7 +152,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 			if (networkNodeDependent == null)
 			{
 				WriteMessage(MessageBuilder.ErrorMessage(
-						ConverterOperationType.FindingInTheTable,
+						ConverterOperationType.Find,
 						ConverterMessageType.Warning,
 						ConverterObjectType.NetworkNode,
 						MessageBuilder.ObjectWithIdentifier(GetObjectIdentifier(address), address.RawValue),
@@ -174,8 +171,8 @@ namespace Lantevan.WinNcc.DosNccConverter
 			policyManagerAppliedTaskRegistration.AddPolicyManagedNetworkNode(networkNodeDependent, repository);
 			repository.Save();
 			WriteMessage(MessageBuilder.CustomMessage(
-					ConverterOperationType.Creation,
-					ConverterMessageType.Success,
+					ConverterOperationType.Create,
+					ConverterMessageType.Successful,
 					string.Format(
 							Resources.NodeSuccessfullyRegisteredAsSubordinateNodeFor,
 							networkNodeDependent.Name,
@@ -221,7 +218,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 								  GetObjectIdentifier(address.RawValue),
 								  address.RawValue,
 								  address.NetworkNumber,
-								  appliedTaskNumber.GetNameByCode(),
+								  AppliedTaskHelper.GetNameByCode(appliedTaskNumber),
 								  ((int)appliedTaskNumber).ToString("X4"));
 		}
 
@@ -302,7 +299,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 			// task.
 			return node.Network.IsOwnNetwork &&
 				   !node.IsAppliedTaskRegistered(AppliedTaskNumber.Communication) &&
-				   (node.IsAppliedTaskRegistered(AppliedTaskNumber.VpnClient) || node.IsAppliedTaskRegistered(AppliedTaskNumber.VpnServer));
+				   (node.IsAppliedTaskRegistered(AppliedTaskNumber.IPLir) || node.IsAppliedTaskRegistered(AppliedTaskNumber.IPAddrServer));
 		}
 
 		private void ModifyAppliedTasks(Dictionary<string, List<AppTaskRecord>> nodesTasks)
@@ -342,8 +339,8 @@ namespace Lantevan.WinNcc.DosNccConverter
 		{
 			// SingleOrDefault throws InvalidOperationException if a node has two records with the
 			// same code.
-			var vpnClient = nodeTasks.SingleOrDefault(x => x.AppliedTaskNumber == (int)AppliedTaskNumber.VpnClient);
-			var coord = nodeTasks.SingleOrDefault(x => x.AppliedTaskNumber == (int)AppliedTaskNumber.VpnServer);
+			var vpnClient = nodeTasks.SingleOrDefault(x => x.AppliedTaskNumber == (int)AppliedTaskNumber.IPLir);
+			var coord = nodeTasks.SingleOrDefault(x => x.AppliedTaskNumber == (int)AppliedTaskNumber.IPAddrServer);
 			var hasTwoTasks = vpnClient != null && coord != null;
 			if (hasTwoTasks)
 			{
@@ -412,8 +409,8 @@ namespace Lantevan.WinNcc.DosNccConverter
 			}
 			catch (Exception e)
 			{
-				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Parsing, ConverterMessageType.Error,
-														 ConverterObjectType.AppliedTaskInDumpFile, message: e.Message));
+				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Parse, ConverterMessageType.Error,
+														 ConverterObjectType.AppliedTask, null, errorMessage: e.Message));
 			}
 			return records;
 		}
@@ -447,9 +444,9 @@ namespace Lantevan.WinNcc.DosNccConverter
 			catch (Exception e)
 			{
 				WriteMessage(MessageBuilder.ErrorMessage(
-						ConverterOperationType.Parsing,
+						ConverterOperationType.Parse,
 						ConverterMessageType.Error,
-						ConverterObjectType.AppliedTasksRegistrations,
+						ConverterObjectType.AppliedTaskRegistration,
 						Resources.SUPB,
 						e.Message));
 			}
@@ -511,36 +508,36 @@ namespace Lantevan.WinNcc.DosNccConverter
 			catch (AppliedTaskRuleException ex)
 			{
 				var message = GetAppliedTaskRuleExceptionMesage(nodeAddress, appliedTaskNumber);
-				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Creation, ConverterMessageType.Error, ConverterObjectType.NetworkNode,
-														 message: message));
+				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Create, ConverterMessageType.Error, ConverterObjectType.NetworkNode,
+														 null, errorMessage: message));
 				WinNccLogger.WriteError(ex, "Converter");
 			}
 			catch (BusinessRuleException bre)
 			{
 				WriteMessage(
 					MessageBuilder.ErrorMessage(
-						ConverterOperationType.Creation,
+						ConverterOperationType.Create,
 						ConverterMessageType.Error,
 						ConverterObjectType.NetworkNode,
 						MessageBuilder.ObjectWithIdentifier(GetObjectIdentifier(nodeAddress.RawValue),
 															nodeAddress.RawValue)
 						+ string.Format(Resources.NetworkNumberNumberOfRoles, nodeAddress.NetworkNumber, code.ToString("X4")),
 						ConverterObjectType.AppliedTaskRegistration,
-						message: bre.Message));
+						null, errorMessage: bre.Message));
 				WinNccLogger.WriteError(bre, "Converter");
 			}
 			catch (Exception ex)
 			{
 				WriteMessage(
 					MessageBuilder.ErrorMessage(
-						ConverterOperationType.Creation,
+						ConverterOperationType.Create,
 						ConverterMessageType.Error,
 						ConverterObjectType.NetworkNode,
 						MessageBuilder.ObjectWithIdentifier(GetObjectIdentifier(nodeAddress.RawValue),
 															nodeAddress.RawValue)
 						+ string.Format(Resources.NetworkNumberNumberOfRoles, nodeAddress.NetworkNumber, code.ToString("X4")),
 						ConverterObjectType.AppliedTaskRegistration,
-						message: ex.Message));
+						null, errorMessage: ex.Message));
 				WinNccLogger.WriteError(ex, "Converter");
 			}
 		}
@@ -550,12 +547,12 @@ namespace Lantevan.WinNcc.DosNccConverter
 			var nodeAddress = record.NodeAddress;
 			var code = record.AppliedTaskNumber;
 
-			ObjectEventProxy[] objectEventArgses = new[] { new ObjectEventProxy(node.Name, nodeAddress.RawValue, DomainModel.NetworkNodes) };
+			ObjectEventProxy[] objectEventArgses = new[] { new ObjectEventProxy(node.Name, nodeAddress.RawValue, DomainModel.NetworkNode) };
 
 			var defaultAppTask = repository.GetDefaultAppliedTaskByCode(appliedTaskNumber);
 			if (defaultAppTask == null)
 			{
-				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.FindingInTheTable, ConverterMessageType.Error, ConverterObjectType.AppliedTaskInDataBase,
+				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Find, ConverterMessageType.Error, ConverterObjectType.AppliedTask,
 														 $"'{code:X4}'"));
 				return;
 			}
@@ -575,9 +572,9 @@ namespace Lantevan.WinNcc.DosNccConverter
 			AddConvertedNetworkObjectId(registration.Id);
 			AddConvertedNetworkId(node.Network.Id);
 
-			var appEventProxy = new ObjectEventProxy(null, ((int)appliedTaskNumber).ToString("X4"), DomainModel.AppliedTasks);
+			var appEventProxy = new ObjectEventProxy(null, ((int)appliedTaskNumber).ToString("X4"), DomainModel.AppliedTask);
 			WriteMessage(MessageBuilder.SuccessMessage(
-				ConverterOperationType.Creation,
+				ConverterOperationType.Create,
 				ConverterObjectType.NetworkNode,
 				MessageBuilder.ObjectWithIdentifier(node.Name, nodeAddress.RawValue),
 				ConverterObjectType.AppliedTaskRegistration,
@@ -655,8 +652,8 @@ namespace Lantevan.WinNcc.DosNccConverter
 			}
 			catch (Exception e)
 			{
-				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Parsing, ConverterMessageType.Error,
-														 ConverterObjectType.AppliedTaskInDumpFile, message: e.Message));
+				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Parse, ConverterMessageType.Error,
+														 ConverterObjectType.AppliedTask, null, errorMessage: e.Message));
 			}
 		}
 
@@ -678,7 +675,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 			// becomes "A".
 			if (new[]
 					{
-						AppliedTaskNumber.VpnServer,
+						AppliedTaskNumber.IPAddrServer,
 						AppliedTaskNumber.SnapShotZone,
 						AppliedTaskNumber.ThinClient,
 						AppliedTaskNumber.CommonUsage,
@@ -700,7 +697,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 				// negative.
 				SetProperty(registration, SpeechGateDiffServRule, (StringMetadata)(bankType.Value - '0').ToString(), taskNumber, nodeId, repository);
 			}
-			else if (taskNumber == AppliedTaskNumber.MailGateway && bankType.HasValue)
+			else if (taskNumber == AppliedTaskNumber.StmpGate && bankType.HasValue)
 			{
 				// Uses the same digit conversion as the speech rule above. For example '3' becomes
 				// "3".
@@ -741,7 +738,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 			catch (ArgumentException e)
 			{
 				var errorMessage = string.Format(Resources.TaskIsRegisteredWithDefaultSettings, propertyName, taskNumber, e.Message);
-				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Creation, ConverterMessageType.Warning, ConverterObjectType.NetworkNode,
+				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Create, ConverterMessageType.Warning, ConverterObjectType.NetworkNode,
 														 MessageBuilder.ObjectWithIdentifier(GetObjectIdentifier(nodeId), nodeId) + ".\n" +
 														 errorMessage));
 				WinNccLogger.WriteDebug(errorMessage, "Converter");
@@ -767,7 +764,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 		{
 			// Terminal settings are written only for the NccConnectionClientYot role when a bank
 			// type is present.
-			if (appliedTaskNumber != AppliedTaskNumber.NccConnectionClientYot || !record.BankType.HasValue)
+			if (appliedTaskNumber != AppliedTaskNumber.VipNetTerminal || !record.BankType.HasValue)
 			{
 				return;
 			}
@@ -811,14 +808,14 @@ namespace Lantevan.WinNcc.DosNccConverter
 			{
 				WriteMessage(
 					MessageBuilder.ErrorMessage(
-						ConverterOperationType.Creation,
+						ConverterOperationType.Create,
 						ConverterMessageType.Warning,
 						ConverterObjectType.NetworkNode,
 						MessageBuilder.ObjectWithIdentifier(GetObjectIdentifier(address.RawValue),
 															address.RawValue)
 						+ string.Format(Resources.NetworkNumberNumberOfRoles, address.NetworkNumber, record.AppliedTaskNumber.ToString("X4")),
 						ConverterObjectType.AppliedTaskRegistration,
-						message: string.Format(Resources.ThereIsNetworkWithNumber, address.NetworkNumber)));
+						null, errorMessage: string.Format(Resources.ThereIsNetworkWithNumber, address.NetworkNumber)));
 				return false;
 			}
 
@@ -835,10 +832,10 @@ namespace Lantevan.WinNcc.DosNccConverter
 			{
 				WriteMessage(
 					MessageBuilder.ErrorMessage(
-						ConverterOperationType.Creation,
+						ConverterOperationType.Create,
 						ConverterMessageType.Warning,
-						ConverterObjectType.AppliedTasksRegistrations,
-						message: networkValidationMessage));
+						ConverterObjectType.AppliedTaskRegistration,
+						null, errorMessage: networkValidationMessage));
 				return false;
 			}
 			return true;
@@ -849,7 +846,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 			// Codes unknown to the enum are reported as four-digit hex and not registered.
 			if (!Enum.IsDefined(typeof(AppliedTaskNumber), record.AppliedTaskNumber))
 			{
-				WriteMessage(new MessageEventArgs(ConverterOperationType.LoadingToMemory, null, null, ConverterMessageType.Error,
+				WriteMessage(new MessageEventArgs(ConverterOperationType.DosNccFetch, null, null, ConverterMessageType.Error,
 												  string.Format(Resources.UnknownNumberOfRoles, record.AppliedTaskNumber.ToString("X4"))));
 				return false;
 			}
@@ -859,7 +856,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 				//для координатора и вечного клиента не импортируем разрешение "Администратор сети"
 				//т.к. оно они могут иметь только одно, и это разрешение определяется на основании регистрации других заданий
 				//для ВК координатор регистрируется в другой ветке кода
-				if (record.AppliedTaskNumber == (int)AppliedTaskNumber.VpnClient)
+				if (record.AppliedTaskNumber == (int)AppliedTaskNumber.IPLir)
 				{
 					// The VpnClient record is skipped for coordinators and endpoints. Its
 					// permission has already been copied to the coordinator record in
@@ -876,9 +873,9 @@ namespace Lantevan.WinNcc.DosNccConverter
 			// This is informational only; conversion continues without an NCC role.
 			if (!records.Any(x => x.IsNcc))
 			{
-				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Parsing, ConverterMessageType.Information,
-														 ConverterObjectType.AppliedTaskInDumpFile,
-														 message: Resources.NccRoleNotFound));
+				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Parse, ConverterMessageType.Information,
+														 ConverterObjectType.AppliedTask,
+														 null, errorMessage: Resources.NccRoleNotFound));
 			}
 		}
 
@@ -890,7 +887,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 
 			public bool IsNcc
 			{
-				get { return this.AppliedTaskNumber == (int)Contracts.AppliedTaskNumber.NccTask; }
+				get { return this.AppliedTaskNumber == (int)Contracts.AppliedTaskNumber.Ncc; }
 			}
 
 			public DosNetworkObjectAddress NodeAddress { get; set; }

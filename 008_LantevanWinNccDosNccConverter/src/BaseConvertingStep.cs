@@ -211,7 +211,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 // Any failure of the cleanup is reported as an error message, which also
                 // increments ErrorsCount, instead of stopping the step.
-                this.WriteMessage(this.MessageBuilder.ErrorMessage(ConverterOperationType.DeleteUnconverted, ConverterMessageType.Error, converterObjectType, null, ex.Message, null, null));
+                this.WriteMessage(this.MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error, converterObjectType, null, ex.Message, null, null));
             }
         }
 
@@ -310,7 +310,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 WinNccLogger.WriteError(message.ToString(), "Converter");
             }
 
-            if (message.MessageType == ConverterMessageType.Common)
+            if (message.MessageType == ConverterMessageType.Information)
             {
                 WinNccLogger.WriteDebug(message.ToString(), "Converter");
             }
@@ -403,7 +403,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             // The network filter is repeated so that only objects of the converted network can be
             // loaded, even if an id in the list belongs elsewhere.
             queryObject.Filters.AddProperty("Network", this.convertedNetworkIds[0]);
-            queryObject.Filters.AddProperty("Id", networkObjectIds, Contracts.Enumerations.FilterOperator.Contains);
+            queryObject.Filters.AddProperty("Id", networkObjectIds, Contracts.Enumerations.FilterOperator.In);
             return repository.GetEntityObjectsByQuery<TEntityKeyObject>(queryObject);
         }
     }

@@ -200,7 +200,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 			if (descriptionAttr != null && !string.IsNullOrWhiteSpace(descriptionAttr.Information))
 			{
 				var infoMessage = descriptionAttr.Information;
-				this.OnGetMessageFormConvertor(converter, new MessageEventArgs(ConverterOperationType.InformationAboutConvertor, null, null, ConverterMessageType.Information, infoMessage));
+				this.OnGetMessageFormConvertor(converter, new MessageEventArgs(ConverterOperationType.General, null, null, ConverterMessageType.Information, infoMessage));
 			}
 		}
 

@@ -1,5 +1,4 @@
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Contracts.ServiceContracts;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.EventHandling.Common;
@@ -38,8 +37,8 @@ namespace Lantevan.WinNcc.DosNccConverter
 			catch (Exception ex)
 			{
 				WinNccLogger.WriteError(ex, "Converter");
-				this.WriteMessage(this.MessageBuilder.ErrorMessage(ConverterOperationType.CreateInternalLine, ConverterMessageType.ExceptionDuringConversion,
-					ConverterObjectType.InternalLine, null, ex.Message, null, null));
+				this.WriteMessage(this.MessageBuilder.ErrorMessage(ConverterOperationType.Create, ConverterMessageType.Error,
+					ConverterObjectType.OwnNetwork, null, ex.Message, null, null));
 			}
 			return null;
 		}

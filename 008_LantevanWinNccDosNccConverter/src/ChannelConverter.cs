@@ -74,7 +74,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 			}
 			catch (Exception ex)
 			{
-				WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.InformationAboutConvertor, ConverterMessageType.ExceptionDuringConversion, 
+				WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.General, ConverterMessageType.Error, 
 					string.Format(Resources.FailedToConvertChannels, ex.Message), null, null));
 				throw;
 			}
@@ -109,7 +109,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 					{
 						// A conflict with an existing channel is only a warning; the save and
 						// commit still run.
-						firstCoord.CreateInterserverChannel(secondCoord, repository, TechnicalLinkReasons.Convertation);
+						firstCoord.CreateInterserverChannel(secondCoord, repository, TechnicalLinkReasons.InterserverChannel);
 					}
 					catch (InterseverChannelConversionException e)
 					{
@@ -118,21 +118,21 @@ namespace Lantevan.WinNcc.DosNccConverter
 						var ownNetworkNumber = firstCoord.Network.IsOwnNetwork ? firstCoord.NetworkNumber : secondCoord.NetworkNumber;
 						var externalNetworkNumber = firstCoord.Network.IsOwnNetwork ? secondCoord.NetworkNumber : firstCoord.NetworkNumber;
 						var message = string.Format(Resources.InterseverChannelConversionExceptionMessage, externalNetworkNumber, ownNetworkNumber);
-						WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.CreateCrossServerChannel, ConverterMessageType.Warning, message, null, null));
+						WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Create, ConverterMessageType.Warning, message, null, null));
 						WinNccLogger.WriteWarning(e.Message, "Converter");
 					}
 					
 					repository.Save();
 					scope.Complete();
-					WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.CreateCrossServerChannel, ConverterObjectType.InternalChannel,
+					WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.Create, ConverterObjectType.InterserverChannel,
 						string.Format(Resources.BetweenCoordinators, firstCoord.Name, secondCoord.Name,
 							firstCoord.InnerNetworkIdentifier,
 							secondCoord.InnerNetworkIdentifier)));
 				}
 				catch (Exception ex)
 				{
-					WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.CreateCrossServerChannel, ConverterMessageType.ExceptionDuringConversion,
-						ConverterObjectType.InternalChannel, null, ex.Message, null, null));
+					WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Create, ConverterMessageType.Error,
+						ConverterObjectType.InterserverChannel, null, ex.Message, null, null));
 					WinNccLogger.WriteError(ex, "Converter");
 				}
 			}
@@ -157,8 +157,8 @@ namespace Lantevan.WinNcc.DosNccConverter
 			}
 			catch (Exception ex)
 			{
-				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.CreateCrossServerChannel, ConverterMessageType.ExceptionDuringConversion,
-					ConverterObjectType.InternalChannel, null, ex.Message, null, null));
+				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Create, ConverterMessageType.Error,
+					ConverterObjectType.InterserverChannel, null, ex.Message, null, null));
 
 				WinNccLogger.WriteError(ex, "Converter");
 			}

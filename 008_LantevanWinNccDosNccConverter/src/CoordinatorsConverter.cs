@@ -110,9 +110,9 @@ namespace Lantevan.WinNcc.DosNccConverter
                     // Registers the final name under the network number, presumably so that later
                     // names in the same network can avoid it.
                     ObjectNameConvertor.PushNetworkNodeOrNetworkGroupName(coordinatorName, coordinatorInfo.Network.Number);
-                    var proxy = new ObjectEventProxy(coordinatorInfo.Name, coordinatorInfo.InnerNetworkIdentifier, DomainModel.NetworkModel);
+                    var proxy = new ObjectEventProxy(coordinatorInfo.Name, coordinatorInfo.InnerNetworkIdentifier, DomainModel.Coordinator);
                     WriteMessage(MessageBuilder.SuccessMessage(
-                        ConverterOperationType.Creation,
+                        ConverterOperationType.Create,
                         ConverterObjectType.Coordinator,
                         MessageBuilder.Quote(coordinatorInfo.Name), proxy));
                 }
@@ -120,8 +120,8 @@ namespace Lantevan.WinNcc.DosNccConverter
                 {
                     WinNccLogger.WriteError(exception, "Converter");
                     WriteMessage(MessageBuilder.ErrorMessage(
-                        ConverterOperationType.Creation,
-                        ConverterMessageType.ConvertingError,
+                        ConverterOperationType.Create,
+                        ConverterMessageType.Error,
                         ConverterObjectType.Coordinator,
                         null, exception.Message, null));
                 }
@@ -186,15 +186,15 @@ namespace Lantevan.WinNcc.DosNccConverter
                         StoreOffCoordinator(networkNumber, coordinatorNumber, innerNetworkIdentifier);
 
                         string message = string.Format(Resources.CoordinatorIsOff, networkNumber, innerNetworkIdentifier);
-                        WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Creation, ConverterMessageType.Notification, message));
+                        WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Create, ConverterMessageType.Information, message));
                     }
                     catch (Exception ex)
                     {
                         WinNccLogger.WriteError(ex, "Converter");
                         WriteMessage(
                             MessageBuilder.ErrorMessage(
-                                ConverterOperationType.Creation,
-                                ConverterMessageType.ConvertingError,
+                                ConverterOperationType.Create,
+                                ConverterMessageType.Error,
                                 ConverterObjectType.Coordinator,
                                 null, ex.Message, null));
                     }
@@ -219,9 +219,9 @@ namespace Lantevan.WinNcc.DosNccConverter
                 {
                     WriteMessage(
                         MessageBuilder.ErrorMessage(
-                            ConverterOperationType.ReadNetworks,
-                            ConverterMessageType.ConvertingError,
-                            ConverterObjectType.NetworkOfCoordinator,
+                            ConverterOperationType.DosNccFetch,
+                            ConverterMessageType.Error,
+                            ConverterObjectType.Network,
                             null,
                             ConverterObjectType.Coordinator,
                             MessageBuilder.Quote(nodeName),
@@ -240,8 +240,8 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 WinNccLogger.WriteError(exception, "Converter");
                 WriteMessage(MessageBuilder.ErrorMessage(
-                    ConverterOperationType.Creation,
-                    ConverterMessageType.ConvertingError,
+                    ConverterOperationType.Create,
+                    ConverterMessageType.Error,
                     ConverterObjectType.Coordinator,
                     null, exception.Message, null));
             }

@@ -36,11 +36,11 @@ namespace Lantevan.WinNcc.DosNccConverter
                 // Failures are reported and logged but never rethrown, so a conversion error here
                 // does not stop the steps after it.
                 WriteMessage(MessageBuilder.ErrorMessage(
-                    ConverterOperationType.Export,
-                    ConverterMessageType.ConvertingError,
-                    ConverterObjectType.Parameters,
+                    ConverterOperationType.General,
+                    ConverterMessageType.Error,
+                    ConverterObjectType.NetworkObject,
                     null,
-                    ConverterObjectType.DistributionList,
+                    ConverterObjectType.UserList,
                     null,
                     exception.Message,
                     null));

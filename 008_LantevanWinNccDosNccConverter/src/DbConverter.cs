@@ -118,7 +118,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 					var doStop = new Func<bool>(() => !converter.ShouldContinue());
 					if (doStop())
 					{
-						LogDosNccConvertionEvent(AuditEventState.Failed);
+						LogDosNccConvertionEvent(AuditEventState.Fault);
 						return;
 					}
 
@@ -144,7 +144,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 				// The failure is audited before the exception is rethrown.
 				// LogDosNccConvertionEvent catches its own errors, so auditing cannot replace the
 				// original exception.
-				LogDosNccConvertionEvent(AuditEventState.Failed);
+				LogDosNccConvertionEvent(AuditEventState.Fault);
 				throw;
 			}
 		}
@@ -158,7 +158,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 		{
 			var serverLock = new ServerLockWrapper(ServiceLocator.Current.Resolve<SqlConnection>("Journals").ConnectionString);
 			var currentState = serverLock.ReadCurrentState();
-			var kcaLockStates = new[] { InternalLockState.KcaDialogLocked, InternalLockState.KcaProtocolReverseIsWorking, InternalLockState.ReadLockedByKca };
+			var kcaLockStates = new[] { InternalLockState.KcaModifyData, InternalLockState.KcaModifyData, InternalLockState.KcaModifyData };
 			// Only the state part of the lock tuple is compared. Any one of the three manager
 			// states counts as blocked.
 			return kcaLockStates.Any(i => i == currentState.Item1);
@@ -172,7 +172,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 			var serverLock = new ServerLockWrapper(ServiceLocator.Current.Resolve<SqlConnection>("Journals").ConnectionString);
 			// The attempt to set the lock does not check its result here, so a lock already held
 			// by someone else goes unreported.
-			serverLock.TrySetDbLock(InternalLockState.ConverterProcessing);
+			serverLock.TrySetDbLock(InternalLockState.NetworkCreation);
 		}
 
 		/// <summary>
@@ -183,10 +183,10 @@ namespace Lantevan.WinNcc.DosNccConverter
 			OnGetMessageFormConvertor(
 				this,
 				new MessageEventArgs(
-					ConverterOperationType.Import,
+					ConverterOperationType.General,
 					null,
 					null,
-					ConverterMessageType.FirstMessage,
+					ConverterMessageType.Information,
 					Properties.Resources.OnLinksBetweenTsUSamiTrustedNetworks));
 
 			using (var entityRepository = RepositoryFactory.CreateWithoutEvents())
@@ -405,7 +405,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 						AuditEventsLoggerConsts.OwnNetworkDescription,
 						JournalHelper.GetNetworkIdentifier(networkNumber),
 						DomainModel.Network,
-						AuditEventType.ServerOwnNetworkIssueToBase,
+						AuditEventType.DosNccConvertion,
 						auditEventState);
 				}
 			}

@@ -39,7 +39,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 MakeEndpoint(endpointInfo);
             }
 
-            DeleteSkipped<Endpoint>(ConverterObjectType.Endpoints);
+            DeleteSkipped<Endpoint>(ConverterObjectType.Endpoint);
         }
         #endregion
 
@@ -100,7 +100,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                         // other networks CreateEndpoint builds the endpoint without one.
                         if (coordinator == null && LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber == network.Number)
                         {
-                            WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.CoordinatorNotFound, ConverterMessageType.Error, ConverterObjectType.Endpoints));
+                            WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Find, ConverterMessageType.Error, ConverterObjectType.Endpoint, null));
                             return;
                         }
 
@@ -119,12 +119,12 @@ namespace Lantevan.WinNcc.DosNccConverter
                         AddConvertedNetworkObjectId(endpoint.Id);
                         AddConvertedNetworkId(network.Id);
 
-                        WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.Create, ConverterObjectType.Endpoints, MessageBuilder.Quote(endpointInfo.Name), objectIdInNetworkObject: endpointInfo.InnerNetworkIdentifier));
+                        WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.Create, ConverterObjectType.Endpoint, MessageBuilder.Quote(endpointInfo.Name), id: endpointInfo.InnerNetworkIdentifier));
                     }
                     catch (Exception exception)
                     {
                         WinNccLogger.WriteError(exception, "Converter");
-                        WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.ObjectSkipped, ConverterMessageType.Error, ConverterObjectType.Endpoints, exceptionMessage: exception.Message));
+                        WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error, ConverterObjectType.Endpoint, null, exception.Message));
                     }
                 }
             }
@@ -240,7 +240,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 // resolves the network from the identifier and fails there if it is absent.
                 if (endpointInfo.Network == null)
                 {
-                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.CoordinatorNotFound, ConverterMessageType.Error, ConverterObjectType.NetworkName, objectNameIdentifier: ConverterObjectType.Endpoints, objectName: MessageBuilder.Quote(objectName)));
+                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Find, ConverterMessageType.Error, ConverterObjectType.Network, null, ConverterObjectType.Endpoint, MessageBuilder.Quote(objectName)));
                 }
 
                 endpointInfo.Name = reader.GetString(nodeNameColumnId);
@@ -254,7 +254,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             catch (Exception exception)
             {
                 WinNccLogger.WriteError(exception, "Converter");
-                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.ObjectSkipped, ConverterMessageType.Error, ConverterObjectType.Endpoints, exceptionMessage: exception.Message));
+                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error, ConverterObjectType.Endpoint, null, exception.Message));
             }
             return null;
         }
@@ -269,7 +269,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             LocalCache.StoreOffEndpoint(offEndpointNumberVipNet, offInnerNetworkIdentifier);
 
             var message = string.Format(Resources.EndpointIsOff, offEndpointNumberVipNet, offInnerNetworkIdentifier);
-            WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.ObjectSkipped, ConverterMessageType.Info, message));
+            WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.General, ConverterMessageType.Information, message));
         }
 
         private void UpdateEndpoint(Endpoint endpoint, string convertObjectNameFromDosToWinNcc, IEntityRepository repository, Coordinator coordinator, int coordinatorNumber, int numberOnCoordinator)

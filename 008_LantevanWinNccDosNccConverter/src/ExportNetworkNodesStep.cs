@@ -92,7 +92,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 						node.ViPNetIdentifier,
 						trustedNetwork.Number);
 
-					WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.ExportNodes,
+					WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Add,
 						ConverterMessageType.Information, logMessage));
 
 				}
@@ -106,7 +106,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 
 					WinNccLogger.WriteError(ex, logMessage, "Converter");
 					//пишем в лог конвертера
-					WriteErrorMessage(logMessage, ConverterObjectType.ChainElement);
+					WriteErrorMessage(logMessage, ConverterObjectType.NetworkObject);
 				}
 			}
 		}
@@ -163,7 +163,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 							user.Name,
 							trustedNetwork.Number);
 
-						WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.ExportNodes,
+						WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Add,
 							ConverterMessageType.Information, logMessage));
 					}
 				}
@@ -179,7 +179,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 					WinNccLogger.WriteError(ex, logMessage, "Converter");
 
 					//пишем в лог конвертера
-					WriteErrorMessage(logMessage, ConverterObjectType.ChainElement);
+					WriteErrorMessage(logMessage, ConverterObjectType.NetworkObject);
 				}
 			}
 		}
@@ -203,7 +203,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 					user.Name,
 					trustedNetwork.Number);
 
-				WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.ExportNodes,
+				WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Add,
 					ConverterMessageType.Information, logMessage));
 			}
 		}
@@ -232,7 +232,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 			query.Filters.AddProperty(
 				"InnerNetworkIdentifier",
 				newNodeIdentifiers,
-				FilterOperator.ContainsValues);
+				FilterOperator.In);
 			// Only nodes of the own network are looked up; ids in the file refer to objects
 			// registered in the own network.
 			query.Filters["Network"] = LocalCache.GetOwnNetwork().Id;
@@ -266,7 +266,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 			query.Filters.AddProperty(
 				"CollectiveTypeIdentifier",
 				newCollectiveTypeIdentifiers,
-				FilterOperator.ContainsValues);
+				FilterOperator.In);
 
 			// As with nodes, the lookup is restricted to objects of the own network.
 			query.Filters["Network"] = LocalCache.GetOwnNetwork().Id;
@@ -346,7 +346,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 
 					WinNccLogger.WriteError(exception, logMessage, "Converter");
 
-					WriteErrorMessage(logMessage, ConverterObjectType.TrustedNetwork);
+					WriteErrorMessage(logMessage, ConverterObjectType.Network);
 				}
 			}
 		}
@@ -415,7 +415,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 					"Не удалось считать информацию об экспортированных узлах",
 					"Converter");
 
-				WriteErrorMessage(logMessage, ConverterObjectType.TrustedNetwork);
+				WriteErrorMessage(logMessage, ConverterObjectType.Network);
 			}
 
 			return exportDatas;
@@ -484,7 +484,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 		/// <param name="objectType">Тип объекта в ошибке</param>
 		private void WriteErrorMessage(string errorMessage, ConverterObjectType objectType)
 		{
-			WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.ExportObjects,
+			WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Add,
 				ConverterMessageType.Error,
 				objectType,
 				string.Empty,

@@ -71,7 +71,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 
                     if (!string.IsNullOrEmpty(validationMessage))
                     {
-                        WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Converting, ConverterMessageType.ObjectDoesNotExist, ConverterObjectType.Node, null, validationMessage, null, null));
+                        WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Warning, ConverterObjectType.NetworkNode, null, validationMessage, null, null));
 
                         return;
                     }
@@ -99,9 +99,9 @@ namespace Lantevan.WinNcc.DosNccConverter
 
                     WriteMessage(MessageBuilder.SuccessMessage(
                         ConverterOperationType.Set,
-                        ConverterObjectType.Address,
+                        ConverterObjectType.IpAddr,
                         type == "6" ? "MFTP" : "SMTP",
-                        ConverterObjectType.Node,
+                        ConverterObjectType.NetworkNode,
                         MessageBuilder.ObjectWithIdentifier(node.Name, networkAddress)));
                 }
             }
@@ -111,10 +111,10 @@ namespace Lantevan.WinNcc.DosNccConverter
 
                 WriteMessage(MessageBuilder.ErrorMessage(
                     ConverterOperationType.Set,
-                    ConverterMessageType.FatalError,
-                    ConverterObjectType.Address,
+                    ConverterMessageType.CriticalError,
+                    ConverterObjectType.IpAddr,
                     type == "6" ? "MFTP" : "SMTP",
-                    ConverterObjectType.Node,
+                    ConverterObjectType.NetworkNode,
                     MessageBuilder.ObjectWithIdentifier(GetObjectIdentifier(networkAddress), networkAddress),
                     exception.Message));
             }
@@ -182,8 +182,8 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 WriteMessage(MessageBuilder.ErrorMessage(
                     ConverterOperationType.Set,
-                    ConverterMessageType.FatalError,
-                    ConverterObjectType.Address,
+                    ConverterMessageType.CriticalError,
+                    ConverterObjectType.IpAddr,
                     node.Name,
                     exception.Message,
                     null,

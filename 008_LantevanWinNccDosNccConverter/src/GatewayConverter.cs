@@ -210,7 +210,7 @@ namespace Lantevan.WinNcc.DosNccConverter
         private void LogAbsentOwnGateway(ExportGatewayFileContent content)
         {
             string message = string.Format(Resources.OwnGatewayNotFound, content.TrustedNetworkNumber);
-            WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Set, ConverterMessageType.FatalError, message));
+            WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Set, ConverterMessageType.CriticalError, message));
             WinNccLogger.WriteWarning(message, "Converter");
         }
 

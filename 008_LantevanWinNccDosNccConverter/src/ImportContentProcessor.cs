@@ -231,7 +231,7 @@ namespace Lantevan.WinNcc.DosNccConverter
         /// <returns>Информация об импорте.</returns>
         private ImportInfo CheckAndGetMFTPImportInfo(string importPath, int networkNumber)
         {
-            var result = new ImportInfo { NetworkNumber = networkNumber, LoadType = LoadType.Mftp };
+            var result = new ImportInfo { NetworkNumber = networkNumber, LoadType = LoadType.MFTP };
 
             GatewayInfo gatewayInfo = this.GetGatewayInformation(importPath);
             VpnFileInformation vpnFileInformation = this.GetVpnFileInformation(importPath);
@@ -264,7 +264,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 return null;
             }
 
-            var result = new ImportInfo { LoadType = LoadType.Import };
+            var result = new ImportInfo { LoadType = LoadType.User };
             GatewayInfo gatewayInfo = this.GetGatewayInformation(importPath);
             VpnFileInformation vpnFileInformation = this.GetVpnFileInformation(importPath);
             this.FillGatewayInformation(gatewayInfo, result);
@@ -457,11 +457,11 @@ namespace Lantevan.WinNcc.DosNccConverter
             switch ((Path.GetExtension(fileName) ?? string.Empty).ToLower())
             {
                 case ".var":
-                    return ImportFileType.Var;
+                    return ImportFileType.Variant;
                 case ".vpn":
                     return ImportFileType.Vpn;
                 case ".drametec":
-                    return ImportFileType.DrameTecense;
+                    return ImportFileType.LicenseItc;
                 default:
                     return ImportFileType.Unknown;
             }
@@ -529,13 +529,13 @@ namespace Lantevan.WinNcc.DosNccConverter
             // With networkNumber 0 this names "DT0.DAT", but that file is read only in the MFTP
             // branch, which requires a positive number.
             string dtPath = Path.Combine(importPath, string.Format("DT{0}.DAT", networkNumber));
-            LoadType loadType = networkNumber > 0 ? LoadType.Mftp : LoadType.Import;
+            LoadType loadType = networkNumber > 0 ? LoadType.MFTP : LoadType.User;
 
             if (vpnFileInformation != null)
             {
                 creationDate = vpnFileInformation.CreationDateTime;
             }
-            else if (File.Exists(dtPath) && loadType == LoadType.Mftp)
+            else if (File.Exists(dtPath) && loadType == LoadType.MFTP)
             {
                 FileStream stream = File.Open(dtPath, FileMode.Open, FileAccess.Read, FileShare.None);
                 using (BinaryReader reader = new BinaryReader(stream))
@@ -545,7 +545,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     creationDate = DosTimeHelper.GetWindowsTime(reader.ReadInt32(), true);
                 }
             }
-            else if (gatewayInfo != null && loadType == LoadType.Import)
+            else if (gatewayInfo != null && loadType == LoadType.User)
             {
                 creationDate = gatewayInfo.CreationTime;
             }
@@ -688,7 +688,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 lastProcessedImportFiles.Where(
                     oldImport =>
                     oldImport.ImportFileType != ImportFileType.Unknown &&
-                    oldImport.ImportFileType != ImportFileType.Ucnts &&
+                    oldImport.ImportFileType != ImportFileType.UC &&
                     oldImport.ImportFileType != ImportFileType.Vpn).Select(
                         oldImport => oldImport.ImportFileType).Except(
                             importFiles.Select(newImport => newImport.ImportFileType)).ToList();

@@ -86,7 +86,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     string result = string.Format(Properties.Resources.LackNecessaryFiles, fileNames.Except(existingFiles)
                         .Aggregate((s, s1) => s + ";" + s1));
                     this.hasErrors = true;
-                    this.WriteMessage(new MessageEventArgs(ConverterOperationType.OnProcessedError, null, null, ConverterMessageType.Error, result));
+                    this.WriteMessage(new MessageEventArgs(ConverterOperationType.General, null, null, ConverterMessageType.Error, result));
                 }
             }
             catch (Exception error)
@@ -95,7 +95,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 // missing file does.
                 this.hasErrors = true;
                 string message = Properties.Resources.FailedToCheckRequiredFiles + error.Message;
-                this.WriteMessage(new MessageEventArgs(ConverterOperationType.OnProcessedError, null, null, ConverterMessageType.Error, message));
+                this.WriteMessage(new MessageEventArgs(ConverterOperationType.General, null, null, ConverterMessageType.Error, message));
             }
         }
 
@@ -126,7 +126,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     if (value > 0)
                     {
                         this.WriteMessage(new MessageEventArgs(
-                            ConverterOperationType.OnProcessedError,
+                            ConverterOperationType.General,
                             null,
                             null,
                             ConverterMessageType.Information,
@@ -136,7 +136,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     {
                         this.hasErrors = true;
                         string message = Properties.Resources.ErrorDeletingCurrentContentsOfDatabase;
-                        this.WriteMessage(new MessageEventArgs(ConverterOperationType.OnProcessedError, null, null, ConverterMessageType.Error, message));
+                        this.WriteMessage(new MessageEventArgs(ConverterOperationType.General, null, null, ConverterMessageType.Error, message));
                     }
                 }
             }
@@ -144,7 +144,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 this.hasErrors = true;
                 string message = Properties.Resources.ErrorDeletingCurrentContentsOfDatabase2 + error.Message;
-                this.WriteMessage(new MessageEventArgs(ConverterOperationType.OnProcessedError, null, null, ConverterMessageType.Error, message));
+                this.WriteMessage(new MessageEventArgs(ConverterOperationType.General, null, null, ConverterMessageType.Error, message));
             }
         }
 

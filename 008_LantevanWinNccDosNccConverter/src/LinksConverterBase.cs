@@ -378,7 +378,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                         repository,
                         TechnicalLinkReasons.None,
                         null);
-                link.LinkStatus = LinkStatus.Positive;
+                link.LinkStatus = LinkStatus.Enabled;
                 repository.Save();
             }
 
@@ -423,7 +423,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     this.CreateUserUserLink(registredUser, user, repository, linkStatus, divisionNetwork, userNetwork);
                 }
 
-                if (this.GetLinkStatus(linkStatus) == LinkStatus.Positive)
+                if (this.GetLinkStatus(linkStatus) == LinkStatus.Enabled)
                 {
                     this.CreateLegacyCollectives(user, division);
                 }
@@ -451,7 +451,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             var link = repository.GetUserDivisionLink(user.Id, division.Id);
             // A link that does not exist yet is treated as having status Default, so merging
             // starts from Default.
-            var currentLinkStatus = link == null ? LinkStatus.Default : link.LinkStatus;
+            var currentLinkStatus = link == null ? LinkStatus.NotSet : link.LinkStatus;
             var resultantStatus = this.GetResultantStatus(userNetwork, divisionNetwork, linkStatus, currentLinkStatus);
             // When the status is null, a new link is still created, with the null status passed
             // through. An existing link keeps its current status.
@@ -469,14 +469,14 @@ namespace Lantevan.WinNcc.DosNccConverter
             var user1 = new ObjectEventProxy(
                     user.Name,
                     objectIdentifier,
-                    DomainModel.Ldap);
+                    DomainModel.User);
             var divisionCollectiveType = division.CollectiveTypeIdentifier.ToString();
             var user2 = new[]
                         {
                                 new ObjectEventProxy(
                                         user.Name,
                                         divisionCollectiveType,
-                                        DomainModel.Group)
+                                        DomainModel.Division)
                         };
             this.WriteMessage(
                     MessageBuilder.SuccessMessage(
@@ -531,7 +531,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             }
 
             var link = repository.GetUserLink(firstNetworkObject.Id, secondNetworkObject.Id);
-            var currentLinkStatus = link == null ? LinkStatus.Default : link.LinkStatus;
+            var currentLinkStatus = link == null ? LinkStatus.NotSet : link.LinkStatus;
             var resultantStatus = this.GetResultantStatus(
                     firstUserNetwork,
                     secondUserNetwork,
@@ -646,13 +646,13 @@ namespace Lantevan.WinNcc.DosNccConverter
             switch (statusInDb)
             {
                 case 1:
-                    return deniedStatus ? LinkStatus.PositiveConstroll : LinkStatus.NegativeConstroll;
+                    return deniedStatus ? LinkStatus.EnabledInOwnNetwork : LinkStatus.EnabledInTrustedNetwork;
                 case 2:
-                    return deniedStatus ? LinkStatus.Denied : LinkStatus.Negative;
+                    return deniedStatus ? LinkStatus.DisabledInOwnNetwork : LinkStatus.DisabledInTrustedNetwork;
                 case 3:
-                    return deniedStatus ? LinkStatus.Default : LinkStatus.Positive;
+                    return deniedStatus ? LinkStatus.NotSet : LinkStatus.Enabled;
                 default:
-                    return LinkStatus.Default;
+                    return LinkStatus.NotSet;
             }
         }
 
@@ -689,7 +689,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             var objectEventProxy = new ObjectEventProxy(
                     this.LocalCache.GetObjectNameByCollectiveIdentifier(collectiveAddress.RawValue),
                     collectiveAddress.RawValue,
-                    DomainModel.Ldap | DomainModel.OS | DomainModel.Network);
+                    DomainModel.User | DomainModel.Division | DomainModel.Network);
             try
             {
                 Network network = this.LocalCache.GetNetwork(collectiveAddress.NetworkNumber);
@@ -704,25 +704,25 @@ namespace Lantevan.WinNcc.DosNccConverter
                 {
                     this.WriteMessage(
                             MessageBuilder.ErrorMessage(
-                                    ConverterOperationType.Warning,
+                                    ConverterOperationType.General,
                                     ConverterMessageType.Warning,
                                     ConverterObjectType.Network,
                                     MessageBuilder.Quote(collectiveAddress.RawValue.Substring(0, 4)),
                                     ConverterObjectType.CollectiveType,
                                     MessageBuilder.Quote(collectiveAddress.RawValue),
-                                    objectEvent : objectEventProxy));
+                                    sourceObject: objectEventProxy));
                 }
             }
             catch (Exception ex)
             {
                 this.WriteMessage(
                         MessageBuilder.ErrorMessage(
-                                ConverterOperationType.Warning,
+                                ConverterOperationType.General,
                                 ConverterMessageType.Error,
                                 ConverterObjectType.CollectiveType,
                                 MessageBuilder.Quote(collectiveAddress.RawValue),
                                 ex.Message,
-                                objectEvent: objectEventProxy));
+                                sourceObject: objectEventProxy));
             }
 
             return result;
@@ -789,7 +789,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 {
                     this.WriteMessage(
                             MessageBuilder.ErrorMessage(
-                                    ConverterOperationType.Warning,
+                                    ConverterOperationType.General,
                                     ConverterMessageType.Error,
                                     ConverterObjectType.Network,
                                     MessageBuilder.Quote(userAddress.RawValue.Substring(0, 4)),
@@ -802,7 +802,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 WinNccLogger.WriteError(ex, "Converter");
                 this.WriteMessage(
                         MessageBuilder.ErrorMessage(
-                                ConverterOperationType.Warning,
+                                ConverterOperationType.General,
                                 ConverterMessageType.Error,
                                 ConverterObjectType.User,
                                 string.Format(
@@ -837,7 +837,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             this.typeToConvertTypeCache.Add(typeof(Workstation), ConverterObjectType.Workstation);
             this.typeToConvertTypeCache.Add(typeof(User), ConverterObjectType.User);
             this.typeToConvertTypeCache.Add(typeof(Division), ConverterObjectType.Division);
-            this.typeToConvertTypeCache.Add(typeof(NetworkGroup), ConverterObjectType.Group);
+            this.typeToConvertTypeCache.Add(typeof(NetworkGroup), ConverterObjectType.NetworkGroup);
         }
 
         /// <summary>Создает связи пользователей с подразделением.</summary>
@@ -982,7 +982,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 Division division = firstNetwork.IsOwnNetwork ? secondDivision : firstDivision;
                 Network divisionNetwork = firstNetwork.IsOwnNetwork ? secondNetwork : firstNetwork;
                 this.LinkUsersWithDivision(division, users, repository, linkStatus, divisionNetwork, userNetwork);
-                if (this.GetLinkStatus(linkStatus) == LinkStatus.Positive)
+                if (this.GetLinkStatus(linkStatus) == LinkStatus.Enabled)
                 {
                     this.CreateLegacyCollectives(firstDivision, secondDivision);
                 }
@@ -993,14 +993,14 @@ namespace Lantevan.WinNcc.DosNccConverter
             var objectEventProxy = new ObjectEventProxy(
                     firstDivision.Name,
                     firstObjectCollectiveType,
-                    DomainModel.Group);
+                    DomainModel.Division);
             var objectEventProxies =
                     new[]
                     {
                             new ObjectEventProxy(
                                     firstDivision.Name,
                                     secondObjectCollectiveType,
-                                    DomainModel.Group)
+                                    DomainModel.Division)
                     };
             this.WriteMessage(
                     MessageBuilder.SuccessMessage(
@@ -1090,7 +1090,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 this.WriteMessage(
                         MessageBuilder.CustomMessage(
-                                ConverterOperationType.Convert,
+                                ConverterOperationType.General,
                                 ConverterMessageType.Error,
                                 Resources.FailedToConvertDataToUsersAndUserGroups + ex.Message));
                 WinNccLogger.WriteError(ex, "Converter");
@@ -1136,7 +1136,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 this.WriteMessage(
                         MessageBuilder.CustomMessage(
-                                ConverterOperationType.Warning,
+                                ConverterOperationType.General,
                                 ConverterMessageType.Warning,
                                 string.Format(
                                         Resources.AtGatewayOfInformationFromNetworkIsInformationOnRelationshipWithTKDetailsOfWhichNotAvailableInDatabase,
@@ -1158,7 +1158,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 this.WriteMessage(
                         MessageBuilder.CustomMessage(
-                                ConverterOperationType.Warning,
+                                ConverterOperationType.General,
                                 ConverterMessageType.Warning,
                                 string.Format(
                                         Resources.NoUserOnTypeCollective,

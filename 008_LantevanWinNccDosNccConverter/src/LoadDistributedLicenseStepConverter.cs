@@ -6,7 +6,6 @@ using System.Data.EntityClient;
 using System.Data.SqlClient;
 using System.IO;
 using Lantevan.WinNcc.Core;
-using Lantevan.WinNcc.DosNccConverter.Contracts;
 using Lantevan.WinNcc.DosNccConverter.Properties;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Licensing;
@@ -61,7 +60,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 {
                     this.hasErrors = true;
                     this.WriteMessage(new MessageEventArgs(
-                        ConverterOperationType.OnProcessedError, null, null, ConverterMessageType.Error, Resources.LicenseForYourNetworkIsNotDistributed));
+                        ConverterOperationType.General, null, null, ConverterMessageType.Error, Resources.LicenseForYourNetworkIsNotDistributed));
                 }
             }
         }
@@ -131,7 +130,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                             {
                                 // The error is reported but the code goes on, so a null licence
                                 // then throws below and is caught as a failed allocation.
-                                this.WriteMessage(new MessageEventArgs(ConverterOperationType.OnProcessedError, null, null, ConverterMessageType.Error, string.Format(Resources.FoundLicenseForSlaveNetworkWithNumber, licenseInfo.NetworkInformation.NetworkNumber)));
+                                this.WriteMessage(new MessageEventArgs(ConverterOperationType.General, null, null, ConverterMessageType.Error, string.Format(Resources.FoundLicenseForSlaveNetworkWithNumber, licenseInfo.NetworkInformation.NetworkNumber)));
                             }
 
                             // Roles absent from the general licence are removed and each removal
@@ -140,7 +139,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                             {
                                 var actionName = AppliedTaskHelper.GetNameByCode(role);
                                 var message = string.Format(Resources.DeleteRoleFromLicenseIfNotExistsInGeneralLicense, network.Number, actionName, this.LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber);
-                                this.WriteMessage(new MessageEventArgs(ConverterOperationType.OnProcessedError, null, null, ConverterMessageType.Warning, message));
+                                this.WriteMessage(new MessageEventArgs(ConverterOperationType.General, null, null, ConverterMessageType.Warning, message));
                             }
 
                             var licenseContent = license.Content;
@@ -153,7 +152,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                         {
                             // A failure on one licence file is reported and the loop goes on with
                             // the next row.
-                            this.WriteMessage(new MessageEventArgs(ConverterOperationType.OnProcessedError, null, null, ConverterMessageType.Error, Resources.CouldNotAllocateLicenseForSubordinateNetwork));
+                            this.WriteMessage(new MessageEventArgs(ConverterOperationType.General, null, null, ConverterMessageType.Error, Resources.CouldNotAllocateLicenseForSubordinateNetwork));
                             WinNccLogger.WriteError(error, "Converter");
                         }
                     }

@@ -177,7 +177,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 network.Import.LastProcessedImportContent = importContent;
                 // The import is recorded as already merged, so the converted content counts as the
                 // last accepted one.
-                network.Import.SetImportStatus(ImportStatus.MergeCompleted, repository);
+                network.Import.SetImportStatus(ImportStatus.Accepted, repository);
                 network.Import.ChangeStatusDate = importContent.CreationDate;
                 repository.Save();
             }

@@ -128,7 +128,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                         this.hasErrors = true;
                         this.WriteMessage(
                             new MessageEventArgs(
-                                ConverterOperationType.Reading,
+                                ConverterOperationType.DosNccFetch,
                                 null,
                                 null,
                                 ConverterMessageType.Error,
@@ -197,7 +197,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 network = this.GetOwnNetwork(repository);
 
                 // инициируем событие обсчета для КCА
-                MessageWriter.PostEventManually(this.sqlConnectionString, network.Id, DomainModel.Core, KcaDomainEventType.ObjectUpdated);
+                MessageWriter.PostEventManually(this.sqlConnectionString, network.Id, DomainModel.Network, KcaDomainEventType.Modified);
 
                 // The container is refreshed from the saved data before the distribution check
                 // runs.
@@ -209,7 +209,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     this.hasErrors = true;
                     this.WriteMessage(
                         new MessageEventArgs(
-                            ConverterOperationType.Reading,
+                            ConverterOperationType.DosNccFetch,
                             null,
                             null,
                             ConverterMessageType.Error,
@@ -250,7 +250,7 @@ namespace Lantevan.WinNcc.DosNccConverter
         {
             // If there are several licenses of the type, only the first is used. null means none
             // was found.
-            License license = licenses.FirstOrDefault(item => item.LicenseType == LicenseType.GeneralLicence);
+            License license = licenses.FirstOrDefault(item => item.LicenseType == LicenseType.General);
             LicenseInfo licenseInfo = null;
             if (license != null)
             {
@@ -271,7 +271,7 @@ namespace Lantevan.WinNcc.DosNccConverter
         /// </returns>
         private LicenseInfo GetOwnLicense(IEnumerable<License> licenses)
         {
-            License license = licenses.FirstOrDefault(item => item.LicenseType == LicenseType.OwnLicence);
+            License license = licenses.FirstOrDefault(item => item.LicenseType == LicenseType.OwnMain);
             LicenseInfo licenseInfo = null;
             if (license != null)
             {
@@ -288,7 +288,7 @@ namespace Lantevan.WinNcc.DosNccConverter
         /// <returns>личная сеть</returns>
         private Entities.Network GetOwnNetwork(IEntityRepository repository)
         {
-            QueryObject queryObject = new QueryObject(DomainModel.Core);
+            QueryObject queryObject = new QueryObject(DomainModel.Network);
             queryObject.Filters["IsOwnNetwork"] = true;
             // This returns the first network flagged as own, or null if there is none.
             return repository.GetEntityObjectsByQuery<Entities.Network>(queryObject).FirstOrDefault();

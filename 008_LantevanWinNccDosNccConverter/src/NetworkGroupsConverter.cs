@@ -119,11 +119,11 @@ namespace Lantevan.WinNcc.DosNccConverter
                     // The name is reserved only after the commit, so a group that failed does not
                     // block its name for later groups.
                     ObjectNameConvertor.PushNetworkNodeOrNetworkGroupName(networkGroupName, networkGroupInfo.Network.Number);
-                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.Conversion, ConverterObjectType.NetworkGroup, MessageBuilder.Quote(networkGroupInfo.NetworkGroupName), null, null, networkGroupInfo.InnerNetwokIdentifier));
+                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.General, ConverterObjectType.NetworkGroup, MessageBuilder.Quote(networkGroupInfo.NetworkGroupName), null, null, networkGroupInfo.InnerNetwokIdentifier));
                 }
                 catch (Exception ex)
                 {
-                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Conversion, ConverterMessageType.Error, ConverterObjectType.NetworkGroup, null, ex.Message, null, null));
+                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error, ConverterObjectType.NetworkGroup, null, ex.Message, null, null));
                 }
             }
         }
@@ -151,7 +151,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 // identifier and then skipped.
                 if (network == null)
                 {
-                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Search, ConverterMessageType.Error,
+                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Find, ConverterMessageType.Error,
                         ConverterObjectType.Network, MessageBuilder.Quote(innerNetwokIdentifierString),
                         ConverterObjectType.NetworkGroup, null, null, null, null));
                     return;
@@ -167,7 +167,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             }
             catch (Exception ex)
             {
-                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Conversion, ConverterMessageType.Error, ConverterObjectType.NetworkGroup, null, ex.Message, null, null));
+                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error, ConverterObjectType.NetworkGroup, null, ex.Message, null, null));
             }
         }
     }

@@ -76,8 +76,8 @@ namespace Lantevan.WinNcc.DosNccConverter
                         LocalCache.SetNetwork(network);
 
                         WriteMessage(MessageBuilder.CustomMessage(
-                                ConverterOperationType.Other,
-                                ConverterMessageType.Info,
+                                ConverterOperationType.General,
+                                ConverterMessageType.Information,
                                 string.Format(Properties.Resources.InformationAboutUsedIdentifiersOfNetworkObjectsHasBeenUpdatedSuccessfully,
                                     maxUsedNetworkObjectIdentifier,
                                     maxUsedUserIdentifier),
@@ -92,7 +92,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                         WinNccLogger.WriteError(err, "Converter");
                         WriteMessage(
                             MessageBuilder.CustomMessage(
-                                ConverterOperationType.Other,
+                                ConverterOperationType.General,
                                 ConverterMessageType.Error,
                                 Properties.Resources.AnErrorOccurredWhileSavingInformationForUsedIdentifiersOfNetworkObjects +
                                     err.Message,
@@ -156,7 +156,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 WinNccLogger.WriteError(err, "Converter");
                 WriteMessage(MessageBuilder.CustomMessage(
-                    ConverterOperationType.Other,
+                    ConverterOperationType.General,
                     ConverterMessageType.Error,
                     Properties.Resources.ErrorGettingMaximumNetworkObjectIdentifier + err.Message,
                     null,

@@ -21,11 +21,11 @@ namespace Lantevan.WinNcc.DosNccConverter
         /// </summary>
         private readonly IDictionary<int, ExportStatus> ExportStatusMapping = new Dictionary<int, ExportStatus>
                                                                                   {
-                                                                                      {0, ExportStatus.NoInformation},
+                                                                                      {0, ExportStatus.NoExport},
                                                                                       {1, ExportStatus.Sent},
-                                                                                      {2, ExportStatus.Received},
+                                                                                      {2, ExportStatus.Delivered},
                                                                                       {3, ExportStatus.Processed},
-                                                                                      {4, ExportStatus.NoInformation}
+                                                                                      {4, ExportStatus.NoExport}
                                                                                   };
 
         /// <summary>
@@ -34,10 +34,10 @@ namespace Lantevan.WinNcc.DosNccConverter
         /// </summary>
         private readonly IDictionary<int, ImportStatus> ImportStatusMapping = new Dictionary<int, ImportStatus>
                                                                                   {
-                                                                                      {0, ImportStatus.NoInformation},
-                                                                                      {1, ImportStatus.Received},
-                                                                                      {2, ImportStatus.NotProcessed},
-                                                                                      {3, ImportStatus.Processed}
+                                                                                      {0, ImportStatus.NoImport},
+                                                                                      {1, ImportStatus.RequireProcessing},
+                                                                                      {2, ImportStatus.Rejected},
+                                                                                      {3, ImportStatus.Accepted}
                                                                                   };
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             catch (Exception error)
             {
                 WinNccLogger.WriteError(error, "Converter");
-                WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.DosNccNetCoordination, ConverterMessageType.Error,
+                WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.General, ConverterMessageType.Error,
                                                    Resources.AnErrorOccurredWhileConvertingInformationOnNetworkInteraction + error.Message));
             }
         }
@@ -160,7 +160,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     // and leaves dosDateTime at zero.
                     switch (export.ExportStatus)
                     {
-                        case ExportStatus.Received:
+                        case ExportStatus.Delivered:
                             dosDateTime = DosNccFieldParser.ConvertToInteger(exportInfo.ExportReceiveDate, true);
                             break;
                         case ExportStatus.Processed:
@@ -187,13 +187,13 @@ namespace Lantevan.WinNcc.DosNccConverter
                     // with its saved import or export.
                     LocalCache.SetNetwork(network);
 
-                    var @event = new ObjectEventProxy(Resources.ExportInformation, exportInfo.NetworkNumber.ToString(), DomainModel.Networks);
-                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.DosNccNetCoordination, ConverterObjectType.ExportInformation, MessageBuilder.Quote(exportInfo.NetworkNumber.ToString()), @event));
+                    var @event = new ObjectEventProxy(Resources.ExportInformation, exportInfo.NetworkNumber.ToString(), DomainModel.Network);
+                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.General, ConverterObjectType.ExportInfo, MessageBuilder.Quote(exportInfo.NetworkNumber.ToString()), @event));
                 }
                 catch (Exception error)
                 {
                     WinNccLogger.WriteError(error, "Converter");
-                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.DosNccNetCoordination, ConverterMessageType.Error, ConverterObjectType.ExportInformation, error: error.Message));
+                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error, ConverterObjectType.ExportInfo, null, errorMessage: error.Message));
                 }
             }
         }
@@ -227,7 +227,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             catch (Exception error)
             {
                 WinNccLogger.WriteError(error, "Converter");
-                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.DosNccNetCoordination, ConverterMessageType.Error, ConverterObjectType.ExportInformation, error: error.Message));
+                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error, ConverterObjectType.ExportInfo, null, errorMessage: error.Message));
             }
         }
 
@@ -248,11 +248,11 @@ namespace Lantevan.WinNcc.DosNccConverter
                     int dosDateTime = 0;
                     // NotProcessed and Processed both take the process date. Received takes the
                     // receive date. Other statuses leave the date unset.
-                    if (import.ImportStatus == ImportStatus.NotProcessed || import.ImportStatus == ImportStatus.Processed)
+                    if (import.ImportStatus == ImportStatus.Rejected || import.ImportStatus == ImportStatus.Accepted)
                     {
                         dosDateTime = DosNccFieldParser.ConvertToInteger(importInfo.ImportProcessDate, true);
                     }
-                    else if (import.ImportStatus == ImportStatus.Received)
+                    else if (import.ImportStatus == ImportStatus.RequireProcessing)
                     {
                         dosDateTime = DosNccFieldParser.ConvertToInteger(importInfo.ImportReceiveDate, true);
                     }
@@ -266,13 +266,13 @@ namespace Lantevan.WinNcc.DosNccConverter
 
                     LocalCache.SetNetwork(network);
 
-                    var @event = new ObjectEventProxy(Resources.InformationAboutImports, importInfo.NetworkNumber.ToString(), DomainModel.ExportData);
-                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.DosNccNetCoordination, ConverterObjectType.ExportImportInformation, MessageBuilder.Quote(importInfo.NetworkNumber.ToString()), @event));
+                    var @event = new ObjectEventProxy(Resources.InformationAboutImports, importInfo.NetworkNumber.ToString(), DomainModel.Import);
+                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.General, ConverterObjectType.ImportInfo, MessageBuilder.Quote(importInfo.NetworkNumber.ToString()), @event));
                 }
                 catch (Exception error)
                 {
                     WinNccLogger.WriteError(error, "Converter");
-                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.DosNccNetCoordination, ConverterMessageType.Error, ConverterObjectType.ExportImportInformation, error: error.Message));
+                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error, ConverterObjectType.ImportInfo, null, errorMessage: error.Message));
                 }
             }
         }
@@ -303,7 +303,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             catch (Exception error)
             {
                 WinNccLogger.WriteError(error, "Converter");
-                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.DosNccNetCoordination, ConverterMessageType.Error, ConverterObjectType.ExportImportInformation, error: error.Message));
+                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error, ConverterObjectType.ImportInfo, null, errorMessage: error.Message));
             }
         }
 

@@ -9,7 +9,6 @@ using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Edm;
-using Lantevan.WinNcc.Edm.NHibernate.EntityProviders;
 
 namespace Lantevan.WinNcc.DosNccConverter
 {
@@ -116,8 +115,8 @@ namespace Lantevan.WinNcc.DosNccConverter
                 WinNccLogger.WriteError(ex, "Converter");
                 WriteMessage(
                     MessageBuilder.ErrorMessage(
-                        ConverterOperationType.UpdateConnections,
-                        ConverterMessageType.InternalScopeError,
+                        ConverterOperationType.Link,
+                        ConverterMessageType.Error,
 
                         ConverterObjectType.NetworkGroup,
                         networkGroupName,
@@ -154,11 +153,11 @@ namespace Lantevan.WinNcc.DosNccConverter
                                 // The success message follows this same order.
                                 var node1 = repository.GetById<NetworkNode>(node2Id);
                                 var node2 = repository.GetById<NetworkNode>(node1Id);
-                                node1.CreateLinkWithNetworkNode(node2, repository, TechnicalLinkReasons.Join);
+                                node1.CreateLinkWithNetworkNode(node2, repository, TechnicalLinkReasons.NetworkGroup);
                                 repository.Save();
 
                                 WriteMessage(MessageBuilder.SuccessMessage(
-                                    ConverterOperationType.UpdateConnections,
+                                    ConverterOperationType.Link,
                                     ConverterObjectType.NetworkNode,
                                     MessageBuilder.Quote(node1.Name) + $" ({node1.InnerNetworkIdentifier:X4})",
                                     ConverterObjectType.NetworkNode,
@@ -196,10 +195,10 @@ namespace Lantevan.WinNcc.DosNccConverter
                 nonExistenGroupIds.Add(groupInnerNetworkIdentifier);
                 WriteMessage(
                     MessageBuilder.ErrorMessage(
-                        ConverterOperationType.FindNetworkNodeGroup,
-                        ConverterMessageType.ObjectNotFound,
+                        ConverterOperationType.Find,
+                        ConverterMessageType.Warning,
 
-                        ConverterObjectType.NetworkNodeGroup,
+                        ConverterObjectType.NetworkGroup,
                         MessageBuilder.Quote(groupIdentifier),
 
                         null));
@@ -224,8 +223,8 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 WriteMessage(
                     MessageBuilder.ErrorMessage(
-                        ConverterOperationType.FindNetworkNodeGroup,
-                        ConverterMessageType.InternalScopeError,
+                        ConverterOperationType.Find,
+                        ConverterMessageType.Error,
 
                         ConverterObjectType.NetworkNode,
                         MessageBuilder.ObjectWithIdentifier(GetObjectIdentifier(nodeIdentifier), nodeIdentifier),
@@ -278,10 +277,10 @@ namespace Lantevan.WinNcc.DosNccConverter
                 {
                     WriteMessage(
                         MessageBuilder.ErrorMessage(
-                            ConverterOperationType.ReadDosNccDb,
-                            ConverterMessageType.InternalScopeError,
+                            ConverterOperationType.DosNccFetch,
+                            ConverterMessageType.Error,
 
-                            ConverterObjectType.LinksBetweenNodesAndGroups,
+                            ConverterObjectType.NetworkGroup,
                             null,
 
                             ex.Message));
@@ -351,7 +350,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 
                     WriteMessage(
                         MessageBuilder.SuccessMessage(
-                            ConverterOperationType.JoinNodesInGroup,
+                            ConverterOperationType.Add,
                             ConverterObjectType.NetworkNode,
                             MessageBuilder.Quote(networkNode.Name) + $" ({networkNode.InnerNetworkIdentifier:X4})",
                             ConverterObjectType.NetworkGroup,
@@ -362,12 +361,12 @@ namespace Lantevan.WinNcc.DosNccConverter
                     WinNccLogger.WriteError(ex, "Converter");
                     WriteMessage(
                         MessageBuilder.ErrorMessage(
-                            ConverterOperationType.JoinNodesInGroup,
-                            ConverterMessageType.InternalScopeError,
+                            ConverterOperationType.Add,
+                            ConverterMessageType.Error,
 
                             ConverterObjectType.NetworkNode,
                             MessageBuilder.ObjectWithIdentifier(GetObjectIdentifier(nodeIdentifier), nodeIdentifier),
-                            ConverterObjectType.NetworkNodeGroup,
+                            ConverterObjectType.NetworkGroup,
                             MessageBuilder.Quote(groupIdentifier),
 
                             ex.Message));
@@ -439,8 +438,8 @@ namespace Lantevan.WinNcc.DosNccConverter
                         .FirstOrDefault(
                             item => item.IsOwnNetwork && item.Number == LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber);
                 if (networkFromDb != null) return true;
-                WriteMessage(new MessageEventArgs(ConverterOperationType.ProcessNetwork, null, null,
-                    ConverterMessageType.SourceDataRead, Properties.Resources.FailedToCreateNetwork));
+                WriteMessage(new MessageEventArgs(ConverterOperationType.General, null, null,
+                    ConverterMessageType.Information, Properties.Resources.FailedToCreateNetwork));
                 return false;
             }
         }
@@ -527,14 +526,14 @@ namespace Lantevan.WinNcc.DosNccConverter
 
                     networkCache.Add(ownNetwork.Number, ownNetwork);
 
-                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.ProcessNetwork,
-                        ConverterObjectType.MainNetwork));
+                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.General,
+                        ConverterObjectType.OwnNetwork, null));
                 }
                 catch (Exception ex)
                 {
-                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.ProcessNetwork,
-                        ConverterMessageType.InternalScopeError,
-                        ConverterObjectType.MainNetwork, null, ex.Message));
+                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General,
+                        ConverterMessageType.Error,
+                        ConverterObjectType.OwnNetwork, null, ex.Message));
                 }
             }
         }
@@ -549,7 +548,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 try
                 {
-                    var filters = new QueryObject(DomainModel.AbnoniteSystems, false, false);
+                    var filters = new QueryObject(DomainModel.Network, false, false);
 					// The lookup is by number only. An existing network is reused and renamed when
 					// its name differs, and a new trusted network is created otherwise.
 					filters.Filters["Number"] = networkInfo.NetworkNumber;
@@ -581,14 +580,14 @@ namespace Lantevan.WinNcc.DosNccConverter
 
                     outerScope.Complete();
 
-                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.ProcessNetwork,
+                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.General,
                         ConverterObjectType.Network,
                         MessageBuilder.Quote(networkInfo.NetworkNumber.ToString())));
                 }
                 catch (Exception ex)
                 {
-                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.ProcessNetwork,
-                        ConverterMessageType.InternalScopeError,
+                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General,
+                        ConverterMessageType.Error,
                         ConverterObjectType.Network, null, ex.Message));
                 }
             }
@@ -617,8 +616,8 @@ namespace Lantevan.WinNcc.DosNccConverter
             }
             catch (Exception ex)
             {
-                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.ProcessNetwork,
-                    ConverterMessageType.InternalScopeError,
+                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General,
+                    ConverterMessageType.Error,
                     ConverterObjectType.Network, null, ex.Message));
             }
         }

@@ -161,7 +161,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 // Any failure aborts the rest of this method, and ShouldContinue then returns
                 // false, so later steps do not run on partly filled staging tables.
                 this.hasErrors = true;
-                this.WriteMessage(new MessageEventArgs(ConverterOperationType.Reading, null, null, ConverterMessageType.Error, e.Message));
+                this.WriteMessage(new MessageEventArgs(ConverterOperationType.DosNccFetch, null, null, ConverterMessageType.Error, e.Message));
             }
         }
 

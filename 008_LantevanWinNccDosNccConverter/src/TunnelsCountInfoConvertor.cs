@@ -94,7 +94,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 // On a read failure the rows collected before the error are still returned and
                 // processed.
-                this.WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.CountTunelLink, ConverterMessageType.SkippedBadObject, ConverterObjectType.Tunnel, null, ex.Message));
+                this.WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Set, ConverterMessageType.Warning, ConverterObjectType.Tunneling, null, ex.Message));
             }
 
             return tunnelsCountInfos;
@@ -171,7 +171,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     }
                     catch (Exception ex)
                     {
-                        WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.CountTunelLink, ConverterMessageType.SkippedBadObject, ConverterObjectType.Tunnel, null, ex.Message));
+                        WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Set, ConverterMessageType.Warning, ConverterObjectType.Tunneling, null, ex.Message));
                     }
                 }
             }

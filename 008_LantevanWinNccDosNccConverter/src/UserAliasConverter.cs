@@ -78,14 +78,14 @@ namespace Lantevan.WinNcc.DosNccConverter
                     // iteration is committed.
                     if (network == null)
                     {
-                        WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Search, ConverterMessageType.Error, ConverterObjectType.InnerNetworkIndentifier, null, ConverterObjectType.Network, null, null, null, null));
+                        WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Find, ConverterMessageType.Error, ConverterObjectType.UserWithIdentifier, null, ConverterObjectType.Network, null, null, null, null));
                         return;
                     }
 
                     var user = this.GetNetworkObjectByNetworkAndIdentifier<User>(network.Id, innerNetworkIdentifier, repository);
                     if (user == null)
                     {
-                        WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Search, ConverterMessageType.EmptyUserAlias, ConverterObjectType.User, MessageBuilder.ObjectWithIdentifier(GetObjectIdentifier(userAliasInfo.InnerNetworkIdentifier), userAliasInfo.InnerNetworkIdentifier), null, null, null));
+                        WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Find, ConverterMessageType.Warning, ConverterObjectType.User, MessageBuilder.ObjectWithIdentifier(GetObjectIdentifier(userAliasInfo.InnerNetworkIdentifier), userAliasInfo.InnerNetworkIdentifier), null, null, null));
                         return;
                     }
 
@@ -100,16 +100,16 @@ namespace Lantevan.WinNcc.DosNccConverter
                     var aliasConverters =
                         aliases.Select(
                             alias =>
-                                new ObjectEventProxy(alias.Name, alias.Id.ToString(), DomainModel.Collectives)).
+                                new ObjectEventProxy(alias.Name, alias.Id.ToString(), DomainModel.UserAlias)).
                             ToList();
 
-                    var innerNetworkIdentifierProxy = new ObjectEventProxy(null, userAliasInfo.InnerNetworkIdentifier, DomainModel.NetworkObjects);
-                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.Create, ConverterObjectType.UserAlias, null, ConverterObjectType.User, MessageBuilder.Quote(user.Name), innerNetworkIdentifierProxy,
+                    var innerNetworkIdentifierProxy = new ObjectEventProxy(null, userAliasInfo.InnerNetworkIdentifier, DomainModel.NetworkObject);
+                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.Create, ConverterObjectType.UserAliases, null, ConverterObjectType.User, MessageBuilder.Quote(user.Name), innerNetworkIdentifierProxy,
                         aliasConverters, null));
                 }
                 catch (Exception ex)
                 {
-                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Create, ConverterMessageType.Error, ConverterObjectType.UserAlias, null, ConverterObjectType.User, null, ex.Message, null, null));
+                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Create, ConverterMessageType.Error, ConverterObjectType.UserAliases, null, ConverterObjectType.User, null, ex.Message, null, null));
                 }
             }
         }
@@ -143,7 +143,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 catch (Exception ex)
                 {
                     WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Parse, ConverterMessageType.Error,
-                                                             ConverterObjectType.UserAlias, null,
+                                                             ConverterObjectType.UserAliases, null,
                                                              ex.Message, null, null));
                     WinNccLogger.WriteError(ex, "Converter");
                 }
@@ -164,7 +164,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             }
             catch (Exception ex)
             {
-                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Parse, ConverterMessageType.Error, ConverterObjectType.UserAlias, null,
+                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Parse, ConverterMessageType.Error, ConverterObjectType.UserAliases, null,
                                                          ex.Message, null, null));
             }
         }

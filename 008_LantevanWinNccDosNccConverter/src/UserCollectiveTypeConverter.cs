@@ -69,7 +69,7 @@ where ul.Main = 1";
                 }
                 catch (Exception ex)
                 {
-                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Read, ConverterMessageType.Error,
+                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.DosNccFetch, ConverterMessageType.Error,
                                                              ConverterObjectType.CollectiveType,
                                                              null, ex.Message, null, null));
                     WinNccLogger.WriteError(ex, "Converter");
@@ -105,13 +105,13 @@ where ul.Main = 1";
                     {
                         user.CollectiveTypeIdentifier = userCollectiveInfo.ColletiveTypeId;
                         repository.Save();
-                        WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Merge, ConverterMessageType.DosCollectiveTypeIdentifierHasBeenConvered,
+                        WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Set, ConverterMessageType.Successful,
                             string.Format(Properties.Resources.UserIsGivenAnTK, user.Name, user.NetworkNumber, userCollectiveInfo.ColletiveTypeId),
                                                                   null, null));
                     }
                     else
                     {
-                        WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Search, ConverterMessageType.Error, ConverterObjectType.UserIdentifier, MessageBuilder.Quote(userCollectiveInfo.InnerNetworkIdentifier.ToString()), null, null, null));
+                        WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Find, ConverterMessageType.Error, ConverterObjectType.UserWithIdentifier, MessageBuilder.Quote(userCollectiveInfo.InnerNetworkIdentifier.ToString()), null, null, null));
                     }
                     createScope.Complete();
                 }

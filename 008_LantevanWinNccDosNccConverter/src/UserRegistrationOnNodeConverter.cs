@@ -76,8 +76,8 @@ namespace Lantevan.WinNcc.DosNccConverter
 				}
 				catch (Exception ex)
 				{
-					WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.RegisterUserAtNetworkNode, ConverterMessageType.Error, ConverterObjectType.UserList, null,
-															 ConverterObjectType.File, null, ex.Message));
+					WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Register, ConverterMessageType.Error, ConverterObjectType.UserList, null,
+															 ConverterObjectType.UserList, null, ex.Message));
 					WinNccLogger.WriteError(ex, "Converter");
 				}
 			}
@@ -114,7 +114,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 					User user = GetNetworkObjectByNetworkAndIdentifier<User>(network.Id, userNetworkId, repository);
 					if (user == null)
 					{
-						WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Import, ConverterMessageType.Error,
+						WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error,
 																 ConverterObjectType.User, MessageBuilder.ObjectWithIdentifier(GetObjectIdentifier(userId), userId)));
 						// Returning without Complete leaves the transaction uncommitted, so
 						// nothing is saved for this row.
@@ -131,7 +131,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 					var errorMessage = ValidateNetworkNodeNotNull(networkNode, nodeId);
 					if (!string.IsNullOrEmpty(errorMessage))
 					{
-						WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.RegisterUserAtNetworkNode, ConverterMessageType.Warning,
+						WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Register, ConverterMessageType.Warning,
 																 ConverterObjectType.User, MessageBuilder.Quote(user.Name), errorMessage));
 						return;
 					}
@@ -144,16 +144,16 @@ namespace Lantevan.WinNcc.DosNccConverter
 					// Complete is called only after Save succeeds; any exception reaches the catch
 					// with the scope still uncompleted.
 					scope.Complete();
-					WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.RegisterUserAtNetworkNode, ConverterObjectType.User,
+					WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.Register, ConverterObjectType.User,
 															   String.Format(Properties.Resources.WithID, user.Name, userId), ConverterObjectType.NetworkNode,
 															   String.Format(Properties.Resources.WithID, networkNode.Name, nodeId)));
 				   
 				}
 				catch (Exception ex)
 				{
-					WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.RegisterUserAtNetworkNode, ConverterMessageType.Error,
-															 ConverterObjectType.UserIdentifier, MessageBuilder.Quote(userId),
-															 ConverterObjectType.NetworkNodeIdentifier, MessageBuilder.Quote(nodeId)));
+					WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Register, ConverterMessageType.Error,
+															 ConverterObjectType.UserWithIdentifier, MessageBuilder.Quote(userId),
+															 ConverterObjectType.NetworkNodeWithIdentifier, MessageBuilder.Quote(nodeId)));
 					WinNccLogger.WriteError(ex, "Converter");
 				}
 			}

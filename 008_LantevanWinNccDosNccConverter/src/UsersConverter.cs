@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using Lantevan.WinNcc.Edm.NHibernate.Utils;
 using Lantevan.WinNcc.EventHandling.Common;
+using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm;
 using System.Data.SqlClient;
@@ -104,12 +105,12 @@ namespace Lantevan.WinNcc.DosNccConverter
 					// Pushed only after the commit, so a failed row does not reserve the name.
 					ObjectNameConvertor.PushUserOrDivisionName(name, userInfo.Network.Number);
 					var objectEventProxy = new ObjectEventProxy(name, innerNetworkIdentifier.ToString(), DomainModel.User);
-					WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.Update, ConverterObjectType.User, MessageBuilder.Quote(name), objectEventProxy));
+					WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.General, ConverterObjectType.User, MessageBuilder.Quote(name), objectEventProxy));
 				}
 				catch (Exception ex)
 				{
 					WinNccLogger.WriteError(ex, "Converter");
-					WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Update, ConverterMessageType.Error, ConverterObjectType.User, null, ex.Message));
+					WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error, ConverterObjectType.User, null, ex.Message));
 				}
 			}
 		}
@@ -145,7 +146,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 				catch (Exception ex)
 				{
 					WinNccLogger.WriteError(ex, "Converter");
-					WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.ImportParametersForNetworkNodes, ConverterMessageType.Error, ConverterObjectType.UserList,
+					WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Apply, ConverterMessageType.Error, ConverterObjectType.UserList,
 																   null, ex.Message));
 				}
 			}
@@ -170,8 +171,8 @@ namespace Lantevan.WinNcc.DosNccConverter
 				// result.
 				if (network == null)
 				{
-					WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Import, ConverterMessageType.Error,ConverterObjectType.ImportDirectoryFile,
-																null, ConverterObjectType.Network));
+					WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error,ConverterObjectType.ImportInfo,
+																null, ConverterObjectType.Network, null));
 					return null;
 				}
 
@@ -186,7 +187,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 			catch (Exception ex)
 			{
 				WinNccLogger.WriteError(ex, "Converter");
-				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Update, ConverterMessageType.Error, ConverterObjectType.User, null, ex.Message));
+				WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.General, ConverterMessageType.Error, ConverterObjectType.User, null, ex.Message));
 			}
 			// Any exception while reading a row is logged and the row is skipped instead of
 			// stopping the read.

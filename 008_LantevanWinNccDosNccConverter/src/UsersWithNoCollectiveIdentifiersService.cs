@@ -5,6 +5,7 @@ using System.Linq;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Edm;
+using Lantevan.WinNcc.Edm.NHibernate.Utils;
 using ConverterOperationType = Lantevan.WinNcc.EventHandling.Common.ConverterOperationType;
 
 namespace Lantevan.WinNcc.DosNccConverter
@@ -58,7 +59,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             catch (Exception ex)
             {
                 WinNccLogger.WriteError(ex, "Converter");
-                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Merge, ConverterMessageType.Error, ConverterObjectType.CollectiveTypeIdenifier, null, null, null, null));
+                WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Set, ConverterMessageType.Error, ConverterObjectType.CollectiveType, null, null, null, null));
             }
         }
 
@@ -88,7 +89,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     ts.Complete();
 
                     // The identifier is shown as at least four hex digits, e.g. 26 becomes "001A".
-                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.Merge, ConverterObjectType.CollectiveTypeIdenifier, MessageBuilder.Quote(newColletctiveTypeIdentifier.ToString("X4")), ConverterObjectType.User, MessageBuilder.Quote(user.Name), null, null, null));
+                    WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.Set, ConverterObjectType.CollectiveType, MessageBuilder.Quote(newColletctiveTypeIdentifier.ToString("X4")), ConverterObjectType.User, MessageBuilder.Quote(user.Name), null, null, null));
                 }
             }
             catch (Exception ex)
@@ -96,11 +97,11 @@ namespace Lantevan.WinNcc.DosNccConverter
                 WinNccLogger.WriteError(ex, "Converter");
                 if (userName != null)
                 {
-                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Merge, ConverterMessageType.Error, ConverterObjectType.CollectiveTypeIdenifier, null, ConverterObjectType.User, MessageBuilder.Quote(userName), null, null, null));
+                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Set, ConverterMessageType.Error, ConverterObjectType.CollectiveType, null, ConverterObjectType.User, MessageBuilder.Quote(userName), null, null, null));
                 }
                 else
                 {
-                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Merge, ConverterMessageType.Error, ConverterObjectType.CollectiveTypeIdenifier, null, ConverterObjectType.UserIdentifier, MessageBuilder.Quote(userId.ToString()), null, null, null));
+                    WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Set, ConverterMessageType.Error, ConverterObjectType.CollectiveType, null, ConverterObjectType.UserWithIdentifier, MessageBuilder.Quote(userId.ToString()), null, null, null));
                 }
             }
 

@@ -99,7 +99,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 				var validationErrorMessage = ValidateNetworkNodeNotNull(networkNode, varData.Key);
 				if (!string.IsNullOrEmpty(validationErrorMessage))
 				{
-					WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.ImportParametersForNetworkNodes, ConverterMessageType.Warning,
+					WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Apply, ConverterMessageType.Warning,
 						validationErrorMessage));
 					// A node that is not found produces a warning and no change.
 					return;
@@ -112,7 +112,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 				catch (Exception ex)
 				{
 					WinNccLogger.WriteError(ex, "Import");
-					WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.ImportParametersForNetworkNodes, ConverterMessageType.Error,
+					WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Apply, ConverterMessageType.Error,
 						String.Format(Properties.Resources.AnErrorOccurredWhileWorkingWithFileConverterOptions, ex.Message, MessageBuilder.Quote(networkNode.Name))));
 				}
 			}

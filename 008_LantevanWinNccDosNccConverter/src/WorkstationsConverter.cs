@@ -184,7 +184,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                         if (coordinator == null &&
                             LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber == network.Number)
                         {
-                            WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.AddCoordinator, ConverterMessageType.Error, ConverterObjectType.Coordinator, null, null, null, null));
+                            WriteMessage(MessageBuilder.ErrorMessage(ConverterOperationType.Add, ConverterMessageType.Error, ConverterObjectType.Coordinator, null, null, null, null));
                             return;
                         }
 
@@ -304,7 +304,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             string innerNetworkIdentifier = offWorkstationInfo.InnerNetworkIdentifier;
             LocalCache.StoreOffWorkstation(networkNumber, innerNetworkIdentifier);
             string skippingMessage = string.Format(Resources.WorkstationIsOff, networkNumber, innerNetworkIdentifier);
-            WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.Skipped, ConverterMessageType.Information, skippingMessage, null, null));
+            WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.General, ConverterMessageType.Information, skippingMessage, null, null));
         }
 
         private void UpdateWorkstation(

@@ -106,13 +106,44 @@ namespace Lantevan.WinNcc.EntityTranslators
 			TEntity result = default(TEntity);
 			switch (dto.ActionType)
 			{
-				case ActionType.CreateNew:
+				case ActionType.Add:
 					result = CreateNewEntity(dto);
 					break;
 			}
 
 
 			return result;
+		}
+
+		/// <summary>
+		/// Преобразует объект передачи данных в объект сущности.
+		/// </summary>
+		/// <param name="dto">Объект передачи данных.</param>
+		/// <returns>Объект сущности.</returns>
+		public System.Data.Entity.Core.Objects.DataClasses.EntityObject ConvertDtoToEntityObject(BaseDto dto)
+		{
+			if (!(dto is TDto typedDto))
+			{
+				throw new ArgumentException(string.Format(Properties.Resources.WrongDtoTypeExceptionMessage, dto?.GetType().Name), DtoParameterName);
+			}
+
+			return ConvertToEntity(typedDto);
+		}
+
+		/// <summary>
+		/// Преобразует объект сущности в объект передачи данных.
+		/// </summary>
+		/// <param name="entity">Объект сущности.</param>
+		/// <param name="convertAggregates">Необходимо ли транслировать агрегированные сущности.</param>
+		/// <returns>Объект передачи данных.</returns>
+		public BaseDto ConvertEntityObjectToDto(INccEntity entity, bool convertAggregates = true)
+		{
+			if (!(entity is TEntity typedEntity))
+			{
+				throw new ArgumentException(string.Format(Properties.Resources.WrongObjectTypeExceptionMessage, entity?.GetType().Name), EntityParameterName);
+			}
+
+			return ConvertToDto(typedEntity, convertAggregates);
 		}
 
 		/// <summary>
@@ -143,12 +174,12 @@ namespace Lantevan.WinNcc.EntityTranslators
 		{
 			// Same Id/action rules as BaseTranslator2: Id <= 0 only for CreateNew and CreateNew
 			// only for Id <= 0.
-			if (dto.Id <= 0 && dto.ActionType != ActionType.CreateNew)
+			if (dto.Id <= 0 && dto.ActionType != ActionType.Add)
 			{
 				throw new ArgumentException(string.Format(Properties.Resources.WrongActionTypeExceptionMessage, "<= 0", "Создание объекта"));
 			}
 
-			if (dto.Id > 0 && dto.ActionType == ActionType.CreateNew)
+			if (dto.Id > 0 && dto.ActionType == ActionType.Add)
 			{
 				throw new WinNccException(string.Format(Properties.Resources.WrongActionTypeExceptionMessage, "> 0", "Создание объекта"));
 			}

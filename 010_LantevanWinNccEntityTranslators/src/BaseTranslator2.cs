@@ -111,22 +111,22 @@ namespace Lantevan.WinNcc.EntityTranslators
             TEntity result;
             switch (dto.ActionType)
             {
-                case ActionType.CreateNew:
+                case ActionType.Add:
                     result = CreateNewEntity(dto);
                     break;
-                case ActionType.Update:
+                case ActionType.Modify:
                     result = ModifyExistingEntity(dto);
                     break;
                 // Unchange and any unknown action type both just load the stored entity by Id;
                 // nothing from the dto is applied to it.
-                case ActionType.Unchange:
+                case ActionType.Nothing:
                 default:
                     result = GetEntity(dto.Id);
                     break;
             }
 
             // запись в бд требуется тогда и только тогда, когда с ней нужно произвести какие-либо изменения
-            if (dto.ActionType != ActionType.Unchange)
+            if (dto.ActionType != ActionType.Nothing)
             {
                 // Save is called for CreateNew, for Update and also for unknown action values,
                 // because only Unchange is excluded.
@@ -134,6 +134,37 @@ namespace Lantevan.WinNcc.EntityTranslators
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Преобразует объект передачи данных в объект сущности.
+        /// </summary>
+        /// <param name="dto">Объект передачи данных.</param>
+        /// <returns>Объект сущности.</returns>
+        public EntityKeyObject ConvertDtoToEntityObject(BaseDto dto)
+        {
+            if (!(dto is TDto typedDto))
+            {
+                throw new ArgumentException(string.Format(Properties.Resources.WrongDtoTypeExceptionMessage, dto?.GetType().Name), DtoParameterName);
+            }
+
+            return ConvertToEntity(typedDto);
+        }
+
+        /// <summary>
+        /// Преобразует объект сущности в объект передачи данных.
+        /// </summary>
+        /// <param name="entity">Объект сущности.</param>
+        /// <param name="convertAggregates">Необходимо ли транслировать агрегированные сущности.</param>
+        /// <returns>Объект передачи данных.</returns>
+        public BaseDto ConvertEntityObjectToDto(INccEntity2 entity, bool convertAggregates = true)
+        {
+            if (!(entity is TEntity typedEntity))
+            {
+                throw new ArgumentException(string.Format(Properties.Resources.WrongObjectTypeExceptionMessage, entity?.GetType().Name), EntityParameterName);
+            }
+
+            return ConvertToDto(typedEntity, convertAggregates);
         }
 
         /// <summary>
@@ -239,12 +270,12 @@ namespace Lantevan.WinNcc.EntityTranslators
         {
             // Rule: Id <= 0 is allowed only for CreateNew, and CreateNew is allowed only for Id <=
             // 0. The two cases throw different exception types.
-            if (dto.Id <= 0 && dto.ActionType != ActionType.CreateNew)
+            if (dto.Id <= 0 && dto.ActionType != ActionType.Add)
             {
                 throw new ArgumentException(string.Format(Properties.Resources.WrongActionTypeExceptionMessage, "<= 0", "Создание объекта"));
             }
 
-            if (dto.Id > 0 && dto.ActionType == ActionType.CreateNew)
+            if (dto.Id > 0 && dto.ActionType == ActionType.Add)
             {
                 throw new WinNccException(string.Format(Properties.Resources.WrongActionTypeExceptionMessage, "> 0", "Создание объекта"));
             }

@@ -1,6 +1,6 @@
+using System;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Edm;
-using Lantevan.WinNcc.EntityTranslators.Attributes;
 
 namespace Lantevan.WinNcc.EntityTranslators
 {
@@ -12,6 +12,12 @@ namespace Lantevan.WinNcc.EntityTranslators
 		public ConfigurationSettingsTranslator(IEntityRepository repository, ILicenseContainer licenseContainer)
 			: base(repository, licenseContainer)
 		{
+		}
+
+		protected override ConfigSettings CreateNewEntity(ConfigurationSettingsForNetworkNodeDto dto)
+		{
+			// Settings are created through their network node, never from transfer data.
+			throw new InvalidOperationException("Невозможно создать новые настройки из dto.");
 		}
 
 		protected override void FillDataFromEntityToDto(ConfigSettings entity, ConfigurationSettingsForNetworkNodeDto dto)

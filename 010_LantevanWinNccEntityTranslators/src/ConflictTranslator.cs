@@ -5,7 +5,7 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.QueryObjects;
-using Lantevan.WinNcc.Core.SerializerHelper;
+using static Lantevan.WinNcc.Core.SerializerHelper;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.NHibernate.Extensions;
 
@@ -53,7 +53,7 @@ namespace Lantevan.WinNcc.EntityTranslators
             dto.ConflictType = GetConflictType(entity);
             // Grouping-chain conflicts get no flat participant list here. Their participants are
             // rebuilt chain by chain from Properties in FillProperties.
-            if (dto.ConflictType.ConflictTypeNumber != ConflictTypeNumber.IntersectingChainOfGroupingAllocation)
+            if (dto.ConflictType.ConflictTypeNumber != ConflictTypeNumber.UnlinkedSegments)
                 dto.Participants = GetParticipants(entity.Participants);
 
             // This runs after ConflictType is assigned, because FillProperties branches on
@@ -77,19 +77,19 @@ namespace Lantevan.WinNcc.EntityTranslators
             // holds for grouping-chain conflicts too.
             if (string.IsNullOrEmpty(entity.Properties) || string.IsNullOrWhiteSpace(entity.Properties)) return;
 
-            if (dto.ConflictType.ConflictTypeNumber == ConflictTypeNumber.IntersectingChainOfGroupingAllocation)
+            if (dto.ConflictType.ConflictTypeNumber == ConflictTypeNumber.UnlinkedSegments)
             {
                 // Properties holds one list of network node IDs per chain. Each chain becomes its
                 // own list of participant DTOs, and the lists are re-serialized into
                 // dto.Properties in the same outer order.
-                var idsInChains = entity.Properties.Deserialize<IEnumerable<IEnumerable<int>>>();
+                var idsInChains = DataContractSerializer.Deserialize<IEnumerable<IEnumerable<int>>>(entity.Properties);
                 var participantsDtoChains = new List<List<ParticipantDto>>();
                 foreach (var idsInChain in idsInChains)
                 {
                     var networkNodesInChain = GetNetworkNodesById(idsInChain);
                     participantsDtoChains.Add(GetParticipants(networkNodesInChain).ToList());
                 }
-                dto.Properties = participantsDtoChains.Serialize();
+                dto.Properties = DataContractSerializer.Serialize(participantsDtoChains);
                 return;
             }
 
@@ -120,10 +120,10 @@ namespace Lantevan.WinNcc.EntityTranslators
         /// <returns>Сетевые узлы с переданными идентификаторами.</returns>
         private IEnumerable<NetworkNode> GetNetworkNodesById(IEnumerable<int> networkNodesIds)
         {
-            var queryObject = new QueryObject(DomainModel.NetworkNodeType);
+            var queryObject = new QueryObject(DomainModel.NetworkNode);
             // The ID list is materialized before it goes to the filter, so the caller's sequence
             // is enumerated only once here. An empty chain yields a filter with no IDs.
-            queryObject.Filters.AddProperty("ID", networkNodesIds.ToList(), FilterOperator.Contains);
+            queryObject.Filters.AddProperty("ID", networkNodesIds.ToList(), FilterOperator.In);
             // Only entities whose real type is NetworkNode are returned. Any other matching entity
             // is dropped from the chain.
             return Repository.GetEntityObjectsByQuery(queryObject).OfRealType<NetworkNode>();
@@ -147,7 +147,7 @@ namespace Lantevan.WinNcc.EntityTranslators
                 {
                     // Users are always reported under the telephone network model, whatever their
                     // own type.
-                    domainModel = DomainModel.TelephoneNetwork;
+                    domainModel = DomainModel.User;
                     // The identifier is the network number and the inner identifier, each as at
                     // least four uppercase hex digits. For example, 18 and 58 give "0012003A". A
                     // value above 0xFFFF takes more digits, so the string is longer than eight

@@ -101,7 +101,7 @@ namespace Lantevan.WinNcc.EntityTranslators
             var coordinator = base.ModifyExistingEntity(dto);
             // Tunnel ranges are replaced only on an edit, matching how the base class handles
             // addresses and DNS names.
-            if (dto.ActionType != ActionType.Edited)
+            if (dto.ActionType != ActionType.Modify)
             {
                 return coordinator;
             }
@@ -127,7 +127,7 @@ namespace Lantevan.WinNcc.EntityTranslators
         {
             // The caller must make sure CoordinatorFirewallSettings is not null, because it is
             // dereferenced for every address.
-            return !dto.IPAddresses.Any(x => dto.CoordinatorFirewallSettings.Settings.AdapterIPAddressType == AdapterIPAddressType.Specified
+            return !dto.IPAddresses.Any(x => dto.CoordinatorFirewallSettings.Settings.AdapterIPAddressType == AdapterIPAddressType.IPAddress
                                           && dto.CoordinatorFirewallSettings.Settings.FirewallAdapterIPAddress == x.Value);
         }
 
@@ -146,7 +146,7 @@ namespace Lantevan.WinNcc.EntityTranslators
             {
                 // This changes the DTO itself, so the caller sees the reset type and the empty
                 // address afterwards.
-                dto.CoordinatorFirewallSettings.Settings.AdapterIPAddressType = AdapterIPAddressType.None;
+                dto.CoordinatorFirewallSettings.Settings.AdapterIPAddressType = AdapterIPAddressType.SetOnNode;
                 dto.CoordinatorFirewallSettings.Settings.FirewallAdapterIPAddress = string.Empty;
             }
         }

@@ -2,7 +2,6 @@ namespace Lantevan.WinNcc.EntityTranslators
 {
     using System;
 
-    using Lantevan.WinNcc.Attributes;
     using Lantevan.WinNcc.Contracts.Dto;
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.Edm.NHibernate;

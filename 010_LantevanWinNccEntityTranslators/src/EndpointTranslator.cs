@@ -119,7 +119,7 @@ namespace Lantevan.WinNcc.EntityTranslators
         protected override Endpoint ModifyExistingEntity(EndpointDto dto)
         {
             var entity = base.ModifyExistingEntity(dto);
-            if (dto.ActionType == ActionType.Update)
+            if (dto.ActionType == ActionType.Modify)
                 FillTunnelIpRanges(dto, entity);
             return entity;
         }

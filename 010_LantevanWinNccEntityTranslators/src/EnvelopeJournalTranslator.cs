@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Lantevan.WinNcc.Contracts.Dto;
@@ -21,6 +22,11 @@ namespace Lantevan.WinNcc.EntityTranslators
         public EnvelopeJournalTranslator(IJournalRepository repository, ILicenseContainer licenseContainer)
             : base(repository, licenseContainer)
         {
+        }
+
+        protected override EnvelopeJournal CreateNewEntity(EnvelopeJournalDto dto)
+        {
+            throw new InvalidOperationException("Невозможно создать новый журнал конвертов из dto.");
         }
 
         protected override void FillDataFromEntityToDto(EnvelopeJournal entity, EnvelopeJournalDto dto)

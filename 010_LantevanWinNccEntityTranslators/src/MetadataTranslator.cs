@@ -35,7 +35,7 @@ namespace Lantevan.WinNcc.EntityTranslators
             {
                 // String metadata is returned as its Value in both directions, with no separate
                 // DTO type.
-                return ((StringMetadata)dto).Value;
+                return new StringMetadata(((StringMetadata)dto).Value);
             }
 
             if (dto is NetworkNodesDtoMetadata)
@@ -63,7 +63,7 @@ namespace Lantevan.WinNcc.EntityTranslators
             // типы с конкретным значением для строковых метаданных.
             if (entity is StringMetadata)
             {
-                return ((StringMetadata)entity).Value;
+                return new StringMetadata(((StringMetadata)entity).Value);
             }
 
             var genericMetadata = entity as GenericMetadata<NetworkNode[]>;
@@ -84,9 +84,9 @@ namespace Lantevan.WinNcc.EntityTranslators
         {
             // One translator per node type is created once for the whole list and disposed when
             // enumeration ends.
-            using (var coordinatorTranslator = ServiceLocator.Current.CreateTranslator2(DomainModel.VocabularyCoordinator))
-            using (var workstationTranslator = ServiceLocator.Current.CreateTranslator2(DomainModel.VocabularyWorkstation))
-            using (var endpointTranslator = ServiceLocator.Current.CreateTranslator2(DomainModel.VocabularyEndpoint))
+            using (var coordinatorTranslator = ServiceLocator.Current.CreateTranslator2(DomainModel.Coordinator))
+            using (var workstationTranslator = ServiceLocator.Current.CreateTranslator2(DomainModel.Workstation))
+            using (var endpointTranslator = ServiceLocator.Current.CreateTranslator2(DomainModel.Endpoint))
             {
                 #pragma warning disable 3001
                 foreach (var networkNode in networkNodes)

@@ -1,6 +1,5 @@
 namespace Lantevan.WinNcc.EntityTranslators
 {
-    using Lantevan.WinNcc.Attributes;
     using Lantevan.WinNcc.Contracts.Dto;
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.Edm.NHibernate;

@@ -106,7 +106,7 @@ namespace Lantevan.WinNcc.EntityTranslators
                     NetworkName = dnsServer.NetworkNode.Network.Name,
                     NetworkNumber = dnsServer.NetworkNode.NetworkNumber,
                     NetworkNodeInnerId = dnsServer.NetworkNode.InnerNetworkIdentifier,
-                    Type = dnsServer.NetworkNode.GetRealType().GetDomainModel(),
+                    Type = DomainModelMapper2.GetDomainModel(dnsServer.NetworkNode.GetRealType()),
                     Address = dnsServer.IpAddress,
                 });
             }
@@ -130,7 +130,7 @@ namespace Lantevan.WinNcc.EntityTranslators
             entity.DnsResolving = dto.DnsResolving;
             // Collections and terminal settings are replaced only for edited nodes; for any other
             // action type only the scalar fields above are copied.
-            if (dto.ActionType == ActionType.Edited)
+            if (dto.ActionType == ActionType.Modify)
             {
                 // The node is marked modified before its child collections are replaced, so the
                 // scalar changes are written even when every collection arrives unchanged.
@@ -173,7 +173,7 @@ namespace Lantevan.WinNcc.EntityTranslators
                 // one, so the last one wins.
                 switch (configurationSettingsDto.SettingsType)
                 {
-                    case ConfigSettingsType.TerminalSettings:
+                    case ConfigSettingsType.ViPNetTerminal:
                         entity.SetConfigSettings(TerminalWrapper.CreateFromXml(configurationSettingsDto.Settings));
                         break;
                 }

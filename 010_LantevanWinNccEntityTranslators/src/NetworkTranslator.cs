@@ -75,7 +75,7 @@ namespace Lantevan.WinNcc.EntityTranslators
             // Only the out value is used: the id of the network control centre registered for the
             // key setup task in this network.
             Repository.IsTaskRegisteredInNetwork(
-                AppliedTaskNumber.KeySetupControl, entity.Id, out nccId);
+                AppliedTaskNumber.Ncc, entity.Id, out nccId);
             // Zero is the default of the out value and is read as no registered centre, so it
             // becomes null; an id of 0 could never be reported.
             dto.NccId = nccId != default(int) ? (int?)nccId : null;

@@ -1,3 +1,4 @@
+using System;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Edm;
 
@@ -8,6 +9,12 @@ namespace Lantevan.WinNcc.EntityTranslators
     {
         public SystemUserTranslator(IEntityRepository repository, ILicenseContainer licenseContainer)
             : base(repository, licenseContainer) { }
+
+        protected override SystemUser CreateNewEntity(SystemUserDto dto)
+        {
+            // System users are created by the dedicated service call, never from transfer data.
+            throw new InvalidOperationException("Невозможно создать нового пользователя системы из dto.");
+        }
 
         /// <summary>
         /// Only Description is written from the client; login, password change date and the forced

@@ -48,7 +48,7 @@ namespace Lantevan.WinNcc.EntityTranslators
             // always holds a template rather than null.
             entity.SetTemplate(
                 dto.TemplateContent == null
-                    ? new Contracts.Templates.Template(Contracts.Enumerations.TemplateNodeType.Container)
+                    ? new Contracts.Templates.Template(Contracts.Enumerations.TemplateNodeType.Any)
                     : TemplateSerializer.FromXml(dto.TemplateContent));
 
             // Unlike CreateNewEntity, the fetched addresses are assigned in repository order, not
@@ -86,7 +86,7 @@ namespace Lantevan.WinNcc.EntityTranslators
                         NetworkName = dnsServer.NetworkNode.Network.Name,
                         NetworkNodeInnerId = dnsServer.NetworkNode.InnerNetworkIdentifier,
                         NetworkNumber = dnsServer.NetworkNode.NetworkNumber,
-                        Type = dnsServer.NetworkNode.GetRealType().GetDomainModel(),
+                        Type = DomainModelMapper2.GetDomainModel(dnsServer.NetworkNode.GetRealType()),
                         Address = dnsServer.IpAddress
                     });
             }
@@ -101,7 +101,7 @@ namespace Lantevan.WinNcc.EntityTranslators
                         NetworkName = winsServer.NetworkNode.Network.Name,
                         NetworkNodeInnerId = winsServer.NetworkNode.InnerNetworkIdentifier,
                         NetworkNumber = winsServer.NetworkNode.NetworkNumber,
-                        Type = winsServer.NetworkNode.GetRealType().GetDomainModel(),
+                        Type = DomainModelMapper2.GetDomainModel(winsServer.NetworkNode.GetRealType()),
                         Address = winsServer.IpAddress
                     });
             }
@@ -124,7 +124,7 @@ namespace Lantevan.WinNcc.EntityTranslators
             // always holds a template rather than null.
             entity.SetTemplate(
                 dto.TemplateContent == null
-                    ? new Contracts.Templates.Template(Contracts.Enumerations.TemplateNodeType.Container)
+                    ? new Contracts.Templates.Template(Contracts.Enumerations.TemplateNodeType.Any)
                     : TemplateSerializer.FromXml(dto.TemplateContent));
 
             // Ids are kept in DTO order so the fetched addresses can be reordered to it below; ids
@@ -177,7 +177,7 @@ namespace Lantevan.WinNcc.EntityTranslators
                         NetworkName = dnsServer.NetworkNode.Network.Name,
                         NetworkNodeInnerId = dnsServer.NetworkNode.InnerNetworkIdentifier,
                         NetworkNumber = dnsServer.NetworkNode.NetworkNumber,
-                        Type = dnsServer.NetworkNode.GetRealType().GetDomainModel(),
+                        Type = DomainModelMapper2.GetDomainModel(dnsServer.NetworkNode.GetRealType()),
                         Address = dnsServer.IpAddress,
                         DnsSegmentId = dnsServer.DnsSegment == null
                             ? null
@@ -198,7 +198,7 @@ namespace Lantevan.WinNcc.EntityTranslators
                         NetworkName = winsServer.NetworkNode.Network.Name,
                         NetworkNodeInnerId = winsServer.NetworkNode.InnerNetworkIdentifier,
                         NetworkNumber = winsServer.NetworkNode.NetworkNumber,
-                        Type = winsServer.NetworkNode.GetRealType().GetDomainModel(),
+                        Type = DomainModelMapper2.GetDomainModel(winsServer.NetworkNode.GetRealType()),
                         Address = winsServer.IpAddress
                     });
             }
@@ -224,7 +224,7 @@ namespace Lantevan.WinNcc.EntityTranslators
             // always holds a template rather than null.
             entity.SetTemplate(
                 dto.TemplateContent == null
-                    ? new Contracts.Templates.Template(Contracts.Enumerations.TemplateNodeType.Container)
+                    ? new Contracts.Templates.Template(Contracts.Enumerations.TemplateNodeType.Any)
                     : TemplateSerializer.FromXml(dto.TemplateContent));
 
             FillDnsServersFromDtoToEntity(dto, entity);

@@ -87,7 +87,7 @@ namespace Lantevan.WinNcc.EntityTranslators
             var entity = base.ModifyExistingEntity(dto);
             // Aliases are replaced only on Update and only when the AbortAggregateModification
             // flag is clear; other actions keep the stored aliases.
-            if (dto.ActionType == ActionType.Update && (dto.ActionParameter & ActionParameters.AbortAggregateModification) != ActionParameters.AbortAggregateModification)
+            if (dto.ActionType == ActionType.Modify && (dto.ActionParameter & ActionParameterForUserDto.IsUserAliasesNotChanged) != ActionParameterForUserDto.IsUserAliasesNotChanged)
             {
                 IList<UserAlias> entityAliases = new List<UserAlias>();
                 foreach (var dtoAlias in dto.UserAliases)

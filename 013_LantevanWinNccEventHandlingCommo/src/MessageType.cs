@@ -133,5 +133,17 @@ namespace Lantevan.WinNcc.EventHandling.Common
         /// </summary>
         [EnumMember]
         ObjectCoordinatesAreEqual = 20,
+
+        /// <summary>
+        /// Свойства узла переданы с узла распространения
+        /// </summary>
+        [EnumMember]
+        PropertiesOverridedByDistributionNode = 21,
+
+        /// <summary>
+        /// Требуется проверить свойства новых узлов во всех открытых сетях
+        /// </summary>
+        [EnumMember]
+        NeedToCheckPropertiesInAllOpenNetworks = 22,
     }
 }

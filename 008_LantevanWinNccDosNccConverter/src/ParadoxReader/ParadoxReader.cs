@@ -22,6 +22,7 @@ namespace Lantevan.WinNcc.DosNccConverter.ParadoxReader
 
         public byte[] Data { get; set; }
         public ParadoxFile File { get; set; }
+        public UInt16 NextBlock { get { return nextBlock; } }
         public int RecordCount { get; private set; }
 
         #endregion

@@ -20,6 +20,7 @@ namespace Lantevan.WinNcc.ServerDependencies
 	using Lantevan.WinNcc.Edm.NHibernate.Maps;
 	using Lantevan.WinNcc.Edm.Repositories;
 	using Lantevan.WinNcc.EntityTranslators;
+	using Lantevan.WinNcc.Envelopes.EnvelopeBuilder;
 	using Lantevan.WinNcc.EventHandling.Common;
 	using Lantevan.WinNcc.Journals;
 	using Lantevan.WinNcc.Journals.AuditLogging;
@@ -92,6 +93,7 @@ namespace Lantevan.WinNcc.ServerDependencies
 					ServiceLocator.Current.RegisterType<DirectoriesManagerFactory, DirectoriesManagerFactory>();
 					ServiceLocator.Current.RegisterType<ISettingsManager, ServerSettingsManager>();
 					ServiceLocator.Current.RegisterType<IEnvelopeWrapper, EnvelopeWrapperBase>();
+					ServiceLocator.Current.RegisterType<IEnvelopeBuilder, EnvelopeBuilderBase>();
 					ServiceLocator.Current.RegisterType<IInstallationDateHelper, ServerInstallationDateHelper>();
 					ServiceLocator.Current.RegisterType<LicenseRegFileParser, LicenseRegFileParser>();
 					ServiceLocator.Current.RegisterType<ILicenseGenerator, RegLicenseGenerator>();
@@ -103,6 +105,8 @@ namespace Lantevan.WinNcc.ServerDependencies
 					// registration above remains the default for IJournalRequestProcessor.
 					ServiceLocator.Current.RegisterType<IJournalRequestProcessor, AuditJournalRequestProcesssor>("Audit");
 					ServiceLocator.Current.RegisterType<IRequestInfo, WcfRequestInfo>();
+					// Resolve<LicenseContainer> must get the same instance (Unity 5 keys lifetimes by the registered type).
+					ServiceLocator.Current.RegisterType<LicenseContainer>(new ContainerControlledLifetimeManager());
 					ServiceLocator.Current.RegisterType<ILicenseContainer, LicenseContainer>(
 						new ContainerControlledLifetimeManager());
 					ServiceLocator.Current.RegisterType<IUserSessionManager, UserSessionManager>(

@@ -19,13 +19,13 @@ namespace Lantevan.WinNcc.WinNcc.Converters
                     return Resources.BusinessMail;
                 case AppliedTaskNumber.Dispatcher:
                     return Resources.Dispatcher;
-                case AppliedTaskNumber.VpnClient:
+                case AppliedTaskNumber.IPLir:
                     return Resources.vpnClient;
-                case AppliedTaskNumber.VpnGateWay:
+                case AppliedTaskNumber.IPAddrServer:
                     return Resources.vpnCoorinator;
-                case AppliedTaskNumber.SecurityCommunication:
+                case AppliedTaskNumber.Communication:
                     return isCoordinator ? Resources.CommunicationDescription :Resources.CommunicationDescription2;
-                case AppliedTaskNumber.CommunicationChannels:
+                case AppliedTaskNumber.CryptoService:
                     // In WPF captions the underscore marks the access key, so the two variants
                     // differ only in which letter is underlined.
                     return isCoordinator ? "_CryptoService" :"Cryp_toService" ;

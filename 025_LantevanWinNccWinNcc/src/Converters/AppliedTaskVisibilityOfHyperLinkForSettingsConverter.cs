@@ -18,10 +18,10 @@ namespace Lantevan.WinNcc.WinNcc.Converters
         /// </summary>
         private readonly AppliedTaskNumber[] codes = new[]
         {
-            AppliedTaskNumber.CommunicationChannels, 
-            AppliedTaskNumber.VpnClient, 
-            AppliedTaskNumber.SecurityCommunication, 
-            AppliedTaskNumber.VpnGateWay, 
+            AppliedTaskNumber.CryptoService, 
+            AppliedTaskNumber.IPLir, 
+            AppliedTaskNumber.Communication, 
+            AppliedTaskNumber.IPAddrServer, 
         };
         protected override Visibility Convert(AppliedTaskElement value, Type targetType, object parameter, CultureInfo culture)
         {

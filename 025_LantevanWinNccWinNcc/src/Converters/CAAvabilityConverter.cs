@@ -42,7 +42,7 @@ namespace Lantevan.WinNcc.WinNcc.Converters
 						// The member value is compared as text, so an int 0 and the string "0"
 						// both count.
 						var isTotalCA = caUsage.ToString() == "0";
-						if (isTotalCA && selectedProperty.Category == Contracts.Enumerations.LicenseCategory.CA)
+						if (isTotalCA && selectedProperty.Category == Contracts.Enumerations.LicenseCategory.ParametersAdditionRoles)
 						{
 							return true;
 						}

@@ -22,11 +22,11 @@ namespace Lantevan.WinNcc.WinNcc.Converters
                 var config = configuration.Value;
                 switch (config)
                 {
-                    case ConfigurationType.InternetAccess:
+                    case ConfigurationType.K1:
                         return Resources.forConfigurationOpenInternet;
-                    case ConfigurationType.MainConfiguration:
+                    case ConfigurationType.K0:
                         return Resources.forMainConfiguration;
-                    case ConfigurationType.AllConfigurations:
+                    case ConfigurationType.Any:
                         return Resources.forAllConfigurations;
                 }
             }

@@ -17,15 +17,15 @@ namespace Lantevan.WinNcc.WinNcc.Converters
 				var firewall = (SelectedFirewall) value;
 				switch (firewall)
 				{
-					case SelectedFirewall.CoordinatorAsFirewall:
+					case SelectedFirewall.Coordinator:
 						return Resources.coordinatorAsFirewall;
-					case SelectedFirewall.WithDynamicNat:
+					case SelectedFirewall.DynamicNAT:
 						return Resources.withDynamicNAT;
-					case SelectedFirewall.WithStaticNat:
+					case SelectedFirewall.StaticNAT:
 						return Resources.withStaticNAT;
-					case SelectedFirewall.AccordingToIpAddress:
+					case SelectedFirewall.RequestOnIPServer:
 						return Resources.accordingToParametersOfIPAddressServerOfClient;
-					case SelectedFirewall.Inactive:
+					case SelectedFirewall.None:
 						return Resources.DoNotUse;
 				}
 			}

@@ -23,7 +23,7 @@ namespace Lantevan.WinNcc.WinNcc.Converters
                 {
                     case NetworkNodeDisposition.DividedByFirewall:
                         return Resources.DividedByFirewall;
-                    case NetworkNodeDisposition.ForOneProtectedLocalNetwork:
+                    case NetworkNodeDisposition.InOneLocalNetwork:
                         return Resources.inOneLocalNetwork;
                     case NetworkNodeDisposition.NotSet:
                         return Resources.notSet;

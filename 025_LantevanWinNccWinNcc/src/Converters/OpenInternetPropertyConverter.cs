@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Data;
-using Lantevan.WinNcc.Communication.Client.DataContracts;
 using Lantevan.WinNcc.Contracts.FirewallSettings;
 using Lantevan.WinNcc.Contracts.Metadata;
 

@@ -132,7 +132,7 @@ namespace UIClient
 
 			switch (isGoodConnection)
 			{
-				case TestConnectionResult.IncorectServerVersion:
+				case TestConnectionResult.IncorrectBuildVersion:
 					{
 						GetCurrentCultureFromServer(connectionHelper);
 						var version = Assembly.GetExecutingAssembly().GetName().Version;
@@ -154,8 +154,8 @@ namespace UIClient
 						}
 						break;
 					}
-				case TestConnectionResult.ConnectionWasLost:
-				case TestConnectionResult.CannotGetServerVersion:
+				case TestConnectionResult.CommunicationException:
+				case TestConnectionResult.TimeoutException:
 					{
 						if (!ShowConnectionDialog())
 						{
