@@ -482,12 +482,12 @@ namespace Lantevan.WinNcc.Hosting
         private void UpdateDbVersion()
         {
             serverStateService.EnableDbBlock(
-                extCreateReason: "Восстановление БД",
-                blockHolderUid: Guid.Empty,
-                processId: Guid.Empty,
-                state: InternalLockState.DbUpdate, // в этом состоянии менеджер не стартует.
-                needToInitClient: false,
-                timeout: 60000); // таймаут операции 60 сек
+                blockMessage: "Восстановление БД",
+                sessionId: Guid.Empty,
+                requestId: Guid.Empty,
+                lockState: InternalLockState.UpdateDataStructure, // в этом состоянии менеджер не стартует.
+                shouldNotifyClient: false,
+                timeOut: 60000); // таймаут операции 60 сек
 
             using (var uow = new UnitOfWork())
             {
@@ -537,7 +537,7 @@ namespace Lantevan.WinNcc.Hosting
                     uow.Commit();
                 }
 
-                if (formatVersion < Lantevan.WinNcc.Contracts.License.FormatVersion.V3)
+                if (formatVersion < Lantevan.WinNcc.Contracts.License.FormatVersion.Version3)
                 {
                     UpdateStateWatcher();
                 }

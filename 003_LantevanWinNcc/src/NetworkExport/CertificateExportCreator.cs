@@ -25,9 +25,9 @@ namespace Lantevan.WinNcc.NetworkExport
         /// </summary>
         public override IEnumerable<FileContainer> CreateExportData(string fileName)
         {
-            const DomainModel expectedModel = DomainModel.CertificateFiles;
+            const DomainModel expectedModel = DomainModel.KcaCertificateFile;
             var exportedFiles = new List<FileContainer>();
-            using (var unitOfWork = new UnitOfWork(null))
+            using (var unitOfWork = new UnitOfWork())
             {
                 var repository = new EntityRepository(unitOfWork);
                 var query = new QueryObject(expectedModel);

@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.NetworkExport
         {            
         }
 
-        public override void ProcessRequest(NetworkExportRequest request, ExportOperationType operationType = ExportOperationType.CreateExport)
+        public override void ProcessRequest(NetworkExportRequest request, ExportOperationType operationType = ExportOperationType.Create)
         {
             // The handler is attached on every call and never detached, so calling ProcessRequest
             // twice on the same builder reports each error message twice.
@@ -52,7 +52,7 @@ namespace Lantevan.WinNcc.NetworkExport
             int i = 0;
             // Operation type is a flag set; a request may both create and send, and the
             // description reflects sending whenever that flag is present.
-            var actionDescription = operationType.HasFlag(ExportOperationType.SendExportToTrustedNetwork) ? Resources.SendingInformationToNetwork : Resources.InformationCrationForNetwork;
+            var actionDescription = operationType.HasFlag(ExportOperationType.SendViaMftp) ? Resources.SendingInformationToNetwork : Resources.InformationCrationForNetwork;
             foreach (var networkNumber in trustedNetworks)
             {
                 WinNccLogger.WriteDebug($"Началось создание экспорта для сети {networkNumber}", "Export");
@@ -68,14 +68,14 @@ namespace Lantevan.WinNcc.NetworkExport
                 try
                 {
                     i++;
-                    if (operationType.HasFlag(ExportOperationType.CreateExport))
+                    if (operationType.HasFlag(ExportOperationType.Create))
                     {
                         CreateExport(networkNumber);
 
                         LogExportAuditAction(request.SessionId, trustedNetworkName ?? networkNumber.ToString(), networkNumber,
-                            AuditEventType.TrustedExportCreate, AuditEventState.Succeeded);
+                            AuditEventType.ImportCreation, AuditEventState.Success);
                     }
-                    if (operationType.HasFlag(ExportOperationType.SendExportToTrustedNetwork))
+                    if (operationType.HasFlag(ExportOperationType.SendViaMftp))
                     {
                         SendExportViaMftpForTrustedNetwork(request.SessionId, networkNumber);
 
@@ -86,7 +86,7 @@ namespace Lantevan.WinNcc.NetworkExport
                 {
                     // Any failure, including one while sending, is audited as a failed creation.
                     LogExportAuditAction(request.SessionId, trustedNetworkName ?? networkNumber.ToString(), networkNumber,
-                        AuditEventType.TrustedExportCreate, AuditEventState.Failed);
+                        AuditEventType.ImportCreation, AuditEventState.Fault);
                     WinNccLogger.WriteError(e, "Export");
                 }
             }
@@ -132,7 +132,7 @@ namespace Lantevan.WinNcc.NetworkExport
                 // The export content is held in memory; it is not read from disk.
                 var fileContainer = new FileContainer(export.FileName, new System.IO.MemoryStream(export.Content));
 
-                var queryObject = new QueryObject(DomainModel.NetworkNodes | DomainModel.LocalEdms, false, false);
+                var queryObject = new QueryObject(DomainModel.NetworkNode | DomainModel.None, false, false);
                 var nccId = GetNccForNetwork(network, Repository);
                 queryObject.Filters["Id"] = nccId;
                 // First throws if no node matches, which lands in the catch below and is audited
@@ -147,14 +147,14 @@ namespace Lantevan.WinNcc.NetworkExport
                 Repository.Save();
 
                 LogExportAuditAction(sessionId, trustedNetworkName, trustedNetworkNumber,
-                    AuditEventType.TrustedExportSend, AuditEventState.Succeeded);
+                    AuditEventType.ImportSend, AuditEventState.Success);
             }
             catch (Exception e)
             {
                 WinNccLogger.WriteError(e, "Export");
                 Notifier.NotifyAboutError(e);
                 LogExportAuditAction(sessionId, trustedNetworkName ?? trustedNetworkNumber.ToString(),
-                    trustedNetworkNumber, AuditEventType.TrustedExportSend, AuditEventState.Failed);
+                    trustedNetworkNumber, AuditEventType.ImportSend, AuditEventState.Fault);
             }
         }
     }

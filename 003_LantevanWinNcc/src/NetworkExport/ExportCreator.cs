@@ -75,7 +75,7 @@ namespace Lantevan.WinNcc.NetworkExport
                 // several licenses only the first found is used.
                 var licenseForAnyNetworkQuery = new QueryObject(DomainModel.License)
                 {
-                    Filters = { { "Network.Id", trustedNetworkId } },
+                    Filters = { ["Network.Id"] = trustedNetworkId },
                 };
 
                 // OfRealType filters the result to License entities before taking the first one.
@@ -100,7 +100,7 @@ namespace Lantevan.WinNcc.NetworkExport
                 // Filtering by Id yields at most one network; an unknown id makes First throw.
                 var queryObject = new QueryObject(model)
                 {
-                    Filters = { { "Id", trustedNetworkId } },
+                    Filters = { ["Id"] = trustedNetworkId },
                 };
 
                var network =  repository.GetEntityObjectsByQuery<Network>(queryObject).First();

@@ -11,7 +11,6 @@ using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Loaders;
 using Lantevan.WinNcc.Edm.Repositories;
-using Lantevan.WinNcc.EventHandling.Common.Exceptions;
 using Lantevan.WinNcc.Exceptions;
 using Lantevan.WinNcc.Journals.AuditLogging;
 using Lantevan.WinNcc.ServiceLocation;
@@ -93,7 +92,7 @@ namespace Lantevan.WinNcc.NetworkExport
 
             // Export is created only for a network whose export status is Required; otherwise an
             // error is reported and nothing is saved.
-            if (exportObject == null || exportObject.ExportStatus != ExportStatus.Required)
+            if (exportObject == null || exportObject.ExportStatus != ExportStatus.RequireCreating)
             {
                 Notifier.NotifyAboutError(String.Format(Resources.ExportCannotBeCreated, network.Number));
                
@@ -105,7 +104,7 @@ namespace Lantevan.WinNcc.NetworkExport
             // A missing license does not block the export; only a dealer license whose constraints
             // are not distributed does.
             var license = Repository.GetEntityObjectsByQuery(query).OfRealType<License>().FirstOrDefault();
-            if (license != null && license.LicenseType == LicenseType.Dealer && license.Content.IsLicenseNotDistributed())
+            if (license != null && license.LicenseType == LicenseType.OwnMain && license.Content.IsLicenseNotDistributed())
             {
                 Notifier.NotifyAboutError(String.Format(Resources.LicenseConstraintsNotSetForGivenNetwork, network.Number));
 
@@ -144,7 +143,7 @@ namespace Lantevan.WinNcc.NetworkExport
             int ccdNumber;
             // A zero number means the task is not registered in the network, which is rejected as
             // a business rule error.
-            repository.IsTaskRegisteredInNetwork(AppliedTaskNumber.SDN, network.Id, out ccdNumber);
+            repository.IsTaskRegisteredInNetwork(AppliedTaskNumber.Ncc, network.Id, out ccdNumber);
             if (ccdNumber == 0)
             {
                 throw new BusinessRuleException(Resources.TrustedNetworkNccNotSet);

@@ -29,7 +29,7 @@ namespace Lantevan.WinNcc.NetworkExport
         {
         }
 
-        public override void ProcessRequest(InitialNetworkExportRequest request, ExportOperationType operationType = ExportOperationType.CreateExport)
+        public override void ProcessRequest(InitialNetworkExportRequest request, ExportOperationType operationType = ExportOperationType.Create)
         {
             // Progress is reported as index plus one because step zero is the network creation
             // reported in CreateNetwork.
@@ -55,7 +55,7 @@ namespace Lantevan.WinNcc.NetworkExport
                 CreateExport(request.NetworkNumber);
                 var cache = ServiceLocator.Current.Resolve<IEventsCache>();
                 // Informs cached clients that the directory entry for this network changed.
-                cache.Add(new ObjectEventData(network.Id, DomainModel.Directories, DomainEventType.Edit, null));
+                cache.Add(new ObjectEventData(network.Id, DomainModel.Network, DomainEventType.Modified, null));
             }
             catch (Exception e)
             {
@@ -72,13 +72,8 @@ namespace Lantevan.WinNcc.NetworkExport
         {
             // These conflict types are excluded; every other value of the enum is checked, so new
             // enum members are checked automatically.
-            var importantTypes = new[]
-            {
-                ConflictTypeNumber.UnusedGTPAddress,
-                ConflictTypeNumber.UnusedIPv4Subnet,
-                ConflictTypeNumber.UnusedIPv6Subnet,
-                ConflictTypeNumber.NodesForRepair
-            };
+            // Типы UnusedGTPAddress, UnusedIPv4Subnet, UnusedIPv6Subnet и NodesForRepair в ConflictTypeNumber отсутствуют.
+            var importantTypes = new ConflictTypeNumber[0];
 
             var usersChoiceTypes = Enum.GetValues(typeof(ConflictTypeNumber))
                 .OfType<ConflictTypeNumber>()
@@ -134,7 +129,7 @@ namespace Lantevan.WinNcc.NetworkExport
                 scope.Complete();
             }
 
-            Notifier.NotifyAboutOperationProgress(Resources.StoringDataOnTrustedNetworkAndExportedObjects);
+            Notifier.NotifyAboutNextOperationProgress(Resources.StoringDataOnTrustedNetworkAndExportedObjects, null);
             return network;
         }
 
@@ -144,7 +139,7 @@ namespace Lantevan.WinNcc.NetworkExport
         /// </summary>
         private void CheckLoadedNetwork(Network network)
         {
-            var query = new QueryObject(DomainModel.Directories, false, false);
+            var query = new QueryObject(DomainModel.Network, false, false);
             query.Filters["IsOwnNetwork"] = true;
             // Assumes the own network exists; a missing own network fails on the parent checks.
             var ownNetwork = Repository.GetEntityObjectsByQuery(query).OfRealType<Network>().FirstOrDefault();
@@ -190,7 +185,7 @@ namespace Lantevan.WinNcc.NetworkExport
             
             foreach (var group in groups)
             {
-                var query2 = new QueryObject(DomainModel.NetworkObjects | DomainModel.LocalEdms, false, false);
+                var query2 = new QueryObject(DomainModel.NetworkObject | DomainModel.None, false, false);
                 query2.Filters.AddProperty("Id", group);
 
                 var ojb = Repository.GetEntityObjectsByQuery(query2).OfType<NetworkObject>().ToArray();
@@ -223,14 +218,14 @@ namespace Lantevan.WinNcc.NetworkExport
 
                 Repository.Add(network);
 
-                LogExportAuditAction(request.SessionId, request.NetworkName, request.NetworkNumber, AuditEventType.TrustedExportImport,
-                    AuditEventState.Succeeded);
+                LogExportAuditAction(request.SessionId, request.NetworkName, request.NetworkNumber, AuditEventType.TrustedNetworkAddition,
+                    AuditEventState.Success);
 
                 return network;
             }
             catch
             {
-                LogExportAuditAction(request.SessionId, request.NetworkName, request.NetworkNumber, AuditEventType.TrustedExportImport, AuditEventState.Failed);
+                LogExportAuditAction(request.SessionId, request.NetworkName, request.NetworkNumber, AuditEventType.TrustedNetworkAddition, AuditEventState.Fault);
                 throw;
             }
         }

@@ -107,7 +107,7 @@ namespace Lantevan.WinNcc.NetworkExport
 					// CreateTypes keeps these attributes only when the network has a parent, so
 					// this filter applies on top of that to drop them again unless the network
 					// type is AbonentCenter.
-					if (networkExportAttribute.OnlyForDependentNetwork && trustedNetwork.NetworkType != NetworkType.AbonentCenter)
+					if (networkExportAttribute.OnlyForDependentNetwork && trustedNetwork.NetworkType != NetworkType.Dependent)
 						continue;
 
 					try
@@ -262,7 +262,7 @@ namespace Lantevan.WinNcc.NetworkExport
 			// Loaded here only to put the trusted network number into the progress message name;
 			// the generated file itself is named with the own network number.
 			var trustedNetWork = EntityRepository.GetById<Network>(trustedNetworkId);
-			MessageEventArgs e = new MessageEventArgs(ConverterOperationType.GenerateExport, null, null, ConverterMessageType.Information, null)
+			MessageEventArgs e = new MessageEventArgs(ConverterOperationType.Create, null, null, ConverterMessageType.Information, null)
 										{
 											SourceObject =
 												new ObjectEventProxy(
@@ -319,7 +319,7 @@ namespace Lantevan.WinNcc.NetworkExport
 		/// <param name="ex">Ошибка генерации файла экспорта</param>
 		private void RaiseExportMessageGenerated(NetworkExportAttribute attribute, Exception ex)
 		{
-			var e = new MessageEventArgs(ConverterOperationType.GenerateExport, null, null, ConverterMessageType.Information, null)
+			var e = new MessageEventArgs(ConverterOperationType.Create, null, null, ConverterMessageType.Information, null)
 			        	{
 			        		SourceObject = new ObjectEventProxy(attribute.FileName, attribute.StoredProcedureName, 0),
 			        		Message = ex.Message,

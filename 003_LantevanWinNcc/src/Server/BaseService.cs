@@ -87,7 +87,7 @@ namespace Lantevan.WinNcc.Server
 
         public void LogAuditAction(string sourceName, string sourceIdentifier, AuditEventType eventType,
             AuditEventState eventState = AuditEventState.Success, IEnumerable<ParticipantAuditData> participants = null, 
-            DomainModel sourceType = DomainModel.WinNcc)
+            DomainModel sourceType = DomainModel.None)
         {
             using (var logger = ServiceLocator.Current.Resolve<IAuditEventsLogger>())
             {

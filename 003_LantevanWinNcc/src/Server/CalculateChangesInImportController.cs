@@ -5,6 +5,7 @@ namespace Lantevan.WinNcc.Server
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.QueryObject;
+    using Lantevan.WinNcc.Contracts.Requests;
     using Lantevan.WinNcc.EntityTranslators;
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Edm;
@@ -22,14 +23,14 @@ namespace Lantevan.WinNcc.Server
             // A request of another type gives null here, and the next line throws before any try
             // block can catch it.
             CalculateChangesInImportRequest calculateChangesInImportRequest = request as CalculateChangesInImportRequest;
-            var notifier = new OperationProgressNotifier(SingletonEventPublisher.Instance, ServiceLocator.Current.Resolve<IEventsCache>(), sessionId, calculateChangesInImportRequest.RequestId, LongRunningOperationType.ImportAnalyze);
+            var notifier = new OperationProgressNotifier(SingletonEventPublisher.Instance, ServiceLocator.Current.Resolve<IEventsCache>(), sessionId, calculateChangesInImportRequest.RequestId, LongRunningOperationType.CalculateChangesInImport);
             var teamworkNotifier = new BlockOperationNotifier(SingletonEventPublisher.Instance, sessionId, calculateChangesInImportRequest.RequestId);
 
             try
             {
                 // Announces the data-reading block before analysis and the edit block after it;
                 // the edit notice is skipped if anything before it throws.
-                teamworkNotifier.NotifyAboutBlockOperation(BlockOperationType.GetData);
+                teamworkNotifier.NotifyAboutBlockOperation(BlockOperationType.InProgress);
                 notifier.NotifyAboutOperationStarted(1);
                 using (var importAnalyzer = ServiceLocator.Current.Resolve<Communication.Server.NetworkImportManager.ImportAnalyzer>())
                 {
@@ -46,7 +47,7 @@ namespace Lantevan.WinNcc.Server
                 }
 
                 notifier.NotifyAboutOperationCompleted(true);
-                teamworkNotifier.NotifyAboutBlockOperation(BlockOperationType.Edit);
+                teamworkNotifier.NotifyAboutBlockOperation(BlockOperationType.Completed);
             }
             catch (Exception ex)
             {

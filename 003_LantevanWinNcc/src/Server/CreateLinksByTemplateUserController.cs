@@ -9,14 +9,13 @@ using Lantevan.WinNcc.Edm.NHibernate;
 using Lantevan.WinNcc.Contracts.Requests;
 using Lantevan.WinNcc.EventHandling.Server;
 using Lantevan.WinNcc.ServiceLocation;
-using Lantevan.WinNcc.Core.Exceptions;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Unity;
 
 namespace Lantevan.WinNcc.Server
 {
 	/// <summary>
-	/// Контроллер для инициализирующих операций <see cref="LongRunningOperationType.CreateLinksByTemplateUser"/>
+	/// Контроллер для инициализирующих операций <see cref="LongRunningOperationType.LinkByTemplate"/>
 	/// </summary>
 	public class CreateLinksByTemplateUserController : Controller
 	{
@@ -35,7 +34,7 @@ namespace Lantevan.WinNcc.Server
 
 			OperationProgressNotifier operationProgressNotifier = new OperationProgressNotifier(SingletonEventPublisher.Instance,
 				ServiceLocator.Current.Resolve<IEventsCache>(), sessionId, linksByTemplateUserRequest.RequestId,
-				LongRunningOperationType.CreateLinksByTemplateUser);
+				LongRunningOperationType.LinkByTemplate);
 
 			CreateLinksWithDivisionsForTemplateProcessor linksWithDivisionProcessor = new CreateLinksWithDivisionsForTemplateProcessor();
 			CreateLinksWithUsersForTemplateProcessor linksWithUsersProcessor = new CreateLinksWithUsersForTemplateProcessor();
@@ -51,14 +50,14 @@ namespace Lantevan.WinNcc.Server
 			{
 				// The flags are checked independently, so a combined value runs both steps in
 				// order.
-				if (linksByTemplateUserRequest.LinkTemplateType.HasFlag(LinkTemplateType.UserOnDivisionLink)) // связи юзер - подразделение
+				if (linksByTemplateUserRequest.LinkTemplateType.HasFlag(LinkTemplateType.Division)) // связи юзер - подразделение
 				{
 					CreateLinksWithDivisionsForTemplateProcessor divisionLinkProcessor = new CreateLinksWithDivisionsForTemplateProcessor();
 
 					divisionLinkProcessor.Process(sessionId, linksByTemplateUserRequest, linksWithDivision, operationProgressNotifier, dataSource);
 				}
 
-				if (linksByTemplateUserRequest.LinkTemplateType.HasFlag(LinkTemplateType.UserOnUserLink)) // связи юзер - юзер
+				if (linksByTemplateUserRequest.LinkTemplateType.HasFlag(LinkTemplateType.User)) // связи юзер - юзер
 				{
 					CreateLinksWithUsersForTemplateProcessor userLinkProcessor = new CreateLinksWithUsersForTemplateProcessor();
 

@@ -231,16 +231,16 @@ namespace Lantevan.WinNcc.Server
 					// its own case.
 					switch (domainModel)
 					{
-						case DomainModel.Nodes:
+						case DomainModel.NetworkNode:
 							return p.GetAmountOfNodeLinksWithNodesInOtherNetwork(firstNetworkId, secondNetworkId);
 						// The enum member is spelled this way in DomainModel and must match it.
-						case DomainModel.Coordinatos:
+						case DomainModel.Coordinator:
 							return p.GetAmountOfCoordinatorLinksWithCoordinatorsInOtherNetwork(firstNetworkId, secondNetworkId);
-						case DomainModel.Endpoints:
+						case DomainModel.Workstation:
 							return p.GetAmountOfWorkstationLinksWithWorkstationsInOtherNetwork(firstNetworkId, secondNetworkId);
-						case DomainModel.Users:
+						case DomainModel.User:
 							return p.GetAmountOfUserLinksWithUsersAndDivisionsInOtherNetworks(firstNetworkId, secondNetworkId);
-						case DomainModel.Divisions:
+						case DomainModel.Division:
 							return p.GetAmountOfDivisionLinksWithUsersInOtherNetwork(firstNetworkId, secondNetworkId);
 						default:
 							return 0;
@@ -734,7 +734,7 @@ namespace Lantevan.WinNcc.Server
 				{
 					var query = new QueryObject
 					{
-						TargetType = DomainModel.Networks
+						TargetType = DomainModel.Network
 					};
 					// The own network is found by matching its Number filter to the network number
 					// in the licence.

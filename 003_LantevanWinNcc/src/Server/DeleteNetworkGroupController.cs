@@ -4,12 +4,10 @@ using System.Linq;
 using Lantevan.WinNcc.Communication.Server;
 using Lantevan.WinNcc.Communication.Server.Pipelines;
 using Lantevan.WinNcc.Communication.Server.Services;
-using Lantevan.WinNcc.Communication.Server.Wrappers;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Journal;
 using Lantevan.WinNcc.Contracts.Requests;
-using Lantevan.WinNcc.Contracts.Translators;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Extensions;
@@ -47,7 +45,7 @@ namespace Lantevan.WinNcc.Server
                 eventsCache, 
                 sessionId, 
                 request.RequestId, 
-                LongRunningOperationType.DeleteNetworkGroup);
+                LongRunningOperationType.NetworkGroupRemoving);
             using (var repository = ServiceLocator.Current.Resolve<IEntityRepository>())
             {
                 try
@@ -90,19 +88,19 @@ namespace Lantevan.WinNcc.Server
         {
             // Successfully deleted groups are logged as successes, and groups left in the
             // NotConfirmed state as faults; any other state is not logged.
-            IEnumerable<NetworkGroup> groups = result.Where(i => i.Value == AuditEventState.Successed)
+            IEnumerable<NetworkGroup> groups = result.Where(i => i.Value == AuditEventState.Success)
                 .Select(i => i.Key);
 
             foreach (var networkGroup in groups)
             {
-                var auditData = new LogAuditData(sessionId, networkGroup.Name, networkGroup.GetIdentifierForAuditLog(), AuditEventType.DeleteNetworkGroup, null, DomainModel.NetworkManagement);
+                var auditData = new LogAuditData(sessionId, networkGroup.Name, networkGroup.GetIdentifierForAuditLog(), AuditEventType.NetworkGroupDeletion, null, DomainModel.NetworkGroup);
                 LogSuccsessAuditEvent(auditData);
             }
 
-            groups = result.Where(i => i.Value == AuditEventState.NotConfirmed).Select(i => i.Key);
+            groups = result.Where(i => i.Value == AuditEventState.Fault).Select(i => i.Key);
             foreach (var networkGroup in groups)
             {
-                var auditData = new LogAuditData(sessionId, networkGroup.Name, networkGroup.GetIdentifierForAuditLog(), AuditEventType.DeleteNetworkGroup, null, DomainModel.NetworkManagement);
+                var auditData = new LogAuditData(sessionId, networkGroup.Name, networkGroup.GetIdentifierForAuditLog(), AuditEventType.NetworkGroupDeletion, null, DomainModel.NetworkGroup);
                 LogFaultAuditEvent(auditData);
             }
         }

@@ -5,7 +5,6 @@ using Lantevan.WinNcc.Contracts.Requests;
 using Lantevan.WinNcc.Contracts.DataContracts;
 using Lantevan.WinNcc.Contracts.Settings;
 using Lantevan.WinNcc.Core;
-using Lantevan.WinNcc.Core.Exceptions;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Helpers;
 using Lantevan.WinNcc.EventHandling.Common;
@@ -20,7 +19,7 @@ using Unity;
 namespace Lantevan.WinNcc.Server
 {
 	/// <summary>
-	/// Контроллер для инициализирующих операций <see cref="LongRunningOperationType.DeployInitialNetwork"/>
+	/// Контроллер для инициализирующих операций <see cref="LongRunningOperationType.InitialNetworkDeployment"/>
 	/// </summary>
 	public class DeployInitialNetworkController : Controller
 	{
@@ -58,7 +57,7 @@ namespace Lantevan.WinNcc.Server
             try
 			{
 				var notifier = new OperationProgressNotifier(SingletonEventPublisher.Instance, ServiceLocator.Current.Resolve<IEventsCache>(),
-								sessionId, networkDeploymentRequest.RequestId, LongRunningOperationType.DeployInitialNetwork);
+								sessionId, networkDeploymentRequest.RequestId, LongRunningOperationType.InitialNetworkDeployment);
 
 			    // Despite its name, this variable is the deployer. The notifier must be assigned
 			    // before the deployment so that progress gets reported.
@@ -73,7 +72,7 @@ namespace Lantevan.WinNcc.Server
 
 				SingletonEventPublisher.Instance.RaiseEvents(sessionId, networkDeploymentRequest.RequestId, events);
                 
-                var logAuditData = new LogAuditData(sessionId, AuditEventsLoggerConsts.OwnNetworkDescription, JournalHelper.GetNetworkIdentifier(networkId), AuditEventType.CreateOwnNetworkSuccess);
+                var logAuditData = new LogAuditData(sessionId, AuditEventsLoggerConsts.OwnNetworkDescription, JournalHelper.GetNetworkIdentifier(networkId), AuditEventType.InitialNetworkDeployment);
                 LogSuccsessAuditEvent(logAuditData);
 			}
 			catch (Exception exception)
@@ -86,13 +85,13 @@ namespace Lantevan.WinNcc.Server
                 }
 
                 var events = new List<BaseEventData>();
-                WinNccLogger.WriteError(exception, LogCategory.Infrastructure);
+                WinNccLogger.WriteError(exception, WinNccCategory.Infrastructure);
                 events.Add(new InformationData { Message = exception.Message, MessageType = MessageType.Error });
 
                 SingletonEventPublisher.Instance.RaiseEvents(sessionId, networkDeploymentRequest.RequestId, events);
                 // The failure audit uses the same event type as the success path, and
                 // LogFaultAuditEvent records it.
-                var logAuditData = new LogAuditData(sessionId, AuditEventsLoggerConsts.OwnNetworkDescription, JournalHelper.GetNetworkIdentifier(networkId), AuditEventType.CreateOwnNetworkSuccess);
+                var logAuditData = new LogAuditData(sessionId, AuditEventsLoggerConsts.OwnNetworkDescription, JournalHelper.GetNetworkIdentifier(networkId), AuditEventType.InitialNetworkDeployment);
                 LogFaultAuditEvent(logAuditData);
             }
 		}

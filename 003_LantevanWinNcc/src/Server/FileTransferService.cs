@@ -15,7 +15,6 @@ using Lantevan.WinNcc.Contracts.License;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Contracts.Requests;
 using Lantevan.WinNcc.Core;
-using Lantevan.WinNcc.Data;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Common.Contracts;
 using Lantevan.WinNcc.EventHandling.Server;
@@ -60,7 +59,7 @@ namespace Lantevan.WinNcc.Server
         {
             // Both the parameters and any error from the check go to the license processing log
             // category; exceptions from the controller are not caught here and reach the caller.
-            WinNccLogger.WriteMethodParameters(licenseContent, LogCategories.LicenseProcessing);
+            WinNccLogger.WriteMethodParameters(licenseContent, WinNccCategory.LicenseProcessing);
             using (var lController = ServiceLocator.Current.Resolve<LicenseController>())
             {
                 return lController.CheckLicense(licenseContent);
@@ -82,7 +81,7 @@ namespace Lantevan.WinNcc.Server
             // null result rather than an empty stream.
             FileStreamData result = null;
 
-            WinNccLogger.WriteMethodParameters(request);
+            WinNccLogger.WriteMethodParameters(request, "Journal");
             try
             {
                 var envelopeRecordContentProcessor = ServiceLocator.Current.Resolve<EnvelopeRecordContentProcessor>();
@@ -111,7 +110,7 @@ namespace Lantevan.WinNcc.Server
         public FileStreamData GetExportFile(NetworkRequest request)
         {
             // The export category groups these entries with the rest of the export log.
-            WinNccLogger.WriteMethodParameters(request, LogCategories.Export);
+            WinNccLogger.WriteMethodParameters(request, WinNccCategory.Export);
 
             try
             {
@@ -156,7 +155,7 @@ namespace Lantevan.WinNcc.Server
         {
             // Unlike the other license calls, failures here are logged and returned in the result
             // rather than raised as events.
-            WinNccLogger.WriteMethodParameters(licenseContent, LogCategories.LicenseProcessing);
+            WinNccLogger.WriteMethodParameters(licenseContent, WinNccCategory.LicenseProcessing);
 
             try
             {
@@ -167,7 +166,7 @@ namespace Lantevan.WinNcc.Server
             }
             catch (LicenseException ex)
             {
-                WinNccLogger.WriteError(ex, LogCategories.LicenseProcessing);
+                WinNccLogger.WriteError(ex, WinNccCategory.LicenseProcessing);
 
                 // A license error carries its message back to the client so the reason can be
                 // shown.
@@ -180,7 +179,7 @@ namespace Lantevan.WinNcc.Server
             }
             catch (Exception ex)
             {
-                WinNccLogger.WriteError(ex, LogCategories.LicenseProcessing);
+                WinNccLogger.WriteError(ex, WinNccCategory.LicenseProcessing);
 
                 // Any other failure returns ids but no error message, so the client cannot tell it
                 // apart by text; the details are only in the log.
@@ -203,7 +202,7 @@ namespace Lantevan.WinNcc.Server
         /// </returns>
         public FileStreamDataCollection GetLicenseFile(NetworkRequest request)
         {
-            WinNccLogger.WriteMethodParameters(request, LogCategories.LicenseProcessing);
+            WinNccLogger.WriteMethodParameters(request, WinNccCategory.LicenseProcessing);
 
             try
             {
@@ -291,7 +290,7 @@ namespace Lantevan.WinNcc.Server
                 }
                 catch (Exception e)
                 {
-                    WinNccLogger.WriteError(e, "Ошибка при обработке конверта {0}".FormatMessage(information.TransportEnvelopeName), "ReceiveEnvelopes");
+                    WinNccLogger.WriteError(e, string.Format("Ошибка при обработке конверта {0}", information.TransportEnvelopeName), "ReceiveEnvelopes");
                         
                     // After logging with the envelope name, the exception is rethrown so the
                     // caller sees the failure.
@@ -320,7 +319,7 @@ namespace Lantevan.WinNcc.Server
                                                          ServiceLocator.Current.Resolve<IEventsCache>(),
                                                          SessionId,
                                                          request.RequestId,
-                                                         LongRunningOperationType.SoftwareUpdating);
+                                                         LongRunningOperationType.SaveSoftwareUpdate);
 
             try
             {
@@ -330,7 +329,7 @@ namespace Lantevan.WinNcc.Server
                 LogAuditAction(
                     operationNameForAudit,
                     null,
-                    AuditEventType.SoftwareUpdateSubmitted,
+                    AuditEventType.SoftwareUpdateDownload,
                     AuditEventState.Success);
             }
             catch (Exception)
@@ -340,8 +339,8 @@ namespace Lantevan.WinNcc.Server
                 LogAuditAction(
                     operationNameForAudit,
                     null,
-                    AuditEventType.SoftwareUpdateSubmitted,
-                    AuditEventState.Fail);
+                    AuditEventType.SoftwareUpdateDownload,
+                    AuditEventState.Fault);
             }
             finally
             {
@@ -359,7 +358,7 @@ namespace Lantevan.WinNcc.Server
         {
             // If the complex block cannot be taken for this request, the import is dropped without
             // error or event.
-            if (!SetComplexBlock(request.RequestId, InternalLockState.WaitForImport, true))
+            if (!SetComplexBlock(request.RequestId, InternalLockState.NetworkExchange, true))
             {
                 return;
             }
@@ -396,7 +395,7 @@ namespace Lantevan.WinNcc.Server
         {
             var stat = ServiceLocator.Current.Resolve<Core.IStatisticsController<StatisticsKeyForNccService>>();
             // Counts each incoming package under its envelope file name before any processing.
-            stat.Pulse(package.EnvelopeFileName, StatisticsKeyForNccService.ProcessIncomingPackage);
+            stat.Pulse(package.EnvelopeFileName, StatisticsKeyForNccService.GetRplToNccService);
 
             var eventPublisher = SingletonEventPublisher.Instance;
             var eventsCache = ServiceLocator.Current.Resolve<IEventsCache>();
@@ -425,7 +424,7 @@ namespace Lantevan.WinNcc.Server
         /// </returns>
         public LicenseUpdateResult UpdateLicense(LicenseContent request)
         {
-            WinNccLogger.WriteMethodParameters(request, LogCategories.LicenseProcessing);
+            WinNccLogger.WriteMethodParameters(request, WinNccCategory.LicenseProcessing);
 
             // Only one license load may hold the server block; when it cannot be taken the call
             // fails without running the update or writing an audit entry.
@@ -465,7 +464,7 @@ namespace Lantevan.WinNcc.Server
                 LogAuditAction(
                     AuditEventsLoggerConsts.OwnNetworkDescription,
                     null,
-                    AuditEventType.LicenseEdited,
+                    AuditEventType.LicenseUpdate,
                     AuditEventState.Success);
                 
                 return new LicenseUpdateResult { Success = true };
@@ -483,8 +482,8 @@ namespace Lantevan.WinNcc.Server
                 LogAuditAction(
                     AuditEventsLoggerConsts.OwnNetworkDescription,
                     null,
-                    AuditEventType.LicenseEdited,
-                    AuditEventState.Fail);
+                    AuditEventType.LicenseUpdate,
+                    AuditEventState.Fault);
 
                 return new LicenseUpdateResult { Success = false };
             }

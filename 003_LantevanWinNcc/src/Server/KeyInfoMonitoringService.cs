@@ -135,7 +135,7 @@ namespace Lantevan.WinNcc.Server
                                 {
                                     // A record that no longer exists is logged and skipped, and
                                     // the rest of the batch carries on.
-                                    WinNccLogger.WriteWarning("Не удалось загрузить информацию о событии из БД : {0}".FormatMessage(eventId), LogCategories.KcaInteraction);
+                                    WinNccLogger.WriteWarning(string.Format("Не удалось загрузить информацию о событии из БД : {0}", eventId), WinNccCategory.KcaInteraction);
                                     continue;
                                 }
                                 ProcessInfoEvent(repository, infoEvent);
@@ -147,11 +147,11 @@ namespace Lantevan.WinNcc.Server
                             // runs; infoEvent is null if the load itself failed.
                             if (infoEvent == null)
                             {
-                                WinNccLogger.WriteError(ex, "Ошибка при обработке события, пришедшего из УКЦ", LogCategories.KcaInteraction);
+                                WinNccLogger.WriteError(ex, "Ошибка при обработке события, пришедшего из УКЦ", WinNccCategory.KcaInteraction);
                             }
                             else
                             {
-                                WinNccLogger.WriteError(ex, "Ошибка при обработке события {0} пришедшего для объекта {1} из УКЦ".FormatMessage(infoEvent.InformationType, infoEvent.ObjectID), LogCategories.KcaInteraction);
+                                WinNccLogger.WriteError(ex, string.Format("Ошибка при обработке события {0} пришедшего для объекта {1} из УКЦ", infoEvent.InformationType, infoEvent.ObjectID), WinNccCategory.KcaInteraction);
                             }
                         }
                     }
@@ -175,7 +175,7 @@ namespace Lantevan.WinNcc.Server
             }
             catch (Exception ex)
             {
-                WinNccLogger.WriteError(ex, LogCategories.KcaInteraction);
+                WinNccLogger.WriteError(ex, WinNccCategory.KcaInteraction);
                 // After logging, the exception is passed up to the monitoring base class.
                 throw;
             }
@@ -215,7 +215,7 @@ namespace Lantevan.WinNcc.Server
                 return;
             }
 
-            WinNccLogger.WriteWarning("Не найден обработчик для события '{0}'".FormatMessage(infoEvent.InformationType), LogCategories.KcaInteraction);
+            WinNccLogger.WriteWarning(string.Format("Не найден обработчик для события '{0}'", infoEvent.InformationType), WinNccCategory.KcaInteraction);
         }
 
         /// <summary>
@@ -251,7 +251,7 @@ namespace Lantevan.WinNcc.Server
                 Communication.Server.Properties.Resources.OperationTimeoutExceedOperationWillBeCanceled,
                 Guid.Empty,
                 Guid.Empty,
-                InternalLockState.WaitForKeyInformationChangedByKca,
+                InternalLockState.KcaModifyData,
                 false,
                 PublishMaxInterval);
         }

@@ -91,21 +91,21 @@ namespace Lantevan.WinNcc.Server
                     var export = network.Export;
                     // The status must be set before Save. The UI refresh and the success audit
                     // come only after the change is stored.
-                    export.SetExportStatus(ExportStatus.Saved);
+                    export.SetExportStatus(ExportStatus.SavedInFile);
                     entityRepository.Save();
 
                     RaiseEvents(Guid.Empty);
 
                     LogAuditAction(sourceName, JournalHelper.GetNetworkIdentifier(networkNumber),
-                        AuditEventType.OperationMoveExportToNetwork, AuditEventState.Success, null,
-                        DomainModel.Sks);
+                        AuditEventType.ImportSend, AuditEventState.Success, null,
+                        DomainModel.Network);
                 }
             }
             catch
             {
                 LogAuditAction(sourceName ?? networkNumber.ToString(), JournalHelper.GetNetworkIdentifier(networkNumber),
-                    AuditEventType.OperationMoveExportToNetwork, AuditEventState.Failed, null,
-                    DomainModel.Sks);
+                    AuditEventType.ImportSend, AuditEventState.Fault, null,
+                    DomainModel.Network);
 
                 // The failure is audited and then rethrown, so the caller still sees the original
                 // exception.
@@ -176,7 +176,7 @@ namespace Lantevan.WinNcc.Server
             // ProcessImport, ProcessInitialImport and ProcessInitialExportForNetwork all take the
             // same ProcessImport lock state, so these operations exclude one another. When the
             // lock is busy, the call returns silently.
-            if (!SetComplexBlock(request.RequestId, InternalLockState.ProcessImport))
+            if (!SetComplexBlock(request.RequestId, InternalLockState.NetworkExchange))
             {
                 return;
             }
@@ -184,8 +184,8 @@ namespace Lantevan.WinNcc.Server
             try
             {
                 var progressNotifier = CreateNotifier(request.RequestId, request.AutoProcessing
-                    ? LongRunningOperationType.PerformAutoImport
-                    : LongRunningOperationType.ImportChangesToWorkspace);
+                    ? LongRunningOperationType.AutoImportProcessing
+                    : LongRunningOperationType.ImportProcessing);
                 using (var importPipeline = ServiceLocator.Current.Resolve<NetworkInteractionPipeline>(
                     new DependencyOverride<IOperationProgressNotifier>(progressNotifier)))
                 {
@@ -209,7 +209,7 @@ namespace Lantevan.WinNcc.Server
         {
             // The initial export takes the import lock state, not the server block used by the
             // regular export.
-            if (!SetComplexBlock(request.RequestId, InternalLockState.ProcessImport))
+            if (!SetComplexBlock(request.RequestId, InternalLockState.NetworkExchange))
             {
                 return;
             }
@@ -217,7 +217,7 @@ namespace Lantevan.WinNcc.Server
             try
             {
                 var progressNotifier = CreateNotifier(request.RequestId,
-                    LongRunningOperationType.CreateInitialExportPackage);
+                    LongRunningOperationType.ExportCreation);
 
                 using (var networkExportBuilder = new NetworkExportBuilder(licenseContainer.LicenseInfo.NetworkInformation.NetworkNumber,
                     request.Comment, ServiceLocator.Current.Resolve<IEntityRepository>()))
@@ -241,14 +241,14 @@ namespace Lantevan.WinNcc.Server
         /// <param name="request">Запрос.</param>
         public void ProcessInitialImport(ProcessInitialImportRequest request)
         {
-            if (!SetComplexBlock(request.RequestId, InternalLockState.ProcessImport))
+            if (!SetComplexBlock(request.RequestId, InternalLockState.NetworkExchange))
             {
                 return;
             }
 
             try
             {
-                var progressNotifier = CreateNotifier(request.RequestId, LongRunningOperationType.ImportChangesToWorkspace);
+                var progressNotifier = CreateNotifier(request.RequestId, LongRunningOperationType.ImportProcessing);
 
                 using (var importPipeline = ServiceLocator.Current.Resolve<NetworkInteractionPipeline>(
                     new DependencyOverride<IOperationProgressNotifier>(progressNotifier)))
@@ -324,7 +324,7 @@ namespace Lantevan.WinNcc.Server
             var update = repository.GetById<SoftwareUpdate>(request.SoftwareUpdateId);
             var nodesToSend = GetNodesToSend(request.NetworkGroups, request.ToList(), update, repository);
 
-            var progressNotifier = CreateNotifier(request.RequestId, LongRunningOperationType.SendSoftwareUpdates);
+            var progressNotifier = CreateNotifier(request.RequestId, LongRunningOperationType.DistributeSoftwareUpdate);
             var sourceName = update.SoftwareUpdateType.GetResourceDescription();
             // The total count is reported before the try block, so a failure while loading the
             // update or choosing nodes above leaves the server block set, because ClearServerBlock
@@ -343,7 +343,7 @@ namespace Lantevan.WinNcc.Server
                     node.SoftwareStatusDateUpdated = GetDateTimeOfUpdateProcessing();
                     node.SoftwareUpdateType = update.SoftwareUpdateType;
                     node.SoftwareUpdateVersion = update.Version;
-                    node.SoftwareUpdateStatus = SoftwareUpdateStatus.OnClient;
+                    node.SoftwareUpdateStatus = SoftwareUpdateStatus.Sent;
                 }
 
                 repository.Save();
@@ -353,13 +353,13 @@ namespace Lantevan.WinNcc.Server
                 var events = ServiceLocator.Current.Resolve<IEventsCache>().PopEventsData();
                 progressNotifier.NotifyAboutEvents(events);
 
-                LogAuditAction(sourceName, null, AuditEventType.OperationSendSoftwareUpdate, AuditEventState.Success,
-                    GetParticipants(nodesToSend), DomainModel.Sks);
+                LogAuditAction(sourceName, null, AuditEventType.SoftwareUpdateSend, AuditEventState.Success,
+                    GetParticipants(nodesToSend), DomainModel.SoftwareUpdate);
             }
             catch (Exception ex)
             {
-                LogAuditAction(sourceName, null, AuditEventType.OperationSendSoftwareUpdate, AuditEventState.Failed,
-                    GetParticipants(nodesToSend), DomainModel.Sks);
+                LogAuditAction(sourceName, null, AuditEventType.SoftwareUpdateSend, AuditEventState.Fault,
+                    GetParticipants(nodesToSend), DomainModel.SoftwareUpdate);
 
                 WinNccLogger.WriteError(ex, "Ошибка при отправке обновлений",
                     "SoftwareUpdating");
@@ -426,15 +426,15 @@ namespace Lantevan.WinNcc.Server
             // classifier update export.
             if (operationType.HasFlag(ExportOperationType.PostponedClassifierUpdateSending))
             {
-                changeFrameDownload = LongRunningOperationType.DelayedClassifierUpdateExport;
+                changeFrameDownload = LongRunningOperationType.ExportCreation;
             }
             else if (operationType.HasFlag(ExportOperationType.InitialUpload))
             {
-                changeFrameDownload = LongRunningOperationType.CreateInitialExportPackage;
+                changeFrameDownload = LongRunningOperationType.ExportCreation;
             }
             else
             {
-                changeFrameDownload = LongRunningOperationType.CreateExportPackage;
+                changeFrameDownload = LongRunningOperationType.ExportCreation;
             }
 
             return changeFrameDownload;

@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.Server
             // A non-removal request gives null here, and the notifier construction below then
             // throws before the try block, so no error event or completion is sent.
             var requestParam = request as NetworkRemovalRequest;
-            WinNccLogger.WriteMethodParameters(requestParam);
+            WinNccLogger.WriteMethodParameters(requestParam, "NetworkManagement");
             // The notifier is built before the try so that the finally block can always report
             // completion, whether removal succeeded or failed.
             var notifier = new OperationProgressNotifier(
@@ -40,11 +40,11 @@ namespace Lantevan.WinNcc.Server
                 ServiceLocator.Current.Resolve<IEventsCache>(),
                 sessionId,
                 requestParam.RequestId,
-                LongRunningOperationType.DeleteNetworkTrustFlag);
+                LongRunningOperationType.RemoveTrustedNetwork);
 
             try
             {
-                var groups = new List<EventData.EventsGroupData>();
+                var groups = new List<EventHandling.Common.EventData.EventsGroupData>();
 
                 // The override injects this request's notifier into the resolved controller, so
                 // its progress is reported under this session and request.

@@ -147,7 +147,7 @@ namespace Lantevan.WinNcc.Server
             string blockMessage, 
             Guid sessionId, 
             Guid requestId, 
-            InternalLockState lockState = InternalLockState.BlockOperation, 
+            InternalLockState lockState = InternalLockState.NccModifyData, 
             bool shouldNotifyClient = true, 
             int timeOut = 60000)
         {
@@ -187,7 +187,7 @@ namespace Lantevan.WinNcc.Server
             string blockMessage, 
             Guid sessionId, 
             Guid requestId, 
-            InternalLockState lockState = InternalLockState.BlockOperation, 
+            InternalLockState lockState = InternalLockState.NccModifyData, 
             bool shouldNotifyClient = true, 
             int timeOut = 60000)
         {
@@ -287,9 +287,9 @@ namespace Lantevan.WinNcc.Server
                 ServiceLocator.Current.Resolve<IEventsCache>(), 
                 sessionId, 
                 Guid.Empty, 
-                LongRunningOperationType.NccConvertation);
+                LongRunningOperationType.Convertation);
 
-            this.convertationNotifier.NotifyAboutOperationStarted();
+            this.convertationNotifier.NotifyAboutOperationStarted(1);
         }
 
         /// <summary>
@@ -300,7 +300,7 @@ namespace Lantevan.WinNcc.Server
             var currentState = this.serverLockWrapper.ReadCurrentState();
             // A database lock in the BlockAll or BlockBoth state is refused as an error instead of
             // being reset.
-            if (new[] { InternalLockState.BlockAll, InternalLockState.BlockBoth }.Contains(currentState.Item1))
+            if (new[] { InternalLockState.Backuping, InternalLockState.Restoring }.Contains(currentState.Item1))
             {
                 string message = string.Format(Resources.ProgressOperation, EnumHelper.GetResourceDescription(currentState.Item1));
 
@@ -311,7 +311,7 @@ namespace Lantevan.WinNcc.Server
 
             // Any other non-free state is logged as a warning and then cleared; FreeLock is left
             // untouched.
-            if (currentState.Item1 != InternalLockState.FreeLock)
+            if (currentState.Item1 != InternalLockState.None)
             {
                 WinNccLogger.WriteWarning(string.Format(Resources.ResetDbLockStateOperationDescription, EnumHelper.GetResourceDescription(currentState.Item1)), "Reset Db Lock State");
 
@@ -358,7 +358,7 @@ namespace Lantevan.WinNcc.Server
             // FreeLock event.
             if (this.blockOperationNotifier != null)
             {
-                this.blockOperationNotifier.NotifyAboutBlockOperation(BlockOperationType.FreeLock);
+                this.blockOperationNotifier.NotifyAboutBlockOperation(BlockOperationType.Completed);
             }
         }
 
@@ -372,7 +372,7 @@ namespace Lantevan.WinNcc.Server
             // The notifier is replaced on each successful block, so FreeLock is reported against
             // the session and request that set the latest block.
             this.blockOperationNotifier = new BlockOperationNotifier(SingletonEventPublisher.Instance, sessionId, requestId);
-            this.blockOperationNotifier.NotifyAboutBlockOperation(BlockOperationType.BlockAll);
+            this.blockOperationNotifier.NotifyAboutBlockOperation(BlockOperationType.Started);
         }
 
         /// <summary>

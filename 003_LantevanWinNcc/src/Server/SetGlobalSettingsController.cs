@@ -6,8 +6,6 @@ using Lantevan.WinNcc.Communication.Server.Pipelines;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Interfaces;
 using Lantevan.WinNcc.Contracts.Journal;
-using Lantevan.WinNcc.Contracts.Journal.Information;
-using Lantevan.WinNcc.Contracts.Journal.Information.Settings;
 using Lantevan.WinNcc.Contracts.Requests;
 using Lantevan.WinNcc.Contracts.Settings;
 using Lantevan.WinNcc.Core;
@@ -82,10 +80,10 @@ namespace Lantevan.WinNcc.Server
             }
             if (currentSettings.IsOnlyCoordinatorChanged(newSettings))
             {
-                return new[] { NetworkNodeType.Endpoint, NetworkNodeType.WorkstationForWindows};
+                return new[] { NetworkNodeType.Endpoint, NetworkNodeType.Coordinator};
             }
 
-            return new[]{NetworkNodeType.All};
+            return new[]{NetworkNodeType.Any};
         }
 
         private LogAuditData GetLogAuditData(Guid sessionId, SettingsSection settings)
@@ -94,17 +92,17 @@ namespace Lantevan.WinNcc.Server
             // Settings types not listed here are audited as AuditEventType.None.
             switch (settings.SettingsType)
             {
-                case SettingsType.AuditJournal:
-                    auditType = AuditEventType.GlobalAuditJournalSettingsChanging;
+                case SettingsType.Journal:
+                    auditType = AuditEventType.JournalTimeStorageSettingsChange;
                     break;
-                case SettingsType.ArchiveJournal:
-                    auditType = AuditEventType.GlobalArchiveJournalSettingsChanging;
+                case SettingsType.ObjectOperations:
+                    auditType = AuditEventType.CreationAndDeletionOfNetworkObjectsSettingChanged;
                     break;
-                case SettingsType.AlarmAndJournalOperation:
-                    auditType = AuditEventType.GlobalAlarmAndJournalOperationSettingsChanging;
+                case SettingsType.AppliedTasks:
+                    auditType = AuditEventType.RolesAdditionSettingChanged;
                     break;
                 case SettingsType.Security:
-                    auditType = AuditEventType.GlobalSecuritySettingsChanging;
+                    auditType = AuditEventType.SecuritySettingsChanged;
                     break;
             }
             return new LogAuditData(sessionId, AuditEventsLoggerConsts.OwnNetworkDescription,null, auditType);
@@ -118,9 +116,9 @@ namespace Lantevan.WinNcc.Server
             if (currentSettings.IsOnlyPasswordSettingsChanged(newSettings))
             {
                 var nodes = repository.GetNetworkNodesWithAnyTaskInGroupForDictionaryReset(
-                    AppliedTaskGroup.PasswordRequirements);
+                    AppliedTaskGroup.AllVPN);
 
-                return !affectedNodeTypes.Contains(NetworkNodeType.All)
+                return !affectedNodeTypes.Contains(NetworkNodeType.Any)
                     ? nodes.Where(x => affectedNodeTypes.Contains(x.GetNetworkNodeType()))
                         .ToDictionary(x => x.Id, x => x.GetNetworkNodeType())
                     : nodes.ToDictionary(x => x.Id, x => x.GetNetworkNodeType());
@@ -175,7 +173,7 @@ namespace Lantevan.WinNcc.Server
                 return false;
             }
             if (!serverStateService.EnableDbBlock(string.Empty, Guid.Empty, Guid.Empty,
-                InternalLockState.SettingsChanges, false, blockDurationInMilliSec))
+                InternalLockState.NccModifyData, false, blockDurationInMilliSec))
             {
                 // The server block is undone when the DB block fails, so a failed attempt never
                 // leaves a lone server block behind.

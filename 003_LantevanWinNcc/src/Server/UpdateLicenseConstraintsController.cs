@@ -48,7 +48,7 @@ namespace Lantevan.WinNcc.Server
                 // already have been updated.
                 foreach (var licenseDto in requestWithCollection)
                 {
-                    LogFaultAuditEvent(new LogAuditData(sessionId, licenseDto.LicenseInfo.NetworkInformation.NetworkNumber.ToString(), JournalHelper.GetNetworkIdentifier(licenseDto.LicenseInfo.NetworkInformation.NetworkNumber), AuditEventType.LicenseChanging)); 
+                    LogFaultAuditEvent(new LogAuditData(sessionId, licenseDto.LicenseInfo.NetworkInformation.NetworkNumber.ToString(), JournalHelper.GetNetworkIdentifier(licenseDto.LicenseInfo.NetworkInformation.NetworkNumber), AuditEventType.LicenseDistributionUpdate)); 
                 }
             }
         }

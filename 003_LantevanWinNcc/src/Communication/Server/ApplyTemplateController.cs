@@ -84,15 +84,15 @@ namespace Lantevan.WinNcc.Communication.Server
             switch (notificationType)
             {
                 case DomainModel.NetworkNode:
-                    return LongRunningOperationType.ApplyTemplateForNetworkNodes;
-                case DomainModel.Department:
-                    return LongRunningOperationType.ApplyTemplateForDepartment;
-                case DomainModel.Position:
-                    return LongRunningOperationType.ApplyTemplateForPosition;
+                    return LongRunningOperationType.ApplyTemplateToNetworkObjects;
+                case DomainModel.Coordinator:
+                    return LongRunningOperationType.ApplyTemplateToCoordinators;
+                case DomainModel.Workstation:
+                    return LongRunningOperationType.ApplyTemplateToWorkstations;
                 case DomainModel.User:
-                    return LongRunningOperationType.ApplyTemplateForUser;
+                    return LongRunningOperationType.ApplyTemplateToEndpoint;
                 default:
-                    return LongRunningOperationType.ApplyTemplateForUser;
+                    return LongRunningOperationType.ApplyTemplateToEndpoint;
             }
         }
     }

@@ -3,7 +3,6 @@ namespace Lantevan.WinNcc.Communication.Server
     using System;
     using System.Collections.Generic;
 
-    using Lantevan.WinNcc.Contracts.Extensions;
     using Lantevan.WinNcc.Contracts.Requests;
     using Lantevan.WinNcc.Core;
     using Lantevan.WinNcc.EntityTranslators;
@@ -13,7 +12,6 @@ namespace Lantevan.WinNcc.Communication.Server
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.Exceptions;
-    using Lantevan.WinNcc.Workflow.TechnicalLinks;
 
     using Unity;
     using Contracts;
@@ -39,7 +37,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 foreach (AssociationModificationQuery query in associationRequest)
                 {
                     List<BaseEventData> eventsList = new List<BaseEventData>();
-                    WinNccLogger.WriteMethodParameters(query);
+                    WinNccLogger.WriteMethodParameters(query, "NetworkManagement");
                     try
                     {
                         AssociationPipeline pipeline = ServiceLocator.Current.Resolve<AssociationPipeline>();

@@ -32,7 +32,7 @@ namespace Lantevan.WinNcc.Communication.Server
         protected override void Clean()
         {
             var journalSettings = settingsManager
-                .LoadSettings(SettingsType.JournalOptions) as JournalOptionsSection;
+                .LoadSettings(SettingsType.Journal) as JournalOptionsSection;
 
             if (journalSettings == null)
             {
@@ -55,19 +55,19 @@ namespace Lantevan.WinNcc.Communication.Server
                                 new InformationData
                                 {
                                     Message = Properties.Resources.DetectedUnauthorizedChangingOfJournalsSecurityEvents,
-                                    MessageType = MessageType.Critical
+                                    MessageType = MessageType.AuditIntegrityError
                                 }
                             };
                             SingletonEventPublisher.Instance.RaiseEvents(Guid.Empty, Guid.Empty, events);
 
-                            LogAuditJournalManagementEvent(AuditEventType.AuditJournalIntegrityCheck, repository, AuditEventState.Failure);
-                            LogAuditJournalManagementEvent(AuditEventType.AuditJournalRecordsCorrection, repository, AuditEventState.Success);
+                            LogAuditJournalManagementEvent(AuditEventType.IntegrityMonitor, repository, AuditEventState.Fault);
+                            LogAuditJournalManagementEvent(AuditEventType.IntegrityRestore, repository, AuditEventState.Success);
 
                             WinNccLogger.WriteInformation(Properties.Resources.DetectedUnauthorizedChangingOfJournalsSecurityEvents, "Journal");
                         }
                         else
                         {
-                            LogAuditJournalManagementEvent(AuditEventType.AuditJournalIntegrityCheck, repository, AuditEventState.Success);
+                            LogAuditJournalManagementEvent(AuditEventType.IntegrityMonitor, repository, AuditEventState.Success);
                         }
 
                         repository.Save();
@@ -77,12 +77,12 @@ namespace Lantevan.WinNcc.Communication.Server
 
                         repository.Save();
 
-                        LogAuditJournalManagementEvent(AuditEventType.AuditJournalCleaning, repository, AuditEventState.Success);
+                        LogAuditJournalManagementEvent(AuditEventType.AuditJournalClean, repository, AuditEventState.Success);
                     }
                     catch (Exception exception)
                     {
                         WinNccLogger.WriteError(exception, "AuditLogging");
-                        LogAuditJournalManagementEvent(AuditEventType.AuditJournalCleaning, repository, AuditEventState.Failure);
+                        LogAuditJournalManagementEvent(AuditEventType.AuditJournalClean, repository, AuditEventState.Fault);
                     }
                 }
             }
@@ -120,7 +120,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 AuditEventsLoggerConsts.SystemEventName,
                 AuditEventsLoggerConsts.OwnNetworkDescription,
                 null,
-                DomainModel.WinNcc,
+                DomainModel.None,
                 auditEventType,
                 eventState,
                 DateTime.Now,

@@ -62,8 +62,8 @@ namespace Lantevan.WinNcc.Communication.Server
           LogAuditAction(
             request.Login,
             null,
-            AuditEventType.Change_System_User,
-            AuditEventState.Fail,
+            AuditEventType.SystemUserPasswordChange,
+            AuditEventState.Fault,
             null,
             DomainModel.SystemUser);
 
@@ -76,7 +76,7 @@ namespace Lantevan.WinNcc.Communication.Server
           LogAuditAction(
             request.Login,
             null,
-            AuditEventType.Change_System_User,
+            AuditEventType.SystemUserPasswordChange,
             AuditEventState.Success,
             null,
             DomainModel.SystemUser);
@@ -95,8 +95,8 @@ namespace Lantevan.WinNcc.Communication.Server
         LogAuditAction(
             request.Login,
             null,
-            AuditEventType.Change_System_User,
-            AuditEventState.Fail,
+            AuditEventType.SystemUserPasswordChange,
+            AuditEventState.Fault,
             null,
             DomainModel.SystemUser);
       }
@@ -122,7 +122,7 @@ namespace Lantevan.WinNcc.Communication.Server
         LogAuditAction(
             request.Login,
             null,
-            AuditEventType.Add_System_User,
+            AuditEventType.SystemUserAddition,
             AuditEventState.Success,
             null,
             DomainModel.SystemUser);
@@ -136,8 +136,8 @@ namespace Lantevan.WinNcc.Communication.Server
         LogAuditAction(
             request.Login,
             null,
-            AuditEventType.Add_System_User,
-            AuditEventState.Fail,
+            AuditEventType.SystemUserAddition,
+            AuditEventState.Fault,
             null,
             DomainModel.SystemUser);
 
@@ -152,8 +152,8 @@ namespace Lantevan.WinNcc.Communication.Server
         LogAuditAction(
            request.Login,
            null,
-           AuditEventType.Add_System_User,
-           AuditEventState.Fail,
+           AuditEventType.SystemUserAddition,
+           AuditEventState.Fault,
            null,
            DomainModel.SystemUser);
 
@@ -222,15 +222,15 @@ namespace Lantevan.WinNcc.Communication.Server
               LogAuditAction(
                 item,
                 null,
-                AuditEventType.Delete_System_User,
-                AuditEventState.Fail,
+                AuditEventType.SystemUserDeletion,
+                AuditEventState.Fault,
                 null,
                 DomainModel.SystemUser);
             else
               LogAuditAction(
                 item,
                 null,
-                AuditEventType.Delete_System_User,
+                AuditEventType.SystemUserDeletion,
                 AuditEventState.Success,
                 null,
                 DomainModel.SystemUser);
@@ -273,22 +273,22 @@ namespace Lantevan.WinNcc.Communication.Server
       // Cистемный пользователь не найден
       if (systemUser == null)
       {
-        LogAuthenticationEvent(userName, AuditEventType.Logon, AuditEventState.Fail);
+        LogAuthenticationEvent(userName, AuditEventType.Login, AuditEventState.Fault);
         throw new FaultException(
           Resources.UserAuthenticationFailed,
-          new FaultCode(AuthenticationResult.AccountIsNotExist.ToString()));
+          new FaultCode(AuthenticationResult.UserNotFound.ToString()));
       }
 
       // Сессия уже есть
       if (!sessionManager.TryAddUserSession(userName, sessionId))
       {
-        LogAuthenticationEvent(userName, AuditEventType.Logon, AuditEventState.Fail);
+        LogAuthenticationEvent(userName, AuditEventType.Login, AuditEventState.Fault);
         throw new FaultException(
           Resources.UserAuthenticationFailed,
-          new FaultCode(AuthenticationResult.AccountIsBlocked.ToString()));
+          new FaultCode(AuthenticationResult.UsersSessionExists.ToString()));
       }
 
-      LogAuthenticationEvent(userName, AuditEventType.Logon, AuditEventState.Success);
+      LogAuthenticationEvent(userName, AuditEventType.Login, AuditEventState.Success);
       WinNccLogger.WriteInformation(String.Format("Cистемный пользователь {0} залогинился", userName), "Authentication");
 
       return sessionManager.GetServerSessionId();
@@ -302,7 +302,7 @@ namespace Lantevan.WinNcc.Communication.Server
       {
         sessionManager.RemoveUsersSession(SessionId);
 
-        LogAuthenticationEvent(userName, AuditEventType.Logoff, AuditEventState.Success);
+        LogAuthenticationEvent(userName, AuditEventType.Logout, AuditEventState.Success);
         WinNccLogger.WriteInformation(String.Format("Cистемный пользователь {0} разлогинился", userName), "Authentication");
       }
     }
@@ -329,12 +329,12 @@ namespace Lantevan.WinNcc.Communication.Server
         var systemUser = this.userProcessor.GetSystemUser(userName);
         if (systemUser == null || !systemUser.ValidatePassword(password))
         {
-          LogAuthenticationEvent(userName, AuditEventType.Logon, AuditEventState.Fail);
-          result = systemUser == null ? AuthenticationResult.AccountIsNotExist : AuthenticationResult.Failed;
+          LogAuthenticationEvent(userName, AuditEventType.Login, AuditEventState.Fault);
+          result = systemUser == null ? AuthenticationResult.UserNotFound : AuthenticationResult.AuthenticationFailed;
         }
         else
         {
-          return AuthenticationResult.Success;
+          return AuthenticationResult.AuthenticationSucceeded;
         }
       }
 
@@ -374,13 +374,13 @@ namespace Lantevan.WinNcc.Communication.Server
         WinNccLogger.WriteError(ex, "Authentication");
         throw new FaultException(
           Resources.AutentificationFailed,
-          new FaultCode(AuthenticationResult.Failed.ToString()));
+          new FaultCode(AuthenticationResult.AuthenticationFailed.ToString()));
       }
 
       switch (authenticationResult)
       {
-        case AuthenticationResult.Success:
-        case AuthenticationResult.AccountIsNotExist:
+        case AuthenticationResult.AuthenticationSucceeded:
+        case AuthenticationResult.UserNotFound:
           return;
         default:
           throw new FaultException(

@@ -93,7 +93,7 @@ namespace Lantevan.WinNcc.Communication.Server
         /// <returns>True if authentication succeeded; Otherwise, false.</returns>
         private static bool IsAuthenticated(AuthenticationResult result)
         {
-            return result == AuthenticationResult.Success;
+            return result == AuthenticationResult.AuthenticationSucceeded;
         }
 
         /// <summary>
@@ -162,12 +162,12 @@ namespace Lantevan.WinNcc.Communication.Server
                 {
                     // Исключение генерируется в случае, когда к базе подключился другой клиент
                     // и нужно произвести вход системы с ролью Техник
-                    result = AuthenticationResult.Success;
+                    result = AuthenticationResult.AuthenticationSucceeded;
                 }
                 else
                 {
                     WinNccLogger.WriteError(exception, "Authentication");
-                    throw new FaultException(Properties.Resources.AutentificationFailed, new FaultCode(AuthenticationResult.AccessDenied.ToString()));
+                    throw new FaultException(Properties.Resources.AutentificationFailed, new FaultCode(AuthenticationResult.UsersSessionInvalid.ToString()));
                 }
             }
 

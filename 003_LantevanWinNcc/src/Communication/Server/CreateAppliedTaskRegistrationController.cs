@@ -75,10 +75,10 @@ namespace Lantevan.WinNcc.Communication.Server
         /// </summary>
         private readonly HashSet<AppliedTaskNumber> kbAppliedTaskNumbers = new HashSet<AppliedTaskNumber>
             {
-                AppliedTaskNumber.OPERATIVE_A_DATE_CREATION,
-                AppliedTaskNumber.OPERATIVE_A_TIME_CREATION_KC,
-                AppliedTaskNumber.OPERATIVE_A_VERSION_OO,
-                AppliedTaskNumber.OPERATIVE_A_CREATION_KBPM
+                AppliedTaskNumber.KCAKC1,
+                AppliedTaskNumber.KCAKC2,
+                AppliedTaskNumber.KCAKCServerODBCArchive,
+                AppliedTaskNumber.KCAKSServer
             };
     }
 }

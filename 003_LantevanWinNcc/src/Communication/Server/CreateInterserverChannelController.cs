@@ -5,8 +5,6 @@ using Unity;
 using Lantevan.WinNcc.EntityTranslators;
 using Lantevan.WinNcc.Workflow;
 using Lantevan.WinNcc.Edm;
-using Lantevan.WinNcc.Edm.Validation;
-using Lantevan.WinNcc.Edm.Doses;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.Wrappers;
@@ -36,7 +34,7 @@ namespace Lantevan.WinNcc.Communication.Server
                     var coordinator = repository.GetById<Coordinator>(request.Coordinator.Id);
                     var linkedCoordinator = repository.GetById<Coordinator>(dto.Id);
                     coordinator.CreateInterserverChannel(linkedCoordinator, repository, 
-                        TechnicalLinkReasons.NotSpecified);
+                        TechnicalLinkReasons.InterserverChannel);
 
                     repository.Save();
                 }

@@ -4,7 +4,6 @@ using System.Linq;
 using Unity;
 using Lantevan.WinNcc.Communication.Server.Services;
 using Lantevan.WinNcc.Contracts.Requests;
-using Lantevan.WinNcc.Contracts.Requests.Queryable;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Common.Contracts;
@@ -17,7 +16,6 @@ using Lantevan.WinNcc.Edm.Extensions;
 using Lantevan.WinNcc.Journals.AuditLogging;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.ServiceLocation;
-using Lantevan.WinNcc.SessionManager;
 
 namespace Lantevan.WinNcc.Communication.Server
 {
@@ -95,8 +93,8 @@ namespace Lantevan.WinNcc.Communication.Server
             // GroupSide picks the operation type shown to the client, and it must match the count
             // chosen for NotifyAboutOperationStarted.
             var operationType = linkRequest.GroupSide ?
-                LongRunningOperationType.LinkNetworkGroupTree :
-                LongRunningOperationType.LinkNetworkNodeTree;
+                LongRunningOperationType.CreateLinkBetweenNetworkGroupAndNode :
+                LongRunningOperationType.CreateLinkBetweenNetworkGroupAndNodeAtNodeSide;
 
             return new OperationProgressNotifier(SingletonEventPublisher.Instance, eventsCache, sessionId, linkRequest.RequestId, operationType);
         }

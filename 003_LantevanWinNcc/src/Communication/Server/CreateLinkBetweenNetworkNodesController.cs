@@ -47,7 +47,7 @@ namespace Lantevan.WinNcc.Communication.Server
                             throw new BusinessRuleException(Resources.ImpossibleToDeleteLinkWhichWasAutoCreated);
                         }
 
-                        networkNode.CreateLinkWithNetworkNode(linkedNode, repository, TechnicalLinkReasons.Manual);
+                        networkNode.CreateLinkWithNetworkNode(linkedNode, repository, TechnicalLinkReasons.None);
                         repository.Save();
                         // Completing the scope commits; without it, disposal rolls the save back.
                         scope.Complete();
@@ -64,14 +64,14 @@ namespace Lantevan.WinNcc.Communication.Server
             // with the same id succeeded.
             var successList = request.ListOfNetworkNodes.Where(x => !errorList.Contains(x.Id)).Select(x => x.Id).ToList();
             LogSuccsessAuditEvent(
-                GetLogAuditDataForNodeAndUserLinks<NetworkNode>(sessionId, request.NetworkNode.Id, successList, AuditEventType.CreateLink));
+                GetLogAuditDataForNodeAndUserLinks<NetworkNode>(sessionId, request.NetworkNode.Id, successList, AuditEventType.NetworkNodeLinkAddition));
 
             if (errorList.Any())
             {
                 // Fault auditing happens only when at least one link failed; ids are deduplicated
                 // first.
                 LogFaultAuditEvent(
-                    GetLogAuditDataForNodeAndUserLinks<NetworkNode>(sessionId, request.NetworkNode.Id, errorList.Distinct().ToList(), AuditEventType.CreateLink));
+                    GetLogAuditDataForNodeAndUserLinks<NetworkNode>(sessionId, request.NetworkNode.Id, errorList.Distinct().ToList(), AuditEventType.NetworkNodeLinkAddition));
             }
 
             return CreateEventsGroupList(request.NetworkNode, eventsCache);

@@ -3,7 +3,6 @@ using Unity;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Journal;
-using Lantevan.WinNcc.Contracts.Requests.Queryable.LinkByTemplate;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Extensions;
@@ -16,7 +15,6 @@ using System;
 using Lantevan.WinNcc.Contracts.Requests;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.ServiceLocation;
-using Lantevan.WinNcc.SessionManager;
 using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.Edm.NHibernate;
 
@@ -51,10 +49,10 @@ namespace Lantevan.WinNcc.Communication.Server
 
                 // Divisions are journaled with a null identifier, unlike users, which pass
                 // GetIdentifierForAuditLog.
-                participantAuditData.Add(new ParticipantAuditData(division.Name, null, division.NetworkId, DomainModel.UserDivision));
+                participantAuditData.Add(new ParticipantAuditData(division.Name, null, division.NetworkId, DomainModel.Division));
 
                 // Progress advances once per template link, matching one operation per division.
-                notifier.NotifyAboutNextOperationProgress(user.Name);
+                notifier.NotifyAboutNextOperationProgress(user.Name, null);
             }
 
             return participantAuditData;
@@ -70,7 +68,7 @@ namespace Lantevan.WinNcc.Communication.Server
         {
             // Without the RetainDivisionsLinksOfUserTemplate flag an empty list is returned, and
             // Process then logs it as an error even though no lookup was requested.
-            if (!linkByTemplateRequest.LinkTemplateType.HasFlag(LinkTemplateType.RetainDivisionsLinksOfUserTemplate))
+            if (!linkByTemplateRequest.LinkTemplateType.HasFlag(LinkTemplateType.Division))
             {
                 return new List<UserDivisionLinkByTemplate>();
             }
@@ -118,7 +116,7 @@ namespace Lantevan.WinNcc.Communication.Server
             {
                 List<ParticipantAuditData> participantAuditData = GetLinkedDivisions(repository, user, links, notifier);
 
-                LogAuditAction(sessionId, user.Name, user.GetIdentifierForAuditLog(), AuditEventType.ApplyUserDivisionLinksByTemplate,
+                LogAuditAction(sessionId, user.Name, user.GetIdentifierForAuditLog(), AuditEventType.UserLinkToDivisionAddition,
                                participants: participantAuditData, sourceType: DomainModel.User);
 
                 // Events are popped from the cache only on the success path; in the else branch
@@ -154,18 +152,18 @@ namespace Lantevan.WinNcc.Communication.Server
                     // Own-network links always become OwnLink, whatever status the template held.
                     if (link.IsOwnNetwork)
                     {
-                        relation.SetLinkStatus(LinkStatus.OwnLink, repository);
+                        relation.SetLinkStatus(LinkStatus.Enabled, repository);
                     }
-                    else if (link.LinkStatus == LinkStatus.ProhibitedLink || link.LinkStatus == LinkStatus.ProhibitedLinkQuestioned)
+                    else if (link.LinkStatus == LinkStatus.DisabledInOwnNetwork || link.LinkStatus == LinkStatus.DisabledInTrustedNetwork)
                     {
                         // Both prohibited states are turned into ProhibitedLinkQuestioned, so a
                         // copied prohibition needs to be confirmed again instead of being taken
                         // over as is.
-                        relation.SetLinkStatus(LinkStatus.ProhibitedLinkQuestioned, repository);
+                        relation.SetLinkStatus(LinkStatus.DisabledInTrustedNetwork, repository);
                     }
-                    else if (link.LinkStatus == LinkStatus.AllowedLink)
+                    else if (link.LinkStatus == LinkStatus.EnabledInOwnNetwork)
                     {
-                        relation.SetLinkStatus(LinkStatus.AllowedLink, repository);
+                        relation.SetLinkStatus(LinkStatus.EnabledInOwnNetwork, repository);
                     }
 
                     // Each link is saved on its own, so earlier links stay committed when a later

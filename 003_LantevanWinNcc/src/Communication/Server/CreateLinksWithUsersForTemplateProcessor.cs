@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Unity;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Journal;
-using Lantevan.WinNcc.Contracts.Requests.Queryable.LinkByTemplate;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Extensions;
 using Lantevan.WinNcc.EventHandling.Common;
@@ -16,7 +15,6 @@ using Lantevan.WinNcc.Contracts.Requests;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.ServiceLocation;
-using Lantevan.WinNcc.SessionManager;
 using Lantevan.WinNcc.EventHandling.Common.EventData;
 
 namespace Lantevan.WinNcc.Communication.Server
@@ -43,7 +41,7 @@ namespace Lantevan.WinNcc.Communication.Server
             repository.Detach(user);
 
             // связям первого пользователя с пользователями текущей сети присваиваем состояние "Свои"
-            var actionParameter = linkByTemplate.LinkTemplateType.HasFlag(LinkTemplateType.ApplyCertificatePermissionsOfUserTemplate) ? ActionParameter.PerformSetUserJuridicalStatus : ActionParameter.Default;
+            var actionParameter = linkByTemplate.LinkTemplateType.HasFlag(LinkTemplateType.Node) ? ActionParameter.LinkNetworkNodes : ActionParameter.None;
             // The own network is read once here and compared against every link in the loop.
             var ownNetwork = repository.GetOwnNetwork();
 
@@ -64,7 +62,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 // even if the link was not created.
                 LinkWithUser(user, param, actionParameter);
                 participantAuditData.Add(new ParticipantAuditData(resultUser.Name, resultUser.GetIdentifierForAuditLog(), resultUser.NetworkId, DomainModel.User));
-                notifier.NotifyAboutNextOperationProgress(user.Name);
+                notifier.NotifyAboutNextOperationProgress(user.Name, null);
             }
 
             return participantAuditData;
@@ -78,7 +76,7 @@ namespace Lantevan.WinNcc.Communication.Server
         /// <returns>Результат выборки пользователей.</returns>
         public List<TemplateUserLinkInformation> GetTemplateUserLinksInformations(LinksByTemplateUserRequest linkByTemplateRequest, IEntityRepository repository)
         {
-            if (!linkByTemplateRequest.LinkTemplateType.HasFlag(LinkTemplateType.RetainUsersLinksOfUserTemplate))
+            if (!linkByTemplateRequest.LinkTemplateType.HasFlag(LinkTemplateType.User))
             {
                 return new List<TemplateUserLinkInformation>();
             }
@@ -126,7 +124,7 @@ namespace Lantevan.WinNcc.Communication.Server
             {
                 List<ParticipantAuditData> participantAuditData = GetLinkedUsers(repository, user, linkByTemplate, links, notifier);
 
-                LogAuditAction(sessionId, user.Name, user.GetIdentifierForAuditLog(), AuditEventType.CreatedLinksOnDataPumpBetweenUsers,
+                LogAuditAction(sessionId, user.Name, user.GetIdentifierForAuditLog(), AuditEventType.UserLinkAddition,
                                participants: participantAuditData, sourceType: DomainModel.User);
 
                 var eventData = ServiceLocator.Current.Resolve<IEventsCache>().PopEventsData();
@@ -199,7 +197,7 @@ namespace Lantevan.WinNcc.Communication.Server
 
             // Node links are created only when certificate permissions are applied and both users
             // belong to the own network.
-            if (actionParameter == ActionParameter.PerformSetUserJuridicalStatus && firstUser.Network.Id == currentNetworkId && firstUser.Network.Id == secondUser.Network.Id)
+            if (actionParameter == ActionParameter.LinkNetworkNodes && firstUser.Network.Id == currentNetworkId && firstUser.Network.Id == secondUser.Network.Id)
             {
                 CreateLinksWithNetworkNodes(repository.GetNetworkNodeIDsForLinking(firstUser.Id, secondUser.Id));
             }
@@ -223,17 +221,17 @@ namespace Lantevan.WinNcc.Communication.Server
                     // The own-network flag takes precedence over the template's stored status.
                     if (link.Item3)
                     {
-                        linkStatus = LinkStatus.OwnLink;
+                        linkStatus = LinkStatus.Enabled;
                     }
-                    else if (link.Item2 == LinkStatus.ProhibitedLink || link.Item2 == LinkStatus.ProhibitedLinkQuestioned)
+                    else if (link.Item2 == LinkStatus.DisabledInOwnNetwork || link.Item2 == LinkStatus.DisabledInTrustedNetwork)
                     {
                         // A prohibition copied from the template is downgraded to the questioned
                         // state.
-                        linkStatus = LinkStatus.ProhibitedLinkQuestioned;
+                        linkStatus = LinkStatus.DisabledInTrustedNetwork;
                     }
-                    else if (link.Item2 == LinkStatus.AllowedLink)
+                    else if (link.Item2 == LinkStatus.EnabledInOwnNetwork)
                     {
-                        linkStatus = LinkStatus.AllowedLink;
+                        linkStatus = LinkStatus.EnabledInOwnNetwork;
                     }
 
                     LinkDetachedUsers(entityFirst, linkedUserId, linkStatus, actionParameter, repository);

@@ -5,7 +5,6 @@ namespace Lantevan.WinNcc.Communication.Server
     using System.Linq;
     using Contracts.Dto;
     using Contracts.Requests;
-    using Contracts.LogicModel.TopologyVersions;
 
     using EventHandling.Common.EventData;
     using Edm;
@@ -13,15 +12,10 @@ namespace Lantevan.WinNcc.Communication.Server
     using Edm.Repositories;
     using EntityTranslators;
     using ServiceLocation;
-    using Messaging.Server;
     using Edm.NHibernate.Utils;
     using Exceptions;
-    using Workflow.Exchange.Client;
     using Contracts.Enumerations;
-    using Contracts.Elements.Network;
-    using Contracts.Elements;
     using Edm.Extensions;
-    using Workflow.Exchange;
 
     using Properties;
     using Workflow.Properties;

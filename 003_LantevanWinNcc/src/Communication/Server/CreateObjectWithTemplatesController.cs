@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lantevan.WinNcc.Communication.Server.Pipelines;
-using Lantevan.WinNcc.Communication.Server.Wrappers;
 using Lantevan.WinNcc.Contracts.QueryObject;
 using Lantevan.WinNcc.Contracts.Requests;
 using Lantevan.WinNcc.Core;
@@ -79,7 +78,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 {
                     // Tells the client to select the whole net tree before the slower template
                     // step starts.
-                    var creationFinished = new InformationData { MessageType = MessageType.SelectAllNetTree };
+                    var creationFinished = new InformationData { MessageType = MessageType.NewNetworkNodeCreated };
                     SingletonEventPublisher.Instance.RaiseEvents(sessionId, request.RequestId, new[] { creationFinished });
 
                     foreach (var rq in createRequest.Items)
@@ -123,13 +122,13 @@ namespace Lantevan.WinNcc.Communication.Server
                                                              ServiceLocator.Current.Resolve<IEventsCache>(),
                                                              sessionId,
                                                              operationId,
-                                                             LongRunningOperationType.TemplateUpdaterOnItemCreation)
+                                                             LongRunningOperationType.ApplyTemplates)
                 {
                     OnGetError = () =>
                     {
                         // On a template error the client is told to refresh the net tree, since
                         // some objects may already have been changed.
-                        var notificationData = new InformationData { MessageType = MessageType.RefreshNetTree };
+                        var notificationData = new InformationData { MessageType = MessageType.ApplyTemplateWithErrors };
                         SingletonEventPublisher.Instance.RaiseEvents(sessionId, requestId, new[] { notificationData });
                     }
                 };

@@ -13,14 +13,10 @@ using Lantevan.WinNcc.Communication.Server.Pipelines;
 using Lantevan.WinNcc.EventHandling.Server;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Edm;
-using Lantevan.WinNcc.Edm.Validation;
-using Lantevan.WinNcc.Edm.Doses;
 using Lantevan.WinNcc.Edm.NHibernate.Utils;
 using Lantevan.WinNcc.Wrappers;
 using Lantevan.WinNcc.ServiceLocation;
-using Lantevan.WinNcc.Edm.FdoApplication;
 using Lantevan.WinNcc.Contracts.Settings;
-using Lantevan.WinNcc.DosNccConverter.Operations;
 using Lantevan.WinNcc.ExceptionHandling;
 using Lantevan.WinNcc.Core.Logging;
 

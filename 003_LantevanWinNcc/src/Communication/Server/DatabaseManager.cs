@@ -108,7 +108,7 @@ namespace Lantevan.WinNcc.Communication.Server
         {
             Func<bool> check = () =>
                 {
-                    using (var unitOfWork = new UnitOfWork(null))
+                    using (var unitOfWork = new UnitOfWork(eventsCache: null))
                     {
                         var repository = new EntityRepository(unitOfWork);
                         var result = repository.CheckDataBaseVersion();

@@ -3,7 +3,8 @@ namespace Lantevan.WinNcc.Communication.Server
     using System;
 
     using Lantevan.WinNcc.Communication.Server.Pipelines;
-    using Lantevan.WinNcc.Communication.Server.Services.NetworkGroupService;
+    using Lantevan.WinNcc.Communication.Server.Services;
+    using static Lantevan.WinNcc.Communication.Server.Services.NetworkGroupService;
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Journal;
@@ -33,7 +34,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 eventsCache,
                 sessionId,
                 request.RequestId,
-                deleteRequest.GroupSide ? LongRunningOperationType.DeletingLinksBetweenGroupsAndNodes : LongRunningOperationType.DeletingLinksBetweenNodesAndGroups);
+                deleteRequest.GroupSide ? LongRunningOperationType.DeleteLinkBetweenNetworkGroupAndNode : LongRunningOperationType.DeleteLinkBetweenNetworkGroupAndNodeAtNodeSide);
 
             using (var repository = ServiceLocator.Current.Resolve<IEntityRepository>())
             {

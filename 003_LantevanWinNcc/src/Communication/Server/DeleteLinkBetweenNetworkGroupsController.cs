@@ -5,7 +5,8 @@ namespace Lantevan.WinNcc.Communication.Server
     using System.Linq;
 
     using Lantevan.WinNcc.Communication.Server.Pipelines;
-    using Lantevan.WinNcc.Communication.Server.Services.NetworkGroupService;
+    using Lantevan.WinNcc.Communication.Server.Services;
+    using static Lantevan.WinNcc.Communication.Server.Services.NetworkGroupService;
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Requests;
@@ -35,7 +36,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 eventsCache,
                 sessionId,
                 request.RequestId,
-                LongRunningOperationType.DeletingLinksBetweenGroups);
+                LongRunningOperationType.DeleteLinksBetweenNetworkGroups);
 
             using (var repository = ServiceLocator.Current.Resolve<IEntityRepository>())
             {
@@ -101,7 +102,7 @@ namespace Lantevan.WinNcc.Communication.Server
             // Throws if results is empty; the first group of the first result names the journal
             // entry as the group links were deleted from.
             var firstGroup = results.First().FirstGroup;
-            var logData = new LogAuditData(sessionId, firstGroup.Name, firstGroup.GetIdentifierForAuditLog(), AuditEventType.Journal_NetworkGroupDeletedFromNetworkGroup)
+            var logData = new LogAuditData(sessionId, firstGroup.Name, firstGroup.GetIdentifierForAuditLog(), AuditEventType.NetworkGroupNetworkGroupLinkDeletion)
                               {
                                   SourceType = DomainModel.NetworkGroup
                               };

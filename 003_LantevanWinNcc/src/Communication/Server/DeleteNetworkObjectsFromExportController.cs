@@ -11,8 +11,6 @@ using Lantevan.WinNcc.Communication.Server.Pipelines;
 using Lantevan.WinNcc.EventHandling.Server;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Edm;
-using Lantevan.WinNcc.Edm.Validation;
-using Lantevan.WinNcc.Edm.Doses;
 using Lantevan.WinNcc.Edm.NHibernate.Utils;
 using Lantevan.WinNcc.Wrappers;
 using Lantevan.WinNcc.ServiceLocation;

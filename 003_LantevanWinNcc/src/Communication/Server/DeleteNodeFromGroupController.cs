@@ -7,7 +7,6 @@ namespace Lantevan.WinNcc.Communication.Server
 
     using Lantevan.WinNcc.Communication.Server.Pipelines;
     using Lantevan.WinNcc.Communication.Server.Services;
-    using Lantevan.WinNcc.Communication.Server.Wrappers;
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Journal;
@@ -47,7 +46,7 @@ namespace Lantevan.WinNcc.Communication.Server
 
             // GroupSide selects the operation type the client sees: removing a group from nodes
             // rather than nodes from a group.
-            var notifier = new OperationProgressNotifier(SingletonEventPublisher.Instance, eventsCache, sessionId, request.RequestId, request1.GroupSide ? LongRunningOperationType.DeleteGroupFromNode : LongRunningOperationType.DeleteNodeFromGroup);
+            var notifier = new OperationProgressNotifier(SingletonEventPublisher.Instance, eventsCache, sessionId, request.RequestId, request1.GroupSide ? LongRunningOperationType.DeletingGroupFromNode : LongRunningOperationType.DeletingNodeFromGroup);
             // Initialised to empty lists so the catch block can build audit entries even when
             // loading failed.
             var networkGroups = new List<NetworkGroup>();
@@ -111,9 +110,9 @@ namespace Lantevan.WinNcc.Communication.Server
                                                 sessionId,
                                                 networkGroup.Name,
                                                 networkGroup.GetIdentifierForAuditLog(),
-                                                AuditEventType.DeleteNodeFromGroup,
+                                                AuditEventType.NetworkNodesFromGroupDeletion,
                                                 participants,
-                                                DomainModel.NetworkManagement));
+                                                DomainModel.NetworkGroup));
                 }
             }
             else
@@ -122,12 +121,12 @@ namespace Lantevan.WinNcc.Communication.Server
                 {
                     // The domain model for each node's entry comes from the node itself, while
                     // group participants always use NetworkManagement.
-                    var participants = groups.Select(i => new ParticipantAuditData(i.Name, i.GetIdentifierForAuditLog(), i.NetworkNumber, DomainModel.NetworkManagement));
+                    var participants = groups.Select(i => new ParticipantAuditData(i.Name, i.GetIdentifierForAuditLog(), i.NetworkNumber, DomainModel.NetworkGroup));
                     result.Add(new LogAuditData(
                                                 sessionId,
                                                 networkNode.Name,
                                                 networkNode.GetIdentifierForAuditLog(),
-                                                AuditEventType.DeleteGroupFromNode,
+                                                AuditEventType.NetworkNodeFromGroupsDeletion,
                                                 participants,
                                                 this.GetDomainModel(networkNode)));
                 }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Lantevan.WinNcc.Communication.Server.Pipelines;
 using Lantevan.WinNcc.Communication.Server.Services;
 using Lantevan.WinNcc.Contracts.Dto;
-using Lantevan.WinNcc.Contracts.Queries;
-using Lantevan.WinNcc.Contracts.Translators;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.EntityTranslators;

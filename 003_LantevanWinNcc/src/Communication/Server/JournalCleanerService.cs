@@ -93,7 +93,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 }
                 catch (Exception exception)
                 {
-                    WinNccLogger.WriteError(exception, LogCategory.Journal);
+                    WinNccLogger.WriteError(exception, WinNccCategory.Journal);
                 }
             }
         }

@@ -60,7 +60,7 @@ namespace Lantevan.WinNcc.Communication.Server
             LogSuccsessAuditEvent(
                 GetLogAuditDataForNodeAndUserLinks<User>(sessionId, request.LinkFrom.Id,
                                                          _successfulParticipantIds.Concat(GetNodeIdsOfAddedNodeLinks(eventsCache)).Distinct().ToList(),
-                                                         AuditEventType.CreateUserLinks));
+                                                         AuditEventType.UserLinkAddition));
 
             // A fault audit record is written only when at least one link failed, in addition to
             // the success record.
@@ -69,7 +69,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 LogFaultAuditEvent(
                     GetLogAuditDataForNodeAndUserLinks<User>(sessionId, request.LinkFrom.Id,
                                                              _errorParticipantIds.Distinct().ToList(),
-                                                             AuditEventType.CreateUserLinks));
+                                                             AuditEventType.UserLinkAddition));
             }
 
             return CreateEventsGroupList(request.LinkFrom, eventsCache);
@@ -85,8 +85,8 @@ namespace Lantevan.WinNcc.Communication.Server
             int[] nodeLinkChangesByUserLink = eventsCache
                 .FilteredEventsData
                 .OfType<ObjectEventData>()
-                .Where(x => (x.EntityType == DomainModel.NetworkObjectToNetworkNode))
-                .Where(x => x.EventType == DomainEventType.Created)
+                .Where(x => (x.EntityType == DomainModel.NetworkNodesLink))
+                .Where(x => x.EventType == DomainEventType.Added)
                 .SelectMany(eventData => eventData.AdditionalProperties
                     .SelectMany(x => x.AdditionalProperties
                         .Where(y => y.Name == "FirstNetworkNode" || y.Name == "SecondNetworkNode")

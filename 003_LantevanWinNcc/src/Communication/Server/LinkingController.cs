@@ -4,7 +4,7 @@ namespace Lantevan.WinNcc.Communication.Server
     using System.Linq;
 
     using Lantevan.WinNcc.Communication.Server.Pipelines;
-    using Lantevan.WinNcc.Communication.Server.Services.NetworkGroupService;
+    using static Lantevan.WinNcc.Communication.Server.Services.NetworkGroupService;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Journal;
     using Lantevan.WinNcc.Edm;

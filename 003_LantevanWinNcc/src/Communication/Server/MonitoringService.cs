@@ -100,14 +100,14 @@ namespace Lantevan.WinNcc.Communication.Server
 			{
 				// After the timeout, disposal continues anyway, and only an error is logged.
 				if (!terminateEvent.WaitOne(terminationTimeout))
-					WinNccLogger.WriteError("Не удалось дождаться завершения обработки в MonitoringService ", LogCategory.Infrastructure);
+					WinNccLogger.WriteError("Не удалось дождаться завершения обработки в MonitoringService ", WinNccCategory.Infrastructure);
 
 				timer.Dispose();
 				isDisposed = true;
 
 				OnDispose();
 
-				WinNccLogger.WriteTrace("MonitoringService disposed.", LogCategory.Infrastructure);
+				WinNccLogger.WriteTrace("MonitoringService disposed.", WinNccCategory.Infrastructure);
 			}
 			finally
 			{
@@ -131,7 +131,7 @@ namespace Lantevan.WinNcc.Communication.Server
 			}
 			catch (Exception exception)
 			{
-				WinNccLogger.WriteError(exception, "Ошибка при выполнении метода мониторинга", LogCategory.Infrastructure);
+				WinNccLogger.WriteError(exception, "Ошибка при выполнении метода мониторинга", WinNccCategory.Infrastructure);
 			}
 			finally
 			{

@@ -48,12 +48,12 @@ namespace Lantevan.WinNcc.Communication.Server
                     ServiceLocator.Current.Resolve<IEventsCache>(),
                     sessionId,
                     applyTaskId,
-                    LongRunningOperationType.TemplatesApplication)
+                    LongRunningOperationType.ApplyTemplates)
                 {
                     OnGetError = () => SingletonEventPublisher.Instance.RaiseEvents(
                         sessionId,
                         requestId,
-                        new[] { new InformationData { MessageType = MessageType.OperationFailed } })
+                        new[] { new InformationData { MessageType = MessageType.ApplyTemplateWithErrors } })
                 };
 
                 var templateProcessor = new TemplateProcessor(
@@ -137,7 +137,7 @@ namespace Lantevan.WinNcc.Communication.Server
                     // The network management task, and the policy manager task when the licence
                     // allows it, are registered first and with no value, symbol or extra
                     // properties.
-                    if (tasksToRegister.Any(task => task.TaskCode == AppliedTaskNumber.NetworkManagement))
+                    if (tasksToRegister.Any(task => task.TaskCode == AppliedTaskNumber.Ncc))
                     {
                         var networkManagementTask = repository.GetNccAppliedTask();
                         taskRegistrationFactory.Create(newWorkstation, networkManagementTask, null, null, null, true);
@@ -154,7 +154,7 @@ namespace Lantevan.WinNcc.Communication.Server
                     // Both special tasks are taken out here because they were either registered
                     // above or are not meant to come from the settings list.
                     var activeTasksToRegister = tasksToRegister
-                        .Where(task => task.TaskCode != AppliedTaskNumber.NetworkManagement && task.TaskCode != AppliedTaskNumber.PolicyManager);
+                        .Where(task => task.TaskCode != AppliedTaskNumber.Ncc && task.TaskCode != AppliedTaskNumber.PolicyManager);
                     // ToArray runs every lookup before the loop, so the tasks are registered in
                     // ascending Priority order, whatever order the settings gave.
                     var appliedTasksQuery = activeTasksToRegister
@@ -190,7 +190,7 @@ namespace Lantevan.WinNcc.Communication.Server
         {
             // Missing or unexpected settings give an empty list, so only the licence-driven tasks
             // below can be added.
-            var appliedTasksSettings = settingsManager.LoadSettings(SettingsType.Tasks) as AppliedTasksSettingsSection;
+            var appliedTasksSettings = settingsManager.LoadSettings(SettingsType.AppliedTasks) as AppliedTasksSettingsSection;
             if (appliedTasksSettings == null)
             {
                 return new List<AppliedTaskElement>();
@@ -204,9 +204,9 @@ namespace Lantevan.WinNcc.Communication.Server
             // The first workstation of a network that has no management task registered receives
             // it; tmp is not used.
             if (!repository.IsTaskRegisteredInNetwork(
-                AppliedTaskNumber.NetworkManagement, newWorkstation.Network.Id, out tmp))
+                AppliedTaskNumber.Ncc, newWorkstation.Network.Id, out tmp))
             {
-                workstationTaskSettings.Add(new AppliedTaskElement(AppliedTaskNumber.NetworkManagement));
+                workstationTaskSettings.Add(new AppliedTaskElement(AppliedTaskNumber.Ncc));
 
                 // Policy manager is added only along with network management, and only when the
                 // network's licence allows it and no node in the network runs it yet.

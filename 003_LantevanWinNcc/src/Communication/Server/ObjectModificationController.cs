@@ -43,7 +43,7 @@ namespace Lantevan.WinNcc.Communication.Server
             // Only valid after IsSoftwareUpdateDeletionQuery holds, because the cast to
             // SoftwareUpdateDto throws for any other DTO type; the update type's resource
             // description becomes the audited object name, with no identifier.
-            return new LogAuditData(sessionId, ((SoftwareUpdateDto)query.Dto).SoftwareUpdateType.GetResourceDescription(), null, global::Lantevan.WinNcc.Contracts.Enumerations.AuditEventType.SoftwareUpdateDeleted);
+            return new LogAuditData(sessionId, ((SoftwareUpdateDto)query.Dto).SoftwareUpdateType.GetResourceDescription(), null, global::Lantevan.WinNcc.Contracts.Enumerations.AuditEventType.SoftwareUpdateDeletion);
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 foreach (var modificationQuery in realRequest)
                 {
                     var events = new List<BaseEventData>();
-                    WinNccLogger.WriteMethodParameters(modificationQuery);
+                    WinNccLogger.WriteMethodParameters(modificationQuery, "NetworkManagement");
                     try
                     {
                         // A new pipeline is resolved for every query, so no pipeline state carries
@@ -133,7 +133,7 @@ namespace Lantevan.WinNcc.Communication.Server
             }
             catch (Exception exception)
             {
-                WinNccLogger.WriteError(exception);
+                WinNccLogger.WriteError(exception, "NetworkManagement");
                 var eventData = new InformationData { MessageType = MessageType.Error, Message = exception.ToString() };
                 SingletonEventPublisher.Instance.RaiseEvents(sessionId, request.RequestId, eventData);
             }
@@ -171,7 +171,7 @@ namespace Lantevan.WinNcc.Communication.Server
                         sessionId, 
                         networkNode.Name, 
                         networkNode.GetIdentifierForAuditLog(), 
-                        AuditEventType.NetworkNodeAppliedTaskDeleted, 
+                        AuditEventType.RoleFromNetworkNodeDeletion, 
                         participants, 
                         model);
             }

@@ -50,7 +50,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 var eventsCache = ServiceLocator.Current.Resolve<IEventsCache>();
                 var networkGroupService = new NetworkGroupService();
                 var notifier = new OperationProgressNotifier(SingletonEventPublisher.Instance, eventsCache, sessionId, request.RequestId,
-                                                             actualRequest.GroupSide ? LongRunningOperationType.RegisterNodesInGroup : LongRunningOperationType.RegisterGroupsInNode);
+                                                             actualRequest.GroupSide ? LongRunningOperationType.RegisterNodeInNetworkGroup : LongRunningOperationType.RegisterNetworkGroupInNode);
 
                 // Both lists stay null if loading fails. GetAuditData then returns an empty list,
                 // so no fault entries are written for a request that never resolved its objects.
@@ -86,7 +86,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 {
                     LogFaultAuditEvents(GetAuditData(sessionId, networkGroups, networkNodes, actualRequest.GroupSide));
 
-                    WinNccLogger.WriteError(ex);
+                    WinNccLogger.WriteError(ex, "NetworkManagement");
                     notifier.NotifyAboutError(ex);
                     // Only ex.Message is sent to the client here, while the full exception goes to
                     // the log file.
@@ -120,7 +120,7 @@ namespace Lantevan.WinNcc.Communication.Server
                     // The participants sequence is lazy and is built again for each group, so
                     // every group entry lists all of the nodes.
                     var participants = nodes.Select(x => x.AsParticipant());
-                    var data = new LogAuditData(sessionId, group.Name, group.GetIdentifierForAuditLog(), AuditEventType.NodeInNetworkGroupsAdded, participants, DomainModel.NetworkGroup);
+                    var data = new LogAuditData(sessionId, group.Name, group.GetIdentifierForAuditLog(), AuditEventType.NetworkNodesToGroupAddition, participants, DomainModel.NetworkGroup);
                     dataForAudit.Add(data);
                 }
             }
@@ -129,7 +129,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 foreach (var node in nodes)
                 {
                     var participants = groups.Select(i => new ParticipantAuditData(i.Name, i.GetIdentifierForAuditLog(), i.NetworkNumber, DomainModel.NetworkGroup));
-                    var data = new LogAuditData(sessionId, node.Name, node.GetIdentifierForAuditLog(), AuditEventType.NetworkGroupsInNodeAdded, participants, GetDomainModel(node));
+                    var data = new LogAuditData(sessionId, node.Name, node.GetIdentifierForAuditLog(), AuditEventType.NetworkNodeToGroupsAddition, participants, GetDomainModel(node));
                     dataForAudit.Add(data);
                 }
             }

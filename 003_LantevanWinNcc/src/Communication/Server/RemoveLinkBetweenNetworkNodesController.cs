@@ -40,13 +40,13 @@ namespace Lantevan.WinNcc.Communication.Server
         {
             var unaffectedNodes = new List<int>();
 
-            var notifier = new OperationProgressNotifier(SingletonEventPublisher.Instance, eventsCache, sessionId, request.RequestId, LongRunningOperationType.RemoveNodeLink);
+            var notifier = new OperationProgressNotifier(SingletonEventPublisher.Instance, eventsCache, sessionId, request.RequestId, LongRunningOperationType.DeleteLinks);
             // The progress total is one step per linked node, and each loop pass advances it by
             // exactly one step.
             notifier.NotifyAboutOperationStarted(request.ListOfNetworkNodes.Count);
             foreach (var networkNode in request.ListOfNetworkNodes)
             {
-                notifier.NotifyAboutNextOperationProgress(networkNode.Name);
+                notifier.NotifyAboutNextOperationProgress(networkNode.Name, null);
                 // Each link gets its own repository and Save, so links removed before a failure
                 // stay removed while the failed node is recorded as unaffected.
                 using (var repository = ServiceLocator.Current.Resolve<IEntityRepository>())
@@ -66,7 +66,7 @@ namespace Lantevan.WinNcc.Communication.Server
                         }
 
                         ownerNode.RemoveLinksWithNetworkNode(
-                            user, repository, removeBilateralLink: false, writeOffTask: true);
+                            user, repository, false, true);
 
                         repository.Save();
                     }
@@ -88,7 +88,7 @@ namespace Lantevan.WinNcc.Communication.Server
                             sessionId, 
                             request.NetworkNode.Id, 
                             selectedNodes, 
-                            AuditEventType.LinkBetNetworkNodesDeleted));
+                            AuditEventType.NetworkNodeLinkDeletion));
                 if (unaffectedNodes.Any())
                 {
                     this.LogFaultAuditEvent(
@@ -96,7 +96,7 @@ namespace Lantevan.WinNcc.Communication.Server
                                 sessionId, 
                                 request.NetworkNode.Id, 
                                 unaffectedNodes, 
-                                AuditEventType.LinkBetNetworkNodesDeleted));
+                                AuditEventType.NetworkNodeLinkDeletion));
                 }
             }
 

@@ -71,7 +71,7 @@ namespace Lantevan.WinNcc.Communication.Server
                         sessionId, 
                         request.User.Id, 
                         affectedUsers.Distinct().ToList(), 
-                        AuditEventType.LinkBetUsersDeleted));
+                        AuditEventType.UserLinkDeletion));
             if (unaffectedUsers.Any())
             {
                 this.LogFaultAuditEvent(
@@ -79,7 +79,7 @@ namespace Lantevan.WinNcc.Communication.Server
                             sessionId, 
                             request.User.Id, 
                             unaffectedUsers.Distinct().ToList(), 
-                            AuditEventType.LinkBetUsersDeleted));
+                            AuditEventType.UserLinkDeletion));
             }
 
             return CreateEventsGroupList(request.User, eventsCache);
@@ -96,7 +96,7 @@ namespace Lantevan.WinNcc.Communication.Server
             // are read, so one link event yields two ids.
             var data = eventsCache.FilteredEventsData.OfType<ObjectEventData>();
             var selectData = data.Where(
-                    x => x.EntityType == DomainModel.NetworkNodeLink && x.EventType == DomainEventType.PropertiesUpdated);
+                    x => x.EntityType == DomainModel.NetworkNodesLink && x.EventType == DomainEventType.Modified);
             var ids = selectData.SelectMany(
                     eventData => eventData.AdditionalProperties.SelectMany(
                             x => x.AdditionalProperties.Where(

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Lantevan.WinNcc.Communication.Server.Pipelines;
-using Lantevan.WinNcc.Contracts.Converters;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Requests;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Lantevan.WinNcc.Communication.Server.Pipelines;
-using Lantevan.WinNcc.Contracts.Converters;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Requests;

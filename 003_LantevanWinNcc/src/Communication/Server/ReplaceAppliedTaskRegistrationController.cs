@@ -11,7 +11,6 @@ using Lantevan.WinNcc.Contracts.Requests;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Edm.NHibernate.Utils;
 using Lantevan.WinNcc.Edm;
-using Lantevan.WinNcc.Edm.Validation;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Communication.Server.Pipelines;
 using Lantevan.WinNcc.EventHandling.Server;

@@ -12,7 +12,6 @@ using Lantevan.WinNcc.Edm.NHibernate.Utils;
 using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.ExceptionHandling;
 using Lantevan.WinNcc.ServiceLocation;
-using Lantevan.WinNcc.Contracts.Validators;
 using Unity;
 
 namespace Lantevan.WinNcc.Communication.Server
@@ -45,11 +44,11 @@ namespace Lantevan.WinNcc.Communication.Server
                     // delete produces only the fault audit and the exception info.
                     eventsGroupData.Add(CreateEventsGroup(dto, eventsCache));
 
-                    LogSuccsessAuditEvent(new LogAuditData(sessionId,softwareUpdateName, null, AuditEventType.SoftwareUpdatePackageManualRemoved));
+                    LogSuccsessAuditEvent(new LogAuditData(sessionId,softwareUpdateName, null, AuditEventType.SoftwareUpdateDeletion));
                 }
                 catch (Exception ex)
                 {
-                    LogFaultAuditEvent(new LogAuditData(sessionId, softwareUpdateName, null, AuditEventType.SoftwareUpdatePackageManualRemoved));
+                    LogFaultAuditEvent(new LogAuditData(sessionId, softwareUpdateName, null, AuditEventType.SoftwareUpdateDeletion));
                     ExceptionHandlerHelper.AddExceptionInfoInEventsData(ex, eventsCache);
                 }
             }

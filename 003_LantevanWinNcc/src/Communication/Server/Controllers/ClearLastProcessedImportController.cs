@@ -6,7 +6,6 @@ using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Journal;
 using Lantevan.WinNcc.Contracts.Requests;
-using Lantevan.WinNcc.DosNccConverter;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Common.EventData;
@@ -78,7 +77,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                 sessionId,
                 name,
                 identifier,
-                AuditEventType.NetworkClearingLastProcessingImport);
+                AuditEventType.ClearLastProcessedImport);
         }
     }
 }

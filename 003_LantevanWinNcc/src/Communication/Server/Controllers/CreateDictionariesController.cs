@@ -5,10 +5,8 @@ using Lantevan.WinNcc.Communication.Server.Pipelines;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Contracts.Enumerations.NetworkNode;
 using Lantevan.WinNcc.Contracts.Journal;
 using Lantevan.WinNcc.Contracts.Requests;
-using Lantevan.WinNcc.Contracts.Responses;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.Repositories;
@@ -43,7 +41,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
             try
             {
                 var token = cancellationManager.CreateToken(request.RequestId);
-                var progressNotifier = CreateNotifier(request.RequestId, sessionId, LongRunningOperationType.Save);
+                var progressNotifier = CreateNotifier(request.RequestId, sessionId, LongRunningOperationType.DictionariesCreation);
 
                 // Convert.ToUInt32 throws on a negative count, which lands in the catch and is
                 // reported as a failed creation.
@@ -62,32 +60,35 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                     LogSuccsessAuditEvent(new LogAuditData(
                         sessionId,
                         AuditEventsLoggerConsts.OwnNetworkDescription,
-                        actionParticipants: actionParticipants,
-                        eventType: AuditEventType.NodeCreate,
-                        submitTime: DomainModel.NCC1));
+                        null,
+                        AuditEventType.DictionariesAddition,
+                        actionParticipants,
+                        DomainModel.Network));
                 else
                     LogFaultAuditEvent(new LogAuditData(
                         sessionId,
                         AuditEventsLoggerConsts.OwnNetworkDescription,
-                        actionParticipants: actionParticipants,
-                        eventType: AuditEventType.NodeCreate,
-                        submitTime: DomainModel.NCC1));
+                        null,
+                        AuditEventType.DictionariesAddition,
+                        actionParticipants,
+                        DomainModel.Network));
                 }
             catch (Exception ex)
             {
                 WinNccLogger.WriteError(ex, "Dictionary");
                 // The error text goes back to the client under the same request id, so the caller
                 // sees the failure even though the method returns normally.
-                SingletonEventPublisher.Instance.RaiseEvents(sessionId, request.RequestId, new[] { new InformationData { MessageType = MessageType.ErrorMessage, Message = ex.Message } });
+                SingletonEventPublisher.Instance.RaiseEvents(sessionId, request.RequestId, new[] { new InformationData { MessageType = MessageType.Error, Message = ex.Message } });
                 // On an exception the created ids are unknown, so participants are looked up from
                 // the request itself instead.
                 var actionParticipants = GetParticipantsForNetworkNodes(request);
                 LogFaultAuditEvent(new LogAuditData(
                         sessionId,
                         AuditEventsLoggerConsts.OwnNetworkDescription,
-                        actionParticipants: actionParticipants,
-                        eventType: AuditEventType.NodeCreate,
-                        submitTime: DomainModel.NCC1));
+                        null,
+                        AuditEventType.DictionariesAddition,
+                        actionParticipants,
+                        DomainModel.Network));
             }
             // Always returns an empty list; results reach the client through progress and error
             // events rather than event groups.

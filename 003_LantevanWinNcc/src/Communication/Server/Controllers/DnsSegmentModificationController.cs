@@ -31,7 +31,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
         /// <summary>
         /// The logger is resolved for each call and disposed right after the record is created.
         /// </summary>
-        public void LogAuditAction(Guid sessionId, string sourceName, string sourceIdentifier, AuditEventType eventType, AuditEventState eventState = AuditEventState.Successful, IEnumerable<ParticipantAuditData> participants = null, DomainModel sourceType = DomainModel.Site)
+        public void LogAuditAction(Guid sessionId, string sourceName, string sourceIdentifier, AuditEventType eventType, AuditEventState eventState = AuditEventState.Success, IEnumerable<ParticipantAuditData> participants = null, DomainModel sourceType = DomainModel.DnsSegment)
         {
             using (var auditLogger = ServiceLocator.Current.Resolve<IAuditEventsLogger>())
             {
@@ -128,8 +128,8 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                     sessionId,
                     segment.Name,
                     null,
-                    eventType: AuditEventType.DNS_SEGMENT_EXCLUDE_ADDITION_NODES,
-                    eventState: AuditEventState.Successful,
+                    eventType: AuditEventType.DnsServersChanged,
+                    eventState: AuditEventState.Success,
                     participants: participants,
                     sourceType: DomainModel.DnsSegment
                     );
@@ -140,7 +140,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
         {
             // EntityType is tested as a flag, so events covering several entity kinds also count
             // when they include the DNS zone list.
-            bool isDnsZoneChanged = eventGroup.EventsList.OfType<ObjectEventData>().Any(x => x.EntityType.HasFlag(DomainModel.DnsZoneList));
+            bool isDnsZoneChanged = eventGroup.EventsList.OfType<ObjectEventData>().Any(x => x.EntityType.HasFlag(DomainModel.DnsZone));
             if (!nodesChangedSegment.Any() && !isDnsZoneChanged)
             {
                 return;
@@ -165,8 +165,8 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                     sessionId,
                     segment.Name,
                     null,
-                    eventType: AuditEventType.DNS_SEGMENT_ZONE_CHANGED,
-                    eventState: AuditEventState.Successful,
+                    eventType: AuditEventType.DnsZonesChanged,
+                    eventState: AuditEventState.Success,
                     participants: participants,
                     sourceType: DomainModel.DnsSegment
                     );
@@ -231,8 +231,8 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                 // The node keeps only the servers whose ids are not in the added list. Its key
                 // dictionary is marked for regeneration and name resolution is switched off.
                 x.SetDnsServers(nodeDnsAddresses.Where(y => !modificationResult.AddedDnsServerIds.Contains(y.Id)), repository);
-                x.SetDictionaryStatus(KeyInformationStatus.NotGenerated);
-                x.DnsResolving = DnsResolving.NotUse;
+                x.SetDictionaryStatus(KeyInformationStatus.NotRequested);
+                x.DnsResolving = DnsResolving.DoNotUse;
             });
             modificationResult.RemovedDnsServerNodesToModify.ForEach(x =>
             {
@@ -240,7 +240,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                 // Removal keeps the node's resolving setting and only drops the removed ids and
                 // resets the key dictionary status.
                 x.SetDnsServers(nodeDnsAddresses.Where(y => !modificationResult.RemovedDnsServerIds.Contains(y.Id)), repository);
-                x.SetDictionaryStatus(KeyInformationStatus.NotGenerated);
+                x.SetDictionaryStatus(KeyInformationStatus.NotRequested);
             });
         }
 
@@ -255,7 +255,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                 // DNS servers section. The template must therefore be written back with
                 // SetTemplate after the section is edited.
                 x.SetDnsServers(nodeDnsAddresses.Where(y => !modificationResult.AddedDnsServerIds.Contains(y.Id)));
-                dnsServerSegment.Resolving = DnsResolving.NotUse;
+                dnsServerSegment.Resolving = DnsResolving.DoNotUse;
                 x.SetTemplate(template);
             });
             modificationResult.RemovedDnsServerTemplatesToModify.ForEach(x =>
@@ -273,7 +273,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
             // value. When the segment has no servers, the id list is empty.
             nodesInSegment.ForEach(x =>
                                    x.DnsResolving =
-                                   dnsSegmentDto.UseResolving ? DnsResolving.Use : DnsResolving.NotUse);
+                                   dnsSegmentDto.UseResolving ? DnsResolving.Use : DnsResolving.DoNotUse);
         }
 
         private List<NetworkNode> UpdateNodesWhereEntireSegmentChanged(Guid sessionId, DnsSegmentAnalyzer analyzer, DnsSegment segment, DnsSegmentDto dnsSegmentDto, IEntityRepository repository)
@@ -294,7 +294,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                                                                nodesWithDnsServerChanged.AddedDnsServerIds,
                                                                nodesWithDnsServerChanged.RemovedDnsServerIds,
                                                                dnsSegmentDto);
-                                                           x.SetDictionaryStatus(KeyInformationStatus.NotGenerated);
+                                                           x.SetDictionaryStatus(KeyInformationStatus.NotRequested);
                                                        });
             return unmodifiedNodesEntireSegmentChange;
         }
@@ -314,7 +314,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
 
             if (removedServerIds.Any())
             {
-                dnsSever.Resolving = DnsResolving.NotUse;
+                dnsSever.Resolving = DnsResolving.DoNotUse;
             }
 
             templateContainer.SetTemplate(template);
@@ -331,7 +331,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
 
             if (removedServerIds.Any())
             {
-                node.DnsResolving = DnsResolving.NotUse;
+                node.DnsResolving = DnsResolving.DoNotUse;
             }
         }
 
@@ -361,7 +361,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
         {
             var template = templateContainer.GetTemplate();
             var dnsSever = (DnsServersSection)template.GetSection(TemplateSectionType.DnsServers);
-            dnsSever.Resolving = segmentDto.UseResolving ? DnsResolving.Use : DnsResolving.NotUse;
+            dnsSever.Resolving = segmentDto.UseResolving ? DnsResolving.Use : DnsResolving.DoNotUse;
             templateContainer.SetTemplate(template);
         }
     }

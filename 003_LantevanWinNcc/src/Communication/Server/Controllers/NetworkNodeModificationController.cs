@@ -146,7 +146,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                                                        sessionId,
                                                        dto.Name,
                                                        entity.GetIdentifierForAuditLog(),
-                                                       AuditEventType.ModifyDnsSettings,
+                                                       AuditEventType.DnsServersChanged,
                                                        null,
                                                        this.GetDomainModel(entity))
                                                });
@@ -160,7 +160,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                                                        sessionId,
                                                        dto.Name,
                                                        entity.GetIdentifierForAuditLog(),
-                                                       AuditEventType.ChangeDnsSegment,
+                                                       AuditEventType.DnsZonesChanged,
                                                        null,
                                                        this.GetDomainModel(entity))
                                                });
@@ -195,7 +195,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                                                        sessionId,
                                                        dto.Name,
                                                        entity.GetIdentifierForAuditLog(),
-                                                       AuditEventType.ModifyWinsSettings,
+                                                       AuditEventType.WinsServersChanged,
                                                        null,
                                                        this.GetDomainModel(entity))
                                                });
@@ -235,12 +235,12 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                 return false;
             }
 
-            if (eventData.AssociationType == AssociationType.NetworkNodeToCoordinator)
+            if (eventData.AssociationType == AssociationType.CoordinatorWithWorkstation)
             {
                 return true;
             }
 
-            if (eventData.AssociationType == AssociationType.CoordinatorPrimaryToSecondary)
+            if (eventData.AssociationType == AssociationType.CoordinatorWithEndpoint)
             {
                 return true;
             }
@@ -274,7 +274,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
 
                 // удалять DependentObject добавленный
                 if (domainEvent != null &&
-                    domainEvent.EntityType == (long)DomainModel.DependentObject &&
+                    domainEvent.EntityType == DomainModel.FirewallSettings &&
                     domainEvent.EventType == DomainEventType.Added)
                 {
                     continue;

@@ -18,7 +18,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
             // Empty session and request ids mean progress goes to no particular client session.
             var notifier = new OperationProgressNotifier(SingletonEventPublisher.Instance,
                 ServiceLocator.Current.Resolve<IEventsCache>(), Guid.Empty,
-                Guid.Empty, LongRunningOperationType.NetworkStructureStorageBuild);
+                Guid.Empty, LongRunningOperationType.NetworkStructureReportCreating);
 
             try
             {
@@ -42,7 +42,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                 // On failure the started operation gets no completion notice; only the
                 // unavailable-structure event is raised.
                 WinNccLogger.WriteError(exc, "RetrievingData");
-                var information = new InformationData() { MessageType = EventHandling.Common.MessageType.NetworkStructureUnavailable };
+                var information = new InformationData() { MessageType = EventHandling.Common.MessageType.NetworkReportStructureError };
                 SingletonEventPublisher.Instance.RaiseEvents(Guid.Empty, Guid.Empty, information);
             }
         }

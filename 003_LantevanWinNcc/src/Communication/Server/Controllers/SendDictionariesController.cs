@@ -31,7 +31,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
         /// <returns>Список дтошек сущеностей, над которыми производилась операции.</returns>
         protected override IList<EventsGroupData> ExecuteCore(Guid sessionId, DictionaryRequest request, IEventsCache eventsCache)
         {
-            WinNccLogger.WriteMethodParameters(request);
+            WinNccLogger.WriteMethodParameters(request, "Dictionary");
 
             var container = ServiceLocator.Current.Resolve<Edm.ILicenseContainer>();
             int networkNumber = container.LicenseInfo.NetworkInformation.NetworkNumber;
@@ -44,7 +44,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                 networkNumber,
                 node.DomainModel)).ToList();
 
-            OperationProgressNotifier notifier = this.CreateNotifier(request.RequestId, sessionId, LongRunningOperationType.ExportDictionaries);
+            OperationProgressNotifier notifier = this.CreateNotifier(request.RequestId, sessionId, LongRunningOperationType.EnvelopesCreation);
 
             // The wrapper gets this request's notifier, so its progress and errors reach the
             // requesting session. It is also resolved with the transport catalog enabled.
@@ -58,11 +58,11 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                 // for auditing.
                 if (!notifier.HasErrors())
                 {
-                    this.LogSuccsessAuditEvent(new LogAuditData(sessionId, AuditEventsLoggerConsts.OwnNetworkDescription, null, AuditEventType.NetworkCreatingDictionariesEnvelopes, participants));
+                    this.LogSuccsessAuditEvent(new LogAuditData(sessionId, AuditEventsLoggerConsts.OwnNetworkDescription, null, AuditEventType.DictionariesSending, participants, Contracts.DomainModel.Network));
                 }
                 else
                 {
-                    this.LogFaultAuditEvent(new LogAuditData(sessionId, AuditEventsLoggerConsts.OwnNetworkDescription, null, AuditEventType.NetworkCreatingDictionariesEnvelopes, participants));
+                    this.LogFaultAuditEvent(new LogAuditData(sessionId, AuditEventsLoggerConsts.OwnNetworkDescription, null, AuditEventType.DictionariesSending, participants, Contracts.DomainModel.Network));
                 }
             }
             catch (Exception ex)
@@ -71,7 +71,7 @@ namespace Lantevan.WinNcc.Communication.Server.Controllers
                 // request count for both values, so the base Execute reports no error of its own.
                 notifier.NotifyAboutError(ex);
                 notifier.NotifyAboutOperationCompletedWithError((uint)request.Count, (uint)request.Count);
-                this.LogFaultAuditEvent(new LogAuditData(sessionId, AuditEventsLoggerConsts.OwnNetworkDescription, null, AuditEventType.NetworkCreatingDictionariesEnvelopes, participants));
+                this.LogFaultAuditEvent(new LogAuditData(sessionId, AuditEventsLoggerConsts.OwnNetworkDescription, null, AuditEventType.DictionariesSending, participants, Contracts.DomainModel.Network));
             }
 
             // This returns an empty list, because progress is reported through the notifier rather

@@ -18,49 +18,49 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
         DestinationTableName = "[Import].[UserAlias]",
         FilePrefix = "AL",
         IsFileNecessary = true,
-        FileType = ImportFileType.AliasFile)]
+        FileType = ImportFileType.UserAlias)]
     [LoadInformation(
         RegexPatternString = @"(?<Id_Abn>[0-9a-fA-F]+)\s+(?<Name_Abn>.+)",
         DestinationTableName = "[Import].[Aboname]",
         FilePrefix = "AN",
         IsFileNecessary = true,
-        FileType = ImportFileType.AbonentNameFile)]
+        FileType = ImportFileType.Aboname)]
     [LoadInformation(
         RegexPatternString = @"(?<Id_NO>[0-9a-fA-F]{8})0\s+(?<Count>[0-9]+)",
         DestinationTableName = "[Import].Tunnel",
         FilePrefix = "TU",
         IsFileNecessary = true,
-        FileType = ImportFileType.TunnelFile)]
+        FileType = ImportFileType.Tunnel)]
     [LoadInformation(
         RegexPatternString = @"(?<IdGroup>[0-9a-fA-F]{8})\s+(?<IdElement>[0-9a-fA-F]{8})\s+(?<TypElement>[AaGg]{1})",
         DestinationTableName = "[Import].[NodeGrp]",
         FilePrefix = "NG",
         IsFileNecessary = false,
-        FileType = ImportFileType.GroupsFile)]
+        FileType = ImportFileType.NodeGrp)]
     [LoadInformation(
         RegexPatternString = @"(?<Name>.+)\s+(?<On>1|0)\s+(?<Type>S|G|A)\s+(?<N_Address_8>[0-9A-Fa-f]+)\s+(?<Ident_2>[0-9A-Fa-f]+)",
         DestinationTableName = "[Import].[NodeName]",
         FilePrefix = "NN",
         IsFileNecessary = false,
-        FileType = ImportFileType.NodeNameFile)]
+        FileType = ImportFileType.NetworkNode)]
     [LoadInformation(
         RegexPatternString = @"(?<Id_App>[0-9a-fA-F]{4})\s+(?<Id_NO>[0-9a-fA-F]{8})\s+(?<BankType>.+)",
         DestinationTableName = "[Import].[BanClir]",
         FilePrefix = "BC",
         IsFileNecessary = true,
-        FileType = ImportFileType.BankFile)]
+        FileType = ImportFileType.BanClir)]
     [LoadInformation(
         RegexPatternString = @"(?<Id_Abn>[0-9a-fA-F]{8})\s+(?<Id_UG>[0-9a-fA-F]{8})\s+(?<Id_NO>[0-9a-fA-F]{8})\s+(?<Main>[01]{1})\s+(?<Open>[01]{1})",
         DestinationTableName = "[Import].[UserList]",
         FilePrefix = "UL",
         IsFileNecessary = true,
-        FileType = ImportFileType.UsersListFile)]
+        FileType = ImportFileType.UserList)]
     [LoadInformation(
         RegexPatternString = @"(?<Name_UG>.+)\s+(?<Id_UG>[0-9a-fA-F]{8})\s+(?<Id_NO>[0-9a-fA-F]{8})\s+(?<Type_NO>[AaGgSs]{1})",
         DestinationTableName = "[Import].[UserName]",
         FilePrefix = "UN",
         IsFileNecessary = true,
-        FileType = ImportFileType.UserNameFile)]
+        FileType = ImportFileType.UserName)]
     public class DataLoaderFromImportFiles : DataLoaderFromFiles
     {
         private readonly bool isFileNecessary;
@@ -119,15 +119,15 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
             // Each line gets " 1" appended, so the IsTrustedLink group always finds a digit. A
             // line that already ends in its own flag matches on that flag, and the extra text is
             // ignored.
-            converters.Add(ImportFileType.CollectiveLinksFile, new DataLoaderFromImportFiles(
+            converters.Add(ImportFileType.UC, new DataLoaderFromImportFiles(
                 @"(?<ID_UG_1>[0-9a-fA-F]{8})\s+(?<ID_UG_2>[0-9a-fA-F]{8})\s+(?<IsTrustedLink>[0-3]{1})",
                 "[Import].[UserCros]", true) { ConvertFileString = s => s + " " + 1 });
 
-            converters.Add(ImportFileType.CollectiveDeletedLinksFile, new DataLoaderFromImportFiles(
+            converters.Add(ImportFileType.DC, new DataLoaderFromImportFiles(
                 @"(?<ID_UG_1>[0-9a-fA-F]{8})\s+(?<ID_UG_2>[0-9a-fA-F]{8})\s+(?<IsTrustedLink>[0-3]{1})",
                 "[Import].[DelUserCros]", true) { ConvertFileString = s => s + " " + 1 });
 
-            converters.Add(ImportFileType.LicenseFile, new LicenseFileLoader(false) { UseFilePrefixAsFileName = true });
+            converters.Add(ImportFileType.License, new LicenseFileLoader(false) { UseFilePrefixAsFileName = true });
         }
 
         public DataLoaderFromImportFiles this[ImportFileType key]

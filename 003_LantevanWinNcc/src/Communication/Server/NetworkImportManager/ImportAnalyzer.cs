@@ -154,7 +154,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
                     $"В импорте из сети {trustedNetworkNumber} обнаружены конфликтные данные.", "Import");
                 
                 // The status change is saved here, because Analyze returns straight after this.
-                trustedNetwork.Import.SetImportStatus(ImportStatus.Error, this.repository);
+                trustedNetwork.Import.SetImportStatus(ImportStatus.ErrorData, this.repository);
                 SetErrorEnvelopeEventStatus(trustedNetworkNumber, importContent);
                 this.repository.Save();
 
@@ -288,7 +288,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 
                     var registerCoordinatorOnNetworkOperation = new OperationBase(
                         DomainModel.Network,
-                        OperationMode.Change);
+                        OperationMode.Update);
 
                     var modifyParameters = new OperationDataContainer();
                     modifyParameters.Add(
@@ -383,7 +383,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
             // checked. Any other license files are kept.
             var licenseFile =(
                 currentContent.FirstOrDefault(x =>
-                    x.ImportFileType == ImportFileType.LicenseOpenKeyFile) 
+                    x.ImportFileType == ImportFileType.LicenseItc) 
                 ?? currentContent.FirstOrDefault(x =>
                         x.ImportFileType == ImportFileType.License));
 
@@ -409,7 +409,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
             {
                 if (!string.IsNullOrEmpty(importContent.EnvelopeName))
                 {
-                    this.envelopeLogger.UpdateEnvelopeStatus(importContent.EnvelopeName, EnvelopeEventStatus.ImportError,
+                    this.envelopeLogger.UpdateEnvelopeStatus(importContent.EnvelopeName, EnvelopeEventStatus.ErrorData,
                         nccNode);
                 }
             }

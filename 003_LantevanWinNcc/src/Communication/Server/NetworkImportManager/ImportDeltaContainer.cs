@@ -180,7 +180,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
                 var fileType = newImportFile.ImportFileType;
                 // Files of type Blank are hashed but get no delta, so Contains reports false for
                 // that type.
-                if (fileType != ImportFileType.Blank)
+                if (fileType != ImportFileType.Unknown)
                 {
                     // Old and new files are matched by type, not by name; if the old package has
                     // several files of one type, only the first one is compared.

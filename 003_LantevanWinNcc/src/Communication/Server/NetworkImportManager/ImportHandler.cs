@@ -85,9 +85,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
                     IOperation operation in
                         operations.Where(
                             item =>
-                            item.ObjectType == DomainModel.SoftwareLink ||
-                            item.ObjectType == DomainModel.HardwareLink ||
-                            item.ObjectType == DomainModel.NetworkLink))
+                            item.ObjectType == DomainModel.UsersLink ||
+                            item.ObjectType == DomainModel.UserDivisionLink ||
+                            item.ObjectType == DomainModel.NetworkNodesLink))
                 {
                     // Marks link operations so their executors can accept links without
                     // confirmation; Add throws if the key is already there.
@@ -100,10 +100,10 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
             // loaded sequence, so an operation appears in exactly one pass and the passes never
             // overlap.
             ExecuteOperations(operations.Where(item => item.OperationMode == OperationMode.Delete));
-            ExecuteOperations(operations.Where(item => item.OperationMode == OperationMode.Edit));
+            ExecuteOperations(operations.Where(item => item.OperationMode == OperationMode.Update));
             ExecuteOperations(
                 operations.Where(
-                    item => item.OperationMode != OperationMode.Delete && item.OperationMode != OperationMode.Edit));
+                    item => item.OperationMode != OperationMode.Delete && item.OperationMode != OperationMode.Update));
             // Runs after every operation pass even if some of them failed; an error here sets the
             // result to false but is not rethrown.
             CreateLinksWithNcc(trustedNetworkNumber);
@@ -190,7 +190,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
                         OperationExecutors.Where(
                             item =>
                             item.Key.Item1 == key.Item1 && item.Key.Item2.HasFlag(key.Item2) &&
-                            DomainModel.MainObject.HasFlag(item.Key.Item2)).Select(item => item.Value).FirstOrDefault();
+                            DomainModel.LinkableNetworkObject.HasFlag(item.Key.Item2)).Select(item => item.Value).FirstOrDefault();
                 }
             }
 
@@ -202,7 +202,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
             if (ErrorMessageGenerated != null)
             {
                 ErrorMessageGenerated(this,
-                                      new MessageEventArgs(ConverterOperationType.Import, null, null,
+                                      new MessageEventArgs(ConverterOperationType.Apply, null, null,
                                                            ConverterMessageType.Error, message));
             }
         }
@@ -267,7 +267,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 
             // Only Add and Delete results are cached by operation id, where later operations can
             // look them up through the shared cache.
-            if (operation.OperationMode == OperationMode.Add || operation.OperationMode == OperationMode.Delete)
+            if (operation.OperationMode == OperationMode.Create || operation.OperationMode == OperationMode.Delete)
             {
                 cache.Add(operation.Id, result);
             }

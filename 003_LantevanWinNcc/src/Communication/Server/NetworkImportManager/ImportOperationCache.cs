@@ -77,7 +77,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 			case OperationMode.Create:
 				AddToOperationCache(operation);
 				return;
-			case OperationMode.AlterOrUpdate:
+			case OperationMode.Update:
 				AddUpdateOperation(operation);
 				return;
 			case OperationMode.Delete:
@@ -260,7 +260,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 			}
 			// The hash stored in the cache entry is used to find the node in the database state.
 			// Entries with no inner identifier will not match.
-			NodeDbCacheObject nodeDbCacheObject = dbCache.GetEntityObjectByInnerNetworkIdentifier(importOperationCacheData.InnerNetworkIdentifierHash, DomainModel.NetElement) as NodeDbCacheObject;
+			NodeDbCacheObject nodeDbCacheObject = dbCache.GetEntityObjectByInnerNetworkIdentifier(importOperationCacheData.InnerNetworkIdentifierHash, DomainModel.None) as NodeDbCacheObject;
 			if (nodeDbCacheObject != null)
 			{
 				return new Tuple<int, int, int>(nodeDbCacheObject.NetworkNumber, nodeDbCacheObject.NumberInsideNetwork, nodeDbCacheObject.NumberOnCoordinator);
@@ -302,7 +302,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 		public NodeDbCacheObject GetNetworkNodeFromDbCache(string innerNetworkIdentifier)
 		{
 			int innerNetworkIdentifierHash = int.Parse(innerNetworkIdentifier, System.Globalization.NumberStyles.HexNumber);
-			LinkableDbCacheObject entityObjectByInnerNetworkIdentifier = dbCache.GetEntityObjectByInnerNetworkIdentifier(innerNetworkIdentifierHash, DomainModel.NetElement);
+			LinkableDbCacheObject entityObjectByInnerNetworkIdentifier = dbCache.GetEntityObjectByInnerNetworkIdentifier(innerNetworkIdentifierHash, DomainModel.None);
 			return entityObjectByInnerNetworkIdentifier as NodeDbCacheObject;
 		}
 
@@ -324,11 +324,11 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 				// Network objects and link point lines are looked up by inner identifier,
 				// collectives by collective type. Any other type, or a miss, leaves the operation
 				// unchanged and returns null.
-				if (DomainModel.AllNetworkObject.HasFlag(type) || type == DomainModel.LinkPointLine)
+				if (DomainModel.NetworkObject.HasFlag(type) || type == DomainModel.User)
 				{
 					linkableDbCacheObject = dbCache.GetEntityObjectByInnerNetworkIdentifier(importOperationCacheData.InnerNetworkIdentifierHash, type);
 				}
-				else if (type == DomainModel.LinkPointLineCollective)
+				else if (type == DomainModel.Division)
 				{
 					linkableDbCacheObject = dbCache.GetLinkableNetworkObjectByCollectiveTypeNumber(importOperationCacheData.NewCollectiveTypeIdentifierHash);
 				}
@@ -547,9 +547,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 			// Any network object type matches any cached network object with the same identifier,
 			// so a node may be found under a different concrete type. Other types must match
 			// exactly.
-			if (DomainModel.AllNetworkObject.HasFlag(domainModel))
+			if (DomainModel.NetworkObject.HasFlag(domainModel))
 			{
-				importOperationCacheData = enumerable.FirstOrDefault((ImportOperationCacheData item) => DomainModel.AllNetworkObject.HasFlag(item.ObjectType));
+				importOperationCacheData = enumerable.FirstOrDefault((ImportOperationCacheData item) => DomainModel.NetworkObject.HasFlag(item.ObjectType));
 			}
 			else
 			{
@@ -560,7 +560,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 			// miss yields Guid.Empty and false.
 			if (importOperationCacheData == null)
 			{
-				if (DomainModel.AllNetworkObject.HasFlag(domainModel))
+				if (DomainModel.NetworkObject.HasFlag(domainModel))
 				{
 					guid = GetNetworkNodeByInnerNetworkIdentifier(innerNetworkIdentifierHash);
 				}
@@ -581,7 +581,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 		{
 			// Non-association objects without an "Id" are ignored. Delete operations whose target
 			// is not in the cache change nothing.
-			if (!DomainModel.AllAssociation.HasFlag(operation.ObjectType) && !operation.OperationData.Contains("Id"))
+			if (!DomainModel.None.HasFlag(operation.ObjectType) && !operation.OperationData.Contains("Id"))
 			{
 				return;
 			}
@@ -726,7 +726,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 		private Guid GetNetworkNodeByInnerNetworkIdentifier(int innerNetworkIdentifierHash)
 		{
 			Guid result = Guid.Empty;
-			LinkableDbCacheObject entityObjectByInnerNetworkIdentifier = dbCache.GetEntityObjectByInnerNetworkIdentifier(innerNetworkIdentifierHash, DomainModel.NetElement);
+			LinkableDbCacheObject entityObjectByInnerNetworkIdentifier = dbCache.GetEntityObjectByInnerNetworkIdentifier(innerNetworkIdentifierHash, DomainModel.None);
 			if (entityObjectByInnerNetworkIdentifier != null && entityObjectByInnerNetworkIdentifier is NodeDbCacheObject)
 			{
 				result = GetRetrieveOperationForNetworkNode((NodeDbCacheObject)entityObjectByInnerNetworkIdentifier);
@@ -871,7 +871,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 
 		private void SetCollectiveTypeIdentifier(IOperation operation, ImportOperationCacheData cacheData)
 		{
-			if (operation.OperationData.Contains("CollectiveTypeIdentifier") && (operation.ObjectType == DomainModel.User || operation.ObjectType == DomainModel.LinkPointLineCollective))
+			if (operation.OperationData.Contains("CollectiveTypeIdentifier") && (operation.ObjectType == DomainModel.User || operation.ObjectType == DomainModel.Division))
 			{
 				cacheData.СurrentCollectiveTypeIdentifier = GetValueFromOperationData<int>("CollectiveTypeIdentifier", operation);
 			}

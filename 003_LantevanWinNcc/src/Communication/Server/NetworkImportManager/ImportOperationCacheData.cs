@@ -87,9 +87,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
          get
          {
             // Поддержка инф. объектов - из X в X - восстановление объектов
-            if ((DomainModel.InformObject | DomainModel.InformObjectRecreation).HasFlag(this.ObjectType)
-                || this.ObjectType == DomainModel.Configuration
-                || this.ObjectType == DomainModel.InformObjectConfiguration)
+            if ((DomainModel.NetworkNode | DomainModel.NetworkNode).HasFlag(this.ObjectType)
+                || this.ObjectType == DomainModel.User
+                || this.ObjectType == DomainModel.NetworkGroup)
             {
                return this.innerNetworkIdentifier;
             }
@@ -101,7 +101,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
          {
             // Traffic may carry only 0 and no type may carry a negative value; both throw before
             // the field or the hash changes.
-            if ((this.ObjectType == DomainModel.Traffic && value > 0) || value < 0)
+            if ((this.ObjectType == DomainModel.Division && value > 0) || value < 0)
             {
                throw new ArgumentException("InnerNetworkIdentifier");
             }
@@ -164,7 +164,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
          {
             // Only configurations and traffic carry a class code; any other type throws rather
             // than storing a value that the getter would hide.
-            if (this.ObjectType != DomainModel.Configuration && this.ObjectType != DomainModel.Traffic)
+            if (this.ObjectType != DomainModel.User && this.ObjectType != DomainModel.Division)
             {
                throw new ArgumentException("newCollectiveTypeIdentifier");
             }
@@ -193,7 +193,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
          get
          {
             // Поддержка инф. объектов - из X в X - восстановление объектов
-            if ((DomainModel.InformObject | DomainModel.InformObjectRecreation).HasFlag(this.ObjectType))
+            if ((DomainModel.NetworkNode | DomainModel.NetworkNode).HasFlag(this.ObjectType))
             {
                return this.numberInsideNetwork;
             }
@@ -205,7 +205,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
          {
             // Only inform objects and their recreation may set this number, and it must not be
             // negative; other types throw.
-            if (!((DomainModel.InformObject | DomainModel.InformObjectRecreation).HasFlag(this.ObjectType)) || value < 0)
+            if (!((DomainModel.NetworkNode | DomainModel.NetworkNode).HasFlag(this.ObjectType)) || value < 0)
             {
                throw new ArgumentException("NumberInsideNetwork");
             }
@@ -254,7 +254,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
          {
             // The record identifier counts only in SelectedObjects mode; in any other mode the
             // getter returns 0, though the set value is kept.
-            if (this.OperationMode == OperationMode.SelectedObjects)
+            if (this.OperationMode == OperationMode.Retrieve)
             {
                return this.objectId;
             }
@@ -327,7 +327,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
       {
          get
          {
-            if (this.ObjectType == DomainModel.Configuration || this.ObjectType == DomainModel.Traffic)
+            if (this.ObjectType == DomainModel.User || this.ObjectType == DomainModel.Division)
             {
                return this.currentCollectiveTypeIdentifier;
             }
@@ -337,7 +337,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 
          set
          {
-            if (this.ObjectType != DomainModel.Configuration && this.ObjectType != DomainModel.Traffic)
+            if (this.ObjectType != DomainModel.User && this.ObjectType != DomainModel.Division)
             {
                throw new ArgumentException("СurrentCollectiveTypeIdentifier");
             }
@@ -372,7 +372,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
       /// <returns>Да, или нет</returns>
       private bool IsTypeHasNumberOnCooridnator()
       {
-         return this.ObjectType == DomainModel.Monitored || this.ObjectType == DomainModel.Allocated;
+         return this.ObjectType == DomainModel.Workstation || this.ObjectType == DomainModel.Endpoint;
       }
 
       /// <summary>

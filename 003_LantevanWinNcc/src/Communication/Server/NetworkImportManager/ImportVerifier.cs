@@ -5,7 +5,6 @@ using System.Linq;
 using Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifiers;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Contracts.EventLogger;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Journals;
 
@@ -85,7 +84,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
          // the integrity checks are skipped, so the caller sees only conflict errors.
          if (errors.Any())
          {
-            this.SetImportStatus(trustedNetworkNumber, ImportStatus.HasConflictData);
+            this.SetImportStatus(trustedNetworkNumber, ImportStatus.ErrorData);
             this.SetErrorEnvelopeEventStatus(trustedNetworkNumber, importContent);
 
             return errors;
@@ -195,7 +194,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
       }
 
       /// <summary>
-      /// Устанавливает статус конверта в сконвертированной сети в состояние <see cref="EnvelopeEventStatus.Error"/>
+      /// Устанавливает статус конверта в сконвертированной сети в состояние <see cref="EnvelopeEventStatus.ErrorData"/>
       /// </summary>
       /// <param name="trustedNetworkNumber">Номер сети</param>
       /// <param name="importContent">Содержимое импорта</param>
@@ -207,7 +206,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
          // otherwise nothing is logged.
          if (node != null && !string.IsNullOrEmpty(importContent.EnvelopeName))
          {
-            this.envelopeLogger.UpdateEnvelopeStatus(importContent.EnvelopeName, EnvelopeEventStatus.Error, node);
+            this.envelopeLogger.UpdateEnvelopeStatus(importContent.EnvelopeName, EnvelopeEventStatus.ErrorData, node);
          }
       }
 

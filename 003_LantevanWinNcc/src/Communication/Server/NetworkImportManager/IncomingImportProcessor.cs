@@ -124,7 +124,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 				if (!string.IsNullOrEmpty(importContent.EnvelopeName))
 				{
 					envelopeLogger.UpdateEnvelopeStatus(
-						importContent.EnvelopeName, EnvelopeEventStatus.ImportRejected, node);
+						importContent.EnvelopeName, EnvelopeEventStatus.Rejected, node);
 				}
 
 				import.SetImportStatus(ImportStatus.Rejected, repository);
@@ -137,8 +137,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 					import.Network.Name,
 					import.Network.GetIdentifierForAuditLog(),
 					DomainModel.Export,
-					AuditEventType.RejectionOfNetworkImports,
-					AuditEventState.Successful);
+					AuditEventType.ImportDeclining,
+					AuditEventState.Success);
 			}
 			catch
 			{
@@ -147,8 +147,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 					import.Network.Name,
 					import.Network.GetIdentifierForAuditLog(),
 					DomainModel.Export,
-					AuditEventType.RejectionOfNetworkImports,
-					AuditEventState.Unsuccessful);
+					AuditEventType.ImportDeclining,
+					AuditEventState.Fault);
 
 				throw;
 			}

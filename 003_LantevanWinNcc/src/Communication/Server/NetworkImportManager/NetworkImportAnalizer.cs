@@ -144,7 +144,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
                 var dtPath = Path.Combine(directoryPath, string.Format("DT{0}.DAT", exportNetworkNumber));
                 // The formation-time file is required only for a new load; other load types may
                 // fall back to the gateway file's creation time.
-                if (loadType == LoadType.New && !File.Exists(dtPath))
+                if (loadType == LoadType.MFTP && !File.Exists(dtPath))
                 {
                     return Resources.AtGatewayOfInformationNoInformationAboutTimeOfFormationOfImport;
                 }

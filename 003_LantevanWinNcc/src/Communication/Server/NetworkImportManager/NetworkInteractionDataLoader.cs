@@ -93,7 +93,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
                         }
 
                         // Если уровень импорта - установка взаимодействия, то сохраняем сеть
-                        if (info.LoadType == LoadType.EstablishInteraction)
+                        if (info.LoadType == LoadType.User)
                         {
                             // An EstablishInteraction import is saved and completed before the
                             // outdated check, so the network is kept even if the import is then
@@ -116,7 +116,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 
                         // Если уровень импорта - необходимо произвести обработку, то меняем статус на "Необходимо провести обработку" и выходим.
                         // Обработка будет произведена отдельным обработчиком по сработке задачи.
-                        if (info.LoadType == LoadType.Process)
+                        if (info.LoadType == LoadType.MFTP)
                         {
                             // Only the status change is saved here; the import data itself is
                             // processed later by a separate handler.
@@ -170,7 +170,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
             }
 
             // Установить статус "Файл получен"
-            network.Import.SetImportStatus(ImportStatus.IsReceived, repository);
+            network.Import.SetImportStatus(ImportStatus.RequireProcessing, repository);
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
             }
 
             // Если данный файл с уровнем импорта "Установление взаимодействия", то нужно проверить что там есть необходимая информация
-            if (importInformation.LoadType == LoadType.EstablishInteraction)
+            if (importInformation.LoadType == LoadType.User)
             {
                 // Zero in either field means the gateway coordinator is missing, without which
                 // interaction cannot be set up.

@@ -37,7 +37,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
         public ParsedImportFileContainer(IEnumerable<ImportFile> importFiles)
         {
             // Файл GatewayImportFile не парсится и отсеивается.
-            IEnumerable<ImportFile> usedImportFiles = importFiles.Where(item => item.ImportFileType != ImportFileType.GatewayImportFile);
+            IEnumerable<ImportFile> usedImportFiles = importFiles.Where(item => item.ImportFileType != ImportFileType.Unknown);
             // A later file of the same type replaces an earlier one rather than throwing.
             foreach (ImportFile importFile in usedImportFiles)
             {

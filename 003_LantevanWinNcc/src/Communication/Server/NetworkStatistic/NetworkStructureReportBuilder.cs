@@ -1,6 +1,5 @@
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.License;
-using Lantevan.WinNcc.Contracts.Enumerations.SystemEventResults;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Edm.NetworkStatistic;
 using System;
@@ -483,7 +482,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkStatistic
             switch (networkNode.DomainModel)
             {
                 case DomainModel.Coordinator:
-                case DomainModel.KeyAdministrationCentre:
+                case DomainModel.Endpoint:
                     return "coordinator";
                 case DomainModel.Workstation:
                     return "client";

@@ -25,11 +25,11 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         public IEnumerable<AppliedTaskDto> GetAppliedTasksByNetworkNode(int networkNodeId)
         {
             // Only logs the node id; the query itself is deferred.
-            WinNccLogger.WriteMethodParameters(string.Format("Node Id:{0}", networkNodeId));
+            WinNccLogger.WriteMethodParameters(string.Format("Node Id:{0}", networkNodeId), "RetrievingData");
 
             // The translator is resolved by the ApplicationManagement key and cast directly; a
             // different registration under that key fails with InvalidCastException.
-            var translator = (AppliedTaskTranslator)ServiceLocator.Current.Resolve<IBaseTranslator2>(DomainModel.ApplicationManagement.ToString());
+            var translator = (AppliedTaskTranslator)ServiceLocator.Current.Resolve<IBaseTranslator2>(DomainModel.AppliedTask.ToString());
 
             // Select is lazy: tasks are fetched and converted only when the caller enumerates the
             // result, so that must happen before this pipeline is disposed.
@@ -42,7 +42,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             IEnumerable<int> existingAppliedTaskIds, bool saveData)
         {
             var translator =
-                (AppliedTaskTranslator) ServiceLocator.Current.Resolve<IBaseTranslator2>(DomainModel.ApplicationManagement.ToString());
+                (AppliedTaskTranslator) ServiceLocator.Current.Resolve<IBaseTranslator2>(DomainModel.AppliedTask.ToString());
 
             // Also deferred; saveData is passed through to the action, so any save it triggers
             // occurs on its call here, while conversion waits for enumeration.
@@ -55,7 +55,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         public IEnumerable<AppliedTaskDto> GetAvailableRolesToReplace(int appliedTaskId)
         {
             var translator =
-                (AppliedTaskTranslator) ServiceLocator.Current.Resolve<IBaseTranslator2>(DomainModel.ApplicationManagement.ToString());
+                (AppliedTaskTranslator) ServiceLocator.Current.Resolve<IBaseTranslator2>(DomainModel.AppliedTask.ToString());
 
             var result = action.GetAvailableRolesToReplace(appliedTaskId);
 
@@ -66,7 +66,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
 
         public IEnumerable<int> GetNetworkNodesByTask(int taskId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("Task Id:{0}", taskId));
+            WinNccLogger.WriteMethodParameters(string.Format("Task Id:{0}", taskId), "RetrievingData");
 
             return GetNetworkNodeIdList(taskId);
         }

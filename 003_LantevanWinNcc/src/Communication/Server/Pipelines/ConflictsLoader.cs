@@ -5,7 +5,7 @@ using Dapper;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Dto;
 using Lantevan.WinNcc.Contracts.Enumerations;
-using Lantevan.WinNcc.Core.SerializerHelper;
+using static Lantevan.WinNcc.Core.SerializerHelper;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.ServiceLocation;
 using Unity;
@@ -151,12 +151,12 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         /// </summary>
         private void FillProperties(ConflictDto dto, string properties)
         {
-            if (dto.ConflictType.ConflictTypeNumber == ConflictTypeNumber.AAMConflict)
+            if (dto.ConflictType.ConflictTypeNumber == ConflictTypeNumber.UnlinkedSegments)
             {
                 using (IEntityRepository repository = ServiceLocator.Current.Resolve<IEntityRepository>())
                 {
                     var queryObj = new Contracts.QueryObjects.QueryObject(DomainModel.Conflict);
-                    queryObj.Filters["ConflictTypeId"] = ConflictTypeNumber.AAMConflict;
+                    queryObj.Filters["ConflictTypeId"] = ConflictTypeNumber.UnlinkedSegments;
                     // This takes the first stored conflict of the AAM type, not a row matched to
                     // dto.Id. First throws if none exists.
                     Conflict conflict = repository.GetEntityObjectsByQuery(queryObj).OfRealType<Conflict>().First();

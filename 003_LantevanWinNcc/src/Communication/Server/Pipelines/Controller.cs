@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Contracts.Journal;
@@ -33,6 +34,41 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             // The domain model comes from the entity's real runtime type, not its static type, so
             // proxy or derived entity classes still map to the right domain model.
             return DomainModelMapper2.GetDomainModel(entity.GetRealType());
+        }
+
+        /// <summary>
+        /// Получить данные аудита для связей узла или пользователя с другими узлами и пользователями.
+        /// </summary>
+        /// <typeparam name="TEntity">Тип объекта, связи которого изменялись.</typeparam>
+        /// <param name="sessionId">Идентификатор сессии.</param>
+        /// <param name="sourceId">Идентификатор объекта, связи которого изменялись.</param>
+        /// <param name="participantIds">Идентификаторы связанных узлов и пользователей.</param>
+        /// <param name="eventType">Тип события.</param>
+        /// <returns>Данные для записи в аудит.</returns>
+        protected LogAuditData GetLogAuditDataForNodeAndUserLinks<TEntity>(Guid sessionId, int sourceId, IList<int> participantIds, AuditEventType eventType)
+            where TEntity : LinkableNetworkObject, IEntityWithInnerNetworkIdentifier
+        {
+            using (var repository = ServiceLocator.Current.Resolve<IEntityRepository>())
+            {
+                var source = repository.GetById<TEntity>(sourceId);
+                var participants = participantIds
+                    .Select(id => repository.GetById<LinkableNetworkObject>(id))
+                    .Where(x => x != null)
+                    .Select(x => new ParticipantAuditData(
+                        x.Name,
+                        JournalHelper.GetIdentifier(x.NetworkNumber, ((IEntityWithInnerNetworkIdentifier)x).InnerNetworkIdentifier),
+                        x.NetworkNumber,
+                        this.GetDomainModel(x)))
+                    .ToList();
+
+                return new LogAuditData(
+                    sessionId,
+                    source.Name,
+                    JournalHelper.GetIdentifier(source.NetworkNumber, source.InnerNetworkIdentifier),
+                    eventType,
+                    participants,
+                    this.GetDomainModel(source));
+            }
         }
 
         /// <summary>

@@ -105,7 +105,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         private bool CreateCommonDictionaries(IEnumerable<int> nodeIds)
         {
             var directoriesManagerFactory = ServiceLocator.Current.Resolve<DirectoriesManagerFactory>();
-            using (IEntityRepository entityRepository = new EntityRepository(new UnitOfWork(null)))
+            using (IEntityRepository entityRepository = new EntityRepository(new UnitOfWork(eventsCache: null)))
             {
                 var transactionOptions = GetTransactionOptionsForCreateDictionaries();
                 // RequiresNew keeps the common directories in their own transaction, so they
@@ -239,7 +239,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
 
                             // Nodes without a normal licence are skipped silently and likewise are
                             // not counted as processed.
-                            if (node.SummaryKeyInfoState != SummaryKeyInfoState.NormalLicence)
+                            if (node.SummaryKeyInfoState != SummaryKeyInfoState.Accepted)
                             {
                                 continue;
                             }
@@ -382,9 +382,9 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                     var node = entityRepository.GetById<NetworkNode>(nodeId);
                     // Only nodes using the two settings directory types depend on the failed
                     // common directories, so only their status is reset.
-                    if (node.GetCommonDictionariesTypes().Any(x => x == DictionaryType.CryptoInfoProcessorSettings || x == DictionaryType.MessageReceiptParameters))
+                    if (node.GetCommonDictionariesTypes().Any(x => x == DictionaryType.NodeXnw || x == DictionaryType.drametecXml))
                     {
-                        node.SetDictionaryStatus(KeyInformationStatus.None);
+                        node.SetDictionaryStatus(KeyInformationStatus.NotRequested);
                         entityRepository.Save();
                         WinNccLogger.WriteDebug(string.Format("Сброшен статус справочников для узла с id={0}", nodeId), "Dictionary");
                         resetedNodes.Add(nodeId);

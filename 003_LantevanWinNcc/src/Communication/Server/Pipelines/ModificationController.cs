@@ -169,7 +169,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                 // event, so clients always refresh every object they asked to modify.
                 if (!modifiedObjectEvents.Any())
                 {
-                    SingletonEventPublisher.Instance.RaiseEvents(sessionId, request.RequestId, new List<ObjectEventData> { new ObjectEventData(modify.Id, modify.DomainType, DomainEventType.ContentModified) });
+                    SingletonEventPublisher.Instance.RaiseEvents(sessionId, request.RequestId, new List<ObjectEventData> { new ObjectEventData(modify.Id, modify.DomainType, DomainEventType.Modified) });
                 }
             }
         }

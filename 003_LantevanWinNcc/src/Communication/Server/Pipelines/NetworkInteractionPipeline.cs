@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Lantevan.WinNcc.Communication.Server.Contracts.Callbacks;
 using Lantevan.WinNcc.Communication.Server.NetworkImportManager;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Enumerations;
@@ -132,7 +131,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         /// <exception cref="Exception">Будут выброшены, если возникли ошибки</exception>
         public void ProcessFirstImport(ProcessInitialImportRequest request)
         {
-            WinNccLogger.WriteMethodParameters(request, LoggingCategories.Import);
+            WinNccLogger.WriteMethodParameters(request, WinNccCategory.Import);
             try
             {
                 var query = new DomainQueryObject<Network>();
@@ -163,17 +162,17 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                 repository.Save();
 
                 var eventsCache = ServiceLocator.Current.Resolve<IEventsCache>();
-                eventsCache.Add(new ObjectEventData(network.Id, DomainModel.Network, DomainEventType.Import));
+                eventsCache.Add(new ObjectEventData(network.Id, DomainModel.Network, DomainEventType.Modified));
 
-                auditEventsLogger.CreateRecord(request.SessionId, request.NetworkName, JournalHelper.GetNetworkIdentifier(request.NetworkNumber), DomainModel.Network, AuditEventType.StartInitialImport, AuditEventState.Success);
-                auditEventsLogger.CreateRecord(request.SessionId, request.NetworkName, JournalHelper.GetNetworkIdentifier(request.NetworkNumber), DomainModel.Network, AuditEventType.ProcessImport, AuditEventState.Success);
+                auditEventsLogger.CreateRecord(request.SessionId, request.NetworkName, JournalHelper.GetNetworkIdentifier(request.NetworkNumber), DomainModel.Network, AuditEventType.TrustedNetworkAddition, AuditEventState.Success);
+                auditEventsLogger.CreateRecord(request.SessionId, request.NetworkName, JournalHelper.GetNetworkIdentifier(request.NetworkNumber), DomainModel.Network, AuditEventType.ImportAcception, AuditEventState.Success);
             }
             catch (Exception ex)
             {
-                WinNccLogger.WriteError(ex, LoggingCategories.Import);
+                WinNccLogger.WriteError(ex, WinNccCategory.Import);
                 notifier.NotifyAboutError(ex);
-                auditEventsLogger.CreateRecord(request.SessionId, request.NetworkName, JournalHelper.GetNetworkIdentifier(request.NetworkNumber), DomainModel.Network, AuditEventType.StartInitialImport, AuditEventState.Fail);
-                auditEventsLogger.CreateRecord(request.SessionId, request.NetworkName, JournalHelper.GetNetworkIdentifier(request.NetworkNumber), DomainModel.Network, AuditEventType.ProcessImport, AuditEventState.Fail);
+                auditEventsLogger.CreateRecord(request.SessionId, request.NetworkName, JournalHelper.GetNetworkIdentifier(request.NetworkNumber), DomainModel.Network, AuditEventType.TrustedNetworkAddition, AuditEventState.Fault);
+                auditEventsLogger.CreateRecord(request.SessionId, request.NetworkName, JournalHelper.GetNetworkIdentifier(request.NetworkNumber), DomainModel.Network, AuditEventType.ImportAcception, AuditEventState.Fault);
             }
             finally
             {
@@ -210,7 +209,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         /// <param name="sessionId">Уникальный идентификатор пользовательской сессии</param>
         private void AutoProcessImport(ProcessImportRequest request, Guid sessionId)
         {
-            WinNccLogger.WriteMethodParameters(request, LoggingCategories.Import);
+            WinNccLogger.WriteMethodParameters(request, WinNccCategory.Import);
             
             // Networks are handled one at a time by index; an empty list reports a started
             // operation with a total of zero and then completes at once.
@@ -245,7 +244,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
 	                LoadOperations(importContent, request.LoadType, networkNumber);
                     // This status can already be Fail before the import runs, so such a network is
                     // reported and skipped instead of being processed.
-                    if (network.Import.ImportStatus == ImportStatus.Fail)
+                    if (network.Import.ImportStatus == ImportStatus.ErrorData)
                     {
                         notifier.NotifyAboutError(
                             new Exception(string.Format(Resources.InputNetworkInformationContainsIncorrectData, networkNumber)));
@@ -257,11 +256,11 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
 		            ExecuteProcessImport(network, importContent, request.AutoAcceptLinks);
                     UpdateEnvelopeStatus(networkNumber, repository, importContent);
                     processedNetworks.Add(networkNumber);
-                    auditEventsLogger.CreateRecord(sessionId, network.Name, JournalHelper.GetNetworkIdentifier(networkNumber), DomainModel.Network, AuditEventType.ProcessImport, AuditEventState.Success);
+                    auditEventsLogger.CreateRecord(sessionId, network.Name, JournalHelper.GetNetworkIdentifier(networkNumber), DomainModel.Network, AuditEventType.ImportAcception, AuditEventState.Success);
 	            }
 	           catch (Exception ex)
 	           {
-	               WinNccLogger.WriteError(ex, LoggingCategories.Import);
+	               WinNccLogger.WriteError(ex, WinNccCategory.Import);
 	               notifier.NotifyAboutError(ex);
 	               // After a failure, every network not yet processed gets a failed audit entry,
 	               // including the ones later in the list. The loop then goes on, so later
@@ -271,7 +270,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
 	                   var network = repository.GetNetworkByNumber(networkNumber);
 	                   // The network can be missing, so its number is used as the name in the
 	                   // audit entry.
-	                   auditEventsLogger.CreateRecord(sessionId, network == null ? networkNumber.ToString() : network.Name, JournalHelper.GetNetworkIdentifier(networkNumber), DomainModel.Network, AuditEventType.ProcessImport, AuditEventState.Fail);
+	                   auditEventsLogger.CreateRecord(sessionId, network == null ? networkNumber.ToString() : network.Name, JournalHelper.GetNetworkIdentifier(networkNumber), DomainModel.Network, AuditEventType.ImportAcception, AuditEventState.Fault);
 	               }
 	           }
             }
@@ -338,11 +337,11 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             {
                 // Only a regular import marks the network as failed and marks its envelope as a
                 // loading error. The initial import and other load types just rethrow.
-                if (loadType == LoadType.Import)
+                if (loadType == LoadType.MFTP || loadType == LoadType.User)
                 {
                     var network = repository.GetNetworkByNumber(content.NetworkNumber);
 
-                    network.Import.SetImportStatus(ImportStatus.Fail, repository);
+                    network.Import.SetImportStatus(ImportStatus.ErrorData, repository);
 
                     SetErrorEnvelopeEventStatus(content, networkNumber);
 
@@ -366,7 +365,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         /// <exception cref="Exception">Будут выброшены, если возникли ошибки</exception>
         private void ManualProcessImport(ProcessImportRequest request, Guid sessionId)
         {
-            WinNccLogger.WriteMethodParameters(request, LoggingCategories.Import);
+            WinNccLogger.WriteMethodParameters(request, WinNccCategory.Import);
             // Manual processing requires exactly one network number; Single throws on none or on
             // several, before the try block.
             var networkNumber = request.NetworkNumbers.Single();
@@ -399,16 +398,16 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                 ExecuteProcessImport(network, importContent, request.AutoAcceptLinks);
                 UpdateEnvelopeStatus(networkNumber, repository, importContent);
 
-                auditEventsLogger.CreateRecord(sessionId, networkName, JournalHelper.GetNetworkIdentifier(networkNumber), DomainModel.Network, AuditEventType.ProcessImport, AuditEventState.Success);
+                auditEventsLogger.CreateRecord(sessionId, networkName, JournalHelper.GetNetworkIdentifier(networkNumber), DomainModel.Network, AuditEventType.ImportAcception, AuditEventState.Success);
             }
             catch (Exception ex)
             {
-                WinNccLogger.WriteError(ex, LoggingCategories.Import);
+                WinNccLogger.WriteError(ex, WinNccCategory.Import);
 
                 notifier.NotifyAboutError(ex);
                 // The name is still null when the lookup failed, so the network number is used in
                 // its place.
-                auditEventsLogger.CreateRecord(sessionId, networkName ?? networkNumber.ToString(), JournalHelper.GetNetworkIdentifier(networkNumber), DomainModel.Network, AuditEventType.ProcessImport, AuditEventState.Fail);
+                auditEventsLogger.CreateRecord(sessionId, networkName ?? networkNumber.ToString(), JournalHelper.GetNetworkIdentifier(networkNumber), DomainModel.Network, AuditEventType.ImportAcception, AuditEventState.Fault);
             }
             finally
             {
@@ -429,7 +428,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             // processing succeeded or failed.
             var import = network.Import ?? new Import();
             import.LastAcceptedImportCreationDate = content.CreationDate.Value;
-            import.SetImportStatus(ImportStatus.None, repository);
+            import.SetImportStatus(ImportStatus.NoImport, repository);
 
             network.Import = import;
 
@@ -467,7 +466,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             var node = repository.GetNodeWithNccTask(networkNumber);
             if (node != null && !string.IsNullOrEmpty(content.EnvelopeName))
             {
-                envelopeLogger.UpdateEnvelopeStatus(content.EnvelopeName, EnvelopeEventStatus.ErrorLoadingWorkAssignments, node);
+                envelopeLogger.UpdateEnvelopeStatus(content.EnvelopeName, EnvelopeEventStatus.NotProcessed, node);
             }
         }
 
@@ -482,7 +481,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             var node = repository.GetNodeWithNccTask(networkNumber);
             if (node != null && !string.IsNullOrEmpty(importContent.EnvelopeName))
             {
-                envelopeLogger.UpdateEnvelopeStatus(importContent.EnvelopeName, EnvelopeEventStatus.WorkAssignmentsLoaded, node);
+                envelopeLogger.UpdateEnvelopeStatus(importContent.EnvelopeName, EnvelopeEventStatus.Processed, node);
             }
         }
 

@@ -1,5 +1,4 @@
 using System;
-using Lantevan.WinNcc.Communication.Server.Contracts.Callbacks;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.QueryObjects;
 using Lantevan.WinNcc.Core;
@@ -82,7 +81,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             }
             catch (Exception ex)
             {
-                WinNccLogger.WriteError(ex, LoggingCategories.NetworkManagement);
+                WinNccLogger.WriteError(ex, WinNccCategory.NetworkManagement);
             }
         }
 
@@ -98,7 +97,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             var objectModificationQuery = (ObjectModificationQuery) query;
             InitialazeTranslator(objectModificationQuery);
 
-            WinNccLogger.WriteMethodParameters(query, LoggingCategories.NetworkManagement);
+            WinNccLogger.WriteMethodParameters(query, WinNccCategory.NetworkManagement);
 
             try
             {
@@ -121,7 +120,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             {
                 // Exceptions are put into the events cache and swallowed, so callers have to tell
                 // failure from a non-node result by checking for 0.
-                e.AddExceptionInfoInEventsData(eventsCache);
+                ExceptionHandlerHelper.AddExceptionInfoInEventsData(e, eventsCache);
             }
 
             return 0;
@@ -152,7 +151,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                 // used; other action types go on without an action.
                 if (action == null)
                 {
-                    action = query.Dto.ActionType == ActionType.Remove
+                    action = query.Dto.ActionType == ActionType.Delete
                                  ? ServiceLocator.Current.Resolve<ObjectRemovalAction>()
                                  : null;
                 }

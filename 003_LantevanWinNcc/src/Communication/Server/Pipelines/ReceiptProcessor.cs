@@ -64,7 +64,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                 var node = repo.GetById<NetworkNode>(receiptSenderNodeId);
                 // Only nodes in a "sent" state advance. In any other state, including after a
                 // repeated receipt, the node and its event stay untouched.
-                if (node.SummaryKeyInfoState == SummaryKeyInfoState.DictionariesKeyInfoSent || node.SummaryKeyInfoState == SummaryKeyInfoState.DistributiveSent)
+                if (node.SummaryKeyInfoState == SummaryKeyInfoState.Delivered || node.SummaryKeyInfoState == SummaryKeyInfoState.Sent)
                 {
                     var summaryKeyInfoStatus = this.GetNewDictionaryOrDistributiveStatus(node.SummaryKeyInfoState, this.receiptEnvelopeInfo.EnvelopeCommandType);
                     node.SetSummaryKeyInfoState(summaryKeyInfoStatus);
@@ -107,20 +107,20 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                 case EnvelopeCommandType.SoftwareUpdateInformationDelivered:
                     receiptSenderNode.SoftwareUpdateStatus = SoftwareUpdateStatus.Delivered;
                     break;
-                case EnvelopeCommandType.UpdateContainerDelivered:
-                    receiptSenderNode.SoftwareUpdateStatus = SoftwareUpdateStatus.ContainerDelivered;
+                case EnvelopeCommandType.Anup0Cmd:
+                    receiptSenderNode.SoftwareUpdateStatus = SoftwareUpdateStatus.Delivered;
                     break;
                 case EnvelopeCommandType.UpdateInformationWasExecutedInWrongOrder:
-                    receiptSenderNode.SoftwareUpdateStatus = SoftwareUpdateStatus.ExecutedInWrongOrder;
+                    receiptSenderNode.SoftwareUpdateStatus = SoftwareUpdateStatus.NotReceivedUpdate;
                     break;
                 case EnvelopeCommandType.UpdateInformationExecuted:
-                    receiptSenderNode.SoftwareUpdateStatus = SoftwareUpdateStatus.Executed;
+                    receiptSenderNode.SoftwareUpdateStatus = SoftwareUpdateStatus.ReceivedUpdate;
                     break;
-                case EnvelopeCommandType.UpdateInformationWasExecutedWithErrors:
-                    receiptSenderNode.SoftwareUpdateStatus = SoftwareUpdateStatus.ExecutedWithError;
+                case EnvelopeCommandType.NAckSWCmd:
+                    receiptSenderNode.SoftwareUpdateStatus = SoftwareUpdateStatus.NotReceivedUpdate;
                     break;
                 case EnvelopeCommandType.TransportUpdateResultReceived:
-                    receiptSenderNode.SoftwareUpdateStatus = SoftwareUpdateStatus.Unpacked;
+                    receiptSenderNode.SoftwareUpdateStatus = SoftwareUpdateStatus.Delivered;
                     break;
             }
         }
@@ -149,7 +149,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             {
                 envelopeLogger.CreateEnvelopeRecord(
                     envInformation, 
-                    EnvelopeType.Answer, 
+                    EnvelopeType.Receipt, 
                     envelopeStatus, 
                     null, 
                     new Dictionary<string, object> { { "ReceiptEnvelopeName", receiptEnvelopeInfo.RequestEnvelopeName } },
@@ -190,21 +190,21 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             switch (receiptEnvelopeCommandInfoType)
             {
                     case EnvelopeCommandType.SoftwareUpdateInformationDelivered:
-                        return EnvelopeEventStatus.SoftwareUpdateInformationDelivered;
-                    case EnvelopeCommandType.UpdateContainerDelivered:
-                        return EnvelopeEventStatus.UpdateContainerDelivered;
+                        return EnvelopeEventStatus.Delivered;
+                    case EnvelopeCommandType.Anup0Cmd:
+                        return EnvelopeEventStatus.Delivered;
                     case EnvelopeCommandType.UpdateInformationWasExecutedInWrongOrder:
-                        return EnvelopeEventStatus.UpdateInformationWasExecutedInWrongOrder;
+                        return EnvelopeEventStatus.NotReceivedUpdate;
                     case EnvelopeCommandType.UpdateInformationExecuted:
-                        return EnvelopeEventStatus.UpdateInformationExecuted;
-                    case EnvelopeCommandType.UpdateInformationWasExecutedWithErrors:
-                        return EnvelopeEventStatus.UpdateInformationWasExecutedWithErrors;
-                    case EnvelopeCommandType.UpdateContainerDelivered1:
-                        return EnvelopeEventStatus.UpdateContainerDeliveredStage2;
+                        return EnvelopeEventStatus.ReceivedUpdate;
+                    case EnvelopeCommandType.NAckSWCmd:
+                        return EnvelopeEventStatus.NotReceivedUpdate;
+                    case EnvelopeCommandType.Anup2Cmd:
+                        return EnvelopeEventStatus.Delivered;
                     case EnvelopeCommandType.TransportUpdateResultReceived:
-                        return EnvelopeEventStatus.TransportUpdateResultReceived;
+                        return EnvelopeEventStatus.Delivered;
                 default:
-                    return EnvelopeEventStatus.DictonaryAgreementReceived;
+                    return EnvelopeEventStatus.None;
             }
         }
 
@@ -216,19 +216,19 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             var newStatus = oldStatus;
             switch (receiptEnvelopeCommandInfoType)
             {
-                case EnvelopeCommandType.DictionaryAdoptedByTransportedLevel: //Подтверждение получения словаря
-                    newStatus = SummaryKeyInfoState.DictionariesKeyInfoDelivered;
+                case EnvelopeCommandType.SentFilesAck: //Подтверждение получения словаря
+                    newStatus = SummaryKeyInfoState.Delivered;
                     break;
                 case EnvelopeCommandType.DictionaryReceived: //Подтверждение установки словаря
-                    newStatus = SummaryKeyInfoState.DictionariesKeyInfoInstalled;
+                    newStatus = SummaryKeyInfoState.Accepted;
                     break;
                 case EnvelopeCommandType.UpdateInformationWasExecutedInWrongOrder:
                 case EnvelopeCommandType.UpdateInformationExecuted:
-                case EnvelopeCommandType.UpdateInformationWasExecutedWithErrors:
-                    newStatus = SummaryKeyInfoState.DictionariesKeyInfoAgreed;
+                case EnvelopeCommandType.NAckSWCmd:
+                    newStatus = SummaryKeyInfoState.Accepted;
                     break;
-                case EnvelopeCommandType.DictionaryAgreementNotPresented: //Подтверждение невозможности предъявления предъявленных словарей (код команды 204)
-                    newStatus = SummaryKeyInfoState.DictionaryAgreementNotPresented;
+                case EnvelopeCommandType.NAckLicCmd: //Подтверждение невозможности предъявления предъявленных словарей (код команды 204)
+                    newStatus = SummaryKeyInfoState.CannotBeAccepted;
                     break;
             }
             return newStatus;
@@ -247,11 +247,11 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             switch (envelopeCommandType)
             {
                 case EnvelopeCommandType.SoftwareUpdateInformationDelivered:
-                case EnvelopeCommandType.UpdateContainerDelivered:
+                case EnvelopeCommandType.Anup0Cmd:
                 case EnvelopeCommandType.UpdateInformationWasExecutedInWrongOrder:
                 case EnvelopeCommandType.UpdateInformationExecuted:
-                case EnvelopeCommandType.UpdateInformationWasExecutedWithErrors:
-                case EnvelopeCommandType.UpdateContainerDelivered1:
+                case EnvelopeCommandType.NAckSWCmd:
+                case EnvelopeCommandType.Anup2Cmd:
                 case EnvelopeCommandType.TransportUpdateResultReceived:
                     return true;
                 default:
@@ -263,14 +263,14 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         {
             // Both the command code and the content type must point to an export. An export
             // command on other content falls through to the next branch.
-            return ((envelopeCommandType == EnvelopeCommandType.ExportEnvelopeDelivered) || (envelopeCommandType == EnvelopeCommandType.ExportEnvelopesDelivered)) && (envelopeContentType == EnvelopeContentType.Export);
+            return ((envelopeCommandType == EnvelopeCommandType.AckExpFilesCmd) || (envelopeCommandType == EnvelopeCommandType.AckPrimExpFiles_Cmd)) && (envelopeContentType == EnvelopeContentType.Export);
         }
 
         private bool NeedsUpdateNewCoordinatorStateForPreviousCoordinators(EnvelopInfo envelope, NetworkNode receiptSenderNode)
         {
             // Only a coordinator confirming installation of a dictionary envelope updates the
             // new-coordinator side.
-            return receiptSenderNode is Coordinator && envelope.ContentType == EnvelopeContentType.Dictionaries && receiptEnvelopeInfo.EnvelopeCommandType == EnvelopeCommandType.DictionaryReceived;
+            return receiptSenderNode is Coordinator && envelope.ContentType == EnvelopeContentType.Directories && receiptEnvelopeInfo.EnvelopeCommandType == EnvelopeCommandType.DictionaryReceived;
         }
 
         private bool NeedsUpdateNetworkNodeStateForPreviousCoordinators(EnvelopInfo envelope, PreviousCoordinator previousCoordinator)
@@ -279,7 +279,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             // Receipts for other envelopes leave the record as it is.
             return previousCoordinator != null 
                 && previousCoordinator.NetworkNodeDictionaryEnvelopeName == envelope.Name
-                && envelope.ContentType == EnvelopeContentType.Dictionaries 
+                && envelope.ContentType == EnvelopeContentType.Directories 
                 && receiptEnvelopeInfo.EnvelopeCommandType == EnvelopeCommandType.DictionaryReceived;
         }
 
@@ -305,11 +305,11 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             entityRepository.Save();
             // Dictionaries and both key-info content types share the summary key-info state.
             // Software update has its own status below.
-            if (envelope.ContentType == EnvelopeContentType.Dictionaries || envelope.ContentType == EnvelopeContentType.SksKeyInfo || envelope.ContentType == EnvelopeContentType.KybKeyInfo)
+            if (envelope.ContentType == EnvelopeContentType.Directories || envelope.ContentType == EnvelopeContentType.NodeKeys || envelope.ContentType == EnvelopeContentType.UserKeys)
             {
                 this.ChangeDictionaryKeyInfoStatusForNode(receiptSenderNode.Id);
             }
-            if (envelope.ContentType == EnvelopeContentType.SoftwareUpdateInformation)
+            if (envelope.ContentType == EnvelopeContentType.SoftwareUpdate)
             {
                 // The node is reloaded because ChangeDictionaryKeyInfoStatusForNode saves through
                 // its own repository, and this context would otherwise hold stale values.
@@ -348,7 +348,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                 {
                     // The journal write runs on a thread-pool task and is not awaited, so receipt
                     // processing does not wait for it and its exceptions are not observed here.
-                    System.Threading.Tasks.Task.Run(() => { this.CreateEnvelopeRecord(envelopeRecord, EnvelopeEventStatus.NotFound); });
+                    System.Threading.Tasks.Task.Run(() => { this.CreateEnvelopeRecord(envelopeRecord, EnvelopeEventStatus.None); });
                 }
                 return;
             }
@@ -359,7 +359,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                     ChangeExportStatus(receiptEnvelopeInfo.RequestEnvelopeName);
                     // This is reached only if ChangeExportStatus did not throw. A
                     // BusinessRuleException skips the journal entry and is only logged.
-                    System.Threading.Tasks.Task.Run(() => { this.CreateEnvelopeRecord(envelopeRecord, EnvelopeEventStatus.ExportReceived); });
+                    System.Threading.Tasks.Task.Run(() => { this.CreateEnvelopeRecord(envelopeRecord, EnvelopeEventStatus.Delivered); });
                 }
                 catch (BusinessRuleException e)
                 {
@@ -381,7 +381,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                     // commands it does not map. Its command list equals the one in
                     // IsAnswerToDictonariesKeyInfoOrSWUpdate, so this branch is reached only if
                     // the two lists diverge. Keep them in sync.
-                    if (envelopeStatus != EnvelopeEventStatus.DictonaryAgreementReceived)
+                    if (envelopeStatus != EnvelopeEventStatus.None)
                     {
                         System.Threading.Tasks.Task.Run(() => { this.CreateEnvelopeRecord(envelopeRecord, envelopeStatus); });
                     }

@@ -16,7 +16,6 @@ using Lantevan.WinNcc.Edm.Helpers;
 using Lantevan.WinNcc.Edm.Journals;
 using Lantevan.WinNcc.Edm.NHibernate;
 using Lantevan.WinNcc.Edm.Repositories;
-using Lantevan.WinNcc.Edm.Repositories.Files;
 using Lantevan.WinNcc.EntityTranslators;
 using Lantevan.WinNcc.ServiceLocation;
 using Lantevan.WinNcc.Workflow.ConflictManagement;
@@ -123,7 +122,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             var conflictsToCheck = Enum.GetValues(typeof(ConflictTypeNumber)).OfType<ConflictTypeNumber>().Except(conflictsToExclude);
             // The check runs before loading, so the loader below sees any conflicts this check
             // produces.
-            conflictManager.Check(conflictsToCheck);
+            conflictManager.Check(conflictsToCheck, null);
 
             var retrievedConflicts = conslictsLoader.GetConflicts();
 
@@ -174,7 +173,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                 {
                     // The flags are combined with OR, so any usage flags already set for this
                     // coordinator are kept.
-                    result[coordinator.Id] |= UsageCheckResult.LinkedWithTask;
+                    result[coordinator.Id] |= UsageCheckResult.Ncc;
                 }
             }
             
@@ -237,7 +236,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             }
             catch (Exception exception)
             {
-                WinNccLogger.WriteError(exception, StackTraceCategories.Infrastructure);
+                WinNccLogger.WriteError(exception, WinNccCategory.Infrastructure);
             }
         }
 
@@ -275,7 +274,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public int GetAmountOfCoordinatorLinksWithCoordinatorsInOtherNetwork(int firstNetworkId, int secondNetworkId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), WinNccCategory.RetrievingData);
             var amount = repository.GetAmountOfCoordinatorLinksWithCoordinatorsInOtherNetwork(firstNetworkId, secondNetworkId);
             return amount;
         }
@@ -289,7 +288,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public int GetAmountOfDivisionLinksWithUsersInOtherNetwork(int firstNetworkId, int secondNetworkId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), WinNccCategory.RetrievingData);
             var amount = repository.GetAmountOfDivisionLinksWithUsersInOtherNetwork(firstNetworkId, secondNetworkId);
             return amount;
         }
@@ -304,7 +303,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         {
             WinNccLogger.WriteMethodParameters(
                 string.Format("NetworkId: {0}, ", networkId),
-                StackTraceCategories.RetrievingData);
+                WinNccCategory.RetrievingData);
             var objects = repository.GetAmountOfExportedObjectsForNetwork(networkId);
             return objects;
         }
@@ -318,7 +317,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public int GetAmountOfNodeLinksWithNodesInOtherNetwork(int firstNetworkId, int secondNetworkId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), WinNccCategory.RetrievingData);
             var amount = repository.GetAmountOfNodeLinksWithNodesInOtherNetwork(firstNetworkId, secondNetworkId);
             return amount;
         }
@@ -331,7 +330,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public int GetAmountOfObjects(QueryObject query)
         {
-            WinNccLogger.WriteMethodParameters(query, StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(query, WinNccCategory.RetrievingData);
             var amount = repository.GetAmountOfObjectsByQuery(query);
             return amount;
         }
@@ -345,7 +344,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public int GetAmountOfUserLinksWithUsersAndDivisionsInOtherNetworks(int firstNetworkId, int secondNetworkId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), WinNccCategory.RetrievingData);
             var amount = repository.GetAmountOfUserLinksWithUsersAndDivisionsInOtherNetworks(firstNetworkId, secondNetworkId);
             return amount;
         }
@@ -359,7 +358,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public int GetAmountOfWorkstationLinksWithWorkstationsInOtherNetwork(int firstNetworkId, int secondNetworkId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), WinNccCategory.RetrievingData);
             var amount = repository.GetAmountOfWorkstationLinksWithWorkstationsInOtherNetwork(firstNetworkId, secondNetworkId);
             return amount;
         }
@@ -385,7 +384,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         {
             WinNccLogger.WriteMethodParameters(
                 string.Format("NetworkId: {0}, NodeId: {1}", networkId, nodeId),
-                StackTraceCategories.RetrievingData);
+                WinNccCategory.RetrievingData);
             var statisticsBuilder = new AppliedTaskRegistrationStatisticsBuilder(repository, licenseContainer, networkId, nodeId);
             return statisticsBuilder.BuildStatistics();
         }
@@ -469,7 +468,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public IEnumerable<Dto.CoordinatorDto> GetCoordinatorsLinkedWithNodesInOtherNetwork(int firstNetworkId, int secondNetworkId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), WinNccCategory.RetrievingData);
             IEnumerable<Coordinator> coordinatorsInEntityObject = repository.GetCoordinatorsLinkedWithNodesInOtherNetwork(firstNetworkId, secondNetworkId);
             var resultCollection = new List<Dto.CoordinatorDto>();
 
@@ -498,7 +497,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             }
             catch (Exception ex)
             {
-                WinNccLogger.WriteError(ex, StackTraceCategories.RetrievingData);
+                WinNccLogger.WriteError(ex, WinNccCategory.RetrievingData);
                 return System.Threading.Thread.CurrentThread.CurrentUICulture.LCID;
             }
         }
@@ -550,7 +549,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                         "Host Group",
                         " ");
 
-                case DomainModel.Template:
+                case DomainModel.TemplateContainer:
                     return repository.GetDefaultNameForTemplateContainer(
                         "Template",
                         " ");
@@ -574,10 +573,10 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public IEnumerable<Dto.DivisionDto> GetDivisionsLinkedUsersInOtherNetwork(int firstNetworkId, int secondNetworkId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), WinNccCategory.RetrievingData);
             var entity = repository.GetDivisionsLinkedUsersInOtherNetwork(firstNetworkId, secondNetworkId);
             var translator = ServiceLocator.Current.Resolve<IBaseTranslator2>(DomainModel.Division.ToString());
-            return entity.Cast<EntityKeyObject>().Select(item => translator.ConvertEntityObjectToDto(item, false)).Select(baseDto => baseDto).Cast<Dto.DivisionDto>().ToList();
+            return entity.Cast<EntityKeyObject>().Select(item => translator.ConvertEntityObjectToDto((INccEntity2)item, false)).Select(baseDto => baseDto).Cast<Dto.DivisionDto>().ToList();
         }
 
         /// <summary>
@@ -633,7 +632,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                         NetworkNodeInnerId = address.NetworkNode.InnerNetworkIdentifier,
                         NetworkName = address.NetworkNode.Network.Name,
                         NetworkNumber = address.NetworkNode.NetworkNumber,
-                        Type = address.NetworkNode.GetRealType().GetDomainModel(),
+                        Type = DomainModelMapper2.GetDomainModel(address.NetworkNode.GetRealType()),
                         Address = address.IpAddress,
                     };
                 dtos.Add(dto);
@@ -696,7 +695,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public IEnumerable<Dto.NetworkNodeDto> GetExportedNodes(int trustedNetworkId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("trustenNetworkId: {0}", trustedNetworkId), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("trustenNetworkId: {0}", trustedNetworkId), WinNccCategory.RetrievingData);
             // Each list is materialized before its translator is created, so the queries do not
             // run inside the using blocks.
             var exportedCoordinators = repository.GetExportedObjects<Coordinator>(trustedNetworkId).ToList();
@@ -734,7 +733,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public IEnumerable<Contracts.Dto.UserDto> GetExportedUsers(int trustedNetworkId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("trustenNetworkId: {0}", trustedNetworkId), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("trustenNetworkId: {0}", trustedNetworkId), WinNccCategory.RetrievingData);
             var exportedUsers = repository.GetExportedObjects<User>(trustedNetworkId).ToList();
             using (var userTranslator = ServiceLocatorExtesionsForTranslators.CreateTranslator2(ServiceLocator.Current, DomainModel.User))
             {
@@ -912,7 +911,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         {
             WinNccLogger.WriteMethodParameters(
                 string.Format("Segment: {0}, ", segment),
-                StackTraceCategories.RetrievingData);
+                WinNccCategory.RetrievingData);
 
             // The stored segment entity is compared against the incoming DTO, so segment.Id must
             // refer to an existing segment. The segment parameter itself must not be null, because
@@ -951,7 +950,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public IEnumerable<Dto.NetworkNodeDto> GetNetworkNodesForSoftwareUpdate(SoftwareUpdateType softwareUpdateType)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("SoftwareUpdateType: {0}", softwareUpdateType), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("SoftwareUpdateType: {0}", softwareUpdateType), WinNccCategory.RetrievingData);
             var networkNodes = repository.GetNetworkNodesForSoftwareUpdate(softwareUpdateType);
             return networkNodes;
         }
@@ -1015,7 +1014,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public Dto.NetworkStatisticsDto GetNetworkStatistics(int networkId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("NetworkId: {0}", networkId), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("NetworkId: {0}", networkId), WinNccCategory.RetrievingData);
             var networkStatisticsBuilder = new NetworkStatisticsBuilder(repository, licenseContainer, networkId);
             return networkStatisticsBuilder.BuildNetworkStatistics();
         }
@@ -1093,7 +1092,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public IEnumerable<int> GetObjectIds(QueryObject query)
         {
-            WinNccLogger.WriteMethodParameters(query, StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(query, WinNccCategory.RetrievingData);
             var ids = repository.GetObjectIdsByQuery(query);
             return ids;
         }
@@ -1106,7 +1105,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public IEnumerable<Dto.BaseDto> GetObjects(QueryObject query)
         {
-            WinNccLogger.WriteMethodParameters(query, StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(query, WinNccCategory.RetrievingData);
             // The query is logged before the null check, so a null query reaches the logger first.
             if (query == null)
             {
@@ -1230,11 +1229,11 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         {
             WinNccLogger.WriteMethodParameters(
                 string.Format("Segment: {0}, ", segment),
-                StackTraceCategories.RetrievingData);
+                WinNccCategory.RetrievingData);
 
             var segmentEntity = repository.GetById<DnsSegment>(segment.Id);
             var analyzer = new DnsSegmentAnalyzer(repository);
-            var templateTranslator = ServiceLocator.Current.Resolve<IBaseTranslator2>(DomainModel.Template.ToString());
+            var templateTranslator = ServiceLocator.Current.Resolve<IBaseTranslator2>(DomainModel.TemplateContainer.ToString());
             var allTemplatesRequiresNameModification =
                 analyzer.GetTemplatesRequiresDnsServersModifications(segment, segmentEntity, false).AllTemplatesRequireModification;
 
@@ -1277,7 +1276,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public IEnumerable<Dto.UserDto> GetUsersLinkedWithDivisionsInOtherNetwork(int firstNetworkId, int secondNetworkId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), WinNccCategory.RetrievingData);
             var result = repository.GetUsersLinkedWithDivisionsInOtherNetwork(firstNetworkId, secondNetworkId);
             return result;
         }
@@ -1291,7 +1290,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public IEnumerable<Dto.UserUserLinkDto> GetUsersLinkedWithUserInOtherNetwork(int userId, int trustedNetworkId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("UserId: {0}, TrustedNetworkId: {1}", userId, trustedNetworkId), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("UserId: {0}, TrustedNetworkId: {1}", userId, trustedNetworkId), WinNccCategory.RetrievingData);
             var linkedWithUserInOtherNetwork = repository.GetUsersLinkedWithUserInOtherNetwork(
                 userId,
                 trustedNetworkId);
@@ -1333,7 +1332,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         [WebMethodPermission(AccessOperationType.Read)]
         public IEnumerable<Dto.WorkstationDto> GetWorkstationsLinkedWithNodesInOtherNetwork(int firstNetworkId, int secondNetworkId)
         {
-            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), StackTraceCategories.RetrievingData);
+            WinNccLogger.WriteMethodParameters(string.Format("FirstNetworkId: {0}, SecondNetworkId: {1}", firstNetworkId, secondNetworkId), WinNccCategory.RetrievingData);
             var workstationsInEntityObject = repository.GetWorkstationsLinkedWithNodesInOtherNetwork(firstNetworkId, secondNetworkId);
             return workstationsInEntityObject;
         }
@@ -1525,7 +1524,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
 
             foreach (var entityObject in entities)
             {
-                Dto.BaseDto convertedToDto = translator.ConvertEntityObjectToDto(entityObject, loadAggregates);
+                Dto.BaseDto convertedToDto = translator.ConvertEntityObjectToDto((INccEntity2)entityObject, loadAggregates);
                 resultCollection.Add(convertedToDto);
             }
 
@@ -1570,14 +1569,14 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             // flag.
             if (associatedSettings.Any())
             {
-                usageResult |= UsageCheckResult.LinkedWithFirewallSettings;
+                usageResult |= UsageCheckResult.FirewallSettingsNode;
             }
 
             var workstations = repository.GetWorkstationsForIpAddressServer(coordinator);
 
             if (workstations.Any())
             {
-                usageResult |= UsageCheckResult.LinkedWithWorkstations;
+                usageResult |= UsageCheckResult.ServerIpAddress;
             }
 
             // The filtering in the caller guarantees that OwnGateCoordinator is not null here.
@@ -1585,7 +1584,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
 
             if (usedAsOwnGateway)
             {
-                usageResult |= UsageCheckResult.UsedAsOwnGate;
+                usageResult |= UsageCheckResult.GateCoordinator;
             }
 
             // An entry is added even when no usage is found. Callers therefore see None for a
@@ -1618,7 +1617,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
 
             if (associatedSettings.Any())
             {
-                usageResult |= UsageCheckResult.LinkedWithFirewallSettings;
+                usageResult |= UsageCheckResult.FirewallSettingsNode;
             }
 
             result.Add(coordinatorId, usageResult);
@@ -1647,7 +1646,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                     this.cachedTranslator.Add(entityObject.GetType(), translator);
                 }
 
-                Dto.BaseDto convertedToDto = translator.ConvertEntityObjectToDto(entityObject, loadAggregates);
+                Dto.BaseDto convertedToDto = translator.ConvertEntityObjectToDto((INccEntity2)entityObject, loadAggregates);
                 resultCollection.Add(convertedToDto);
             }
 

@@ -116,7 +116,7 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                     sessionId, 
                     this.NetworkNode.Name, 
                     this.NetworkNode.GetIdentifierForAuditLog(), 
-                    this.AuditEventType) { SourceType = this.NetworkNode.GetRealType().GetDomainModel() };
+                    this.AuditEventType) { SourceType = DomainModelMapper2.GetDomainModel(this.NetworkNode.GetRealType()) };
             }
 
             #endregion
@@ -144,7 +144,7 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                     // Result starts as Success and is switched to Error only in the catch block
                     // below. One entry is added per group–node pair.
                     NetworkGroupNodeLinkLogInfo logInfo = new NetworkGroupNodeLinkLogInfo(
-                            groupSide, AuditEventType.NetworkGroupAndNodeUnlinking)
+                            groupSide, AuditEventType.NetworkGroupNodeLinkDeletion)
                                                               {
                                                                   NetworkGroup = networkGroup, 
                                                                   NetworkNode = node, 
@@ -160,7 +160,7 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                             node, 
                             deleteLinksBetweenNodes, 
                             entityRepository, 
-                            () => notifier.NotifyAboutNextOperationProgress(message));
+                            () => notifier.NotifyAboutNextOperationProgress(message, null));
                     }
                     catch (Exception exception)
                     {
@@ -169,8 +169,8 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                                 Properties.Resources.LinkRemoveError, networkGroup.Name, node.Name));
                         // Progress is still advanced after an error so the step count stays in
                         // line with the estimate.
-                        notifier.NotifyAboutNextOperationProgress(message);
-                        logInfo.ResultState = AuditEventState.Error;
+                        notifier.NotifyAboutNextOperationProgress(message, null);
+                        logInfo.ResultState = AuditEventState.Fault;
                         WinNccLogger.WriteError(exception, "NetworkManagement");
                     }
 
@@ -227,13 +227,13 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                     // Advances progress by one step on failure, even though the success path
                     // reports deleteGroupTotalProgressCount steps.
                     notifier.NotifyAboutNextOperationProgress(
-                        string.Format(Properties.Resources.DeleteLinkBetweenGroups, targetNetworkGroup.Name));
+                        string.Format(Properties.Resources.DeleteLinkBetweenGroups, targetNetworkGroup.Name), null);
                     deleteResult.Add(
                         new NetworkGroupNetworkGroupLinkLogInfo
                             {
                                 FirstGroup = sourceNetworkGroup, 
                                 SecondkGroup = targetNetworkGroup, 
-                                ResultState = AuditEventState.Error
+                                ResultState = AuditEventState.Fault
                             });
                 }
 
@@ -275,10 +275,10 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                     // If any group-to-group link could not be removed, the group is kept and
                     // marked as an error. Node links and the group itself are left untouched.
                     bool isSomeLinksDeletionFailed = deletedGroupsLinks.Any(
-                        x => x.ResultState == AuditEventState.Error);
+                        x => x.ResultState == AuditEventState.Fault);
                     if (isSomeLinksDeletionFailed)
                     {
-                        deleteResult[networkGroup] = AuditEventState.Error;
+                        deleteResult[networkGroup] = AuditEventState.Fault;
                         continue;
                     }
 
@@ -300,7 +300,7 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                     notifier.NotifyAboutError(
                         string.Format(Properties.Resources.NetworkGroupDeletionError, networkGroup.Name));
                     notifier.NotifyAboutNextOperationProgress();
-                    deleteResult[networkGroup] = AuditEventState.Error;
+                    deleteResult[networkGroup] = AuditEventState.Fault;
                     WinNccLogger.WriteError(ex, "NetworkManagement");
                 }
 
@@ -344,14 +344,14 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                     networkNode.RemoveNetworkGroup(networkGroup, true);
                     entityRepository.Save();
 
-                    notifier.NotifyAboutNextOperationProgress(unregisterMessage);
+                    notifier.NotifyAboutNextOperationProgress(unregisterMessage, null);
 
                     foreach (NetworkNode node in allNodesToUnregister)
                     {
                         // Each pair uses its own repository. RemoveLinkBetweenNodes skips equal
                         // ids and pairs still joined by another group.
                         RemoveLinkBetweenNodes(networkNode.Id, node.Id, deleteLinks);
-                        notifier.NotifyAboutNextOperationProgress(unregisterMessage);
+                        notifier.NotifyAboutNextOperationProgress(unregisterMessage, null);
                     }
 
                     if (incrementVisualStep)
@@ -486,7 +486,7 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                 try
                 {
                     this.CreateLinkBetweenGroups(networkGroup, networkGroupTo, entityRepository);
-                    notifier.NotifyAboutNextOperationProgress(message);
+                    notifier.NotifyAboutNextOperationProgress(message, null);
 
                     // Node ids of the group being added. With nodeIdsTo these are linked pairwise.
                     // Single throws if the collection holds duplicate ids, and that is reported as
@@ -507,7 +507,7 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                             networkGroup.Name, 
                             networkGroupTo.Name));
                     notifier.NotifyAboutNextOperationProgress();
-                    logInfo.ResultState = AuditEventState.Error;
+                    logInfo.ResultState = AuditEventState.Fault;
                     WinNccLogger.WriteError(exc, "NetworkManagement");
                 }
 
@@ -538,7 +538,7 @@ namespace Lantevan.WinNcc.Communication.Server.Services
 
                     node.AddNetworkGroup(group);
 
-                    notifier.NotifyAboutNextOperationProgress(GetMessageForRegistering(node, group, groupSide));
+                    notifier.NotifyAboutNextOperationProgress(GetMessageForRegistering(node, group, groupSide), null);
 
                     foreach (NetworkGroupNodeLink link in group.NetworkGroupNetworkNodeLinks)
                     {
@@ -547,7 +547,7 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                             repository, 
                             TechnicalLinkReasons.NetworkGroup);
                         string regMessage = GetMessageForRegistering(node, group, groupSide);
-                        notifier.NotifyAboutNextOperationProgress(regMessage);
+                        notifier.NotifyAboutNextOperationProgress(regMessage, null);
                     }
 
                     // Distinct prevents linking the same node twice when it belongs to several
@@ -559,7 +559,7 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                             linkedNode, 
                             repository, 
                             TechnicalLinkReasons.NetworkGroup);
-                        notifier.NotifyAboutNextOperationProgress(GetMessageForRegistering(node, group, groupSide));
+                        notifier.NotifyAboutNextOperationProgress(GetMessageForRegistering(node, group, groupSide), null);
                     }
 
                     // Saved per pair, so pairs handled before an exception remain registered.
@@ -764,7 +764,7 @@ namespace Lantevan.WinNcc.Communication.Server.Services
             foreach (NetworkGroup networkGroup in sourceGroups)
             {
                 NetworkGroupNodeLinkLogInfo logInfo = new NetworkGroupNodeLinkLogInfo(
-                    groupSide, AuditEventType.NetworkGroupAndNodeLinking)
+                    groupSide, AuditEventType.NetworkGroupNodeLinkAddition)
                                                           {
                                                               NetworkNode = networkNodeTo, 
                                                               NetworkGroup = networkGroup, 
@@ -774,12 +774,12 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                 try
                 {
                     this.CreateBetweenGroupAndNode(networkGroup, networkNodeTo, entityRepository);
-                    notifier.NotifyAboutNextOperationProgress(message);
+                    notifier.NotifyAboutNextOperationProgress(message, null);
                     // Links the node with every member of the group, one progress step per member.
                     foreach (NetworkNode linkedNode in networkGroup.NetworkNodes)
                     {
                         this.CreateLinkWithNodes(networkNodeTo, linkedNode, entityRepository);
-                        notifier.NotifyAboutNextOperationProgress(message);
+                        notifier.NotifyAboutNextOperationProgress(message, null);
                     }
 
                     entityRepository.Save();
@@ -792,7 +792,7 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                     // One progress step on failure, whatever the number of members that were
                     // skipped.
                     notifier.NotifyAboutNextOperationProgress();
-                    logInfo.ResultState = AuditEventState.Error;
+                    logInfo.ResultState = AuditEventState.Fault;
                     WinNccLogger.WriteError(exc, "NetworkManagement");
                 }
 
@@ -814,7 +814,7 @@ namespace Lantevan.WinNcc.Communication.Server.Services
             // reason remains, deletion was requested, and the link is not a self-link.
             link.RemoveReasonForTechnicalLink(TechnicalLinkReasons.NetworkGroup);
 
-            if (deleteLinksBetweenNodes && link.TechnicalLinkReasons == TechnicalLinkReasons.NoReason &&
+            if (deleteLinksBetweenNodes && link.TechnicalLinkReasons == TechnicalLinkReasons.None &&
                 link.FirstNetworkNode.Id != link.SecondNetworkNode.Id)
             {
                 repository.Delete(link);

@@ -28,9 +28,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
         /// </summary>
         private readonly AssociationType[] associationTypes = new AssociationType[]
         {
-            AssociationType.TaskCollectiveRegistration,
-            AssociationType.CollectiveTunnel,
-            AssociationType.TaskRegistration
+            AssociationType.UserDivisionRegistration,
+            AssociationType.Collective,
+            AssociationType.AppliedTaskRegistration
         };
 
         /// <summary>
@@ -38,11 +38,11 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
         /// </summary>
         private readonly DomainModel[] types = new DomainModel[]
         {
-            DomainModel.NetworkNodeGroup,
+            DomainModel.NetworkGroup,
             DomainModel.Coordinator,
-            DomainModel.NodeName,
-            DomainModel.TunnelGroup,
-            DomainModel.AbonentName
+            DomainModel.Workstation,
+            DomainModel.Endpoint,
+            DomainModel.User
         };
 
         /// <summary>

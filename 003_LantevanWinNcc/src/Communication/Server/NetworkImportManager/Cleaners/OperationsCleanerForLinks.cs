@@ -21,9 +21,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
         /// </summary>
         private readonly AssociationType[] types = new AssociationType[]
         {
-            AssociationType.CollectiveTunnel,
-            AssociationType.TaskCollectiveRegistration,
-            AssociationType.TaskRegistration
+            AssociationType.Collective,
+            AssociationType.UserDivisionRegistration,
+            AssociationType.AppliedTaskRegistration
         };
 
         /// <summary>
@@ -148,11 +148,11 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
             // which identifier, because a cached link does not fix the order of its ends.
             var firstOperation = this.cache.GetOperationById(firstIdentifier);
 
-            if (type == AssociationType.CollectiveTunnel)
+            if (type == AssociationType.Collective)
             {
                 this.FillOperationDataForCollective(firstOperation, operation, secondIdentifier);
             }
-            else if (type == AssociationType.TaskCollectiveRegistration)
+            else if (type == AssociationType.UserDivisionRegistration)
             {
                 this.FillOperationDataForDivisionRegistration(firstOperation, operation, secondIdentifier);
             }
@@ -174,8 +174,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
         {
             // An AbonentName or NetworkNodeGroup as first end is the linkable object. Any other
             // type is treated as the network node.
-            if (firstOperation.ObjectType == DomainModel.AbonentName ||
-                firstOperation.ObjectType == DomainModel.NetworkNodeGroup)
+            if (firstOperation.ObjectType == DomainModel.User ||
+                firstOperation.ObjectType == DomainModel.NetworkGroup)
             {
                 operation.OperationData.Add("LinkableNetworkObject", firstOperation.Id);
                 operation.OperationData.Add("NetworkNode", secondIdentifier);
@@ -197,7 +197,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
         {
             // Only an AbonentName first end is the user. Any other first end is taken as the
             // division.
-            if (firstOperation.ObjectType == DomainModel.AbonentName)
+            if (firstOperation.ObjectType == DomainModel.User)
             {
                 operation.OperationData.Add("User", firstOperation.Id);
                 operation.OperationData.Add("Division", secondIdentifier);
@@ -218,7 +218,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
         private void FillOperationDataForTaskRegistration(IOperation firstOperation, OperationBase operation, Guid secondIdentifier)
         {
             // A Task first end is the applied task. Otherwise the first end is the network node.
-            if (firstOperation.ObjectType == DomainModel.Task)
+            if (firstOperation.ObjectType == DomainModel.AppliedTask)
             {
                 operation.OperationData.Add("AppliedTask", firstOperation.Id);
                 operation.OperationData.Add("NetworkNode", secondIdentifier);
@@ -241,13 +241,13 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
             // they reach this point.
             switch (type)
             {
-                case AssociationType.TaskCollectiveRegistration:
-                    return DomainModel.LinkTaskRegistrationCollectiveInDivisionAssociation;
-                case AssociationType.TaskRegistration:
-                    return DomainModel.TaskRegistrationInDivisionAssociation;
-                case AssociationType.CollectiveTunnel:
-                    return DomainModel.CollectiveNetworkTunnel;
-                case AssociationType.CROSHub:
+                case AssociationType.UserDivisionRegistration:
+                    return DomainModel.UserDivisionRegistration;
+                case AssociationType.AppliedTaskRegistration:
+                    return DomainModel.AppliedTaskRegistration;
+                case AssociationType.Collective:
+                    return DomainModel.Collective;
+                case AssociationType.InterserverChannel:
                 default:
                     return DomainModel.None;
             }
@@ -263,11 +263,11 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
             // The key names here must match the ones written by the Fill methods, otherwise
             // existing links would not be found by CleanOperationsForExistingLinks.
             var result = string.Empty;
-            if (type == AssociationType.TaskCollectiveRegistration)
+            if (type == AssociationType.UserDivisionRegistration)
             {
                 result = "User";
             }
-            else if (type == AssociationType.TaskRegistration)
+            else if (type == AssociationType.AppliedTaskRegistration)
             {
                 result = "AppliedTask";
             }
@@ -287,7 +287,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
         private string GetSecondIdentifierName(AssociationType type)
         {
             var result = string.Empty;
-            if (type == AssociationType.TaskCollectiveRegistration)
+            if (type == AssociationType.UserDivisionRegistration)
             {
                 result = "Division";
             }

@@ -26,11 +26,11 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
         /// </summary>
         private readonly DomainModel[] types = new DomainModel[]
         {
-            DomainModel.NetworkNodeGroup,
+            DomainModel.NetworkGroup,
             DomainModel.Coordinator,
-            DomainModel.NodeName,
-            DomainModel.TunnelGroup,
-            DomainModel.AbonentName
+            DomainModel.Workstation,
+            DomainModel.Endpoint,
+            DomainModel.User
         };
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
             OperationDataContainer operationDataForUpdate,
             Guid retrieveOperationId)
         {
-            var operation = new OperationBase(DomainModel.NodeName, OperationMode.Modify);
+            var operation = new OperationBase(DomainModel.Workstation, OperationMode.Update);
             // The new operation takes over the container that was passed in, then gets "Id" added
             // to it.
             operation.OperationData = operationDataForUpdate;
@@ -192,7 +192,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
         {
             // Only NodeName operations with a number on the coordinator and some coordinator
             // reference can carry an address change.
-            return type == DomainModel.NodeName && operation.OperationData.Contains("NumberOnCoordinator") &&
+            return type == DomainModel.Workstation && operation.OperationData.Contains("NumberOnCoordinator") &&
                                    (operation.OperationData.Contains("CoordinatorNumber") || operation.OperationData.Contains("Coordinator"));
         }
     }

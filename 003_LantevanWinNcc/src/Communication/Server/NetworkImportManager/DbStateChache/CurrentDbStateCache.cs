@@ -245,7 +245,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.DbStateChach
         {
             switch (type)
             {
-                case AssociationType.DivisionOfUser:
+                case AssociationType.UserDivisionRegistration:
                     // Entries from every division are flattened, and only those never matched by
                     // IsContainsUserInDivision are considered.
                     IEnumerable<LinkDbCacheObject> linksToDeleteByUserDivisionRegistration = usersInDivision
@@ -266,20 +266,20 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.DbStateChach
                         }
                     }
                     return result;
-                case AssociationType.CollectiveOfGatewayCoordinatorWithGroup:
+                case AssociationType.Collective:
 	                // A false value means IsContainsCollective never matched the entry during this
 	                // import.
 	                return collectives.Where(x => !x.Value).Select(x => x.Key);
 
-                case AssociationType.ApplicationTaskRegistration:
+                case AssociationType.AppliedTaskRegistration:
                     return appliedTaskRegistration.Where(x => !x.Value).Select(x => x.Key);
 
-                case AssociationType.EndpointOfCoordinatororUser:
-                case AssociationType.CoordinatorsConnectedDirectly:
+                case AssociationType.UserWithUser:
+                case AssociationType.NetworkNodeWithNetworkNode:
                     // Only unmatched links in one of these three statuses are listed. Links in any
                     // other status stay even when the import did not mention them.
                     return objectLinks
-                        .Where(x => !x.Value.IsUsed && (x.Value.LinkStatus == LinkStatus.NetworkHandshakeCompleted || x.Value.LinkStatus == LinkStatus.Interrupted || x.Value.LinkStatus == LinkStatus.NetworkHandshakeStarted))
+                        .Where(x => !x.Value.IsUsed && (x.Value.LinkStatus == LinkStatus.Enabled || x.Value.LinkStatus == LinkStatus.DisabledInTrustedNetwork || x.Value.LinkStatus == LinkStatus.EnabledInTrustedNetwork))
                         .Select(x => x.Key);                
 
                 default:
@@ -450,17 +450,17 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.DbStateChach
         {
             switch (type)
             {
-                case AssociationType.DivisionOfUser:
+                case AssociationType.UserDivisionRegistration:
                     return UserDivisionRegistrationExists(firstId, secondId, firstType, secondType);
 
-                case AssociationType.CollectiveOfGatewayCoordinatorWithGroup:
+                case AssociationType.Collective:
                     return CollectiveLinkExists(firstId, secondId, firstType, secondType);
 
-                case AssociationType.ApplicationTaskRegistration:
+                case AssociationType.AppliedTaskRegistration:
                     return AppliedTaskRegistrationExists(firstId, secondId, firstType, secondType);
 
-                case AssociationType.CoordinatorsConnectedDirectly:
-                case AssociationType.EndpointOfCoordinatororUser:
+                case AssociationType.NetworkNodeWithNetworkNode:
+                case AssociationType.UserWithUser:
                     return IsLinkableObjectsLinkExists(GetLinkableObjectsLink(firstId, secondId));
                 default:
                    // The link is logged before the exception so the unexpected type pair is
@@ -592,7 +592,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.DbStateChach
                 return IsContainsAppliedTaskRegistration(new LinkDbCacheObject { FirstId = secondId, SecondId = firstId });
             }
 
-            WinNccLogger.WriteWarning(GetWarningMessageForLink(firstId, secondId, AssociationType.ApplicationTaskRegistration, firstType, secondType), "Import");
+            WinNccLogger.WriteWarning(GetWarningMessageForLink(firstId, secondId, AssociationType.AppliedTaskRegistration, firstType, secondType), "Import");
             return false;
         }
 
@@ -609,7 +609,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.DbStateChach
             // Any other type pair is logged and reported as absent.
             if ((DomainModel.Coordinator | DomainModel.Endpoint).HasFlag(secondType))
             {
-                if (firstType == DomainModel.CoordinatedGroup || firstType == DomainModel.SubscriberGroup)
+                if (firstType == DomainModel.User || firstType == DomainModel.Division)
                 {
                     return IsContainsCollective(new LinkDbCacheObject { FirstId = firstId, SecondId = secondId });
                 }
@@ -617,13 +617,13 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.DbStateChach
 
             if ((DomainModel.Coordinator | DomainModel.Endpoint).HasFlag(firstType))
             {
-                if (secondType == DomainModel.CoordinatedGroup || secondType == DomainModel.SubscriberGroup)
+                if (secondType == DomainModel.User || secondType == DomainModel.Division)
                 {
                     return IsContainsCollective(new LinkDbCacheObject { FirstId = secondId, SecondId = firstId });
                 }
             }
 
-            WinNccLogger.WriteWarning(GetWarningMessageForLink(firstId, secondId, AssociationType.CollectiveOfGatewayCoordinatorWithGroup, firstType, secondType), "Import");
+            WinNccLogger.WriteWarning(GetWarningMessageForLink(firstId, secondId, AssociationType.Collective, firstType, secondType), "Import");
             return false;
         }
 
@@ -812,21 +812,21 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.DbStateChach
         /// <param name="secondType">The type of the second object.</param>
         private bool UserDivisionRegistrationExists(int firstId, int secondId, DomainModel firstType, DomainModel secondType)
         {
-            if (firstType == DomainModel.SubscriberGroup && secondType == DomainModel.CoordinatedGroup)
+            if (firstType == DomainModel.Division && secondType == DomainModel.User)
             {
                 // The division is keyed by the SubscriberGroup identifier, which is also the first
                 // identifier of the link.
                 return IsContainsUserInDivision(firstId, new LinkDbCacheObject { FirstId = firstId, SecondId = secondId});
             }
             
-            if (secondType == DomainModel.SubscriberGroup && firstType == DomainModel.CoordinatedGroup)
+            if (secondType == DomainModel.Division && firstType == DomainModel.User)
             {
                 return IsContainsUserInDivision(secondId, new LinkDbCacheObject { FirstId = secondId, SecondId = firstId});
             }
 
             // Pairs that are not one SubscriberGroup and one CoordinatedGroup are logged and
             // treated as absent rather than throwing.
-            Core.WinNccLogger.WriteWarning(GetWarningMessageForLink(firstId, secondId, AssociationType.DivisionOfUser, firstType, secondType), "Import");
+            Core.WinNccLogger.WriteWarning(GetWarningMessageForLink(firstId, secondId, AssociationType.UserDivisionRegistration, firstType, secondType), "Import");
             return false;
         }
 

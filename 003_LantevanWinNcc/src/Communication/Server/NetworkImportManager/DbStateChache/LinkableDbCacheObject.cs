@@ -36,7 +36,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.DbStateChach
             this.CollectiveTypeIdentifier = collectiveTypeIdentifier;
             // A non-zero inner identifier means a node, and zero means a collective. Subclasses
             // may overwrite this.
-            this.Type = innerNetworkIdentifier != 0 ? DomainModel.Node : DomainModel.Collective;
+            this.Type = innerNetworkIdentifier != 0 ? DomainModel.User : DomainModel.Division;
         }
 
         /// <summary>

@@ -20,12 +20,12 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         /// </summary>
         private readonly int[] appTaskSkipCodes =
             {
-                (int)AppliedTaskNumber.PeerNetwork, (int)AppliedTaskNumber.RemotePeer, (int)AppliedTaskNumber.Authentification256, (int)AppliedTaskNumber.KsOnMaster,  // 128, 135, 2, 3
+                (int)AppliedTaskNumber.CoordinatorEndpoint, (int)AppliedTaskNumber.CoordinatorEndpointWithOpenInternet, (int)AppliedTaskNumber.Authentification256, (int)AppliedTaskNumber.Manager,  // 128, 135, 2, 3
                 (int)AppliedTaskNumber.Mac, (int)AppliedTaskNumber.GeneralEssense, (int)AppliedTaskNumber.MirrorDbms, (int)AppliedTaskNumber.ReserveKs, // 6, 7, 10, 11
-                (int)AppliedTaskNumber.CryptoProKeyExchange, (int)AppliedTaskNumber.CryptoProDigitalSignature, (int)AppliedTaskNumber.CivilDefense, (int)AppliedTaskNumber.ForceMasterAi, //20 22 25 27
-                (int)AppliedTaskNumber.ForceStubAi, (int)AppliedTaskNumber.ForceStubSs , (int)AppliedTaskNumber.MirrorReserveKs, (int)AppliedTaskNumber.CASU, //31, 34, 35, 36
-                (int)AppliedTaskNumber.TmpCASU, (int)AppliedTaskNumber.NetworkDgmeh, (int)AppliedTaskNumber.RemoteAiMaster, (int)AppliedTaskNumber.AiPartner,  // 38, 39, 40,33
-                (int)AppliedTaskNumber.HsmSecurityManager, (int)AppliedTaskNumber.GostStrongStamp, (int)AppliedTaskNumber.DbmsForAspp // 42, 43, 12
+                (int)AppliedTaskNumber.Mftp, (int)AppliedTaskNumber.CryptoProDigitalSignature, (int)AppliedTaskNumber.ExchangeAssymmetricKey, (int)AppliedTaskNumber.FileExchange, //20 22 25 27
+                (int)AppliedTaskNumber.UsedInServiceGoal, (int)AppliedTaskNumber.ForceStubSs , (int)AppliedTaskNumber.MirrorReserveKs, (int)AppliedTaskNumber.CASU, //31, 34, 35, 36
+                (int)AppliedTaskNumber.Solaris, (int)AppliedTaskNumber.NetworkDgmeh, (int)AppliedTaskNumber.ClusterSolaris, (int)AppliedTaskNumber.CrlDelivery,  // 38, 39, 40,33
+                (int)AppliedTaskNumber.IgnoredTaskCode, (int)AppliedTaskNumber.GostStrongStamp, (int)AppliedTaskNumber.PolicyManager // 42, 43, 12
             };
 
         private readonly string bankTypeKey = "BankType";
@@ -50,16 +50,16 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         public AppliedTaskRegistrationAnalyzer(IImportDeltaContainer deltaContainer, IImportOperationCache operationCache, IEnumerable<ImportErrorDescription> currentErrorData, IEnumerable<ImportErrorDescription> previousErrorData)
             : base(deltaContainer, operationCache, currentErrorData, previousErrorData)
         {
-            addedLines = GetFilteredAddedLines(ImportFileType.Ato);
-            deletedLines = GetFilteredDeletedLines(ImportFileType.Ato);
-            allLines = GetAllLinesForCurrentFile(ImportFileType.Ato);
+            addedLines = GetFilteredAddedLines(ImportFileType.BanClir);
+            deletedLines = GetFilteredDeletedLines(ImportFileType.BanClir);
+            allLines = GetAllLinesForCurrentFile(ImportFileType.BanClir);
             endpointNodes = GetEndpointNodes();
             iplirNodes = GetIpLirNodes();
             clientForLinuxNodes = GetClientForLinuxNodes();
             mobileNodes = GetMobileNodes();
             // Node identifiers come from the current Nnd file. A registration whose node is absent
             // from that file is ignored by the added, deleted and updated selections.
-            var addsToNodes = GetAllLinesForCurrentFile(ImportFileType.Nnd);
+            var addsToNodes = GetAllLinesForCurrentFile(ImportFileType.BanClir);
             existingNetworkNodeIdentifiers = new HashSet<string>(addsToNodes.Select(str => str[nodeIdentifierKey]));
             // The trusted gateway and the inner network identifier are always treated as existing
             // nodes, even when the Nnd file does not list them.
@@ -76,7 +76,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // These two sequences are deferred LINQ queries. They are re-evaluated on every
             // Contains call, so each permission check rescans the whole file.
             currentNodesWithIpLir = allLines.Where(taskInfo => taskInfo[roleCodeKey] == IpLirCode).Select(x => x[nodeIdentifierKey]);
-            previousNodesWithIpLir = GetAllLinesForPreviousFile(ImportFileType.Ato)
+            previousNodesWithIpLir = GetAllLinesForPreviousFile(ImportFileType.BanClir)
                 .Where(taskInfo => taskInfo[roleCodeKey] == IpLirCode)
                 .Select(x => x[nodeIdentifierKey]);
 
@@ -114,7 +114,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                     (outer, inner) =>
                     new RoleRegistrationData(inner.Key, outer[nodeIdentifierKey], outer[bankTypeKey], inner.Value.Item2))
                       .OrderBy(item => item.Priority);
-            return GetCreateAndUpdateOperations(sortedRegistrations, OperationMode.Add);
+            return GetCreateAndUpdateOperations(sortedRegistrations, OperationMode.Create);
         }
 
         private IEnumerable<IOperation> AddDeletedRegistrationInRoleOperations()
@@ -127,7 +127,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 // The deleted role code is converted to an integer here, whereas adds and updates
                 // instead compare against the hex-formatted task number.
                 var taskCode = DosNccFieldParser.ConvertToInteger(lineData[roleCodeKey], true);
-                IOperation deleteOperation = this.CreateOperation(taskCode, lineData[nodeIdentifierKey], OperationMode.Remove);
+                IOperation deleteOperation = this.CreateOperation(taskCode, lineData[nodeIdentifierKey], OperationMode.Delete);
                 if (deleteOperation != null)
                 {
                     listResult.Add(deleteOperation);
@@ -170,7 +170,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 return null;
             }
 
-            OperationBase operation = this.OperationFactory.CreateOperation(DomainModel.NetworkNodeAppTask, operationMode);
+            OperationBase operation = this.OperationFactory.CreateOperation(DomainModel.AppliedTaskRegistration, operationMode);
             operation.OperationData.Add("AppliedTask", taskId);
             operation.OperationData.Add("NetworkNode", networkNodeId);
             return operation;
@@ -179,8 +179,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         {
             // A node is new when it was added to Nnd and did not exist in the previous Nnd. The
             // trusted gateway and the inner network are excluded from this check.
-            var newNodeIdentifiers = new HashSet<string>(GetFilteredAddedLines(ImportFileType.Nnd).Select(str => str[nodeIdentifierKey]).Where(x => x != NccInnerNetworkIdentifier && x != TrustedGateway.Item3));
-            var previousNetworkNodes = new HashSet<string>(GetAllLinesForPreviousFile(ImportFileType.Nnd).Select(str => str[nodeIdentifierKey]));
+            var newNodeIdentifiers = new HashSet<string>(GetFilteredAddedLines(ImportFileType.BanClir).Select(str => str[nodeIdentifierKey]).Where(x => x != NccInnerNetworkIdentifier && x != TrustedGateway.Item3));
+            var previousNetworkNodes = new HashSet<string>(GetAllLinesForPreviousFile(ImportFileType.BanClir).Select(str => str[nodeIdentifierKey]));
             var newNetworkNodes = new HashSet<string>(newNodeIdentifiers.Where(a => !previousNetworkNodes.Contains(a)));
             // A new node gets all of its current registrations, not only the added lines, so it
             // receives a full set of tasks.
@@ -274,9 +274,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // WebApplicationMonitoring is sent as WebApplicationDatabase. The substitution changes
             // the stored AppliedTaskNumber itself, so later reads of this object see the replaced
             // value.
-            if (registrationData.AppliedTaskNumber == AppliedTaskNumber.WebApplicationMonitoring)
+            if (registrationData.AppliedTaskNumber == AppliedTaskNumber.MonitoringAgent)
             {
-                registrationData.AppliedTaskNumber = AppliedTaskNumber.WebApplicationDatabase;
+                registrationData.AppliedTaskNumber = AppliedTaskNumber.StateWatcher;
             }
 
             IOperation operation = this.CreateOperation((int)registrationData.AppliedTaskNumber, registrationData.NetworkNodeIdentifier, operationMode);
@@ -294,7 +294,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // WebApplicationMonitoring is dropped unless the same node also has a
             // WebApplicationDatabase entry in this batch. SingleOrDefault throws if there are two
             // such entries for one node.
-            if (code == AppliedTaskNumber.WebApplicationMonitoring && registrationsData.SingleOrDefault(x => x.NetworkNodeIdentifier == registrationData.NetworkNodeIdentifier && x.AppliedTaskNumber == AppliedTaskNumber.WebApplicationDatabase) == null)
+            if (code == AppliedTaskNumber.MonitoringAgent && registrationsData.SingleOrDefault(x => x.NetworkNodeIdentifier == registrationData.NetworkNodeIdentifier && x.AppliedTaskNumber == AppliedTaskNumber.StateWatcher) == null)
             {
                 return true;
             }
@@ -322,7 +322,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         /// </summary>
         private void SetRegistrationParameters(IOperation operation, RoleRegistrationData registrationData)
         {
-            if (registrationData.AppliedTaskNumber == AppliedTaskNumber.PermissionsNetwork)
+            if (registrationData.AppliedTaskNumber == AppliedTaskNumber.IPAddrServer)
             {
                 if (registrationData.BankType != null)
                 {
@@ -330,7 +330,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 }
             }
 
-            if (registrationData.AppliedTaskNumber == AppliedTaskNumber.PermissionsNetwork)
+            if (registrationData.AppliedTaskNumber == AppliedTaskNumber.IPAddrServer)
             {
                 operation.OperationData.Add("PermissionLevel", registrationData.PermissionLevel.HasValue ? registrationData.PermissionLevel.ToString() : null);
             }

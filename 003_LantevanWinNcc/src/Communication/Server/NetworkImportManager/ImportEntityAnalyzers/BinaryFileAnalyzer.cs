@@ -45,17 +45,17 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
             if (crlFilesUpdated)
             {
-                operationContainer.Add(CreateOperation(OperationMode.ForceUpdate, "CrlFiles", DomainModel.Network));
+                operationContainer.Add(CreateOperation(OperationMode.Update, "CrlFiles", DomainModel.Network));
             }
 
             if (trlFilesModified)
             {
-                operationContainer.Add(CreateOperation(OperationMode.ForceUpdate, "TrlFiles", DomainModel.Network));
+                operationContainer.Add(CreateOperation(OperationMode.Update, "TrlFiles", DomainModel.Network));
             }
 
             if (p7SIsModified)
             {
-                operationContainer.Add(CreateOperation(OperationMode.ForceUpdate, "P7SFiles", DomainModel.Network));
+                operationContainer.Add(CreateOperation(OperationMode.Update, "P7SFiles", DomainModel.Network));
             }
 
             operationContainer.AddRange(UpdateCertificateFiles());
@@ -140,7 +140,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                                                     || item.EndsWith(".TRL", StringComparison.InvariantCultureIgnoreCase)
                                                     || item.EndsWith(".p7s", StringComparison.InvariantCultureIgnoreCase)))
             {
-                operationContainer.Add(CreateOperation(OperationMode.ForceUpdate, "CrlFiles", DomainModel.CA));
+                operationContainer.Add(CreateOperation(OperationMode.Update, "CrlFiles", DomainModel.CertificateFile));
             }
 
             return operationContainer;

@@ -40,12 +40,12 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // Only "S" type rows are kept, and both lists are materialized once so the later Any
             // and FirstOrDefault calls do not re-run the filters.
             this.addedCoordinatorsLines = this
-                .GetFilteredAddedLines(ImportFileType.EditedAppeared)
+                .GetFilteredAddedLines(ImportFileType.NetworkNode)
                 .Where(NodeByType("S"))
                 .ToList();
 
             this.deletedCoordinatorsLines = this
-                .GetFilteredDeletedLines(ImportFileType.EditedAppeared)
+                .GetFilteredDeletedLines(ImportFileType.NetworkNode)
                 .Where(NodeByType("S"))
                 .ToList();
         }
@@ -123,7 +123,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             
             if (gatewayForUpdate != null)
             {
-                var getCoordinatorOperationId = this.OperationCache.GetEntityObjectByInnerNetworkIdentifier(gatewayForUpdate["Ident_2"], DomainModel.Gateway);
+                var getCoordinatorOperationId = this.OperationCache.GetEntityObjectByInnerNetworkIdentifier(gatewayForUpdate["Ident_2"], DomainModel.Coordinator);
                 // If the cache has no gateway object for this identifier (Guid.Empty), an insert
                 // is created instead of an update.
                 var gatewayUpdateOperation = getCoordinatorOperationId != Guid.Empty
@@ -158,7 +158,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             {
                 // The identifier from the cache is passed on unchanged, even when it is
                 // Guid.Empty.
-                var getCoordinatorOperationId = this.OperationCache.GetEntityObjectByInnerNetworkIdentifier(networkObjectLine["Ident_2"], DomainModel.Gateway);
+                var getCoordinatorOperationId = this.OperationCache.GetEntityObjectByInnerNetworkIdentifier(networkObjectLine["Ident_2"], DomainModel.Coordinator);
                 yield return this.UpdatedCoordinatorOpertion(getCoordinatorOperationId, networkObjectLine["Name"]);
             }
         }
@@ -170,7 +170,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         /// <returns>Созданная операция.</returns>
         private IOperation CreateCoordinatorOpertion(IDictionary<string, string> coordinator)
         {
-            var operation = OperationFactory.CreateOperation(DomainModel.Gateway, OperationMode.Insert);
+            var operation = OperationFactory.CreateOperation(DomainModel.Coordinator, OperationMode.Create);
             operation.OperationData.Add("Name", coordinator["Name"]);
 
             // "N_Address_8" holds two 4-character parts: the network number starts at offset 4 and
@@ -197,7 +197,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         /// </summary>
         private IOperation UpdatedCoordinatorOpertion(Guid getCoordinatorOperationId, string coordinatorName)
         {
-            var operation = OperationFactory.CreateOperation(DomainModel.Gateway, OperationMode.ForceUpdate);
+            var operation = OperationFactory.CreateOperation(DomainModel.Coordinator, OperationMode.Update);
             operation.OperationData.Add("Name", coordinatorName);
             operation.OperationData.Add("Id", getCoordinatorOperationId);
 

@@ -49,8 +49,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         {
             OperationContainerBase container = new OperationContainerBase();
 
-            IEnumerable<IDictionary<string, string>> addedLines = GetFilteredAddedLines(ImportFileType.AssigningTasksToNodes);
-            IEnumerable<IDictionary<string, string>> deletedLines = GetFilteredDeletedLines(ImportFileType.AssigningTasksToNodes);
+            IEnumerable<IDictionary<string, string>> addedLines = GetFilteredAddedLines(ImportFileType.DNS);
+            IEnumerable<IDictionary<string, string>> deletedLines = GetFilteredDeletedLines(ImportFileType.DNS);
 
             // The intersection is lazy. Copying it into a list runs it once, rather than again on
             // every Contains call in the three passes below.
@@ -93,7 +93,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             foreach (IDictionary<string, string> line in filteredAddedLines)
             {
                 int intAppliedTaskCode = DosNccFieldParser.ConvertToInteger(line[AppliedTaskCodeKey], true);
-                IOperation operation = this.CreateOperation(intAppliedTaskCode, line[NetworkNodeIdKey], OperationMode.Modify);
+                IOperation operation = this.CreateOperation(intAppliedTaskCode, line[NetworkNodeIdKey], OperationMode.Update);
                 // A row whose task or node cannot be resolved produces no operation and is skipped
                 // silently.
                 if (operation != null)
@@ -114,7 +114,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         {
             Guid appliedTaskOperationId = this.OperationCache.GetAppliedTaskOperationId(taskCode);
             Guid networkNodeOperationId = this.OperationCache.GetEntityObjectByInnerNetworkIdentifier(
-                networkNodeIdentifier, DomainModel.Server);
+                networkNodeIdentifier, DomainModel.NetworkNode);
 
             // Guid.Empty marks a lookup that found nothing.
             if (appliedTaskOperationId == Guid.Empty || networkNodeOperationId == Guid.Empty)
@@ -122,7 +122,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 return null;
             }
 
-            OperationBase operation = OperationFactory.CreateOperation(DomainModel.DnsSettings, operationMode);
+            OperationBase operation = OperationFactory.CreateOperation(DomainModel.DnsServer, operationMode);
 
             operation.OperationData.Add("AppliedTask", appliedTaskOperationId);
             operation.OperationData.Add("NetworkNode", networkNodeOperationId);

@@ -23,11 +23,11 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
             // All three sets keep only type "A" lines whose Ident_2 is a known endpoint
             // identifier.
-            addedEndpointsLines = GetFilteredAddedLines(ImportFileType.A).Where(NodeByType("A")).Where(x => enpointIdentifiers.Contains(x["Ident_2"])).ToList();
-            deletedEndpointsLines = GetFilteredDeletedLines(ImportFileType.A).Where(NodeByType("A")).Where(x => enpointIdentifiers.Contains(x["Ident_2"])).ToList();
-            currentEndpointsLines = GetAllLinesForCurrentFile(ImportFileType.A).Where(NodeByType("A")).Where(x => enpointIdentifiers.Contains(x["Ident_2"])).ToList();
+            addedEndpointsLines = GetFilteredAddedLines(ImportFileType.NetworkNode).Where(NodeByType("A")).Where(x => enpointIdentifiers.Contains(x["Ident_2"])).ToList();
+            deletedEndpointsLines = GetFilteredDeletedLines(ImportFileType.NetworkNode).Where(NodeByType("A")).Where(x => enpointIdentifiers.Contains(x["Ident_2"])).ToList();
+            currentEndpointsLines = GetAllLinesForCurrentFile(ImportFileType.NetworkNode).Where(NodeByType("A")).Where(x => enpointIdentifiers.Contains(x["Ident_2"])).ToList();
             // Only endpoints whose Ident_2 is listed here may be updated or reassigned.
-            existingNetworkNodesFromUl = GetAllLinesForCurrentFile(ImportFileType.Ul).Select(str => str["Id_NO"]).Distinct().ToList();
+            existingNetworkNodesFromUl = GetAllLinesForCurrentFile(ImportFileType.UserList).Select(str => str["Id_NO"]).Distinct().ToList();
         }
 
         public override IOperationContainer Analyze()
@@ -49,12 +49,24 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             return node["N_Address_8"].Substring(0, 12);
         }
 
+        IEnumerable<IOperation> AddCreatedEndpointOperations()
+        {
+            // Новые оконечные узлы: строки нет среди удалённых, узла нет в БД, узел есть в файле пользователей.
+            var createdEndpointsLines = addedEndpointsLines.Where(a => !deletedEndpointsLines.Any(d => d["Ident_2"] == a["Ident_2"]) &&
+                !ExistsInDB(a) && existingNetworkNodesFromUl.Contains(a["Ident_2"])).ToList();
+
+            foreach (var endpoint in createdEndpointsLines)
+            {
+                yield return CreateEndpoint(endpoint);
+            }
+        }
+
         IEnumerable<IOperation> AddUpdateCoordinatorOnEndpointOperations()
         {
             // Without a previous import there is nothing to compare against. The list stays null,
             // and CoordinatorOfEndpointWasAdded then returns false for every endpoint, so no
             // reassignment is produced.
-            var addedCoordinatorsLines = HasPreviousImport() ? GetFilteredAddedLines(ImportFileType.A).Where(NodeByType("S")).ToList() : null;
+            var addedCoordinatorsLines = HasPreviousImport() ? GetFilteredAddedLines(ImportFileType.NetworkNode).Where(NodeByType("S")).ToList() : null;
 
             var updatedLines =
                 currentEndpointsLines.Where(
@@ -64,12 +76,12 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             foreach (var endpoint in updatedLines)
             {
                 var endpointId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(endpoint["Ident_2"],
-                                                                                        DomainModel.WinNccModel);
+                                                                                        DomainModel.Endpoint);
                 // Endpoints with no known entity identifier are skipped, and no operation is
                 // produced for them.
                 if (endpointId != Guid.Empty)
                 {
-                    var updateOperation = new OperationBase(DomainModel.WinNccModel, OperationMode.Update);
+                    var updateOperation = new OperationBase(DomainModel.Endpoint, OperationMode.Update);
                     updateOperation.OperationData.Add("Id", endpointId);
                     Guid coordinatorId = GetCoordinatorFromNetworkAddress(endpoint["N_Address_8"]);
                     if (coordinatorId != Guid.Empty)
@@ -100,7 +112,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             foreach (var endpoint in updatedEndpointsLines)
             {
                 var getEndpointOperationId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(
-                        endpoint["Ident_2"], DomainModel.WinNccModel);
+                        endpoint["Ident_2"], DomainModel.Endpoint);
                 // A changed line shows up as a deleted old line plus an added new line with the
                 // same Ident_2. This finds the old line, if any, so only the changed fields are
                 // sent.
@@ -161,7 +173,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             var networkNumberAsInteger = DosNccFieldParser.ConvertToInteger(networkNumber, 0, 4);
             Guid network = OperationCache.GetNetworkByNumber(networkNumberAsInteger);
 
-            var operation = factory.CreateOperation(DomainModel.WinNccModel, OperationMode.Add);
+            var operation = factory.CreateOperation(DomainModel.Endpoint, OperationMode.Create);
             operation.OperationData.Add("Name", name);
             operation.OperationData.Add<int>("InnerNetworkIdentifier",
                 DosNccFieldParser.ConvertToInteger(networkNumber, 4, 4));
@@ -192,7 +204,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
         IOperation UpdateEndpoint(string name, string networkAddress, Guid getEndpointOperationId)
         {
-            var operation = new OperationBase(DomainModel.WinNccModel, OperationMode.Update);
+            var operation = new OperationBase(DomainModel.Endpoint, OperationMode.Update);
             operation.OperationData.Add("Id", getEndpointOperationId);
 
             if (!string.IsNullOrEmpty(name))

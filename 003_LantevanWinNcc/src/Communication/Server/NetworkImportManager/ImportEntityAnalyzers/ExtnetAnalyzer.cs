@@ -21,10 +21,10 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 		{
 			var container = new OperationContainerBase();
 
-			var currentFileLines = this.GetAllLinesForCurrentFile(ImportFileType.ExtnetFile);
-			var previousFileLines = this.GetAllLinesForPreviousFile(ImportFileType.ExtnetFile);
-			var addedLines = this.GetFilteredAddedLines(ImportFileType.ExtnetFile);
-			var deletedLines = this.GetFilteredDeletedLines(ImportFileType.ExtnetFile);
+			var currentFileLines = this.GetAllLinesForCurrentFile(ImportFileType.EN);
+			var previousFileLines = this.GetAllLinesForPreviousFile(ImportFileType.EN);
+			var addedLines = this.GetFilteredAddedLines(ImportFileType.EN);
+			var deletedLines = this.GetFilteredDeletedLines(ImportFileType.EN);
 
 			// Addresses from both the current and previous file, so a node whose lines were all
 			// removed still gets an entry for the clear operations.
@@ -43,7 +43,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 			// miss addresses that did not change in the file.
 			var modifiedLines = currentFileLines.Where(line => !addedLines.Any(addedLine => addedLine["Address"] == line["Address"]));
 
-			container.AddRange(this.GetUpdateOperations(modifiedLines, nodeOperations.Where(i => i.Value != null && i.Value.OperationMode == OperationMode.Add).ToDictionary(i => i.Key, i => i.Value)));
+			container.AddRange(this.GetUpdateOperations(modifiedLines, nodeOperations.Where(i => i.Value != null && i.Value.OperationMode == OperationMode.Create).ToDictionary(i => i.Key, i => i.Value)));
 
 			return container;
 		}
@@ -88,7 +88,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
 				var updateOperation = new OperationBase(
 					parent.ObjectType,
-					OperationMode.Edit,
+					OperationMode.Update,
 					null);
 
 				// Each address group yields one Edit on the node found for it, carrying that
@@ -133,7 +133,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
 				var updateOperation = new OperationBase(
 					parent.ObjectType,
-					OperationMode.Edit,
+					OperationMode.Update,
 					null);
 
 				updateOperation.OperationData.Add<Guid>("Id", parent.Id);

@@ -13,7 +13,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 		public GatewayAnalyzer(IImportDeltaContainer deltaContainer, IImportOperationCache operationCache, IEnumerable<ImportErrorDescription> currentErrorData, IEnumerable<ImportErrorDescription> previousErrorData)
 			: base(deltaContainer, operationCache, currentErrorData, previousErrorData)
 		{
-			this.gateway = this.DeltaContainer[ImportFileType.GatewayFile];
+			this.gateway = this.DeltaContainer[ImportFileType.Gateway];
 		}
 
 		public override IOperationContainer Analyze()
@@ -33,13 +33,13 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 				{
 					// The inner identifier is the network number and the gateway number, each as
 					// four upper-case hex digits; network 1 and gateway 26 give "0001001A".
-					var gatewayId = this.OperationCache.GetEntityObjectByInnerNetworkIdentifier(string.Concat(TrustedGateway.Item1.ToString("X4"), TrustedGateway.Item2.ToString("X4")), DomainModel.EntityObjectsType);
+					var gatewayId = this.OperationCache.GetEntityObjectByInnerNetworkIdentifier(string.Concat(TrustedGateway.Item1.ToString("X4"), TrustedGateway.Item2.ToString("X4")), DomainModel.Coordinator);
 					var networkId = this.OperationCache.GetNetworkByNumber(this.TrustedGateway.Item1);
 
 					// The edit is made only when both the gateway entity and its network resolve.
 					if(gatewayId != Guid.Empty && networkId != Guid.Empty)
 					{
-						var operation = this.OperationFactory.CreateOperation(DomainModel.NetworkType, OperationMode.Edit);
+						var operation = this.OperationFactory.CreateOperation(DomainModel.Network, OperationMode.Update);
 						operation.OperationData.Add("Id", networkId);
 						operation.OperationData.Add("TrustedGateCoordinator", gatewayId);
 						container.Add(operation);

@@ -39,8 +39,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         {
             var operationContainer = new OperationContainerBase();
 
-            var collectiveParmsLines = GetAllLinesForCurrentFile(ImportFileType.CollectiveParms);
-            var oldCollectiveParmsLines = GetAllLinesForPreviousFile(ImportFileType.CollectiveParms);
+            var collectiveParmsLines = GetAllLinesForCurrentFile(ImportFileType.IP);
+            var oldCollectiveParmsLines = GetAllLinesForPreviousFile(ImportFileType.IP);
             // The addresses from both files are merged, so nodes present only in the previous file
             // are still looked up.
             var allAddresIds = collectiveParmsLines.Select(i => i["Address"]).Union(oldCollectiveParmsLines.Select(i => i["Address"])).Distinct();
@@ -54,8 +54,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 return operationContainer;
             }
 
-            var addressListFromAddedLines = GetFilteredAddedLines(ImportFileType.CollectiveParms).Select(item => item["Address"]);
-            var addressListFromDeletedLines = GetFilteredDeletedLines(ImportFileType.CollectiveParms).Select(item => item["Address"]);
+            var addressListFromAddedLines = GetFilteredAddedLines(ImportFileType.IP).Select(item => item["Address"]);
+            var addressListFromDeletedLines = GetFilteredDeletedLines(ImportFileType.IP).Select(item => item["Address"]);
 
             // Addresses with added or deleted lines get an update built against their old records.
             var changedObjects = addressListFromAddedLines.Union(addressListFromDeletedLines).Distinct().ToList();
@@ -123,8 +123,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 return operationContainer;
             }
 
-            var newCollectiveParmsLines = GetAllLinesForCurrentFile(ImportFileType.CollectiveParms).Select(str => new { Address = str["Address"], Value = str["Value"] }).GroupBy(str => str.Address).ToList();
-            var oldCollectiveParmsLines = GetAllLinesForPreviousFile(ImportFileType.CollectiveParms).Select(str => new { Address = str["Address"], Value = str["Value"] }).GroupBy(str => str.Address).ToList();
+            var newCollectiveParmsLines = GetAllLinesForCurrentFile(ImportFileType.IP).Select(str => new { Address = str["Address"], Value = str["Value"] }).GroupBy(str => str.Address).ToList();
+            var oldCollectiveParmsLines = GetAllLinesForPreviousFile(ImportFileType.IP).Select(str => new { Address = str["Address"], Value = str["Value"] }).GroupBy(str => str.Address).ToList();
 
             foreach (var address in allAddressIds)
             {

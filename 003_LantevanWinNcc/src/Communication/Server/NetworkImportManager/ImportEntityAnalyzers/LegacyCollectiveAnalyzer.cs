@@ -43,8 +43,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
             // Every value from the current CollectiveIdent and CollectiveType lines is gathered,
             // whatever its column. A legacy identifier found anywhere in them is kept.
-            var collectiveIdentifiers = GetAllLinesForCurrentFile(ImportFileType.CollectiveIdent).SelectMany(item => item.Values)
-                .Concat(GetAllLinesForCurrentFile(ImportFileType.CollectiveType).SelectMany(item => item.Values))
+            var collectiveIdentifiers = GetAllLinesForCurrentFile(ImportFileType.UserList).SelectMany(item => item.Values)
+                .Concat(GetAllLinesForCurrentFile(ImportFileType.UserName).SelectMany(item => item.Values))
                 .Distinct();
 
             // Only the current file is checked, so an identifier that disappears from it is
@@ -73,7 +73,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         {
             // The "Legacy" tag marks these deletions apart from those built for ordinary import
             // changes.
-            var operation = new OperationBase(DomainModel.NetworkCollective, OperationMode.Delete, "Legacy");
+            var operation = new OperationBase(DomainModel.Collective, OperationMode.Delete, "Legacy");
             operation.OperationData.Add("Id", collectiveId);
 
             return operation;

@@ -38,9 +38,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // Any single licence error of these three kinds blocks the whole licence update; other
             // error types do not.
             invalidLicense =
-                currentErrorData.Any(error => error.ErrorType == ImportErrorType.InvalidFilialLicense ||
-                                                    error.ErrorType == ImportErrorType.InvalidNetworkLicense ||
-                                                    error.ErrorType == ImportErrorType.InvalidKcaLicense);
+                currentErrorData.Any(error => error.ErrorType == ImportErrorType.IncorrectLicense ||
+                                                    error.ErrorType == ImportErrorType.InconsistentLicense ||
+                                                    error.ErrorType == ImportErrorType.IncorrectLicenseVersion);
         }
 
         /// <summary>
@@ -122,14 +122,14 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // When both a filial and a kernel licence file are present, the kernel licence is read
             // because it is assigned last. If neither is present, importDelta stays null and
             // reading its content throws.
-            if (DeltaContainer.Contains(ImportFileType.FilialLicenseFile))
+            if (DeltaContainer.Contains(ImportFileType.License))
             {
-                importDelta = DeltaContainer[ImportFileType.FilialLicenseFile];
+                importDelta = DeltaContainer[ImportFileType.License];
             }
 
-            if (DeltaContainer.Contains(ImportFileType.KernelLicenseFile))
+            if (DeltaContainer.Contains(ImportFileType.LicenseItc))
             {
-                importDelta = DeltaContainer[ImportFileType.KernelLicenseFile];
+                importDelta = DeltaContainer[ImportFileType.LicenseItc];
             }
 
             var factory = new LicenseParserFactory();
@@ -144,12 +144,12 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // is 2.0.
             if (hashValues.Keys.Any(item => item.EndsWith(".drametec", StringComparison.InvariantCultureIgnoreCase)))
             {
-                return LicenseVersion.Version_2_0;
+                return LicenseVersion.Drametec1;
             }
 
             if (hashValues.Keys.Any(item => item.EndsWith(".REG", StringComparison.InvariantCultureIgnoreCase)))
             {
-                return LicenseVersion.Version_1_0;
+                return LicenseVersion.Reg;
             }
 
             return null;

@@ -70,9 +70,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // The ABN lines link a user to a collective type and carry the Main flag; ABBR
             // supplies the user name. A user with no line in either file is dropped by the inner
             // join.
-            List<NetworkObjectImport> updatedCurrentUsers = GetAllLinesForCurrentFile(ImportFileType.ABN)
+            List<NetworkObjectImport> updatedCurrentUsers = GetAllLinesForCurrentFile(ImportFileType.UserList)
                                             .Join(
-                                            GetAllLinesForCurrentFile(ImportFileType.ABBR),
+                                            GetAllLinesForCurrentFile(ImportFileType.Aboname),
                                             objUG => objUG["Id_Abn"],
                                             objABN => objABN["Id_Abn"],
                                             (objUG, objABN) => new NetworkObjectImport(objABN["Name_Abn"],
@@ -82,8 +82,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                                                 IsMain = objUG["Main"]
                                             }).ToList();
 
-            List<NetworkObjectImport> oldUsers = GetAllLinesForPreviousFile(ImportFileType.ABN)
-                                                .Join(GetAllLinesForPreviousFile(ImportFileType.ABBR),
+            List<NetworkObjectImport> oldUsers = GetAllLinesForPreviousFile(ImportFileType.UserList)
+                                                .Join(GetAllLinesForPreviousFile(ImportFileType.Aboname),
                                                 objUG => objUG["Id_Abn"],
                                                 objABN => objABN["Id_Abn"],
                                                 (objUG, objABN) => new NetworkObjectImport(objABN["Name_Abn"],
@@ -96,14 +96,14 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // A collective type becomes a division only when its Id_UG appears on more than one
             // ABN line and those lines carry at least two distinct Id_Abn values; a type held by a
             // single user, even on several lines, stays a plain user attribute.
-            divisionsCurrent.AddRange(GetAllLinesForCurrentFile(ImportFileType.ABN)
+            divisionsCurrent.AddRange(GetAllLinesForCurrentFile(ImportFileType.UserList)
                                     .GroupBy(obj => obj["Id_UG"])
                                     .Where(group => group.Count() > 1
                                         && group.GroupBy(item => item["Id_Abn"]).Count() > 1
                                     )
                                     .Select(group => group.Key)
                                     .Join(
-                                        GetAllLinesForCurrentFile(ImportFileType.UG),
+                                        GetAllLinesForCurrentFile(ImportFileType.UserName),
                                         ul => ul,
                                         un => un["Id_UG"],
                                         (ul, un) => new NetworkObjectImport(un["Name_UG"],
@@ -112,12 +112,12 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                                        )
                            );
 
-            divisionsPrevious.AddRange(GetAllLinesForPreviousFile(ImportFileType.ABN)
+            divisionsPrevious.AddRange(GetAllLinesForPreviousFile(ImportFileType.UserList)
                                       .GroupBy(obj => obj["Id_UG"])
                                       .Where(group => group.Count() > 1
                                              && group.GroupBy(item => item["Id_Abn"]).Count() > 1)
                                       .Select(group => group.Key)
-                                      .Join(GetAllLinesForPreviousFile(ImportFileType.UG),
+                                      .Join(GetAllLinesForPreviousFile(ImportFileType.UserName),
                                             ul => ul,
                                             un => un["Id_UG"],
                                             (ul, un) => new NetworkObjectImport(un["Name_UG"],
@@ -209,8 +209,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
         private IOperation GetDeleteUserOperation(NetworkObjectImport networkObject)
         {
-            Guid id = OperationCache.GetEntityObjectByInnerNetworkIdentifier(networkObject.InnerNetworkIdentifier, DomainModel.Account);
-            var operation = OperationFactory.CreateOperation(DomainModel.Account, OperationMode.Delete);
+            Guid id = OperationCache.GetEntityObjectByInnerNetworkIdentifier(networkObject.InnerNetworkIdentifier, DomainModel.User);
+            var operation = OperationFactory.CreateOperation(DomainModel.User, OperationMode.Delete);
             operation.OperationData.Add("Id", id);
             OperationCache.Add(operation);
             return operation;
@@ -309,7 +309,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         private IOperation GetUserCreateOperation(NetworkObjectImport networkObject)
         {
             Guid createUserOperationId;
-            bool hasUserOperation = OperationCache.TryGetEntityObjectByInnerNetworkIdentifier(networkObject.InnerNetworkIdentifier, DomainModel.Account,
+            bool hasUserOperation = OperationCache.TryGetEntityObjectByInnerNetworkIdentifier(networkObject.InnerNetworkIdentifier, DomainModel.User,
                 out createUserOperationId);
             if (hasUserOperation)
             {
@@ -318,7 +318,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             else
             {
                 Guid networkOperationId = OperationCache.GetNetworkByObjectIdentifier(networkObject.InnerNetworkIdentifier);
-                var operation = OperationFactory.CreateOperation(DomainModel.Account, OperationMode.Create);
+                var operation = OperationFactory.CreateOperation(DomainModel.User, OperationMode.Create);
                 operation.OperationData.Add("Name", networkObject.Name);
                 operation.OperationData.Add("InnerNetworkIdentifier",
                     DosNccFieldParser.GetObjectIdentifierFromInnerNetworkIdentifier(networkObject.InnerNetworkIdentifier));
@@ -342,7 +342,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
         private IOperation GetUserUpdateOpertion(NetworkObjectImport networkObject)
         {
-            Guid getUserOperationId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(networkObject.InnerNetworkIdentifier, DomainModel.Account);
+            Guid getUserOperationId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(networkObject.InnerNetworkIdentifier, DomainModel.User);
             return GetUserUpdateOpertion(networkObject, getUserOperationId);
         }
 
@@ -351,7 +351,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         /// </summary>
         private IOperation GetUserUpdateOpertion(NetworkObjectImport networkObject, Guid getUserOperationId)
         {
-            var operation = OperationFactory.CreateOperation(DomainModel.Account, OperationMode.Update);
+            var operation = OperationFactory.CreateOperation(DomainModel.User, OperationMode.Update);
             operation.OperationData.Add("Id", getUserOperationId);
             operation.OperationData.Add("Name", networkObject.Name);
             if (networkObject.CollectiveTypeIdentifier != null)

@@ -50,7 +50,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             if (getNetworkNodeOperationId != Guid.Empty
                 && getLinkableNetworkObjectOperationId != Guid.Empty)
             {
-                operation = OperationFactory.CreateOperation(DomainModel.LinkableNetworkObjectRegistrationOnNodes, operationMode);
+                operation = OperationFactory.CreateOperation(DomainModel.Collective, operationMode);
                 operation.OperationData.Add("LinkableNetworkObject", getLinkableNetworkObjectOperationId);
                 operation.OperationData.Add("NetworkNode", getNetworkNodeOperationId);
             }
@@ -60,7 +60,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         {
             var operations = new List<IOperation>();
 
-            foreach (var line in GetFilteredAddedLines(ImportFileType.Division))
+            foreach (var line in GetFilteredAddedLines(ImportFileType.UserList))
             {
                 var collectiveTypeIdentifier = line["Id_UG"];
                 // The four branches cover every combination of previous and current division
@@ -96,7 +96,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         private IEnumerable<IOperation> GetDeleteOperations()
         {
             var operations = new List<IOperation>();
-            foreach (var line in GetFilteredDeletedLines(ImportFileType.Division))
+            foreach (var line in GetFilteredDeletedLines(ImportFileType.UserList))
             {
                 var collectiveTypeIdentifier = line["Id_UG"];
                 // The group-type registration is deleted only when the group is a division in both
@@ -130,7 +130,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         /// </summary>
         private IOperation GetRegistrationByCollectiveTypeIdentifierOperation(string collectiveTypeIdentifier, string networkNodeInnerNetworkIdentifier, OperationMode operationMode)
         {
-            var getNetworkNodeOperationId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(networkNodeInnerNetworkIdentifier, DomainModel.NetworkDivision);
+            var getNetworkNodeOperationId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(networkNodeInnerNetworkIdentifier, DomainModel.NetworkNode);
             var getTerminalOperationId = OperationCache.GetLinkableNetworkObjectByCollectiveTypeNumber(collectiveTypeIdentifier);
             return CreateOperation(getNetworkNodeOperationId, getTerminalOperationId, operationMode);
         }
@@ -140,7 +140,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         /// </summary>
         private IOperation GetRegistrationByInnerNetworkIdentifierOperation(string userInnerNetworkIdentifier, string networkNodeInnerNetworkIdentifier, OperationMode operationMode)
         {
-            var getNetworkNodeOperationId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(networkNodeInnerNetworkIdentifier, DomainModel.NetworkDivision);
+            var getNetworkNodeOperationId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(networkNodeInnerNetworkIdentifier, DomainModel.NetworkNode);
             var getTerminalOperationId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(userInnerNetworkIdentifier, DomainModel.User);
             return CreateOperation(getNetworkNodeOperationId, getTerminalOperationId, operationMode);
         }
@@ -165,7 +165,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             divisionsPrevious = new HashSet<string>();
 
             //Current divisions
-            var currentLines = GetAllLinesForCurrentFile(ImportFileType.Division);
+            var currentLines = GetAllLinesForCurrentFile(ImportFileType.UserList);
             {
                 // A group counts as a division only if it has more than one line and more than one
                 // distinct Id_Abn. Example: two lines with the same user under one Id_UG do not
@@ -181,7 +181,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             }
             //Previous divisions
             {
-                var collectingLines = GetAllLinesForPreviousFile(ImportFileType.Division);
+                var collectingLines = GetAllLinesForPreviousFile(ImportFileType.UserList);
                 var collectiveIdentifiers = collectingLines
                     .GroupBy(obj => obj["Id_UG"])
                     .Where(group => group.Count() > 1 && group.GroupBy(item => item["Id_Abn"]).Count() > 1)

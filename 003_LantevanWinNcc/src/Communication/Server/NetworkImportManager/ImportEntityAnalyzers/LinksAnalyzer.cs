@@ -80,12 +80,12 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // constructor is the only place it is built, so this call stays first.
             this.InitializeLinkStatusTransitions();
             this.repository = repository;
-            this.userCollectivesLines = GetAllLinesForCurrentFile(ImportFileType.Users);
+            this.userCollectivesLines = GetAllLinesForCurrentFile(ImportFileType.UserList);
             // Allowed and denied sets are built once here and reused by IsUserLinkStillAllowed and
             // CreateDisableNetworkNodeLinkOperation, so later changes to the import files within
             // the same analyzer are not seen.
-            this.allowedLinks = this.GetSet(this.GetAllLinesForCurrentFile(ImportFileType.LinksAllow));
-            this.deniedLinks = this.GetSet(this.GetAllLinesForCurrentFile(ImportFileType.LinksDeny));
+            this.allowedLinks = this.GetSet(this.GetAllLinesForCurrentFile(ImportFileType.UC));
+            this.deniedLinks = this.GetSet(this.GetAllLinesForCurrentFile(ImportFileType.DC));
         }
 
         /// <summary>
@@ -99,7 +99,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 // instance.
                 if (this.currentUserCollectives == null)
                 {
-                    this.currentUserCollectives = this.UsersFromUserListFile(GetAllLinesForPreviousFile(ImportFileType.Users));
+                    this.currentUserCollectives = this.UsersFromUserListFile(GetAllLinesForPreviousFile(ImportFileType.UserList));
                 }
 
                 return this.currentUserCollectives;
@@ -117,7 +117,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 {
                     // Same lazy pattern as CurrentUserCollectives, but from the current file, so a
                     // collective can map to different users in the two dictionaries.
-                    this.newUserCollectives = this.UsersFromUserListFile(GetAllLinesForCurrentFile(ImportFileType.Users));
+                    this.newUserCollectives = this.UsersFromUserListFile(GetAllLinesForCurrentFile(ImportFileType.UserList));
                 }
 
                 return this.newUserCollectives;
@@ -136,11 +136,11 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // Allowed links are processed before denied ones, so for a pair present in both files
             // the allow operations are added to the container first and the deny operations after
             // them.
-            this.LinkCollectives(this.allowedLinks, LinkStatus.Allow, container);
-            this.LinkCollectives(this.deniedLinks, LinkStatus.Deny, container);
+            this.LinkCollectives(this.allowedLinks, LinkStatus.Enabled, container);
+            this.LinkCollectives(this.deniedLinks, LinkStatus.DisabledInTrustedNetwork, container);
 
             // Удаление связей
-            var links = this.OperationCache.GetLinksToDelete(AssociationType.LinkableNetworkObject);
+            var links = this.OperationCache.GetLinksToDelete(AssociationType.UserWithUser);
             foreach (var link in links)
             {
                 // Deletions carry no collective numbers, so empty strings are passed and the
@@ -151,7 +151,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                     string.Empty,
                     link.Item1,
                     link.Item2,
-                    LinkStatus.Delete);
+                    LinkStatus.NotSet);
 
                 container.AddRange(operations);
             }
@@ -241,7 +241,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             operation.OperationData.Add("LinkStatus", (int)linkStatus);
             // Division-user links store the first object as User and the second as Division; every
             // other model uses FirstUser and SecondUser.
-            if (domainModel == DomainModel.NetworkDivisionUser)
+            if (domainModel == DomainModel.UserDivisionLink)
             {
                 operation.OperationData.Add("User", firstLinkableNetworkObjectOperationId);
                 operation.OperationData.Add("Division", secondLinkableNetworkObjectOperationId);
@@ -298,7 +298,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         {
             // A delete request is always emitted as an update, without looking at the cached
             // status.
-            if (newLinkStatus == LinkStatus.Delete)
+            if (newLinkStatus == LinkStatus.NotSet)
             {
                 return OperationMode.Update;
             }
@@ -320,7 +320,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 }
                 else
                 {
-                    return OperationMode.Insert;
+                    return OperationMode.Create;
                 }
             }
         }
@@ -371,13 +371,13 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // The first element is the incoming status and the second the stored one. Incoming
             // Allow keeps Allow over Allow, Disable or Deny; incoming Deny wins over Undefined,
             // Allow, Disable and Partial. Any pair not listed produces no operation.
-            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.Allow, LinkStatus.Allow), LinkStatus.Allow);
-            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.Allow, LinkStatus.Disable), LinkStatus.Allow);
-            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.Allow, LinkStatus.Deny), LinkStatus.Allow);
-            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.Deny, LinkStatus.Undefined), LinkStatus.Deny);
-            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.Deny, LinkStatus.Allow), LinkStatus.Deny);
-            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.Deny, LinkStatus.Disable), LinkStatus.Deny);
-            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.Deny, LinkStatus.Partial), LinkStatus.Deny);
+            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.Enabled, LinkStatus.Enabled), LinkStatus.Enabled);
+            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.Enabled, LinkStatus.DisabledInOwnNetwork), LinkStatus.Enabled);
+            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.Enabled, LinkStatus.DisabledInTrustedNetwork), LinkStatus.Enabled);
+            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.DisabledInTrustedNetwork, LinkStatus.NotSet), LinkStatus.DisabledInTrustedNetwork);
+            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.DisabledInTrustedNetwork, LinkStatus.Enabled), LinkStatus.DisabledInTrustedNetwork);
+            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.DisabledInTrustedNetwork, LinkStatus.DisabledInOwnNetwork), LinkStatus.DisabledInTrustedNetwork);
+            this.updateLinkStatusValues.Add(new Tuple<LinkStatus, LinkStatus>(LinkStatus.DisabledInTrustedNetwork, LinkStatus.EnabledInOwnNetwork), LinkStatus.DisabledInTrustedNetwork);
         }
 
         /// <summary>
@@ -404,19 +404,19 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
             // The bitwise OR equals NetworkDivision when both sides are divisions, assuming
             // DomainModel values are flags.
-            if ((firstLinkableNetworkObjectOperation.ObjectType | secondLinkableNetworkObjectOperation.ObjectType) == DomainModel.NetworkDivision)
+            if ((firstLinkableNetworkObjectOperation.ObjectType | secondLinkableNetworkObjectOperation.ObjectType) == DomainModel.Division)
             {
                 return this.LinkDivisions(firstLinkableNetworkObjectId, secondLinkableNetworkObjectOperation, linkStatus);
             }
 
             // Own division with trusted user is expanded into user-user links for each user in the
             // division.
-            if (firstLinkableNetworkObjectOperation.ObjectType == DomainModel.NetworkDivision && secondLinkableNetworkObjectOperation.ObjectType == DomainModel.NetworkUser)
+            if (firstLinkableNetworkObjectOperation.ObjectType == DomainModel.Division && secondLinkableNetworkObjectOperation.ObjectType == DomainModel.User)
             {
                 return this.LinkOwnDivisionAndTrustedUser(firstLinkableNetworkObjectId, secondLinkableNetworkObjectOperation, linkStatus);
             }
 
-            DomainModel domainModel = DomainModel.NetworkDivisionUser;
+            DomainModel domainModel = DomainModel.UserDivisionLink;
             
             // The mode is computed before the objects may be swapped below, using the original
             // order of identifiers.
@@ -427,18 +427,18 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             }
 
             // Both sides are users.
-            if ((firstLinkableNetworkObjectOperation.ObjectType | secondLinkableNetworkObjectOperation.ObjectType) == DomainModel.NetworkUser)
+            if ((firstLinkableNetworkObjectOperation.ObjectType | secondLinkableNetworkObjectOperation.ObjectType) == DomainModel.User)
             {
-                domainModel = DomainModel.NetworkUserUser;
+                domainModel = DomainModel.UsersLink;
             }
-            else if ((firstLinkableNetworkObjectOperation.ObjectType | secondLinkableNetworkObjectOperation.ObjectType) == (DomainModel.NetworkDivision | DomainModel.NetworkUser))
+            else if ((firstLinkableNetworkObjectOperation.ObjectType | secondLinkableNetworkObjectOperation.ObjectType) == (DomainModel.Division | DomainModel.User))
             {
                 // In a mixed pair the user is moved to the first position, since
                 // CreateLinkOperation stores the first object as User and the second as Division.
                 // The temporary holds the second operation, so after these lines both variables
                 // refer to the second operation; this follows from the three assignments as
                 // written.
-                if (firstLinkableNetworkObjectOperation.ObjectType == DomainModel.NetworkDivision)
+                if (firstLinkableNetworkObjectOperation.ObjectType == DomainModel.Division)
                 {
                     var o = secondLinkableNetworkObjectOperation;
                     firstLinkableNetworkObjectOperation = secondLinkableNetworkObjectOperation;
@@ -449,12 +449,12 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             List<IOperation> deleteNetworkNodeOperations = new List<IOperation>();
             // Node-level deny operations are built only for denies coming from the import files;
             // deletions pass no link.
-            if (link != null && linkStatus == LinkStatus.Deny)
+            if (link != null && linkStatus == LinkStatus.DisabledInTrustedNetwork)
             {
                 deleteNetworkNodeOperations = CreateDisableNetworkNodeLinkOperations(link);
                 // For an existing link with node denies, only the node operations are returned and
                 // the user link itself is not updated; for a new link both are emitted.
-                if (operationMode.Value != OperationMode.Insert && deleteNetworkNodeOperations.Any())
+                if (operationMode.Value != OperationMode.Create && deleteNetworkNodeOperations.Any())
                 {
                     return deleteNetworkNodeOperations;
                 }
@@ -500,7 +500,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                     string firstStandardId = GetUserInnerNetworIdByCollectiveType(link.OwnIdentifier);
                     if (!string.IsNullOrEmpty(firstStandardId))
                     {
-                        firstLinkableNetworkObjectId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(firstStandardId, DomainModel.NetworkUser);
+                        firstLinkableNetworkObjectId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(firstStandardId, DomainModel.User);
                     }
                 }
 
@@ -509,7 +509,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                     string secondStandardId = GetUserInnerNetworIdByCollectiveType(link.TrustedIdentifier);
                     if (!string.IsNullOrEmpty(secondStandardId))
                     {
-                        secondLinkableNetworkObjectId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(secondStandardId, DomainModel.NetworkUser);
+                        secondLinkableNetworkObjectId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(secondStandardId, DomainModel.User);
                     }
                 }
 
@@ -589,10 +589,10 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 // The server key is the network number and the node's inner identifier, each as
                 // four uppercase hex digits; for network 10 and node 255 this gives "000A00FF".
                 var ownLong = networkNumber.ToString("X4") + ownNodeWithCollectives.Key.InnerNetworkIdentifier.ToString("X4");
-                Guid first = OperationCache.GetEntityObjectByInnerNetworkIdentifier(ownLong, DomainModel.Server);
-                Guid second = OperationCache.GetEntityObjectByInnerNetworkIdentifier(trustedNodeWithCollectives.Key, DomainModel.Server);
+                Guid first = OperationCache.GetEntityObjectByInnerNetworkIdentifier(ownLong, DomainModel.NetworkNode);
+                Guid second = OperationCache.GetEntityObjectByInnerNetworkIdentifier(trustedNodeWithCollectives.Key, DomainModel.NetworkNode);
 
-                IOperation operation = CreateNodeLinkOperation(DomainModel.NetworkNodeNetworkNode, OperationMode.Update, LinkStatus.Deny, first, second);
+                IOperation operation = CreateNodeLinkOperation(DomainModel.NetworkNodesLink, OperationMode.Update, LinkStatus.DisabledInTrustedNetwork, first, second);
 
                 // The trusted server's name is taken from its cached operation, while the own
                 // node's name comes from the repository entity.
@@ -637,7 +637,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                     string firstObjectName = this.OperationCache.GetNetworkObjectName(firstLinkableNetworkObjectOperation);
 
                     IOperation operation = this.CreateLinkOperation(
-                        DomainModel.NetworkDivisionUser,
+                        DomainModel.UserDivisionLink,
                         operationMode.Value,
                         linkStatus,
                         firstUserId,
@@ -682,7 +682,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                         string firstObjectName = this.OperationCache.GetNetworkObjectName(firstLinkableNetworkObjectOperation);
 
                         IOperation operation = this.CreateLinkOperation(
-                            DomainModel.NetworkUserUser,
+                            DomainModel.UsersLink,
                             operationMode.Value,
                             linkStatus,
                             firstUserId,

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lantevan.WinNcc.Contracts;
-using Lantevan.WinNcc.Contracts.KnowledgeCenter;
 using Lantevan.WinNcc.Contracts.Operations;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Directories;
@@ -37,9 +36,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         {
             // Kept as a list rather than a set so the previous gateway identifier can be appended
             // below.
-            var trustedInnerNetworkIdentifiersPrevious = GetAllLinesForPreviousFile(ImportFileType.ResursCRSTipNZUTable).Select(str => str["Id_NO"]).Distinct().ToList();
+            var trustedInnerNetworkIdentifiersPrevious = GetAllLinesForPreviousFile(ImportFileType.BanClir).Select(str => str["Id_NO"]).Distinct().ToList();
 
-            var existingNetworkObjectIdentifiers = new HashSet<string>(GetAllLinesForCurrentFile(ImportFileType.ResursCRSTipNZUTable).Select(str => str["Id_NO"]).Distinct());
+            var existingNetworkObjectIdentifiers = new HashSet<string>(GetAllLinesForCurrentFile(ImportFileType.BanClir).Select(str => str["Id_NO"]).Distinct());
 
             // TrustedGateway is dereferenced without a null check, so it must be set whenever
             // PreviousTrustedGateway is.
@@ -81,13 +80,13 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         /// <param name="innerNetworkIdentifier">Внутренний идентификатор связи, для которого нужно создать операцию на удаление</param>
         private IOperation DeleteNetworkNodeOperation(string innerNetworkIdentifier)
         {
-            var resultId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(innerNetworkIdentifier, Contracts.DomainModel.TunnelCoordinator);
+            var resultId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(innerNetworkIdentifier, Contracts.DomainModel.NetworkNode);
             if (resultId == Guid.Empty)
             {
                 return null;
             }
 
-            var operation = OperationFactory.CreateOperation(Contracts.DomainModel.TunnelCoordinator, OperationMode.Remove);
+            var operation = OperationFactory.CreateOperation(Contracts.DomainModel.NetworkNode, OperationMode.Delete);
             operation.OperationData.Add("Id", resultId);
 
             // Nodes in workstationToEndpointSet get a plain removal, without the firewall, DNS or

@@ -23,11 +23,11 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         public override IOperationContainer Analyze()
         {
             var result = new OperationContainerBase();
-            var filteredAddedLines = GetFilteredAddedLines(ImportFileType.Reestr_S023);
-            var filteredDeletedLines = GetFilteredDeletedLines(ImportFileType.Reestr_S023);
+            var filteredAddedLines = GetFilteredAddedLines(ImportFileType.NodeGrp);
+            var filteredDeletedLines = GetFilteredDeletedLines(ImportFileType.NodeGrp);
             // Additions are queued before removals, in this order.
-            result.AddRange(CreateOperationsForDelta(filteredAddedLines, OperationMode.AddAssociation));
-            result.AddRange(CreateOperationsForDelta(filteredDeletedLines, OperationMode.RemoveAssociation));
+            result.AddRange(CreateOperationsForDelta(filteredAddedLines, OperationMode.CreateAssociation));
+            result.AddRange(CreateOperationsForDelta(filteredDeletedLines, OperationMode.DeleteAssociation));
 
             return result;
         }
@@ -40,7 +40,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 // A lookup miss gives Guid.Empty. That value is still passed on, for the group
                 // here and for nodes below, because the shown code does no check.
                 Guid guidGroup = OperationCache.GetEntityObjectByInnerNetworkIdentifier(groupItems.Key, Contracts.DomainModel.NetworkGroup);
-                foreach (var networkNode in (from i in groupItems select OperationCache.GetEntityObjectByInnerNetworkIdentifier(i.ObjectIdentifier, Contracts.DomainModel.TunnelCoordinator)))
+                foreach (var networkNode in (from i in groupItems select OperationCache.GetEntityObjectByInnerNetworkIdentifier(i.ObjectIdentifier, Contracts.DomainModel.NetworkNode)))
                 {
                     // This is a lazy iterator, so the cache lookups happen only when the result is
                     // enumerated.
@@ -54,8 +54,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             //note: доменая суть не важна
             var result = new OperationBase(0, operationMode);
             // FirstObject is the node and SecondObject is the group. This order must match
-            // AssociationType.Node_NetworkGroup.
-            result.OperationData.Add("AssociationType", (int)Contracts.Associations.AssociationType.Node_NetworkGroup);
+            // AssociationType.NetworkNodeWithNetworkGroup.
+            result.OperationData.Add("AssociationType", (int)Contracts.AssociationType.NetworkNodeWithNetworkGroup);
             result.OperationData.Add("FirstObject", node);
             result.OperationData.Add("SecondObject", group);
             return result;

@@ -79,7 +79,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 return null;
             }
 
-            var operation = OperationFactory.CreateOperation(retrieveOperation.ObjectType, OperationMode.ChangeParameters);
+            var operation = OperationFactory.CreateOperation(retrieveOperation.ObjectType, OperationMode.Update);
             operation.OperationData.Add("Id", retrieveOperation.Id);
             operation.OperationData.Add("TunnelsCount", tunnelsCount);
             return operation;
@@ -93,9 +93,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             var result = new List<IOperation>();
             // Only nodes that are still trusted in the current TrustedLinksTable are reset to
             // zero.
-            var trustedInnerNetworkIdentifiersCurrent = new HashSet<string>(GetAllLinesForCurrentFile(ImportFileType.TrustedLinksTable).Select(str => str["Ident_2"]));
+            var trustedInnerNetworkIdentifiersCurrent = new HashSet<string>(GetAllLinesForCurrentFile(ImportFileType.NetworkNode).Select(str => str["Ident_2"]));
             // This is a list, so the Contains check below does a linear scan for each node.
-            var nodeIdentifiersInFile = GetAllLinesForCurrentFile(ImportFileType.KvantSvyazTunTable).Select(x => x[nodeIdentifierKey]).ToList();
+            var nodeIdentifiersInFile = GetAllLinesForCurrentFile(ImportFileType.Tunnel).Select(x => x[nodeIdentifierKey]).ToList();
             // Selects nodes that have tunnels in the database, are missing from the current tunnel
             // file and are still trusted.
             var coordinatorsWithTunnels = GetCurrentCoordinatorsAndEndpointsThatHaveTunnels()
@@ -111,7 +111,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 // nothing is logged.
                 if (retreiveOperation != null)
                 {
-                    var operation = OperationFactory.CreateOperation(retreiveOperation.ObjectType, OperationMode.ChangeParameters);
+                    var operation = OperationFactory.CreateOperation(retreiveOperation.ObjectType, OperationMode.Update);
                     operation.OperationData.Add("Id", retreiveOperation.Id);
                     operation.OperationData.Add("TunnelsCount", 0);
                     // Every reset is also recorded in the operation cache, as well as being
@@ -132,7 +132,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             var operations = new List<IOperation>();
 
             // Only added or changed rows are considered, so unchanged rows create no update.
-            foreach (var line in GetFilteredAddedLines(ImportFileType.KvantSvyazTunTable))
+            foreach (var line in GetFilteredAddedLines(ImportFileType.Tunnel))
             {
                 int tunnelsCount;
                 // A Count that does not parse logs an error and skips the row. Type_NO, however,
@@ -171,7 +171,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         {
             // Looked up under the TunnelCoordinator domain model. The actual Coordinator or
             // Endpoint type comes from the retrieve operation found here.
-            var operationId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(innerNetworkIdentifier, Contracts.DomainModel.TunnelCoordinator);
+            var operationId = OperationCache.GetEntityObjectByInnerNetworkIdentifier(innerNetworkIdentifier, Contracts.DomainModel.NetworkNode);
             if (operationId == Guid.Empty)
             {
                 WriteEmptyOperationError(innerNetworkIdentifier);

@@ -49,16 +49,16 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
             // Users come from the Grp file, one row per user and group, so Distinct keeps each
             // user to a single operation.
-            var currentUsers = this.GetAllLinesForCurrentFile(ImportFileType.Grp).Select(str => str["Id_Abn"]).Distinct().ToList();
-            var currentAddedUsers = this.GetFilteredAddedLines(ImportFileType.Grp).Select(str => str["Id_Abn"]).Distinct().ToList();
+            var currentUsers = this.GetAllLinesForCurrentFile(ImportFileType.UserList).Select(str => str["Id_Abn"]).Distinct().ToList();
+            var currentAddedUsers = this.GetFilteredAddedLines(ImportFileType.UserList).Select(str => str["Id_Abn"]).Distinct().ToList();
 
-            var currentAliases = this.GetAllLinesForCurrentFile(ImportFileType.Psa).Select(str => new
+            var currentAliases = this.GetAllLinesForCurrentFile(ImportFileType.UserAlias).Select(str => new
             {
                 InnerNetworkIdentifier = str["Id_Abn"],
                 Alias = str["Alias"]
             }).ToList();
 
-            var previousAliases = this.GetAllLinesForPreviousFile(ImportFileType.Psa).Select(str => new
+            var previousAliases = this.GetAllLinesForPreviousFile(ImportFileType.UserAlias).Select(str => new
             {
                 InnerNetworkIdentifier = str["Id_Abn"],
                 Alias = str["Alias"]

@@ -104,7 +104,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             var operationId = this.OperationCache.GetLinkableNetworkObjectByCollectiveTypeNumber(networkObject.CollectiveTypeIdentifier);
             if (userId != Guid.Empty && operationId != Guid.Empty)
             {
-                operation = this.OperationFactory.CreateOperation(DomainModel.UserInDivision, OperationMode.Create);
+                operation = this.OperationFactory.CreateOperation(DomainModel.UserDivisionRegistration, OperationMode.Create);
                 operation.OperationData.Add("User", userId);
                 operation.OperationData.Add("Division", operationId);
                 // New registrations always start open.
@@ -126,13 +126,13 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
                 // Если тип удаляемого объекта не является сегментом, то удаляем ссылку на объект без доп. действий для пользователя. 
                 // Это необходимо для удаления ссылок на пользователей из других объектов (устройства, направления исключения и т.д.)
-                if (divisionOperation.ObjectType != DomainModel.Segment)
+                if (divisionOperation.ObjectType != DomainModel.Division)
                 {
                     // Here the operation is still null, so the caller drops it.
                     return operation;
                 }
 
-                operation = this.OperationFactory.CreateOperation(DomainModel.UserInDivision, OperationMode.Delete);
+                operation = this.OperationFactory.CreateOperation(DomainModel.UserDivisionRegistration, OperationMode.Delete);
                 operation.OperationData.Add("User", userId);
                 operation.OperationData.Add("Division", operationId);
             }
@@ -148,7 +148,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // holding a single user, even on repeated rows, is treated as a link for no
             // registration at all. Example: rows (G1,A),(G1,B),(G2,C) keep both G1 rows and drop
             // G2.
-            this.divisionsCurrent.AddRange(this.GetAllLinesForCurrentFile(ImportFileType.Grp)
+            this.divisionsCurrent.AddRange(this.GetAllLinesForCurrentFile(ImportFileType.UserList)
                 .GroupBy(obj => obj["Id_UG"])
                 .Where(group => group.Count() > 1 && group.GroupBy(item => item["Id_Abn"]).Count() > 1)
                 .SelectMany(item => item)
@@ -156,7 +156,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
             // The previous file is filtered the same way, so a group that shrinks to one user
             // yields delete operations for its former members.
-            this.divisionsPrevious.AddRange(this.GetAllLinesForPreviousFile(ImportFileType.Grp)
+            this.divisionsPrevious.AddRange(this.GetAllLinesForPreviousFile(ImportFileType.UserList)
                 .GroupBy(obj => obj["Id_UG"])
                 .Where(group => group.Count() > 1 && group.GroupBy(item => item["Id_Abn"]).Count() > 1)
                 .SelectMany(item => item)

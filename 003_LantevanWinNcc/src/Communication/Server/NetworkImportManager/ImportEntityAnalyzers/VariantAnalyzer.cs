@@ -35,7 +35,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         {
             // Computed once per instance; when the current import reports inconsistent variant
             // data, Analyze produces no operations.
-            this.isInconsistentVariantFile = currentErrorData.Any(error => error.ErrorType == ImportErrorType.InconsistentVariantData);
+            this.isInconsistentVariantFile = currentErrorData.Any(error => error.ErrorType == ImportErrorType.InconsistentVariant);
         }
 
         #region Overrides of ImportEntityAnalyzerBase
@@ -50,7 +50,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         {
             var result = new OperationContainerBase();
 
-            var dataContainer = this.DeltaContainer[ImportFileType.NetworkTreeInformation];
+            var dataContainer = this.DeltaContainer[ImportFileType.Variant];
             // Проверяем, имеются ли данные для проверки.
             if (this.isInconsistentVariantFile || dataContainer == null || dataContainer.AreFilesEquals())
             {
@@ -126,8 +126,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         /// </summary>
         private IOperation CreateKeyInfoOperation(string innerNetworkIdentifier, int variant, OperationMode operationMode)
         {
-            var operation = this.OperationFactory.CreateOperation(DomainModel.KeyInfo, operationMode);
-            var nodeId = this.OperationCache.GetEntityObjectByInnerNetworkIdentifier(innerNetworkIdentifier, DomainModel.NodeInformation);
+            var operation = this.OperationFactory.CreateOperation(DomainModel.NetworkNodeKeyInfo, operationMode);
+            var nodeId = this.OperationCache.GetEntityObjectByInnerNetworkIdentifier(innerNetworkIdentifier, DomainModel.NetworkNode);
             if (nodeId == System.Guid.Empty)
             {
                 return null;

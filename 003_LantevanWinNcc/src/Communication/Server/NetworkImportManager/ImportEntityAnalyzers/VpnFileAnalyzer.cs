@@ -113,7 +113,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 return null;
             }
 
-            var operation = this.OperationFactory.CreateOperation(DomainModel.TrustedNetwork, OperationMode.Update);
+            var operation = this.OperationFactory.CreateOperation(DomainModel.Network, OperationMode.Update);
             operation.OperationData.Add("Id", trustedNetworkId);
             // Only changed fields are put into the update; 0 and blank values are left out so
             // stored values stay as they are.

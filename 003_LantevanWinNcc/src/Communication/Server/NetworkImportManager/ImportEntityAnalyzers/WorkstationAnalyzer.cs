@@ -31,14 +31,14 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             // sets, so endpoints are never created or updated here as workstations.
             HashSet<string> enpointIdentifiers = GetCurrentEndpointIdentifiers();
 
-            this.addedWorkstationsLines = this.GetFilteredAddedLines(ImportFileType.NccPort).Where(NodeByType("A")).Where(x => !enpointIdentifiers.Contains(x["Ident_2"])).ToList();
+            this.addedWorkstationsLines = this.GetFilteredAddedLines(ImportFileType.NetworkNode).Where(NodeByType("A")).Where(x => !enpointIdentifiers.Contains(x["Ident_2"])).ToList();
 
             // Deleted lines use a narrower exclusion than the added and current sets: only
             // endpoint identifiers outside workstationToEndpointSet are dropped. An old line for a
             // node in that set stays available for comparison.
-            this.deletedWorkstationsLines = this.GetFilteredDeletedLines(ImportFileType.NccPort).Where(NodeByType("A")).Where(x => !enpointIdentifiers.Except(this.workstationToEndpointSet).Contains(x["Ident_2"])).ToList();
+            this.deletedWorkstationsLines = this.GetFilteredDeletedLines(ImportFileType.NetworkNode).Where(NodeByType("A")).Where(x => !enpointIdentifiers.Except(this.workstationToEndpointSet).Contains(x["Ident_2"])).ToList();
 
-            this.currentWorkstationsLines = this.GetAllLinesForCurrentFile(ImportFileType.NccPort).Where(NodeByType("A")).Where(x => !enpointIdentifiers.Contains(x["Ident_2"])).ToList();
+            this.currentWorkstationsLines = this.GetAllLinesForCurrentFile(ImportFileType.NetworkNode).Where(NodeByType("A")).Where(x => !enpointIdentifiers.Contains(x["Ident_2"])).ToList();
 
             // The user list decides which nodes may be updated. A workstation whose Ident_2 is
             // absent from it gets no update operation in the methods below.
@@ -90,7 +90,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             IDictionary<string, string> newNetworkLine = this.addedWorkstationsLines.FirstOrDefault(NeedToUpdateWorkstation);
             if (newNetworkLine != null)
             {
-                Guid workstationId = this.OperationCache.GetEntityObjectByInnerNetworkIdentifier(newNetworkLine["Ident_2"], DomainModel.Node);
+                Guid workstationId = this.OperationCache.GetEntityObjectByInnerNetworkIdentifier(newNetworkLine["Ident_2"], DomainModel.Workstation);
                 if (workstationId != Guid.Empty)
                 {
                     IDictionary<string, string> oldNodeLine =
@@ -128,6 +128,21 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             }
         }
 
+        private IEnumerable<IOperation> AddCreatedWorkstationOperations()
+        {
+            // Новые рабочие станции: строки нет среди удалённых, узла нет в БД, узел есть в файле пользователей.
+            // Узел НЦУ и шлюз доверенной сети создаются в AddCreatedOrUpdatedNccOperation и CoordinatorAnalyzer.
+            List<IDictionary<string, string>> createdWorkstationsLines = this.addedWorkstationsLines.Where(
+                a => !this.deletedWorkstationsLines.Any(d => d["Ident_2"] == a["Ident_2"]) && !this.ExistsInDB(a)
+                     && this.existingNetworkNodesFromUl.Contains(a["Ident_2"])
+                     && !new[] { this.NccInnerNetworkIdentifier, this.TrustedGateway.Item3 }.Contains(a["Ident_2"])).ToList();
+
+            foreach (IDictionary<string, string> workstation in createdWorkstationsLines)
+            {
+                yield return this.CreateWorkstation(workstation);
+            }
+        }
+
         private IEnumerable<IOperation> AddUpdateCoordinatorOnWorkstationOperations()
         {
             // On a first import every coordinator counts as added, so reassigning coordinators
@@ -139,7 +154,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
             // This is read directly, without the endpoint filter, because coordinators are not
             // workstations.
-            List<IDictionary<string, string>> addedCoordinatorsLines = this.GetFilteredAddedLines(ImportFileType.NccPort).Where(NodeByType("S")).ToList();
+            List<IDictionary<string, string>> addedCoordinatorsLines = this.GetFilteredAddedLines(ImportFileType.NetworkNode).Where(NodeByType("S")).ToList();
 
             IEnumerable<IDictionary<string, string>> workstations = this.currentWorkstationsLines.Where(
                 workstation => CoordinatorOfWorkstationWasAdded(addedCoordinatorsLines, workstation) && this.existingNetworkNodesFromUl.Any(identifier => identifier == workstation["Ident_2"]));
@@ -154,7 +169,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                     continue;
                 }
 
-                OperationBase operation = new OperationBase(DomainModel.Node, OperationMode.Update);
+                OperationBase operation = new OperationBase(DomainModel.Workstation, OperationMode.Update);
                 operation.OperationData.Add("Id", id);
 
                 Guid newCoordinatorGuid = this.GetCoordinatorFromNetworkAddress(workstation["N_Address_8"]);
@@ -184,7 +199,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
 
             foreach (IDictionary<string, string> workstation in workstationsLines)
             {
-                Guid networkNodeId = this.OperationCache.GetEntityObjectByInnerNetworkIdentifier(workstation["Ident_2"], DomainModel.Node);
+                Guid networkNodeId = this.OperationCache.GetEntityObjectByInnerNetworkIdentifier(workstation["Ident_2"], DomainModel.Workstation);
                 IDictionary<string, string> oldWorkstationLine =
                     this.deletedWorkstationsLines.FirstOrDefault(line => line["Ident_2"] == workstation["Ident_2"]);
                 if (networkNodeId != Guid.Empty)
@@ -228,7 +243,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             int innerNetworkNumber = DosNccFieldParser.ConvertToInteger(innerNetworkId, 0, 4);
             Guid targetNetworkGuid = this.OperationCache.GetNetworkByNumber(innerNetworkNumber);
 
-            OperationBase createEntityOperation = factory.CreateOperation(DomainModel.Node, OperationMode.Create);
+            OperationBase createEntityOperation = factory.CreateOperation(DomainModel.Workstation, OperationMode.Create);
 
             createEntityOperation.OperationData.Add("Name", name);
             createEntityOperation.OperationData.Add("InnerNetworkIdentifier", DosNccFieldParser.ConvertToInteger(innerNetworkId, 4, 4));
@@ -264,7 +279,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         /// </summary>
         private IOperation UpdateWorkstation(string name, string networkAddress, Guid getWorkstationOperationId)
         {
-            OperationBase updateWorkstation = new OperationBase(DomainModel.Node, OperationMode.Update);
+            OperationBase updateWorkstation = new OperationBase(DomainModel.Workstation, OperationMode.Update);
             updateWorkstation.OperationData.Add("Id", getWorkstationOperationId);
 
             if (!string.IsNullOrEmpty(name))

@@ -34,7 +34,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
          ParsedImportFile appliedTaskFile;
 
          // Without an applied task file there is nothing to check, and no error is reported.
-         if (!this.parsedImportFileContainer.TryGetValue(ImportFileType.AppliedTask, out appliedTaskFile))
+         if (!this.parsedImportFileContainer.TryGetValue(ImportFileType.BanClir, out appliedTaskFile))
          {
             yield break;
          }
@@ -45,7 +45,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
          // reports NoTask.
          if (!parsedAppliedTaskFile.Any())
          {
-            yield return new ImportErrorDescription(ImportErrorType.EmptyFile);
+            yield return new ImportErrorDescription(ImportErrorType.ConflictAppliedTasksData);
          }
 
          // Every parsed line is expected to have an Id_App key; a line without it makes the
@@ -54,7 +54,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
 
          if (appliedTaskNcc == null)
          {
-            yield return new ImportErrorDescription(ImportErrorType.NoTask);
+            yield return new ImportErrorDescription(ImportErrorType.ConflictNccData);
 
             yield break;
          }
@@ -63,7 +63,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
 
          // Without a ServerCoordNet file the task's node cannot be checked, and no error is
          // reported.
-         if (!this.parsedImportFileContainer.TryGetValue(ImportFileType.ServerCoordNet, out tasksFile))
+         if (!this.parsedImportFileContainer.TryGetValue(ImportFileType.NetworkNode, out tasksFile))
          {
             yield break;
          }
@@ -72,7 +72,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
          // task counts as missing.
          if (!tasksFile.GetAllLines().Any(item => item["Ident_2"] == appliedTaskNcc["Id_NO"]))
          {
-            yield return new ImportErrorDescription(ImportErrorType.NoTask);
+            yield return new ImportErrorDescription(ImportErrorType.ConflictNccData);
          }
       }
 

@@ -58,7 +58,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
 
          if (emptyGatewayFile)
          {
-            yield return new ImportErrorDescription(ImportErrorType.InvalidGatewayFile);
+            yield return new ImportErrorDescription(ImportErrorType.ConflictGatewayData);
 
             yield break;
          }
@@ -87,7 +87,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
          }
 
          ParsedImportFile serverCoordNetFile;
-         if (!this.parsedImportFileContainer.TryGetValue(ImportFileType.ServerCoordNet, out serverCoordNetFile))
+         if (!this.parsedImportFileContainer.TryGetValue(ImportFileType.NetworkNode, out serverCoordNetFile))
          {
             yield break;
          }
@@ -99,7 +99,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
             yield break;
          }
 
-         yield return new ImportErrorDescription(ImportErrorType.InvalidGatewayFile);
+         yield return new ImportErrorDescription(ImportErrorType.ConflictGatewayData);
       }
 
       #endregion

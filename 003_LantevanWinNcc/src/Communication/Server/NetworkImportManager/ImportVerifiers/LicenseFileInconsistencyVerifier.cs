@@ -8,8 +8,6 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
     using Lantevan.WinNcc.Communication.Server.Properties;
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Enumerations;
-    using Lantevan.WinNcc.Contracts.ErrorCodes;
-    using Lantevan.WinNcc.Contracts.ImportErrors;
     using Lantevan.WinNcc.Core;
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.Exceptions;
@@ -41,7 +39,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
 
             // The current license file type takes precedence. The old type is read only when the
             // current one is absent, so at most one license is checked.
-            var licenseFileContent = this.GetFileContent(ImportFileType.License) ?? this.GetFileContent(ImportFileType.OldLicense);
+            var licenseFileContent = this.GetFileContent(ImportFileType.License) ?? this.GetFileContent(ImportFileType.LicenseItc);
             if (licenseFileContent != null)
             {
                 var licenseParserFactory = new LicenseParserFactory();
@@ -67,9 +65,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
                     {
                         result.Add(
                             this.CreateImportErrorDescription(
-                                ImportErrorType.FileStructureError, 
+                                ImportErrorType.IncorrectLicense, 
                                 "License", 
-                                DomainModel.CommunicationServers, 
+                                DomainModel.License, 
                                 string.Empty));
                     }
 
@@ -83,9 +81,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
                     {
                         result.Add(
                             this.CreateImportErrorDescription(
-                                ImportErrorType.FileStructureError, 
+                                ImportErrorType.IncorrectLicense, 
                                 "License", 
-                                DomainModel.CommunicationServers,
+                                DomainModel.License,
                                 string.Empty));
                         return result;
                     }
@@ -96,9 +94,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
                     {
                         result.Add(
                             this.CreateImportErrorDescription(
-                                ImportErrorType.FileStructureError, 
+                                ImportErrorType.IncorrectLicense, 
                                 "License", 
-                                DomainModel.CommunicationServers, 
+                                DomainModel.License, 
                                 Resources.LicenseContainedInGatewayOfInformationIsDesignedToWorkWithAnEarlierVersionOfSoftwareViPNet));
                         return result;
                     }
@@ -110,9 +108,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
                     {
                         result.Add(
                             this.CreateImportErrorDescription(
-                                ImportErrorType.FileStructureError, 
+                                ImportErrorType.IncorrectLicense, 
                                 "License", 
-                                DomainModel.CommunicationServers, 
+                                DomainModel.License, 
                                 Resources.TermOfLicenseContainedInGatewayOfInformationHasExpired));
                         return result;
                     }
@@ -121,9 +119,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
                 {
                     result.Add(
                         this.CreateImportErrorDescription(
-                            ImportErrorType.SemanticalValidationFailed, 
+                            ImportErrorType.InconsistentLicense, 
                             "License", 
-                            DomainModel.CommunicationServers, 
+                            DomainModel.License, 
                             string.Empty));
 
                     WinNccLogger.WriteError(parsingException, "LicenseProcessing");
@@ -145,9 +143,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
                     {
                         result.Add(
                             this.CreateImportErrorDescription(
-                                ImportErrorType.SemanticalValidationFailed, 
+                                ImportErrorType.InconsistentLicense, 
                                 "License", 
-                                DomainModel.CommunicationServers, 
+                                DomainModel.License, 
                                 string.Empty));
 
                         WinNccLogger.WriteError(licenseBreakingException, "LicenseProcessing");
@@ -156,9 +154,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
                     {
                         result.Add(
                             this.CreateImportErrorDescription(
-                                ImportErrorType.InconsistencyExists, 
+                                ImportErrorType.InconsistentLicense, 
                                 "License", 
-                                DomainModel.CommunicationServers, 
+                                DomainModel.License, 
                                 string.Empty));
 
                         WinNccLogger.WriteError(licenseValidationException, "LicenseProcessing");

@@ -6,7 +6,6 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
     using Lantevan.WinNcc.Communication.Server.Properties;
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Enumerations;
-    using Lantevan.WinNcc.Contracts.ImportErrors;
     using Lantevan.WinNcc.Core;
 
     /// <summary>
@@ -29,13 +28,13 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
         public IEnumerable<ImportErrorDescription> Verify()
         {
             ParsedImportFile networkNodesFile;
-            if (this.parsedImportFileContainer.TryGetValue(ImportFileType.NetworkNodesFile, out networkNodesFile))
+            if (this.parsedImportFileContainer.TryGetValue(ImportFileType.NetworkNode, out networkNodesFile))
             {
                 var networkNodes = networkNodesFile.GetAllLines();
                 if (!networkNodes.Any())
                 {
                     yield return
-                        new ImportErrorDescription(ImportErrorType.FileIsEmpty);
+                        new ImportErrorDescription(ImportErrorType.ConflictNetworkNodesData);
                 }
             }
         }

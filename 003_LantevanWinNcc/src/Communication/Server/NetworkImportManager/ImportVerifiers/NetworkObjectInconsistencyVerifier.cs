@@ -54,20 +54,20 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
             List<ImportErrorDescription> result = new List<ImportErrorDescription>();
 
             // список абонентов.
-            List<Dictionary<string, string>> userList = GetLinesFromFile(ImportFileType.AbonList);
+            List<Dictionary<string, string>> userList = GetLinesFromFile(ImportFileType.UserList);
 
             // список объединений.
-            List<Dictionary<string, string>> divisionList = GetLinesFromFile(ImportFileType.UgList);
+            List<Dictionary<string, string>> divisionList = GetLinesFromFile(ImportFileType.UserName);
 
             // файл имён абонентов.
-            List<Dictionary<string, string>> aboname = GetLinesFromFile(ImportFileType.Name1);
+            List<Dictionary<string, string>> aboname = GetLinesFromFile(ImportFileType.Aboname);
 
             // список сетевых номеров.
             Dictionary<string, string>[] networkNodes =
-                GetLinesFromFile(ImportFileType.NoList).Where(item => !item["Type"].Equals("G")).ToArray();
+                GetLinesFromFile(ImportFileType.NetworkNode).Where(item => !item["Type"].Equals("G")).ToArray();
 
             // файл справочника запрещенных к вызову номеров.
-            List<Dictionary<string, string>> banClir = GetLinesFromFile(ImportFileType.WirelessBanClir);
+            List<Dictionary<string, string>> banClir = GetLinesFromFile(ImportFileType.BanClir);
 
             // Records are grouped by Id_UG. A group with one record is treated as a single user,
             // and a group with more than one is treated as a division.
@@ -142,7 +142,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
             string nccInnerNetworkId = GetNccInnerNetworkId(banClir);
 
             string gtwayInnerNetworkId =
-                GetGatewayInnerNetworkId(GetParsedImportFile(ImportFileType.Gtway));
+                GetGatewayInnerNetworkId(GetParsedImportFile(ImportFileType.Gateway));
 
             // Exclusion runs after all propagation, so the server's and the gateway's ids are
             // dropped even when a later step added them. An empty id means the id was not found,
@@ -414,7 +414,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
                     dict.Add("Name", divisionName);
                 }
 
-                result.Add(new ImportErrorDescription(ImportErrorType.InconsistentCollective, DomainModel.CollectiveCommonParameters) { ObjectData = dict });
+                result.Add(new ImportErrorDescription(ImportErrorType.InconsistentDivisionInfo, DomainModel.Division) { ObjectData = dict });
             }
         }
 
@@ -438,7 +438,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
                     dict.Add("Name", nodeName);
                 }
 
-                result.Add(new ImportErrorDescription(ImportErrorType.InconsistentNetworkNode, DomainModel.SubscriberOverallCharacteristicsWireless) { ObjectData = dict });
+                result.Add(new ImportErrorDescription(ImportErrorType.InconsistentNodeInfo, DomainModel.NetworkNode) { ObjectData = dict });
             }
         }
 
@@ -462,7 +462,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
                     dict.Add("Name", userName);
                 }
 
-                result.Add(new ImportErrorDescription(ImportErrorType.InconsistentSubscriber, DomainModel.SubscriberOverallCharacteristics) { ObjectData = dict });
+                result.Add(new ImportErrorDescription(ImportErrorType.InconsistentUserInfo, DomainModel.User) { ObjectData = dict });
             }
         }
 

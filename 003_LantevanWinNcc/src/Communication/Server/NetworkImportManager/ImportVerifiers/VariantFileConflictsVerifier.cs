@@ -37,8 +37,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
 			// content of at least four bytes is checked by VariantHelper.IsValid.
 			if (bytes != null && bytes.Length >= 4 && !VariantHelper.IsValid(bytes))
 			{
-				errors.Add(CreateImportErrorDescription(ImportErrorType.ParamNetFileVariantConflict,
-					"Variant"));
+				errors.Add(CreateImportErrorDescription(ImportErrorType.InconsistentVariant,
+					"Variant", DomainModel.None, string.Empty));
 			}
 
 			return errors;

@@ -12,10 +12,10 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
     using Lantevan.WinNcc.Core;
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.EventHandling.Common;
-    using Lantevan.WinNcc.EventHandling.Common.Extensions;
 	using Lantevan.WinNcc.Exceptions;
     using Lantevan.WinNcc.Journals;
 	using Lantevan.WinNcc.Envelopes;
+	using EnvelopeBuilder = Lantevan.WinNcc.Envelopes.EnvelopeBuilder;
     using Lantevan.WinNcc.ServiceLocation;
 	using Lantevan.WinNcc.Wrappers;
 
@@ -159,14 +159,14 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 				// rejected, and nothing is stored.
 				if (contentMemoryStream.Length > maxPackageSize)
 				{
-					logger.CreateEnvelopeRecord(envelopeInformation, EnvelopeType.ImportCertificateRequest, EnvelopeEventStatus.RussianRejected, new []{ container }, additionalInfo);
-					this.CreateAndSendReceipt(request.Info.SenderAddress, (short)networkNode.InnerNetworkIdentifier, request.Info.EnvelopeName, request.Info.ContentName, EnvelopeEventStatus.RussianRejected);
+					logger.CreateEnvelopeRecord(envelopeInformation, EnvelopeType.Certificate, EnvelopeEventStatus.RequestCannotBeProcessed, new []{ container }, additionalInfo);
+					this.CreateAndSendReceipt(request.Info.SenderAddress, (short)networkNode.InnerNetworkIdentifier, request.Info.EnvelopeName, request.Info.ContentName, EnvelopeEventStatus.RequestCannotBeProcessed);
 					return;
 				}
 				
 				// The received record is written outside the transaction, so it stays even if
 				// saving the request below fails.
-				logger.CreateEnvelopeRecord(envelopeInformation, EnvelopeType.ImportCertificateRequest, EnvelopeEventStatus.RussianReceived, new[] { container }, additionalInfo);
+				logger.CreateEnvelopeRecord(envelopeInformation, EnvelopeType.Certificate, EnvelopeEventStatus.Accepted, new[] { container }, additionalInfo);
 				
 				using (var scope = new Lantevan.WinNcc.Core.TransactionScopeDecorator(System.Transactions.TransactionScopeOption.Required))
 				{
@@ -209,7 +209,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 							new InformationData
 								{
 									Message = ex.Message, 
-									MessageType = MessageType.Exception
+									MessageType = MessageType.Error
 								}
 						});
 			}
@@ -224,10 +224,10 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 		/// <param name="envelopeName">Имя конверта</param>
 		/// <param name="contentName">Имя передаваемого файла</param>
 		/// <param name="envelopeEventStatus">Событие статуса.</param>
-		private void CreateAndSendReceipt(long recipientNetworkAddress, short recipientInnerNetworkId, string envelopeName, string contentName, EnvelopeEventStatus envelopeEventStatus = EnvelopeEventStatus.RussianAccepted)
+		private void CreateAndSendReceipt(long recipientNetworkAddress, short recipientInnerNetworkId, string envelopeName, string contentName, EnvelopeEventStatus envelopeEventStatus = EnvelopeEventStatus.Accepted)
 		{
 			var networkNodeInfo = new EnvelopeBuilder.NetworkNodeInfo(recipientNetworkAddress, recipientInnerNetworkId);
-			this.envelopeWrapper.CreateReceiptEnvelopeFile(networkNodeInfo, envelopeName, envelopeEventStatus, EnvelopeCommandType.Quittance, EnvelopeKind.Quittance, contentName);
+			this.envelopeWrapper.CreateReceiptEnvelopeFile(networkNodeInfo, envelopeName, envelopeEventStatus, EnvelopeCommandType.SentFilesAck, EnvelopeKind.AppliedTicket, contentName);
 		}
 
 		/// <summary>

@@ -13,9 +13,9 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 	using Lantevan.WinNcc.Core;
 	using Lantevan.WinNcc.Edm;
 	using Lantevan.WinNcc.EventHandling.Common;
-	using Lantevan.WinNcc.EventHandling.Common.Extensions;
 	using Lantevan.WinNcc.Journals;
 	using Lantevan.WinNcc.Envelopes;
+	using EnvelopeBuilder = Lantevan.WinNcc.Envelopes.EnvelopeBuilder;
 
     using Unity;
 
@@ -107,7 +107,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 						}
 					});
 
-					this.logger.CreateEnvelopeRecord(envelopeInformation, EnvelopeType.ImportCommonData, EnvelopeEventStatus.RussianReceived, new[] { container }, additionalInfo);
+					this.logger.CreateEnvelopeRecord(envelopeInformation, EnvelopeType.Import, EnvelopeEventStatus.Accepted, new[] { container }, additionalInfo);
 				}
 				else
 				{
@@ -162,7 +162,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 			// numbers.
 			if (coordinator == null)
 			{
-				var query = new QueryObject(DomainModel.NetworkInteraction, false, false);
+				var query = new QueryObject(DomainModel.Workstation, false, false);
 
 				query.Filters.AddProperty("CoordinatorNumber", fifthPart);
 				query.Filters.AddProperty("NumberOnCoordinator", sixthPart);
@@ -177,7 +177,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 				return coordinator;
 			}
 
-			var query2 = new QueryObject(DomainModel.NetworkInteraction, false, false);
+			var query2 = new QueryObject(DomainModel.Workstation, false, false);
 
 			query2.Filters.AddProperty("Coordinator", coordinator.Id);
 			query2.Filters.AddProperty("NumberOnCoordinator", sixthPart);
@@ -193,7 +193,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 		private void SendReceipt(IncomingPackage package)
 		{
 			var nodeInfo = GetNetworkNodeInfo(package.Info.SenderAddress);
-			this.wrapper.CreateReceiptEnvelopeFile(nodeInfo, package.Info.EnvelopeName, EnvelopeEventStatus.Received, EnvelopeCommandType.CommonDataLoading, EnvelopeKind.Receipt, null);
+			this.wrapper.CreateReceiptEnvelopeFile(nodeInfo, package.Info.EnvelopeName, EnvelopeEventStatus.Accepted, EnvelopeCommandType.AckExpFilesCmd, EnvelopeKind.AppliedTicket, null);
 		}
 	}
 }

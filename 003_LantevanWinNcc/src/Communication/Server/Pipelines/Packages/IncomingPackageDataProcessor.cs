@@ -30,9 +30,9 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 		{
 			// Registration happens in both the static and the instance constructor; the name check
 			// inside makes repeat calls harmless.
-			RegisterPackageProcessor(typeof(CertificateRequestPackageProcessor), IncomingPackageKind.ImportCertificateRequest);
-			RegisterPackageProcessor(typeof(ImportPackageProcessor), IncomingPackageKind.ImportCommonData);
-			RegisterPackageProcessor(typeof(RplPackageProcessor), IncomingPackageKind.ImportRemovedData);
+			RegisterPackageProcessor(typeof(CertificateRequestPackageProcessor), IncomingPackageKind.CertificateRequest);
+			RegisterPackageProcessor(typeof(ImportPackageProcessor), IncomingPackageKind.ControlInfo);
+			RegisterPackageProcessor(typeof(RplPackageProcessor), IncomingPackageKind.RplRequest);
 		}
 
 		/// <summary>
@@ -42,9 +42,9 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 		[InjectionConstructor]
 		public IncomingPackageDataProcessor(IEventsCache eventsCache)
 		{
-			RegisterPackageProcessor(typeof(CertificateRequestPackageProcessor), IncomingPackageKind.ImportCertificateRequest);
-			RegisterPackageProcessor(typeof(ImportPackageProcessor), IncomingPackageKind.ImportCommonData);
-			RegisterPackageProcessor(typeof(RplPackageProcessor), IncomingPackageKind.ImportRemovedData);
+			RegisterPackageProcessor(typeof(CertificateRequestPackageProcessor), IncomingPackageKind.CertificateRequest);
+			RegisterPackageProcessor(typeof(ImportPackageProcessor), IncomingPackageKind.ControlInfo);
+			RegisterPackageProcessor(typeof(RplPackageProcessor), IncomingPackageKind.RplRequest);
 
 			this.eventsCache = eventsCache ?? ServiceLocator.Current.Resolve<IEventsCache>();
 		}

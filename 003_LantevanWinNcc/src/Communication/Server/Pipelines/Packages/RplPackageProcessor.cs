@@ -13,6 +13,7 @@ using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Directories;
 using Lantevan.WinNcc.Edm;
 using Lantevan.WinNcc.Envelopes;
+using EnvelopeBuilder = Lantevan.WinNcc.Envelopes.EnvelopeBuilder;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Common.EventData;
 using Lantevan.WinNcc.EventHandling.Server;
@@ -151,13 +152,13 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 					{
 						PostProcess(request, parserResult, cache, content);
 
-					    logger.UpdateEnvelopeStatus(package.Info.EnvelopeName, EnvelopeEventStatus.RplRequestOK, senderNetworkNode);
+					    logger.UpdateEnvelopeStatus(package.Info.EnvelopeName, EnvelopeEventStatus.WaitingKCA, senderNetworkNode);
 					}
 					else
 					{
-                        logger.UpdateEnvelopeStatus(package.Info.EnvelopeName, EnvelopeEventStatus.RplRejectionAccepted, senderNetworkNode);
+                        logger.UpdateEnvelopeStatus(package.Info.EnvelopeName, EnvelopeEventStatus.Accepted, senderNetworkNode);
 						envelopeWrapper.CreateRplResponseEnvelope(package.Info.ContentName, container.Content.ToByteArray(),
-							senderNetworkNode.Id, EnvelopeEventStatus.RplRequestRecognized, package.Info.EnvelopeName);
+							senderNetworkNode.Id, EnvelopeEventStatus.SendAnswer, package.Info.EnvelopeName);
 					}
 
 					var events = new BaseEventData[] { new EnvelopeNameEventData(package.Info.EnvelopeName) };
@@ -167,20 +168,20 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 				{
 					if (senderNetworkNode != null)
 					{
-						envelopeWrapper.CreateRplResponseEnvelope(package.Info.ContentName, new byte[0], senderNetworkNode.Id, EnvelopeEventStatus.NeedLicense, package.Info.EnvelopeName);
+						envelopeWrapper.CreateRplResponseEnvelope(package.Info.ContentName, new byte[0], senderNetworkNode.Id, EnvelopeEventStatus.RequestCannotBeProcessed, package.Info.EnvelopeName);
 					}
 
-					ex.WriteError("RplRequests");
+					WinNccLogger.WriteError(ex, "RplRequests");
 				}
 				catch (Exception ex)
 				{
 					if (senderNetworkNode != null)
 					{
 						envelopeWrapper.CreateRplResponseEnvelope(package.Info.ContentName, new byte[0],
-							senderNetworkNode.Id, EnvelopeEventStatus.RplRequestNotReceived, package.Info.EnvelopeName);
+							senderNetworkNode.Id, EnvelopeEventStatus.RequestCannotBeProcessed, package.Info.EnvelopeName);
 					}
 
-					ex.WriteError("RplRequests");
+					WinNccLogger.WriteError(ex, "RplRequests");
 				}
 			}
 		}
@@ -191,7 +192,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 		/// <param name="networkNodeId">Id сетевого узла.</param>
 		private void CreateDirectories(int networkNodeId)
 		{
-			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.BeginCreatingDictionariesAndDirectories);
+			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.DirectoriesCreationStarted);
 
 			// Common data must be initialized for the node before the manager is obtained and the
 			// dictionaries are created.
@@ -213,7 +214,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 			// completed.
 			var events = eventsCache.PopEventsData();
 			RaiseEvents(events);
-			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.EndCreatingDictionariesAndDirectories);
+			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.DirectoriesCreationCompleted);
 		}
 
 		/// <summary>
@@ -266,7 +267,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 			content.Read(contentParsedRpl, 0, (int)content.Length);
 			// The RplForKca object is not stored in a variable. It is presumably attached to
 			// rplRequest or collective through its constructor, so the following Save persists it.
-			var rplForKca = new RplForKca(rplRequest, collective, createCertificate, RplKcaStatus.None, ActionTypeForKca.AddObject, contentParsedRpl);
+			var rplForKca = new RplForKca(rplRequest, collective, createCertificate, RplKcaStatus.Created, ActionTypeForKca.Add, contentParsedRpl);
 			rplRequest.AddNetworkObject(user);
 			rplRequest.AddNetworkObject(networkNode);
 
@@ -283,7 +284,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 		/// <param name="parserResult">The parser result.</param>
 		private void CreateEnvolopeDeliveredRecord(IncomingPackage package, FileContainer container, RplRequestParserResult parserResult)
 		{
-			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.BeginLoggingDeliveredEnvelope);
+			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.RequestEnvelopeLogStarted);
 			var properties = new Dictionary<string, object>
 				{
 					{ "RplRequestType", GetRplTypeForLogging(parserResult.RequestType) }
@@ -303,14 +304,14 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 					});
 			try
 			{
-				logger.CreateEnvelopeRecord(envelopeInfo, EnvelopeType.Rpl, EnvelopeEventStatus.EnvelopeDelivered, new[] { container }, properties, null);
+				logger.CreateEnvelopeRecord(envelopeInfo, EnvelopeType.Rpl, EnvelopeEventStatus.Accepted, new[] { container }, properties, null);
 			}
 			catch (Exception ex)
 			{
 				WinNccLogger.WriteError(ex, string.Format("Не удалось залогировать конверт {0}", envelopeInfo.Name), "RplRequests");
 			}
 
-			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.EndLoggingDeliveredEnvelope);
+			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.RequestEnvelopeLogCompleted);
 		}
 
 		/// <summary>
@@ -358,7 +359,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 				throw new BusinessRuleException(Resources.NetworkNodeShouldBeFromOwnNetwork);
 			}
 
-			if (!senderNetworkNode.AppliedTaskRegistrations.Any(item => item.AppliedTask.Code == AppliedTaskNumber.ProtectedManagementChannel))
+			if (!senderNetworkNode.AppliedTaskRegistrations.Any(item => item.AppliedTask.Code == AppliedTaskNumber.RC))
 			{
 				throw new BusinessRuleException(Resources.NetworkNodeNotRegistredOnAppliedTask);
 			}
@@ -377,14 +378,14 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 		{
 			switch (requestType)
 			{
-				case RplRequestType.Assign:
-					return RplType.Add;
+				case RplRequestType.CreateUserAndNode:
+					return RplType.CreateDst;
 
 				case RplRequestType.Rejection:
 					return RplType.Rejection;
 
 				default:
-					return RplType.Drop;
+					return RplType.Delete;
 			}
 		}
 
@@ -531,7 +532,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 		/// </returns>
 		private IOperationContainerHandlerCache ProcessOperations(RplRequestParserResult parserResult)
 		{
-			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.BeginRplOperationHandle);
+			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.RequestProccessingStarted);
 
 			// logEvents is instance state, so it is cleared for each request. LogAction fills it
 			// through the callback while the operations run in one transaction.
@@ -544,7 +545,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 			RaiseEvents(logEvents.SelectMany(x => x.Events).Distinct());
 
 			logEvents.ForEach(x => auditEventsLogger.CreateRecord(x.Id, x.ObjectType, UserSessionManager.RegPointSession, x.Events));
-			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.EndRplOperationHandle);
+			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.RequestProccessingCompleted);
 			return cache;
 		}
 
@@ -573,7 +574,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 			// The parsed operations are serialized and stored with the request. The cast requires
 			// the container to derive from OperationContainerBase.
 			var operations = SerializerHelper.DataContractSerializer.Serialize<OperationContainerBase>((OperationContainerBase)parserResult.OperationContainer, null);
-			var rplRequest = new RplRequest(package.Info.EnvelopeName, package.Info.ContentName, senderNetworkNode, RplRequestStatus.Created, parserResult.RequestType, operations);
+			var rplRequest = new RplRequest(package.Info.EnvelopeName, package.Info.ContentName, senderNetworkNode, RplRequestStatus.Accepted, parserResult.RequestType, operations);
 
 			repository.Add(rplRequest);
 			repository.Save();
@@ -591,12 +592,12 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 		/// </param>
 		private void SendReceipt(IncomingPackageInfo packageInfo, NetworkNode senderNetworkNode)
 		{
-			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.BeginRplCreateReceiptAndSend);
+			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.ReceiptEnvelopeSendStarted);
 
-			envelopeWrapper.CreateReceiptEnvelopeFile(GetNetworkNodeInfo(senderNetworkNode), packageInfo.EnvelopeName, EnvelopeEventStatus.PackageDelivered,
-				EnvelopeCommandType.RecognitionAndConfirmation, EnvelopeKind.Receipt, packageInfo.ContentName);
+			envelopeWrapper.CreateReceiptEnvelopeFile(GetNetworkNodeInfo(senderNetworkNode), packageInfo.EnvelopeName, EnvelopeEventStatus.Accepted,
+				EnvelopeCommandType.SentFilesAck, EnvelopeKind.AppliedTicket, packageInfo.ContentName);
 
-			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.EndRplCreateReceiptAndSend);
+			statisticsController.Pulse(envelopeFileName, StatisticsKeyForNccService.ReceiptEnvelopeSendCompleted);
 		}
 		private readonly IAuditEventsLogger auditEventsLogger;
 		private readonly DirectoriesManagerFactory directoriesManagerFactory;

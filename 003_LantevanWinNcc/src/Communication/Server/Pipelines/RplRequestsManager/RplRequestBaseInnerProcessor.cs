@@ -198,7 +198,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 			var operations = new List<IOperation>();
 			var retrieveAppliedTask = GetRetrieveAppliedTaskByCode(taskCode);
 
-			var addNetworkNodeInAppliedTaskOperation = OperationFactory.CreateOperation(DomainModel.NetworkNodeInAppliedTask, OperationMode.Create) as OperationBase;
+			var addNetworkNodeInAppliedTaskOperation = OperationFactory.CreateOperation(DomainModel.AppliedTaskRegistration, OperationMode.Create) as OperationBase;
 			addNetworkNodeInAppliedTaskOperation.OperationData.Add("NetworkNode", getNetworkNodeOperationId);
 			addNetworkNodeInAppliedTaskOperation.OperationData.Add("AppliedTask", retrieveAppliedTask.Id);
 			addNetworkNodeInAppliedTaskOperation.UseSeparateContext = true;
@@ -217,7 +217,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 			var operations = new List<IOperation>();
 			var retrieveAppliedTask = GetRetrieveAppliedTaskByCode((int)appliedTaskElement.TaskCode);
 
-			var addNetworkNodeInAppliedTaskOperation = OperationFactory.CreateOperation(DomainModel.NetworkNodeInAppliedTask, OperationMode.Create) as OperationBase;
+			var addNetworkNodeInAppliedTaskOperation = OperationFactory.CreateOperation(DomainModel.AppliedTaskRegistration, OperationMode.Create) as OperationBase;
 			addNetworkNodeInAppliedTaskOperation.OperationData.Add("NetworkNode", getNetworkNodeOperationId);
 			addNetworkNodeInAppliedTaskOperation.OperationData.Add("AppliedTask", retrieveAppliedTask.Id);
 			if (appliedTaskElement.SpecialSymbol != null) {
@@ -242,7 +242,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 
 		protected IOperation GetRegisterUserOnNodeOperation(Guid createUserOpeationId, Guid createWorkstationOperationId)
 		{
-			var createRegistrationUserOnNodeOperation = OperationFactory.CreateOperation(DomainModel.RegistrationUserOnNode, OperationMode.Create) as OperationBase;
+			var createRegistrationUserOnNodeOperation = OperationFactory.CreateOperation(DomainModel.Collective, OperationMode.Create) as OperationBase;
 			createRegistrationUserOnNodeOperation.OperationData.Add("User", createUserOpeationId);
 			createRegistrationUserOnNodeOperation.OperationData.Add("NetworkNode", createWorkstationOperationId);
 

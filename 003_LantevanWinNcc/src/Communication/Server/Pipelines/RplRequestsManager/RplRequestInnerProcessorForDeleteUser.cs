@@ -25,7 +25,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
       // processor.
       return new RplRequestParserResult
         {
-          RequestType = Contracts.Enumerations.RplRequestType.DelUser,
+          RequestType = Contracts.Enumerations.RplRequestType.Delete,
           OperationContainer = this.GetOperationsContainer(repository)
         };
     }
@@ -56,7 +56,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 
       // The found user is kept for GetOperationsContainer, so validation must run before the
       // container is built.
-      this.user = this.GetNetworkObjectByInnerNetworkIdentifier<User>(DomainModel.Users, this.RplRequestContent.Usid, repository);
+      this.user = this.GetNetworkObjectByInnerNetworkIdentifier<User>(DomainModel.User, this.RplRequestContent.Usid, repository);
 
       // No user was found with the specified identifier.
       if (this.user == null)
@@ -83,7 +83,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
       {
         // Each deletion is a retrieve and delete pair, because the delete operation refers to the
         // retrieval by its Id and not to the entity id.
-        IOperation retrieveNetworkObjectOperation = this.GetRetrieveNetworkObjectOperationById(this.user.Id, DomainModel.Users);
+        IOperation retrieveNetworkObjectOperation = this.GetRetrieveNetworkObjectOperationById(this.user.Id, DomainModel.User);
 
         IOperation deleteNetworkObjectOperation =
           this.GetDeleteNetworkObjectOperation(retrieveNetworkObjectOperation.Id);
@@ -141,7 +141,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
       // The delete operation works on the NetworkNodesConnections domain for users and
       // workstations alike. Its "Id" holds the Guid of the retrieval operation, not a database
       // key.
-      OperationBase deleteNetworkObjectOperation = OperationFactory.CreateOperation(DomainModel.NetworkNodesConnections, OperationMode.Delete);
+      OperationBase deleteNetworkObjectOperation = OperationFactory.CreateOperation(DomainModel.Coordinator | DomainModel.Workstation | DomainModel.User | DomainModel.Division | DomainModel.Endpoint | DomainModel.NetworkGroup, OperationMode.Delete);
       deleteNetworkObjectOperation.OperationData.Add("Id", retrieveNetworkObjectOperation);
 
       return deleteNetworkObjectOperation;

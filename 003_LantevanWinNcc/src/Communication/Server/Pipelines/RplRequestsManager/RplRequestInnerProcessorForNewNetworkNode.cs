@@ -25,7 +25,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
       // content.
       return new RplRequestParserResult
         {
-          RequestType = RplRequestType.AddNode,
+          RequestType = RplRequestType.CreateUserAndNode,
           OperationContainer = this.GetOperationsContainer()
         };
     }
@@ -57,7 +57,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
       string name = this.RplRequestContent.Node ?? 
         this.RplRequestContent.User ?? this.RplRequestContent.CnAttribute;
 
-      OperationBase createWorkstationOperation = OperationFactory.CreateOperation(DomainModel.Coordinator, OperationMode.New);
+      OperationBase createWorkstationOperation = OperationFactory.CreateOperation(DomainModel.Coordinator, OperationMode.Create);
       createWorkstationOperation.OperationData.Add("Name", name);
       createWorkstationOperation.OperationData.Add("Coordinator", retrieveCoordinatorOperationId);
 

@@ -31,7 +31,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
     {
       return new RplRequestParserResult
       {
-        RequestType = Contracts.Enumerations.RplRequestType.UpdateUser,
+        RequestType = Contracts.Enumerations.RplRequestType.Update,
         OperationContainer = this.GetOperationsContainer(repository)
       };
     }
@@ -105,7 +105,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
         throw new RplRequestException(Resources.RegistrationCenterCanNotControlUnitWithRoleOfNCC);
       }
 
-      this.user = this.GetNetworkObjectByInnerNetworkIdentifier<User>(DomainModel.Users, this.RplRequestContent.Usid, repository);
+      this.user = this.GetNetworkObjectByInnerNetworkIdentifier<User>(DomainModel.User, this.RplRequestContent.Usid, repository);
 
       if (this.user == null)
       {
@@ -142,7 +142,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 
       // операция извлечения пользователя
       IOperation retrieveUserOperation = this.GetRetrieveNetworkObjectOperationById(
-        this.user.Id, DomainModel.Users);
+        this.user.Id, DomainModel.User);
 
       // The user retrieval is added even when no rename follows, because the later update
       // operation references its Id.
@@ -162,7 +162,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
       {
         // A rename operation is added only when the stored name differs from USER. A null USER
         // with a stored name also differs, so it produces an update with a null name.
-        OperationBase updateUserOperation = OperationFactory.CreateOperation(DomainModel.Users, OperationMode.Update);
+        OperationBase updateUserOperation = OperationFactory.CreateOperation(DomainModel.User, OperationMode.Update);
         OperationDataContainer updateUserData = new OperationDataContainer();
         updateUserData.Add("Id", retrieveUserOperation.Id);
         updateUserData.Add("Name", this.RplRequestContent.User);

@@ -33,7 +33,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 				operations.Add(retrieveAppliedTaskOperation);
 				// The lookup of the applied task is queued right before each delete, because the
 				// delete refers to it by operation Id.
-				var deleteAppliedTaskOperation = OperationFactory.CreateOperation(DomainModel.NetworkNodeAppliedTask, OperationMode.Delete);
+				var deleteAppliedTaskOperation = OperationFactory.CreateOperation(DomainModel.AppliedTaskRegistration, OperationMode.Delete);
 				deleteAppliedTaskOperation.OperationData.Add("NetworkNode", retrieveWorkstationOperation.Id);
 				deleteAppliedTaskOperation.OperationData.Add("AppliedTask", retrieveAppliedTaskOperation.Id);
 				operations.Add(deleteAppliedTaskOperation);
@@ -170,7 +170,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 						var secondNetworkNodeOperation = GetRetrieveNetworkObjectOperationById(networkNode.Id, DomainModel.NetworkNode);
 						operations.Add(firstNetworkNodeOperation);
 						operations.Add(secondNetworkNodeOperation);
-						var operation = OperationFactory.CreateOperation(DomainModel.LinkNetworkNodes, OperationMode.Delete);
+						var operation = OperationFactory.CreateOperation(DomainModel.NetworkNodesLink, OperationMode.Delete);
 						operation.OperationData.Add("FirstNetworkNode", firstNetworkNodeOperation.Id);
 						operation.OperationData.Add("SecondNetworkNode", secondNetworkNodeOperation.Id);
 						// DelaySave is set on each link delete, so the deletes are not saved one
@@ -212,7 +212,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 					var secondUserOperation = GetRetrieveNetworkObjectOperationById(linkedCollective.SecondLinkableNetworkObjectID, DomainModel.User);
 					operations.Add(firstUserOperation);
 					operations.Add(secondUserOperation);
-					var linkedCollectiveDeleteOperation = OperationFactory.CreateOperation(DomainModel.LinkedCollective, OperationMode.Delete);
+					var linkedCollectiveDeleteOperation = OperationFactory.CreateOperation(DomainModel.Collective, OperationMode.Delete);
 					linkedCollectiveDeleteOperation.OperationData.Add("FirstUser", firstUserOperation.Id);
 					linkedCollectiveDeleteOperation.OperationData.Add("SecondUser", secondUserOperation.Id);
 					linkedCollectiveDeleteOperation.OperationData.Add("DelaySave", true);

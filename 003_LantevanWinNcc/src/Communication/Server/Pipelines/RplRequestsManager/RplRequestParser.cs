@@ -39,7 +39,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
       RplRequestParserResult parserResult = processor.ProcessRequest(repository, rplRequest, requestSender);
 
       // Delete requests never get the certificate flag set, so it keeps its default of false.
-      if (parserResult.RequestType != RplRequestType.DelUser)
+      if (parserResult.RequestType != RplRequestType.Delete)
       {
         parserResult.CreateCertificate = this.ShouldCreateCertificate(rplRequest);
       }
