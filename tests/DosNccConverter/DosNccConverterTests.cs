@@ -130,6 +130,29 @@ namespace Lantevan.WinNcc.Tests.DosNccConverter
         }
 
         [Fact]
+        public void IpLirLinesAreGroupedByNodeAddressUpToTheFirstBlankLine()
+        {
+            // Один адрес в двух строках, строка из двух полей, строка после пустой: остаются два узла.
+            var file = new MemoryStream(Encoding.GetEncoding(1251).GetBytes(
+                "0001000A0003 1 K0:a\r\n0001000A0003 2 K1:b\r\n00020001 short\r\n00020005 1 x\r\n\r\n00030001 1 y\r\n"));
+            var converter = new IpLirConverter(null, null, new LocalCache(), file);
+            var log = new NLog.Targets.MemoryTarget { Layout = "${stacktrace}" };
+            var saved = NLog.LogManager.Configuration;
+            NLog.Config.SimpleConfigurator.ConfigureForTargetLogging(log, NLog.LogLevel.Error);
+            try
+            {
+                // Без БД каждый узел дает в журнал одну ошибку: репозиторий для него не создается.
+                converter.DoWork();
+            }
+            finally
+            {
+                NLog.LogManager.Configuration = saved;
+            }
+
+            Assert.Equal(2, log.Logs.Count(l => l.Contains("IpLirConverter.ProcessNetworkNode")));
+        }
+
+        [Fact]
         public void LicenseFileIsCheckedAndAChangedOneIsRefused()
         {
             var license = new LicenseInfo(LicenseVersion.Reg);

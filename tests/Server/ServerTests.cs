@@ -50,7 +50,7 @@ namespace Lantevan.WinNcc.Tests.Server
         [Fact]
         public void TrustedNetworkRemovalDoesNotRunWhenTheServerBlockIsRefused()
         {
-            Use(Fake<IRequestInfo>(call => null));
+            Use(Fake<IRequestInfo>(call => call.MethodName == "get_RequestId" ? (object)Guid.Empty : null));
             var stateService = Fake<IServerStateService>(call => call.MethodName == "EnableServerBlock" ? (object)false : null);
             var request = new NetworkRemovalRequest();
 

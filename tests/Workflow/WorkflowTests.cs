@@ -10,6 +10,7 @@ namespace Lantevan.WinNcc.Tests.Workflow
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.DataContracts;
     using Lantevan.WinNcc.Contracts.Enumerations;
+    using Lantevan.WinNcc.Contracts.Exceptions;
     using Lantevan.WinNcc.Contracts.FirewallSettings;
     using Lantevan.WinNcc.Contracts.Operations;
     using Lantevan.WinNcc.Contracts.Templates;
@@ -17,11 +18,13 @@ namespace Lantevan.WinNcc.Tests.Workflow
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.Edm.Factories;
     using Lantevan.WinNcc.Edm.NHibernate;
+    using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Workflow.ConflictManagement;
     using Lantevan.WinNcc.Workflow.InitialNetworkDeployment;
     using Lantevan.WinNcc.Workflow.IpLirConverter;
     using Lantevan.WinNcc.Workflow.OperationHandlers;
     using Lantevan.WinNcc.Workflow.Templates;
+    using Unity;
     using Xunit;
 
     /// <summary>
@@ -157,6 +160,30 @@ namespace Lantevan.WinNcc.Tests.Workflow
             Assert.Equal(new[] { "10.0.0.1" }, settings.IPAddresses);
             Assert.True(settings.UseFixedIP);
             Assert.Equal("10.0.0.1", settings.FixedIPAddress);
+        }
+
+        [Fact]
+        public void RegisteringAUserOnANodeFindsItsExecutor()
+        {
+            // Так собирает операцию сервер для RPL-запросов нового узла и добавления абонента.
+            var operation = new OperationFactory().CreateOperation(DomainModel.Collective, OperationMode.Create);
+            operation.OperationData.Add("LinkableNetworkObject", Guid.NewGuid());
+            operation.OperationData.Add("NetworkNode", Guid.NewGuid());
+            // Подменный репозиторий живёт в дочернем контейнере, чтобы не менять регистрации для других тестов.
+            var locator = typeof(ServiceLocator).GetProperty(nameof(ServiceLocator.Current));
+            var container = ServiceLocator.Current;
+            var repositoryUsed = false;
+            locator.SetValue(null, container.CreateChildContainer().RegisterInstance(Fake.Repository(("Dispose", a => { repositoryUsed = true; return null; }))));
+            try
+            {
+                // Исполнитель найден (операция выполняется в своём репозитории) и останавливается на отсутствии в кэше созданных абонента и узла.
+                Assert.Throws<OperationContainerProcessingException>(() => new OperationContainerHandler().ProcessSequenceOfOperations(new[] { operation }));
+                Assert.True(repositoryUsed);
+            }
+            finally
+            {
+                locator.SetValue(null, container);
+            }
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 		{
 			var currentTaskDto = parameter as AppliedTaskRegistrationDto;
 
-            var query = new QueryObject(DomainModel.NetworkNode);
+            var query = new QueryObject(DomainModel.AppliedTask);
 			query.Filters["Id"] = currentTaskDto.AppliedTaskId;
 			var appliedTask = Service.GetEntityObjectsByQuery(query).OfType<AppliedTaskDto>().FirstOrDefault();
 

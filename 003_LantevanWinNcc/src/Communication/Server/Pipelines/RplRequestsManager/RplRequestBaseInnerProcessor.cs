@@ -243,7 +243,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 		protected IOperation GetRegisterUserOnNodeOperation(Guid createUserOpeationId, Guid createWorkstationOperationId)
 		{
 			var createRegistrationUserOnNodeOperation = OperationFactory.CreateOperation(DomainModel.Collective, OperationMode.Create) as OperationBase;
-			createRegistrationUserOnNodeOperation.OperationData.Add("User", createUserOpeationId);
+			createRegistrationUserOnNodeOperation.OperationData.Add("LinkableNetworkObject", createUserOpeationId);
 			createRegistrationUserOnNodeOperation.OperationData.Add("NetworkNode", createWorkstationOperationId);
 
 			return createRegistrationUserOnNodeOperation;

@@ -212,7 +212,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 					var secondUserOperation = GetRetrieveNetworkObjectOperationById(linkedCollective.SecondLinkableNetworkObjectID, DomainModel.User);
 					operations.Add(firstUserOperation);
 					operations.Add(secondUserOperation);
-					var linkedCollectiveDeleteOperation = OperationFactory.CreateOperation(DomainModel.Collective, OperationMode.Delete);
+					var linkedCollectiveDeleteOperation = OperationFactory.CreateOperation(DomainModel.UsersLink, OperationMode.Delete);
 					linkedCollectiveDeleteOperation.OperationData.Add("FirstUser", firstUserOperation.Id);
 					linkedCollectiveDeleteOperation.OperationData.Add("SecondUser", secondUserOperation.Id);
 					linkedCollectiveDeleteOperation.OperationData.Add("DelaySave", true);
