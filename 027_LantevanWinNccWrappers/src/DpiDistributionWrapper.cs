@@ -1,4 +1,3 @@
-using System.Linq;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Contracts.Attributes;
 using Lantevan.WinNcc.Contracts.Helpers;
@@ -61,7 +60,7 @@ namespace Lantevan.WinNcc.Wrappers
       /// </summary>
       private bool CanHaveDpi(SoftwareUpdateType softwareUpdateType)
       {
-         HasDpiAttribute attribute = EnumParser.GetEnumMemberMetadata(softwareUpdateType).OfType<HasDpiAttribute>().FirstOrDefault();
+         HasDpiAttribute attribute = softwareUpdateType.GetAttributeOfType<HasDpiAttribute>();
          return attribute != null;
       }
 

@@ -992,8 +992,6 @@ namespace Lantevan.WinNcc.Wrappers
         {
             // Only the "more data" states are recalculated, and then saved.
             if (node.SummaryKeyInfoState == SummaryKeyInfoState.WaitingForKeys ||
-                node.SummaryKeyInfoState == SummaryKeyInfoState.WaitingForKeys ||
-                node.SummaryKeyInfoState == SummaryKeyInfoState.ReadyToSend ||
                 node.SummaryKeyInfoState == SummaryKeyInfoState.ReadyToSend)
             {
                 node.SetSummaryKeyInfoState();

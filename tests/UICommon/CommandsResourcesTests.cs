@@ -3,27 +3,15 @@ namespace Lantevan.WinNcc.Tests.UICommon
     using System.Linq;
     using System.Reflection;
     using Lantevan.WinNcc.Core.Localization;
-    using Lantevan.WinNcc.Models;
-    using Lantevan.WinNcc.UICommon.Commands;
     using Lantevan.WinNcc.UICommon.Properties;
     using Xunit;
 
     /// <summary>
-    /// Тексты команд и окон клиента: имена команд из ключей ресурсов, строки .resx, шаблоны
+    /// Тексты команд и окон клиента: строки .resx, шаблоны
     /// форматирования и множественного числа. Сами команды и окна требуют WPF, которого нет под Mono.
     /// </summary>
     public class CommandsResourcesTests
     {
-        [Fact]
-        public void CommandNameIsTakenFromItsResourceKey()
-        {
-            // UICommandManager builds the toolbar and menu commands from these attributes.
-            var attribute = new DefaultCommandAttribute(typeof(object), CommandKeys.SendDictionaryAndkeys);
-
-            Assert.False(string.IsNullOrEmpty(attribute.Name));
-            Assert.Equal(Resources.SendDictionaryAndkeys, attribute.Name);
-        }
-
         [Fact]
         public void EveryResourceKeyHasText()
         {

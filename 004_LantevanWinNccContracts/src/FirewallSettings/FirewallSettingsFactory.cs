@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
-using System.Text;
+using Lantevan.WinNcc.Core;
 
 namespace Lantevan.WinNcc.Contracts.FirewallSettings
 {
@@ -12,8 +10,6 @@ namespace Lantevan.WinNcc.Contracts.FirewallSettings
 	/// </summary>
 	public static class FirewallSettingsFactory
 	{
-		private static readonly DataContractSerializer Serializer = new DataContractSerializer(typeof(BaseFirewallSettings));
-
 		/// <summary>
 		/// Создать настройки по умолчанию; TCP-туннель включается там, где он допустим: статический NAT координатора или узла.
 		/// </summary>
@@ -33,11 +29,10 @@ namespace Lantevan.WinNcc.Contracts.FirewallSettings
 		/// <exception cref="ArgumentException">Для такого сочетания типа узла и типа МЭ нет настроек.</exception>
 		public static BaseFirewallSettings CreateWithoutTcpTunnel(NodeType nodeType, FirewallType firewallType, bool useUDPTunnel)
 		{
-			var key = new FirewallSettingsAttribute(nodeType, firewallType);
 			var type = typeof(BaseFirewallSettings).Assembly.GetTypes()
 				.FirstOrDefault(t => typeof(BaseFirewallSettings).IsAssignableFrom(t)
 					&& t.GetCustomAttributes(typeof(FirewallSettingsAttribute), false).Cast<FirewallSettingsAttribute>()
-						.Any(a => a.NodeType == key.NodeType && a.FirewallType == key.FirewallType));
+						.Any(a => a.NodeType == nodeType && a.FirewallType == firewallType));
 			if (type == null)
 				throw new ArgumentException(string.Format("{0}, {1}", nodeType, firewallType), "firewallType");
 
@@ -62,13 +57,7 @@ namespace Lantevan.WinNcc.Contracts.FirewallSettings
 		/// </summary>
 		public static BaseFirewallSettings CreateFromXml(string xml)
 		{
-			if (string.IsNullOrEmpty(xml))
-				return null;
-
-			using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(xml)))
-			{
-				return (BaseFirewallSettings)Serializer.ReadObject(stream);
-			}
+			return string.IsNullOrEmpty(xml) ? null : SerializerHelper.DataContractSerializer.Deserialize<BaseFirewallSettings>(xml);
 		}
 
 		/// <summary>
@@ -76,11 +65,7 @@ namespace Lantevan.WinNcc.Contracts.FirewallSettings
 		/// </summary>
 		public static string WriteToXml(BaseFirewallSettings settings)
 		{
-			using (var stream = new MemoryStream())
-			{
-				Serializer.WriteObject(stream, settings);
-				return Encoding.UTF8.GetString(stream.ToArray());
-			}
+			return SerializerHelper.DataContractSerializer.Serialize(settings);
 		}
 
 		/// <summary>

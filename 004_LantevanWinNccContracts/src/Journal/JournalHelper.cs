@@ -41,7 +41,7 @@ namespace Lantevan.WinNcc.Contracts.Journal
         /// </summary>
         public static AuditEventGroup? GetAuditEventGroup(AuditEventType eventType)
         {
-            var attribute = GetAttributes<AuditEventTypeDescriptionAttribute>(eventType).FirstOrDefault();
+            var attribute = EnumParser.GetEnumMemberMetadata(eventType).OfType<AuditEventTypeDescriptionAttribute>().FirstOrDefault();
             return attribute == null ? (AuditEventGroup?)null : attribute.AuditEventGroup;
         }
 
@@ -60,15 +60,9 @@ namespace Lantevan.WinNcc.Contracts.Journal
         {
             var types = envelopeTypes.ToList();
             return Enum.GetValues(typeof(EnvelopeEventStatus)).Cast<EnvelopeEventStatus>()
-                .Where(status => GetAttributes<EnvelopeStatusDescriptionAttribute>(status)
+                .Where(status => EnumParser.GetEnumMemberMetadata(status).OfType<EnvelopeStatusDescriptionAttribute>()
                     .Any(a => a.EnvelopeTypes != null && types.All(a.EnvelopeTypes.Contains)))
                 .ToList();
-        }
-
-        private static IEnumerable<T> GetAttributes<T>(Enum value)
-        {
-            var field = value.GetType().GetField(value.ToString());
-            return field == null ? Enumerable.Empty<T>() : field.GetCustomAttributes(typeof(T), false).Cast<T>();
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Lantevan.WinNcc.FileWatcher.Parsers
             // Архивы в теле конверта должны читаться: иначе конверт битый
             foreach (var file in (envelope.Body as EnvelopeBody)?.BodyFiles ?? Enumerable.Empty<FileBody>())
             {
-                var fileName = HeaderBase.TextEncoding.GetString(file[FileBody.FileName]);
+                var fileName = ControlEnvelopeView.GetFileName(file);
                 if (Path.GetExtension(fileName).Equals(".lzh", StringComparison.OrdinalIgnoreCase))
                 {
                     this.LogParseInfo($"{name}: {fileName}: {string.Join(", ", LzhArchive.GetFileNames(file[FileBody.Body]))}");

@@ -252,7 +252,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 		protected InformationData[] GetErrorMessages(VipNetEventArgs args)
 		{
 			var errorMessages = args.EventsData.OfType<InformationData>()
-				.Where(item => item.MessageType == MessageType.Error || item.MessageType == MessageType.Error).ToArray();
+				.Where(item => item.MessageType == MessageType.Error).ToArray();
 
 			return errorMessages;
 		}

@@ -94,7 +94,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             {
                 // Only errors arriving while an operation is started end the wait, and they end it
                 // with false.
-                if (args.MessageType == MessageType.Error || args.MessageType == MessageType.Error)
+                if (args.MessageType == MessageType.Error)
                 {
                     operationResult.SetResult(false);
                 }

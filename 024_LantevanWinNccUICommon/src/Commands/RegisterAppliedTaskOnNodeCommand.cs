@@ -108,7 +108,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // as failures.
             if (args.RequestId == requestId)
             {
-                return args.EventsData.OfType<InformationData>().Any(item => item.MessageType == MessageType.Error || item.MessageType == MessageType.Error);
+                return args.EventsData.OfType<InformationData>().Any(item => item.MessageType == MessageType.Error);
             }
             return false;
         }

@@ -99,7 +99,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             if (args.RequestId == requestId)
             {
                 return args.EventsData.OfType<InformationData>()
-                    .Any(item => item.MessageType == MessageType.Error || item.MessageType == MessageType.Error);
+                    .Any(item => item.MessageType == MessageType.Error);
             }
 
             return false;

@@ -41,7 +41,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             MessageBoxViewModel mbvm;
             // When no selected network has a prepared export, only an information box is shown and
             // nothing is sent.
-            if (exportStatuses.All(export => export.ExportStatus == ExportStatus.NoExport || export.ExportStatus == ExportStatus.NoExport))
+            if (exportStatuses.All(export => export.ExportStatus == ExportStatus.NoExport))
             {
                 mbvm = new MessageBoxViewModel
                 {
@@ -89,7 +89,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 // The dialog result is set before the request is created, so the dialog is closed
                 // as confirmed even if the request fails.
                 page.SetDialogResut(true);
-                var exportsToSend = exportStatuses.Where(export => export.ExportStatus != ExportStatus.NoExport && export.ExportStatus != ExportStatus.NoExport).Select(export => export.Id);
+                var exportsToSend = exportStatuses.Where(export => export.ExportStatus != ExportStatus.NoExport).Select(export => export.Id);
                 // Only networks with a ready export and their own gateway coordinator are sent;
                 // the others in the selection are silently skipped.
                 var networkNumbers = networks

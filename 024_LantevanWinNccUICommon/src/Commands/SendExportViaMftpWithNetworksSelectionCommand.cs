@@ -96,7 +96,6 @@ namespace Lantevan.WinNcc.UICommon.Commands
 			                                            			return exports[key] == ExportStatus.RequireSending;
 
 			                                            		return exports[key] == ExportStatus.RequireSending ||
-			                                            		       exports[key] == ExportStatus.Sent ||
 			                                            		       exports[key] == ExportStatus.Sent;
 			                                            	};
 

@@ -102,7 +102,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // Only over-tunnel coordinators that carry an address form groups; when the address is
             // blank, the coordinator is handled as an ordinary row.
-            return (dnsWinsServerDto.Type == DomainModel.Coordinator || dnsWinsServerDto.Type == DomainModel.Coordinator)
+            return (dnsWinsServerDto.Type == DomainModel.Coordinator)
                    && !String.IsNullOrWhiteSpace(dnsWinsServerDto.Address);
         }
 

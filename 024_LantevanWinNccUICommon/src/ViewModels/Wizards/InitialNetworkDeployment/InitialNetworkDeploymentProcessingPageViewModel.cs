@@ -109,7 +109,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
         {
             // Only Error and OperationFailed messages are handled here. Messages for other
             // requests are ignored because the request id must match.
-            if (e.MessageType == MessageType.Error || e.MessageType == MessageType.Error)
+            if (e.MessageType == MessageType.Error)
             {
                 Guid receivedId = e.RequestId;
                 // Before the request is sent, requestId is null, so any message that arrives then

@@ -194,7 +194,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
         {
             // Only errors for this page's own request are handled; messages for other requests are
             // ignored.
-            if (e.MessageType == MessageType.Error || e.MessageType == MessageType.Error)
+            if (e.MessageType == MessageType.Error)
             {
                 if (requestId != null && e.RequestId == requestId.GetValueOrDefault())
                 {

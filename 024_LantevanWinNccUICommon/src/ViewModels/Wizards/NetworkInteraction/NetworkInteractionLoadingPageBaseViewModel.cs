@@ -218,7 +218,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
                 return;
             }
 
-            if (e.MessageType == MessageType.Error || e.MessageType == MessageType.Error)
+            if (e.MessageType == MessageType.Error)
             {
                 Messages.Add(new Tuple<DateTime, string>(e.MessageSentDateTime,
                     String.Format(Resources.Error, e.MessageSentDateTime, e.Message)));

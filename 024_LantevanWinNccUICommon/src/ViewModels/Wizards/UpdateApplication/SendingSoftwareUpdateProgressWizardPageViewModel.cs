@@ -54,7 +54,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.UpdateApplication
 			var error = args.EventsData
 				.OfType<InformationData>()
 				.FirstOrDefault(item =>
-					item.MessageType == MessageType.Error || item.MessageType == MessageType.Error);
+					item.MessageType == MessageType.Error);
 
 			if (error != null)
 			{
