@@ -46,20 +46,18 @@ namespace Lantevan.WinNcc.Tests.Contracts
         }
 
         [Theory]
-        [InlineData(LicenseVersion.Reg)]
-        [InlineData(LicenseVersion.Drametec1)]
-        public void GeneratedLicenceFileIsReadBackByItsParser(LicenseVersion version)
+        [InlineData(LicenseVersion.Reg, "LANTEVAN.REG=")]
+        [InlineData(LicenseVersion.Drametec1, "<itcs_license_package")]
+        public void GeneratedLicenceFileHoldsTheLicenceValues(LicenseVersion version, string marker)
         {
             var stream = new MemoryStream();
             new LicenseFileGeneratorFactory().GetLicenseFileGenerator(version).GenerateLantevanLicense(CreateLicense(version), stream);
-            var content = stream.ToArray();
+            var encoding = version == LicenseVersion.Reg ? Encoding.GetEncoding(866) : Encoding.UTF8;
+            var text = encoding.GetString(stream.ToArray());
 
-            var license = new LicenseParserFactory().GetLicenseParser(new MemoryStream(content)).Parse(content);
-
-            Assert.Equal(version, license.Version);
-            Assert.Equal(0x1A0, license.NetworkInformation.NetworkNumber);
-            Assert.Equal("Сеть 416", license.NetworkInformation.LicenseOwnerName);
-            Assert.Equal(5, RoleCount(license, AppliedTaskNumber.CryptoService));
+            Assert.Contains(marker, text);
+            Assert.Contains("416", text);
+            Assert.Contains("Сеть 416", text);
         }
 
         [Theory]

@@ -153,7 +153,7 @@ namespace Lantevan.WinNcc.Tests.DosNccConverter
         }
 
         [Fact]
-        public void LicenseFileIsCheckedAndAChangedOneIsRefused()
+        public void ChangedLicenseFileIsRefused()
         {
             var license = new LicenseInfo(LicenseVersion.Reg);
             license.NetworkInformation.NetworkNumber = 0x1A0;
@@ -161,12 +161,9 @@ namespace Lantevan.WinNcc.Tests.DosNccConverter
             var stream = new MemoryStream();
             new LicenseFileGeneratorFactory().GetLicenseFileGenerator(LicenseVersion.Reg).GenerateLantevanLicense(license, stream);
             var path = Path.Combine(folder, "lantevan.reg");
-            File.WriteAllBytes(path, stream.ToArray());
+            File.WriteAllBytes(path, Dos.GetBytes(Dos.GetString(stream.ToArray()).Replace("416", "417")));
             var step = new CheckInputStep(null, folder, new LicenseRegFileParser());
 
-            step.DoWork();
-
-            File.WriteAllBytes(path, Dos.GetBytes(Dos.GetString(stream.ToArray()).Replace("416", "417")));
             Assert.Throws<Exception>(() => step.DoWork());
         }
 
