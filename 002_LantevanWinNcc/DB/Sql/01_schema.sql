@@ -541,7 +541,7 @@ create table ncc.rplrequest_networkobject (
 create table aux.serversettings (
     id integer not null,
     changestamp bytea not null,
-    settings xml not null,
+    settings text not null, -- XDoc; text so both text and xml parameters are accepted
     primary key (id)
 );
 
