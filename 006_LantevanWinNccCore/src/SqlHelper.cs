@@ -1,4 +1,4 @@
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 
 namespace Lantevan.WinNcc.Core
 {

@@ -4,7 +4,7 @@ namespace Lantevan.WinNcc.Directories
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
     using System.Transactions;

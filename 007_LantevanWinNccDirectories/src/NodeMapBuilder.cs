@@ -1,7 +1,7 @@
 namespace Lantevan.WinNcc.Directories
 {
     using System.Collections.Generic;
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
 
     public class NodeMapBuilder : DictionaryBuilderBase
     {

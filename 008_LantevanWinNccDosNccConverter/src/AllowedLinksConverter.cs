@@ -1,4 +1,4 @@
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using Lantevan.WinNcc.Edm;
 
 namespace Lantevan.WinNcc.DosNccConverter

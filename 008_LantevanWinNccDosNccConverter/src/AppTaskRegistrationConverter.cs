@@ -12,7 +12,7 @@ using Lantevan.WinNcc.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using System.Linq;
 using System.Text;
 using Lantevan.WinNcc.DosNccConverter.Properties;

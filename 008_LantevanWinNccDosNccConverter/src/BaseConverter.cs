@@ -1,6 +1,6 @@
 namespace Lantevan.WinNcc.DosNccConverter
 {
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
     using System.Linq;
 
     using Lantevan.WinNcc.Core;

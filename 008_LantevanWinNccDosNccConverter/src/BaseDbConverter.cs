@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using System.Linq;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm;

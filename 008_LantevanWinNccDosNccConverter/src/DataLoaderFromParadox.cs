@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using System.IO;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.DosNccConverter.ParadoxReader;

@@ -10,7 +10,7 @@ using Lantevan.WinNcc.ServiceLocation;
 using System;
 using System.Collections.Generic;
 using System.Data.EntityClient;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using System.IO;
 using System.Linq;
 using Lantevan.WinNcc.DosNccConverter.Properties;

@@ -10,7 +10,7 @@ namespace Lantevan.WinNcc.DosNccConverter
     using System;
     using System.Collections.Generic;
     using System.Data;
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
     #endregion
 
     [TempExportConvertionDescription("AboutEndpoints", "AboutEndpoints")]

@@ -3,7 +3,7 @@
 using System;
 using System.Data;
 using System.Data.EntityClient;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using System.IO;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.DosNccConverter.Properties;

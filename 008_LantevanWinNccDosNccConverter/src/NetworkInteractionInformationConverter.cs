@@ -3,7 +3,7 @@ namespace Lantevan.WinNcc.DosNccConverter
     using System;
     using System.Collections.Generic;
     using System.Data;
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
     using Contracts;
     using Core;
     using Edm;

@@ -5,7 +5,7 @@ namespace Lantevan.WinNcc.DosNccConverter
     using System;
     using System.Collections.Generic;
     using System.Data.EntityClient;
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
     using System.IO;
     using System.Linq;
 

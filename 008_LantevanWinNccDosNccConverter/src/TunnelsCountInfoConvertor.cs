@@ -4,7 +4,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 
     using System;
     using System.Collections.Generic;
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
 
     using Lantevan.WinNcc.Core;
 

@@ -6,7 +6,7 @@ using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.Contracts;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Edm;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 
 
 namespace Lantevan.WinNcc.DosNccConverter

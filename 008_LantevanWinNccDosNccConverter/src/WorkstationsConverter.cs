@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.DosNccConverter.Properties;
 using Lantevan.WinNcc.EventHandling.Common;

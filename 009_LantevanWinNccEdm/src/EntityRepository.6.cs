@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using System.Linq;
 using System.Linq.Expressions;
 

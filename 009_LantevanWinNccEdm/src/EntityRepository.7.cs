@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using System.Linq;
 using Dapper;
 using Lantevan.WinNcc.Contracts;

@@ -527,7 +527,7 @@ namespace Lantevan.WinNcc.Edm
         /// <param name="commandText">текст команды</param>
         /// <param name="parameters">параметры</param>
         /// <returns>результат выполнения</returns>
-        public IEnumerable<T> ExecuteStoreQuery<T>(string commandText, params System.Data.SqlClient.SqlParameter[] parameters)
+        public IEnumerable<T> ExecuteStoreQuery<T>(string commandText, params Stubs.SqlServer.SqlParameter[] parameters)
         {
             var query = this.unitOfWork.CreateSqlQuery(commandText);
 
@@ -554,7 +554,7 @@ namespace Lantevan.WinNcc.Edm
         /// <param name="commandText">текст команды</param>
         /// <param name="parameters">параметры</param>
         /// <returns>результат выполнения</returns>
-        public T ExecuteStoreQueryUnique<T>(string commandText, params System.Data.SqlClient.SqlParameter[] parameters)
+        public T ExecuteStoreQueryUnique<T>(string commandText, params Stubs.SqlServer.SqlParameter[] parameters)
         {
             var query = this.unitOfWork.CreateSqlQuery(commandText);
 

@@ -1,5 +1,5 @@
 using System;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using System.Threading;
 using Lantevan.WinNcc.Contracts.Enumerations;
 using Lantevan.WinNcc.Core;

@@ -134,6 +134,7 @@ namespace Lantevan.WinNcc.Edm
         {
             var configuration = new Configuration();
             configuration.SetProperty("dialect", "NHibernate.Dialect.MsSql2008Dialect");
+            configuration.SetProperty("connection.driver_class", typeof(Stubs.SqlServer.SqlServerDriver).AssemblyQualifiedName);
             configuration.SetProperty("connection.connection_string", connectionString);
             configuration.SetProperty("connection.isolation", "ReadCommitted");
             // Must be thread_static for CurrentSessionContext.Bind and HasBind to work per thread.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using System.Linq;
 using System.Text;
 using Unity;

@@ -3,7 +3,7 @@ namespace Lantevan.WinNcc.Journals
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
     using System.Linq;
     using System.Text;
 

@@ -3,7 +3,7 @@ namespace Lantevan.WinNcc.Journals
     using System;
     using System.Collections.Generic;
     using System.Data;
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
     using System.Linq;
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Dto;

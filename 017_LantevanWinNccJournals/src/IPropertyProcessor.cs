@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using System.Text;
 
 

@@ -2,7 +2,8 @@ namespace Lantevan.WinNcc.Tests.ServerDependencies
 {
     using System;
     using System.Collections.Generic;
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
+    using SqlConnectionStringBuilder = System.Data.SqlClient.SqlConnectionStringBuilder;
     using System.Linq;
     using System.Reflection;
     using Lantevan.WinNcc.Core;

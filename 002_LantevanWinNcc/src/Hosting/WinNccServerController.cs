@@ -36,7 +36,8 @@ namespace Lantevan.WinNcc.Hosting
     using ServiceLocator = Lantevan.WinNcc.ServiceLocation.ServiceLocator;
 
     using System.Collections.ObjectModel;
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
+    using SqlConnectionStringBuilder = System.Data.SqlClient.SqlConnectionStringBuilder;
 
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Interfaces;

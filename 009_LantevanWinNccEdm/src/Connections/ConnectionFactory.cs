@@ -1,4 +1,5 @@
-using System.Data.SqlClient;
+using Stubs.SqlServer;
+using SqlConnectionStringBuilder = System.Data.SqlClient.SqlConnectionStringBuilder;
 
 namespace Lantevan.WinNcc.Edm.Connections
 {

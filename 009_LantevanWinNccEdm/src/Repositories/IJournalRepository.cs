@@ -6,7 +6,7 @@ namespace Lantevan.WinNcc.Edm.Repositories
     using System.Data.Entity;
     using System.Data.Entity.Core.Objects;
     using System.Data.Entity.Core.Objects.DataClasses;
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
     using EntityState = System.Data.Entity.EntityState;
 
     using Lantevan.WinNcc.Contracts;

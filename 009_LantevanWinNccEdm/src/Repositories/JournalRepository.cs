@@ -7,7 +7,8 @@ namespace Lantevan.WinNcc.Edm.Repositories
     using System.Data.Entity.Core.EntityClient;
     using System.Data.Entity.Core.Objects;
     using System.Data.Entity.Core.Objects.DataClasses;
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
+    using SqlConnectionStringBuilder = System.Data.SqlClient.SqlConnectionStringBuilder;
     using EntityState = System.Data.Entity.EntityState;
     using System.Linq;
     using Contracts;

@@ -1,6 +1,7 @@
 using System;
 using System.Data.Entity.Core.EntityClient;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
+using SqlConnectionStringBuilder = System.Data.SqlClient.SqlConnectionStringBuilder;
 using Lantevan.WinNcc.ServerDependencies.Properties;
 
 namespace Lantevan.WinNcc.Pipelines

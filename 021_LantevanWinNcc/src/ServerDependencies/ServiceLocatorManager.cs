@@ -4,7 +4,7 @@ namespace Lantevan.WinNcc.ServerDependencies
 	using System.Collections.Generic;
 	using System.Configuration;
 	using System.Data.Entity.Core.EntityClient;
-	using System.Data.SqlClient;
+	using Stubs.SqlServer;
 	using System.Linq;
 	using System.Reflection;
 	using Lantevan.WinNcc.Contracts.License;

@@ -2,7 +2,7 @@ using System;
 using System.ServiceModel;
 using System.ServiceModel.Dispatcher;
 using System.Data;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 
 using Unity;
 using Lantevan.WinNcc.Contracts.Enumerations;

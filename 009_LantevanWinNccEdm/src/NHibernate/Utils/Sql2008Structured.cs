@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.Common;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using System.Xml;
 using NHibernate;
 using NHibernate.Engine;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using System.IO;
 using System.Linq;
 

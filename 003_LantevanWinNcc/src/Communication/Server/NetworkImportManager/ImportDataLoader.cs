@@ -3,7 +3,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
     using System;
     using System.Collections.Generic;
     using System.Data;
-    using System.Data.SqlClient;
+    using Stubs.SqlServer;
     using System.Linq;
 
     using Lantevan.WinNcc.Communication.Server.NetworkImportManager.DbStateChache;

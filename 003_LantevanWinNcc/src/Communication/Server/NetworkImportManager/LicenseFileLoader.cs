@@ -1,5 +1,5 @@
 using System.Data;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using System.IO;
 
 namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager

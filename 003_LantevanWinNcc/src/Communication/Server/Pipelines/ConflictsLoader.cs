@@ -37,7 +37,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         public IEnumerable<ConflictDto> GetConflicts()
         {
             var conflicts = new List<ConflictDto>();
-            using (var connection = new System.Data.SqlClient.SqlConnection(this.repository.ConnectionString))
+            using (var connection = new Stubs.SqlServer.SqlConnection(this.repository.ConnectionString))
             {
                 connection.Open();
                 var propertiesDictionary = new Dictionary<ConflictDto, string>();

@@ -5,7 +5,7 @@ using System.Windows.Input;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.Licensing;
 using Lantevan.WinNcc.ServerDependencies;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using Lantevan.WinNcc.Pipelines;
 using Lantevan.WinNcc.Contracts;
 using System.Threading;

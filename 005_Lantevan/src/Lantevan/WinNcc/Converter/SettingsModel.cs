@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Configuration;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
+using SqlConnectionStringBuilder = System.Data.SqlClient.SqlConnectionStringBuilder;
 using System.IO;
 using System.Net;
 using System.Security;

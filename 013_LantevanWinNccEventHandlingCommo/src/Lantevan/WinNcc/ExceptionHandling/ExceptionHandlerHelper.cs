@@ -1,6 +1,6 @@
 using System;
 using System.Data.Entity.Core;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Common.Properties;
