@@ -941,6 +941,19 @@ create table kca.crldistributionlist (
     networknodeid integer primary key
 );
 
+-- Applied-task (role) groups (enum AppliedTaskGroup) and the role codes (AppliedTaskNumber) in each group,
+-- read by usp_GetAppliedTaskCodesByGroupId / usp_IsNetworkNodeRegisteredInAppliedTaskGroup.
+create table ncc.appliedtaskgroup (
+    id integer primary key,
+    name varchar not null
+);
+
+create table ncc.appliedtaskgroup_appliedtask (
+    appliedtaskgroupid integer not null references ncc.appliedtaskgroup (id),
+    code integer not null,
+    primary key (appliedtaskgroupid, code)
+);
+
 -- ==================== Import staging tables (SqlBulkCopy targets, read with SELECT *) ====================
 -- Columns: the regex groups of 008 DataLoaderFromFiles / 003 DataLoaderFromImportFiles and the columns the
 -- 008 converters read from the DOS NCC Paradox tables (DataLoaderFromParadox copies every Paradox column).

@@ -24,3 +24,15 @@ begin
     get diagnostics n = row_count;
     return query select n;
 end $$;
+
+-- usp_GetAppliedTaskCodesByGroupId @AppliedTaskGroupID -> the role codes of the group (a list of
+-- AppliedTaskNumber). Called by ServiceLocatorManager.Initialize (applied-task validation rules).
+create or replace function ncc.usp_getappliedtaskcodesbygroupid(appliedtaskgroupid integer)
+returns table("Code" integer)
+language plpgsql as $$
+begin
+    return query
+    select g.code from ncc.appliedtaskgroup_appliedtask g
+     where g.appliedtaskgroupid = usp_getappliedtaskcodesbygroupid.appliedtaskgroupid
+     order by g.code;
+end $$;
