@@ -6,6 +6,26 @@
 -- names in the bodies are the parameters.
 
 -- ============================================================================================================
+-- What these functions need that the schema script may not have yet (kept conditional; the schema's own wins).
+-- ============================================================================================================
+
+-- [Ncc].[RoleLicenseInfo] table type (EntityRepository.10.cs GetDataTableForRoleLicenseCount).
+do $$ begin
+    if to_regtype('ncc.rolelicenseinfo') is null then
+        create type ncc.roleLicenseInfo as (code integer, maxinstallations integer, maxversion varchar,
+            activationdate timestamp, expirationdate timestamp, licenseobjectid varchar);
+    end if;
+end $$;
+
+-- Membership of applied tasks (by code, AppliedTaskNumber) in applied task groups (AppliedTaskGroup); the groups are
+-- the enum's, the membership is data.
+create table if not exists ncc.appliedtaskgroup_appliedtask (
+    appliedtaskgroupid integer not null,
+    appliedtaskcode integer not null,
+    primary key (appliedtaskgroupid, appliedtaskcode)
+);
+
+-- ============================================================================================================
 -- Conflicts (EntityRepository.cs, .2, .3). Conflict types are ConflictTypeNumber (004); Ncc.ConflictType.ID = number.
 -- ============================================================================================================
 
