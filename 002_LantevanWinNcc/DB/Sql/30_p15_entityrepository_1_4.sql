@@ -6,16 +6,8 @@
 -- names in the bodies are the parameters.
 
 -- ============================================================================================================
--- What these functions need that the schema script may not have yet (kept conditional; the schema's own wins).
+-- What these functions need that the schema script does not have.
 -- ============================================================================================================
-
--- [Ncc].[RoleLicenseInfo] table type (EntityRepository.10.cs GetDataTableForRoleLicenseCount).
-do $$ begin
-    if to_regtype('ncc.rolelicenseinfo') is null then
-        create type ncc.roleLicenseInfo as (code integer, maxinstallations integer, maxversion varchar,
-            activationdate timestamp, expirationdate timestamp, licenseobjectid varchar);
-    end if;
-end $$;
 
 -- Membership of applied tasks (by code, AppliedTaskNumber) in applied task groups (AppliedTaskGroup); the groups are
 -- the enum's, the membership is data.
@@ -210,7 +202,7 @@ begin
     where n.isownnetwork
       and fs.settings like '%DynamicNAT%'
       and not exists (select 1 from ncc.coordinator s
-                      where s.id = v.inputconnectioncoordinatorid and s.id <> c.id)
+                      where s.id = coalesce(v.inputconnectioncoordinatorid, v.firewallcoordinatorid) and s.id <> c.id)
     order by c.id;
 end $$;
 
@@ -229,7 +221,7 @@ begin
     where n.isownnetwork
       and fs.settings like '%DynamicNAT%'
       and not exists (select 1 from ncc.ownipaddress a
-                      where a.networknodeid in (c.id, coalesce(v.inputconnectioncoordinatorid, c.id)))
+                      where a.networknodeid in (c.id, coalesce(v.inputconnectioncoordinatorid, v.firewallcoordinatorid, c.id)))
     order by c.id;
 end $$;
 
@@ -288,10 +280,13 @@ begin
     where a.dnssegmentid = any (segmentids);
 end $$;
 
--- Deletes a collective (registration of a linkable object on a node) with what refers to it.
+-- Deletes a collective (registration of a linkable object on a node) with what refers to it: its legacy
+-- collective links and main-collective marks.
 create or replace function ncc.usp_collective_legacycollective_delete(collectiveid integer)
 returns void language plpgsql as $$
 begin
+    delete from ncc.collective_collective cc
+    where usp_collective_legacycollective_delete.collectiveid in (cc.collective1id, cc.collective2id);
     delete from ncc.usermaincollective m where m.collectiveid = usp_collective_legacycollective_delete.collectiveid;
     delete from ncc.collective c where c.id = usp_collective_legacycollective_delete.collectiveid;
 end $$;
@@ -526,8 +521,9 @@ begin
     order by c.id;
 end $$;
 
--- Collectives linked through a user-user link, the collective on the node first:
--- FirstLinkableNetworkObjectID, FirstNetworkNodeID, SecondLinkableNetworkObjectID, SecondNetworkNodeID.
+-- Collectives linked with a collective on the node (through a user-user link, or a legacy collective link), the
+-- collective on the node first: FirstLinkableNetworkObjectID, FirstNetworkNodeID, SecondLinkableNetworkObjectID,
+-- SecondNetworkNodeID.
 create or replace function ncc.usp_getlinkedcollectivesbynetworknodeid(networknodeid integer)
 returns table("FirstLinkableNetworkObjectID" integer, "FirstNetworkNodeID" integer,
               "SecondLinkableNetworkObjectID" integer, "SecondNetworkNodeID" integer)
@@ -541,6 +537,12 @@ begin
       on c2.linkablenetworkobjectid = case when c1.linkablenetworkobjectid = l.user1id then l.user2id else l.user1id end
     where c1.networknodeid = usp_getlinkedcollectivesbynetworknodeid.networknodeid
       and l.user1id <> l.user2id
+    union
+    select c1.linkablenetworkobjectid, c1.networknodeid, c2.linkablenetworkobjectid, c2.networknodeid
+    from ncc.collective_collective cc
+    join ncc.collective c1 on c1.id in (cc.collective1id, cc.collective2id)
+    join ncc.collective c2 on c2.id = case when c1.id = cc.collective1id then cc.collective2id else cc.collective1id end
+    where c1.networknodeid = usp_getlinkedcollectivesbynetworknodeid.networknodeid
     order by 1, 3, 4;
 end $$;
 
