@@ -448,22 +448,18 @@ namespace Lantevan.WinNcc.Edm
                 const string sqlQuery = @"SET TRANSACTION ISOLATION LEVEL READ UNCOMMITTED 
                                        BEGIN TRANSACTION 
 
-                                        declare @envelopeId int
-
-                                        select top 1 
-	                                        @envelopeId = e.ID
-                                        from [Ncc].[NetworkNode_Envelope] ne
-                                        join [Ncc].[Envelope] e on e.ID = ne.EnvelopeId	
-                                        where ne.TransportEnvelopeName = @TransportName
-
-                                        if (@envelopeId is not null)
-	                                        select top 1 e.ID, e.Name, e.ContentTypeId as ContentType
-	                                        from [Ncc].[Envelope] e
-	                                        where e.ID = @envelopeId
-                                        else
-	                                        select top 1 e.ID, e.Name, e.ContentTypeId as ContentType
-	                                        from [Ncc].[Envelope] e
+                                        select e.ID, e.Name, e.ContentTypeId as ContentType
+                                        from Ncc.Envelope e
+                                        where e.ID = coalesce(
+	                                        (select e.ID
+	                                        from Ncc.NetworkNode_Envelope ne
+	                                        join Ncc.Envelope e on e.ID = ne.EnvelopeId
+	                                        where ne.TransportEnvelopeName = @TransportName
+	                                        limit 1),
+	                                        (select e.ID
+	                                        from Ncc.Envelope e
 	                                        where e.Name = @TransportName
+	                                        limit 1))
 
                                     COMMIT";
 

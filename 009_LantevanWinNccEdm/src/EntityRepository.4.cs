@@ -368,7 +368,7 @@ namespace Lantevan.WinNcc.Edm
                             INNER JOIN Ncc.Network net ON (net.ID = nOb.NetworkID)
                             INNER JOIN Ncc.NetworkNode_AppliedTask nnat ON (nnat.NetworkNodeID = w.ID)
                             INNER JOIN Ncc.AppliedTask at ON (at.ID = nnat.AppliedTaskID)
-                            WHERE (net.IsOwnNetwork = 1) AND (at.Code = 0x0004)";
+                            WHERE (net.IsOwnNetwork = 1) AND (at.Code = 4)";
 
             var result = unitOfWork.CreateSqlQuery(sqlQuery).List<object[]>();
 
