@@ -4,6 +4,8 @@
 -- Names and parameter names are the callers'; result columns are named (quoted) where the callers read them by name.
 -- Bodies are worked out from the callers, their comments and the domain; columns are always qualified, so the bare
 -- names in the bodies are the parameters.
+-- Procedures run for their effect (the callers' UniqueResult() ignores the result) return an empty setof integer:
+-- SQL Server's procedure gave no result set, and NHibernate reads a void column as an error.
 
 -- ============================================================================================================
 -- What these functions need that the schema script does not have.
@@ -23,7 +25,7 @@ create table if not exists ncc.appliedtaskgroup_appliedtask (
 
 -- Clears every conflict before a check (ConflictManager.Check).
 create or replace function ncc.usp_clearconflicts()
-returns void language plpgsql as $$
+returns setof integer language plpgsql as $$
 begin
     delete from ncc.conflictparticipant;
     delete from ncc.conflict;
@@ -32,7 +34,7 @@ end $$;
 -- Workstations (1, WorkstationNotRegInAppliedTask) and coordinators (10, CoordinatorNotRegInAppliedTask) of the own
 -- network with no applied task registered. NetworkNodeIds: nodes being deleted, left out.
 create or replace function ncc.usp_createappliedtaskconflicts(networknodeids int[] default null)
-returns void language plpgsql as $$
+returns setof integer language plpgsql as $$
 declare
     ids int[];
     cid integer;
@@ -59,7 +61,7 @@ end $$;
 
 -- Own-network nodes exported to the trusted network with no applied task registered (23, ExportedNodesWithoutAppliedTask).
 create or replace function ncc.usp_createexportednodeswithoutappliedtaskconflicts(trustednetworkid integer)
-returns void language plpgsql as $$
+returns setof integer language plpgsql as $$
 declare
     ids int[];
     cid integer;
@@ -82,7 +84,7 @@ end $$;
 -- One conflict (6, RolesCountLicenseLimit) per licensed role whose registrations in the own network exceed
 -- MaxInstallations; the role is the applied task with that code and those licence attributes; properties = the code.
 create or replace function ncc.usp_createlicenserolescountconflicts(appliedtasklicensecount ncc.roleLicenseInfo[] default null)
-returns void language plpgsql as $$
+returns setof integer language plpgsql as $$
 declare
     r ncc.roleLicenseInfo;
     ids int[];
@@ -111,7 +113,7 @@ end $$;
 -- Own-network nodes registered in an applied task whose licence has expired. ConflictType 19 (BasicRoleExpired):
 -- roles of the Basic group (AppliedTaskGroup.Basic = 23); 20 (AdditionalRoleExpired): the other roles.
 create or replace function ncc.usp_createlicenserolesexpiredconflicts(conflicttype integer)
-returns void language plpgsql as $$
+returns setof integer language plpgsql as $$
 declare
     ids int[];
     cid integer;
@@ -136,7 +138,7 @@ end $$;
 -- (8, NoUsersOnCoordinator), the NCC's node (9, NoUserOnNcc: the workstation with applied task 4 when no user is
 -- registered on it). NetworkNodeIds: nodes being deleted, left out.
 create or replace function ncc.usp_createnoderegistrationconflict(networknodeids int[] default null)
-returns void language plpgsql as $$
+returns setof integer language plpgsql as $$
 declare
     ids int[];
     cid integer;
@@ -167,7 +169,7 @@ end $$;
 
 -- Own-network users registered on no node (11, UserWithNoNode). UserIds: users being deleted, left out.
 create or replace function ncc.usp_createuserregistrationconflict(userids int[] default null)
-returns void language plpgsql as $$
+returns setof integer language plpgsql as $$
 declare
     ids int[];
     cid integer;
@@ -256,7 +258,7 @@ end $$;
 
 -- Previous-coordinator records whose dictionary envelope to the new coordinator went out more than DelayInHours ago.
 create or replace function ncc.usp_cleanpreviouscoordinators(delayinhours integer)
-returns void language plpgsql as $$
+returns setof integer language plpgsql as $$
 begin
     delete from ncc.previouscoordinator p
     where p.newcoordinatorenvelopesendtime < localtimestamp - make_interval(hours => delayinhours);
@@ -264,7 +266,7 @@ end $$;
 
 -- Deletes the common dictionaries; the transitions dictionary (DictionaryType.NMatrix = 14) only when DeleteNMatrix.
 create or replace function ncc.usp_deleteallcommondictionaries(deletenmatrix boolean default false)
-returns void language plpgsql as $$
+returns setof integer language plpgsql as $$
 begin
     delete from ncc.commondictionary d where d.typeid <> 14 or deletenmatrix;
 end $$;
@@ -283,7 +285,7 @@ end $$;
 -- Deletes a collective (registration of a linkable object on a node) with what refers to it: its legacy
 -- collective links and main-collective marks.
 create or replace function ncc.usp_collective_legacycollective_delete(collectiveid integer)
-returns void language plpgsql as $$
+returns setof integer language plpgsql as $$
 begin
     delete from ncc.collective_collective cc
     where usp_collective_legacycollective_delete.collectiveid in (cc.collective1id, cc.collective2id);
