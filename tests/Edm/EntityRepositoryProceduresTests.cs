@@ -137,7 +137,7 @@ namespace Lantevan.WinNcc.Tests.Edm
                 "insert into ncc.appliedtask (code, maxversion) values (64001, '4.2') returning id").UniqueResult<int>();
             Exec("insert into ncc.networknode_appliedtask (id, appliedtaskid, networknodeid) values "
                  + $"(900061, {task}, {a}), (900062, {task}, {b})");
-            Exec("insert into ncc.appliedtaskgroup_appliedtask (appliedtaskgroupid, appliedtaskcode) values (23, 64001)");
+            Exec("insert into ncc.appliedtaskgroup_appliedtask (appliedtaskgroupid, code) values (23, 64001)");
 
             var statistics = repository.GetAppliedTasksLicenseCountForNetwork(Own)[task];
             Assert.Equal(2, statistics.MaxInstallations);

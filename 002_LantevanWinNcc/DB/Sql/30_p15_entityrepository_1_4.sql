@@ -8,18 +8,6 @@
 -- SQL Server's procedure gave no result set, and NHibernate reads a void column as an error.
 
 -- ============================================================================================================
--- What these functions need that the schema script does not have.
--- ============================================================================================================
-
--- Membership of applied tasks (by code, AppliedTaskNumber) in applied task groups (AppliedTaskGroup); the groups are
--- the enum's, the membership is data.
-create table if not exists ncc.appliedtaskgroup_appliedtask (
-    appliedtaskgroupid integer not null,
-    appliedtaskcode integer not null,
-    primary key (appliedtaskgroupid, appliedtaskcode)
-);
-
--- ============================================================================================================
 -- Conflicts (EntityRepository.cs, .2, .3). Conflict types are ConflictTypeNumber (004); Ncc.ConflictType.ID = number.
 -- ============================================================================================================
 
@@ -127,7 +115,7 @@ begin
         where n.isownnetwork
           and t.expirationdate is not null and t.expirationdate < localtimestamp
           and (exists (select 1 from ncc.appliedtaskgroup_appliedtask g
-                       where g.appliedtaskgroupid = 23 and g.appliedtaskcode = t.code)) = (conflicttype = 19));
+                       where g.appliedtaskgroupid = 23 and g.code = t.code)) = (conflicttype = 19));
     if cardinality(ids) > 0 then
         insert into ncc.conflict (properties, conflicttypeid) values (null, conflicttype) returning id into cid;
         insert into ncc.conflictparticipant (conflictid, networkobjectid) select cid, x from unnest(ids) x;
@@ -426,22 +414,15 @@ end $$;
 -- Applied tasks (EntityRepository.2.cs, .3.cs)
 -- ============================================================================================================
 
+-- The groups (ncc.appliedtaskgroup_appliedtask, 01_schema.sql) that hold the role code. (usp_GetAppliedTaskCodesByGroupId,
+-- the other way round, is 10_start.sql's.)
 create or replace function ncc.usp_getappliedtaskgroupbyappliedtaskcode(appliedtaskcode integer)
 returns setof integer language plpgsql as $$
 begin
     return query
     select g.appliedtaskgroupid from ncc.appliedtaskgroup_appliedtask g
-    where g.appliedtaskcode = usp_getappliedtaskgroupbyappliedtaskcode.appliedtaskcode
+    where g.code = usp_getappliedtaskgroupbyappliedtaskcode.appliedtaskcode
     order by g.appliedtaskgroupid;
-end $$;
-
-create or replace function ncc.usp_getappliedtaskcodesbygroupid(appliedtaskgroupid integer)
-returns setof integer language plpgsql as $$
-begin
-    return query
-    select g.appliedtaskcode from ncc.appliedtaskgroup_appliedtask g
-    where g.appliedtaskgroupid = usp_getappliedtaskcodesbygroupid.appliedtaskgroupid
-    order by g.appliedtaskcode;
 end $$;
 
 -- Per applied task, the registrations on the nodes of the network (positional :NetworkId).
