@@ -2,6 +2,8 @@
 // This file: SqlCommand. Every command's text goes through TSqlTranslator; procedure calls run as
 // "select * from schema.proc(...)" (see DATABASE.md).
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
@@ -197,31 +199,106 @@ namespace Stubs.SqlServer
         private SqlDataReader Run(TranslatedSql sql, CommandBehavior behavior)
         {
             if (connection == null) throw new InvalidOperationException("ExecuteReader: Connection property has not been initialized.");
-            // Cursors that a procedure returns (several result sets) live only inside a transaction.
-            NpgsqlTransaction own = null;
-            if (sql.IsProcedureCall && connection.CurrentTransaction == null && System.Transactions.Transaction.Current == null
-                && connection.State == ConnectionState.Open)
+            bool closeConnection = (behavior & CommandBehavior.CloseConnection) != 0;
+            if (sql.IsProcedureCall && ReturnsCursors(sql))
             {
-                own = connection.Inner.BeginTransaction();
+                return RunCursors(sql, closeConnection);
             }
 
-            var cmd = Build(sql, own);
+            var cmd = Build(sql, null);
             try
             {
                 var inner = Guard(() => cmd.ExecuteReader(behavior & ~CommandBehavior.CloseConnection));
-                return new SqlDataReader(connection, cmd, inner, own, (behavior & CommandBehavior.CloseConnection) != 0);
+                return new SqlDataReader(connection, cmd, inner, closeConnection);
             }
             catch
             {
-                own?.Rollback();
                 cmd.Dispose();
                 throw;
             }
         }
 
+        private static readonly ConcurrentDictionary<string, bool> CursorProcedures = new ConcurrentDictionary<string, bool>();
+
+        /// <summary>Whether the called function returns refcursors (a procedure with several result sets).</summary>
+        private bool ReturnsCursors(TranslatedSql sql)
+        {
+            string key = connection.Inner.ConnectionString + "|" + sql.ProcedureSchema + "." + sql.ProcedureName;
+            return CursorProcedures.GetOrAdd(key, k =>
+            {
+                using (var cmd = new NpgsqlCommand(
+                    "select coalesce(bool_or(p.prorettype = 'refcursor'::regtype), false) from pg_proc p join pg_namespace n on n.oid = p.pronamespace "
+                    + "where p.proname = @name and (n.nspname = @schema or (@schema = '' and n.nspname = any (current_schemas(false))))",
+                    connection.Inner, connection.CurrentTransaction?.Inner))
+                {
+                    cmd.Parameters.AddWithValue("name", sql.ProcedureName);
+                    cmd.Parameters.AddWithValue("schema", sql.ProcedureSchema);
+                    return (bool)Guard(() => cmd.ExecuteScalar());
+                }
+            });
+        }
+
+        /// <summary>Runs a function returning refcursors inside a transaction (cursors live only there; its own one
+        /// when none is open), fetches each cursor (FETCH ALL) into a table, and reads the tables as successive results.</summary>
+        private SqlDataReader RunCursors(TranslatedSql sql, bool closeConnection)
+        {
+            NpgsqlTransaction own = null;
+            if (connection.CurrentTransaction == null && System.Transactions.Transaction.Current == null)
+            {
+                own = connection.Inner.BeginTransaction();
+            }
+
+            var tables = new List<DataTable>();
+            try
+            {
+                var names = new List<string>();
+                using (var cmd = Build(sql, own))
+                using (var reader = Guard(() => cmd.ExecuteReader()))
+                {
+                    while (Guard(() => reader.Read()))
+                        if (!reader.IsDBNull(0)) names.Add(reader.GetString(0));
+                }
+
+                foreach (var name in names)
+                {
+                    using (var fetch = new NpgsqlCommand("FETCH ALL IN \"" + name.Replace("\"", "\"\"") + "\"", connection.Inner, own ?? connection.CurrentTransaction?.Inner) { CommandTimeout = CommandTimeout })
+                    using (var reader = Guard(() => fetch.ExecuteReader()))
+                    {
+                        var table = new DataTable();
+                        for (int i = 0; i < reader.FieldCount; i++)
+                        {
+                            string column = reader.GetName(i);
+                            while (table.Columns.Contains(column)) column += "_";
+                            table.Columns.Add(column, reader.GetFieldType(i));
+                        }
+
+                        var values = new object[reader.FieldCount];
+                        while (Guard(() => reader.Read()))
+                        {
+                            reader.GetValues(values);
+                            table.Rows.Add(values);
+                        }
+
+                        tables.Add(table);
+                    }
+                }
+
+                if (own != null) Guard(() => { own.Commit(); return 0; });
+            }
+            catch
+            {
+                if (own != null && !own.IsCompleted) own.Rollback();
+                throw;
+            }
+
+            if (tables.Count == 0) tables.Add(new DataTable());
+            return new SqlDataReader(connection, null, new DataTableReader(tables.ToArray()), closeConnection);
+        }
+
         private NpgsqlCommand Build(TranslatedSql sql, NpgsqlTransaction own)
         {
             if (connection == null) throw new InvalidOperationException("Connection property has not been initialized.");
+            if (connection.State != ConnectionState.Open) throw new InvalidOperationException("The connection is not open.");
             var tx = own ?? connection.CurrentTransaction?.Inner;
             var cmd = new NpgsqlCommand(sql.Text, connection.Inner, tx) { CommandTimeout = CommandTimeout };
             for (int k = 0; k < sql.ParameterNames.Count; k++)

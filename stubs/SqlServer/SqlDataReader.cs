@@ -1,59 +1,27 @@
 // SQL Server's replacement for this project, handing every statement on to PostgreSQL through Npgsql.
-// This file: SqlDataReader over Npgsql's reader. A procedure's refcursors (its several result sets)
-// are fetched one after another (FETCH ALL), so NextResult moves to the next one.
+// This file: SqlDataReader over Npgsql's reader (or over the fetched result sets of a procedure's refcursors).
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using Npgsql;
 
 namespace Stubs.SqlServer
 {
     public sealed class SqlDataReader : DbDataReader
     {
         private readonly SqlConnection connection;
-        private readonly NpgsqlCommand command;
-        private readonly NpgsqlTransaction own;
+        private readonly IDisposable command;
         private readonly bool closeConnection;
-        private readonly Queue<string> cursors = new Queue<string>();
-        private DbDataReader inner;
+        private readonly DbDataReader inner;
         private bool closed;
 
-        internal SqlDataReader(SqlConnection connection, NpgsqlCommand command, DbDataReader inner, NpgsqlTransaction own, bool closeConnection)
+        internal SqlDataReader(SqlConnection connection, IDisposable command, DbDataReader inner, bool closeConnection)
         {
             this.connection = connection;
             this.command = command;
             this.inner = inner;
-            this.own = own;
             this.closeConnection = closeConnection;
-            if (inner.FieldCount == 1 && inner.GetDataTypeName(0) == "refcursor")
-            {
-                try
-                {
-                    while (SqlCommand.Guard(() => inner.Read()))
-                        if (!inner.IsDBNull(0)) cursors.Enqueue(inner.GetString(0));
-                    inner.Dispose();
-                    this.inner = cursors.Count > 0 ? Fetch() : new DataTable().CreateDataReader();
-                }
-                catch
-                {
-                    Close();
-                    throw;
-                }
-            }
         }
-
-        private DbDataReader Fetch()
-        {
-            string name = cursors.Dequeue();
-            var fetch = new NpgsqlCommand("FETCH ALL IN \"" + name.Replace("\"", "\"\"") + "\"", connection.Inner, own ?? connection.CurrentTransaction?.Inner)
-            {
-                CommandTimeout = command.CommandTimeout
-            };
-            return SqlCommand.Guard(() => fetch.ExecuteReader());
-        }
-
         public override int Depth
         {
             get { return inner.Depth; }
@@ -96,13 +64,6 @@ namespace Stubs.SqlServer
 
         public override bool NextResult()
         {
-            if (cursors.Count > 0)
-            {
-                inner.Dispose();
-                inner = Fetch();
-                return true;
-            }
-
             return SqlCommand.Guard(() => inner.NextResult());
         }
 
@@ -113,11 +74,10 @@ namespace Stubs.SqlServer
             try
             {
                 inner.Dispose();
-                if (own != null && !own.IsCompleted) SqlCommand.Guard(() => { own.Commit(); return 0; });
             }
             finally
             {
-                command.Dispose();
+                command?.Dispose();
                 if (closeConnection) connection.Close();
             }
         }

@@ -19,6 +19,9 @@ namespace Stubs.SqlServer
 
         /// <summary>The first statement was a procedure call (exec / stored procedure).</summary>
         public bool IsProcedureCall;
+
+        /// <summary>The first statement's procedure: schema (or empty) and name, as PostgreSQL folds them.</summary>
+        public string ProcedureSchema = string.Empty, ProcedureName = string.Empty;
     }
 
     internal static class TSqlTranslator
@@ -94,8 +97,9 @@ namespace Stubs.SqlServer
             LikeEscapes(t);
             InsertInto(t);
             SplitStatements(t);
-            result.IsProcedureCall = ExecCalls(t);
+            result.IsProcedureCall = ExecCalls(t, result);
             Top(t);
+            TableParameters(t);
             Parameters(t, result.ParameterNames);
             result.Text = string.Concat(t.Select(x => x.Text));
             return result;
@@ -474,7 +478,7 @@ namespace Stubs.SqlServer
         }
 
         // exec [S].[P] @a = @p0, @b = 1 -> select * from "s"."p"("a" => @p0, "b" => 1); positional stays positional.
-        private static bool ExecCalls(List<Tok> t)
+        private static bool ExecCalls(List<Tok> t, TranslatedSql result)
         {
             bool first = true, firstIsCall = false;
             for (int i = 0; i < t.Count; i++)
@@ -526,7 +530,14 @@ namespace Stubs.SqlServer
                     var call = Tokenize("select * from " + name + "(" + string.Join(", ", args) + ")");
                     t.RemoveRange(i, last - i + 1);
                     t.InsertRange(i, call);
-                    if (first) firstIsCall = true;
+                    if (first)
+                    {
+                        firstIsCall = true;
+                        var parts = name.ToString().Split('.').Select(x => x.Trim('"')).ToArray();
+                        result.ProcedureName = parts[parts.Length - 1];
+                        result.ProcedureSchema = parts.Length > 1 ? parts[parts.Length - 2] : string.Empty;
+                    }
+
                     i += call.Count - 1;
                 }
 
@@ -592,6 +603,30 @@ namespace Stubs.SqlServer
                 ins.AddRange(countToks);
                 ins.Add(new Tok(K.Space, " "));
                 t.InsertRange(j, ins);
+            }
+        }
+
+        private static readonly HashSet<string> AfterTable = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "on", "where", "join", "inner", "left", "right", "full", "cross", "group", "order", "union", "except",
+            "intersect", "having", "limit", "outer"
+        };
+
+        // A table-valued parameter used as a table ([Ncc].[IntArray], column ID): FROM/JOIN @ids [alias]
+        // -> FROM/JOIN unnest(@ids) alias("id").
+        private static void TableParameters(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (t[i].Kind != K.Param || !(Get(t, Prev(t, i)).Is("from") || Get(t, Prev(t, i)).Is("join"))) continue;
+                int a = Next(t, i);
+                if (Get(t, a).Is("as")) a = Next(t, a);
+                bool aliased = Get(t, a).Kind == K.Word && !AfterTable.Contains(t[a].Text) || Get(t, a).Kind == K.Quoted;
+                string alias = aliased ? t[a].Text : "\"" + t[i].Text.Substring(1).ToLowerInvariant() + "\"";
+                if (aliased) Remove(t, i + 1, a);
+                t.Insert(i + 1, new Tok(K.Op, ") " + alias + "(\"id\") "));
+                t.Insert(i, new Tok(K.Op, "unnest("));
+                i += 2;
             }
         }
 
