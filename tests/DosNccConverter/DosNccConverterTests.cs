@@ -141,7 +141,7 @@ namespace Lantevan.WinNcc.Tests.DosNccConverter
             NLog.Config.SimpleConfigurator.ConfigureForTargetLogging(log, NLog.LogLevel.Error);
             try
             {
-                // Без БД каждый узел дает в журнал одну ошибку: репозиторий для него не создается.
+                // Узла нет: каждый узел дает в журнал одну ошибку (без БД репозиторий не создается, с БД узел не найден).
                 converter.DoWork();
             }
             finally
@@ -149,7 +149,7 @@ namespace Lantevan.WinNcc.Tests.DosNccConverter
                 NLog.LogManager.Configuration = saved;
             }
 
-            Assert.Equal(2, log.Logs.Count(l => l.Contains("IpLirConverter.ProcessNetworkNode")));
+            Assert.Equal(2, log.Logs.Count(l => l.Contains("IpLirConverter.ProcessNetworkNode") && !l.Contains("GetNodeByNetworkAddress")));
         }
 
         [Fact]

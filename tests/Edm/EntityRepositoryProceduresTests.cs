@@ -37,6 +37,8 @@ namespace Lantevan.WinNcc.Tests.Edm
             ServiceLocator.Current.RegisterInstance(connectionFactory, new ContainerControlledLifetimeManager());
             ServiceLocator.Current.RegisterType<IMainEventListener, FakeMainEventListener>();
             ServiceLocator.Current.RegisterType<IEventsCache, EventsCache>();
+            // Other test classes register made-up tables in the process-wide id generator; only the server's own count here.
+            ((System.Collections.IDictionary)typeof(EntityIdGenerator).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             typeof(ServiceLocatorManager).GetMethod("ConfigureEntityIdGenerator", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { connectionFactory });
             SessionFactory.Initialize(connectionFactory);
