@@ -12,33 +12,6 @@
 -- Objects exported to a trusted network are the own network's objects listed in ncc.exportedobject
 -- for that network (Network.AddToExport). Numbers written with {n:X4} are returned as integer.
 
--- Tables that only these procedures use and that no map names.
--- Legacy collectives: a user of another network linked to a division of the own network is
--- registered on the division's nodes; the collective made for that is kept here beside the
--- division's collective it came from (LinksConverterBase.CreateLegacyCollectives, ImportDataLoader).
-create table if not exists ncc.collective_collective
-(
-    collectiveid integer not null,
-    legacycollectiveid integer not null,
-    primary key (collectiveid, legacycollectiveid)
-);
-alter table ncc.collective_collective owner to winncc;
-
--- The maintenance of DatabaseManager connects as NccBackup: ANALYZE and REINDEX need the tables'
--- owner, CHECKPOINT the pg_checkpoint role.
-do $$
-begin
-    if exists (select 1 from pg_roles where rolname = 'NccBackup') then
-        begin
-            execute 'grant winncc to "NccBackup"';
-            execute 'grant pg_checkpoint to "NccBackup"';
-        exception when insufficient_privilege then
-            raise notice 'NccBackup keeps its rights: the script runs without the right to grant them';
-        end;
-    end if;
-end
-$$;
-
 ------------------------------------------------------------------------------------------------
 -- [Export]
 ------------------------------------------------------------------------------------------------
@@ -556,19 +529,22 @@ begin
 end
 $$;
 
--- Legacy collectives: the collective type and network of the object registered by it, and its id.
+-- Legacy collectives: the collectives of objects of other networks that a legacy collective link
+-- (ncc.collective_collective) joins with a collective of the own network; for each, the collective
+-- type and network number of its object, and its id.
 create or replace function import.usp_getlegacycollectivesfornetwork()
 returns table("CollectiveTypeIdentifier" integer, "CollectiveIdentifier" integer, "NetworkNumber" integer)
 language plpgsql
 as $$
 begin
     return query
-    select coalesce(lo.collectivetypeidentifier, 0)::integer, c.id::integer, n.number::integer
+    select distinct coalesce(lo.collectivetypeidentifier, 0)::integer, c.id::integer, n.number::integer
     from ncc.collective_collective cc
-    join ncc.collective c on c.id = cc.legacycollectiveid
+    join ncc.collective c on c.id in (cc.collective1id, cc.collective2id)
     join ncc.linkablenetworkobject lo on lo.id = c.linkablenetworkobjectid
     join ncc.networkobject o on o.id = lo.id
-    join ncc.network n on n.id = o.networkid;
+    join ncc.network n on n.id = o.networkid
+    where n.isownnetwork = false;
 end
 $$;
 
@@ -707,7 +683,7 @@ begin
     select trim(b.id_app)::varchar, trim(b.id_no)::varchar, nullif(trim(b.banktype::varchar), '')::varchar,
            nullif(trim(p.param1::varchar), '')::varchar, nullif(trim(p.param2::varchar), '')::varchar
     from import.banclir b
-    left join import.appparam p on upper(trim(p.id_app)) = upper(trim(b.id_app)) and upper(trim(p.id_no)) = upper(trim(b.id_no))
+    left join import.appparam p on upper(trim(p.app_id)) = upper(trim(b.id_app)) and upper(trim(p.node_id)) = upper(trim(b.id_no))
     order by 1, 2;
 end
 $$;
@@ -734,43 +710,27 @@ begin
 end
 $$;
 
--- A legacy collective: a user of another network linked with a division of the own network is
--- registered (switched on) on every node the division is registered on; each new collective is
--- recorded against the division's collective. Either argument may be the division.
+-- Legacy collective links (LinksConverterBase.CreateLegacyCollectives, called for an allowed link
+-- in which one side is a division of the own network): every collective of the first object is
+-- linked with every collective of the second on another node, unless the pair is linked already.
 create or replace function ncc.usp_collective_legacycollective_create(firstlinkablenetworkobjectid integer,
                                                                       secondlinkablenetworkobjectid integer)
 returns integer
 language plpgsql
 as $$
 declare
-    v_divisionid integer;
-    v_userid integer;
-    dc record;
-    newid integer;
-    added integer := 0;
+    added integer;
 begin
-    if exists (select 1 from ncc.division d where d.id = firstlinkablenetworkobjectid) then
-        v_divisionid := firstlinkablenetworkobjectid;
-        v_userid := secondlinkablenetworkobjectid;
-    elsif exists (select 1 from ncc.division d where d.id = secondlinkablenetworkobjectid) then
-        v_divisionid := secondlinkablenetworkobjectid;
-        v_userid := firstlinkablenetworkobjectid;
-    else
-        return 0;
-    end if;
-
-    for dc in
-        select c.id, c.networknodeid from ncc.collective c
-        where c.linkablenetworkobjectid = v_divisionid
-          and not exists (select 1 from ncc.collective x
-                          where x.linkablenetworkobjectid = v_userid and x.networknodeid = c.networknodeid)
-    loop
-        select coalesce(max(c.id), 0) + 1 into newid from ncc.collective c;
-        insert into ncc.collective (id, ison, networknodeid, linkablenetworkobjectid)
-        values (newid, true, dc.networknodeid, v_userid);
-        insert into ncc.collective_collective (collectiveid, legacycollectiveid) values (dc.id, newid);
-        added := added + 1;
-    end loop;
+    insert into ncc.collective_collective (collective1id, collective2id)
+    select c1.id, c2.id
+    from ncc.collective c1
+    join ncc.collective c2 on c2.linkablenetworkobjectid = usp_collective_legacycollective_create.secondlinkablenetworkobjectid
+    where c1.linkablenetworkobjectid = usp_collective_legacycollective_create.firstlinkablenetworkobjectid
+      and c1.networknodeid <> c2.networknodeid
+      and not exists (select 1 from ncc.collective_collective x
+                      where (x.collective1id = c1.id and x.collective2id = c2.id)
+                         or (x.collective1id = c2.id and x.collective2id = c1.id));
+    get diagnostics added = row_count;
     return added;
 end
 $$;
