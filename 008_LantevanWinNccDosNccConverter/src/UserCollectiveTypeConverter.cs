@@ -28,19 +28,18 @@ namespace Lantevan.WinNcc.DosNccConverter
             // Only groups with exactly one distinct user are taken, and only that user's
             // main-membership rows.
             const string cmd = @"
-declare @ug table(Id_UG nvarchar(8) primary key)
-insert into @ug
+with ug as (
 	--находим идентификторы ТК, на которых зарегистрирован 1 пользователь
     select Id_UG 
     from (select distinct Id_UG, Id_Abn from [Import].UserList) AS AbnUG 
     group by Id_UG
 	having COUNT(*) = 1
-
+)
 -- берем пользователей, которые не входят в ГП и у которых есть главный коллектив
 select distinct ul.Id_UG, UL.Id_Abn 
 from [Import].UserList AS ul 
-join @ug as ug on ug.Id_UG = ul.Id_UG
-where ul.Main = 1";
+join ug on ug.Id_UG = ul.Id_UG
+where ul.Main = '1'";
             var users = new List<UserCollectiveInfo>();
             using (var connection = OpenConnection())
             using (var command = SqlHelper.CreateCommandWithSpecificTimeout(connection, 600))

@@ -62,11 +62,10 @@ namespace Lantevan.WinNcc.Communication.Server
 
                 var command = connection.CreateCommand();
                 command.CommandTimeout = connectTimeout;
-                command.CommandType = CommandType.StoredProcedure;
-                command.CommandText = "sp_MSforeachtable";
-                // sp_MSforeachtable replaces '?' with each table name, so statistics are updated
-                // table by table.
-                command.Parameters.AddWithValue("@command1", "print '?' UPDATE STATISTICS ?");
+                command.CommandType = CommandType.Text;
+                // PostgreSQL's ANALYZE updates the statistics of every table of the database,
+                // table by table, as sp_MSforeachtable with UPDATE STATISTICS did on SQL Server.
+                command.CommandText = "ANALYZE";
                 command.ExecuteNonQuery();
             }
         }
@@ -80,7 +79,9 @@ namespace Lantevan.WinNcc.Communication.Server
                 var command = connection.CreateCommand();
                 command.CommandTimeout = connectTimeout;
                 command.CommandType = CommandType.Text;
-                command.CommandText = "exec sp_filestream_force_garbage_collection";
+                // PostgreSQL has no FILESTREAM: the binary contents (the GuidValue tables) are
+                // bytea columns, whose freed space VACUUM reclaims.
+                command.CommandText = "VACUUM journal.enveloperecordcontent, journal.networknodekeysbinary";
                 command.ExecuteNonQuery();
             }
         }
@@ -94,9 +95,9 @@ namespace Lantevan.WinNcc.Communication.Server
                 var command = connection.CreateCommand();
                 command.CommandTimeout = connectTimeout;
                 command.CommandType = CommandType.Text;
-                // File id 2 is shrunk to a target size of 1 MB; the CHECKPOINT runs first in the
-                // same batch.
-                command.CommandText = "CHECKPOINT DBCC SHRINKFILE (2, 1) WITH NO_INFOMSGS";
+                // File id 2 (the log) was shrunk after a CHECKPOINT; PostgreSQL recycles its
+                // write-ahead log at a checkpoint, so the CHECKPOINT alone is kept.
+                command.CommandText = "CHECKPOINT";
                 command.ExecuteNonQuery();
             }
         }
