@@ -12,6 +12,7 @@ namespace Lantevan.WinNcc.Tests.DosNccConverter
     using Lantevan.WinNcc.DosNccConverter;
     using Lantevan.WinNcc.DosNccConverter.DosNccParadoxReader;
     using Lantevan.WinNcc.DosNccConverter.ParadoxReader;
+    using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.EventHandling.Common;
     using Lantevan.WinNcc.Licensing;
     using Xunit;
@@ -177,6 +178,72 @@ namespace Lantevan.WinNcc.Tests.DosNccConverter
             Directory.CreateDirectory(Path.Combine(folder, "IMPORT"));
 
             Assert.Throws<DosConverterException>(() => new DbConverter("metadata=x;provider=System.Data.SqlClient;provider connection string=\"\"", folder));
+        }
+
+        [Fact]
+        public void DosNccTablesLoadIntoTheImportTablesAndTheStepStopsAtTheLicence()
+        {
+            // The mandatory DOS NCC tables (Paradox 3.5) and the task parameters; one node, one user, one task.
+            WriteTable("NodeName", 4, new[] { Field("Name", ParadoxFieldTypes.Alpha, 10), Field("On", ParadoxFieldTypes.Alpha, 1), Field("Type", ParadoxFieldTypes.Alpha, 1),
+                Field("N_Address_8", ParadoxFieldTypes.Alpha, 16), Field("Ident_2", ParadoxFieldTypes.Alpha, 8) }, 1,
+                new[] { new[] { Record(Alpha("Коорд 1", 10), Alpha("1", 1), Alpha("S", 1), Alpha("0000000100010000", 16), Alpha("00010001", 8)) } }, new ushort[] { 0 });
+            WriteTable("UserList", 4, new[] { Field("Id_Abn", ParadoxFieldTypes.Alpha, 8), Field("Id_UG", ParadoxFieldTypes.Alpha, 8), Field("Id_NO", ParadoxFieldTypes.Alpha, 8),
+                Field("Main", ParadoxFieldTypes.Alpha, 1), Field("Open", ParadoxFieldTypes.Alpha, 1) }, 1,
+                new[] { new[] { Record(Alpha("00010021", 8), Alpha("00010021", 8), Alpha("00010001", 8), Alpha("1", 1), Alpha("1", 1)) } }, new ushort[] { 0 });
+            WriteTable("ABONAME", 4, new[] { Field("Id_Abn", ParadoxFieldTypes.Alpha, 8), Field("Name_Abn", ParadoxFieldTypes.Alpha, 10) }, 1,
+                new[] { new[] { Record(Alpha("00010021", 8), Alpha("Абонент", 10)) } }, new ushort[] { 0 });
+            WriteTable("UserName", 4, new[] { Field("Name_UG", ParadoxFieldTypes.Alpha, 10), Field("Id_UG", ParadoxFieldTypes.Alpha, 8), Field("Id_NO", ParadoxFieldTypes.Alpha, 8),
+                Field("Type_NO", ParadoxFieldTypes.Alpha, 1) }, 1,
+                new[] { new[] { Record(Alpha("Абонент", 10), Alpha("00010021", 8), Alpha("00010001", 8), Alpha("S", 1)) } }, new ushort[] { 0 });
+            WriteTable("BanClir", 4, new[] { Field("Id_App", ParadoxFieldTypes.Alpha, 4), Field("Id_NO", ParadoxFieldTypes.Alpha, 8), Field("BankType", ParadoxFieldTypes.Alpha, 1) }, 1,
+                new[] { new[] { Record(Alpha("0017", 4), Alpha("00010001", 8), Alpha("A", 1)) } }, new ushort[] { 0 });
+            WriteTable("APPPARAM", 4, new[] { Field("App_ID", ParadoxFieldTypes.Alpha, 4), Field("Node_ID", ParadoxFieldTypes.Alpha, 8), Field("Param1", ParadoxFieldTypes.Alpha, 10) }, 1,
+                new[] { new[] { Record(Alpha("0017", 4), Alpha("00010001", 8), Alpha("10.0.0.1", 10)) } }, new ushort[] { 0 });
+            WriteTable("NodeGrp", 4, new[] { Field("IdGroup", ParadoxFieldTypes.Alpha, 8), Field("IdElement", ParadoxFieldTypes.Alpha, 8), Field("TypElement", ParadoxFieldTypes.Alpha, 1) }, 1,
+                new[] { new byte[0][] }, new ushort[] { 0 });
+            WriteTable("SRV_CLNT", 4, new[] { Field("ID_SRV", ParadoxFieldTypes.Alpha, 8), Field("ID_CLNT", ParadoxFieldTypes.Alpha, 8), Field("App_ID", ParadoxFieldTypes.Alpha, 4) }, 1,
+                new[] { new byte[0][] }, new ushort[] { 0 });
+            var db = System.Configuration.ConfigurationManager.ConnectionStrings["WinNccContext"].ConnectionString;
+            var step = new TempDataLoadingStep("metadata=res://*/WinNccModel.csdl;provider=System.Data.SqlClient;provider connection string=\"" + db + "\"", folder, new LicenseContainer());
+            var messages = new List<MessageEventArgs>();
+            step.ConvertorMessageGenerated += (sender, e) => messages.Add(e);
+            try
+            {
+                step.DoWork();
+
+                // No licence here: the step stops after the tables, before the links of the own network.
+                Assert.False(step.ShouldContinue());
+                Assert.Equal(ConverterMessageType.Error, Assert.Single(messages).MessageType);
+                var tasks = Read(db, "EXEC [Import].[usp_GetAppliedTasksFromImport]", "app_id", "node_id", "BankType", "Param1", "Param2");
+                Assert.Equal(new[] { "0017|00010001|A|10.0.0.1|" }, tasks);
+                Assert.Equal(new[] { "Коорд 1|1|S|0000000100010000|00010001" }, Read(db, "SELECT * FROM [Import].NODENAME WHERE [On] = '1' And Type = 'S'", "Name", "On", "Type", "N_Address_8", "Ident_2"));
+                Assert.Equal(new[] { "00010021|Абонент" }, Read(db, "SELECT * FROM [Import].Aboname", "Id_Abn", "Name_Abn"));
+            }
+            finally
+            {
+                Read(db, "EXEC [Import].CleanImportTables");
+            }
+
+            Assert.Empty(Read(db, "SELECT * FROM [Import].UserList", "Id_Abn"));
+        }
+
+        private static List<string> Read(string db, string sql, params string[] columns)
+        {
+            var rows = new List<string>();
+            using (var connection = new SqlConnection(db))
+            using (var command = new SqlCommand(sql, connection))
+            {
+                connection.Open();
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        rows.Add(string.Join("|", columns.Select(c => reader.IsDBNull(reader.GetOrdinal(c)) ? string.Empty : reader.GetString(reader.GetOrdinal(c)))));
+                    }
+                }
+            }
+
+            return rows;
         }
 
         private static List<string> Parse(string pattern, Func<string, string> convertLine, string content)
