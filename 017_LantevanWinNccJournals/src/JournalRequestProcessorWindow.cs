@@ -56,7 +56,8 @@ namespace Lantevan.WinNcc.Journals
 			// Single quotes are doubled because the property name is placed inside a quoted XQuery
 			// literal.
 			var escapedPropertyName = propertyName == null ? null : propertyName.Replace("'", "''");
-			var columnName = string.Format("{0}.value('({1}/{2}/@Value)[1]', '{3}')", xmlFieldName, RootName, escapedPropertyName, propertyType);
+			// Ported to PostgreSQL: xml.value('(Root/Prop/@Value)[1]', 'type') is the first node of xpath(), cast to the type.
+			var columnName = string.Format("cast(cast((xpath('/{1}/{2}/@Value', {0}))[1] as text) as {3})", xmlFieldName, RootName, escapedPropertyName, propertyType);
 			var clause = GenerateConditionClause(columnName, propertyName, propertyValue, out parametersToAdd);
 
 			queryString.Append(string.Format("({0})", clause));
@@ -70,23 +71,36 @@ namespace Lantevan.WinNcc.Journals
 
 		/// <summary>
 		/// The type chosen here sets how the XML attribute is cast before comparison: strings
-		/// become Nvarchar(max), date ranges become DateTime, and other values take the type
+		/// become text, date ranges become timestamp, and other values take the type
 		/// SqlParameter infers.
 		/// </summary>
 		private string GetSqlTypeForProperty(object propertyValue)
 		{
 			if (propertyValue is string)
 			{
-				return "Nvarchar(max)";
+				return "text";
 			}
 			if (propertyValue is Tuple<DateTime, DateTime>)
 			{
-				return SqlDbType.DateTime.ToString();
+				return "timestamp";
 			}
 
 			SqlParameter parameter = new SqlParameter(string.Empty, propertyValue);
 
-			return parameter.SqlDbType.ToString();
+			// PostgreSQL's names for the types SqlParameter infers.
+			switch (parameter.SqlDbType)
+			{
+				case SqlDbType.Int: return "integer";
+				case SqlDbType.BigInt: return "bigint";
+				case SqlDbType.SmallInt:
+				case SqlDbType.TinyInt: return "smallint";
+				case SqlDbType.Bit: return "boolean";
+				case SqlDbType.DateTime: return "timestamp";
+				case SqlDbType.Decimal: return "numeric";
+				case SqlDbType.Float: return "double precision";
+				case SqlDbType.UniqueIdentifier: return "uuid";
+				default: return "text";
+			}
 		}
 	}
 

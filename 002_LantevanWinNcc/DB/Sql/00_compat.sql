@@ -25,18 +25,3 @@ create operator public.<> (leftarg = integer, rightarg = boolean, function = pub
 
 -- T-SQL's string +.
 create operator public.+ (leftarg = text, rightarg = text, function = pg_catalog.textcat);
-
--- DirectoriesPipeline.InitializeBatchSize sizes its batches from SQL Server's partition statistics:
--- `select sum (row_count) from sys.dm_db_partition_stats where object_id in (object_id('[Ncc].[...]'), ...)
---  and index_id=0 or index_id=1`. Here every table is one partition with index_id 1; row_count is an
--- integer so that sum() gives a bigint, as the caller reads a long.
-create schema if not exists sys;
-
-create or replace function public.object_id(name text) returns oid
-    language sql stable as $$ select to_regclass(lower(replace(replace(name, '[', ''), ']', '')))::oid $$;
-
-create view sys.dm_db_partition_stats as
-select c.oid as object_id, 1 as index_id, greatest(c.reltuples, 0)::integer as row_count
-from pg_catalog.pg_class c
-join pg_catalog.pg_namespace n on n.oid = c.relnamespace
-where c.relkind in ('r', 'p') and n.nspname not in ('pg_catalog', 'information_schema');

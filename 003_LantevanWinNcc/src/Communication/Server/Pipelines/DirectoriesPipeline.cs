@@ -311,9 +311,12 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         {
             using (IEntityRepository entityRepository = ServiceLocator.Current.Resolve<IEntityRepository>())
             {
-                // Sums rows of two link tables as a size measure; by precedence, the trailing "or
-                // index_id=1" is not limited to those two tables.
-                string query = "select sum (row_count) from sys.dm_db_partition_stats where object_id in (object_id('[Ncc].[NetworkNode_NetworkNode]'), object_id('[Ncc].[Collective_Collective]')) and index_id=0 or index_id=1";
+                // Sums rows of two link tables as a size measure, from the server's row statistics.
+                // Ported to PostgreSQL: pg_class.reltuples for sys.dm_db_partition_stats.row_count and
+                // to_regclass for object_id(); PostgreSQL tables are heaps (SQL Server's index_id 0, no
+                // clustered index_id 1), so the condition keeps the two tables. No "::" (NHibernate
+                // reads ":name" as a parameter).
+                string query = "select cast(sum(greatest(c.reltuples, 0)) as bigint) from pg_catalog.pg_class c where c.oid in (to_regclass('ncc.networknode_networknode'), to_regclass('ncc.collective_collective'))";
                 long countNodes = entityRepository.ExecuteStoreQueryUnique<long>(query);
 
                 // Large databases get fewer parallel batches (at most 10) and batches of at most 5
