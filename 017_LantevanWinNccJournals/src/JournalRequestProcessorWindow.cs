@@ -56,8 +56,9 @@ namespace Lantevan.WinNcc.Journals
 			// Single quotes are doubled because the property name is placed inside a quoted XQuery
 			// literal.
 			var escapedPropertyName = propertyName == null ? null : propertyName.Replace("'", "''");
-			// Ported to PostgreSQL: xml.value('(Root/Prop/@Value)[1]', 'type') is the first node of xpath(), cast to the type.
-			var columnName = string.Format("cast(cast((xpath('/{1}/{2}/@Value', {0}))[1] as text) as {3})", xmlFieldName, RootName, escapedPropertyName, propertyType);
+			// Ported to PostgreSQL: xml.value('(Root/Prop/@Value)[1]', 'type') is xpath() of the same first node, cast to
+			// the type (no subscript outside the literal: the stand-in reads [1] as a bracketed name).
+			var columnName = string.Format("cast(nullif(array_to_string(xpath('(/{1}/{2}/@Value)[1]', {0}), ''), '') as {3})", xmlFieldName, RootName, escapedPropertyName, propertyType);
 			var clause = GenerateConditionClause(columnName, propertyName, propertyValue, out parametersToAdd);
 
 			queryString.Append(string.Format("({0})", clause));
