@@ -20,27 +20,13 @@ namespace Lantevan.WinNcc.Tests.Edm
     /// </summary>
     public class DatabaseTests
     {
-        private static readonly string ConnectionString =
-            ConfigurationManager.ConnectionStrings["WinNccContext"]?.ConnectionString
-            ?? "Data Source=localhost;Initial Catalog=WinNcc;User ID=winncc;Password=winncc";
+        private static readonly string ConnectionString = TestDatabase.ConnectionString;
 
-        static DatabaseTests()
+        public DatabaseTests()
         {
             using (Outside())
             {
-                // As ServiceLocatorManager.Initialize sets up the sessions (its id tables, repository, state managers, listener, events cache).
-                var connectionFactory = new ConnectionFactory(ConnectionString);
-                // Other test classes register made-up tables in the process-wide id generator; only the server's own count here.
-                ((System.Collections.IDictionary)typeof(EntityIdGenerator).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-                foreach (var step in new[] { "ConfigureEntityIdGenerator", "ConfigureRepository", "LoadStateManages" })
-                {
-                    var method = typeof(ServiceLocatorManager).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Static);
-                    method.Invoke(null, method.GetParameters().Length == 0 ? null : new object[] { connectionFactory });
-                }
-
-                ServiceLocator.Current.RegisterType<IMainEventListener, MainEventListener>();
-                ServiceLocator.Current.RegisterType<IEventsCache, EventsCache>();
-                SessionFactory.Initialize(connectionFactory);
+                TestDatabase.InitializeSessions();
             }
         }
 

@@ -30,19 +30,7 @@ namespace Lantevan.WinNcc.Tests.Edm
 
         public EntityRepositoryProceduresTests()
         {
-            // What the server's start registers for sessions (021 ServiceLocatorManager), without its events.
-            var connectionString = ConfigurationManager.ConnectionStrings["WinNccContext"]?.ConnectionString
-                ?? "Data Source=localhost;Initial Catalog=WinNcc;User ID=winncc;Password=winncc";
-            var connectionFactory = new ConnectionFactory(connectionString);
-            ServiceLocator.Current.RegisterInstance(connectionFactory, new ContainerControlledLifetimeManager());
-            ServiceLocator.Current.RegisterType<IMainEventListener, FakeMainEventListener>();
-            ServiceLocator.Current.RegisterType<IEventsCache, EventsCache>();
-            // Other test classes register made-up tables in the process-wide id generator; only the server's own count here.
-            ((System.Collections.IDictionary)typeof(EntityIdGenerator).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            typeof(ServiceLocatorManager).GetMethod("ConfigureEntityIdGenerator", BindingFlags.NonPublic | BindingFlags.Static)
-                .Invoke(null, new object[] { connectionFactory });
-            SessionFactory.Initialize(connectionFactory);
-
+            TestDatabase.InitializeSessions();
             session = SessionFactory.OpenSession();
             transaction = session.BeginTransaction();
             repository = new EntityRepository(new UnitOfWork(session));

@@ -151,15 +151,7 @@ insert into ncc.networknode_networknode (id, networknode1id, networknode2id, lin
 
         private static IEnumerable<Lantevan.WinNcc.Contracts.Dto.ConflictDto> GetConflicts()
         {
-            var register = typeof(EntityIdGenerator).GetMethod("Register");
-            foreach (var type in typeof(EntityKeyObject).Assembly.GetTypes().Where(t => typeof(EntityKeyObject).IsAssignableFrom(t) && !t.ContainsGenericParameters))
-            {
-                register.MakeGenericMethod(type).Invoke(null, new object[] { "[Ncc].[" + type.Name + "]" });
-            }
-
-            // The converter's registration (021 ServiceLocatorManager): no event listener behind the session.
-            ServiceLocator.Current.RegisterType<IMainEventListener, FakeMainEventListener>();
-            SessionFactory.Initialize(new ConnectionFactory(Db));
+            TestDatabase.InitializeSessions();
             using (var unitOfWork = new UnitOfWork(new EventsCache()))
             {
                 return new ConflictsLoader(new EntityRepository(unitOfWork)).GetConflicts().ToList();

@@ -1,0 +1,44 @@
+namespace Lantevan.WinNcc.Tests
+{
+    using System.Collections;
+    using System.Configuration;
+    using System.Reflection;
+    using Lantevan.WinNcc.Edm;
+    using Lantevan.WinNcc.Edm.Connections;
+    using Lantevan.WinNcc.EventHandling.Common;
+    using Lantevan.WinNcc.ServerDependencies;
+    using Lantevan.WinNcc.ServiceLocation;
+    using Unity;
+
+    /// <summary>
+    /// The database of the tests (tests/App.config's WinNccContext; `create-database.sh` makes it).
+    /// </summary>
+    internal static class TestDatabase
+    {
+        public static readonly string ConnectionString =
+            ConfigurationManager.ConnectionStrings["WinNccContext"]?.ConnectionString
+            ?? "Data Source=localhost;Initial Catalog=WinNcc;User ID=winncc;Password=winncc";
+
+        /// <summary>
+        /// Sets up sessions as ServiceLocatorManager.Initialize does at the server's start (its id tables, repository,
+        /// state managers, listener, events cache, session factory). Other test classes register made-up tables in the
+        /// process-wide id generator and build session factories of their own: those are dropped first.
+        /// </summary>
+        public static ConnectionFactory InitializeSessions()
+        {
+            var connectionFactory = new ConnectionFactory(ConnectionString);
+            ((IDictionary)typeof(EntityIdGenerator).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            foreach (var step in new[] { "ConfigureEntityIdGenerator", "ConfigureRepository", "LoadStateManages" })
+            {
+                var method = typeof(ServiceLocatorManager).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Static);
+                method.Invoke(null, method.GetParameters().Length == 0 ? null : new object[] { connectionFactory });
+            }
+
+            ServiceLocator.Current.RegisterInstance(connectionFactory);
+            ServiceLocator.Current.RegisterType<IMainEventListener, MainEventListener>();
+            ServiceLocator.Current.RegisterType<IEventsCache, EventsCache>();
+            SessionFactory.Initialize(connectionFactory);
+            return connectionFactory;
+        }
+    }
+}
