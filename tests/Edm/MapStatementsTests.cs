@@ -1,6 +1,7 @@
 namespace Lantevan.WinNcc.Tests.Edm
 {
     using System;
+    using System.Reflection;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Edm;
     using NHibernate;
@@ -80,6 +81,89 @@ namespace Lantevan.WinNcc.Tests.Edm
             Assert.Equal(0, db.Scalar("select count(*) from ncc.networknode_networknode where id = @p0", linkAw));
             Assert.Equal(0, db.Scalar("select count(*) from ncc.networkobject where id = @p0", w));
             Assert.Equal(1, db.Scalar("select count(*) from ncc.networknode_networknode where id = @p0", linkAb));
+        }
+
+        [Fact]
+        public void UserAndDivisionLinksRegistrationsAndCollectivesAreSavedChangedAndDeleted()
+        {
+            int own = db.Network(true);
+            int trusted = db.Network(false);
+            int a = db.Coordinator(own, "A");
+            int b = db.Coordinator(trusted, "B");
+            int u1 = db.User(own, "U1");
+            int u2 = db.User(trusted, "U2");
+            int d = db.Division(trusted, "D");
+            db.Register(u1, a);
+            db.Register(u2, b);
+            EdmDatabase.StartIdGenerator();
+
+            int usersLink, divisionLink, registration, collective;
+            using (var unitOfWork = UnitOfWork.CreateWithoutEvents())
+            {
+                var repository = new EntityRepository(unitOfWork);
+                var user1 = repository.GetById<User>(u1);
+                var user2 = repository.GetById<User>(u2);
+                var division = repository.GetById<Division>(d);
+                var link = new UsersLink(user2, user1, repository, LinkStatus.EnabledInTrustedNetwork);
+                var userDivisionLink = new UserDivisionLink(LinkStatus.DisabledInTrustedNetwork, user1, division);
+                var userDivisionRegistration = new UserDivisionRegistration(true, user2, division);
+                // CollectiveFactory also recalculates key information through EntityRepository.5's procedures; the
+                // collective alone is made with its own constructor.
+                var divisionOnNode = (Collective)Activator.CreateInstance(
+                    typeof(Collective), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { division, repository.GetById<Coordinator>(b), false }, null);
+                repository.Add(link);
+                repository.Add(userDivisionLink);
+                repository.Add(userDivisionRegistration);
+                repository.Add(divisionOnNode);
+                repository.Save();
+                usersLink = link.Id;
+                divisionLink = userDivisionLink.Id;
+                registration = userDivisionRegistration.Id;
+                collective = divisionOnNode.Id;
+            }
+
+            Assert.Equal(1, db.Scalar("select count(*) from ncc.user_user_link where id = @p0 and user1id = @p1 and user2id = @p2 and linkstatusid = 3", usersLink, u1, u2));
+            Assert.Equal(1, db.Scalar("select count(*) from ncc.user_division_link where id = @p0 and userid = @p1 and divisionid = @p2 and objectlinkstateid = 1", divisionLink, u1, d));
+            Assert.Equal(1, db.Scalar("select count(*) from ncc.user_division_registration where id = @p0 and userid = @p1 and divisionid = @p2 and isopen", registration, u2, d));
+            Assert.Equal(1, db.Scalar("select count(*) from ncc.collective where id = @p0 and networknodeid = @p1 and linkablenetworkobjectid = @p2 and not ison", collective, b, d));
+
+            using (var unitOfWork = UnitOfWork.CreateWithoutEvents())
+            {
+                var repository = new EntityRepository(unitOfWork);
+                repository.GetById<UsersLink>(usersLink).LinkStatus = LinkStatus.Enabled;
+                repository.GetById<UserDivisionLink>(divisionLink).LinkStatus = LinkStatus.EnabledInOwnNetwork;
+                repository.Save();
+            }
+
+            Assert.Equal(0, db.Scalar("select linkstatusid from ncc.user_user_link where id = @p0", usersLink));
+            Assert.Equal(4, db.Scalar("select objectlinkstateid from ncc.user_division_link where id = @p0", divisionLink));
+
+            using (var unitOfWork = UnitOfWork.CreateWithoutEvents())
+            {
+                var repository = new EntityRepository(unitOfWork);
+                repository.Delete(repository.GetById<UsersLink>(usersLink));
+                repository.Delete(repository.GetById<UserDivisionLink>(divisionLink));
+                repository.Delete(repository.GetById<Collective>(collective));
+                repository.Save();
+            }
+
+            Assert.Equal(0, db.Scalar("select count(*) from ncc.user_user_link where id = @p0", usersLink));
+            Assert.Equal(0, db.Scalar("select count(*) from ncc.user_division_link where id = @p0", divisionLink));
+            Assert.Equal(0, db.Scalar("select count(*) from ncc.collective where id = @p0", collective));
+
+            // A user, a division and a network group go level by level (User/Division/NetworkGroup, then the parents).
+            int group = db.NetworkGroup(own, 5);
+            using (var unitOfWork = UnitOfWork.CreateWithoutEvents())
+            {
+                var repository = new EntityRepository(unitOfWork);
+                repository.Delete(repository.GetById<UserDivisionRegistration>(registration));
+                repository.Delete(repository.GetById<Division>(d));
+                repository.Delete(repository.GetById<NetworkGroup>(group));
+                repository.Save();
+            }
+
+            Assert.Equal(0, db.Scalar("select count(*) from ncc.networkobject where id in (@p0, @p1)", d, group));
+            Assert.Equal(0, db.Scalar("select count(*) from ncc.linkablenetworkobject where id = @p0", d));
         }
     }
 }

@@ -3,8 +3,8 @@
 --   2. the procedures of UserRepository, NHibernate/Repositories/NetworkNodeRepository,
 --      NetworkGroupRepository, DivisionRepository, TemplateRepository, EntityRepository.11.cs and
 --      JournalRepository (009).
--- Map statements: NHibernate passes the mapped properties in the order of the entity's members (the
--- entity files list them alphabetically), then the key, then (update) the old ChangeStamp; each map
+-- Map statements: NHibernate passes the mapped properties in the order the entity class declares them
+-- (checked in the statements NHibernate sends), then the key, then (update) the old ChangeStamp; each map
 -- text reorders them (e.g. "@p2, @p0, @p1"), and the parameters below follow the text. Each returns
 -- the rows it changed (1), which the stand-in hands to NHibernate as the row count.
 -- A joined-subclass object is deleted level by level, subclass first (Coordinator/Workstation/Endpoint
@@ -156,9 +156,9 @@ begin
     return n;
 end $$;
 
--- UserDivisionRegistrationMap: Division (p0), IsOpen (p1), User (p2); key (p3). Update and delete are
+-- UserDivisionRegistrationMap: IsOpen (p0), Division (p1), User (p2); key (p3). Update and delete are
 -- NHibernate's own SQL.
-create or replace function ncc.usp_user_division_registration_create(userid integer, isopen boolean, divisionid integer, id integer)
+create or replace function ncc.usp_user_division_registration_create(userid integer, divisionid integer, isopen boolean, id integer)
 returns integer language plpgsql as $$
 declare n integer;
 begin
@@ -169,9 +169,9 @@ begin
     return n;
 end $$;
 
--- CollectiveMap: IsOn (p0), LinkableNetworkObject (p1), NetworkNode (p2); key (p3). The delete also
+-- CollectiveMap: NetworkNode (p0), IsOn (p1), LinkableNetworkObject (p2); key (p3). The delete also
 -- removes the collective's DOS NCC links (Collective_Collective, not mapped).
-create or replace function ncc.usp_collective_create(id integer, ison boolean, networknodeid integer, linkablenetworkobjectid integer)
+create or replace function ncc.usp_collective_create(id integer, networknodeid integer, linkablenetworkobjectid integer, ison boolean)
 returns integer language plpgsql as $$
 declare n integer;
 begin
