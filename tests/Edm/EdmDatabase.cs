@@ -25,6 +25,8 @@ namespace Lantevan.WinNcc.Tests.Edm
 
         private readonly List<int> networks = new List<int>();
 
+        private readonly List<int> tasks = new List<int>();
+
         private int nextObjectId;
 
         private int nextNetworkId;
@@ -71,6 +73,21 @@ namespace Lantevan.WinNcc.Tests.Edm
         {
             int id = Node(networkId, name);
             Exec("insert into ncc.workstation (id, coordinatorid, coordinatornumber, numberoncoordinator) values (@p0, @p1, 1, 1)", id, coordinatorId);
+            return id;
+        }
+
+        public int Endpoint(int networkId, string name, int coordinatorId)
+        {
+            int id = Node(networkId, name);
+            Exec("insert into ncc.endpoint (id, coordinatorid, coordinatornumber, numberoncoordinator) values (@p0, @p1, 1, 2)", id, coordinatorId);
+            return id;
+        }
+
+        /// <summary>An applied task of the given code (the table has no rows of its own at start); removed at Dispose.</summary>
+        public int AppliedTask(int code)
+        {
+            int id = Scalar("insert into ncc.appliedtask (code, priority) values (@p0, 0) returning id", code);
+            tasks.Add(id);
             return id;
         }
 
@@ -130,6 +147,12 @@ namespace Lantevan.WinNcc.Tests.Edm
                 Exec("delete from ncc.collective where networknodeid = @p0 or linkablenetworkobjectid = @p0", id);
                 Exec("delete from ncc.networknode_appliedtask where networknodeid = @p0", id);
                 Exec("delete from ncc.networkobject where id = @p0", id);
+            }
+
+            foreach (int id in tasks)
+            {
+                Exec("delete from ncc.networknode_appliedtask where appliedtaskid = @p0", id);
+                Exec("delete from ncc.appliedtask where id = @p0", id);
             }
 
             foreach (int id in networks)

@@ -2,6 +2,7 @@ namespace Lantevan.WinNcc.Tests.Edm
 {
     using System;
     using System.Reflection;
+    using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Edm;
     using NHibernate;
@@ -164,6 +165,64 @@ namespace Lantevan.WinNcc.Tests.Edm
 
             Assert.Equal(0, db.Scalar("select count(*) from ncc.networkobject where id in (@p0, @p1)", d, group));
             Assert.Equal(0, db.Scalar("select count(*) from ncc.linkablenetworkobject where id = @p0", d));
+        }
+
+        [Fact]
+        public void GatewayChannelsTaskRegistrationsAndCoordinatorsGoThroughTheirStatements()
+        {
+            int own = db.Network(true);
+            int trusted = db.Network(false);
+            int a = db.Coordinator(own, "A");
+            int b = db.Coordinator(own, "B");
+            int t = db.Coordinator(trusted, "T");
+            int e = db.Endpoint(own, "E", a);
+            int task = db.AppliedTask((int)AppliedTaskNumber.Ncc);
+            EdmDatabase.StartIdGenerator();
+
+            int registration;
+            using (var unitOfWork = UnitOfWork.CreateWithoutEvents())
+            {
+                var repository = new EntityRepository(unitOfWork);
+                var first = repository.GetById<Coordinator>(a);
+                var gateway = new Gateway(repository.GetById<Network>(trusted)) { OwnGateCoordinator = first };
+                first.InterserverChannels1.Add(repository.GetById<Coordinator>(b));
+                first.InterserverChannels1.Add(repository.GetById<Coordinator>(t));
+                var taskRegistration = new AppliedTaskRegistration { NetworkNode = repository.GetById<Coordinator>(b) };
+                taskRegistration.SetAppliedTask(repository.GetById<AppliedTask>(task));
+                repository.Add(gateway);
+                repository.Add(taskRegistration);
+                repository.Save();
+                registration = taskRegistration.Id;
+            }
+
+            Assert.Equal(1, db.Scalar("select count(*) from ncc.gateway where networkid = @p0 and owngatecoordinatorid = @p1 and trustedgatecoordinatorid is null", trusted, a));
+            Assert.Equal(2, db.Scalar("select count(*) from ncc.interserverchannel where coordinator2id = @p0 and coordinator1id in (@p1, @p2)", a, b, t));
+            Assert.Equal(1, db.Scalar("select count(*) from ncc.networknode_appliedtask where id = @p0 and networknodeid = @p1 and appliedtaskid = @p2 and permissionlevel is null", registration, b, task));
+
+            using (var unitOfWork = UnitOfWork.CreateWithoutEvents())
+            {
+                var repository = new EntityRepository(unitOfWork);
+                repository.GetById<Gateway>(trusted).TrustedGateCoordinator = repository.GetById<Coordinator>(t);
+                var first = repository.GetById<Coordinator>(a);
+                first.InterserverChannels1.Remove(repository.GetById<Coordinator>(b));
+                repository.Save();
+            }
+
+            Assert.Equal(1, db.Scalar("select count(*) from ncc.gateway where networkid = @p0 and owngatecoordinatorid = @p1 and trustedgatecoordinatorid = @p2", trusted, a, t));
+            Assert.Equal(t, db.Scalar("select coordinator1id from ncc.interserverchannel where coordinator2id = @p0", a));
+
+            using (var unitOfWork = UnitOfWork.CreateWithoutEvents())
+            {
+                var repository = new EntityRepository(unitOfWork);
+                repository.Delete(repository.GetById<Gateway>(trusted));
+                repository.Delete(repository.GetById<Endpoint>(e));
+                repository.Delete(repository.GetById<Coordinator>(t));
+                repository.Save();
+            }
+
+            Assert.Equal(0, db.Scalar("select count(*) from ncc.gateway where networkid = @p0", trusted));
+            Assert.Equal(0, db.Scalar("select count(*) from ncc.networkobject where id in (@p0, @p1)", e, t));
+            Assert.Equal(0, db.Scalar("select count(*) from ncc.networknode where id in (@p0, @p1)", e, t));
         }
     }
 }
