@@ -528,13 +528,14 @@ begin
 end $$;
 
 -- NetworkGroupRepository.GetDefaultNetworkGroup: the network's "all network" group (inner identifier 0,
--- NetworkGroup.NetworkIdentifierOfGroupNamedAllNetwork). The first column is read as the id.
+-- NetworkGroup.NetworkIdentifierOfGroupNamedAllNetwork). Read as object[] rows, the first column the id,
+-- so a second column keeps NHibernate from returning bare scalars.
 create or replace function ncc.usp_getdefaultnetworkgroup(networkid integer)
-returns table ("ID" integer)
+returns table ("ID" integer, "Name" varchar)
 language plpgsql as $$
 begin
     return query
-    select g.id
+    select g.id, g.name
       from ncc.networkgroup g
       join ncc.networkobject o on o.id = g.id
      where o.networkid = usp_getdefaultnetworkgroup.networkid and g.innernetworkidentifier = 0
