@@ -142,19 +142,17 @@ COMMIT";
 		    // network. The alias's own ID is excluded, so an alias being edited does not clash
 		    // with itself. For a new alias, pass an ID that no row has.
 		    var sqlString =
-		        @"IF EXISTS (
+		        @"SELECT CASE WHEN EXISTS (
                     SELECT TOP 1 1 
                     FROM Ncc.UserAlias a
                     INNER JOIN Ncc.[User] u ON a.UserID = u.ID
                     INNER JOIN Ncc.NetworkObject o ON u.ID = o.ID
                     INNER JOIN Ncc.Network n ON o.NetworkID = n.ID
                     WHERE n.IsOwnNetwork = 1 AND a.Name = :Name AND a.ID <> :Id)
-                BEGIN
-                    SELECT CAST(0 AS bit)
-                END
+                THEN
+                    CAST(0 AS bit)
                 ELSE
-                BEGIN
-                    SELECT CAST(1 AS bit)
+                    CAST(1 AS bit)
                 END";
 
 			return unitOfWork.CreateSqlQuery(sqlString)
@@ -456,25 +454,25 @@ COMMIT";
             switch (nodeType)
             {
                 case NetworkNodeType.Coordinator:
-                    nodeTypeString = "SELECT nn.ID, NodeType = 1 FROM Ncc.NetworkNode nn JOIN Ncc.Coordinator c ON c.ID = nn.ID ";
+                    nodeTypeString = "SELECT nn.ID, 1 AS NodeType FROM Ncc.NetworkNode nn JOIN Ncc.Coordinator c ON c.ID = nn.ID ";
                     break;
                 case NetworkNodeType.Workstation:
-                    nodeTypeString = "SELECT nn.ID, NodeType = 2 FROM Ncc.NetworkNode nn JOIN Ncc.Workstation c ON c.ID = nn.ID ";
+                    nodeTypeString = "SELECT nn.ID, 2 AS NodeType FROM Ncc.NetworkNode nn JOIN Ncc.Workstation c ON c.ID = nn.ID ";
                     break;
 		        case NetworkNodeType.Endpoint:
-		            nodeTypeString = "SELECT nn.ID, NodeType = 4 FROM Ncc.NetworkNode nn JOIN Ncc.[Endpoint] e ON e.ID = nn.ID ";
+		            nodeTypeString = "SELECT nn.ID, 4 AS NodeType FROM Ncc.NetworkNode nn JOIN Ncc.[Endpoint] e ON e.ID = nn.ID ";
 		            break;
 		        case NetworkNodeType.Any:
 		            // Coordinator is checked before Endpoint, and any node matched by neither gets
 		            // NodeType 2, the same code as the Workstation branch. The Workstation join is
 		            // not used in the CASE.
 		            nodeTypeString = @"
-SELECT nn.ID, NodeType = (
+SELECT nn.ID, (
     CASE 
         when c.id is not null then 1 
         when e.id is not null then 4 
         else 2 
-    END)
+    END) AS NodeType
 FROM Ncc.NetworkNode nn
 LEFT JOIN Ncc.Coordinator c ON c.ID = nn.ID
 LEFT JOIN Ncc.Workstation w ON w.ID = nn.ID

@@ -103,8 +103,6 @@ namespace Lantevan.WinNcc.Edm
                         AND pc.PreviousCoordinatorNumber = @CoordinatorNumber
                         AND pc.PreviousNumberOnCoordinator = @NumberOnCoordinator;
 
-                        IF @@ROWCOUNT = 0 
-                        BEGIN
                             SELECT TOP 1 nn.ID AS NetworkNodeId, 
                                         nn.Name,
                                         nn.InnerNetworkIdentifier,
@@ -128,8 +126,6 @@ namespace Lantevan.WinNcc.Edm
                                 AND e.CoordinatorNumber = @CoordinatorNumber
                                 AND e.NumberOnCoordinator = @NumberOnCoordinator
                                 );
-
-                        END
 
                         COMMIT";
 

@@ -343,7 +343,7 @@ namespace Lantevan.WinNcc.Edm
             // presence of a row matters.
             const string Sql = "SELECT TOP 1 * FROM Ncc.[User] trustedUser "
                 + "JOIN ncc.Collective c ON c.LinkableNetworkObjectID = trustedUser.ID "
-                + "JOIN :trustedNodes trustedNodes ON c.NetworkNodeID = trustedNodes.ID "
+                + "JOIN unnest(:trustedNodes) trustedNodes(ID) ON c.NetworkNodeID = trustedNodes.ID "
                 + "WHERE NOT EXISTS(SELECT * FROM Ncc.User_User_Link uul "
                 + "JOIN ncc.Collective c  ON c.LinkableNetworkObjectID = uul.User2ID AND trustedUser.Id = uul.User1ID AND c.NetworkNodeID = :nodeId "
                 + "UNION "
@@ -399,16 +399,13 @@ namespace Lantevan.WinNcc.Edm
 
             // Запрос для определения есть ли какие-либо записи в указанной таблице
             // https://stackoverflow.com/questions/3271580/checking-for-empty-result-set-in-t-sql-without-count
-            const string query = @"DECLARE @Result INT 
-                SET @Result = 0
-                SELECT 
-                    @Result = 1
+            const string query = @"SELECT CASE WHEN EXISTS (SELECT 
+                    1
                 FROM
                     Ncc.InterserverChannel channel
                 WHERE
-                    channel.Coordinator1ID = :Coordinator1Id AND channel.Coordinator2ID = :Coordinator2Id
- 
-                SELECT @Result";
+                    channel.Coordinator1ID = :Coordinator1Id AND channel.Coordinator2ID = :Coordinator2Id)
+                THEN 1 ELSE 0 END";
 
             var queryResult = unitOfWork
                 .CreateSqlQuery(query)
