@@ -733,11 +733,13 @@ end $$;
 
 -- Resets the dictionaries of the nodes: their dictionaries are removed and their summary key information
 -- state goes back to NotFormed (0), so GetNetworkNodeIdsForResetDictionaries no longer picks them.
+-- Run for its effect through NHibernate's UniqueResult: no rows (a void result would be one row of a null).
 create or replace function ncc.usp_resetdictionaries(ids integer[])
-returns void language plpgsql as $$
+returns setof integer language plpgsql as $$
 begin
     delete from ncc.dictionary d where d.networknodeid = any(ids);
     update ncc.networknode nn set summarykeyinfostateid = 0 where nn.id = any(ids);
+    return;
 end $$;
 
 -- -1 when the node can't be managed by the Policy Manager (not in usp_GetPolicyManagerManagedNetworkNodesList),
