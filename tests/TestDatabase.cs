@@ -21,7 +21,7 @@ namespace Lantevan.WinNcc.Tests
 
         /// <summary>
         /// Sets up sessions as ServiceLocatorManager.Initialize does at the server's start (its id tables, repository,
-        /// state managers, listener, events cache, session factory). Other test classes register made-up tables in the
+        /// state managers, events cache, session factory), with the listener of the converter's sessions (no events). Other test classes register made-up tables in the
         /// process-wide id generator and build session factories of their own: those are dropped first.
         /// </summary>
         public static ConnectionFactory InitializeSessions()
@@ -35,7 +35,7 @@ namespace Lantevan.WinNcc.Tests
             }
 
             ServiceLocator.Current.RegisterInstance(connectionFactory);
-            ServiceLocator.Current.RegisterType<IMainEventListener, MainEventListener>();
+            ServiceLocator.Current.RegisterType<IMainEventListener, FakeMainEventListener>();
             ServiceLocator.Current.RegisterType<IEventsCache, EventsCache>();
             SessionFactory.Initialize(connectionFactory);
             return connectionFactory;

@@ -343,7 +343,7 @@ namespace Lantevan.WinNcc.Edm
             // presence of a row matters.
             const string Sql = "SELECT TOP 1 * FROM Ncc.[User] trustedUser "
                 + "JOIN ncc.Collective c ON c.LinkableNetworkObjectID = trustedUser.ID "
-                + "JOIN unnest(:trustedNodes) trustedNodes(ID) ON c.NetworkNodeID = trustedNodes.ID "
+                + "JOIN :trustedNodes trustedNodes ON c.NetworkNodeID = trustedNodes.ID "
                 + "WHERE NOT EXISTS(SELECT * FROM Ncc.User_User_Link uul "
                 + "JOIN ncc.Collective c  ON c.LinkableNetworkObjectID = uul.User2ID AND trustedUser.Id = uul.User1ID AND c.NetworkNodeID = :nodeId "
                 + "UNION "

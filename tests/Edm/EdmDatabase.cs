@@ -33,16 +33,7 @@ namespace Lantevan.WinNcc.Tests.Edm
 
         public EdmDatabase()
         {
-            if (connectionFactory == null)
-            {
-                connectionFactory = new ConnectionFactory(ConfigurationManager.ConnectionStrings["WinNccContext"].ConnectionString);
-                ServiceLocator.Current.RegisterInstance<IEventsCache>(new EventsCache());
-                ServiceLocator.Current.RegisterInstance<IEnumerable<IStateManager2>>(new IStateManager2[0]);
-                ServiceLocator.Current.RegisterType<IMainEventListener, FakeMainEventListener>();
-                typeof(ServiceLocatorManager).GetMethod("ConfigureEntityIdGenerator", BindingFlags.NonPublic | BindingFlags.Static)
-                    .Invoke(null, new object[] { connectionFactory });
-                SessionFactory.Initialize(connectionFactory);
-            }
+            connectionFactory = TestDatabase.InitializeSessions();
 
             nextObjectId = Scalar("select coalesce(max(id), 0) + 1000 from ncc.networkobject");
             nextNetworkId = Scalar("select coalesce(max(id), 0) + 100 from ncc.network");

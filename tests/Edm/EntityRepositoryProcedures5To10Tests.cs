@@ -351,17 +351,7 @@ delete from ncc.network where id between 960000 and 969999;
 
             public Rows()
             {
-                var setting = ConfigurationManager.ConnectionStrings["WinNccContext"];
-                connectionFactory = new ConnectionFactory(setting != null ? setting.ConnectionString : "Data Source=localhost;Initial Catalog=WinNcc;User ID=winncc;Password=winncc");
-
-                // What the server's ServiceLocatorManager registers for the repository: the connection factory, the
-                // events cache of a unit of work, the id generator's tables, NHibernate's session factory.
-                ServiceLocator.Current.RegisterInstance(connectionFactory);
-                ServiceLocator.Current.RegisterType<IMainEventListener, FakeMainEventListener>();
-                ServiceLocator.Current.RegisterType<IEventsCache, EventsCache>();
-                typeof(ServiceLocatorManager).GetMethod("ConfigureEntityIdGenerator", BindingFlags.NonPublic | BindingFlags.Static)
-                    .Invoke(null, new object[] { connectionFactory });
-                SessionFactory.Initialize(connectionFactory);
+                connectionFactory = TestDatabase.InitializeSessions();
 
                 Execute(Delete);
                 Execute(Insert);

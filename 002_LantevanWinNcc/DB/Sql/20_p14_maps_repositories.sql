@@ -404,28 +404,6 @@ begin
      order by o.id;
 end $$;
 
--- NetworkNodeRepository (and EntityRepository.5) GetNetworkNodesFromOwnNetworkLinkedWithNetworkNode: the
--- own network's nodes linked with the node (either end of the link), itself left out; -1 = any
--- dictionary status.
-create or replace function ncc.usp_getnetworknodesidsfromownnetworklinkedwithnetworknode(networknodeid integer, dictionarystatusid integer default -1)
-returns table ("ID" integer)
-language plpgsql as $$
-begin
-    return query
-    select distinct nn.id
-      from ncc.networknode_networknode l
-      join ncc.networknode nn on nn.id = case when l.networknode1id = usp_getnetworknodesidsfromownnetworklinkedwithnetworknode.networknodeid
-                                              then l.networknode2id else l.networknode1id end
-      join ncc.networkobject o on o.id = nn.id
-      join ncc.network n on n.id = o.networkid
-     where (l.networknode1id = usp_getnetworknodesidsfromownnetworklinkedwithnetworknode.networknodeid
-            or l.networknode2id = usp_getnetworknodesidsfromownnetworklinkedwithnetworknode.networknodeid)
-       and nn.id <> usp_getnetworknodesidsfromownnetworklinkedwithnetworknode.networknodeid
-       and n.isownnetwork
-       and (dictionarystatusid = -1 or nn.dictionarystatus = dictionarystatusid)
-     order by nn.id;
-end $$;
-
 -- The objects linked with an object: users through user links (either end), divisions and users through
 -- user-division links. Used by the three procedures below.
 create or replace function ncc.fn_linkedobjects(objectid integer)
@@ -565,40 +543,6 @@ returns integer language plpgsql as $$
 begin
     return (select count(*)::integer from ncc.templatecontainer t
              where t.name = usp_getamountoftemplatesbyname.name and t.id <> usp_getamountoftemplatesbyname.id);
-end $$;
-
--- EntityRepository.11 GetWorkstationNodesInAppliedTaskList (Dapper, positional @taskCodeString,
--- @isRegistered, @considerAllTasks): the own network's workstations that have (isRegistered) or have not
--- a registration of a task in the list "3;7;12" (all of them with considerAllTasks); an empty list
--- filters nothing. Columns by WorkstationDto's property names.
-create or replace function ncc.usp_getworkstationsinappliedtasklist(taskcodestring text, isregistered boolean, consideralltasks boolean default false)
-returns table ("Id" integer, "Name" varchar, "Description" varchar, "NetworkId" integer, "InnerNetworkIdentifier" integer,
-               "CoordinatorId" integer, "CoordinatorNumber" integer, "NumberOnCoordinator" integer, "IsOn" boolean,
-               "SoftwareUpdateVersion" varchar, "SoftwareUpdateStatus" integer, "SoftwareUpdateType" integer,
-               "SoftwareStatusDateUpdated" timestamp)
-language plpgsql as $$
-declare codes integer[];
-begin
-    codes := array(select distinct s::integer from unnest(string_to_array(coalesce(taskcodestring, ''), ';')) s where s <> '');
-    return query
-    select nn.id, nn.name, o.description, o.networkid, nn.innernetworkidentifier,
-           w.coordinatorid, w.coordinatornumber, w.numberoncoordinator, nn.ison,
-           nn.softwareupdateversion, nn.softwareupdatestatusid, nn.softwareupdatetypeid, nn.softwarestatusdateupdated
-      from ncc.workstation w
-      join ncc.networknode nn on nn.id = w.id
-      join ncc.networkobject o on o.id = w.id
-      join ncc.network n on n.id = o.networkid
-      cross join lateral (select count(distinct t.code)::integer as cnt
-                            from ncc.networknode_appliedtask r
-                            join ncc.appliedtask t on t.id = r.appliedtaskid
-                           where r.networknodeid = w.id and t.code = any (codes)) m
-     where n.isownnetwork
-       and (cardinality(codes) = 0
-            or (isregistered and not consideralltasks and m.cnt > 0)
-            or (isregistered and consideralltasks and m.cnt = cardinality(codes))
-            or (not isregistered and not consideralltasks and m.cnt = 0)
-            or (not isregistered and consideralltasks and m.cnt < cardinality(codes)))
-     order by nn.id;
 end $$;
 
 -- JournalRepository.ClearEnvelopeJournal: the envelope journal's records older than the date (their
