@@ -18,6 +18,8 @@ namespace Stubs.SqlServer
         public SqlConnection()
         {
             Inner = new NpgsqlConnection();
+            // EF6 follows the connection through StateChange (EntityConnection checks the store connection state).
+            Inner.StateChange += (sender, e) => OnStateChange(e);
         }
 
         public SqlConnection(string connectionString)

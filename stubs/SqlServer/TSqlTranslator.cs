@@ -88,6 +88,7 @@ namespace Stubs.SqlServer
             DropWrappers(t);
             DropTableHints(t);
             Identity(t);
+            BareColumns(t);
             Names(t);
             Casts(t);
             Concatenation(t);
@@ -322,15 +323,52 @@ namespace Stubs.SqlServer
             }
         }
 
-        // [Name] -> "name" (PostgreSQL's folded name); an alias after AS keeps its case: AS [Id] / AS 'Id' -> AS "Id".
+        // SELECT [Id] FROM ... -> SELECT [Id] AS [Id] FROM ...: a select item that is only a (qualified) bracketed column
+        // keeps SQL Server's result name (Entity Framework reads the identity it reads back by that name).
+        private static void BareColumns(List<Tok> t)
+        {
+            for (int s = 0; s < t.Count; s++)
+            {
+                if (!t[s].Is("select")) continue;
+                var ends = new List<int>();
+                int depth = 0, start = Next(t, s), i = start;
+                for (; i >= 0 && i < t.Count; i = Next(t, i))
+                {
+                    if (t[i].IsOp("(")) depth++;
+                    else if (t[i].IsOp(")") && depth-- == 0) break;
+                    else if (depth == 0 && (t[i].IsOp(",") || t[i].Is("from") || t[i].Is("where") || t[i].Is("select")))
+                    {
+                        ends.Add(i);
+                        if (!t[i].IsOp(",")) break;
+                    }
+                }
+
+                if (i < 0) ends.Add(-1);
+                for (int e = ends.Count - 1; e >= 0; e--)
+                {
+                    int from = e == 0 ? start : Next(t, ends[e - 1]);
+                    int last = ends[e] < 0 ? Prev(t, t.Count) : Prev(t, ends[e]);
+                    if (from < 0 || last < from || t[last].Kind != K.Bracket) continue;
+                    bool bare = from == last || (Next(t, from) == Prev(t, last) && t[from].Kind == K.Bracket && Get(t, Next(t, from)).IsOp("."));
+                    if (bare)
+                        t.InsertRange(last + 1, new[] { new Tok(K.Space, " "), new Tok(K.Word, "AS"), new Tok(K.Space, " "), new Tok(K.Bracket, t[last].Text) });
+                }
+            }
+        }
+
+        // [Name] -> "name" (PostgreSQL's folded name); an alias after AS keeps its case: AS [Id] / AS 'Id' -> AS "Id",
+        // unless the statement also names it next to a dot (a table or subquery alias, or a subquery's column, as
+        // Entity Framework writes [Extent1].[Id] ... AS [Extent1]): then it is folded like those references.
         private static void Names(List<Tok> t)
         {
+            var qualified = new HashSet<string>(t.Where((x, i) => x.Kind == K.Bracket && (Get(t, Prev(t, i)).IsOp(".") || Get(t, Next(t, i)).IsOp(".")))
+                .Select(x => x.Text.ToLowerInvariant()));
             for (int i = 0; i < t.Count; i++)
             {
                 bool afterAs = Get(t, Prev(t, i)).Is("as");
                 if (t[i].Kind == K.Bracket)
                 {
-                    string name = afterAs ? t[i].Text : t[i].Text.ToLowerInvariant();
+                    string name = afterAs && !qualified.Contains(t[i].Text.ToLowerInvariant()) ? t[i].Text : t[i].Text.ToLowerInvariant();
                     t[i] = new Tok(K.Quoted, "\"" + name.Replace("\"", "\"\"") + "\"");
                 }
                 else if (t[i].Kind == K.String && afterAs && !InCast(t, i))
@@ -412,6 +450,11 @@ namespace Stubs.SqlServer
                 if (t[i].Is("insert") && !Get(t, Next(t, i)).Is("into"))
                 {
                     t.InsertRange(i + 1, new[] { new Tok(K.Space, " "), new Tok(K.Word, "INTO") });
+                }
+                // DELETE [S].[T] WHERE ... (T-SQL's FROM is optional) -> DELETE FROM.
+                else if (t[i].Is("delete") && (Get(t, Next(t, i)).Kind == K.Quoted || Get(t, Next(t, i)).Kind == K.Bracket))
+                {
+                    t.InsertRange(i + 1, new[] { new Tok(K.Space, " "), new Tok(K.Word, "FROM") });
                 }
             }
         }
