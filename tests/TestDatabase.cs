@@ -15,9 +15,17 @@ namespace Lantevan.WinNcc.Tests
     /// </summary>
     internal static class TestDatabase
     {
-        public static readonly string ConnectionString =
-            ConfigurationManager.ConnectionStrings["WinNccContext"]?.ConnectionString
-            ?? "Data Source=localhost;Initial Catalog=WinNcc;User ID=winncc;Password=winncc";
+        public static readonly string ConnectionString = Setting("WinNccContext");
+
+        /// <summary>
+        /// A connection string read from tests/App.config itself: under Mono the process's configuration loses its
+        /// connection strings once other tests (WCF hosts, the client's config saving) have run.
+        /// </summary>
+        public static string Setting(string name)
+        {
+            var map = new ExeConfigurationFileMap { ExeConfigFilename = System.AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
+            return ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None).ConnectionStrings.ConnectionStrings[name].ConnectionString;
+        }
 
         /// <summary>
         /// Sets up sessions as ServiceLocatorManager.Initialize does at the server's start (its id tables, repository,
@@ -26,6 +34,8 @@ namespace Lantevan.WinNcc.Tests
         /// </summary>
         public static ConnectionFactory InitializeSessions()
         {
+            // The program's own code reads its connection strings from the process's configuration (see Setting).
+            ConfigurationManager.RefreshSection("connectionStrings");
             var connectionFactory = new ConnectionFactory(ConnectionString);
             ((IDictionary)typeof(EntityIdGenerator).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             foreach (var step in new[] { "ConfigureEntityIdGenerator", "ConfigureRepository", "LoadStateManages" })

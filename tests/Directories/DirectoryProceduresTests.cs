@@ -25,8 +25,7 @@ namespace Lantevan.WinNcc.Tests.Directories
         private const int Net = 880001, C1 = 880101, W1 = 880102, C2 = 880103, U1 = 880201, U2 = 880202;
 
         private static readonly string ConnectionString =
-            ConfigurationManager.ConnectionStrings["WinNccContext"]?.ConnectionString
-            ?? "Data Source=localhost;Initial Catalog=WinNcc;User ID=winncc;Password=winncc";
+            TestDatabase.ConnectionString;
 
         public DirectoryProceduresTests()
         {

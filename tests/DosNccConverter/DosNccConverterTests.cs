@@ -200,7 +200,7 @@ namespace Lantevan.WinNcc.Tests.DosNccConverter
                 new[] { new byte[0][] }, new ushort[] { 0 });
             WriteTable("SRV_CLNT", 4, new[] { Field("ID_SRV", ParadoxFieldTypes.Alpha, 8), Field("ID_CLNT", ParadoxFieldTypes.Alpha, 8), Field("App_ID", ParadoxFieldTypes.Alpha, 4) }, 1,
                 new[] { new byte[0][] }, new ushort[] { 0 });
-            var db = System.Configuration.ConfigurationManager.ConnectionStrings["WinNccContext"].ConnectionString;
+            var db = TestDatabase.ConnectionString;
             var step = new TempDataLoadingStep("metadata=res://*/WinNccModel.csdl;provider=System.Data.SqlClient;provider connection string=\"" + db + "\"", folder, new LicenseContainer());
             var messages = new List<MessageEventArgs>();
             step.ConvertorMessageGenerated += (sender, e) => messages.Add(e);

@@ -113,13 +113,9 @@ namespace Lantevan.WinNcc.Tests.Journals
             }
         }
 
-        // The journal's connection string, read from tests/App.config itself: under Mono the process's configuration
-        // loses its connection strings once other tests (WCF hosts, the client's config saving) have run.
         private static JournalDataContext Context()
         {
-            var map = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
-            var config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
-            return new JournalDataContext(config.ConnectionStrings.ConnectionStrings["JournalDataContext"].ConnectionString);
+            return new JournalDataContext(TestDatabase.Setting("JournalDataContext"));
         }
 
         private static ActionRecord Write(JournalRepository journal)

@@ -23,8 +23,7 @@ namespace Lantevan.WinNcc.Tests.Journals
     public class JournalQueryTests : IDisposable
     {
         private static readonly string ConnectionString =
-            ConfigurationManager.ConnectionStrings["WinNccContext"]?.ConnectionString
-            ?? "Data Source=localhost;Initial Catalog=WinNcc;User ID=winncc;Password=winncc";
+            TestDatabase.ConnectionString;
 
         public JournalQueryTests()
         {

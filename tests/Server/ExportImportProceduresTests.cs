@@ -31,7 +31,7 @@ namespace Lantevan.WinNcc.Tests.Server
     {
         private const int OwnId = 9101, TrustedId = 9102;
 
-        private static readonly string Db = ConfigurationManager.ConnectionStrings["WinNccContext"].ConnectionString;
+        private static readonly string Db = TestDatabase.ConnectionString;
 
         public ExportImportProceduresTests()
         {
