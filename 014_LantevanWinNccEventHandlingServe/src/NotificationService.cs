@@ -219,11 +219,7 @@ namespace Lantevan.WinNcc.EventHandling.Server
         {
             try
             {
-                // With no security context, for example on an anonymous binding, no session is
-                // refreshed.
-                if (OperationContext.Current.ServiceSecurityContext == null)
-                    return;
-                var userName = OperationContext.Current.ServiceSecurityContext.PrimaryIdentity.Name;
+                var userName = sessionManager.GetCallerLogin();
                 if (!string.IsNullOrWhiteSpace(userName))
                     sessionManager.UpdateUserSession(userName);
             }

@@ -1,3 +1,4 @@
+using Lantevan.WinNcc.Communication.Server;
 using Lantevan.WinNcc.Core;
 using System;
 using System.Collections.Generic;
@@ -42,12 +43,19 @@ namespace Lantevan.WinNcc.Hosting
             tcpNetworkManagementService.ReaderQuotas.MaxArrayLength = 100000000;
             tcpNetworkManagementService.ReaderQuotas.MaxBytesPerRead = 4096;
             tcpNetworkManagementService.ReaderQuotas.MaxNameTableCharCount = 16384;
+            if (IsMono)
+            {
+                tcpNetworkManagementService.Security.Mode = SecurityMode.None;
+            }
+            else
+            {
             tcpNetworkManagementService.ReliableSession.Ordered = false;
             tcpNetworkManagementService.ReliableSession.InactivityTimeout = TimeSpan.FromHours(1);
             tcpNetworkManagementService.ReliableSession.Enabled = true;
             tcpNetworkManagementService.Security.Mode = SecurityMode.Message;
             tcpNetworkManagementService.Security.Transport.ProtectionLevel = ProtectionLevel.EncryptAndSign;
             tcpNetworkManagementService.Security.Message.ClientCredentialType = MessageCredentialType.UserName;
+            }
             Bindings["NetTcpBinding_INetworkManagementService"] = WcfHelper.UpdateSecurityBindingElement(tcpNetworkManagementService, GetTimestampValidityMessage());
             
             NetTcpBinding tcpFileTransferService = new NetTcpBinding();
@@ -70,9 +78,16 @@ namespace Lantevan.WinNcc.Hosting
             tcpFileTransferService.ReaderQuotas.MaxArrayLength = int.MaxValue;
             tcpFileTransferService.ReaderQuotas.MaxBytesPerRead = 4096;
             tcpFileTransferService.ReaderQuotas.MaxNameTableCharCount = 16384;
+            if (IsMono)
+            {
+                tcpFileTransferService.Security.Mode = SecurityMode.None;
+            }
+            else
+            {
             tcpFileTransferService.Security.Mode = SecurityMode.Transport;
             tcpFileTransferService.Security.Transport.ProtectionLevel = ProtectionLevel.EncryptAndSign;
             tcpFileTransferService.Security.Transport.ClientCredentialType = TcpClientCredentialType.None;
+            }
             Bindings["NetTcpBinding_IFileTransferService"] = WcfHelper.UpdateSecurityBindingElement(tcpFileTransferService, GetTimestampValidityMessage());
 
             NetTcpBinding tcpNotificationService = new NetTcpBinding();
@@ -95,12 +110,19 @@ namespace Lantevan.WinNcc.Hosting
             tcpNotificationService.ReaderQuotas.MaxArrayLength = 100000000;
             tcpNotificationService.ReaderQuotas.MaxBytesPerRead = 4096;
             tcpNotificationService.ReaderQuotas.MaxNameTableCharCount = 16384;
+            if (IsMono)
+            {
+                tcpNotificationService.Security.Mode = SecurityMode.None;
+            }
+            else
+            {
             tcpNotificationService.ReliableSession.Ordered = false;
             tcpNotificationService.ReliableSession.InactivityTimeout = TimeSpan.FromHours(1);
             tcpNotificationService.ReliableSession.Enabled = true;
             tcpNotificationService.Security.Mode = SecurityMode.Message;
             tcpNotificationService.Security.Transport.ProtectionLevel = ProtectionLevel.EncryptAndSign;
             tcpNotificationService.Security.Message.ClientCredentialType = MessageCredentialType.UserName;
+            }
             Bindings["NetTcpBinding_INotificationService"] = WcfHelper.UpdateSecurityBindingElement(tcpNotificationService, GetTimestampValidityMessage());
 
             NetNamedPipeBinding pipeNetworkManagementService = new NetNamedPipeBinding();
@@ -123,7 +145,7 @@ namespace Lantevan.WinNcc.Hosting
             pipeNetworkManagementService.ReaderQuotas.MaxNameTableCharCount = 16384;
             pipeNetworkManagementService.Security.Mode = NetNamedPipeSecurityMode.None;
             pipeNetworkManagementService.Security.Transport.ProtectionLevel = ProtectionLevel.None;
-            Bindings["NetNamedPipeBinding_INetworkManagementService"] = WcfHelper.UpdateSecurityBindingElement(pipeNetworkManagementService, GetTimestampValidityMessage());
+            Bindings["NetNamedPipeBinding_INetworkManagementService"] = WcfHelper.UpdateSecurityBindingElement(LocalBinding(pipeNetworkManagementService), GetTimestampValidityMessage());
 
             NetNamedPipeBinding pipeFileTransferService = new NetNamedPipeBinding();
             pipeFileTransferService.CloseTimeout = TimeSpan.FromMinutes(1);
@@ -145,8 +167,13 @@ namespace Lantevan.WinNcc.Hosting
             pipeFileTransferService.ReaderQuotas.MaxNameTableCharCount = 16384;
             pipeFileTransferService.Security.Mode = NetNamedPipeSecurityMode.None;
             pipeFileTransferService.Security.Transport.ProtectionLevel = ProtectionLevel.None;
-            Bindings["NetNamedPipeBinding_IFileTransferService"] = WcfHelper.UpdateSecurityBindingElement(pipeFileTransferService, GetTimestampValidityMessage());
+            Bindings["NetNamedPipeBinding_IFileTransferService"] = WcfHelper.UpdateSecurityBindingElement(LocalBinding(pipeFileTransferService), GetTimestampValidityMessage());
         }
+
+        /// <summary>
+        /// Mono's WCF has no reliable sessions, no message or transport security for net.tcp and no named pipes.
+        /// </summary>
+        private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
 
         public IDictionary<string, ServiceMetadataBehavior> Behaviors { get; private set; }
 
@@ -162,7 +189,42 @@ namespace Lantevan.WinNcc.Hosting
 
         public string GetAdress(string key)
         {
+            // On Mono the local endpoints (*_pipe) are served on the loopback net.tcp addresses *_local.
+            if (IsMono && key.EndsWith("_pipe"))
+            {
+                key = key.Substring(0, key.Length - "_pipe".Length) + "_local";
+            }
+
             return ConfigurationManager.AppSettings[key];
+        }
+
+        /// <summary>
+        /// The binding of a local endpoint: the named pipe binding; on Mono, which has no named pipes, net.tcp with the
+        /// same settings and security None, named <see cref="AuthenticationOperationInvoker.LocalTcpBindingName"/>, so
+        /// that the endpoint is served without a session as the pipes are.
+        /// </summary>
+        private static Binding LocalBinding(NetNamedPipeBinding pipe)
+        {
+            if (!IsMono)
+            {
+                return pipe;
+            }
+
+            return new NetTcpBinding(SecurityMode.None)
+            {
+                Name = AuthenticationOperationInvoker.LocalTcpBindingName,
+                CloseTimeout = pipe.CloseTimeout,
+                OpenTimeout = pipe.OpenTimeout,
+                ReceiveTimeout = pipe.ReceiveTimeout,
+                SendTimeout = pipe.SendTimeout,
+                TransferMode = pipe.TransferMode,
+                HostNameComparisonMode = pipe.HostNameComparisonMode,
+                MaxBufferPoolSize = pipe.MaxBufferPoolSize,
+                MaxBufferSize = pipe.MaxBufferSize,
+                MaxConnections = pipe.MaxConnections,
+                MaxReceivedMessageSize = pipe.MaxReceivedMessageSize,
+                ReaderQuotas = pipe.ReaderQuotas
+            };
         }
 
         private TimeSpan GetTimestampValidityMessage()

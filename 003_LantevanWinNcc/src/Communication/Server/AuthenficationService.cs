@@ -246,7 +246,7 @@ namespace Lantevan.WinNcc.Communication.Server
     /// <inheritdoc/>
     public bool EnsureCurrentUserExists()
     {
-      var userLogin = OperationContext.Current.ServiceSecurityContext.PrimaryIdentity.Name;
+      var userLogin = sessionManager.GetCallerLogin();
 
       var result = this.userProcessor.GetSystemUser(userLogin);
       if (result == null)
@@ -297,7 +297,7 @@ namespace Lantevan.WinNcc.Communication.Server
     /// <inheritdoc/>
     public void Logout(SystemUserRequest request)
     {
-      string userName = OperationContext.Current.ServiceSecurityContext.PrimaryIdentity.Name;
+      string userName = sessionManager.GetCallerLogin();
       lock (sessionManager.SyncObject)
       {
         sessionManager.RemoveUsersSession(SessionId);

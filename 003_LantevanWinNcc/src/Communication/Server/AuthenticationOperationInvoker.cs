@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Dispatcher;
 using System.Data;
@@ -16,6 +17,13 @@ namespace Lantevan.WinNcc.Communication.Server
     public sealed class AuthenticationOperationInvoker : IOperationInvoker
     {
         #region Fields
+
+        /// <summary>
+        /// Name of the bindings of the local endpoints where named pipes are missing (Mono): net.tcp on a loopback address.
+        /// </summary>
+        public const string LocalTcpBindingName = "LocalNetTcpBinding";
+
+        private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
 
         private readonly IOperationInvoker innerInvoker;
 
@@ -118,9 +126,14 @@ namespace Lantevan.WinNcc.Communication.Server
         /// </returns>
         private static bool IsLocalConnectionByNetPipe()
         {
-            var scheme = OperationContext.Current.EndpointDispatcher.EndpointAddress.Uri.Scheme;
+            var dispatcher = OperationContext.Current.EndpointDispatcher;
+            var uri = dispatcher.EndpointAddress.Uri;
+            IPAddress address;
 
-            return string.Equals(scheme, "net.pipe");
+            // On Mono the local endpoints are net.tcp listening on a loopback address only.
+            return string.Equals(uri.Scheme, "net.pipe")
+                || (IsMono && dispatcher.ChannelDispatcher.BindingName == LocalTcpBindingName
+                    && IPAddress.TryParse(uri.Host, out address) && IPAddress.IsLoopback(address));
         }
 
         /// <summary>
@@ -151,7 +164,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 }
                 else
                 {
-                    string login = OperationContext.Current.ServiceSecurityContext.PrimaryIdentity.Name;
+                    string login = ServiceLocator.Current.Resolve<IUserSessionManager>().GetCallerLogin();
 
                     result = securityUserProcessor.ValidateSystemUserSession(sessionId, serverSessionId, login);
                 }
