@@ -3,7 +3,7 @@ using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Dispatcher;
 using System.Data;
-using System.Data.SqlClient;
+using Stubs.SqlServer;
 
 using Unity;
 using Lantevan.WinNcc.Contracts.Enumerations;
