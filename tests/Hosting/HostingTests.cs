@@ -1,0 +1,162 @@
+namespace Lantevan.WinNcc.Tests.Hosting
+{
+    using System;
+    using System.Configuration;
+    using System.ServiceModel;
+    using System.ServiceModel.Channels;
+    using System.Text;
+    using System.Threading;
+    using Lantevan.WinNcc.Contracts.Enumerations;
+    using Lantevan.WinNcc.Contracts.Interfaces;
+    using Lantevan.WinNcc.Contracts.Requests;
+    using Lantevan.WinNcc.Hosting;
+    using Lantevan.WinNcc.ServerAuthentication;
+    using Lantevan.WinNcc.ServiceLocation;
+    using Stubs.SqlServer;
+    using Unity;
+    using Xunit;
+
+    /// <summary>
+    /// The server started by its WinNccServerController (in an application domain of its own, as in its own process:
+    /// its start fills the process-wide service locator) and called over net.tcp on loopback with the bindings that
+    /// its ServiceConfigurator builds, at the addresses of the configuration.
+    /// </summary>
+    public sealed class HostingTests : IDisposable
+    {
+        private const string Admin = "hostingtest-admin", User = "hostingtest-user";
+
+        private static readonly byte[] Password = Encoding.UTF8.GetBytes("Hosting-Test-1");
+
+        // The server's start needs the journal's Entity Framework provider (Stubs.SqlServer.SqlServerProviderServices,
+        // registered by App.config, not yet in the stand-in) and connection strings of one form (both plain or both
+        // Entity Framework: ConnectionBuilder refuses a plain main one with an Entity Framework journal one).
+        private const string Blocked = "the server's start waits for the journal's Entity Framework provider in the stand-in";
+
+        private readonly ServiceConfigurator configurator = new ServiceConfigurator();
+
+        private readonly AppDomain domain;
+
+        private readonly Server server;
+
+        private readonly string journalSign;
+
+        public HostingTests()
+        {
+            journalSign = Scalar("select encode(sign, 'hex') from journal.currentrecordcount order by id limit 1");
+            var setup = AppDomain.CurrentDomain.SetupInformation;
+            domain = AppDomain.CreateDomain("server", null, new AppDomainSetup { ApplicationBase = setup.ApplicationBase, ConfigurationFile = setup.ConfigurationFile });
+            server = (Server)domain.CreateInstanceAndUnwrap(typeof(Server).Assembly.FullName, typeof(Server).FullName);
+            server.Start();
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+            Scalar("delete from aux.systemuser where login like 'hostingtest-%'");
+            Scalar("delete from journal.actionrecord where accountname like 'hostingtest-%' or sourcename like 'hostingtest-%'");
+            if (journalSign != null)
+            {
+                Scalar("update journal.currentrecordcount set sign = decode('" + journalSign + "', 'hex')");
+            }
+        }
+
+        [Fact(Skip = Blocked)]
+        public void SystemUserCreatedInASessionLogsInAndIsServedInItsSession()
+        {
+            server.CreateFirstUser(Admin, Password);
+            var adminSession = Guid.NewGuid();
+            var serverSession = Call<IAuthenficationService, Guid>("AuthenficationService_tcp", adminSession, Guid.Empty, s => s.Login(Admin, (byte[])Password.Clone()));
+
+            Call<IAuthenficationService, bool>("AuthenficationService_tcp", adminSession, serverSession,
+                s => { s.CreateSystemUser(new SystemUserRequest { Login = User, NewPassword = (byte[])Password.Clone() }); return true; });
+            var userSession = Guid.NewGuid();
+            Assert.Equal(serverSession, Retry(() => Call<IAuthenficationService, Guid>("AuthenficationService_tcp", userSession, Guid.Empty, s => s.Login(User, (byte[])Password.Clone()))));
+
+            Call<IDataService, string>("DataService_tcp", userSession, serverSession, s => s.GetNetworAddressOfNccInOwnNetwork());
+            Assert.True(Call<IAuthenficationService, bool>("AuthenficationService_tcp", userSession, serverSession, s => s.EnsureCurrentUserExists()));
+        }
+
+        [Fact(Skip = Blocked)]
+        public void CallWithoutSessionIsRefusedAndServerStateAnswers()
+        {
+            var fault = Assert.Throws<FaultException>(() => Call<IDataService, string>("DataService_tcp", Guid.NewGuid(), Guid.Empty, s => s.GetNetworAddressOfNccInOwnNetwork()));
+            Assert.Equal(AuthenticationResult.UsersSessionInvalid.ToString(), fault.Code.Name);
+
+            Assert.NotNull(Call<IServerStateService, object>("ServerStateService_local", Guid.Empty, Guid.Empty, s => s.CheckServerStatus(new BaseRequest())));
+        }
+
+        private static T Retry<T>(Func<T> call)
+        {
+            for (var i = 0; ; i++)
+            {
+                try
+                {
+                    return call();
+                }
+                catch (FaultException) when (i < 50)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        private static string Scalar(string sql)
+        {
+            using (var connection = new SqlConnection(new Pipelines.ConnectionBuilder(
+                ConfigurationManager.ConnectionStrings["WinNccContext"].ConnectionString).DataBaseConnectionString))
+            using (var command = new SqlCommand(sql, connection))
+            {
+                connection.Open();
+                return command.ExecuteScalar() as string;
+            }
+        }
+
+        private TResult Call<TService, TResult>(string address, Guid session, Guid serverSession, Func<TService, TResult> call)
+        {
+            var binding = address.EndsWith("_local") ? "NetNamedPipeBinding_INetworkManagementService" : "NetTcpBinding_INetworkManagementService";
+            var factory = new ChannelFactory<TService>(configurator.Bindings[binding], configurator.GetAdress(address));
+            try
+            {
+                var channel = factory.CreateChannel();
+                using (new OperationContextScope((IContextChannel)channel))
+                {
+                    OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("SessionId", "lantevan", session));
+                    OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("ServerSessionId", "lantevan", serverSession));
+                    return call(channel);
+                }
+            }
+            finally
+            {
+                factory.Abort();
+            }
+        }
+
+        /// <summary>
+        /// The server program in its application domain.
+        /// </summary>
+        public sealed class Server : MarshalByRefObject
+        {
+            private WinNccServerController controller;
+
+            public void Start()
+            {
+                ServiceLocator.Current.RegisterInstance<IServiceConfigurator>(new ServiceConfigurator());
+                controller = new WinNccServerController();
+                controller.Start();
+            }
+
+            /// <summary>
+            /// A fresh database has no system user, and creating one through the service takes a session.
+            /// </summary>
+            public void CreateFirstUser(string login, byte[] password)
+            {
+                ServiceLocator.Current.Resolve<ISecurityUserProcessor>().CreateSystemUser(login, password, null);
+            }
+
+            public void Stop()
+            {
+                controller.Stop();
+            }
+        }
+    }
+}
