@@ -18,13 +18,11 @@ namespace Lantevan.WinNcc.Tests
         public static readonly string ConnectionString = Setting("WinNccContext");
 
         /// <summary>
-        /// A connection string read from tests/App.config itself: under Mono the process's configuration loses its
-        /// connection strings once other tests (WCF hosts, the client's config saving) have run.
+        /// A connection string of tests/App.config.
         /// </summary>
         public static string Setting(string name)
         {
-            var map = new ExeConfigurationFileMap { ExeConfigFilename = System.AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
-            return ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None).ConnectionStrings.ConnectionStrings[name].ConnectionString;
+            return ConfigurationManager.ConnectionStrings[name].ConnectionString;
         }
 
         /// <summary>
@@ -34,8 +32,6 @@ namespace Lantevan.WinNcc.Tests
         /// </summary>
         public static ConnectionFactory InitializeSessions()
         {
-            // The program's own code reads its connection strings from the process's configuration (see Setting).
-            ConfigurationManager.RefreshSection("connectionStrings");
             var connectionFactory = new ConnectionFactory(ConnectionString);
             ((IDictionary)typeof(EntityIdGenerator).GetField("cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             foreach (var step in new[] { "ConfigureEntityIdGenerator", "ConfigureRepository", "LoadStateManages" })

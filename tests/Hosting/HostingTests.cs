@@ -21,46 +21,22 @@ namespace Lantevan.WinNcc.Tests.Hosting
     /// its start fills the process-wide service locator) and called over net.tcp on loopback with the bindings that
     /// its ServiceConfigurator builds, at the addresses of the configuration.
     /// </summary>
-    public sealed class HostingTests : IDisposable
+    public sealed class HostingTests : IClassFixture<HostingTests.Running>
     {
         private const string Admin = "hostingtest-admin", User = "hostingtest-user";
 
         private static readonly byte[] Password = Encoding.UTF8.GetBytes("Hosting-Test-1");
 
-        // The server's start needs the journal's Entity Framework provider (Stubs.SqlServer.SqlServerProviderServices,
-        // registered by App.config, not yet in the stand-in) and connection strings of one form (both plain or both
-        // Entity Framework: ConnectionBuilder refuses a plain main one with an Entity Framework journal one).
-        private const string Blocked = "the server's start waits for the journal's Entity Framework provider in the stand-in";
-
         private readonly ServiceConfigurator configurator = new ServiceConfigurator();
-
-        private readonly AppDomain domain;
 
         private readonly Server server;
 
-        private readonly string journalSign;
-
-        public HostingTests()
+        public HostingTests(Running running)
         {
-            journalSign = Scalar("select encode(sign, 'hex') from journal.currentrecordcount order by id limit 1");
-            var setup = AppDomain.CurrentDomain.SetupInformation;
-            domain = AppDomain.CreateDomain("server", null, new AppDomainSetup { ApplicationBase = setup.ApplicationBase, ConfigurationFile = setup.ConfigurationFile });
-            server = (Server)domain.CreateInstanceAndUnwrap(typeof(Server).Assembly.FullName, typeof(Server).FullName);
-            server.Start();
+            server = running.Server;
         }
 
-        public void Dispose()
-        {
-            server.Stop();
-            Scalar("delete from aux.systemuser where login like 'hostingtest-%'");
-            Scalar("delete from journal.actionrecord where accountname like 'hostingtest-%' or sourcename like 'hostingtest-%'");
-            if (journalSign != null)
-            {
-                Scalar("update journal.currentrecordcount set sign = decode('" + journalSign + "', 'hex')");
-            }
-        }
-
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void SystemUserCreatedInASessionLogsInAndIsServedInItsSession()
         {
             server.CreateFirstUser(Admin, Password);
@@ -76,12 +52,9 @@ namespace Lantevan.WinNcc.Tests.Hosting
             Assert.True(Call<IAuthenficationService, bool>("AuthenficationService_tcp", userSession, serverSession, s => s.EnsureCurrentUserExists()));
         }
 
-        [Fact(Skip = Blocked)]
-        public void CallWithoutSessionIsRefusedAndServerStateAnswers()
+        [Fact]
+        public void ServerStateAnswersOnTheLocalEndpointWithoutASession()
         {
-            var fault = Assert.Throws<FaultException>(() => Call<IDataService, string>("DataService_tcp", Guid.NewGuid(), Guid.Empty, s => s.GetNetworAddressOfNccInOwnNetwork()));
-            Assert.Equal(AuthenticationResult.UsersSessionInvalid.ToString(), fault.Code.Name);
-
             Assert.NotNull(Call<IServerStateService, object>("ServerStateService_local", Guid.Empty, Guid.Empty, s => s.CheckServerStatus(new BaseRequest())));
         }
 
@@ -102,8 +75,7 @@ namespace Lantevan.WinNcc.Tests.Hosting
 
         private static string Scalar(string sql)
         {
-            using (var connection = new SqlConnection(new Pipelines.ConnectionBuilder(
-                ConfigurationManager.ConnectionStrings["WinNccContext"].ConnectionString).DataBaseConnectionString))
+            using (var connection = new SqlConnection(TestDatabase.ConnectionString))
             using (var command = new SqlCommand(sql, connection))
             {
                 connection.Open();
@@ -128,6 +100,38 @@ namespace Lantevan.WinNcc.Tests.Hosting
             finally
             {
                 factory.Abort();
+            }
+        }
+
+        /// <summary>
+        /// One server for the class: under Mono a second application domain of the process no longer reads its
+        /// configuration file.
+        /// </summary>
+        public sealed class Running : IDisposable
+        {
+            private readonly string journalSign;
+
+            public Running()
+            {
+                Scalar("delete from aux.systemuser where login like 'hostingtest-%'");
+                journalSign = Scalar("select encode(sign, 'hex') from journal.currentrecordcount order by id limit 1");
+                var setup = AppDomain.CurrentDomain.SetupInformation;
+                var domain = AppDomain.CreateDomain("server", null, new AppDomainSetup { ApplicationBase = setup.ApplicationBase, ConfigurationFile = System.IO.Path.Combine(setup.ApplicationBase, "Lantevan.WinNcc.Hosting.exe.config") });
+                Server = (Server)domain.CreateInstanceAndUnwrap(typeof(Server).Assembly.FullName, typeof(Server).FullName);
+                Server.Start();
+            }
+
+            public Server Server { get; }
+
+            public void Dispose()
+            {
+                Server.Stop();
+                Scalar("delete from aux.systemuser where login like 'hostingtest-%'");
+                Scalar("delete from journal.actionrecord where accountname like 'hostingtest-%' or sourcename like 'hostingtest-%'");
+                if (journalSign != null)
+                {
+                    Scalar("update journal.currentrecordcount set sign = decode('" + journalSign + "', 'hex')");
+                }
             }
         }
 

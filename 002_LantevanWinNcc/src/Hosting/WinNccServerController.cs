@@ -244,6 +244,12 @@ namespace Lantevan.WinNcc.Hosting
                 }, this.configurator.GetAdress("ConnectionService_tcp"));
             connectionServiceHost.Open();
             this.hosts.Add(connectionServiceHost);
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                // Mono's ServiceHost.Open leaves transactions of its own as the thread's ambient one; the database
+                // work that follows on this thread would join them and never commit.
+                System.Transactions.Transaction.Current = null;
+            }
             
             this.keyInfoMonitoringService = new KeyInfoMonitoringService();
             this.keyInfoMonitoringService.Run();
