@@ -94,6 +94,7 @@ namespace Stubs.SqlServer
             BareColumns(t);
             Names(t);
             Casts(t);
+            Counts(t);
             Concatenation(t);
             LikeEscapes(t);
             InsertInto(t);
@@ -412,6 +413,19 @@ namespace Stubs.SqlServer
                 }
 
                 t[ty] = new Tok(K.Word, pg);
+            }
+        }
+
+        // COUNT(...) is an int in SQL Server, a bigint in PostgreSQL: COUNT(...) -> COUNT(...)::integer (COUNT_BIG stays).
+        private static void Counts(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                int open = Next(t, i);
+                if (!t[i].Is("count") || !Get(t, open).IsOp("(")) continue;
+                int close = Close(t, open);
+                t.Insert(close + 1, new Tok(K.Op, "::"));
+                t.Insert(close + 2, new Tok(K.Word, "integer"));
             }
         }
 

@@ -208,6 +208,8 @@ namespace Lantevan.WinNcc.Tests.Edm
                 Assert.DoesNotContain(TW, managed);
                 Assert.Equal(-1, repository.ValidatePolicyManageNetworkNode(W1));
                 Assert.NotEqual(-1, repository.ValidatePolicyManageNetworkNode(W2));
+                // COUNT(*) read as SQL Server's int.
+                Assert.True(repository.GetPolicyManagerNetworkNodesCount() >= 0);
             }
         }
 
