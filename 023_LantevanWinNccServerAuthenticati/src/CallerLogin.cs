@@ -11,17 +11,17 @@ namespace Lantevan.WinNcc.ServerAuthentication
         private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
 
         /// <summary>
-        /// Returns the WCF user name of the caller's security context; where no security context exists (on Mono, whose
-        /// bindings have security None and where reading the context throws), the login of the caller's session, given
-        /// by its SessionId header, or null without one.
+        /// Returns the WCF user name of the caller's security context (null without one); on Mono, whose bindings have
+        /// security None and where reading the context throws, the login of the caller's session, given by its
+        /// SessionId header, or null without one.
         /// </summary>
         public static string GetCallerLogin(this IUserSessionManager sessionManager)
         {
             var context = OperationContext.Current;
-            var security = IsMono ? null : context.ServiceSecurityContext;
-            if (security != null)
+            if (!IsMono)
             {
-                return security.PrimaryIdentity.Name;
+                var security = context.ServiceSecurityContext;
+                return security == null ? null : security.PrimaryIdentity.Name;
             }
 
             var index = context.IncomingMessageHeaders.FindHeader("SessionId", "lantevan");
