@@ -80,9 +80,9 @@ namespace Lantevan.WinNcc.Journals
             {
                 var str = (string)propertyValue;
 
-                // Underscore is a LIKE wildcard; escaping it matches it literally, so "a_b" searches
-                // for "%a\_b%" (ported: PostgreSQL's LIKE escapes with a backslash, not brackets).
-                str = str.Replace("_", "\\_");
+                // Underscore is a LIKE wildcard; wrapping it in brackets matches it literally, so
+                // "a_b" searches for "%a[_]b%".
+                str = str.Replace("_", "[_]");
                 // Strings always become a substring match, never an exact comparison.
                 str = "%" + str + "%";
                 list.Add(new SqlParameter(parameterName, str));
