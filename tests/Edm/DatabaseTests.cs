@@ -3,7 +3,6 @@ namespace Lantevan.WinNcc.Tests.Edm
     using System.Configuration;
     using System.Linq;
     using System.Reflection;
-    using System.Transactions;
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Edm;
@@ -24,26 +23,19 @@ namespace Lantevan.WinNcc.Tests.Edm
 
         public DatabaseTests()
         {
-            using (Outside())
-            {
-                TestDatabase.InitializeSessions();
-            }
+            TestDatabase.InitializeSessions();
         }
 
         [Fact]
         public void AnEntityIsSavedReadBackAndItsChangeStampMovesOnUpdate()
         {
-            using (Outside())
-            {
-                SavedReadBackAndUpdated();
-            }
+            SavedReadBackAndUpdated();
         }
 
         [Fact]
         public void AnIdListGoesAsATableParameter()
         {
             // JOIN :trustedNodes: the [Ncc].[IntArray] parameter used as a table; no users, so none without links.
-            using (Outside())
             using (var unitOfWork = new UnitOfWork())
             {
                 Assert.False(new EntityRepository(unitOfWork).HasNoUserLinksWithAnyOfTrustedNodes(1, new[] { 2, 3 }));
@@ -53,28 +45,19 @@ namespace Lantevan.WinNcc.Tests.Edm
         [Fact]
         public void TheDatabaseLockIsTakenOnceAndRefusedWhileHeld()
         {
-            using (Outside())
+            var wrapper = new ServerLockWrapper(ConnectionString);
+            try
             {
-                var wrapper = new ServerLockWrapper(ConnectionString);
-                try
-                {
-                    Assert.True(wrapper.TrySetDbLock(InternalLockState.Backuping));
-                    Assert.False(wrapper.TrySetDbLock(InternalLockState.Restoring));
-                    Assert.Equal(InternalLockState.Backuping, wrapper.ReadCurrentState().Item1);
-                }
-                finally
-                {
-                    wrapper.ResetDbLock();
-                }
-
-                Assert.Equal(InternalLockState.None, wrapper.ReadCurrentState().Item1);
+                Assert.True(wrapper.TrySetDbLock(InternalLockState.Backuping));
+                Assert.False(wrapper.TrySetDbLock(InternalLockState.Restoring));
+                Assert.Equal(InternalLockState.Backuping, wrapper.ReadCurrentState().Item1);
             }
-        }
+            finally
+            {
+                wrapper.ResetDbLock();
+            }
 
-        /// <summary>Outside any ambient transaction another test class may have left on this thread.</summary>
-        private static TransactionScope Outside()
-        {
-            return new TransactionScope(TransactionScopeOption.Suppress);
+            Assert.Equal(InternalLockState.None, wrapper.ReadCurrentState().Item1);
         }
 
         private static void SavedReadBackAndUpdated()

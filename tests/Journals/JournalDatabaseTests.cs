@@ -3,7 +3,6 @@ namespace Lantevan.WinNcc.Tests.Journals
     using System;
     using System.Configuration;
     using System.Linq;
-    using System.Transactions;
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Journal;
@@ -22,15 +21,6 @@ namespace Lantevan.WinNcc.Tests.Journals
 
         [Fact]
         public void ActionRecordIsWrittenReadBackAndCountedInTheJournalCode()
-        {
-            // Outside any ambient transaction another test class may have left on this thread.
-            using (new TransactionScope(TransactionScopeOption.Suppress))
-            {
-                ActionRecordIsWrittenReadBackAndCountedInTheJournalCodeSteps();
-            }
-        }
-
-        private static void ActionRecordIsWrittenReadBackAndCountedInTheJournalCodeSteps()
         {
             var context = Context();
             using (var journal = new JournalRepository(context))
@@ -77,15 +67,6 @@ namespace Lantevan.WinNcc.Tests.Journals
 
         [Fact]
         public void CleaningTheAuditJournalRemovesOnlyRecordsOlderThanTheDaysKept()
-        {
-            // Outside any ambient transaction another test class may have left on this thread.
-            using (new TransactionScope(TransactionScopeOption.Suppress))
-            {
-                CleaningTheAuditJournalRemovesOnlyRecordsOlderThanTheDaysKeptSteps();
-            }
-        }
-
-        private static void CleaningTheAuditJournalRemovesOnlyRecordsOlderThanTheDaysKeptSteps()
         {
             var context = Context();
             using (var journal = new JournalRepository(context))
