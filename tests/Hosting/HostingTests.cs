@@ -53,6 +53,24 @@ namespace Lantevan.WinNcc.Tests.Hosting
         }
 
         [Fact]
+        public void DataCallWithoutSessionOrAfterLogoutEndsInTheInvokersFault()
+        {
+            const string login = "hostingtest-logout";
+            var binding = configurator.Bindings["NetTcpBinding_INetworkManagementService"];
+            binding.SendTimeout = binding.ReceiveTimeout = TimeSpan.FromSeconds(10);
+            server.CreateFirstUser(login, Password);
+            var session = Guid.NewGuid();
+            var serverSession = Call<IAuthenficationService, Guid>("AuthenficationService_tcp", session, Guid.Empty, s => s.Login(login, (byte[])Password.Clone()));
+            Call<IAuthenficationService, bool>("AuthenficationService_tcp", session, serverSession, s => { s.Logout(new SystemUserRequest()); return true; });
+
+            foreach (var headers in new[] { Tuple.Create(Guid.Empty, Guid.Empty), Tuple.Create(session, serverSession) })
+            {
+                var fault = Assert.ThrowsAny<FaultException>(() => Call<IDataService, object>("DataService_tcp", headers.Item1, headers.Item2, s => s.GetOwnNetwork()));
+                Assert.Equal(AuthenticationResult.UsersSessionInvalid.ToString(), fault.Code.Name);
+            }
+        }
+
+        [Fact]
         public void ServerStateAnswersOnTheLocalEndpointWithoutASession()
         {
             Assert.NotNull(Call<IServerStateService, object>("ServerStateService_local", Guid.Empty, Guid.Empty, s => s.CheckServerStatus(new BaseRequest())));

@@ -23,6 +23,11 @@ namespace Lantevan.WinNcc.Communication.Server
     public void ApplyDispatchBehavior(OperationDescription operationDescription, DispatchOperation dispatchOperation)
     {
       dispatchOperation.Invoker = new AuthenticationOperationInvoker(dispatchOperation.Invoker);
+      if (AuthenticationOperationInvoker.IsMono)
+      {
+        // The invoker's refusals on Mono (see AuthenticationOperationInvoker.Refusal).
+        dispatchOperation.FaultContractInfos.Add(new FaultContractInfo(dispatchOperation.Action + "ExceptionDetailFault", typeof(ExceptionDetail)));
+      }
     }
 
     /// <inheritdoc/>

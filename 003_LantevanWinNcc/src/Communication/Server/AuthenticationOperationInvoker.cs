@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Dispatcher;
 using System.Data;
@@ -23,7 +24,7 @@ namespace Lantevan.WinNcc.Communication.Server
         /// </summary>
         public const string LocalTcpBindingName = "LocalNetTcpBinding";
 
-        private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
+        internal static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
 
         private readonly IOperationInvoker innerInvoker;
 
@@ -180,7 +181,7 @@ namespace Lantevan.WinNcc.Communication.Server
                 else
                 {
                     WinNccLogger.WriteError(exception, "Authentication");
-                    throw new FaultException(Properties.Resources.AutentificationFailed, new FaultCode(AuthenticationResult.UsersSessionInvalid.ToString()));
+                    throw Refusal(new FaultException(Properties.Resources.AutentificationFailed, new FaultCode(AuthenticationResult.UsersSessionInvalid.ToString())));
                 }
             }
 
@@ -188,8 +189,19 @@ namespace Lantevan.WinNcc.Communication.Server
             {
                 var fault = new FaultException(Properties.Resources.UserAuthenticationFailed, new FaultCode(result.ToString()));
                 WinNccLogger.WriteError(fault, "Authentication");
-                throw fault;
+                throw Refusal(fault);
             }
+        }
+
+        /// <summary>
+        /// The refusal as thrown to the dispatcher. Mono's dispatcher replies only to an exception wrapped as a service
+        /// method's own (in a TargetInvocationException, as reflection throws it; any other it drops without a reply), and
+        /// keeps the code of its fault only for a fault of the operation's contracts: there the refusal goes as the
+        /// ExceptionDetail fault that <see cref="AuthenticationOperationBehaviorAttribute"/> adds to them.
+        /// </summary>
+        private static Exception Refusal(FaultException fault)
+        {
+            return IsMono ? new TargetInvocationException(new FaultException<ExceptionDetail>(new ExceptionDetail(fault), fault.Reason, fault.Code)) : (Exception)fault;
         }
 
         #endregion // Class methods
