@@ -243,7 +243,7 @@ namespace Stubs.SqlServer
         private SqlDataReader RunCursors(TranslatedSql sql, bool closeConnection)
         {
             NpgsqlTransaction own = null;
-            if (connection.CurrentTransaction == null && System.Transactions.Transaction.Current == null)
+            if (connection.CurrentTransaction == null && connection.EnlistedTransaction == null)
             {
                 own = connection.Inner.BeginTransaction();
             }
