@@ -20,7 +20,7 @@ insert into kca.certificaterequeststatus (id, name) values (0, 'Created'), (1, '
 insert into ncc.conflicttype (id, name, isforallnetwork, conflictseverityid) values
     (1, 'WorkstationNotRegInAppliedTask', false, 2),
     (2, 'NoUsersOnWorkstation', false, 2),
-    (3, 'UnlinkedSegments', false, 1),
+    (3, 'UnlinkedSegments', true, 1),
     (4, 'NetworkNodesCountLicenseLimit', true, 2),
     (6, 'RolesCountLicenseLimit', true, 2),
     (7, 'TunelsCountLicenseLimit', true, 2),
