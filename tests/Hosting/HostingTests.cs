@@ -6,6 +6,7 @@ namespace Lantevan.WinNcc.Tests.Hosting
     using System.ServiceModel.Channels;
     using System.Text;
     using System.Threading;
+    using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Interfaces;
     using Lantevan.WinNcc.Contracts.Requests;
@@ -50,6 +51,18 @@ namespace Lantevan.WinNcc.Tests.Hosting
 
             Call<IDataService, string>("DataService_tcp", userSession, serverSession, s => s.GetNetworAddressOfNccInOwnNetwork());
             Assert.True(Call<IAuthenficationService, bool>("AuthenficationService_tcp", userSession, serverSession, s => s.EnsureCurrentUserExists()));
+        }
+
+        [Fact]
+        public void SystemUserChangesItsPasswordInItsSession()
+        {
+            const string login = "hostingtest-password";
+            server.CreateFirstUser(login, Password);
+            var session = Guid.NewGuid();
+            var serverSession = Call<IAuthenficationService, Guid>("AuthenficationService_tcp", session, Guid.Empty, s => s.Login(login, (byte[])Password.Clone()));
+
+            Assert.True(Call<IAuthenficationService, bool>("AuthenficationService_tcp", session, serverSession,
+                s => s.ChangePassword(new SystemUserRequest { Login = login, OldPassword = (byte[])Password.Clone(), NewPassword = Encoding.UTF8.GetBytes("Hosting-Test-2") })));
         }
 
         [Fact]
@@ -126,6 +139,9 @@ namespace Lantevan.WinNcc.Tests.Hosting
             public void Dispose()
             {
                 Server.Stop();
+                // The calls leave their transaction as this thread's ambient one (NoAmbientTransaction): the clean-up runs outside it.
+                new NoAmbientTransactionAttribute().Before(null);
+                Scalar("delete from kca.outcomingmessage where entitytypeid = " + (long)DomainModel.SystemUser + " and objectid in (select id from aux.systemuser where login like 'hostingtest-%')");
                 Scalar("delete from aux.systemuser where login like 'hostingtest-%'");
                 Scalar("delete from journal.actionrecord where accountname like 'hostingtest-%' or sourcename like 'hostingtest-%'");
                 if (journalSign != null)
