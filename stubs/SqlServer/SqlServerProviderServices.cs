@@ -1,5 +1,5 @@
 // SQL Server's replacement for this project, Entity Framework 6 part: the provider services that the journal model
-// (JournalDataContext, SSDL Provider="System.Data.SqlClient") runs on. EF6's own SQL Server provider
+// (JournalDataContext) and the KCA messages' model (KcaInteraction), SSDL Provider="System.Data.SqlClient", run on. EF6's own SQL Server provider
 // (System.Data.Entity.SqlServer.SqlProviderServices) gives the manifest and writes the T-SQL commands; each command it
 // makes is run through this stand-in's SqlCommand, which hands it on to PostgreSQL. Registered in the programs'
 // App.config for the invariant name System.Data.SqlClient (entityFramework/providers, with DbProviderFactories
@@ -41,7 +41,7 @@ namespace Stubs.SqlServer
             return new StandInCommandDefinition(prototype);
         }
 
-        /// <summary>The journal model states its token (2008); a connection is not asked.</summary>
+        /// <summary>The models state their token (2008); a connection is not asked.</summary>
         protected override string GetDbProviderManifestToken(DbConnection connection)
         {
             return "2008";
