@@ -1,6 +1,7 @@
 -- The journal: schema journal, the tables of the EF6 journal model (009.../Journals/JournalDataContext.ssdl, store names
 -- [Journal].[X] in lower case), the two views that 017 reads, the journal version (Major 9, JournalDataContext.cs), the
--- fixed dictionaries that 004's enums name, and the model's four function imports. Runs after 00_compat/01_schema/02_data.
+-- fixed dictionaries that 004's enums name, the journals the client lists, and the model's four function imports. Runs
+-- after 00_compat/01_schema/02_data.
 
 create schema if not exists journal;
 
@@ -178,7 +179,8 @@ select a.id,
   left join journal.participant p on p.actionrecordid = a.id;
 
 -- The envelope journal as 017 reads it (JournalSources, JournalQueryProcessor): one row per envelope event, with the
--- request envelope's record (type, name, date, properties as xml), the transport envelope's name, the node and the content.
+-- request envelope's record (type, name, date, properties as xml), the transport envelope's name, the node and the content
+-- (its length 0 without any: 017 reads the column as an int).
 create view journal.vw_envelopejournal as
 select r.id,
        r.enveloperecordtypeid as envelopetype,
@@ -194,7 +196,7 @@ select r.id,
        n.networknumber::varchar as networknumber,
        n.name as nodename,
        exists (select 1 from journal.enveloperecordcontent c where c.enveloperecordid = r.id) as hasenvelopecontent,
-       (select sum(c.contentlength)::integer from journal.enveloperecordcontent c where c.enveloperecordid = r.id) as contentlength
+       coalesce((select sum(c.contentlength)::integer from journal.enveloperecordcontent c where c.enveloperecordid = r.id), 0) as contentlength
   from journal.enveloperecordevent e
   join journal.enveloperecord r on r.id = e.requestenveloperecordid
   left join journal.enveloperecord t on t.id = e.transportenveloperecordid
@@ -430,3 +432,84 @@ insert into journal.enveloperecordeventstatus (id, name) values
   (19, 'IncompatibleRole'),
   (20, 'IncompatibleSoftwareUpdate');
 
+-- Action journals: 004 AuditJournalType (the administrator client reads the id as it), each named by its resource key in
+-- 009 (ActionJournal.DisplayName) and showing its event groups (AllEvents all of them; the client's event filter offers
+-- the event types of these groups, and 017 selects the checked ones). Their properties (ActionJournal.Properties, a
+-- DataContract Dictionary<string, JournalPropertyDescription>) are the columns of journal.vw_actionjournal that 017
+-- reads and the client shows, the filters first.
+insert into journal.actionjournal (id, name, properties)
+select j.id, j.name, p.properties
+  from (values
+  (1, 'AllEvents'),
+  (2, 'OwnNetworkConfigManagement'),
+  (3, 'InterserverCommunication'),
+  (4, 'SoftwareUpdate'),
+  (5, 'LicenceManagement'),
+  (6, 'SettingsChange'),
+  (7, 'UserManagement'),
+  (8, 'LoginLogoutEvents'),
+  (9, 'NetworkConfigRestore'),
+  (10, 'NetworkCreation'),
+  (11, 'LogManagement')) j (id, name),
+       (values (
+    '<ArrayOfKeyValueOfstringJournalPropertyDescription8B2fDbio xmlns="http://schemas.microsoft.com/2003/10/Serialization/Arrays" xmlns:i="http://www.w3.org/2001/XMLSchema-instance" xmlns:a="http://schemas.datacontract.org/2004/07/Lantevan.WinNcc.Contracts" xmlns:b="http://winncc.lantevan.ru"><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EventTime</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>1</a:Order><a:PropetyType>System.DateTime</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EventType</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>2</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.AuditEventType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EventState</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>3</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.AuditEventState, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>AccountName</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>4</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>SourceName</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>5</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>ParticipantName</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>6</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>SourceIdentifierString</Key><Value><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>7</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>ObjectType</Key><Value><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>8</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>ParticipantsCount</Key><Value><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>9</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>ParticipantDomainModel</Key><Value><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>10</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>ParticipantIdentifierString</Key><Value><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>11</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>Id</Key><Value><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>12</a:Order><a:PropetyType>System.Int32</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio></ArrayOfKeyValueOfstringJournalPropertyDescription8B2fDbio>')) p (properties);
+insert into journal.actionjournal_eventgroup (actionjournalid, eventgroupid)
+select 1, id from journal.eventgroup;
+insert into journal.actionjournal_eventgroup (actionjournalid, eventgroupid) values
+  (2, 1), (2, 2), (2, 3), (2, 4), (2, 5), (2, 6), (2, 7), (2, 8), (2, 18),
+  (3, 9),
+  (4, 10),
+  (5, 11),
+  (6, 12),
+  (7, 13),
+  (8, 14),
+  (9, 15),
+  (10, 16),
+  (11, 17);
+-- Envelope journals: 004 EnvelopeJournalType (the client reads the id as it; SendingCertificateList, the journal of the
+-- Crl record type, comes after it), each named by its resource key in 009 (EnvelopeJournal.DisplayName), with its
+-- envelope record types. Their properties are the columns of journal.vw_envelopejournal and the properties of their
+-- record types' schemes; the client gets the ones used in filters (RetrievePipeline.GetEnvelopeJournals), so every
+-- shown column is one. A journal of one record type fixes EnvelopeType (017 lists several types itself), and the
+-- three journals of dictionaries, node keys and user keys fix the SummaryKeyInfoContentType flag of their records.
+insert into journal.envelopejournal (id, name, properties)
+select j.id, j.name,
+       '<ArrayOfKeyValueOfstringJournalPropertyDescription8B2fDbio xmlns="http://schemas.microsoft.com/2003/10/Serialization/Arrays" xmlns:i="http://www.w3.org/2001/XMLSchema-instance" xmlns:a="http://schemas.datacontract.org/2004/07/Lantevan.WinNcc.Contracts" xmlns:b="http://winncc.lantevan.ru">'
+    || '<KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>RecordDate</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>1</a:Order><a:PropetyType>System.DateTime</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EnvelopeName</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>2</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>NodeName</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>3</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EnvelopeEventStatus</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>4</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.EnvelopeEventStatus, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>ProcessDate</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>5</a:Order><a:PropetyType>System.DateTime</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>NodeIdentifier</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>6</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>NetworkNumber</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>7</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>TransportName</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>8</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>SourceEnvelopeName</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>9</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>HasEnvelopeContent</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>10</a:Order><a:PropetyType>System.Boolean</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>ContentLength</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>11</a:Order><a:PropetyType>System.Int32</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio>'
+    || j.properties || '</ArrayOfKeyValueOfstringJournalPropertyDescription8B2fDbio>'
+  from (values
+  (1, 'KeysAndDictionariesSending',
+    '<KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EnvelopeType</Key><Value><a:FixedPropertyValue i:type="b:GenericMetadataOfEnvelopeTypeJ2naVn_Pk"><b:Value>DirectoriesKeysInformation</b:Value></a:FixedPropertyValue><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>12</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.EnvelopeType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>SummaryKeyInfoContentType</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>13</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.SummaryKeyInfoContentType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>UserName</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>14</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>UserIdentifier</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>15</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio>'),
+  (2, 'DictionariesSending',
+    '<KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EnvelopeType</Key><Value><a:FixedPropertyValue i:type="b:GenericMetadataOfEnvelopeTypeJ2naVn_Pk"><b:Value>DirectoriesKeysInformation</b:Value></a:FixedPropertyValue><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>12</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.EnvelopeType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>SummaryKeyInfoContentType</Key><Value><a:FixedPropertyValue i:type="b:GenericMetadataOfSummaryKeyInfoContentTypeJ2naVn_Pk"><b:Value>Directories</b:Value></a:FixedPropertyValue><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>13</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.SummaryKeyInfoContentType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio>'),
+  (3, 'KeysSending',
+    '<KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EnvelopeType</Key><Value><a:FixedPropertyValue i:type="b:GenericMetadataOfEnvelopeTypeJ2naVn_Pk"><b:Value>DirectoriesKeysInformation</b:Value></a:FixedPropertyValue><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>12</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.EnvelopeType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>SummaryKeyInfoContentType</Key><Value><a:FixedPropertyValue i:type="b:GenericMetadataOfSummaryKeyInfoContentTypeJ2naVn_Pk"><b:Value>NodeKeys</b:Value></a:FixedPropertyValue><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>13</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.SummaryKeyInfoContentType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio>'),
+  (4, 'UserKeysSending',
+    '<KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EnvelopeType</Key><Value><a:FixedPropertyValue i:type="b:GenericMetadataOfEnvelopeTypeJ2naVn_Pk"><b:Value>DirectoriesKeysInformation</b:Value></a:FixedPropertyValue><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>12</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.EnvelopeType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>SummaryKeyInfoContentType</Key><Value><a:FixedPropertyValue i:type="b:GenericMetadataOfSummaryKeyInfoContentTypeJ2naVn_Pk"><b:Value>UserKeys</b:Value></a:FixedPropertyValue><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>13</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.SummaryKeyInfoContentType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>UserName</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>14</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>UserIdentifier</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>15</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio>'),
+  (5, 'SendingSoftwareUpdates',
+    '<KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EnvelopeType</Key><Value><a:FixedPropertyValue i:type="b:GenericMetadataOfEnvelopeTypeJ2naVn_Pk"><b:Value>SoftwareUpdate</b:Value></a:FixedPropertyValue><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>12</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.EnvelopeType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>UpdateDate</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>13</a:Order><a:PropetyType>System.DateTime</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>UpdateType</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>14</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.SoftwareUpdateType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>UpdateVersion</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>15</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio>'),
+  (6, 'InternetworkInfoSending',
+    '<KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EnvelopeType</Key><Value><a:FixedPropertyValue i:type="b:GenericMetadataOfEnvelopeTypeJ2naVn_Pk"><b:Value>Export</b:Value></a:FixedPropertyValue><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>12</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.EnvelopeType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>NetworkName</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>13</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio>'),
+  (7, 'InternetworkInfoReceiving',
+    '<KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EnvelopeType</Key><Value><a:FixedPropertyValue i:type="b:GenericMetadataOfEnvelopeTypeJ2naVn_Pk"><b:Value>Import</b:Value></a:FixedPropertyValue><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>12</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.EnvelopeType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>NetworkName</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>13</a:Order><a:PropetyType>System.String</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio>'),
+  (8, 'PublishCertificateRequests',
+    '<KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EnvelopeType</Key><Value><a:FixedPropertyValue i:type="b:GenericMetadataOfEnvelopeTypeJ2naVn_Pk"><b:Value>Certificate</b:Value></a:FixedPropertyValue><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>12</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.EnvelopeType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio>'),
+  (9, 'RegisterCenterRequests',
+    '<KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EnvelopeType</Key><Value><a:FixedPropertyValue i:type="b:GenericMetadataOfEnvelopeTypeJ2naVn_Pk"><b:Value>Rpl</b:Value></a:FixedPropertyValue><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>12</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.EnvelopeType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio><KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>RplRequestType</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>13</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.RplType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio>'),
+  (10, 'AllReciepts',
+    '<KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EnvelopeType</Key><Value><a:IsUsedInFilter>true</a:IsUsedInFilter><a:Order>12</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.EnvelopeType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio>'),
+  (11, 'SendingCertificateList',
+    '<KeyValueOfstringJournalPropertyDescription8B2fDbio><Key>EnvelopeType</Key><Value><a:FixedPropertyValue i:type="b:GenericMetadataOfEnvelopeTypeJ2naVn_Pk"><b:Value>Crl</b:Value></a:FixedPropertyValue><a:IsUsedInFilter>false</a:IsUsedInFilter><a:Order>12</a:Order><a:PropetyType>Lantevan.WinNcc.Contracts.Enumerations.EnvelopeType, Lantevan.WinNcc.Contracts</a:PropetyType></Value></KeyValueOfstringJournalPropertyDescription8B2fDbio>')) j (id, name, properties);
+insert into journal.envelopejournal_enveloperecordtype (envelopejournalid, enveloperecordtypeid) values
+  (1, 1),
+  (2, 1),
+  (3, 1),
+  (4, 1),
+  (5, 4),
+  (6, 2),
+  (7, 3),
+  (8, 6),
+  (9, 5),
+  (11, 8);
+insert into journal.envelopejournal_enveloperecordtype (envelopejournalid, enveloperecordtypeid)
+select 10, id from journal.enveloperecordtype;
