@@ -200,7 +200,13 @@ FROM {0}
                 {
                     continue;
                 }
-                // Types must match exactly; derived or convertible types are rejected.
+                // An enum property may be filtered by an array of its values, as the client's event
+                // filter sends the checked AuditEventType values of the journal's groups.
+                if (providedType.IsArray && providedType.GetElementType() == requiredType)
+                {
+                    continue;
+                }
+                // Otherwise types must match exactly; derived or convertible types are rejected.
                 if (providedType != requiredType)
                 {
                     throw new JournalRequestProcessingException(string.Format(Resources.PropertyShouldHaveType, item.Key, property.PropetyType));

@@ -136,12 +136,13 @@ namespace Lantevan.WinNcc.Journals
                 return string.Format("{0}{1}({2})", leftClause, operatorsMapping[FilterOperator.In], arrayEntries);
             }
 
-            // Any other sequence gets one string parameter per item, named "@x0", "@x1", ... An
-            // empty sequence yields "In ()".
+            // Any other sequence gets one parameter per item, named "@x0", "@x1", ... An empty
+            // sequence yields "In ()" (ported: the items keep their own type, as PostgreSQL does not
+            // compare an int column, e.g. the envelope types of a journal, with text).
             if (propertyValue is IEnumerable)
             {
-                string[] array = (from object item in (IEnumerable)propertyValue
-                                  select item.ToString()).ToArray();
+                object[] array = (from object item in (IEnumerable)propertyValue
+                                  select item).ToArray();
                 var arrayParameters = new List<string>();
                 for (int i = 0; i < array.Length; i++)
                 {
