@@ -41,9 +41,10 @@ namespace Stubs.SqlServer
             Size = size;
         }
 
+        /// <summary>As SqlClient's: the type set, or else the one of the value (an enum's by its underlying type).</summary>
         public SqlDbType SqlDbType
         {
-            get { return sqlDbType ?? SqlDbType.NVarChar; }
+            get { return sqlDbType ?? TypeOf(Value); }
             set { sqlDbType = value; }
         }
 
@@ -138,6 +139,25 @@ namespace Stubs.SqlServer
             }
 
             return p;
+        }
+
+        private static SqlDbType TypeOf(object value)
+        {
+            if (value is Guid) return SqlDbType.UniqueIdentifier;
+            if (value is byte[]) return SqlDbType.VarBinary;
+            switch (Convert.GetTypeCode(value))
+            {
+                case TypeCode.Boolean: return SqlDbType.Bit;
+                case TypeCode.Byte: return SqlDbType.TinyInt;
+                case TypeCode.Int16: return SqlDbType.SmallInt;
+                case TypeCode.Int32: return SqlDbType.Int;
+                case TypeCode.Int64: return SqlDbType.BigInt;
+                case TypeCode.Single: return SqlDbType.Real;
+                case TypeCode.Double: return SqlDbType.Float;
+                case TypeCode.Decimal: return SqlDbType.Decimal;
+                case TypeCode.DateTime: return SqlDbType.DateTime;
+                default: return SqlDbType.NVarChar;
+            }
         }
 
         private static NpgsqlDbType? ToNpgsqlType(SqlDbType type)
