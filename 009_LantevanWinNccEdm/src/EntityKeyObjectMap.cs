@@ -24,6 +24,9 @@ namespace Lantevan.WinNcc.Edm
             // Assigned generator: NHibernate inserts the Id already set on the object and never
             // generates one.
             idMapper.Generator(Generators.Assigned);
+            // Not the unsaved value 0 of every class (SessionFactory): the id is taken on first read, so a new entity
+            // is told by its ChangeStamp (or the database), as NHibernate does for an assigned id left unset.
+            idMapper.UnsavedValue("undefined");
         }
 
 
