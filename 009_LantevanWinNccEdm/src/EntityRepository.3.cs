@@ -289,7 +289,7 @@ namespace Lantevan.WinNcc.Edm
             IQueryable<NHibernate.DnsAddress> dnsAddresses = unitOfWork.Query<NHibernate.DnsAddress>().Where(
                 x => !dnsWinsAddressIds.Contains(x.Id)
                      && networkIds.Contains(x.NetworkNode.Network.Id)
-                     && !(!x.NetworkNode.Network.IsOwnNetwork && x.NetworkNode.RegisteredCollectives.OfType<User>().Any()
+                     && !(!x.NetworkNode.Network.IsOwnNetwork && x.NetworkNode.RegisteredCollectives.Any(z => z.LinkableNetworkObject is User)
                         && x.NetworkNode.RegisteredCollectives.Select(z => z.LinkableNetworkObject).Any(es => es.DisabledAt.HasValue
                                                                                                              || es.IsEmbedded)));
 
