@@ -2,12 +2,18 @@ namespace Lantevan.WinNcc.Tests.Hosting
 {
     using System;
     using System.Configuration;
+    using System.Diagnostics;
+    using System.IO;
+    using System.Linq;
     using System.ServiceModel;
     using System.ServiceModel.Channels;
     using System.Text;
     using System.Threading;
+    using Lantevan.WinNcc.Contracts;
+    using Lantevan.WinNcc.Contracts.Dto;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Interfaces;
+    using Lantevan.WinNcc.Contracts.QueryObjects;
     using Lantevan.WinNcc.Contracts.Requests;
     using Lantevan.WinNcc.Hosting;
     using Lantevan.WinNcc.ServerAuthentication;
@@ -23,7 +29,7 @@ namespace Lantevan.WinNcc.Tests.Hosting
     /// </summary>
     public sealed class HostingTests : IClassFixture<HostingTests.Running>
     {
-        private const string Admin = "hostingtest-admin", User = "hostingtest-user";
+        private const string Admin = "hostingtest-admin", User = "hostingtest-user", FirstUser = "hostingtest-first";
 
         private static readonly byte[] Password = Encoding.UTF8.GetBytes("Hosting-Test-1");
 
@@ -50,6 +56,19 @@ namespace Lantevan.WinNcc.Tests.Hosting
 
             Call<IDataService, string>("DataService_tcp", userSession, serverSession, s => s.GetNetworAddressOfNccInOwnNetwork());
             Assert.True(Call<IAuthenficationService, bool>("AuthenficationService_tcp", userSession, serverSession, s => s.EnsureCurrentUserExists()));
+        }
+
+        [Fact]
+        public void FirstSystemUserOfTheToolLogsInAndIsAskedToChangeThePassword()
+        {
+            var session = Guid.NewGuid();
+            var serverSession = Call<IAuthenficationService, Guid>("AuthenficationService_tcp", session, Guid.Empty, s => s.Login(FirstUser, (byte[])Password.Clone()));
+            var query = new QueryObject(DomainModel.SystemUser, false, false);
+            query.Filters["Login"] = FirstUser;
+
+            var user = Call<IDataService, SystemUserDto>("DataService_tcp", session, serverSession, s => s.GetEntityObjectsByQuery(new RetrieveRequest(query)).OfType<SystemUserDto>().Single());
+
+            Assert.True(user.ShouldChangePasswordAfterAuthorisation);
         }
 
         [Fact]
@@ -114,6 +133,13 @@ namespace Lantevan.WinNcc.Tests.Hosting
             public Running()
             {
                 Scalar("delete from aux.systemuser where login like 'hostingtest-%'");
+                // The first system user, made as the README's setup makes it: by tools/CreateSystemUser before the start.
+                var tool = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../tools/CreateSystemUser/bin/Debug/net48/CreateSystemUser.exe");
+                using (var process = Process.Start(new ProcessStartInfo("mono", "\"" + tool + "\" " + FirstUser + " " + Encoding.UTF8.GetString(Password)) { UseShellExecute = false }))
+                {
+                    process.WaitForExit();
+                }
+
                 journalSign = Scalar("select encode(sign, 'hex') from journal.currentrecordcount order by id limit 1");
                 var setup = AppDomain.CurrentDomain.SetupInformation;
                 var domain = AppDomain.CreateDomain("server", null, new AppDomainSetup { ApplicationBase = setup.ApplicationBase, ConfigurationFile = System.IO.Path.Combine(setup.ApplicationBase, "Lantevan.WinNcc.Hosting.exe.config") });
