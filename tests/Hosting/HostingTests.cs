@@ -1,6 +1,7 @@
 namespace Lantevan.WinNcc.Tests.Hosting
 {
     using System;
+    using System.Collections.Generic;
     using System.Configuration;
     using System.Diagnostics;
     using System.IO;
@@ -33,12 +34,13 @@ namespace Lantevan.WinNcc.Tests.Hosting
 
         private static readonly byte[] Password = Encoding.UTF8.GetBytes("Hosting-Test-1");
 
-        private readonly ServiceConfigurator configurator = new ServiceConfigurator();
+        private readonly Running running;
 
         private readonly Server server;
 
         public HostingTests(Running running)
         {
+            this.running = running;
             server = running.Server;
         }
 
@@ -62,8 +64,6 @@ namespace Lantevan.WinNcc.Tests.Hosting
         public void DataCallWithoutSessionOrAfterLogoutEndsInTheInvokersFault()
         {
             const string login = "hostingtest-logout";
-            var binding = configurator.Bindings["NetTcpBinding_INetworkManagementService"];
-            binding.SendTimeout = binding.ReceiveTimeout = TimeSpan.FromSeconds(10);
             server.CreateFirstUser(login, Password);
             var session = Guid.NewGuid();
             var serverSession = Call<IAuthenficationService, Guid>("AuthenficationService_tcp", session, Guid.Empty, s => s.Login(login, (byte[])Password.Clone()));
@@ -134,21 +134,12 @@ namespace Lantevan.WinNcc.Tests.Hosting
 
         private TResult Call<TService, TResult>(string address, Guid session, Guid serverSession, Func<TService, TResult> call)
         {
-            var binding = address.EndsWith("_local") ? "NetNamedPipeBinding_INetworkManagementService" : "NetTcpBinding_INetworkManagementService";
-            var factory = new ChannelFactory<TService>(configurator.Bindings[binding], configurator.GetAdress(address));
-            try
+            var channel = running.Channel<TService>(address);
+            using (new OperationContextScope((IContextChannel)channel))
             {
-                var channel = factory.CreateChannel();
-                using (new OperationContextScope((IContextChannel)channel))
-                {
-                    OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("SessionId", "lantevan", session));
-                    OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("ServerSessionId", "lantevan", serverSession));
-                    return call(channel);
-                }
-            }
-            finally
-            {
-                factory.Abort();
+                OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("SessionId", "lantevan", session));
+                OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("ServerSessionId", "lantevan", serverSession));
+                return call(channel);
             }
         }
 
@@ -158,6 +149,10 @@ namespace Lantevan.WinNcc.Tests.Hosting
         /// </summary>
         public sealed class Running : IDisposable
         {
+            private readonly ServiceConfigurator configurator = new ServiceConfigurator();
+
+            private readonly Dictionary<string, IClientChannel> channels = new Dictionary<string, IClientChannel>();
+
             private readonly string journalSign;
 
             public Running()
@@ -179,8 +174,31 @@ namespace Lantevan.WinNcc.Tests.Hosting
 
             public Server Server { get; }
 
+            /// <summary>
+            /// The class's channel to an address, kept open as a client keeps its channels (a new one where it failed): a
+            /// listener of Mono's net.tcp may lose a connection that comes while an earlier one of it closes. A call that
+            /// gets no answer fails after seconds.
+            /// </summary>
+            public TService Channel<TService>(string address)
+            {
+                IClientChannel channel;
+                if (!channels.TryGetValue(address, out channel) || channel.State == CommunicationState.Faulted)
+                {
+                    var binding = configurator.Bindings[address.EndsWith("_local") ? "NetNamedPipeBinding_INetworkManagementService" : "NetTcpBinding_INetworkManagementService"];
+                    binding.SendTimeout = binding.ReceiveTimeout = TimeSpan.FromSeconds(10);
+                    channels[address] = channel = (IClientChannel)new ChannelFactory<TService>(binding, configurator.GetAdress(address)).CreateChannel();
+                }
+
+                return (TService)channel;
+            }
+
             public void Dispose()
             {
+                foreach (var channel in channels.Values)
+                {
+                    channel.Abort();
+                }
+
                 Server.Stop();
                 // The calls leave their transaction as this thread's ambient one (NoAmbientTransaction): the clean-up runs outside it.
                 new NoAmbientTransactionAttribute().Before(null);
