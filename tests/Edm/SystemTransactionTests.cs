@@ -20,7 +20,6 @@ namespace Lantevan.WinNcc.Tests.Edm
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Workflow.ConflictManagement;
     using Lantevan.WinNcc.Workflow.LicenseManager;
-    using Stubs.SqlServer;
     using Unity;
     using Unity.Lifetime;
     using Xunit;
@@ -29,11 +28,13 @@ namespace Lantevan.WinNcc.Tests.Edm
     /// Записи внутри TransactionScope (соединения замены SQL Server присоединяются к транзакции System.Transactions):
     /// фиксируются с ней и откатываются без Complete; проверка лицензии и проверка конфликтов, пишущие внутри неё.
     /// </summary>
-    public class SystemTransactionTests
+    public class SystemTransactionTests : IDisposable
     {
-        public SystemTransactionTests()
+        private readonly EdmDatabase db = new EdmDatabase();
+
+        public void Dispose()
         {
-            TestDatabase.InitializeSessions();
+            db.Dispose();
         }
 
         [Theory]
@@ -123,24 +124,14 @@ namespace Lantevan.WinNcc.Tests.Edm
         }
 
         /// <summary>Rows of Aux.InstallationDate, as another connection sees them.</summary>
-        private static int InstallationDates()
+        private int InstallationDates()
         {
-            using (var connection = new SqlConnection(TestDatabase.ConnectionString))
-            using (var command = new SqlCommand("select count(*) from [Aux].[InstallationDate]", connection))
-            {
-                connection.Open();
-                return (int)command.ExecuteScalar();
-            }
+            return db.Scalar("select count(*) from [Aux].[InstallationDate]");
         }
 
-        private static void DeleteInstallationDates()
+        private void DeleteInstallationDates()
         {
-            using (var connection = new SqlConnection(TestDatabase.ConnectionString))
-            using (var command = new SqlCommand("delete from [Aux].[InstallationDate]", connection))
-            {
-                connection.Open();
-                command.ExecuteNonQuery();
-            }
+            db.Exec("delete from [Aux].[InstallationDate]");
         }
     }
 }
