@@ -108,11 +108,17 @@ namespace Lantevan.WinNcc.Communication.Client
             CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
             CancellationToken cancellationToken = cancellationTokenSource.Token;
             Task task = Task.Run(() => caller.Execute(cancellationTokenSource), cancellationToken);
-            while (!task.Wait(1000, cancellationToken))
+            try
             {
-                requestManager.UpdateWaitingDialog();
+                while (!task.Wait(1000, cancellationToken))
+                {
+                    requestManager.UpdateWaitingDialog();
+                }
             }
-            requestManager.CloseWaitingDialog();
+            finally
+            {
+                requestManager.CloseWaitingDialog();
+            }
         }
     }
 }
