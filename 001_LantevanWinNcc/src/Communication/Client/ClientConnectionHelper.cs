@@ -99,13 +99,12 @@ namespace Lantevan.WinNcc.Communication.Client
                 var oldKey = element.Key;
                 var builder = new UriBuilder(element.Value);
                 builder.Host = hostName;
-                newEndpoints.Add(element.Key, builder.ToString());
-
-                config.AppSettings.Settings.Remove(oldKey);
+                newEndpoints.Add(oldKey, builder.ToString());
             }
 
             foreach (var item in newEndpoints)
             {
+                config.AppSettings.Settings.Remove(item.Key);
                 config.AppSettings.Settings.Add(item.Key, item.Value);
             }
 
