@@ -65,6 +65,10 @@ namespace Lantevan.WinNcc.Hosting
 
         private BlockMonitoringService blockMonitoringService;
 
+        private CrlMonitoringService crlMonitoringService;
+
+        private PreviousCoordinatorCleanService coordinatorCleanService;
+
         private EnvelopeJournalCleanerService envelopeCleanerService;
 
         private DiskFreeSpaceMonitoringService freeSpaceMonitoringService;
@@ -150,6 +154,36 @@ namespace Lantevan.WinNcc.Hosting
             if (this.licenseMonitoringService != null)
             {
                 this.licenseMonitoringService.Dispose();
+            }
+
+            if (this.envelopeCleanerService != null)
+            {
+                this.envelopeCleanerService.Dispose();
+            }
+
+            if (this.auditCleanerService != null)
+            {
+                this.auditCleanerService.Dispose();
+            }
+
+            if (this.blockMonitoringService != null)
+            {
+                this.blockMonitoringService.Dispose();
+            }
+
+            if (this.crlMonitoringService != null)
+            {
+                this.crlMonitoringService.Dispose();
+            }
+
+            if (this.freeSpaceMonitoringService != null)
+            {
+                this.freeSpaceMonitoringService.Dispose();
+            }
+
+            if (this.coordinatorCleanService != null)
+            {
+                this.coordinatorCleanService.Dispose();
             }
 
             autoUpdateService.Dispose();
@@ -268,22 +302,23 @@ namespace Lantevan.WinNcc.Hosting
                 ConfigurationManager.ConnectionStrings[JournalConnectionStringSectionName].ConnectionString, 100, 10000); // задержка 100 мс. раз в 10 c
             this.blockMonitoringService.Run();
 
-            var crlMonitoringService = new CrlMonitoringService(
+            this.crlMonitoringService = new CrlMonitoringService(
                 ConfigurationManager.ConnectionStrings[ConnectionStringSectionName].ConnectionString, 
                 30000, 
                 10000); // раз в 10 c.
-            crlMonitoringService.Run();
+            this.crlMonitoringService.Run();
 
             this.freeSpaceMonitoringService = new DiskFreeSpaceMonitoringService(60000, 50000); // раз в 60 c, каталог не может быть меньше 50 мб
-            this.freeSpaceMonitoringService.OnDiskFull += () =>
+            // Stop disposes this service, which waits for its running tick; so it runs off the tick.
+            this.freeSpaceMonitoringService.OnDiskFull += () => System.Threading.Tasks.Task.Run(() =>
                 {
                     this.Stop();
                     this.RaiseOnDiskFull();
-                };
+                });
             this.freeSpaceMonitoringService.Run();
 
-            var coordinatorClean = new PreviousCoordinatorCleanService(3600000, 60000); // раз в час, каталог может быть не уделен в течении часа.
-            coordinatorClean.Run();
+            this.coordinatorCleanService = new PreviousCoordinatorCleanService(3600000, 60000); // раз в час, каталог может быть не уделен в течении часа.
+            this.coordinatorCleanService.Run();
 
             var autoUpdateServiceSettings = ServiceLocator.Current.Resolve<DictionaryKeysAutoUpdateServiceSettings>();
             var dictionaryKeysBuilder = ServiceLocator.Current.Resolve<DictionaryCreator>();
