@@ -42,9 +42,17 @@ namespace Lantevan.WinNcc.Communication.Server
             var participantAuditData = new List<ParticipantAuditData>();
             foreach (UserDivisionLinkByTemplate link in result)
             {
-                // A failure inside LinkWithDivision is logged and swallowed, so the division is
-                // still added to the audit list and progress still advances.
-                LinkWithDivision(user, link);
+                // A failure inside LinkWithDivision is logged and rethrown; the division is then
+                // left out of the audit list, while progress still advances.
+                try
+                {
+                    LinkWithDivision(user, link);
+                }
+                catch (Exception)
+                {
+                    notifier.NotifyAboutNextOperationProgress(user.Name, null);
+                    continue;
+                }
                 Division division = link.Division;
 
                 // Divisions are journaled with a null identifier, unlike users, which pass
@@ -172,9 +180,10 @@ namespace Lantevan.WinNcc.Communication.Server
                 }
                 catch (Exception e)
                 {
-                    // The exception is swallowed, and the loop in GetLinkedDivisions goes on with
-                    // the next division.
+                    // The exception is logged and rethrown; the loop in GetLinkedDivisions goes on
+                    // with the next division.
                     WinNccLogger.WriteError(e, string.Format("Не удалось связать пользователя с ID:{0} и группу пользователей с ID:{1}", entityFirst.Id, link.Division.Id), "NetworkManagement");
+                    throw;
                 }
             }
         }
