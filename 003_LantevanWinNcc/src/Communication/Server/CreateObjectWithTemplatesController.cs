@@ -69,9 +69,9 @@ namespace Lantevan.WinNcc.Communication.Server
                     eventsGroups.Add(
                         new EventsGroupData(query.SourceType.Value, query.SourceId.Value, events));
 
-                    // Overwritten on every pass, so only the last query's errors decide whether
-                    // templates are applied below.
-                    hasErrors = events.OfType<InformationData>().Any(item => item.MessageType == MessageType.Error);
+                    // Accumulated over every pass, so an error in any query prevents templates
+                    // from being applied below.
+                    hasErrors |= events.OfType<InformationData>().Any(item => item.MessageType == MessageType.Error);
                 }
 
                 if (!hasErrors)
