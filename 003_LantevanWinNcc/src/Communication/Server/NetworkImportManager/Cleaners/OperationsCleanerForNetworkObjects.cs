@@ -164,11 +164,16 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.Cleaners
             else
             {
                 // With no explicit coordinator number, the number is taken from the coordinator's
-                // stored address. Here that address is assumed to be present, since it is
-                // dereferenced without a null check.
+                // stored address. A coordinator with no stored address is new, so the node's
+                // address has changed.
                 var coordinatorId = (Guid)operation.OperationData.Get("Coordinator");
                 data.Add("Coordinator", coordinatorId);
                 var addressCoordinator = this.cache.GetNetworkNetworkAddressFromDbCache(coordinatorId);
+                if (addressCoordinator == null)
+                {
+                    return data;
+                }
+
                 coordinatorNumber = addressCoordinator.Item2;
             }
 
