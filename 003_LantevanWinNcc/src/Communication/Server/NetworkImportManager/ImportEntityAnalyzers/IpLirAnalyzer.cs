@@ -237,7 +237,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
             if (newDnsNames.Any())
             {
                 dnsNames = newDnsNames
-                    .Select(line => line.Substring(6).Split(':')[0])
+                    .Select(line => Regex.Match(line, HostNameRegex, RegexOptions.IgnoreCase).Groups["DNS"].Value)
                     .ToList();
             }
 
