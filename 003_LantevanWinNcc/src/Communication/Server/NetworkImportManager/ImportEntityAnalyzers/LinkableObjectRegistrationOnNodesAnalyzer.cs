@@ -104,13 +104,16 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 // so its group-type registration is not deleted here.
                 if (CollectiveWasDivision(collectiveTypeIdentifier) && CollectiveIsDivision(collectiveTypeIdentifier))
                 {
-                    operations.Add(GetRegistrationByInnerNetworkIdentifierOperation(line["Id_Abn"], line["Id_NO"], OperationMode.Delete));
+                    if (!HasOtherRegistration(line))
+                    {
+                        operations.Add(GetRegistrationByInnerNetworkIdentifierOperation(line["Id_Abn"], line["Id_NO"], OperationMode.Delete));
+                    }
                     operations.Add(GetRegistrationByCollectiveTypeIdentifierOperation(collectiveTypeIdentifier, line["Id_NO"], OperationMode.Delete));
                 }
 
                 // A user removed from a node keeps the node registration if the current file still
                 // pairs that Id_NO with that Id_Abn, for instance through another group.
-                if (!CollectiveWasDivision(collectiveTypeIdentifier) && !CollectiveIsDivision(collectiveTypeIdentifier) && !HasOtherRegistration(line))
+                if (!CollectiveWasDivision(collectiveTypeIdentifier) && !HasOtherRegistration(line))
                 {
                     operations.Add(GetRegistrationByInnerNetworkIdentifierOperation(line["Id_Abn"], line["Id_NO"], OperationMode.Delete));
                 }
@@ -119,8 +122,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                     operations.Add(GetRegistrationByInnerNetworkIdentifierOperation(line["Id_Abn"], line["Id_NO"], OperationMode.Delete));
                 }
             }
-            // Null operations are not removed from this list, so callers may receive null entries
-            // for unresolved identifiers.
+            // CreateOperation returns null for unresolved identifiers. Those entries are dropped
+            // here so callers get only real operations.
+            operations.RemoveAll(x => x == null);
             return operations;
         }
 
