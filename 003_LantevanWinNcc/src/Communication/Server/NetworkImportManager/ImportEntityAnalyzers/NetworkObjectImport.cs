@@ -107,9 +107,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
                 return false;
             }
 
-            // The inner identifiers are compared only when both are present. Otherwise the objects
+            // The inner identifiers are compared when either is present. Otherwise the objects
             // are compared by collective identifier.
-            if (!string.IsNullOrEmpty(InnerNetworkIdentifier) && !string.IsNullOrEmpty(other.InnerNetworkIdentifier))
+            if (!string.IsNullOrEmpty(InnerNetworkIdentifier) || !string.IsNullOrEmpty(other.InnerNetworkIdentifier))
             {
                 return string.Equals(InnerNetworkIdentifier, other.InnerNetworkIdentifier);
             }
@@ -123,8 +123,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportEntity
         public override int GetHashCode()
         {
             // The identifiers must be hex strings that fit in an int, for example "1A" gives 26;
-            // otherwise int.Parse throws. If one object has an inner identifier and the other does
-            // not, Equals can return true even though the hash codes differ.
+            // otherwise int.Parse throws. Equals compares the same identifier that is hashed here,
+            // so equal objects have equal hash codes.
             if (!string.IsNullOrEmpty(InnerNetworkIdentifier))
             {
                 return int.Parse(InnerNetworkIdentifier, System.Globalization.NumberStyles.HexNumber);
