@@ -887,7 +887,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 			// Workstations and endpoints that name no network inherit the network number of their
 			// coordinator. This only works if the coordinator's Create operation was added
 			// earlier; otherwise the number stays 0.
-			if (operation.IsWorkstationOrEndpointType() && cacheData.NetworkNumber == 0)
+			if (operation.IsWorkstationOrEndpointType() && cacheData.NetworkNumber == 0 && operation.OperationData.Contains("Coordinator"))
 			{
 				ImportOperationCacheData importOperationCacheData = cache.FirstOrDefault("OperationId", GetValueFromOperationData<Guid>("Coordinator", operation));
 				if (importOperationCacheData != null)
@@ -928,7 +928,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 			// Network address fields are recomputed only when both a coordinator reference and
 			// NumberOnCoordinator arrive together.
 			ImportOperationCacheData cacheData = cache.FirstOrDefault("OperationId", GetValueFromOperationData<Guid>("Id", operation));
-			if ((operation.OperationData.Contains("Coordinator") || operation.OperationData.Contains("CoordinatorNumber")) && operation.OperationData.Contains("NumberOnCoordinator"))
+			if (cacheData != null && (operation.OperationData.Contains("Coordinator") || operation.OperationData.Contains("CoordinatorNumber")) && operation.OperationData.Contains("NumberOnCoordinator"))
 			{
 				SetNumberInsideNetwork(operation, cacheData);
 			}
