@@ -477,13 +477,17 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.ImportVerifi
         {
             // Only the node's own entry is removed here. Users are removed only when their Id_Abn
             // has a single record whose Id_NO equals this id.
-            invalidNetworkNodes.Remove(innerNetworkId);
+            while (invalidNetworkNodes.Remove(innerNetworkId))
+            {
+            }
             IEnumerable<string> users = GetUsersRegistredOnOneNetworkNode(new[] { innerNetworkId }, userList);
             if (users != null)
             {
                 foreach (string user in users)
                 {
-                    invalidUsers.Remove(user);
+                    while (invalidUsers.Remove(user))
+                    {
+                    }
                 }
             }
         }
