@@ -187,7 +187,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
                 return false;
             }
 
-            existingImportDate = existingImportDate.Value;
+            existingImportDate = existingImportDate.Value.ToLocalTime();
             incomingImportDate = incomingImportDate.ToLocalTime();
             // Dates within one second count as the same import, so resending a file is treated as
             // old; e.g. 10:00:00.4 against 10:00:00.9 differ by 0.5 s and count as outdated.
