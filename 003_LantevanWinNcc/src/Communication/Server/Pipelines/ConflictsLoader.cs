@@ -157,9 +157,9 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                 {
                     var queryObj = new Contracts.QueryObjects.QueryObject(DomainModel.Conflict);
                     queryObj.Filters["ConflictTypeId"] = ConflictTypeNumber.UnlinkedSegments;
-                    // This takes the first stored conflict of the AAM type, not a row matched to
-                    // dto.Id. First throws if none exists.
-                    Conflict conflict = repository.GetEntityObjectsByQuery(queryObj).OfRealType<Conflict>().First();
+                    // This takes the stored conflict of the AAM type whose Id matches dto.Id.
+                    // First throws if none exists.
+                    Conflict conflict = repository.GetEntityObjectsByQuery(queryObj).OfRealType<Conflict>().First(x => x.Id == dto.Id);
                     var participantIdCollections =
                         DataContractSerializer
                             .Deserialize<IEnumerable<IEnumerable<int>>>(conflict.Properties);
