@@ -142,12 +142,12 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
             var notifierCancellationTokenSource = new CancellationTokenSource();
             Task notifierTask = Task.Run(() => NotifyProgress(notifierCancellationTokenSource.Token));
 
-            List<Task<List<int>>> nodesTasks = StartDictionariesCreationTasksForBatches(request, cancellationToken);
-            tasks.AddRange(nodesTasks);
-
             List<int> completedNodes = new List<int>();
             try
             {
+                List<Task<List<int>>> nodesTasks = StartDictionariesCreationTasksForBatches(request, cancellationToken);
+                tasks.AddRange(nodesTasks);
+
                 // WaitAll throws an AggregateException if any task faults; batch and
                 // common-directory tasks catch their own exceptions, so this normally returns.
                 Task.WaitAll(tasks.ToArray());
@@ -283,10 +283,11 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                                 WinNccLogger.WriteError(ex, "Dictionary");
                                 string dictionaryCreationError = string.Format(Properties.Resources.DictionaryCreationError, node.Name, node.ViPNetIdentifier);
                                 Notify(dictionaryCreationError);
+                                continue;
                             }
 
-                            // Complete is reached only on the success and caught-error paths;
-                            // every skip above disposes the scope without completing it.
+                            // Complete is reached only on the success path; every skip above and
+                            // a caught error dispose the scope without completing it.
                             transactionScope.Complete();
                         }
 
