@@ -262,10 +262,9 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
 	           {
 	               WinNccLogger.WriteError(ex, WinNccCategory.Import);
 	               notifier.NotifyAboutError(ex);
-	               // After a failure, every network not yet processed gets a failed audit entry,
-	               // including the ones later in the list. The loop then goes on, so later
-	               // networks that succeed can end up with both a failure and a success entry.
-	               foreach (var networkNumber in request.NetworkNumbers.Where(networkNumber => !processedNetworks.Contains(networkNumber)))
+	               // After a failure, the current network gets a failed audit entry unless it was
+	               // already processed. The loop then goes on with the next network.
+	               foreach (var networkNumber in request.NetworkNumbers.Skip(i).Take(1).Where(networkNumber => !processedNetworks.Contains(networkNumber)))
 	               {
 	                   var network = repository.GetNetworkByNumber(networkNumber);
 	                   // The network can be missing, so its number is used as the name in the
