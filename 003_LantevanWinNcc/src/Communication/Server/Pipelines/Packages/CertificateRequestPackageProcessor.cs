@@ -78,9 +78,8 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 			}
 
 			this.publisher = publisher;
-			// The logger is never resolved as a fallback, so a null logger fails later inside
-			// Process when the envelope record is written.
-			this.logger = logger;
+			// A null logger is likewise resolved from the service locator.
+			this.logger = logger ?? ServiceLocator.Current.Resolve<IEnvelopeLogger>();
 			this.repository = repository ?? ServiceLocator.Current.Resolve<IEntityRepository>();
 			this.eventsCache = eventsCache ?? ServiceLocator.Current.Resolve<IEventsCache>();
 			this.envelopeWrapper = envelopeWrapper ?? ServiceLocator.Current.Resolve<IEnvelopeWrapper>();
