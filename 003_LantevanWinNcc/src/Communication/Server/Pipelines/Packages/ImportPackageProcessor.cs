@@ -85,11 +85,12 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 
 			using (Stream stream = package.GetContent())
 			{
-				// The copy is made for the journal, so the original stream can still be passed
-				// whole to the data loader.
+				// The copy is made for the journal, and its bytes are also passed whole to the
+				// data loader.
 				MemoryStream contentStream = new MemoryStream();
 				var container = new FileContainer(package.Info.ContentName, contentStream);
-				package.GetContent().CopyTo(container.Content);
+				stream.CopyTo(container.Content);
+				byte[] contentBytes = contentStream.ToArray();
 				container.Content.Position = 0;
 				NetworkNode senderNetworkNode = this.GetSenderNetworkNode(package.Info.SenderAddress);
 
@@ -116,7 +117,10 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 
 				// The upper 32 bits of the sender address are passed to the loader; the lower word
 				// of the second BitConverter call gives these bits on little-endian machines.
-				this.dataLoader.LoadImport(sessionId, requestId, stream, package.Info.EnvelopeName, BitConverter.ToInt32(BitConverter.GetBytes(package.Info.SenderAddress), 4), 0);
+				using (var loaderStream = new MemoryStream(contentBytes))
+				{
+					this.dataLoader.LoadImport(sessionId, requestId, loaderStream, package.Info.EnvelopeName, BitConverter.ToInt32(BitConverter.GetBytes(package.Info.SenderAddress), 4), 0);
+				}
 				this.SendReceipt(package);
 			}
 		}
