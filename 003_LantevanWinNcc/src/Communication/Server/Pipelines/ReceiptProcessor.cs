@@ -441,9 +441,9 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                 {
                     int networkNumber = receiptSenderNode.NetworkNumber;
                     DeletePreviousCoordinators(previousCoordinator, networkNumber);
-                    // After one deletion the loop stops, so any later records for the same
-                    // envelope are neither flagged nor deleted on this receipt.
-                    break;
+                    // After a deletion the loop moves on, so later records for the same
+                    // envelope are also flagged or deleted on this receipt.
+                    continue;
                 }
                 previousCoordinator.SetNewCoordinatorUpdated();
             }
