@@ -1124,19 +1124,21 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                 throw new ArgumentException(WinNcc.Communication.Server.Properties.Resources.TypeOfResultObjectsNotSpecifiedDomainModelNone, QueryTargetTypeParameterName);
             }
 
-            var translator = ServiceLocatorExtesionsForTranslators.CreateTranslator2(
+            using (var translator = ServiceLocatorExtesionsForTranslators.CreateTranslator2(
                             ServiceLocator.Current,
-                            query.TargetType.Value);
-            // The entities are materialized before conversion, because the static overload needs
-            // an array for its length check.
-            var entities = repository.GetEntityObjectsByQuery(query).ToArray();
-            // If no translator exists for the target type, conversion falls back to resolving a
-            // translator per entity runtime type.
-            if (translator != null)
+                            query.TargetType.Value))
             {
-                return ConvertEntitiesToDto(entities, translator, query.IsDeepLoad);
+                // The entities are materialized before conversion, because the static overload needs
+                // an array for its length check.
+                var entities = repository.GetEntityObjectsByQuery(query).ToArray();
+                // If no translator exists for the target type, conversion falls back to resolving a
+                // translator per entity runtime type.
+                if (translator != null)
+                {
+                    return ConvertEntitiesToDto(entities, translator, query.IsDeepLoad);
+                }
+                return this.ConvertEntitiesToDto(entities, query.IsDeepLoad);
             }
-            return this.ConvertEntitiesToDto(entities, query.IsDeepLoad);
         }
 
         /// <summary>
