@@ -283,8 +283,13 @@ namespace Lantevan.WinNcc.Communication.Server.Services
                     }
 
                     List<NetworkNode> linkedNodes = networkGroup.LinkedNetworkNodes.ToList();
-                    this.DeleteLinksBetweenGroupAndNodes(
+                    IEnumerable<NetworkGroupNodeLinkLogInfo> deletedNodeLinks = this.DeleteLinksBetweenGroupAndNodes(
                         new[] { networkGroup }, linkedNodes, deleteLinks, entityRepository, notifier, false, true);
+                    if (deletedNodeLinks.Any(x => x.ResultState == AuditEventState.Fault))
+                    {
+                        deleteResult[networkGroup] = AuditEventState.Fault;
+                        continue;
+                    }
 
                     List<NetworkNode> networkNodes = networkGroup.NetworkNodes.ToList();
                     // groupSide is true and incrementVisualStep is false here, so only the single
