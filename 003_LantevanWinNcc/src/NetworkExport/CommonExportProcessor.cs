@@ -59,9 +59,9 @@ namespace Lantevan.WinNcc.NetworkExport
                 // Progress is reported with the index before the increment, so the first network
                 // reports 0 and the last reports count minus one.
                 Notifier.NotifyAboutOperationProgress(string.Format(actionDescription, networkNumber), string.Format(actionDescription, networkNumber), (uint)i);
-                // This lookup is outside the try, so an exception here ends the whole request
-                // instead of being logged for just this network.
-                var trustedNetworkName = Repository.GetNetworkByNumber(networkNumber).Name;
+                // This lookup is outside the try; a network with no record gives a null name, and
+                // the audit below then names the network by its number.
+                var trustedNetworkName = Repository.GetNetworkByNumber(networkNumber)?.Name;
 
                 // Failures are contained per network so the remaining networks are still
                 // processed.
