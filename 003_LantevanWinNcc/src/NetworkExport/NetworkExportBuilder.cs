@@ -25,7 +25,7 @@ namespace Lantevan.WinNcc.NetworkExport
 		/// Типы-обработчики генераторов
 		/// </summary>
 		private static readonly IEnumerable<Tuple<Type, IEnumerable<NetworkExportAttribute>>> AllCreatorTypes =
-			Assembly.GetCallingAssembly()
+			typeof(NetworkExportBuilder).Assembly
 			        .GetTypes()
 			        .Where(x => !x.IsAbstract && x.GetCustomAttributes(true).Any(attr => attr is NetworkExportAttribute))
 			        .Select(type => new Tuple<Type, IEnumerable<NetworkExportAttribute>>(type,
