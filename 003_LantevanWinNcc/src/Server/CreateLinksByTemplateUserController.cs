@@ -39,9 +39,10 @@ namespace Lantevan.WinNcc.Server
 			CreateLinksWithDivisionsForTemplateProcessor linksWithDivisionProcessor = new CreateLinksWithDivisionsForTemplateProcessor();
 			CreateLinksWithUsersForTemplateProcessor linksWithUsersProcessor = new CreateLinksWithUsersForTemplateProcessor();
 
-			// The repository is resolved without a using block here and is shared by both
-			// processors.
+			// The repository is shared by both processors and released when the method ends.
 			var dataSource = ServiceLocator.Current.Resolve<IEntityRepository>();
+			using (dataSource)
+			{
 			List<UserDivisionLinkByTemplate> linksWithDivision = linksWithDivisionProcessor.GetUserDivisionLinksByTemplate(linksByTemplateUserRequest, dataSource);
 			List<TemplateUserLinkInformation> linksWithUser = linksWithUsersProcessor.GetTemplateUserLinksInformations(linksByTemplateUserRequest, dataSource);
 
@@ -69,6 +70,7 @@ namespace Lantevan.WinNcc.Server
 				// Completion is reported in finally, so the client is notified even when a
 				// processor throws.
 				operationProgressNotifier.NotifyAboutOperationCompleted(true);
+			}
 			}
 		}
 		#endregion
