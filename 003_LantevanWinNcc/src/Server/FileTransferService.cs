@@ -332,10 +332,12 @@ namespace Lantevan.WinNcc.Server
                     AuditEventType.SoftwareUpdateDownload,
                     AuditEventState.Success);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Update errors are only audited as failed and are not rethrown, so the caller
-                // gets no fault.
+                // Update errors reach the session through the wrapper's notifier; here they are
+                // logged and audited as failed, not rethrown, so the caller gets no fault.
+                WinNccLogger.WriteError(ex, "Ошибка при загрузке обновления", "SoftwareUpdating");
+
                 LogAuditAction(
                     operationNameForAudit,
                     null,
