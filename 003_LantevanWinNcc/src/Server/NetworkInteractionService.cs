@@ -319,16 +319,26 @@ namespace Lantevan.WinNcc.Server
                 return;
             }
 
-            var repository = ServiceLocator.Current.Resolve<IEntityRepository>();
+            IEntityRepository repository;
+            SoftwareUpdate update;
+            NetworkNode[] nodesToSend;
+            try
+            {
+                repository = ServiceLocator.Current.Resolve<IEntityRepository>();
 
-            var update = repository.GetById<SoftwareUpdate>(request.SoftwareUpdateId);
-            var nodesToSend = GetNodesToSend(request.NetworkGroups, request.ToList(), update, repository);
+                update = repository.GetById<SoftwareUpdate>(request.SoftwareUpdateId);
+                nodesToSend = GetNodesToSend(request.NetworkGroups, request.ToList(), update, repository);
+            }
+            catch
+            {
+                serverStateService.ClearServerBlock();
+                throw;
+            }
 
             var progressNotifier = CreateNotifier(request.RequestId, LongRunningOperationType.DistributeSoftwareUpdate);
             var sourceName = update.SoftwareUpdateType.GetResourceDescription();
-            // The total count is reported before the try block, so a failure while loading the
-            // update or choosing nodes above leaves the server block set, because ClearServerBlock
-            // is only reached from the finally below.
+            // The total count is reported before the try block. A failure while loading the
+            // update or choosing nodes above releases the server block in the catch above.
             progressNotifier.NotifyAboutOperationStarted(nodesToSend.Length);
             try
             {
@@ -363,13 +373,13 @@ namespace Lantevan.WinNcc.Server
 
                 WinNccLogger.WriteError(ex, "Ошибка при отправке обновлений",
                     "SoftwareUpdating");
+                progressNotifier.NotifyAboutError(ex);
             }
             finally
             {
                 serverStateService.ClearServerBlock();
-                // Completion is reported as true even when the catch above has swallowed an error.
-                // The outcome shows up only in the audit record and the error log, and the
-                // exception never reaches the caller.
+                // Completion is reported even when the catch above has caught an error; the
+                // client learns of it from the error sent just before.
                 progressNotifier.NotifyAboutOperationCompleted(true);
             }
         }
