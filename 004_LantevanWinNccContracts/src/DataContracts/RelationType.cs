@@ -9,9 +9,13 @@ namespace Lantevan.WinNcc.Contracts.DataContracts
     [DataContract(Namespace = Constants.WinNccNamespace)]
     public enum RelationType
     {
+        [EnumMember]
         None,
+        [EnumMember]
         OneToOne,
+        [EnumMember]
         ManyToOne,
+        [EnumMember]
         ManyToMany,
     }
 }
