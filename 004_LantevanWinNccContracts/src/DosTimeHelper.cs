@@ -35,7 +35,7 @@ namespace Lantevan.WinNcc.Contracts
         public static DateTime GetWindowsTime(int dosTime, bool isUtcTime)
         {
             // Shift the contents and apply bitmask
-            int yr = ((int)(dosTime & 0xFF000000) >> 25) + 1980;
+            int yr = (int)(((uint)dosTime & 0xFE000000) >> 25) + 1980;
             // Each field is masked to its width before shifting. The seconds are then doubled, so
             // they always come back even.
             int mnth = (dosTime & 0x1E00000) >> 21;
