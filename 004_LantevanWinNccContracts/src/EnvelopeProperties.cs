@@ -26,7 +26,6 @@ namespace Lantevan.WinNcc.Contracts
         /// <summary>
         /// The dictionary.
         /// </summary>
-        [NonSerialized]
         private readonly IDictionary<string, object> dictionary;
 
         /// <summary>
@@ -237,6 +236,14 @@ namespace Lantevan.WinNcc.Contracts
         /// </param>
         public void ReadXml(XmlReader reader)
         {
+            reader.MoveToContent();
+            int depth = reader.Depth;
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                return;
+            }
+
             do
             {
                 // The loop starts on the reader's current node, so the wrapper element itself is
@@ -282,7 +289,12 @@ namespace Lantevan.WinNcc.Contracts
                     this.dictionary.Add(key, Convert.ChangeType(value, type));
                 }
             }
-            while (reader.Read());
+            while (reader.Read() && !(reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth));
+
+            if (reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth)
+            {
+                reader.Read();
+            }
         }
 
         /// <summary>
