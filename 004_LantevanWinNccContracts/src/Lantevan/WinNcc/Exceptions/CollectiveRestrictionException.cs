@@ -16,7 +16,7 @@ namespace Lantevan.WinNcc.Exceptions
         /// </summary>
         public CollectiveRestrictionException()
         {
-            // Every constructor, including the deserialization one, sets BlockingNodes to an empty
+            // Every constructor, including the deserialization one, sets BlockingNodes to a non-null
             // list, so callers can add to it without a null check.
             BlockingNodes = new List<string>();
         }
@@ -64,9 +64,19 @@ namespace Lantevan.WinNcc.Exceptions
         protected CollectiveRestrictionException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
-            // The deserialization constructor reads nothing back into BlockingNodes, so the list
-            // is always empty after a serialization round trip.
-            BlockingNodes = new List<string>();
+            // The deserialization constructor restores BlockingNodes from the serialized data.
+            BlockingNodes = (List<string>)info.GetValue("BlockingNodes", typeof(List<string>)) ?? new List<string>();
+        }
+
+        /// <summary>
+        /// Сохраняет данные исключения для сериализации.
+        /// </summary>
+        /// <param name="info">Хранит данные сериализации объекта исключения.</param>
+        /// <param name="context">Контекст потока данных.</param>
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("BlockingNodes", BlockingNodes, typeof(List<string>));
         }
 
         /// <summary>
