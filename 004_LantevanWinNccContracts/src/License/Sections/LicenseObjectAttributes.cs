@@ -112,8 +112,9 @@ namespace Lantevan.WinNcc.Contracts.License.Sections
         {
             unchecked
             {
-                int result = this.ActivationDate.GetHashCode();
-                result = (result * 397) ^ this.ExpirationDate.GetHashCode();
+                // Dates match within a tolerance, so only their presence is hashed.
+                int result = this.ActivationDate.HasValue.GetHashCode();
+                result = (result * 397) ^ this.ExpirationDate.HasValue.GetHashCode();
                 result = (result * 397) ^ (this.MaxVersion != null ? this.MaxVersion.GetHashCode() : 0);
                 result = (result * 397) ^ (this.LicenseObjectId != null ? this.LicenseObjectId.GetHashCode() : 0);
                 return result;
