@@ -45,9 +45,9 @@ namespace Lantevan.WinNcc.Contracts.Metadata
 
             if (other != null)
             {
-                // Throws if the other object's Value is null. GetHashCode also throws when Value
+                // Two null values compare equal. GetHashCode returns zero when Value
                 // is null.
-                return other.Value.Equals(Value);
+                return string.Equals(other.Value, Value);
             }
 
             return false;
@@ -55,7 +55,7 @@ namespace Lantevan.WinNcc.Contracts.Metadata
 
         public override int GetHashCode()
         {
-            return Value.GetHashCode();
+            return Value == null ? 0 : Value.GetHashCode();
         }
 
         public override string ToString()
