@@ -34,11 +34,11 @@ namespace Lantevan.WinNcc.Contracts.Operations
         {
             bool comparisionResult = false;
 
-            // A null argument, or one of a different type, gives false. A null stored Value throws
-            // when the argument has type T.
+            // A null argument, or one of a different type, gives false. A null stored Value gives
+            // false when the argument has type T.
             if (valueToCompare is T)
             {
-                comparisionResult = Value.Equals((T)valueToCompare);
+                comparisionResult = Value != null && Value.Equals((T)valueToCompare);
             }
 
             return comparisionResult;
