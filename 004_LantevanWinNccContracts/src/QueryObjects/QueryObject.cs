@@ -243,6 +243,11 @@ namespace Lantevan.WinNcc.Contracts.QueryObjects
                 return false;
             }
 
+            if (PageNumber != query.PageNumber || PageSize != query.PageSize || IsAcsSort != query.IsAcsSort || OrderBy != query.OrderBy)
+            {
+                return false;
+            }
+
             if (!query.Filters.Equals(Filters))
             {
                 return false;
