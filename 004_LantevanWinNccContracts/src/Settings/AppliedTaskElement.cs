@@ -53,6 +53,12 @@ namespace Lantevan.WinNcc.Contracts.Settings
 
         private bool isEnabled;
 
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            this.isActive = true;
+        }
+
         private char? specialSymbol;
         /// <summary>
         /// Инициализирует экземпляр класса.
