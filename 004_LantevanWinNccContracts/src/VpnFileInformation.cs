@@ -87,6 +87,14 @@ namespace Lantevan.WinNcc.Contracts
                 {
                     return SoftwareVersion;
                 }
+                catch (ArgumentException)
+                {
+                    return SoftwareVersion;
+                }
+                catch (OverflowException)
+                {
+                    return SoftwareVersion;
+                }
             }
         }
 
