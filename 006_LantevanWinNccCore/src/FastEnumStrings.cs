@@ -27,10 +27,13 @@ namespace Lantevan.WinNcc.Core
             string s;
             // Values not defined in the enum, such as combined flags, are formatted and cached on
             // first request.
-            if (!internalDictionary.TryGetValue(value, out s))
+            lock (internalDictionary)
             {
-                s = value.ToString(CultureInfo.InvariantCulture);
-                internalDictionary.Add(value, s);
+                if (!internalDictionary.TryGetValue(value, out s))
+                {
+                    s = value.ToString(CultureInfo.InvariantCulture);
+                    internalDictionary.Add(value, s);
+                }
             }
 
             return s;
