@@ -8,15 +8,19 @@ namespace Lantevan.WinNcc.Core
 	public static class PropertyInfoCache
 	{
 		/// <summary>
-		/// This is a plain Dictionary with no locking, so concurrent first calls can race on the
-		/// insert.
+		/// This is a plain Dictionary, so every read and insert is made under a lock on it.
 		/// </summary>
 		private static readonly Dictionary<PropertyInfo, Func<object, object>> cache = new Dictionary<PropertyInfo, Func<object, object>>();
 
 		public static object GetValue(PropertyInfo property, object instance)
 		{
 			Func<object, object> action;
-			if (!cache.TryGetValue(property, out action))
+			bool found;
+			lock (cache)
+			{
+				found = cache.TryGetValue(property, out action);
+			}
+			if (!found)
 			{
 				// Initialize returns null for write-only properties, and then invoking the result
 				// throws NullReferenceException.
@@ -45,7 +49,10 @@ namespace Lantevan.WinNcc.Core
 			var toObjectExpression = Expression.Convert(propertyExpression, typeof(object));
 			var lambda = Expression.Lambda<Func<object, object>>(toObjectExpression, parameter);
 			var func = lambda.Compile();
-			cache[propertyInfo] = func;
+			lock (cache)
+			{
+				cache[propertyInfo] = func;
+			}
 			return func;
 		}
 	}
