@@ -54,9 +54,9 @@ namespace Lantevan.WinNcc.Core.Validation
                 return false;
             }
 
-            // A label is one letter, or 2 to 63 characters that start with a letter, end with a
-            // letter or digit and hold only letters, digits and hyphens in between.
-            string namePart = @"(\p{L}|\p{L}[\p{L}\d\-]{0,61}[\p{L}\d])";
+            // A label is one letter or digit, or 2 to 63 characters that start with a letter or
+            // digit, end with a letter or digit and hold only letters, digits and hyphens in between.
+            string namePart = @"([\p{L}\d]|[\p{L}\d][\p{L}\d\-]{0,61}[\p{L}\d])";
             string regex = "^(" + namePart + @"\.)*" + namePart + "$";
             // The length check uses the trimmed value but the pattern runs on the untrimmed input,
             // so surrounding spaces still make the match fail.
