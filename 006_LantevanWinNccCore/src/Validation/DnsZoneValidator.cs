@@ -14,7 +14,7 @@ namespace Lantevan.WinNcc.Core.Validation
                 return false;
             }
 
-            string namePart = @"(\p{L}|\p{L}[\p{L}\d\-]{0,61}[\p{L}\d])";
+            string namePart = @"([\p{L}\d]|[\p{L}\d][\p{L}\d\-]{0,61}[\p{L}\d])";
             string regex = "^(" + namePart + @"\.)*" + namePart + "$";
 
             // Matches against the untrimmed name, so leading or trailing whitespace makes this
