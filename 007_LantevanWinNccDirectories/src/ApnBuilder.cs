@@ -111,7 +111,7 @@ using Lantevan.WinNcc.Edm;
             {
                 coordinatorOfNode = ((Endpoint)node).Coordinator;
             }
-            if (coordinatorOfNode != null)
+            if (coordinatorOfNode != null && network != null)
             {
                 // The coordinator record comes from the shared cache and is not cloned, unlike the
                 // others. network must be non-null here, because network.Number is read.
