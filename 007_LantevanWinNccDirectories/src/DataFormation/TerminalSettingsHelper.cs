@@ -135,7 +135,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation
                                                              propertyValue, @"\s", "%20");
                                                      return string.Format("{0}={1}", parameterName, propertyValue);
                                                  }).
-                        Where(s => !string.IsNullOrEmpty(s)).Aggregate((s, s1) => s + " " + s1);
+                        Where(s => !string.IsNullOrEmpty(s)).DefaultIfEmpty(string.Empty).Aggregate((s, s1) => s + " " + s1);
 
                 // The protocol name "ica" is written as "citrix". Any other protocol is written
                 // unchanged.
