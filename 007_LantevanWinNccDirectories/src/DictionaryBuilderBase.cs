@@ -68,7 +68,15 @@ namespace Lantevan.WinNcc.Directories
 			public Reader(string commandText, params SqlParameter[] parameters)
 			{
 				command = new StoredProcedureCommand(commandText, parameters);
-				reader = command.ExecuteReader();
+				try
+				{
+					reader = command.ExecuteReader();
+				}
+				catch
+				{
+					command.Dispose();
+					throw;
+				}
 			}
 
 			public object this[int column]
