@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Transactions;
 using Lantevan.WinNcc.Contracts;
@@ -45,6 +46,12 @@ namespace Lantevan.WinNcc.Directories
         /// </summary>
         private readonly Dictionary<int, List<IplirAdrRecord>> recordsFromConnectionServer =
             new Dictionary<int, List<IplirAdrRecord>>();
+
+        /// <summary>
+        /// Записи ipLIR, PRID которых уже пересчитан.
+        /// </summary>
+        private readonly ConditionalWeakTable<IplirAdrRecord, object> processedRecords =
+            new ConditionalWeakTable<IplirAdrRecord, object>();
 
         /// <summary>
         /// Префикс подстроки, содержащей PRID узла.
@@ -147,6 +154,13 @@ namespace Lantevan.WinNcc.Directories
         {
             foreach (var record in records)
             {
+                object marker;
+                if (processedRecords.TryGetValue(record, out marker))
+                {
+                    continue;
+                }
+
+                processedRecords.Add(record, new object());
                 record.RecordField = ReplaceIpLirString(record.RecordField);
             }
         }
