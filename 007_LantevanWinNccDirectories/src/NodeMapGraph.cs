@@ -96,7 +96,10 @@ namespace Lantevan.WinNcc.Directories
             foreach (var distanceItem in distances)
             {
                 IEnumerable<Edge<int>> pathItem;
-                shortestPath(distanceItem.Key, out pathItem);
+                if (!shortestPath(distanceItem.Key, out pathItem))
+                {
+                    continue;
+                }
                 // The first edge leaves the source, so its target is the neighbour that traffic
                 // must be sent through.
                 var firstEdge = pathItem.FirstOrDefault();
