@@ -45,12 +45,12 @@ namespace Lantevan.WinNcc.Directories
             {
                 if (right.StationType > 0)
                 {
-                    if (right.StationType == 2)
+                    if (right.StationType == 2 && left.StationType != 2)
                     {
                         return -1;
                     }
 
-                    if (left.StationType == 2)
+                    if (left.StationType == 2 && right.StationType != 2)
                     {
                         return 1;
                     }
