@@ -168,8 +168,18 @@ namespace Lantevan.WinNcc.DosNccConverter
 				return;
 			}
 
+			bool isNewRegistration = policyManagerAppliedTaskRegistration == null;
+			if (isNewRegistration)
+			{
+				policyManagerAppliedTaskRegistration = RegisterAppliedTaskOrUpdatePermissions(new RegistrationPermissionInfo(), policyManagerTask, networkNode, repository);
+			}
+
 			policyManagerAppliedTaskRegistration.AddPolicyManagedNetworkNode(networkNodeDependent, repository);
 			repository.Save();
+			if (isNewRegistration)
+			{
+				AddConvertedNetworkObjectId(policyManagerAppliedTaskRegistration.Id);
+			}
 			WriteMessage(MessageBuilder.CustomMessage(
 					ConverterOperationType.Create,
 					ConverterMessageType.Successful,
@@ -380,7 +390,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 							{
 								var code = DosNccFieldParser.ConvertToInteger(reader.GetString(appIdOrdinal), true);
 								string address = reader.GetString(nodeIdOrdinal);
-								char? bankType = reader.IsDBNull(bankTypeOrdinal)
+								char? bankType = reader.IsDBNull(bankTypeOrdinal) || reader.GetString(bankTypeOrdinal).Length == 0
 													 ? (char?)null
 													 : reader.GetString(bankTypeOrdinal)[0];
 								string param1 = reader.IsDBNull(param1Ordinal) ? null : reader.GetString(param1Ordinal);
