@@ -50,7 +50,8 @@ namespace Lantevan.WinNcc.DosNccConverter
 			cmd.CommandText = "SELECT * FROM [Import].[Channels]";
 			try
 			{
-				var reader = cmd.ExecuteReader();
+				using (var reader = cmd.ExecuteReader())
+				{
 				// The column name is spelled as it is in the import table and must match it
 				// exactly.
 				int firstNetwIdIndex = reader.GetOrdinal("FirstNetworkNumber");
@@ -66,6 +67,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 
 					_interseverChannelInfos.Add(new InterseverChannelInfo() { FirstNetworkNumber = firstNetwId, FirstCoordinatorNumber = firstCoordId, SecondNetworkNumber = secondNetwId, SecondCoordinatorNumber = secondCoordId });
 				}
+				}
 
 				foreach (var interseverChannelInfo in _interseverChannelInfos)
 				{
@@ -77,6 +79,10 @@ namespace Lantevan.WinNcc.DosNccConverter
 				WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.General, ConverterMessageType.Error, 
 					string.Format(Resources.FailedToConvertChannels, ex.Message), null, null));
 				throw;
+			}
+			finally
+			{
+				cmd.Dispose();
 			}
 		}
 
