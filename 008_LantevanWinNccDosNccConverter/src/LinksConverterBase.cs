@@ -488,10 +488,9 @@ namespace Lantevan.WinNcc.DosNccConverter
                             user1,
                             user2));
             // The status recorded is the one stored after saving, not the incoming value, so later
-            // duplicates merge against what is actually in the database. Dictionary.Add throws on
-            // a key that already exists; the earlier check only returns early when the status
-            // would not change.
-            this.userDivisionLinksProcessed.Add(linkHash, link.LinkStatus);
+            // duplicates merge against what is actually in the database. A key that already
+            // exists is overwritten with the new stored status.
+            this.userDivisionLinksProcessed[linkHash] = link.LinkStatus;
         }
 
         /// <summary>Создает связь между пользователями.</summary>
