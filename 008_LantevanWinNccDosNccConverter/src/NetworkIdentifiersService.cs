@@ -126,7 +126,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 return maxGroupIdentifier;
             }
 
-            return 10;
+            return Math.Max(maxNodeIdentifier, Network.DefaultNetworkObjectIdentifier);
         }
 
         /// <summary>
