@@ -145,12 +145,12 @@ namespace Lantevan.WinNcc.Edm
         private ValidationResults GetValidationResults(string newValue, IEntityRepository repository, IAppliedTaskValidationRule rule)
         {
             ValidationResults results;
-            // Properties of own-network nodes are always validated, while foreign-network nodes
+            // Properties of own-network nodes are validated whenever a rule is given, while foreign-network nodes
             // validate only WorkAreas; any other foreign property passes with empty results.
             if (this.AppliedTaskRegistration.NetworkNode.Network.IsOwnNetwork ||
                (!this.AppliedTaskRegistration.NetworkNode.Network.IsOwnNetwork && this.Name == AppliedTaskRegistrationPropertyName.WorkAreas))
             {
-                results = rule.Validate(repository, this.AppliedTaskRegistration, this.AppliedTaskRegistration.AppliedTask.Code, this.Name, newValue);
+                results = rule != null ? rule.Validate(repository, this.AppliedTaskRegistration, this.AppliedTaskRegistration.AppliedTask.Code, this.Name, newValue) : new ValidationResults();
             }
             else
             {
