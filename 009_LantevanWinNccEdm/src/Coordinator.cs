@@ -672,20 +672,20 @@ namespace Lantevan.WinNcc.Edm
         }
 
         /// <summary>
-        /// True when at least one of the listed applied tasks is not registered. Then the
+        /// True when at least one of the listed applied tasks is registered. Then the
         /// SwapDomain dictionary is added as well.
         /// </summary>
         private bool CheckRegistrationInIG10()
         {
-            return !IsAppliedTaskRegistered(AppliedTaskNumber.BalancingDebitingPackets)
-                   || !IsAppliedTaskRegistered(AppliedTaskNumber.BalancingPacketTransmissionForSingleEndpointGroup)
-                   || !IsAppliedTaskRegistered(AppliedTaskNumber.BalancingPacketTransmissionForEndpointsGroup)
-                   || !IsAppliedTaskRegistered(AppliedTaskNumber.TunnelBalancing)
-                   || !IsAppliedTaskRegistered(AppliedTaskNumber.HardwareTunnelBalancing)
-                   || !IsAppliedTaskRegistered(AppliedTaskNumber.Fig)
-                   || !IsAppliedTaskRegistered(AppliedTaskNumber.FigSwapDomain)
-                   || !IsAppliedTaskRegistered(AppliedTaskNumber.FigLockNetworkAddressing)
-                   || !IsAppliedTaskRegistered(AppliedTaskNumber.FigAddressingWithDomainCollisionCaused);
+            return IsAppliedTaskRegistered(AppliedTaskNumber.BalancingDebitingPackets)
+                   || IsAppliedTaskRegistered(AppliedTaskNumber.BalancingPacketTransmissionForSingleEndpointGroup)
+                   || IsAppliedTaskRegistered(AppliedTaskNumber.BalancingPacketTransmissionForEndpointsGroup)
+                   || IsAppliedTaskRegistered(AppliedTaskNumber.TunnelBalancing)
+                   || IsAppliedTaskRegistered(AppliedTaskNumber.HardwareTunnelBalancing)
+                   || IsAppliedTaskRegistered(AppliedTaskNumber.Fig)
+                   || IsAppliedTaskRegistered(AppliedTaskNumber.FigSwapDomain)
+                   || IsAppliedTaskRegistered(AppliedTaskNumber.FigLockNetworkAddressing)
+                   || IsAppliedTaskRegistered(AppliedTaskNumber.FigAddressingWithDomainCollisionCaused);
         }
 
         private void ClearFirewallSettingsWhichUseCoordinator(IEntityRepository repository)
