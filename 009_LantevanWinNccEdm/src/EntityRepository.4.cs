@@ -151,9 +151,9 @@ namespace Lantevan.WinNcc.Edm
 
             var result = query.List<int?>();
 
-            // An empty result gives null, and casting null to a non-nullable enum throws.
+            // An empty result gives null, which is read as the enum's default value.
             var status = result.FirstOrDefault();
-            return (Contracts.Enumerations.KeyInformationStatus)status;
+            return (Contracts.Enumerations.KeyInformationStatus)status.GetValueOrDefault();
 
         }
 
