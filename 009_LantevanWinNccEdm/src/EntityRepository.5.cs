@@ -253,11 +253,11 @@ namespace Lantevan.WinNcc.Edm
 
             // На входе может прийти запрос со смешанным типом
             // (типовая ситуация для фильтра в представлении "Сетевые компоненты")
-            if (query.TargetType != (DomainModel.Workstation)
-                && query.TargetType != (DomainModel.Coordinator)
-                && query.TargetType != (DomainModel.Endpoint))
+            if (query.TargetType == (DomainModel.Workstation)
+                || query.TargetType == (DomainModel.Coordinator)
+                || query.TargetType == (DomainModel.Endpoint))
             {
-                // Any target type other than the three node kinds is queried once, as it stands.
+                // A target type that is one of the three node kinds is queried once, as it stands.
                 return GetEntityObjectsByQuery<NetworkNode>(query);
             }
 
