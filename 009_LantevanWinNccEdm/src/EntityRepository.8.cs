@@ -70,9 +70,18 @@ namespace Lantevan.WinNcc.Edm
             // combined into one list.
             return
                 new Batcher<int>(segmentIds, 500).Query(
-                    ids => unitOfWork.Session.QueryOver<TemplateContainer>()
-                        .Where(Restrictions.Like("DnsSegments", "%id%" + ids + "%id%"))
-                        .List().ToListIfNull());
+                    ids =>
+                    {
+                        var disjunction = Restrictions.Disjunction();
+                        foreach (var id in ids)
+                        {
+                            disjunction.Add(Restrictions.Like("DnsSegments", "%id%" + id + "%id%"));
+                        }
+
+                        return unitOfWork.Session.QueryOver<TemplateContainer>()
+                            .Where(disjunction)
+                            .List().ToListIfNull();
+                    });
         }
 
         public List<TemplateContainer> GetTemplatesWithDnsAddresses(IEnumerable<DnsAddress> dnsAddresses)
@@ -115,6 +124,7 @@ namespace Lantevan.WinNcc.Edm
                 .JoinAlias(t => t.WinsServers, () => winsAddress, JoinType.InnerJoin)
                 .Where(() => winsAddress.Id.IsIn(winsAddresses.Select(i=>i.Id).ToList()))
                 .List()
+                .Distinct()
                 .ToList();
         }
 
