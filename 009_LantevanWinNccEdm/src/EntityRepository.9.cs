@@ -97,13 +97,13 @@ namespace Lantevan.WinNcc.Edm
                 WHERE RowNum BETWEEN @PageNumber * @PageSize + 1 AND (@PageNumber + 1) * @PageSize
                 ORDER BY ID";
 
-            // A null userId or divisionId here becomes a parameter with a null value. These
-            // queries do not check for null values themselves.
+            // A null userId or divisionId is sent as DBNull, which the query treats as no filter.
+            // A null name is sent as an empty string, which matches every name.
             DataTable queryResult = ExecuteDataTable(sql,
-            new SqlParameter("UserID", userId),
-            new SqlParameter("DivisionID", divisionId),
-            new SqlParameter("UserName", userName),
-            new SqlParameter("DivisionName", divisionName),
+            new SqlParameter("UserID", (object)userId ?? DBNull.Value),
+            new SqlParameter("DivisionID", (object)divisionId ?? DBNull.Value),
+            new SqlParameter("UserName", userName ?? string.Empty),
+            new SqlParameter("DivisionName", divisionName ?? string.Empty),
             new SqlParameter("PageNumber", pageNumber),
             new SqlParameter("PageSize", pageSize));
 
