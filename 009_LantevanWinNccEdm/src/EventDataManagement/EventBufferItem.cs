@@ -42,6 +42,7 @@ namespace Lantevan.WinNcc.Edm.EventDataManagement
             this.EntityType = DomainModelMapper2.GetDomainModel(obj.GetRealType());
             this.EventType = eventType;
             this.EntityKeyObject = obj;
+            this.EntityObject = obj as INccEntity;
         }
 
         #endregion
