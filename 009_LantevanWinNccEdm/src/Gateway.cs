@@ -125,11 +125,14 @@ namespace Lantevan.WinNcc.Edm
                 repository.Save(oldOwnCoordinator);
             }
 
-            // Only the own coordinator is cleared; TrustedGateCoordinator keeps its value.
+            // Both the own and the trusted coordinator are cleared.
             this.Network.Gateway = null;
             this.OwnGateCoordinator = null;
+            this.TrustedGateCoordinator = null;
             if (oldTrustedCoordinator != null && oldOwnCoordinator != null)
             {
+                oldOwnCoordinator.IsGateway = false;
+                oldTrustedCoordinator.IsGateway = false;
                 this.RemoveInterserverChannel(oldTrustedCoordinator, oldOwnCoordinator, repository);
             }
         }
