@@ -120,9 +120,8 @@ namespace Lantevan.WinNcc.Edm
                         dataContractSerializer.WriteObject(deflateStream, newContainer);
                     }
 
-                    // GetBuffer returns the whole pooled buffer, which can be longer than the
-                    // written data; the bytes after the gzip end come along with it.
-                    operationsSerialized = stream.GetBuffer();
+                    // ToArray copies only the written data, not the rest of the pooled buffer.
+                    operationsSerialized = stream.ToArray();
                 }
             }
         }
