@@ -61,6 +61,8 @@ namespace Lantevan.WinNcc.Edm
             Bag(x => x.ImportFiles, colmap =>
             {
                 colmap.Key(k => k.Column("ImportContentId"));
+                // ImportFile's own ImportContent writes the column, so the collection leaves it alone.
+                colmap.Inverse(true);
                 // DeleteOrphans removes a file row as soon as it leaves ImportFiles, not only when
                 // the package is deleted.
                 colmap.Cascade(Cascade.All | Cascade.DeleteOrphans);
