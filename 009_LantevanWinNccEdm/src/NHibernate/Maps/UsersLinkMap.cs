@@ -21,13 +21,13 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Maps
             ManyToOne(x => x.FirstLinkedUser, map =>
             {
                 map.Column("User1ID");
-                // Cascade.All carries saves and deletes of the link on to the linked user as well.
-                map.Cascade(Cascade.All);
+                // Saves of the link are carried on to the linked user as well; deletes are not.
+                map.Cascade(Cascade.All.Exclude(Cascade.Remove));
             });
             ManyToOne(x => x.SecondLinkedUser, map =>
             {
                 map.Column("User2ID");
-                map.Cascade(Cascade.All);
+                map.Cascade(Cascade.All.Exclude(Cascade.Remove));
             });
             // Mapped through the private field by name, because the entity exposes no property for
             // the status column.
