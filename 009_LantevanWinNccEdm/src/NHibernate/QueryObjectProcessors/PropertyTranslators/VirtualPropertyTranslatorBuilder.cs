@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using NHibernate;
+using NHibernate.Impl;
 using NHibernate.SqlCommand;
 
 namespace Lantevan.WinNcc.Edm.NHibernate.QueryObjectProcessors.PropertyTranslators
@@ -69,15 +70,19 @@ namespace Lantevan.WinNcc.Edm.NHibernate.QueryObjectProcessors.PropertyTranslato
         {
             // Reuses an existing join on the same path, so two translators asking for the same
             // table do not add a second join.
-            var query = criteria.GetCriteriaByPath(associationPath);
+            // The alias is the path in lower case, for example "Users" gives "users"; the
+            // restriction's property path must use this alias. Under a nested join the alias is
+            // prefixed with the parent's alias, for example "users_network".
+            var isRoot = criteria is CriteriaImpl;
+            var alias = isRoot
+                ? associationPath.ToLowerInvariant()
+                : criteria.Alias + "_" + associationPath.ToLowerInvariant();
+            var query = isRoot ? criteria.GetCriteriaByPath(associationPath) : criteria.GetCriteriaByAlias(alias);
             if (query != null)
             {
                 return query;
             }
 
-            // The alias is the path in lower case, for example "Users" gives "users"; the
-            // restriction's property path must use this alias.
-            var alias = associationPath.ToLowerInvariant();
             return criteria.CreateCriteria(associationPath, alias, JoinType.InnerJoin);
         }
 
