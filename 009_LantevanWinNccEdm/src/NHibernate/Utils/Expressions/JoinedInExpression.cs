@@ -40,10 +40,10 @@ namespace Lantevan.WinNcc.Edm.NHibernate.Utils.Expressions
         public override SqlString ToSqlString(ICriteria criteria, ICriteriaQuery criteriaQuery)
         {
             // An empty list would produce "in ()", which is invalid SQL, so an always-false
-            // condition is emitted instead, whether or not Not() was called.
+            // condition is emitted instead, or an always-true one if Not() was called.
             if (!Values.Cast<object>().Any())
             {
-                return new SqlString("1=0");
+                return new SqlString(invertExpression ? "1=1" : "1=0");
             }
 
             var projectionColumns = CriterionUtil.GetColumnNames(projection.PropertyName, projection, criteriaQuery, criteria).First();
