@@ -14,6 +14,7 @@ namespace Lantevan.WinNcc.Edm
 		/// </summary>
 		private static readonly ManualResetEvent DataBaseSyncEvent = new ManualResetEvent(true);
 		private static readonly ManualResetEvent ServerSyncEvent = new ManualResetEvent(true);
+		private static readonly object ServerSyncLock = new object();
 		private readonly string sqlConnectionString;
 
 		public ServerLockWrapper(string sqlConnectionString)
@@ -102,11 +103,14 @@ namespace Lantevan.WinNcc.Edm
 		{
 			// Waits up to timeOut ms (default 5000) for the lock to be free; on timeout nothing
 			// changes.
-			if (!ServerSyncEvent.WaitOne(timeOut))
-				return false;
-			// Wait and Reset are separate steps, so two threads woken together can both get true.
-			ServerSyncEvent.Reset();
-			return true;
+			lock (ServerSyncLock)
+			{
+				if (!ServerSyncEvent.WaitOne(timeOut))
+					return false;
+				// Wait and Reset run together under one lock, so only one thread can get true.
+				ServerSyncEvent.Reset();
+				return true;
+			}
 		}
 
 		/// <summary>
