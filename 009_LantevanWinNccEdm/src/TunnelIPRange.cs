@@ -167,7 +167,7 @@ namespace Lantevan.WinNcc.Edm
                 var ipRegex = new Regex(IPAddressPattern);
                 bool isRightBoundIsCorrect = ipRegex.IsMatch(ip);
 
-                if (!(isRightBoundIsCorrect || (string.IsNullOrEmpty(rightIP)))) 
+                if (!isRightBoundIsCorrect) 
                 {
                     throw new ArgumentException(Resources.RightBoundIsNotIPAddress);
                 }
@@ -183,7 +183,7 @@ namespace Lantevan.WinNcc.Edm
                 }
             }
             
-            rightIP = ip;
+            rightIP = string.IsNullOrEmpty(ip) ? null : ip;
         }
 
         /// <summary>
