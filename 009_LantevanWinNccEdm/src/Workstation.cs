@@ -261,11 +261,12 @@ namespace Lantevan.WinNcc.Edm
 					continue;
 				}
 
-				// A K0 setting with the firewall off is returned. Processing then continues, so
-				// the server's settings may be returned as well.
+				// A K0 setting with the firewall off is returned as it is, and the server's
+				// settings are not used for it.
 				if (!setting.UseFirewall)
 				{
 					yield return setting;
+					continue;
 				}
 
 				if (IPAddressServer == null)
