@@ -92,7 +92,17 @@ namespace Lantevan.WinNcc.Envelopes
         {
             foreach (var fileBodyField in Fields)
             {
-                stream.Read(fileBodyField.Value, 0, fileBodyField.Value.Length);
+                var value = fileBodyField.Value;
+                var offset = 0;
+                while (offset < value.Length)
+                {
+                    var read = stream.Read(value, offset, value.Length - offset);
+                    if (read <= 0)
+                    {
+                        throw new EndOfStreamException();
+                    }
+                    offset += read;
+                }
 
                 if (fileBodyField.Name == FileNameLength)
                 {
