@@ -94,16 +94,16 @@ namespace Lantevan.WinNcc.Envelopes.Sok
         public override void LoadFromStream(Stream stream)
         {
             var filesCount = new Byte[2];
-            stream.Read(filesCount, 0, filesCount.Length);
+            ReadFully(stream, filesCount);
 
             var fileNameLength = (Byte)stream.ReadByte();
             var fileName = new Byte[fileNameLength];
-            stream.Read(fileName, 0, fileName.Length);
+            ReadFully(stream, fileName);
 
             var attributes = (Byte)stream.ReadByte();
 
             var size = new Byte[4];
-            stream.Read(size, 0, size.Length);
+            ReadFully(stream, size);
 
             var length = BitConverter.ToInt32(size, 0);
             if (length < 0 || (stream.CanSeek && length > stream.Length - stream.Position))
@@ -112,7 +112,7 @@ namespace Lantevan.WinNcc.Envelopes.Sok
             }
 
             var content = new Byte[length];
-            stream.Read(content, 0, content.Length);
+            ReadFully(stream, content);
 
             this[FilesCount] = filesCount;
             this[FileNameLength] = new[] { fileNameLength };
@@ -120,6 +120,29 @@ namespace Lantevan.WinNcc.Envelopes.Sok
             this[FileAttributes] = new[] { attributes };
             this[FileSize] = size;
             this[FileContent] = content;
+        }
+
+        #endregion
+
+        #region Закрытые методы
+
+        /// <summary>
+        /// Читает из потока данные до заполнения буфера или до конца потока
+        /// </summary>
+        /// <param name="stream">Поток, из которого происходит чтение</param>
+        /// <param name="buffer">Буфер для данных</param>
+        private static void ReadFully(Stream stream, Byte[] buffer)
+        {
+            var offset = 0;
+            while (offset < buffer.Length)
+            {
+                var read = stream.Read(buffer, offset, buffer.Length - offset);
+                if (read <= 0)
+                {
+                    break;
+                }
+                offset += read;
+            }
         }
 
         #endregion
