@@ -55,9 +55,9 @@ namespace Lantevan.WinNcc.EventHandling.Common
         {
             if (eventsData.Any())
             {
-                // The batch is reversed before PushRange so that it ends up in the same order as
+                // PushRange pushes the batch in its order, so it ends up in the same order as
                 // single Adds made one by one.
-                this.cache.PushRange(eventsData.Reverse().ToArray());
+                this.cache.PushRange(eventsData.ToArray());
             }
         }
 
@@ -67,13 +67,17 @@ namespace Lantevan.WinNcc.EventHandling.Common
         }
 
         /// <summary>
-        /// Events added between the snapshot and Clear are lost, because Clear also removes them
-        /// without returning them.
+        /// Events are popped one by one, so events added meanwhile are either returned or kept.
         /// </summary>
         public IEnumerable<BaseEventData> PopEventsData()
         {
-            var filteredCache = FilteredEventsData;
-            Clear();
+            var popped = new List<BaseEventData>();
+            BaseEventData eventData;
+            while (cache.TryPop(out eventData))
+            {
+                popped.Add(eventData);
+            }
+            var filteredCache = popped.AsReadOnly().FilterEventsDataSet();
             return filteredCache;
         }
 
