@@ -151,7 +151,7 @@ namespace Lantevan.WinNcc.EventHandling.Common
 
                 // An abort reports how far the logical steps got, while completion below reports
                 // totalCount of totalCount.
-                data = new ProgressChangedEventData(operationType, null, WorkState.WorkAborted, (uint)logicalStep,
+                data = new ProgressChangedEventData(operationType, null, WorkState.WorkAborted, (uint)Math.Max(logicalStep, 0),
                     totalCount, (uint)(errors?.Count(err => err > 0) ?? 0), 100);
             }
             SentNotification(data);
