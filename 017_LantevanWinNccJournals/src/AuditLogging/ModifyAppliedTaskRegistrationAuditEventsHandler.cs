@@ -90,10 +90,10 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
         ///<inheritdoc/>
         protected override DomainModel? GetSourceType(IEnumerable<PropertyWrapper> additionalProperties, DomainEventData mainEvent)
         {
-            // Unlike the identifier and name overrides, this one has no null check on the node
+            // Like the identifier and name overrides, this one checks the node for null
             // before calling GetDomainModel.
             var node = GetNetworkNode(additionalProperties);
-            return node.GetDomainModel();
+            return node != null ? node.GetDomainModel() : (DomainModel?)null;
         }
 
         private NetworkNode GetNetworkNode(IEnumerable<PropertyWrapper> additionalProperties)
