@@ -66,7 +66,11 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 		protected override DomainModel? GetSourceType(IEnumerable<PropertyWrapper> additionalProperties, DomainEventData mainEvent)
 		{
 			NetworkNode sourceNode = this.GetSourceNode(additionalProperties);
-			// Unlike name and identifier, this does not handle a missing node.
+			// Like name and identifier, this handles a missing node.
+			if (!(sourceNode != null))
+			{
+				return null;
+			}
 			return new DomainModel?(sourceNode.GetDomainModel());
 		}
 
