@@ -99,9 +99,9 @@ namespace Lantevan.WinNcc.Journals
                     envelopeInformation.Name,
                     envelopeType,
                     additionalProperties);
-                // With a request name, content and events attach to that earlier record, and the
-                // new transport record is only linked from the events.
-                var requestEnvelopeRecord = string.IsNullOrEmpty(requestEnvelopeName) ? transportEnvelopeRecord : GetEnvelopeRecord(requestEnvelopeName);
+                // With a request name whose record exists, content and events attach to that earlier
+                // record, and the new transport record is only linked from the events.
+                var requestEnvelopeRecord = string.IsNullOrEmpty(requestEnvelopeName) ? transportEnvelopeRecord : GetEnvelopeRecord(requestEnvelopeName) ?? transportEnvelopeRecord;
 
                 if (content != null)
                 {
