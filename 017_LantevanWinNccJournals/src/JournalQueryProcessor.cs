@@ -257,6 +257,11 @@ namespace Lantevan.WinNcc.Journals
                 // Столбец типа Xml - разбираем файлы.
                 if (column.Value == SqlDbType.Xml)
                 {
+                    if (sqlValue is DBNull)
+                    {
+                        continue;
+                    }
+
                     // Only XML properties that the journal describes are kept; a key already added
                     // from another column throws on Add.
                     IDictionary<string, object> rowsDictionary = this.GetDictionaryFromXml(sqlValue.ToString());
