@@ -40,8 +40,10 @@ namespace Lantevan.WinNcc.UICommon.Collections
 
         public override IEnumerable<SoftwareUpdateDto> GetObjects(int pageNumber, int pageSize)
         {
-            // Every call fetches and sorts the full list; the page arguments are ignored, so each
-            // page number returns the same data.
+            // The first page fetches and sorts the full list; later page numbers return null.
+            if (pageNumber > 0)
+                return null;
+
             var items = this.service.GetSoftwareUpdatesWithoutContent().OrderBy(item => item.DateUpdated).ToList();
 
             if (string.IsNullOrWhiteSpace(this.Filter))
