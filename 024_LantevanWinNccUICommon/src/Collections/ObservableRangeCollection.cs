@@ -56,6 +56,7 @@ namespace Lantevan.WinNcc.UICommon.Collections
                     handler = System.Threading.Interlocked.CompareExchange(
                       ref multipleObjectCollectionChanged, newHandler, curHandler);
                 } while (handler != curHandler);
+                base.CollectionChanged += value;
             }
             // Mirrors the add accessor with the same compare-and-retry loop, so a concurrent add
             // or remove is never lost.
@@ -70,6 +71,7 @@ namespace Lantevan.WinNcc.UICommon.Collections
                     handler = System.Threading.Interlocked.CompareExchange(
                       ref multipleObjectCollectionChanged, newHandler, curHandler);
                 } while (handler != curHandler);
+                base.CollectionChanged -= value;
             }
         }
 
