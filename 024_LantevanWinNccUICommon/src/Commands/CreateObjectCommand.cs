@@ -624,6 +624,11 @@ namespace Lantevan.WinNcc.UICommon.Commands
 		private ObjectOperationModelAttribute GetObjectOperationModelAttribute()
 		{
 			var viewModelType = GetViewModelType();
+			if (viewModelType == null)
+			{
+				return null;
+			}
+
 			return
 				viewModelType.GetCustomAttributes(typeof(ObjectOperationModelAttribute), false)
 					.OfType<ObjectOperationModelAttribute>().FirstOrDefault();
