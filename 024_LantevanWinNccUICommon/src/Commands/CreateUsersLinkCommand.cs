@@ -81,6 +81,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             }
             // With some of the selection in that group, links are still created for the rest and
             // the message is deferred until OnOperationDone.
+            existsNullableCollectiveTypeIdentifier = false;
             if (selectedItems.Any())
             {
                 existsNullableCollectiveTypeIdentifier = true;
@@ -122,10 +123,9 @@ namespace Lantevan.WinNcc.UICommon.Commands
         /// <returns>Коллекция выделенных объетов связи</returns>
         protected override IEnumerable GetSelectedItems(ChooseObjectsViewModel<UserDto, QueryLinkObject> view)
         {
-            // Zero-identifier users are removed before linking; because a lifted comparison with
-            // null is true for !=, users whose identifier is null stay in the result.
+            // Users whose identifier is null or zero are removed before linking.
             return base.GetSelectedItems(view).OfType<UserDto>()
-                .Where(u => u.CollectiveTypeIdentifier != 0 || !u.CollectiveTypeIdentifier.HasValue);
+                .Where(u => u.CollectiveTypeIdentifier.HasValue && u.CollectiveTypeIdentifier.Value != 0);
         }
 
         /// <summary>
