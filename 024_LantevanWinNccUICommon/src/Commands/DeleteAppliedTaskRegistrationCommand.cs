@@ -126,9 +126,9 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
         private void DoExecute(ICollectionViewModel collectionView, NetworkNodeDto currentNode)
         {
-            // Deselected first so the deleted rows do not stay selected; the query is lazy and
-            // re-evaluated after this loop.
-            var itemsForDelete = collectionView.SelectedItemContexts.Where(i => i.CanBeDeleted);
+            // Deselected first so the deleted rows do not stay selected; the selection is
+            // captured before this loop.
+            var itemsForDelete = collectionView.SelectedItemContexts.Where(i => i.CanBeDeleted).ToList();
             foreach (var viewModel in itemsForDelete)
             {
                 viewModel.IsSelected = false;
