@@ -98,9 +98,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 {
                     CommandContext.Cursor = Cursors.Wait;
                     StartOperation(null);
-                    // All selected endpoints are sent unfiltered; only coordinators are narrowed
-                    // to the allowed ids.
-                    IEnumerable<NetworkNodeDto> castendCoordinators = endpoints.Cast<NetworkNodeDto>();
+                    // Both endpoints and coordinators are narrowed to the allowed ids.
+                    IEnumerable<NetworkNodeDto> castendCoordinators = endpoints.Where(e => resultCoordinatorsToRemove.Contains(e.Id)).Cast<NetworkNodeDto>();
                     List<NetworkNodeDto> endpointsToRemove = castendCoordinators.Union(coordinators.Where(c => resultCoordinatorsToRemove.Contains(c.Id))).ToList();
                     requestId = Service.DeleteObjects(endpointsToRemove, parameterType);
                 }
