@@ -28,9 +28,9 @@ namespace Lantevan.WinNcc.UICommon.Commands
             var viewModel = parameter as ViewModels.ICollectionViewModel;
 
             var result = CustomMessageBox.Show(Resources.RemoveSelectedInterServerChannels, Resources.DeletingInterServerChannels, System.Windows.MessageBoxButton.YesNo);
-            // Only an explicit false cancels here; unlike the other delete commands, a null result
-            // lets the deletion proceed.
-            if (result == false)
+            // Anything other than an explicit true, including a null result, cancels the
+            // deletion.
+            if (result != true)
             {
                 return;
             }
