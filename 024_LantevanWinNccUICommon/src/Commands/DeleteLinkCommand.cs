@@ -35,9 +35,9 @@ namespace Lantevan.WinNcc.UICommon.Commands
         {
             var result = ShowApproveDialog(CommandContext.Name);
 
-            // Only an explicit false cancels. A null result, from a dialog closed by the user,
-            // proceeds with deletion just like true.
-            if (!result.GetValueOrDefault() && result.HasValue)
+            // Only an explicit true proceeds. A null result, from a dialog closed by the user,
+            // cancels deletion just like false.
+            if (result != true)
             {
                 return;
             }
@@ -57,7 +57,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
         {
             var result = ShowApproveDialog(CommandContext.Name);
 
-            if (!result.GetValueOrDefault() && result.HasValue)
+            if (result != true)
             {
                 return;
             }
