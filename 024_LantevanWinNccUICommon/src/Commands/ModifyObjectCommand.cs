@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Threading;
 
 using Lantevan.WinNcc.Core;
 using Lantevan.WinNcc.EventHandling.Common;
@@ -79,8 +80,13 @@ namespace Lantevan.WinNcc.UICommon.Commands
         /// <param name="parameter">Вид с моделью данных.</param>
         protected override void ExecuteCommand(object parameter)
         {
-            // Blocks the caller until the save finishes or the 3-minute wait runs out.
-            ExecuteAsync(parameter as TabbedViewModel).Wait();
+            // Blocks the caller until the save finishes or the 3-minute wait runs out. The UI
+            // queue keeps running meanwhile, so the awaits and the completion events get through.
+            var task = ExecuteAsync(parameter as TabbedViewModel);
+            var frame = new DispatcherFrame();
+            task.ContinueWith(t => frame.Continue = false);
+            Dispatcher.PushFrame(frame);
+            task.Wait();
         }
 
         /// <summary>
