@@ -78,7 +78,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // The role is re-read from the service, so validity and licence counts come from the
             // server rather than from the selected item.
             var freshAppliedTask = GetFreshAppliedTaskDto(task);
-            if (!freshAppliedTask.IsValid)
+            if (freshAppliedTask == null || !freshAppliedTask.IsValid)
             {
                 DialogService.ShowMessageBox(Properties.Resources.AddingNetworkNodesIdForbidden, Properties.Resources.NetworkNodes2, MessageBoxButton.OK);
                 return;
