@@ -140,8 +140,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
         // unchanged.
         private string GetDecimalFileName(string hexadecimalName)
         {
-            // \w also matches letters beyond A-F, and int.Parse below would throw on them.
-            var match = Regex.Match(hexadecimalName, @"^(?<from>\w{4})(?<to>\w{4})");
+            // Only hexadecimal digits are matched, so int.Parse below accepts both groups.
+            var match = Regex.Match(hexadecimalName, @"^(?<from>[0-9A-Fa-f]{4})(?<to>[0-9A-Fa-f]{4})");
             if (match.Success)
             {
                 int from = int.Parse(match.Groups["from"].Value, NumberStyles.HexNumber);
