@@ -83,6 +83,13 @@ namespace Lantevan.WinNcc.UICommon.Commands
                     // open with no completion event to close it.
                     OnOperationDone();
                 }
+                catch (Exception)
+                {
+                    // A failed build call sends no completion event either, so the busy window
+                    // is closed here before the error is passed on.
+                    OnOperationDone();
+                    throw;
+                }
             }
         }
         #endregion
