@@ -163,15 +163,18 @@ namespace Lantevan.WinNcc.UICommon.Comparers
             var props = cachedProperties[type];
             if (!props.Any(prop => prop.Name == propName))
             {
-                // If the property is missing, GetProperty returns null and that null is added to
-                // the list. The Any check never matches it, so every later call adds another null.
+                // If the property is missing, GetProperty returns null and nothing is added to
+                // the list, so the value is treated as null.
                 var prop = type.GetProperty(propName);
-                props.Add(prop);
+                if (prop != null)
+                {
+                    props.Add(prop);
+                }
             }
 
             var pi = props.FirstOrDefault(prop => prop.Name == propName);
 
-            return PropertyInfoCache.GetValue(pi, obj);
+            return pi == null ? null : PropertyInfoCache.GetValue(pi, obj);
         }
 
         private string GetSortValue(IViewModel viewModel)
