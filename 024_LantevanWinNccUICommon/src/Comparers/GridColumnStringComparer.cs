@@ -35,9 +35,9 @@ namespace Lantevan.WinNcc.UICommon.Comparers
             // 1 - прямой порядок, -1 - обратный
             var factor = this.sortDirection == ListSortDirection.Ascending ? 1 : -1;
 
-            // Only the first value's type is checked. If the second value is not a DateTime, the
-            // cast throws.
-            if (firstMetadata.GetValue() is DateTime)
+            // Both values must be dates to be compared as dates; otherwise they are compared as
+            // text.
+            if (firstMetadata.GetValue() is DateTime && secondMetadata.GetValue() is DateTime)
             {
                 var firstDateTime = (DateTime)firstMetadata.GetValue();
                 var secondDateTime = (DateTime)secondMetadata.GetValue();
@@ -46,9 +46,8 @@ namespace Lantevan.WinNcc.UICommon.Comparers
                 return firstDateTime.CompareTo(secondDateTime) * factor;
             }
 
-            // A null value makes ToString throw here; the base class would have treated it as an
-            // empty string.
-            return this.AlphaNumericCompare(firstMetadata.GetValue().ToString(), secondMetadata.GetValue().ToString()) * factor;
+            // A null value is treated as an empty string, as the base class does.
+            return this.AlphaNumericCompare((firstMetadata.GetValue() ?? string.Empty).ToString(), (secondMetadata.GetValue() ?? string.Empty).ToString()) * factor;
         }
     }
 }
