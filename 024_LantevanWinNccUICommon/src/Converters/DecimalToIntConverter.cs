@@ -28,7 +28,7 @@ namespace Lantevan.WinNcc.UICommon.Converters
 
 			// Only an int target gets the value unwrapped; any other target gets the nullable
 			// decimal.
-			if (targetType == typeof(int))
+			if ((targetType == typeof(int)) && result.HasValue)
 				return (int) result.Value;
 
 			return result;
