@@ -22,15 +22,24 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
                 new FrameworkPropertyMetadata(DateTime.Now,
                                               new PropertyChangedCallback(OnValueChanged)));
 
+        private Window _hostWindow;
+
         public DateTimePicker()
         {
             InitializeComponent();
-            // Listens to mouse-down on every Window, including events already marked handled, so a
-            // click anywhere can toggle or close the calendar popup.
-            EventManager.RegisterClassHandler(typeof (Window),
-                                              MouseDownEvent,
-                                              new MouseButtonEventHandler(OnMouseDownEvent),
-                                              true);
+            // Listens to mouse-down on the hosting Window while loaded, including events already marked
+            // handled, so a click anywhere can toggle or close the calendar popup.
+            Loaded += (s, e) =>
+            {
+                _hostWindow?.RemoveHandler(MouseDownEvent, new MouseButtonEventHandler(OnMouseDownEvent));
+                _hostWindow = Window.GetWindow(this);
+                _hostWindow?.AddHandler(MouseDownEvent, new MouseButtonEventHandler(OnMouseDownEvent), true);
+            };
+            Unloaded += (s, e) =>
+            {
+                _hostWindow?.RemoveHandler(MouseDownEvent, new MouseButtonEventHandler(OnMouseDownEvent));
+                _hostWindow = null;
+            };
         }
 
         public DateTime Value
@@ -75,7 +84,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
 
         private void OnCalendarSelectedDatesChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (!(sender is Calendar calendar))
+            if (!(sender is Calendar calendar) || e.AddedItems.Count == 0)
             {
                 return;
             }
@@ -98,9 +107,9 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
             var control = e.OriginalSource as UIElement;
             if (control != null)
             {
-                // The point is taken relative to the clicked element and tested against the
-                // calendar; no hit means the click was outside, so the popup closes.
-                Point mousePosition = e.GetPosition(control);
+                // The point is taken relative to the calendar and tested against it; no hit
+                // means the click was outside, so the popup closes.
+                Point mousePosition = e.GetPosition(calendar);
                 HitTestResult target = VisualTreeHelper.HitTest(calendar, mousePosition);
                 if (target == null)
                 {
