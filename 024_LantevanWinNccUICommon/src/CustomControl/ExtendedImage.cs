@@ -144,6 +144,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
             }
             catch (Exception)
             {
+                images = new List<Image>();
             }
         }
     }
