@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -28,8 +29,29 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
             InitializeComponent();
             
             // Registered with handledEventsToo set to true, so clicks already handled by other
-            // elements still arrive. The handler applies to every Window.
-            EventManager.RegisterClassHandler(typeof(Window), MouseDownEvent, new MouseButtonEventHandler(this.OnMouseDownEvent), true);
+            // elements still arrive. The handler is attached to the host window while loaded.
+            var mouseDownHandler = new MouseButtonEventHandler(this.OnMouseDownEvent);
+            Window hostWindow = null;
+            this.Loaded += (s, a) =>
+            {
+                if (hostWindow != null)
+                {
+                    hostWindow.RemoveHandler(MouseDownEvent, mouseDownHandler);
+                }
+                hostWindow = Window.GetWindow(this);
+                if (hostWindow != null)
+                {
+                    hostWindow.AddHandler(MouseDownEvent, mouseDownHandler, true);
+                }
+            };
+            this.Unloaded += (s, a) =>
+            {
+                if (hostWindow != null)
+                {
+                    hostWindow.RemoveHandler(MouseDownEvent, mouseDownHandler);
+                    hostWindow = null;
+                }
+            };
         }
 
         /// <summary>
@@ -67,7 +89,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
         {
             // Parsing a time text turns a 12-hour value and its designator into a 0–23 hour. For
             // example, "12:01 AM" gives 0 and "1:01 PM" gives 13.
-            return DateTime.Parse(string.Format("{0}:01 {1}", hours, tt)).Hour;
+            return DateTime.Parse(string.Format("{0}:01 {1}", hours, tt), CultureInfo.InvariantCulture).Hour;
         }
 
         /// <summary>
@@ -105,7 +127,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
                 }
 
                 control.MinutesValue.Text = date.Minute.ToString("D2");
-                control.TTValue.Text = date.ToString("tt");
+                control.TTValue.Text = date.ToString("tt", CultureInfo.InvariantCulture);
 
                 // Keeps the drop-down calendar showing the same date as the fields.
                 control.calendar.SelectedDate = date;
@@ -120,8 +142,8 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
         /// <param name="e">Параметры обработки события. </param>
         private void OnCalendarSelectedDatesChanged(object sender, SelectionChangedEventArgs e)
         {
-            var calendar = sender as Calendar;
-            if (calendar == null)
+            var calendar = sender as System.Windows.Controls.Calendar;
+            if (calendar == null || e.AddedItems.Count == 0)
             {
                 return;
             }
@@ -143,7 +165,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
         private void OnMouseDownEvent(object sender, MouseButtonEventArgs e)
         {
             // Clicking the icon toggles the drop-down. Any other click whose position, taken
-            // relative to the clicked element, misses the calendar closes it.
+            // relative to the calendar, misses the calendar closes it.
             if (e.OriginalSource == calendarImage)
             {
                 popUp.IsOpen = !popUp.IsOpen;
@@ -153,7 +175,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
                 var relativeTo = e.OriginalSource as UIElement;
                 if (relativeTo != null)
                 {
-                    Point point = e.GetPosition(relativeTo);
+                    Point point = e.GetPosition(this.calendar);
                     HitTestResult result = VisualTreeHelper.HitTest(this.calendar, point);
                     if (result == null)
                     {
