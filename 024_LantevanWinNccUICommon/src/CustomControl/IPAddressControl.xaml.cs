@@ -172,17 +172,23 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
             e.Handled = false;
             if (e.Command == ApplicationCommands.Paste)
             {
-                // A numeric clipboard value from 1 to 254 marks the event handled. Non-numeric
-                // clipboard text is replaced on the system clipboard with "0".
+                // A numeric clipboard value from 1 to 254 marks the event handled and allows the
+                // paste. Non-numeric clipboard text disables the paste.
                 var str = Clipboard.GetText();
                 int number;
                 if (int.TryParse(str, out number))
                 {
                     if (number > 0 && number < 255)
+                    {
+                        e.CanExecute = true;
                         e.Handled = true;
+                    }
                 }
                 else
-                    Clipboard.SetText("0");
+                {
+                    e.CanExecute = false;
+                    e.Handled = true;
+                }
             }
         }
 
@@ -204,6 +210,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
 
             // Handlers are attached on Loaded and removed on Unloaded so a control that is
             // reloaded is subscribed once.
+            UnsubscribeChanged(this);
             SubscribeChanged(this);
         }
 
