@@ -190,10 +190,10 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
         /// </summary>
         public string TextAlignment
         {
-            get { return (string)GetValue(TextAlignmentProperty); }
+            get { return ((System.Windows.TextAlignment)GetValue(TextAlignmentProperty)).ToString(); }
             set
             {
-                SetValue(TextAlignmentProperty, value);
+                SetValue(TextAlignmentProperty, (System.Windows.TextAlignment)Enum.Parse(typeof(System.Windows.TextAlignment), value));
             }
         }
 
@@ -294,12 +294,12 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
 
             NumericUpDown upDown = (NumericUpDown)element;
             // Rounding to DecimalPlaces must not shrink the step below the request; if it rounds
-            // down, the step becomes one unit of the last place. Change 0.4 with 0 places rounds
+            // down, the step is raised by one unit of the last place. Change 0.4 with 0 places rounds
             // to 0, so 1 is used instead.
             decimal rounded = decimal.Round(change, upDown.DecimalPlaces);
             if (rounded < change)
             {
-                rounded = SmallestForDecimalPlaces(upDown.DecimalPlaces);
+                rounded += SmallestForDecimalPlaces(upDown.DecimalPlaces);
             }
 
             return rounded;
