@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -57,15 +58,15 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
                 // Line breaks are removed before matching, so multi-line clipboard text pastes as
                 // a single line.
                 clipboardText = clipboardText.Replace(Environment.NewLine, string.Empty);
-                if (!string.IsNullOrEmpty(pasteTextBox.Pattern) && !Regex.IsMatch(clipboardText, pasteTextBox.Pattern))
+                if (!string.IsNullOrEmpty(pasteTextBox.Pattern) && clipboardText.Any(c => !Regex.IsMatch(c.ToString(), pasteTextBox.Pattern)))
                 {
                     e.Handled = true;
                     return;
                 }
-                int caretPosition = pasteTextBox.CaretIndex;
-                // A paste replaces the whole text instead of inserting at the caret; the caret is
-                // then set from the old position plus the pasted length and may fall past the end.
-                pasteTextBox.Text = clipboardText;
+                int caretPosition = pasteTextBox.SelectionStart;
+                // A paste replaces the selection at the caret; the caret is then placed after the
+                // pasted text.
+                pasteTextBox.SelectedText = clipboardText;
                 pasteTextBox.CaretIndex = caretPosition + clipboardText.Length;
             }
             // The paste is always marked handled, so the default TextBox paste never runs.
