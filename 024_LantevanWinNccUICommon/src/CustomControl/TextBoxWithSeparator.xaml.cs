@@ -48,6 +48,8 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
             ApplicationCommands.Redo
         };
 
+        private bool isContentInitialized;
+
         public TextBoxWithSeparator()
         {
             InitializeComponent();
@@ -385,6 +387,12 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
 
         private void OnTextBoxWithSeparatorLoaded(object sender, RoutedEventArgs e)
         {
+            if (this.isContentInitialized)
+            {
+                return;
+            }
+
+            this.isContentInitialized = true;
             InitializeContent();
 
             // These handlers are attached after the initial content exists, so building that
