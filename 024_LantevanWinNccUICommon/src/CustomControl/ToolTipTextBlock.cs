@@ -55,9 +55,11 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
 
 			if ((bool)e.NewValue)
 			{
-				// The local value is dropped first so that a tooltip from a style survives. The
-				// text is used only when no tooltip remains.
-				textBlock.ClearValue(ToolTipService.ToolTipProperty);
+				// An empty local value or one equal to the text is dropped first so that a tooltip
+				// from a style survives. The text is used only when no tooltip remains.
+				var localToolTip = textBlock.ReadLocalValue(ToolTipService.ToolTipProperty);
+				if (localToolTip == null || Equals(localToolTip, textBlock.Text))
+					textBlock.ClearValue(ToolTipService.ToolTipProperty);
 				
 				if ((textBlock.ToolTip == null) || (string.IsNullOrEmpty(textBlock.ToolTip.ToString())))
 					textBlock.ToolTip = textBlock.Text;
