@@ -23,6 +23,16 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
             new FrameworkPropertyMetadata(DateTime.Now, OnValueChanged));
 
         /// <summary>
+        /// Handler attached to the hosting window while the control is loaded.
+        /// </summary>
+        private MouseButtonEventHandler windowMouseDownHandler;
+
+        /// <summary>
+        /// Window that currently holds the mouse down handler.
+        /// </summary>
+        private Window handlerWindow;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="UsaDateTimePicker"/> class.
         /// </summary>
         public UsaDateTimePicker()
@@ -31,10 +41,41 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
             // handler tells the boxes apart by name.
             this.InitializeComponent();
 
-            // Registered with handledEventsToo set to true, so clicks already handled by other
-            // elements still reach the popup toggle; each instance adds another class handler for
-            // all windows.
-            EventManager.RegisterClassHandler(typeof(Window), UIElement.MouseDownEvent, new MouseButtonEventHandler(this.OnMouseDownEvent), true);
+            // Added with handledEventsToo set to true, so clicks already handled by other
+            // elements still reach the popup toggle; the handler is attached to the hosting
+            // window while the control is loaded.
+            this.windowMouseDownHandler = new MouseButtonEventHandler(this.OnMouseDownEvent);
+            this.Loaded += this.OnPickerLoaded;
+            this.Unloaded += this.OnPickerUnloaded;
+        }
+
+        /// <summary>
+        /// Attaches the mouse down handler to the hosting window.
+        /// </summary>
+        /// <param name="sender">The sender.</param>
+        /// <param name="e">The event data.</param>
+        private void OnPickerLoaded(object sender, RoutedEventArgs e)
+        {
+            this.OnPickerUnloaded(sender, e);
+            this.handlerWindow = Window.GetWindow(this);
+            if (this.handlerWindow != null)
+            {
+                this.handlerWindow.AddHandler(UIElement.MouseDownEvent, this.windowMouseDownHandler, true);
+            }
+        }
+
+        /// <summary>
+        /// Detaches the mouse down handler from the hosting window.
+        /// </summary>
+        /// <param name="sender">The sender.</param>
+        /// <param name="e">The event data.</param>
+        private void OnPickerUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (this.handlerWindow != null)
+            {
+                this.handlerWindow.RemoveHandler(UIElement.MouseDownEvent, this.windowMouseDownHandler);
+                this.handlerWindow = null;
+            }
         }
 
         /// <summary>
@@ -86,9 +127,8 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
                 }
 
                 sender.MinutesValue.Text = dateTimeValue.Minute.ToString("D2");
-                // The "tt" designator depends on the current culture; it can be empty where no
-                // AM/PM designator is defined.
-                sender.TTValue.Text = dateTimeValue.ToString("tt");
+                // The "tt" designator is taken from the invariant culture, so it is AM or PM.
+                sender.TTValue.Text = dateTimeValue.ToString("tt", System.Globalization.CultureInfo.InvariantCulture);
 
                 // Setting SelectedDate raises SelectedDatesChanged, which writes Value back with
                 // seconds set to zero.
@@ -124,7 +164,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
         {
             // Parses text such as "12:01 AM" just to get the 24-hour hour (0 here); throws
             // FormatException on bad input, which the lost-focus handler catches.
-            return DateTime.Parse(String.Format("{0}:01 {1}", hours, tt)).Hour;
+            return DateTime.Parse(String.Format("{0}:01 {1}", hours, tt), System.Globalization.CultureInfo.InvariantCulture).Hour;
         }
         
         /// <summary>
@@ -135,7 +175,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
         private void OnCalendarSelectedDatesChanged(object sender, SelectionChangedEventArgs e)
         {
             Calendar calendarControl = sender as Calendar;
-            if (calendarControl == null)
+            if (calendarControl == null || e.AddedItems.Count == 0)
             {
                 return;
             }
@@ -166,9 +206,8 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
                 UIElement source = e.OriginalSource as UIElement;
                 if (source != null)
                 {
-                    Point point = e.GetPosition(source);
-                    // The point is relative to the clicked element but is hit-tested against the
-                    // calendar, so the result depends on both sharing the same origin.
+                    Point point = e.GetPosition(calendar);
+                    // The point is relative to the calendar it is hit-tested against.
                     HitTestResult result = VisualTreeHelper.HitTest(calendar, point);
 
                     if (result == null)
