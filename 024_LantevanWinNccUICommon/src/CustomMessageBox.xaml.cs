@@ -86,7 +86,7 @@ namespace Lantevan.WinNcc.UICommon
 
             var customMessageBox = new CustomMessageBox
             {
-                Title = string.IsNullOrWhiteSpace(content.Caption) ? owner.Title : content.Caption,
+                Title = string.IsNullOrWhiteSpace(content.Caption) ? (owner != null ? owner.Title : string.Empty) : content.Caption,
                 DataContext = content,
                 ContextTemplate = Application.Current.TryFindResource(content.ViewModelTemplate) as DataTemplate,
                 Owner = owner,
