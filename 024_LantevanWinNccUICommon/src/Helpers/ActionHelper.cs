@@ -20,14 +20,18 @@ namespace Lantevan.WinNcc.UICommon.Helpers
                     // Any bindings already on the element, whether from XAML or code, are replaced
                     // by the attached collection.
                     element.InputBindings.Clear();
-                    element.InputBindings.AddRange((InputBindingCollection)e.NewValue);
+                    var bindings = new InputBindingCollection();
+                    foreach (InputBinding source in (InputBindingCollection)e.NewValue)
+                    {
+                        bindings.Add((InputBinding)source.Clone());
+                    }
+                    element.InputBindings.AddRange(bindings);
 
                     //Элемент передается параметром привязкам, у которых параметр команды не задан
-                    foreach (InputBinding inputBinding in (InputBindingCollection)e.NewValue)
+                    foreach (InputBinding inputBinding in bindings)
                     {
-                        // The same binding objects are added to the element and also changed here,
-                        // so a collection shared through a style gets the first element as its
-                        // parameter.
+                        // Each element gets its own copies of the bindings, so a collection shared
+                        // through a style keeps every element as its own parameter.
                         if (inputBinding.CommandParameter == null)
                         {
                             inputBinding.CommandParameter = element;
