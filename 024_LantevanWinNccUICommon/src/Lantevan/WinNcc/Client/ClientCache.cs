@@ -305,7 +305,16 @@ namespace Lantevan.WinNcc.Client
                             if (eventQueueToken != null && eventQueueToken.IsCancellationRequested)
                                 return;
                             if (item != null)
-                                SystemEventHandler(item.Item1, item.Item2);
+                            {
+                                try
+                                {
+                                    SystemEventHandler(item.Item1, item.Item2);
+                                }
+                                catch (Exception exc)
+                                {
+                                    WinNccLogger.WriteError(exc, "Ошибка работы потока, который обрабатывает события в клиентском кэше.");
+                                }
+                            }
                         }
                     }
                 }
