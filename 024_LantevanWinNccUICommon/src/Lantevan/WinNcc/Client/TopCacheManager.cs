@@ -296,7 +296,11 @@ namespace Lantevan.WinNcc.Client
 
         private string GetSha(string value)
         {
-            var dataBytes = this.shaProvider.ComputeHash(Encoding.UTF8.GetBytes(value));
+            byte[] dataBytes;
+            lock (this.locker)
+            {
+                dataBytes = this.shaProvider.ComputeHash(Encoding.UTF8.GetBytes(value));
+            }
             StringBuilder result = new StringBuilder(dataBytes.Length);
             for (int i = 0; i < dataBytes.Length; i++)
             {
