@@ -686,7 +686,10 @@ namespace Lantevan.WinNcc.UICommon.Presenters
                 {
                     grid.SelectedIndex += 1;
                     var row = grid.ItemContainerGenerator.ContainerFromIndex(grid.SelectedIndex) as DataGridRow;
-                    row.MoveFocus(new TraversalRequest(FocusNavigationDirection.Down));
+                    if (row != null)
+                    {
+                        row.MoveFocus(new TraversalRequest(FocusNavigationDirection.Down));
+                    }
                 }
                 e.Handled = true;
             }
@@ -847,9 +850,9 @@ namespace Lantevan.WinNcc.UICommon.Presenters
                     // whatever its ToString returns.
                     builder.Append(col.Header).Append(',');
                 }
-                // Drops the trailing separator. TrimStart also removes leading commas, so an empty
-                // first field shifts that row's values one column left.
-                sw.WriteLine(builder.ToString().TrimEnd(',').TrimStart(','));
+                // Drops the trailing separator. Leading commas are kept, so an empty first field
+                // stays in its own column.
+                sw.WriteLine(builder.ToString().TrimEnd(','));
                 for (int i = 0; i < grid.Items.Count; i++)
                 {
                     var item = grid.Items[i];
@@ -870,23 +873,34 @@ namespace Lantevan.WinNcc.UICommon.Presenters
                             grid.ScrollIntoView(item, col);
                             element = col.GetCellContent(row);
                         }
+                        var cell = new StringBuilder();
                         if (element is TextBlock)
                         {
-                            builder.Append(((TextBlock)element).Text);
+                            cell.Append(((TextBlock)element).Text);
                         }
                         // Template cells can hold several TextBlocks. Their texts are joined
                         // without separators into one field.
                         var s = element.FindVisualChildren<TextBlock>().OfType<TextBlock>().Select(block => block.Text);
                         foreach (var str in s)
                         {
-                            builder.Append(str);
+                            cell.Append(str);
                         }
+                        builder.Append(EscapeCsvField(cell.ToString()));
                         builder.Append(",");
                     }
-                    sw.WriteLine(builder.ToString().TrimEnd(',').TrimStart(','));
+                    sw.WriteLine(builder.ToString().TrimEnd(','));
                 }
                 sw.Flush();
             }
+        }
+
+        private static string EscapeCsvField(string value)
+        {
+            if (value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+            {
+                return value;
+            }
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
     }
 }
