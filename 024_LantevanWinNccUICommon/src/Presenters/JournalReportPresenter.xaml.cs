@@ -76,6 +76,11 @@ namespace Lantevan.WinNcc.UICommon.Presenters
                         // Export on the view model is routed through this grid, so it writes what
                         // this grid shows. The delegate is cleared when the model is replaced.
                         newModel.SaveDataDelegate = presenter.SaveGridDataToFile;
+                        if (presenter.IsLoaded)
+                        {
+                            presenter.BuldColumnList();
+                            presenter.SortCollection();
+                        }
                     }
                 }
             }
@@ -236,6 +241,10 @@ namespace Lantevan.WinNcc.UICommon.Presenters
                 {
                     deletedSortColumn.SortDirection = null;
                 }
+                foreach (var otherColumn in grid.Columns.Where(otherColumn => otherColumn != e.Column))
+                {
+                    otherColumn.SortDirection = null;
+                }
 
                 // Unsorted or descending becomes ascending, and ascending becomes descending.
                 model.SortDirection = e.Column.SortDirection != ListSortDirection.Ascending
@@ -263,7 +272,7 @@ namespace Lantevan.WinNcc.UICommon.Presenters
                 }
 
                 // The separator after the last field is removed.
-                writer.WriteLine(sb.ToString().TrimEnd(';').TrimStart(';'));
+                writer.WriteLine(sb.ToString().TrimEnd(';'));
                 for (int i = 0; i < grid.Items.Count; i++)
                 {
                     var item = grid.Items[i];
@@ -286,20 +295,31 @@ namespace Lantevan.WinNcc.UICommon.Presenters
                         }
                         // Cell text comes from the content itself if it is a TextBlock, plus any
                         // nested TextBlocks. Hidden ones contribute nothing.
+                        var cell = new StringBuilder();
                         if (content is TextBlock)
                         {
-                            sb.Append((content as TextBlock).Text);
+                            cell.Append((content as TextBlock).Text);
                         }
                         foreach (TextBlock textBlock in VisualHelper.FindVisualChildren<TextBlock>(content).OfType<TextBlock>())
                         {
-                            sb.Append(textBlock.IsVisible ? textBlock.Text : string.Empty);
+                            cell.Append(textBlock.IsVisible ? textBlock.Text : string.Empty);
                         }
+                        sb.Append(EscapeCsvField(cell.ToString()));
                         sb.Append(";");
                     }
-                    writer.WriteLine(sb.ToString().TrimEnd(';').TrimStart(';'));
+                    writer.WriteLine(sb.ToString().TrimEnd(';'));
                 }
                 writer.Flush();
             }
+        }
+
+        private static string EscapeCsvField(string value)
+        {
+            if (value.IndexOfAny(new[] { ';', '"', '\r', '\n' }) < 0)
+            {
+                return value;
+            }
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
         /// <summary>
