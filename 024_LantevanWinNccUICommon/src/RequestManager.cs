@@ -44,9 +44,7 @@ namespace Lantevan.WinNcc.UICommon
         /// <param name="requestId">Идентификатор запроса</param>
         public void AddRequest(Guid requestId)
         {
-            while (!requestCache.TryAdd(requestId, DateTime.Now))
-            {
-            }
+            requestCache.TryAdd(requestId, DateTime.Now);
         }
 
         /// <summary>
