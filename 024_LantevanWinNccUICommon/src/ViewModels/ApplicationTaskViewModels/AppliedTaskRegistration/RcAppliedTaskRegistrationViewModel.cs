@@ -97,7 +97,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
             {
                 if (!value)
                 {
-                    oldDistributivesCount = Dynamic.RestrictionOfDistributiveRequestsAmount == -1
+                    oldDistributivesCount = Dynamic.RestrictionOfDistributiveRequestsAmount > 0 || Dynamic.RestrictionOfDistributiveRequestsAmount == -1
                         ? Dynamic.RestrictionOfDistributiveRequestsAmount
                         : 1; 
                 }
