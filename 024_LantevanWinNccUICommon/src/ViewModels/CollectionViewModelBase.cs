@@ -433,7 +433,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 		/// </summary>
 		public void ClearCheckedItems()
 		{
-			foreach (var i in FilteredObjects.Where(item => item.IsSelected).ToArray())
+			TViewModel[] checkedItems;
+			lock (lockObject)
+			{
+				checkedItems = FilteredObjects.Where(item => item.IsSelected).ToArray();
+			}
+			foreach (var i in checkedItems)
 			{
 				i.IsSelected = false;
 			}
