@@ -128,8 +128,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             set
             {
                 selectedNetworks = value;
+                SelectTrustedNetworksCommand = new SelectTrustedNetworksCommand(selectedNetworks, SelectedTrustedNetworkChangedHandler);
                 RefreshNetworksFilter();
                 Notify("SelectedNetworks");
+                Notify("SelectTrustedNetworksCommand");
+                this.Notify(() => DisplaySelectedNetworksCount);
             }
         }
 
