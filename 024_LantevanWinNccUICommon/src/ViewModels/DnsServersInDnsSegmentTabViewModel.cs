@@ -323,12 +323,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             dnsServerDtos.Remove(dnsServerDtos.FirstOrDefault(x => x.Id == serverToDelete.DnsWinsServerDto.Id));
 
-            // Resolving is switched off on the dto when the segment loses its last server; the
-            // tab's own useResolving field is not changed here and still overwrites the dto on
-            // save or tab switch.
+            // Resolving is switched off when the segment loses its last server.
             if (!dnsServerDtos.Any())
             {
                 DnsSegment.UseResolving = false;
+                UseResolving = false;
                 this.Notify(() => HasAnyDnsServer);
             }
 
@@ -360,6 +359,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             if (!dnsServerDtos.Any() && selectedDnsWinsServerDtos.Any())
             {
                 DnsSegment.UseResolving = true;
+                UseResolving = true;
             }
 
             // The list is re-sorted after adding so rows keep the same ascending order as on
