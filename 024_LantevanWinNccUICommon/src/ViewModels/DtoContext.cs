@@ -114,9 +114,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
       var id = -1;
       if (Value != null)
         id = GetId();
-      // GetObjectType is null when Value is null, so reading .Value here throws in that case
-      // despite the -1 id above.
-      return new ModelContextUpdatedEventArgs(id, GetObjectType().Value, sessionId);
+      // GetObjectType is null when Value is null; the default type is sent with the -1 id then.
+      return new ModelContextUpdatedEventArgs(id, GetObjectType().GetValueOrDefault(), sessionId);
     }
 
     /// <summary>
