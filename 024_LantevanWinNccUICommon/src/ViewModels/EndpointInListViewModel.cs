@@ -52,9 +52,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </value>
         public CoordinatorDto Coordinator
         {
-            // The "as" cast gives null when there is no context value or the value is not a
+            // Gives null when there is no context, no context value or the value is not a
             // CoordinatorDto.
-            get { return CoordinatorContext.Value as CoordinatorDto; }
+            get
+            {
+                var context = CoordinatorContext;
+                return context != null ? context.Value as CoordinatorDto : null;
+            }
         }
 
         /// <summary>
@@ -89,7 +93,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         [Column("Coordinator", IsVisible = true, TemplateName = "CoordinatorNameTemplate", CanChangeVisibility = true, ShowInContextMenu = true, DisplayIndex = 40)]
         public string CoordinatorName
         {
-            get { return Coordinator.Name; }
+            get
+            {
+                var coordinator = Coordinator;
+                return coordinator != null ? coordinator.Name : null;
+            }
         }
 
         /// <summary>
