@@ -89,6 +89,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 				{
 					coordinatorId = ((Contracts.FirewallSettings.CoordinatorFirewallSettings)settings).FirewallCoordinatorId;
 				}
+				else if (settings.FirewallType == FirewallType.DynamicNAT && settings is DynamicNATCoordinatorSettings)
+				{
+					coordinatorId = ((DynamicNATCoordinatorSettings)settings).InputConnectionsCoordinatorId;
+				}
 
 				return coordinatorId;
 			}
@@ -101,8 +105,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 		{
 			get
 			{
-				// CoordinatorId is non-null only in the coordinator-as-firewall mode, so in every
-				// other mode the name is empty and no query runs.
+				// CoordinatorId is non-null only in the coordinator-as-firewall mode and the dynamic
+				// NAT mode of a coordinator, so in every other mode the name is empty and no query runs.
 				if (CoordinatorId == null)
 				{
 					return string.Empty;
