@@ -119,10 +119,16 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </summary>
         protected void NotifyAll()
         {
-            // The list exists only if this instance was created through the context constructor or
-            // another instance of the same type was; otherwise the lookup throws
-            // KeyNotFoundException.
-            foreach (var propName in propertiesToShow[GetType()])
+            // The list is built here if no instance of this type has gone through the context
+            // constructor yet.
+            Type t = GetType();
+            List<string> props;
+            if (!propertiesToShow.TryGetValue(t, out props))
+            {
+                props = t.GetProperties().Where(prop => prop.IsDefined(typeof(ColumnAttribute), false)).Select(prop => prop.Name).ToList<string>();
+                propertiesToShow[t] = props;
+            }
+            foreach (var propName in props)
             {
                 Notify(propName);
             }
