@@ -19,6 +19,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
     {        
         #region Fields
         private string filter;
+        private string modelHash;
 
         public event PropertyChangedEventHandler LicenseChanged;
         #endregion
@@ -108,8 +109,21 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
         /// </summary>
         public string ModelHash
         {
-            get;
-            set;
+            get
+            {
+                return modelHash;
+            }
+
+            set
+            {
+                if (modelHash == value)
+                {
+                    return;
+                }
+
+                modelHash = value;
+                LoadDataSettings();
+            }
         }
 
         /// <summary>
@@ -247,7 +261,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.License
 
             string filename = string.Format("{0}_{1}.xml", ModelHash, Assembly.GetExecutingAssembly().GetName().Version);
             
-            ColumnModelCollection loadColumns = ApplicationSettingsHelper.LoadXamlSettings<ColumnModelCollection>(filename);
+            ColumnModelCollection loadColumns = string.IsNullOrEmpty(ModelHash) ? null : ApplicationSettingsHelper.LoadXamlSettings<ColumnModelCollection>(filename);
             if (loadColumns != null)
             {
                 var curColumn = InitializeColums();
