@@ -136,9 +136,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 // names.
                 ViewModel = new NetworkViewModelBase(Context);
                 Notify(() => TrustedGateCoordinatorName);
-                // Raised by name because this row exposes the own gateway as GateCoordinatorName,
-                // not under this name.
-                Notify("OwnGateCoordinatorName");
+                // This row exposes the own gateway as GateCoordinatorName.
+                Notify(() => GateCoordinatorName);
             }
         }
     }
