@@ -336,6 +336,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 // Rebuilds the list from the node after the removals, so the shown addresses match
                 // what was sent to the service.
                 SortAddresses();
+                Notify(() => IPAddresses);
                 if (!ChangedProperties.Contains("IPAddresses"))
                 {
                     ChangedProperties.Add("IPAddresses");
