@@ -107,9 +107,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 if (customAttributes.Length > 0)
                 {
                     var columnAttr = (ColumnAttribute)customAttributes[0];
-                    // Add throws on a duplicate name, for example when a class property and an
+                    // A name already present is kept, for example when a class property and an
                     // interface property share a name.
-                    propNames.Add(name, columnAttr.DisplayName);
+                    if (!propNames.ContainsKey(name))
+                    {
+                        propNames.Add(name, columnAttr.DisplayName);
+                    }
                 }
             }
         }
