@@ -58,8 +58,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             RequestId = args.RequestId;
              
             // The starting event goes straight into the log; for InProgress the builder returns
-            // null, so this may add a null entry.
-            operationLogViewModel.Events.Add(GetLogMessageForOperationEvent(args));
+            // null, so nothing is added.
+            var startEvent = GetLogMessageForOperationEvent(args);
+            if (startEvent != null)
+                operationLogViewModel.Events.Add(startEvent);
             operationLogViewModel.RequestId = args.RequestId;
 
             // Captured once at construction, so it is the window active when the job was opened,
