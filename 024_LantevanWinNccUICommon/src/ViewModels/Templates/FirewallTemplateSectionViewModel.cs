@@ -121,8 +121,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
                                             Resources.WithStaticNAT, SelectedFirewall.StaticNAT)
                                     };
 
-            // The error state is computed once here, before InitFirewallValues loads the
-            // coordinator and firewall type, so it reflects the field defaults at that moment.
+            // An initial error state is computed here from the field defaults; it is computed
+            // again after InitFirewallValues loads the coordinator and firewall type.
             this.HasError = this.IsNotSpecifiedFirewallCoordinator() || this.IsNotSpecifiedConnectionServer();
 
             this.ShowCoordinators = new DelegateCommand { ExecuteDelegate = this.ExecuteSetCoordinator };
@@ -135,6 +135,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
             // Fields are written directly inside InitFirewallValues, so loading the settings does
             // not call RebuildSettings or send notifications.
             this.InitFirewallValues(this.section.Settings);
+            this.HasError = this.IsNotSpecifiedFirewallCoordinator() || this.IsNotSpecifiedConnectionServer();
         }
 
         #endregion
@@ -666,10 +667,14 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
                 this.coordinatorId = null;
                 this.Notify(() => CoordinatorName);
 
-                // This overwrites the port, tunnel and poll fields with the new object's values
-                // and only notifies CoordinatorName, so the other fields update on screen only if
-                // they are notified elsewhere.
+                // This overwrites the port, tunnel and poll fields with the new object's values,
+                // and those fields are notified afterwards so the screen shows them.
                 this.InitFirewallValues(settings);
+                this.Notify("Port");
+                this.Notify("RedirectTrafficThroughIPServer");
+                this.Notify("ServerPollPeriod");
+                this.Notify("UseTcpTunnel");
+                this.Notify("TcpTunnelPort");
             }
 
             this.section.Settings = settings;
