@@ -137,7 +137,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             if (args.EventsData.Any((item) => 
                 item is ProgressChangedEventData && (item as ProgressChangedEventData).WorkState == WorkState.WorkCompleted))
             {
-                Notify(() => NetworkStatistics);
+                Notify(() => NetworkStatistic);
             }
 
             if (args.EventsData.OfType<CompositeAssociationEventData>().Any((arg) =>
