@@ -387,6 +387,30 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             return areInTunnel;
         }
 
+        /// <summary>
+        /// Returns true when a DNS or WINS server address registered on the node lies inside the
+        /// previous entry but not inside the edited one.
+        /// </summary>
+        private bool IsDnsOrWinsIpAddressDropped(TunnelIPRangeDto oldRange, TunnelIPRangeViewModel newRange)
+        {
+            var queryObject = new QueryObject(DomainModel.AppliedTaskRegistration, false, false);
+            queryObject.Filters.AddProperty("AppliedTaskCode", new[] { AppliedTaskNumber.RegisterDhcpOptionDhcpServerDnsServerIpAddressList, AppliedTaskNumber.RegisterDhcpOptionDhcpServerWinsIpAddressList }, FilterOperator.In);
+            queryObject.Filters["NetworkNode"] = NodeDto.Id;
+
+            var atrs = ViewModel.service.GetEntityObjectsByQuery(queryObject).OfType<AppliedTaskRegistrationDto>();
+
+            var ipAddresses = atrs.Select(atr => atr.AdditionalProperties[AppliedTaskRegistrationPropertyName.IpAddress])
+                                  .SelectMany(adrs => (adrs.GetValue() as string).Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries));
+
+            return ipAddresses.Any(ipAddress =>
+                (oldRange.IPRight == null ?
+                    ipAddress == oldRange.IPLeft.ToString() :
+                    IPAddressHelper.IsIpAddressInRange(ipAddress, oldRange.IPLeft.ToString(), oldRange.IPRight.ToString())) &&
+                !(newRange.UseSingleIPAddress ?
+                    ipAddress == newRange.SingleIP :
+                    newRange.IPRight != null && IPAddressHelper.IsIpAddressInRange(ipAddress, newRange.IPLeft.ToString(), newRange.IPRight.ToString())));
+        }
+
         private IPRangeDialogModel CreateIpRangeDialogModel()
         {
             // The range being edited is excluded from Ranges so that the dialog does not report it
@@ -620,9 +644,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             if (dialogResult == true)
             {
-                // The check runs against the edited values, after the dialog has closed with OK
-                // but before UpdateModel writes them to the DTO.
-                if (!CheckDnsAndWinsIpAddresses(new[] { SelectedTunnelIpRange }))
+                // The check compares the previous values with the edited ones, after the dialog has
+                // closed with OK but before UpdateModel writes them to the DTO.
+                if (IsDnsOrWinsIpAddressDropped(SelectedTunnelIpRange.Context.Value as TunnelIPRangeDto, SelectedTunnelIpRange))
                 {
                     var parentWindow = AddCommand.DialogService.GetActiveWindow();
                     var messageModel =
@@ -644,6 +668,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                     // keeps its previous values.
                     if (result != true)
                     {
+                        SelectedTunnelIpRange.Reset();
                         return;
                     }
                 }
