@@ -97,7 +97,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 					.OfType<UserDivisionRegistrationDto>()
 					.Select(registration => registration.DivisionId);
 
-				return !registrationIds.Contains(dtoModel.Id);
+				return !registrationIds.Contains(dtoModel.DivisionId);
 			};
 
 			// Matches links where the user is on either side; the filter is built with true, and
