@@ -214,10 +214,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </returns>
         protected override int GetLinkedObjectId()
         {
-            // The link is seen from whichever end is the current context: if the context is not
-            // the user, the division is the linked object, so any other context id yields the
+            // The link is seen from whichever end is the current context: if the context is the
+            // division, the user is the linked object; any other context id yields the
             // division id.
-            return ContextId != Proxy.UserId ? Proxy.DivisionId : Proxy.UserId;
+            return ContextId == Proxy.DivisionId ? Proxy.UserId : Proxy.DivisionId;
         }
 
         /// <summary>
