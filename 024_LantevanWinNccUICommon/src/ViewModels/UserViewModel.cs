@@ -222,6 +222,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 renameWorkstationAction = CustomMessageBox.Show(messageBoxModel, 400) == true;
                 nameIsChanged = false;
             }
+            else if (nameIsChanged)
+            {
+                renameWorkstationAction = false;
+            }
 
             return base.SaveData();
         }
