@@ -603,7 +603,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
         public static Boolean GetDefaultFocusedElement(DependencyObject obj)
         {
-            return (Boolean)obj.GetValue(DefaultFocusedElementProperty);
+            return obj.GetValue(DefaultFocusedElementProperty) != null;
         }
 
         public static Boolean GetHasValidationError(DependencyObject obj)
@@ -618,7 +618,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
         public static void SetDefaultFocusedElement(DependencyObject obj, Boolean value)
         {
-            obj.SetValue(DefaultFocusedElementProperty, value);
+            obj.SetValue(DefaultFocusedElementProperty, value ? obj : null);
         }
 
         public static void SetHasValidationError(DependencyObject obj, Boolean value)
