@@ -152,12 +152,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
         #region Methods
 
         /// <summary>
-        /// This is for when the coordinator count changes. The stored Quantity is not clamped again
+        /// This is for when the coordinator count changes. The stored Quantity is clamped again
         /// here.
         /// </summary>
         public override void UpdateComputedValues()
         {
             this.Notify(() => this.MaxQuantity);
+            this.Quantity = this.quantity;
             this.Notify(() => this.TotalQuantity);
             this.Notify(() => this.MaxLengthOfInnerText);
         }
