@@ -82,9 +82,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
 		/// <see cref="WizardPageViewModel.BeforeMoveToNextPage"/>
 		public override void BeforeMoveToNextPage()
 		{
-			// The name only reaches the wizard context here, so Validate, which reads
-			// ObjectModel.Name, checks the value stored when the page was last left, not the one
-			// being typed.
+			// The name only reaches the wizard context here, so Validate reads NetworkName,
+			// the value being typed, rather than ObjectModel.Name.
 			ObjectModel.Name = NetworkName;
 		}
 
@@ -95,10 +94,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
 
 			// An empty name skips the duplicate check; the empty case is reported by
 			// ValidateProperty instead.
-			if (!string.IsNullOrWhiteSpace(ObjectModel.Name))
+			if (!string.IsNullOrWhiteSpace(NetworkName))
 			{
 				var queryObject = new QueryObject(DomainModel.Network);
-				queryObject.Filters["Name"] = ObjectModel.Name;
+				queryObject.Filters["Name"] = NetworkName;
 
 				var network = ViewModel.service.GetEntityObjectsByQuery(queryObject)
 					.OfType<NetworkDto>()
