@@ -200,7 +200,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
                         this.filter = ((FilterViewModel)sender).Filter;
                         // Refresh re-runs the filter delegate, which reads the filter field just
                         // assigned above.
-                        this.ImportChanges.Refresh();
+                        var changes = this.ImportChanges;
+                        if (changes != null)
+                        {
+                            changes.Refresh();
+                        }
                     }
                 };
 
