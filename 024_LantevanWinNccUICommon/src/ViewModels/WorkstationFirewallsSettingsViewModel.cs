@@ -82,7 +82,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 		{
 			get
 			{
-				var coordinatorFirewallSettings = CurrentSettings.Settings as CoordinatorFirewallSettings;
+				var coordinatorFirewallSettings = CurrentSettings != null ? CurrentSettings.Settings as CoordinatorFirewallSettings : null;
 
 				// The coordinator context is loaded lazily and cached. It is loaded only when the
 				// DTO has a positive CoordinatorId and the current settings name a nonzero
@@ -125,10 +125,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			set
 			{
 				selectedConfigurationType = value;
+				coordinatorContext = null;
 				Notify("SelectedConfigurationType");
 				// CurrentSettings depends on the selection, so bindings to it must be refreshed
 				// too.
 				Notify(() => CurrentSettings);
+				Notify(() => CoordinatorName);
+				Notify(() => IsGateway);
 			}
 		}
 
