@@ -40,7 +40,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         }
 
         /// <summary>Текущий Координатор (или ноль)</summary>
-        public CoordinatorDto Coordinator => CoordinatorContext.Value as CoordinatorDto;
+        public CoordinatorDto Coordinator => CoordinatorContext?.Value as CoordinatorDto;
 
         /// <summary>Возвращает контекст или создаёт его, если его ещё нет</summary>
         public IModelContext<BaseDto> CoordinatorContext
@@ -48,8 +48,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             get
             {
                 // The context is created lazily, only once a positive CoordinatorId exists. With
-                // no coordinator it stays null, so Coordinator and CoordinatorName dereference
-                // null.
+                // no coordinator it stays null, and Coordinator then yields null while
+                // CoordinatorName yields an empty name.
                 if (coordinatorContext == null && DtoProxy.CoordinatorId > 0)
                 {
                     coordinatorContext = ContextFactory.GetContext(
@@ -72,7 +72,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             TemplateName = "CoordinatorNameTemplate",
             CanChangeVisibility = true, ShowInContextMenu = true,
             DisplayIndex = 40)]
-        public string CoordinatorName => Coordinator.Name;
+        public string CoordinatorName => Coordinator?.Name ?? string.Empty;
 
         /// <summary>Возвращает адрес, полученный от Координатора</summary>
         protected override NetworkNodeAddress GetNetworkAddress()
@@ -88,7 +88,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             // If the stored coordinator's Id no longer matches the workstation's CoordinatorId,
             // the workstation has moved to another coordinator and the cached context is stale.
-            var coord = CoordinatorContext.Value as CoordinatorDto;
+            var coord = CoordinatorContext?.Value as CoordinatorDto;
             if (coord != null && coord.Id != DtoProxy.CoordinatorId)
             {
                 RefreshCoordinator();
