@@ -47,7 +47,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.WorkstationViewModels
         {
             get
             {
-                var firewalltype = ConvertFirewallType(SettingsFromDto);
+                var firewalltype = SettingsFromDto == null ? SelectedFirewall.None : ConvertFirewallType(SettingsFromDto);
                 return firewalltype;
             }
             set
@@ -60,7 +60,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.WorkstationViewModels
                 }
                 // The type is still written into the current settings so the FirewallType getter
                 // reflects the choice before Settings is read again.
-                SetFirewallType(SettingsFromDto, value);
+                SetFirewallType(SettingsFromDto ?? Settings, value);
                 Notify("FirewallType");
                 Notify("ChildPropertyChanged");
             }
@@ -76,7 +76,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.WorkstationViewModels
         {
             get
             {
-                return SettingsFromDto.NodeType;
+                return SettingsFromDto == null ? default(NodeType) : SettingsFromDto.NodeType;
             }
             set
             {
@@ -86,7 +86,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.WorkstationViewModels
                 {
                     shouldCreateNewSettings = true;
                 }
-                SettingsFromDto.NodeType = value;
+                (SettingsFromDto ?? Settings).NodeType = value;
                 Notify("NodeType");
             }
         }
