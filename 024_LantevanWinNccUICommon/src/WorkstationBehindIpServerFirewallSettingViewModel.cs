@@ -141,6 +141,7 @@ namespace Lantevan.WinNcc.UICommon
             }
 
             BaseFirewallSettings settings = service.CreateFirewallSettings(this.FirewallType.GetFirewallType(), NodeType.Workstation);
+            BaseFirewallSettings previousSettings = CurrentCoordinator.WorkstationFirewallSettings != null ? CurrentCoordinator.WorkstationFirewallSettings.Settings : null;
 
             this.SetFirewallType(settings, this.FirewallType);
             // The DTO is replaced here, so from now on FirewallSettings reads the new settings
@@ -157,9 +158,12 @@ namespace Lantevan.WinNcc.UICommon
                 }
             }
 
-            // Because of the replacement above, this line reads the new settings themselves, so
-            // the value assigned is the one the new settings already hold.
-            settings.AdapterIPAddressType = this.FirewallSettings.AdapterIPAddressType;
+            // The adapter IP type is carried over from the settings held before the replacement
+            // above.
+            if (previousSettings != null)
+            {
+                settings.AdapterIPAddressType = previousSettings.AdapterIPAddressType;
+            }
             PropertyChangedEventManager.AddHandler(settings, (s, e) =>
             {
                 ChangedProperties.Add("WorkstationChildPropertyChanged");
