@@ -71,8 +71,8 @@ namespace Lantevan.WinNcc.WinNcc
                 typeof(bool), typeof(LeftPaneControl), new UIPropertyMetadata(false, OnIsMinimizedChanged));
 
         /// <summary>
-        /// Minimizing narrows the control to a fixed strip 40 units wide. No other path in this
-        /// class resizes it, and ExpandedWidth is not applied here.
+        /// Minimizing narrows the control to a fixed strip 40 units wide. Clearing the flag
+        /// restores the width to ExpandedWidth.
         /// </summary>
         private static void OnIsMinimizedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -84,6 +84,10 @@ namespace Lantevan.WinNcc.WinNcc
             if (isMinimized)
             {
                 c.Width = isMinimized ? 40 : c.ExpandedWidth;
+            }
+            else
+            {
+                c.Width = c.ExpandedWidth;
             }
         }
 
