@@ -20,7 +20,7 @@ namespace Lantevan.WinNcc.WinNcc.TemplateSelectors {
 
                 if (genericTypeDef == typeof(CountedCollectionViewModel<,>)) {
                     result = "CountedItemTemplate";
-                } else if (typeof (CountedCollectionViewModel<,>).IsAssignableFrom(item.GetType().BaseType.GetGenericTypeDefinition())) {
+                } else if (item.GetType().BaseType.IsGenericType && typeof (CountedCollectionViewModel<,>).IsAssignableFrom(item.GetType().BaseType.GetGenericTypeDefinition())) {
                     result = "CountedItemTemplate";
                 }
             }
