@@ -21,6 +21,7 @@ namespace Lantevan.WinNcc.Tests.Server
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.Edm.Repositories;
     using Lantevan.WinNcc.Server;
+    using Lantevan.WinNcc.ServerAuthentication;
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Wrappers;
     using Unity;
@@ -138,6 +139,19 @@ namespace Lantevan.WinNcc.Tests.Server
             new TestCoordinatorCleaner().Poll();
 
             Assert.Equal(1, calls.Single(c => c.MethodName == "CleanPreviousCoordinators").Args[0]);
+        }
+
+        [Fact]
+        public void SoftwareUpdateThatIsNotFoundReleasesTheServerBlock()
+        {
+            Use(Fake<IServerStateService>(call => call.MethodName == "EnableServerBlock" ? (object)true : null));
+            Use(Fake<ILicenseContainer>(call => null));
+            Use(Fake<IUserSessionManager>(call => null));
+            Use(Fake<IEntityRepository>(call => null));
+
+            Assert.ThrowsAny<Exception>(() => new NetworkInteractionService().SendSoftwareUpdates(new SendSoftwareUpdateRequest { SoftwareUpdateId = 1 }));
+
+            Assert.Equal("ClearServerBlock", calls.Last().MethodName);
         }
 
         [Theory]
