@@ -78,12 +78,28 @@ namespace Lantevan.WinNcc.Tests.CommunicationClient
         /// <summary>Менеджер запросов без окон.</summary>
         public class RequestManager : IRequestManager
         {
+            public static int ClosedDialogs;
+
             public void AddRequest(Guid requestId) { }
             public void RemoveRequest(Guid requestId) { }
             public void BreakRequest(Guid requestId) { }
             public void UpdateWaitingDialog() { }
-            public void CloseWaitingDialog() { }
+            public void CloseWaitingDialog() { ClosedDialogs++; }
             public void ShowSessionAbortError() { }
+        }
+
+        /// <summary>Клиент службы соединения, работающий через BaseClient.</summary>
+        public class VersionClient : BaseClient<IConnectionService>
+        {
+            public VersionClient(string uri)
+                : base(new NetTcpBinding(SecurityMode.None), new EndpointAddress(uri), "user")
+            {
+            }
+
+            public Version GetServerAssemblyVersion()
+            {
+                return Run(service => service.GetServerAssemblyVersion());
+            }
         }
 
         static ClientConnectionHelperTests()
@@ -114,6 +130,25 @@ namespace Lantevan.WinNcc.Tests.CommunicationClient
 
                 Assert.Equal(expected, helper.TestConnection());
                 Assert.Equal(fault == null ? version : null, helper.ServerVersion);
+            }
+        }
+
+        [Fact]
+        public void WaitingDialogClosesWhenTheRequestFails()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var uri = "net.tcp://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/ConnectionService";
+            listener.Stop();
+
+            using (var host = new ServiceHost(new FaultingService { FaultCode = "Failed" }))
+            {
+                host.AddServiceEndpoint(typeof(IAnyRequest), new NetTcpBinding(SecurityMode.None), uri);
+                host.Open();
+                var closed = RequestManager.ClosedDialogs;
+
+                Assert.ThrowsAny<Exception>(() => new VersionClient(uri).GetServerAssemblyVersion());
+                Assert.Equal(closed + 1, RequestManager.ClosedDialogs);
             }
         }
     }
