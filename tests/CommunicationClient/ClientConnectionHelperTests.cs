@@ -2,11 +2,13 @@ namespace Lantevan.WinNcc.Tests.CommunicationClient
 {
     using System;
     using System.Collections.Generic;
+    using System.IO;
     using System.Net;
     using System.Net.Sockets;
     using System.ServiceModel;
     using System.ServiceModel.Channels;
     using Lantevan.WinNcc.Communication.Client;
+    using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Interfaces;
     using Lantevan.WinNcc.ServiceLocation;
@@ -130,6 +132,25 @@ namespace Lantevan.WinNcc.Tests.CommunicationClient
 
                 Assert.Equal(expected, helper.TestConnection());
                 Assert.Equal(fault == null ? version : null, helper.ServerVersion);
+            }
+        }
+
+        [Fact]
+        public void SavedHostReplacesTheHostOfTheServiceAddresses()
+        {
+            var fileName = Path.Combine(ApplicationCatalogConstants.ClientDataCatalog, "EndpointsSettings.config");
+            Directory.CreateDirectory(ApplicationCatalogConstants.ClientDataCatalog);
+            var previous = File.Exists(fileName) ? File.ReadAllText(fileName) : null;
+            File.WriteAllText(fileName, "<configuration><appSettings><add key=\"DataService\" value=\"net.tcp://old:8001/DataService\" /></appSettings></configuration>");
+            try
+            {
+                new ClientConnectionHelper().SaveSettings("newhost");
+
+                Assert.Contains("net.tcp://newhost:8001/DataService", File.ReadAllText(fileName));
+            }
+            finally
+            {
+                if (previous == null) File.Delete(fileName); else File.WriteAllText(fileName, previous);
             }
         }
 
