@@ -109,6 +109,18 @@ namespace Lantevan.WinNcc.Tests.NetworkImport
         }
 
         [Fact]
+        public void ErrorsOfTheGatewayNodeAndItsUserAreNotReported()
+        {
+            var import = new Dictionary<ImportFileType, string[]>(ConsistentImport)
+            {
+                [ImportFileType.Aboname] = new[] { "000A0102 Operator", "000A0103 Clerk" },
+                [ImportFileType.BanClir] = new[] { "0004 000A0002 0", "0001 000A0003 0" },
+            };
+
+            Assert.Empty(CreateVerifier().VerifyInconsistentData(Files(import), 10));
+        }
+
+        [Fact]
         public void VpnFileDescribesBothNetworks()
         {
             var networks = new Dictionary<int, Network>
