@@ -121,6 +121,17 @@ namespace Lantevan.WinNcc.Tests.NetworkImport
         }
 
         [Fact]
+        public void UserLeavingAGroupThatBecomesADivisionIsUnregisteredFromTheNode()
+        {
+            var container = Container(Files(ConsistentImport), Files(ConsistentImport, ImportFileType.UserList, "000A0101 000A0201 000A0003 1 1", "000A0102 000A0202 000A0002 1 1", "000A0103 000A0201 000A0003 1 1"));
+            var cache = Fake<IImportOperationCache>(call => call.MethodName == "GetEntityObjectByInnerNetworkIdentifier" || call.MethodName == "GetLinkableNetworkObjectByCollectiveTypeNumber" ? (object)IdOf((string)call.Args[0]) : null);
+
+            var operations = new LinkableObjectRegistrationOnNodesAnalyzer(container, cache, new ImportErrorDescription[0], new ImportErrorDescription[0]).Analyze().ToList();
+
+            Assert.Contains(operations, o => o.OperationMode == OperationMode.Delete && IdOf("000A0101").Equals(o.OperationData.Get("LinkableNetworkObject")) && IdOf("000A0001").Equals(o.OperationData.Get("NetworkNode")));
+        }
+
+        [Fact]
         public void VpnFileDescribesBothNetworks()
         {
             var networks = new Dictionary<int, Network>
@@ -161,6 +172,13 @@ namespace Lantevan.WinNcc.Tests.NetworkImport
                 ImportFileType = x.Key,
                 Content = ImportEncoding.GetBytes(string.Concat(x.Value.Select(line => line + "\r\n")))
             }).ToList();
+        }
+
+        private static IImportDeltaContainer Container(List<ImportFile> previous, List<ImportFile> current)
+        {
+            return Fake<IImportDeltaContainer>(call => call.MethodName == "get_Item"
+                ? new ImportDelta((ImportFileType)call.Args[0], Content(previous, (ImportFileType)call.Args[0]), Content(current, (ImportFileType)call.Args[0]))
+                : null);
         }
 
         private static byte[] Content(List<ImportFile> files, ImportFileType fileType)
