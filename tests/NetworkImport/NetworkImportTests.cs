@@ -132,6 +132,18 @@ namespace Lantevan.WinNcc.Tests.NetworkImport
         }
 
         [Fact]
+        public void DnsNameWithAGroupPrefixIsTakenWhole()
+        {
+            var container = Container(Files(ConsistentImport), Files(ConsistentImport, ImportFileType.IP, "000A00010000 17 K0:DNS://ns.example"));
+            var cache = Fake<IImportOperationCache>(call => call.MethodName == "GetNetworkNodeByNetworkAddress" ? (object)IdOf("000A0001")
+                : call.MethodName == "GetOperationById" ? new OperationBase(DomainModel.Coordinator, OperationMode.Update) : null);
+
+            var operation = new IplirAnalyzer(container, cache, new ImportErrorDescription[0], new ImportErrorDescription[0]).Analyze().Single();
+
+            Assert.Equal(new[] { "ns.example" }, (List<string>)operation.OperationData.Get("DnsNames"));
+        }
+
+        [Fact]
         public void VpnFileDescribesBothNetworks()
         {
             var networks = new Dictionary<int, Network>
