@@ -19,6 +19,7 @@ namespace Lantevan.WinNcc.Tests.Core
 
         [Theory]
         [InlineData("corp.example", true)]
+        [InlineData("10.in-addr.arpa", true)]
         [InlineData("-bad.zone", false)]
         [InlineData(" corp.example", false)]
         public void DnsZoneNameIsCheckedLabelByLabel(string zone, bool valid)
