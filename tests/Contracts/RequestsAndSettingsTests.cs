@@ -95,6 +95,12 @@ namespace Lantevan.WinNcc.Tests.Contracts
         }
 
         [Fact]
+        public void AppliedTaskElementStaysActiveAcrossTheWire()
+        {
+            Assert.True(RoundTrip(new AppliedTaskElement(AppliedTaskNumber.PolicyManager)).IsActive);
+        }
+
+        [Fact]
         public void JournalStorageOutsideItsRangeIsRefused()
         {
             var error = Record.Exception(() => new JournalOptionsSection { CountDaysStorageForAudit = 400 });
