@@ -100,6 +100,16 @@ namespace Lantevan.WinNcc.Tests.Directories
             Assert.Equal(0x80 | 0x40 | 0x20, buffer[0]);
         }
 
+        [Fact]
+        public void NodeMapSortsType2StationsAfterOthersAndAsEqualAmongThemselves()
+        {
+            var first = new NodeMapRecord { InnerNetworkId = 1, StationType = 2 };
+            var second = new NodeMapRecord { InnerNetworkId = 2, StationType = 2 };
+
+            Assert.Equal(0, NodeMapRecord.CompareMapData(first, second));
+            Assert.Equal(-1, NodeMapRecord.CompareMapData(new NodeMapRecord { InnerNetworkId = 3, StationType = 1 }, first));
+        }
+
         private static NetworkNodeData Coordinator(int id, BaseFirewallSettings settings)
         {
             return new NetworkNodeData(id)
