@@ -36,8 +36,9 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 if (selectedItems.Any())
                 {
                     var result = CustomMessageBox.Show(warningDescription,string.IsNullOrEmpty(title)? Resources.DeletingExportingUsers : title, MessageBoxButton.YesNo);
-                    // Only an explicit false cancels; any other result goes on to removal.
-                    if (result == false)
+                    // Anything other than an explicit true, including a null result, cancels the
+                    // removal.
+                    if (result != true)
                     {
                         return;
                     }
