@@ -12,9 +12,8 @@ namespace Lantevan.WinNcc.UICommon.Commands
         {
             var viewModel = (IOperationLogSourceViewModel)parameter;
             var confirmation = CustomMessageBox.Show(Resources.ConfirmCancellation, viewModel.OperationTitle, System.Windows.MessageBoxButton.YesNo);
-            // Cancellation is skipped only on an explicit No; a dialog result without a value
-            // still proceeds to cancel.
-            if (confirmation.HasValue && !confirmation.Value)
+            // Only an explicit Yes cancels; a dialog closed without an answer does not.
+            if (confirmation != true)
             {
                 return;
             }
