@@ -10,6 +10,7 @@ namespace Lantevan.WinNcc.Tests.UICommon
     using Lantevan.WinNcc.Contracts.Dto;
     using Lantevan.WinNcc.Contracts.Settings;
     using Lantevan.WinNcc.Factories;
+    using Lantevan.WinNcc.UICommon.Collections;
     using Lantevan.WinNcc.ModelContracts;
     using Lantevan.WinNcc.UICommon.Comparers;
     using Lantevan.WinNcc.UICommon.Settings;
@@ -92,6 +93,30 @@ namespace Lantevan.WinNcc.Tests.UICommon
             Assert.Equal(new[] { 3, 2, 4, 5 }, servers.Select(s => s.Id));
             Assert.Equal(new[] { "10.0.0.2", "10.0.0.10", "fe80::1", "name" },
                 new[] { "name", "10.0.0.10", "fe80::1", "10.0.0.2" }.OrderBy(a => a, new IpAddressComparer()));
+        }
+
+        [Fact]
+        public void RangeCollectionTellsItsSubscribersOfEveryChange()
+        {
+            var collection = new ObservableRangeCollection<int>();
+            var actions = new List<string>();
+            collection.CollectionChanged += (s, e) => actions.Add(e.Action.ToString());
+
+            collection.Add(1);
+            collection.ReplaceRange(new[] { 2, 3 });
+            collection.Remove(2);
+
+            Assert.Equal(new[] { "Add", "Reset", "Remove" }, actions);
+        }
+
+        [Fact]
+        public void SoftwareUpdatesComeOnTheFirstPageOnly()
+        {
+            Answers["GetSoftwareUpdatesWithoutContent"] = args => new[] { new SoftwareUpdateDto { Id = 1, Name = "update" } };
+            var loader = new GetSoftwareUpdateLoader();
+
+            Assert.Single(loader.GetObjects(0, 50));
+            Assert.Null(loader.GetObjects(1, 50));
         }
 
         /// <summary>
