@@ -157,9 +157,9 @@ namespace Lantevan.WinNcc.UICommon.Commands
             };
             const double width = 400;
             bool? result = CustomMessageBox.Show(viewModel, width);
-            // Only an explicit No cancels; a null result, such as a dialog closed without a
-            // button, falls through to validation and save.
-            if (result == false)
+            // Only an explicit Yes applies the changes; a null result, such as a dialog closed
+            // without a button, cancels like No.
+            if (result != true)
             {
                 return false;
             }
