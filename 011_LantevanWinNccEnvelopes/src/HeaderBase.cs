@@ -108,7 +108,11 @@ namespace Lantevan.WinNcc.Envelopes
         {
             foreach (var headerField in Fields)
             {
-                stream.Read(headerField.Value, 0, headerField.Value.Length);
+                int offset = 0, read;
+                while (offset < headerField.Value.Length && (read = stream.Read(headerField.Value, offset, headerField.Value.Length - offset)) > 0)
+                {
+                    offset += read;
+                }
             }
         }
 

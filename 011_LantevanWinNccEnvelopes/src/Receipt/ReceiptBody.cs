@@ -65,7 +65,11 @@ namespace Lantevan.WinNcc.Envelopes.Receipt
         {
             var length = (Byte)stream.ReadByte();
             var content = new Byte[length];
-            stream.Read(content, 0, content.Length);
+            int offset = 0, read;
+            while (offset < content.Length && (read = stream.Read(content, offset, content.Length - offset)) > 0)
+            {
+                offset += read;
+            }
 
             this[EnvelopeNameLength] = new[] { length };
             this[EnvelopeName] = content;
