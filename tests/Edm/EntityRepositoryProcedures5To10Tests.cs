@@ -93,6 +93,20 @@ namespace Lantevan.WinNcc.Tests.Edm
         }
 
         [Fact]
+        public void NodesQueriedByOneKindAreOfThatKindOnly()
+        {
+            using (var unitOfWork = new UnitOfWork())
+            {
+                var repository = new EntityRepository(unitOfWork);
+                var query = new Lantevan.WinNcc.Contracts.QueryObjects.QueryObject(DomainModel.Workstation);
+                query.Filters["Network.Id"] = OwnNet;
+
+                Assert.Equal(new[] { W1, W2 }, repository.GetNetworkNodesByQuery(query).Select(n => n.Id).OrderBy(id => id));
+                Assert.Equal(DomainModel.Workstation, query.TargetType);
+            }
+        }
+
+        [Fact]
         public void CountsAreTakenByNetworkAndNamesCheckedLeavingTheObjectItselfOut()
         {
             using (var unitOfWork = new UnitOfWork())

@@ -168,6 +168,34 @@ namespace Lantevan.WinNcc.Tests.Edm
         }
 
         [Fact]
+        public void DeletingAUserLinkLeavesBothUsers()
+        {
+            int u1 = db.User(db.Network(true), "U1");
+            int u2 = db.User(db.Network(false), "U2");
+            EdmDatabase.StartIdGenerator();
+
+            int usersLink;
+            using (var unitOfWork = UnitOfWork.CreateWithoutEvents())
+            {
+                var repository = new EntityRepository(unitOfWork);
+                var link = new UsersLink(repository.GetById<User>(u2), repository.GetById<User>(u1), repository, LinkStatus.EnabledInTrustedNetwork);
+                repository.Add(link);
+                repository.Save();
+                usersLink = link.Id;
+            }
+
+            using (var unitOfWork = UnitOfWork.CreateWithoutEvents())
+            {
+                var repository = new EntityRepository(unitOfWork);
+                repository.Delete(repository.GetById<UsersLink>(usersLink));
+                repository.Save();
+            }
+
+            Assert.Equal(0, db.Scalar("select count(*) from ncc.user_user_link where id = @p0", usersLink));
+            Assert.Equal(2, db.Scalar("select count(*) from ncc.user where id in (@p0, @p1)", u1, u2));
+        }
+
+        [Fact]
         public void GatewayChannelsTaskRegistrationsAndCoordinatorsGoThroughTheirStatements()
         {
             int own = db.Network(true);
