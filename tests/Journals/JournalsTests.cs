@@ -64,6 +64,22 @@ namespace Lantevan.WinNcc.Tests.Journals
             Assert.DoesNotContain(calls, c => c.MethodName == "Save");
         }
 
+        [Fact]
+        public void ReceiptForARequestTheJournalDoesNotHoldIsJournaledOnItsOwnRecord()
+        {
+            var recordType = EnvelopeRecordType.CreateEnvelopeRecordType((int)EnvelopeType.Receipt, "Receipt", string.Empty);
+            var journal = Journal(call => call.MethodName == "GetEnvelopeRecordType" ? recordType : null);
+            var envelope = new EnvelopeInformation("0001a2b4.env", new[] { Recipient("000100020003", "0001a2b3.env") });
+
+            new EnvelopeLogger(journal, Fake<IEntityRepository>.Create(call => null)).CreateEnvelopeRecord(
+                envelope, EnvelopeType.Receipt, EnvelopeEventStatus.Delivered, null, new Dictionary<string, object>(), "0001a2b3.env");
+
+            var added = calls.Where(c => c.MethodName == "Add").Select(c => c.Args[0]).ToList();
+            var record = Assert.IsType<EnvelopeRecord>(added[0]);
+            Assert.Same(record, Assert.IsType<EnvelopeRecordEvent>(Assert.Single(added.Skip(1))).RequestEnvelopeRecord);
+            Assert.Single(calls, c => c.MethodName == "Save");
+        }
+
         [Theory]
         [InlineData(BlockOperationType.BackupingStarted, AuditEventType.BackupBegin, AuditEventState.Start)]
         [InlineData(BlockOperationType.RestoringCompleted, AuditEventType.RectoreEnd, AuditEventState.Success)]
