@@ -80,7 +80,7 @@ namespace Lantevan.WinNcc.Edm
 
 			var dataTable = ExecuteDataTable(queryStr,
 				new SqlParameter("AppliedTaskId", appliedTaskId),
-				new SqlParameter("NodeName", nodeName),
+				new SqlParameter("NodeName", nodeName ?? string.Empty),
 				new SqlParameter("PageNumber", pageNumber),
 				new SqlParameter("PageSize", pageSize));
 
