@@ -2,11 +2,13 @@ namespace Lantevan.WinNcc.Tests.CommunicationClient
 {
     using System;
     using System.Collections.Generic;
+    using System.IO;
     using System.Net;
     using System.Net.Sockets;
     using System.ServiceModel;
     using System.ServiceModel.Channels;
     using Lantevan.WinNcc.Communication.Client;
+    using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Interfaces;
     using Lantevan.WinNcc.ServiceLocation;
@@ -78,12 +80,28 @@ namespace Lantevan.WinNcc.Tests.CommunicationClient
         /// <summary>Менеджер запросов без окон.</summary>
         public class RequestManager : IRequestManager
         {
+            public static int ClosedDialogs;
+
             public void AddRequest(Guid requestId) { }
             public void RemoveRequest(Guid requestId) { }
             public void BreakRequest(Guid requestId) { }
             public void UpdateWaitingDialog() { }
-            public void CloseWaitingDialog() { }
+            public void CloseWaitingDialog() { ClosedDialogs++; }
             public void ShowSessionAbortError() { }
+        }
+
+        /// <summary>Клиент службы соединения, работающий через BaseClient.</summary>
+        public class VersionClient : BaseClient<IConnectionService>
+        {
+            public VersionClient(string uri)
+                : base(new NetTcpBinding(SecurityMode.None), new EndpointAddress(uri), "user")
+            {
+            }
+
+            public Version GetServerAssemblyVersion()
+            {
+                return Run(service => service.GetServerAssemblyVersion());
+            }
         }
 
         static ClientConnectionHelperTests()
@@ -114,6 +132,44 @@ namespace Lantevan.WinNcc.Tests.CommunicationClient
 
                 Assert.Equal(expected, helper.TestConnection());
                 Assert.Equal(fault == null ? version : null, helper.ServerVersion);
+            }
+        }
+
+        [Fact]
+        public void SavedHostReplacesTheHostOfTheServiceAddresses()
+        {
+            var fileName = Path.Combine(ApplicationCatalogConstants.ClientDataCatalog, "EndpointsSettings.config");
+            Directory.CreateDirectory(ApplicationCatalogConstants.ClientDataCatalog);
+            var previous = File.Exists(fileName) ? File.ReadAllText(fileName) : null;
+            File.WriteAllText(fileName, "<configuration><appSettings><add key=\"DataService\" value=\"net.tcp://old:8001/DataService\" /></appSettings></configuration>");
+            try
+            {
+                new ClientConnectionHelper().SaveSettings("newhost");
+
+                Assert.Contains("net.tcp://newhost:8001/DataService", File.ReadAllText(fileName));
+            }
+            finally
+            {
+                if (previous == null) File.Delete(fileName); else File.WriteAllText(fileName, previous);
+            }
+        }
+
+        [Fact]
+        public void WaitingDialogClosesWhenTheRequestFails()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var uri = "net.tcp://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/ConnectionService";
+            listener.Stop();
+
+            using (var host = new ServiceHost(new FaultingService { FaultCode = "Failed" }))
+            {
+                host.AddServiceEndpoint(typeof(IAnyRequest), new NetTcpBinding(SecurityMode.None), uri);
+                host.Open();
+                var closed = RequestManager.ClosedDialogs;
+
+                Assert.ThrowsAny<Exception>(() => new VersionClient(uri).GetServerAssemblyVersion());
+                Assert.Equal(closed + 1, RequestManager.ClosedDialogs);
             }
         }
     }

@@ -109,6 +109,41 @@ namespace Lantevan.WinNcc.Tests.NetworkImport
         }
 
         [Fact]
+        public void ErrorsOfTheGatewayNodeAndItsUserAreNotReported()
+        {
+            var import = new Dictionary<ImportFileType, string[]>(ConsistentImport)
+            {
+                [ImportFileType.Aboname] = new[] { "000A0102 Operator", "000A0103 Clerk" },
+                [ImportFileType.BanClir] = new[] { "0004 000A0002 0", "0001 000A0003 0" },
+            };
+
+            Assert.Empty(CreateVerifier().VerifyInconsistentData(Files(import), 10));
+        }
+
+        [Fact]
+        public void UserLeavingAGroupThatBecomesADivisionIsUnregisteredFromTheNode()
+        {
+            var container = Container(Files(ConsistentImport), Files(ConsistentImport, ImportFileType.UserList, "000A0101 000A0201 000A0003 1 1", "000A0102 000A0202 000A0002 1 1", "000A0103 000A0201 000A0003 1 1"));
+            var cache = Fake<IImportOperationCache>(call => call.MethodName == "GetEntityObjectByInnerNetworkIdentifier" || call.MethodName == "GetLinkableNetworkObjectByCollectiveTypeNumber" ? (object)IdOf((string)call.Args[0]) : null);
+
+            var operations = new LinkableObjectRegistrationOnNodesAnalyzer(container, cache, new ImportErrorDescription[0], new ImportErrorDescription[0]).Analyze().ToList();
+
+            Assert.Contains(operations, o => o.OperationMode == OperationMode.Delete && IdOf("000A0101").Equals(o.OperationData.Get("LinkableNetworkObject")) && IdOf("000A0001").Equals(o.OperationData.Get("NetworkNode")));
+        }
+
+        [Fact]
+        public void DnsNameWithAGroupPrefixIsTakenWhole()
+        {
+            var container = Container(Files(ConsistentImport), Files(ConsistentImport, ImportFileType.IP, "000A00010000 17 K0:DNS://ns.example"));
+            var cache = Fake<IImportOperationCache>(call => call.MethodName == "GetNetworkNodeByNetworkAddress" ? (object)IdOf("000A0001")
+                : call.MethodName == "GetOperationById" ? new OperationBase(DomainModel.Coordinator, OperationMode.Update) : null);
+
+            var operation = new IplirAnalyzer(container, cache, new ImportErrorDescription[0], new ImportErrorDescription[0]).Analyze().Single();
+
+            Assert.Equal(new[] { "ns.example" }, (List<string>)operation.OperationData.Get("DnsNames"));
+        }
+
+        [Fact]
         public void VpnFileDescribesBothNetworks()
         {
             var networks = new Dictionary<int, Network>
@@ -149,6 +184,13 @@ namespace Lantevan.WinNcc.Tests.NetworkImport
                 ImportFileType = x.Key,
                 Content = ImportEncoding.GetBytes(string.Concat(x.Value.Select(line => line + "\r\n")))
             }).ToList();
+        }
+
+        private static IImportDeltaContainer Container(List<ImportFile> previous, List<ImportFile> current)
+        {
+            return Fake<IImportDeltaContainer>(call => call.MethodName == "get_Item"
+                ? new ImportDelta((ImportFileType)call.Args[0], Content(previous, (ImportFileType)call.Args[0]), Content(current, (ImportFileType)call.Args[0]))
+                : null);
         }
 
         private static byte[] Content(List<ImportFile> files, ImportFileType fileType)
