@@ -368,16 +368,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </summary>
         private bool CheckDnsAndWinsIpAddresses(IEnumerable<TunnelIPRangeViewModel> vmToRemove)
         {
-            var queryObject = new QueryObject(DomainModel.AppliedTaskRegistration, false, false);
-            queryObject.Filters.AddProperty("AppliedTaskCode", new[] { AppliedTaskNumber.RegisterDhcpOptionDhcpServerDnsServerIpAddressList, AppliedTaskNumber.RegisterDhcpOptionDhcpServerWinsIpAddressList }, FilterOperator.In);
-            queryObject.Filters["NetworkNode"] = NodeDto.Id;
-
-            var atrs = ViewModel.service.GetEntityObjectsByQuery(queryObject).OfType<AppliedTaskRegistrationDto>();
-
-            // The registered property value holds addresses separated by semicolons; empty parts
-            // are dropped.
-            var ipAddresses = atrs.Select(atr => atr.AdditionalProperties[AppliedTaskRegistrationPropertyName.IpAddress])
-                                  .SelectMany(adrs => (adrs.GetValue() as string).Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries));
+            var ipAddresses = GetDnsAndWinsIpAddresses();
 
             var areInTunnel = ipAddresses.Select(ipAddress => vmToRemove.Any(tunnelIpRange => tunnelIpRange.UseSingleIPAddress ?
                                                                 ipAddress.ToString() == tunnelIpRange.SingleIP :
@@ -393,14 +384,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </summary>
         private bool IsDnsOrWinsIpAddressDropped(TunnelIPRangeDto oldRange, TunnelIPRangeViewModel newRange)
         {
-            var queryObject = new QueryObject(DomainModel.AppliedTaskRegistration, false, false);
-            queryObject.Filters.AddProperty("AppliedTaskCode", new[] { AppliedTaskNumber.RegisterDhcpOptionDhcpServerDnsServerIpAddressList, AppliedTaskNumber.RegisterDhcpOptionDhcpServerWinsIpAddressList }, FilterOperator.In);
-            queryObject.Filters["NetworkNode"] = NodeDto.Id;
-
-            var atrs = ViewModel.service.GetEntityObjectsByQuery(queryObject).OfType<AppliedTaskRegistrationDto>();
-
-            var ipAddresses = atrs.Select(atr => atr.AdditionalProperties[AppliedTaskRegistrationPropertyName.IpAddress])
-                                  .SelectMany(adrs => (adrs.GetValue() as string).Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries));
+            var ipAddresses = GetDnsAndWinsIpAddresses();
 
             return ipAddresses.Any(ipAddress =>
                 (oldRange.IPRight == null ?
@@ -409,6 +393,23 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 !(newRange.UseSingleIPAddress ?
                     ipAddress == newRange.SingleIP :
                     newRange.IPRight != null && IPAddressHelper.IsIpAddressInRange(ipAddress, newRange.IPLeft.ToString(), newRange.IPRight.ToString())));
+        }
+
+        /// <summary>
+        /// The DNS and WINS server addresses registered on the node.
+        /// </summary>
+        private IEnumerable<string> GetDnsAndWinsIpAddresses()
+        {
+            var queryObject = new QueryObject(DomainModel.AppliedTaskRegistration, false, false);
+            queryObject.Filters.AddProperty("AppliedTaskCode", new[] { AppliedTaskNumber.RegisterDhcpOptionDhcpServerDnsServerIpAddressList, AppliedTaskNumber.RegisterDhcpOptionDhcpServerWinsIpAddressList }, FilterOperator.In);
+            queryObject.Filters["NetworkNode"] = NodeDto.Id;
+
+            var atrs = ViewModel.service.GetEntityObjectsByQuery(queryObject).OfType<AppliedTaskRegistrationDto>();
+
+            // The registered property value holds addresses separated by semicolons; empty parts
+            // are dropped.
+            return atrs.Select(atr => atr.AdditionalProperties[AppliedTaskRegistrationPropertyName.IpAddress])
+                       .SelectMany(adrs => (adrs.GetValue() as string).Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries));
         }
 
         private IPRangeDialogModel CreateIpRangeDialogModel()
