@@ -885,7 +885,7 @@ namespace Lantevan.WinNcc.UICommon.Presenters
                         {
                             cell.Append(str);
                         }
-                        builder.Append(EscapeCsvField(cell.ToString()));
+                        builder.Append(EscapeCsvField(cell.ToString(), ','));
                         builder.Append(",");
                     }
                     sw.WriteLine(builder.ToString().TrimEnd(','));
@@ -894,9 +894,12 @@ namespace Lantevan.WinNcc.UICommon.Presenters
             }
         }
 
-        private static string EscapeCsvField(string value)
+        /// <summary>
+        /// A cell that holds the separator, a quote or a line break is quoted, its quotes doubled.
+        /// </summary>
+        internal static string EscapeCsvField(string value, char separator)
         {
-            if (value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+            if (value.IndexOfAny(new[] { separator, '"', '\r', '\n' }) < 0)
             {
                 return value;
             }

@@ -304,22 +304,13 @@ namespace Lantevan.WinNcc.UICommon.Presenters
                         {
                             cell.Append(textBlock.IsVisible ? textBlock.Text : string.Empty);
                         }
-                        sb.Append(EscapeCsvField(cell.ToString()));
+                        sb.Append(CollectionModelPresenter.EscapeCsvField(cell.ToString(), ';'));
                         sb.Append(";");
                     }
                     writer.WriteLine(sb.ToString().TrimEnd(';'));
                 }
                 writer.Flush();
             }
-        }
-
-        private static string EscapeCsvField(string value)
-        {
-            if (value.IndexOfAny(new[] { ';', '"', '\r', '\n' }) < 0)
-            {
-                return value;
-            }
-            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
         /// <summary>
