@@ -83,9 +83,8 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             // operation that creates it in the same package.
             var objectIdObject = operation.OperationData.Get(propertyName);
             
-            // A plain int is used as an id only for the "Id" property. For any other property an
-            // int leaves the id at -1.
-            if (objectIdObject is int && propertyName == "Id")
+            // A plain int is used as the id directly, whatever the property name.
+            if (objectIdObject is int)
             {
                 objectId = (int)objectIdObject;
             }
