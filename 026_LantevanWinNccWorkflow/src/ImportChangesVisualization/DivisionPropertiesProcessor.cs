@@ -39,10 +39,10 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
 
             if (operation.OperationMode == OperationMode.Update)
             {
-                // Get("Name") is read without a Contains check, so an Edit must carry a Name; an
+                // Get("Name") is read only after a Contains check, so an Edit without a Name, an
                 // empty name or an unknown division yields no notice.
                 var division = GetExistingEntityObject<Division>(operation, "Id");
-                var candidateName = operation.OperationData.Get("Name").ToString();
+                var candidateName = operation.OperationData.Contains("Name") ? Convert.ToString(operation.OperationData.Get("Name")) : null;
                 if (division != null && !string.IsNullOrEmpty(candidateName) && candidateName != division.Name)
                 {
                     messages.Add(new ImportOperationDto(ImportAnalyzerCategories.DivisionPropertiesChangesCategory, DomainModel.Division,
