@@ -109,8 +109,8 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
         {
             if (operation.OperationData.Contains("NumberOnCoordinator"))
             {
-                // When neither key is present the middle group stays zero.
-                var numberInsideNetwork = 0;
+                // When neither key is present the middle group stays the stored coordinator number.
+                var numberInsideNetwork = endpoint.CoordinatorNumber;
                 if (operation.OperationData.Contains("CoordinatorNumber"))
                 {
                     // A coordinator number supplied by the operation takes precedence over looking
