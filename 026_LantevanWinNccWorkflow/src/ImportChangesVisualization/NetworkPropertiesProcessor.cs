@@ -68,8 +68,8 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             var network = GetExistingEntityObject<Network>(operation, "Id");
 
             // The imported value is the first format argument and the stored network's value the
-            // second. Here network is used without a null check.
-            if (operation.OperationData.Contains("SoftwareType"))
+            // second. With no stored network, a software type change is left out.
+            if (network != null && operation.OperationData.Contains("SoftwareType"))
             {
                 var val = operation.OperationData.Get("SoftwareType");
                 message.Add(new ImportOperationDto(
