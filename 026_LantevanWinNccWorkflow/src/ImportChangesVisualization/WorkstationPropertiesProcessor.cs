@@ -83,9 +83,14 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                     } 
                     else if (operation.OperationData.Contains("Coordinator"))
                     {
-                        // A coordinator reference that cannot be resolved gives null here and the
-                        // next line throws.
+                        // A coordinator reference that cannot be resolved gives null here, and the
+                        // network address change is then not reported.
                         var coordinator = GetExistingEntityObject<Coordinator>(operation, "Coordinator");
+
+                        if (coordinator == null)
+                        {
+                            return messageList;
+                        }
                         
                         coordinatorNumber = coordinator.NumberInsideNetwork;
                     }
