@@ -32,8 +32,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
 		/// <param name="deployParams"></param>
 		public virtual void DeployInitialNetwork(InitialNetworkDeploymentRequest deployParams)
 		{
-			// Steps are appended to the list, so calling this twice on one instance would run
-			// every step twice and throw the counts off.
+			// The step list and the counters are rebuilt on every call.
 			InitSteps(deployParams.IsGenerateDictionaries);
 			Notifier.NotifyAboutOperationStarted((uint)totalStepsCount, null);
 			foreach (var step in deploymentSteps)
@@ -59,6 +58,9 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
 
         private void InitSteps(bool isCreateDictinaries)
 		{
+			deploymentSteps.Clear();
+			doneCount = 0;
+			previousPercent = 0;
 			deploymentSteps.Add(new ClearNetworkObjectsStep());
 			deploymentSteps.Add(new CreateNetworkStep());
 			deploymentSteps.Add(new CreateCoordinatorsStep());
