@@ -33,6 +33,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment.WorkstationsLinker
 			}
 			int threadsCount = 24;
 			var forRetry = new List<KeyValuePair<int, int>>();
+			var workstationIdSet = new HashSet<int>(workstationIds);
 
 			// Each worker handles one workstation at a time; forRetry is shared across workers, so
 			// it is only touched under its lock.
@@ -42,9 +43,9 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment.WorkstationsLinker
 				{
 					if (workstationId != nodeId)
 					{
-						// Only pairs with workstationId greater than nodeId are linked, so a pair
-						// such as (7, 3) is created once and (3, 7) is skipped.
-						if (workstationId >= nodeId)
+						// Between two workstations only pairs with workstationId greater than nodeId
+						// are linked, so a pair such as (7, 3) is created once and (3, 7) is skipped.
+						if (workstationId >= nodeId || !workstationIdSet.Contains(nodeId))
 						{
 							try
 							{
