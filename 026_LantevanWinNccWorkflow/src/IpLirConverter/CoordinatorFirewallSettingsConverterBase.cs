@@ -323,9 +323,15 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 			var port = (String.IsNullOrWhiteSpace(portString) || String.Equals(portString, "OUT", StringComparison.OrdinalIgnoreCase)
 				? 55777
 				: UInt32.Parse(portString));
-			// The "as" cast yields null for settings that are not StaticNATSettings, and the next
-			// line then throws NullReferenceException.
+			// The "as" cast yields null for settings that are not StaticNATSettings, and the record
+			// is then skipped with a warning.
 			var firewallSettings = GetCoordinatorFirewallSettings(node).Settings as StaticNATSettings;
+			if (firewallSettings == null)
+			{
+				WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.General, ConverterMessageType.Warning,
+					String.Format(Resources.NcorrectFirewallConfigurationForCoordinator, node.Name)));
+				return;
+			}
 
 			firewallSettings.Port = port;
 			firewallSettings.UseFirewall = true;
@@ -459,7 +465,13 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 		{
 			var match = Regex.Match(stringToParse, @"^(?<Kgroup>K[0-1]:)*(?<Ip>[0-9]{1,3}.[0-9]{1,3}.[0-9]{1,3}.[0-9]{1,3}):(?<Port>([0-9]{1,5}|OUT|out))(?<FIX>:FIX)?$",
 				RegexOptions.IgnoreCase);
-			var firewallSettings = (StaticNATSettings) GetCoordinatorFirewallSettings(node).Settings;
+			var firewallSettings = GetCoordinatorFirewallSettings(node).Settings as StaticNATSettings;
+			if (firewallSettings == null)
+			{
+				WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.General, ConverterMessageType.Warning,
+					String.Format(Resources.NcorrectFirewallConfigurationForCoordinator, node.Name)));
+				return;
+			}
 			firewallSettings.UseFirewall = true;
 			var portString = match.Groups["Port"].Value;
 			// For "OUT" the existing port is kept unchanged, unlike the DNS and routing records
