@@ -56,8 +56,8 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             // Если есть не уникальные ключи в парах - ошибка
             if (ContainsNotPair(splittedPairs) || ContainsNotUniqueKeys(splittedPairs))
             {
-                // Key uniqueness is checked case-sensitively here, while the dictionary below
-                // lower-cases keys. "Name=a NAME=b" passes this check and then throws on
+                // Key uniqueness is checked on lower-cased keys, as the dictionary below
+                // lower-cases keys. "Name=a NAME=b" is rejected by this check before
                 // ToDictionary.
                 return LineParseResult.FaultedResult();
             }
@@ -88,10 +88,10 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
         /// <returns></returns>
         private bool ContainsNotUniqueKeys(List<string[]> splittedPairs)
         {
-            // The count of distinct raw keys is compared with the pair count; any repeated key
+            // The count of distinct lower-cased keys is compared with the pair count; any repeated key
             // makes them differ.
             var distinctKeysCount = splittedPairs
-                            .Select(x => x[0])
+                            .Select(x => x[0].ToLowerInvariant())
                             .Distinct()
                             .Count();
 
