@@ -159,12 +159,15 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                 return;
             }
 
-            // Unlike the name lookups, these Get calls may throw inside the error path and hide
-            // the original exception.
-            var userCollectiveNumber = this.GetValueFromOperationData<string>("FirstCollectiveNumber", operation);
-            var divisionCollectiveNumber = this.GetValueFromOperationData<string>(
+            // Like the name lookups, these lookups are tried, so a missing value does not throw
+            // inside the error path.
+            string userCollectiveNumber;
+            this.TryGetValueFromOperationData<string>("FirstCollectiveNumber", operation, out userCollectiveNumber);
+            string divisionCollectiveNumber;
+            this.TryGetValueFromOperationData<string>(
                 "SecondCollectiveNumber",
-                operation);
+                operation,
+                out divisionCollectiveNumber);
             if (!string.IsNullOrEmpty(userCollectiveNumber) && !string.IsNullOrEmpty(divisionCollectiveNumber))
             {
                 this.RaiseMessageGenerated(MessageBuilder.GetErrorMessageForLinkOperation(
