@@ -53,8 +53,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             }
             catch (Exception)
             {
-                //ReSharper disable once PossibleNullReferenceException
-                RaiseMessageGenerated(MessageBuilder.GetErrorMessageByOperation(operation.ObjectType, firstUser.Name, secondUser.Name, operation.OperationMode));
+                RaiseMessageGenerated(MessageBuilder.GetErrorMessageByOperation(operation.ObjectType, firstUser?.Name, secondUser?.Name, operation.OperationMode));
                 throw;
             }
         }
