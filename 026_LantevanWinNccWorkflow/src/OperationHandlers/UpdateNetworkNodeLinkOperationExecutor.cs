@@ -29,6 +29,8 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                 if (firstKey == null || secondKey == null)
                     return null;
                 NetworkNodesLink link = repository.GetNetworkNodeLink(firstKey, secondKey);
+                if (link == null)
+                    return null;
                 bool autoAcceptLinkStatus;
 
                 if (link != null && operation.OperationData.Contains("LinkStatus") && TryGetValueFromOperationData("AutoAcceptLink", operation, out autoAcceptLinkStatus))
@@ -51,9 +53,8 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             }
             catch (Exception)
             {
-                // The message uses both node names, so it needs both nodes to have been resolved
-                // before the failure.
-                RaiseMessageGenerated(MessageBuilder.GetErrorMessageByOperation(operation.ObjectType, firstKey.Name, secondKey.Name, operation.OperationMode));
+                // The message uses the node names of whichever nodes were resolved before the failure.
+                RaiseMessageGenerated(MessageBuilder.GetErrorMessageByOperation(operation.ObjectType, firstKey != null ? firstKey.Name : null, secondKey != null ? secondKey.Name : null, operation.OperationMode));
                 throw;
             }
         }
