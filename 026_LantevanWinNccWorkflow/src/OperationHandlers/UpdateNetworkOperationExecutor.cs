@@ -60,10 +60,10 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 
 					if (ownCoordinator != null)
 					{
-						// This check compares against TrustedGateCoordinator, not
-						// OwnGateCoordinator.
-						if (network.TrustedGateCoordinator == null ||
-							!network.TrustedGateCoordinator.Equals(ownCoordinator))
+						// The setter is skipped when the coordinator is already the own one,
+						// so an unchanged value makes no write.
+						if (network.OwnGateCoordinator == null ||
+							!network.OwnGateCoordinator.Equals(ownCoordinator))
 						{
 							network.SetOwnGateCoordinator(ownCoordinator, repository);
 						}
