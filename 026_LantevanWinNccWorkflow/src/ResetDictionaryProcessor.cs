@@ -70,24 +70,24 @@ namespace Lantevan.WinNcc.Workflow
 			var requestId = Guid.NewGuid();
 
 			IOperationProgressNotifier notifier = CreateNotifier(sessionId, requestId);
+			bool started = false;
 			try
 			{
 				using (var repository = RepositoryFactory.CreateWithoutEvents())
 				{
-					// An empty set returns before the start notification, but the finally block
-					// still runs.
+					// An empty set returns before the start notification, and the finally block
+					// then reports no completion.
 					if (!nodeIdsByType.Any())
 					{
 						return;
 					}
 
 					notifier.NotifyAboutOperationStarted((uint)nodeIdsByType.Count);
+					started = true;
 
 					// Dictionaries are reset in the store before any removal event is raised.
 					repository.ResetDictionaries(nodeIdsByType.Keys);
 					RaiseEvents(sessionId, nodeIdsByType, notifier, requestId);
-
-					notifier.NotifyAboutOperationCompleted(true);
 				}
 			}
 			catch (Exception exception)
@@ -99,7 +99,10 @@ namespace Lantevan.WinNcc.Workflow
 			}
 			finally
 			{
-				notifier.NotifyAboutOperationCompleted(true);
+				if (started)
+				{
+					notifier.NotifyAboutOperationCompleted(true);
+				}
 			}
 		}
 
