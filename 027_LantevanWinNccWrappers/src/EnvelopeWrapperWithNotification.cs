@@ -14,6 +14,7 @@ using Lantevan.WinNcc.Directories;
 using Lantevan.WinNcc.EventHandling.Common;
 using Lantevan.WinNcc.EventHandling.Common.Contracts;
 using Lantevan.WinNcc.Edm;
+using Lantevan.WinNcc.Edm.NHibernate.Extensions;
 using Lantevan.WinNcc.Envelopes;
 using Lantevan.WinNcc.Envelopes.EnvelopeBuilder;
 using Lantevan.WinNcc.ServiceLocation;
@@ -208,7 +209,7 @@ namespace Lantevan.WinNcc.Wrappers
       private IEnumerable<DictionaryNodeDto> GetNodeDtos(IEnumerable<int> nodesIds, IEnumerable<NetworkGroup> groups)
       {
          // A node in several groups appears more than once here. First picks any copy, which is
-         // fine because only Id and Name are read.
+         // fine because only Id, Name and DomainModel are read.
          NetworkNode[] nodes = groups.SelectMany(x => x.NetworkNodes).ToArray();
          foreach (int nodeId in nodesIds)
          {
@@ -218,7 +219,8 @@ namespace Lantevan.WinNcc.Wrappers
             yield return new DictionaryNodeDto
             {
                Id = networkNode.Id,
-               Name = networkNode.Name
+               Name = networkNode.Name,
+               DomainModel = networkNode.GetDomainModel()
             };
          }
       }
