@@ -119,9 +119,14 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 }
                 else if (operation.OperationData.Contains("Coordinator"))
                 {
-                    // The coordinator is dereferenced without a null check, so the reference must
-                    // resolve.
+                    // A coordinator reference that cannot be resolved gives null here, and the
+                    // address change is then not reported.
                     var coordinator = GetExistingEntityObject<Coordinator>(operation, "Coordinator");
+                    if (coordinator == null)
+                    {
+                        return;
+                    }
+
                     numberInsideNetwork = coordinator.NumberInsideNetwork;
                 }
 
