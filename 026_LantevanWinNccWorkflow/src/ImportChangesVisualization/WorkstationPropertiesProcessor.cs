@@ -73,9 +73,9 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 // and is compared with the stored address.
                 if (operation.OperationData.Contains("NumberOnCoordinator"))
                 {
-                    // Stays 0 when the operation carries neither the coordinator number nor a
-                    // coordinator reference.
-                    var coordinatorNumber = 0; 
+                    // Stays the stored coordinator number when the operation carries neither the
+                    // coordinator number nor a coordinator reference.
+                    var coordinatorNumber = workstation.CoordinatorNumber; 
 
                     if (operation.OperationData.Contains("CoordinatorNumber")) 
                     {
