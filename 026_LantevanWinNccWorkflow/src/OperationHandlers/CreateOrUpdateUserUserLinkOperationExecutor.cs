@@ -174,10 +174,12 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                 return;
             }
 
-            // Unlike the name lookups above, these are read with GetValueFromOperationData, not
-            // TryGet.
-            var firstCollectiveNumber = this.GetValueFromOperationData<string>("FirstCollectiveNumber", operation);
-            var secondCollectiveNumber = this.GetValueFromOperationData<string>("SecondCollectiveNumber", operation);
+            // Like the name lookups above, these are tried, so a missing value does not throw
+            // inside the error path.
+            string firstCollectiveNumber;
+            TryGetValueFromOperationData("FirstCollectiveNumber", operation, out firstCollectiveNumber);
+            string secondCollectiveNumber;
+            TryGetValueFromOperationData("SecondCollectiveNumber", operation, out secondCollectiveNumber);
 
             if (!string.IsNullOrEmpty(firstCollectiveNumber) && !string.IsNullOrEmpty(secondCollectiveNumber))
             {
