@@ -18,8 +18,10 @@ namespace Lantevan.WinNcc.Tests.Workflow
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.Edm.Factories;
     using Lantevan.WinNcc.Edm.NHibernate;
+    using Lantevan.WinNcc.EventHandling.Common;
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Workflow.ConflictManagement;
+    using Lantevan.WinNcc.Workflow.ImportChangesVisualization;
     using Lantevan.WinNcc.Workflow.InitialNetworkDeployment;
     using Lantevan.WinNcc.Workflow.IpLirConverter;
     using Lantevan.WinNcc.Workflow.OperationHandlers;
@@ -162,6 +164,73 @@ namespace Lantevan.WinNcc.Tests.Workflow
             Assert.Equal("10.0.0.1", settings.FixedIPAddress);
         }
 
+        [Theory]
+        [InlineData("DNS://ns.example.org")]
+        [InlineData("10.0.0.1:5000")]
+        public void IpLirStaticRecordOfACoordinatorWithDynamicNatIsSkippedWithAWarning(string record)
+        {
+            var repository = Fake.Repository(("GetByIdList", a => new List<NetworkNode>()));
+            var coordinator = new Coordinator();
+            coordinator.AddToNetwork(new Network { IsOwnNetwork = true });
+            coordinator.SetCoordinatorFirewallSettings(new FirewallSettings(), repository);
+            coordinator.SetFirewallSettings(FirewallSettingsFactory.CreateWithoutTcpTunnel(NodeType.Coordinator, FirewallType.DynamicNAT, true), repository);
+            var parser = new CoordinatorFirewallSettingsConverter(typeof(CoordinatorFirewallSettingsConverter).GetCustomAttributes<IpLirRecordAttribute>(false).Select(a => a.Pattern));
+            var errors = new List<string>();
+            var warnings = new List<string>();
+            parser.ConvertorErrorMessageGenerated += (s, e) => errors.Add(e.ToString());
+            parser.ConvertorMessageGenerated += (s, e) => { if (e.MessageType == ConverterMessageType.Warning) warnings.Add(e.ToString()); };
+
+            parser.Parse(new[] { record }, coordinator, repository);
+
+            Assert.True(errors.Count == 0, string.Join("; ", errors));
+            Assert.Single(warnings);
+            Assert.Equal(FirewallType.DynamicNAT, coordinator.CoordinatorFirewallSettings.Settings.FirewallType);
+        }
+
+        [Fact]
+        public void ATerminalLineRepeatingAKeyInAnotherCaseIsReturnedUnhandled()
+        {
+            var line = "mode=manual MODE=auto";
+
+            var unhandled = new WebProxyTermialSettingsHandler().Handle(new[] { line }, Node(new Network { IsOwnNetwork = true }), Fake.Repository());
+
+            Assert.Equal(new[] { line }, unhandled);
+        }
+
+        [Fact]
+        public void ASoftwareTypeChangeForAnUnstoredNetworkLeavesTheOtherImportNotices()
+        {
+            var update = new OperationBase(DomainModel.Network, OperationMode.Update);
+            update.OperationData.Add("Id", 5);
+            update.OperationData.Add("CrlFiles", true);
+            update.OperationData.Add("SoftwareType", "Windows");
+
+            // Сети с таким идентификатором в базе нет: подменный репозиторий возвращает null.
+            var messages = new ImportChangesProcessor(Fake.Repository()).Process(new OperationContainerBase(new IOperation[] { update }), 1, true);
+
+            Assert.Equal(DomainModel.CertificateFile, Assert.Single(messages).FirstModel);
+        }
+
+        [Fact]
+        public void AWorkstationMovedToACoordinatorOfTheSameImportKeepsItsRenameNotice()
+        {
+            var workstation = Node(new Network { IsOwnNetwork = true });
+            workstation.Name = "АРМ 1";
+            // Координатор создаётся тем же импортом, в базе его ещё нет.
+            var coordinator = new OperationBase(DomainModel.Coordinator, OperationMode.Create);
+            coordinator.OperationData.Add("Name", "Коорд 2");
+            var update = new OperationBase(DomainModel.Workstation, OperationMode.Update);
+            update.OperationData.Add("Id", 7);
+            update.OperationData.Add("Name", "АРМ 2");
+            update.OperationData.Add("Coordinator", coordinator.Id);
+            update.OperationData.Add("NumberOnCoordinator", 3);
+            var repository = Fake.Repository(("GetById", a => (int)a[0] == 7 ? workstation : null));
+
+            var messages = new ImportChangesProcessor(repository).Process(new OperationContainerBase(new IOperation[] { coordinator, update }), 1, true);
+
+            Assert.Equal("Имя АРМ 1 изменено на АРМ 2.", Assert.Single(messages, m => m.FirstModel == DomainModel.Workstation).FirstMessage);
+        }
+
         [Fact]
         public void RegisteringAUserOnANodeFindsItsExecutor()
         {
@@ -184,6 +253,24 @@ namespace Lantevan.WinNcc.Tests.Workflow
             {
                 locator.SetValue(null, container);
             }
+        }
+
+        [Fact]
+        public void UpdatingANodeLinkThatDoesNotExistChangesNothing()
+        {
+            // Так импорт запрещает связь своего узла с доверенным, не проверяя, что связь уже есть.
+            var network = new Network { IsOwnNetwork = true };
+            var nodes = new[] { Node(network), Node(network) };
+            var keys = new[] { Guid.NewGuid(), Guid.NewGuid() };
+            var operation = new OperationFactory().CreateOperation(DomainModel.NetworkNodesLink, OperationMode.Update);
+            operation.OperationData.Add("FirstNetworkNode", keys[0]);
+            operation.OperationData.Add("SecondNetworkNode", keys[1]);
+            operation.OperationData.Add("LinkStatus", LinkStatus.DisabledInTrustedNetwork);
+            var cache = Fake.Of<IOperationContainerHandlerCache>(("Get", a => new OperationResult(Array.IndexOf(keys, (Guid)a[0]), typeof(Workstation))));
+            // GetNetworkNodeLink не назван: связи между узлами нет.
+            var repository = Fake.Repository(("GetById", a => nodes[(int)a[0]]));
+
+            Assert.Null(new UpdateNetworkNodeLinkOperationExecutor().Execute(operation, cache, repository));
         }
 
         /// <summary>
