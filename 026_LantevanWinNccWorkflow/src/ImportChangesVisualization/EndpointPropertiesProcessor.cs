@@ -109,8 +109,8 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
         {
             if (operation.OperationData.Contains("NumberOnCoordinator"))
             {
-                // When neither key is present the middle group stays zero.
-                var numberInsideNetwork = 0;
+                // When neither key is present the middle group stays the stored coordinator number.
+                var numberInsideNetwork = endpoint.CoordinatorNumber;
                 if (operation.OperationData.Contains("CoordinatorNumber"))
                 {
                     // A coordinator number supplied by the operation takes precedence over looking
@@ -119,9 +119,14 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 }
                 else if (operation.OperationData.Contains("Coordinator"))
                 {
-                    // The coordinator is dereferenced without a null check, so the reference must
-                    // resolve.
+                    // A coordinator reference that cannot be resolved gives null here, and the
+                    // address change is then not reported.
                     var coordinator = GetExistingEntityObject<Coordinator>(operation, "Coordinator");
+                    if (coordinator == null)
+                    {
+                        return;
+                    }
+
                     numberInsideNetwork = coordinator.NumberInsideNetwork;
                 }
 

@@ -73,9 +73,9 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 // and is compared with the stored address.
                 if (operation.OperationData.Contains("NumberOnCoordinator"))
                 {
-                    // Stays 0 when the operation carries neither the coordinator number nor a
-                    // coordinator reference.
-                    var coordinatorNumber = 0; 
+                    // Stays the stored coordinator number when the operation carries neither the
+                    // coordinator number nor a coordinator reference.
+                    var coordinatorNumber = workstation.CoordinatorNumber; 
 
                     if (operation.OperationData.Contains("CoordinatorNumber")) 
                     {
@@ -83,9 +83,14 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                     } 
                     else if (operation.OperationData.Contains("Coordinator"))
                     {
-                        // A coordinator reference that cannot be resolved gives null here and the
-                        // next line throws.
+                        // A coordinator reference that cannot be resolved gives null here, and the
+                        // network address change is then not reported.
                         var coordinator = GetExistingEntityObject<Coordinator>(operation, "Coordinator");
+
+                        if (coordinator == null)
+                        {
+                            return messageList;
+                        }
                         
                         coordinatorNumber = coordinator.NumberInsideNetwork;
                     }
