@@ -59,7 +59,7 @@ namespace Lantevan.WinNcc.Envelopes
             
             Fields.Add(new HeaderField { Name = CompressionTypeName, Value = new byte[1] { ComressionType } });
             Fields.Add(new HeaderField { Name = CrcName, Value = BitConverter.GetBytes(CrcDefault) });
-            Fields.Add(new HeaderField { Name = CommonHeaderLengthName, Value = BitConverter.GetBytes((short)19) });
+            Fields.Add(new HeaderField { Name = CommonHeaderLengthName, Value = BitConverter.GetBytes(CommonHeader.CommonHeaderLength) });
         }
 
         /// <summary>

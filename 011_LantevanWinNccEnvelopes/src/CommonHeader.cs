@@ -87,7 +87,7 @@ namespace Lantevan.WinNcc.Envelopes
         {
             Fields.Add(new HeaderField { Name = ManagingByteFieldName, Value = new byte[1] });
             Fields.Add(new HeaderField { Name = AppliedEnvelopeTypeFieldName, Value = new byte[1] { (byte)appliedEnvelopeCommandType } });
-            Fields.Add(new HeaderField { Name = PrivateHeaderLengthFieldName, Value = BitConverter.GetBytes((short)77) });
+            Fields.Add(new HeaderField { Name = PrivateHeaderLengthFieldName, Value = BitConverter.GetBytes(PrivateHeader.HeaderLength) });
             Fields.Add(new HeaderField { Name = CryptoSignFieldName, Value = new byte[1] { ClientEncryptionFlag } });
             Fields.Add(new HeaderField { Name = PriorityFieldName, Value = new byte[1] { Priority } });
             Fields.Add(new HeaderField { Name = NetworkAddressFieldName, Value = new byte[8] });

@@ -37,13 +37,13 @@ namespace Lantevan.WinNcc.Envelopes.Receipt
                 throw new ArgumentNullException("envelopeName", Properties.Resources.InvalidUsernameEnvelope);
             }
 
-            envelopeItems[0] = new InitialHeader(envelopeKind);
-            envelopeItems[1] = new AdditionalHeader(recipientsNodesInfo.Count());
-            envelopeItems[2] = new CommonHeader(senderNodeInfo, envelopeCommandType);
-            envelopeItems[3] = new PrivateHeaderContainer(recipientsNodesInfo, envelopeName);
-            envelopeItems[4] = new ReceiptBody(sourceEnvelopeName);
-            envelopeItems[5] = new EmptyHeader(4);
-            envelopeItems[6] = new EmptyHeader(8);
+            envelopeItems[IndexOfInitialHeader] = new InitialHeader(envelopeKind);
+            envelopeItems[IndexOfAdditionalHeader] = new AdditionalHeader(recipientsNodesInfo.Count());
+            envelopeItems[IndexOfCommonHeader] = new CommonHeader(senderNodeInfo, envelopeCommandType);
+            envelopeItems[IndexOfPrivateHeader] = new PrivateHeaderContainer(recipientsNodesInfo, envelopeName);
+            envelopeItems[IndexOfEnvelopeBody] = new ReceiptBody(sourceEnvelopeName);
+            envelopeItems[IndexOfMessageAuthenticationCode] = new EmptyHeader(MessageAuthenticationCodeSize);
+            envelopeItems[IndexOfSynchrosignal] = new EmptyHeader(SinchrosygnalSize);
         }
 
         /// <summary>
@@ -62,13 +62,13 @@ namespace Lantevan.WinNcc.Envelopes.Receipt
         /// <param name="stream">Поток, из которого происходит чтение</param>
         public override void LoadFromStream(Stream stream)
         {
-            envelopeItems[0] = new InitialHeader(stream);
-            envelopeItems[1] = new AdditionalHeader(stream);
-            envelopeItems[2] = new CommonHeader(stream);
-            envelopeItems[3] = new PrivateHeaderContainer(stream, BitConverter.ToInt32(AdditionalHeader["NA"], 0));
-            envelopeItems[4] = new ReceiptBody(stream);
-            envelopeItems[5] = new EmptyHeader(stream, 4);
-            envelopeItems[6] = new EmptyHeader(stream, 8);
+            envelopeItems[IndexOfInitialHeader] = new InitialHeader(stream);
+            envelopeItems[IndexOfAdditionalHeader] = new AdditionalHeader(stream);
+            envelopeItems[IndexOfCommonHeader] = new CommonHeader(stream);
+            envelopeItems[IndexOfPrivateHeader] = new PrivateHeaderContainer(stream, BitConverter.ToInt32(AdditionalHeader["NA"], 0));
+            envelopeItems[IndexOfEnvelopeBody] = new ReceiptBody(stream);
+            envelopeItems[IndexOfMessageAuthenticationCode] = new EmptyHeader(stream, MessageAuthenticationCodeSize);
+            envelopeItems[IndexOfSynchrosignal] = new EmptyHeader(stream, SinchrosygnalSize);
         }
     }
 }

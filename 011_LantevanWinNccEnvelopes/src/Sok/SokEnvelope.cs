@@ -32,13 +32,13 @@ namespace Lantevan.WinNcc.Envelopes.Sok
                 throw new ArgumentNullException("recipientsNodesInfo", Properties.Resources.MustBeSpecifiedNodeForWhichEnvelopeIsFormed);
             }
 
-            envelopeItems[0] = new InitialHeader(envelopeKind);
-            envelopeItems[1] = new AdditionalHeader(recipientsNodesInfo.Count());
-            envelopeItems[2] = new CommonHeader(senderNodeInfo, EnvelopeCommandType.SokFileAnswer);
-            envelopeItems[3] = new PrivateHeaderContainer(recipientsNodesInfo, envelopeName);
-            envelopeItems[4] = new SokBody(fileName, content, (Byte)0);
-            envelopeItems[5] = new EmptyHeader(4);
-            envelopeItems[6] = new EmptyHeader(8);
+            envelopeItems[IndexOfInitialHeader] = new InitialHeader(envelopeKind);
+            envelopeItems[IndexOfAdditionalHeader] = new AdditionalHeader(recipientsNodesInfo.Count());
+            envelopeItems[IndexOfCommonHeader] = new CommonHeader(senderNodeInfo, EnvelopeCommandType.SokFileAnswer);
+            envelopeItems[IndexOfPrivateHeader] = new PrivateHeaderContainer(recipientsNodesInfo, envelopeName);
+            envelopeItems[IndexOfEnvelopeBody] = new SokBody(fileName, content, (Byte)0);
+            envelopeItems[IndexOfMessageAuthenticationCode] = new EmptyHeader(MessageAuthenticationCodeSize);
+            envelopeItems[IndexOfSynchrosignal] = new EmptyHeader(SinchrosygnalSize);
         }
 
         /// <summary>
@@ -57,13 +57,13 @@ namespace Lantevan.WinNcc.Envelopes.Sok
         /// <param name="stream">Поток, из которого происходит чтение</param>
         public override void LoadFromStream(Stream stream)
         {
-            envelopeItems[0] = new InitialHeader(stream);
-            envelopeItems[1] = new AdditionalHeader(stream);
-            envelopeItems[2] = new CommonHeader(stream);
-            envelopeItems[3] = new PrivateHeaderContainer(stream, BitConverter.ToInt32(AdditionalHeader["NA"], 0));
-            envelopeItems[4] = new SokBody(stream);
-            envelopeItems[5] = new EmptyHeader(stream, 4);
-            envelopeItems[6] = new EmptyHeader(stream, 8);
+            envelopeItems[IndexOfInitialHeader] = new InitialHeader(stream);
+            envelopeItems[IndexOfAdditionalHeader] = new AdditionalHeader(stream);
+            envelopeItems[IndexOfCommonHeader] = new CommonHeader(stream);
+            envelopeItems[IndexOfPrivateHeader] = new PrivateHeaderContainer(stream, BitConverter.ToInt32(AdditionalHeader["NA"], 0));
+            envelopeItems[IndexOfEnvelopeBody] = new SokBody(stream);
+            envelopeItems[IndexOfMessageAuthenticationCode] = new EmptyHeader(stream, MessageAuthenticationCodeSize);
+            envelopeItems[IndexOfSynchrosignal] = new EmptyHeader(stream, SinchrosygnalSize);
         }
     }
 }
