@@ -36,7 +36,7 @@ namespace Lantevan.WinNcc.Envelopes.Sok
             envelopeItems[IndexOfAdditionalHeader] = new AdditionalHeader(recipientsNodesInfo.Count());
             envelopeItems[IndexOfCommonHeader] = new CommonHeader(senderNodeInfo, EnvelopeCommandType.SokFileAnswer);
             envelopeItems[IndexOfPrivateHeader] = new PrivateHeaderContainer(recipientsNodesInfo, envelopeName);
-            envelopeItems[IndexOfEnvelopeBody] = new SokBody(fileName, content, (Byte)0);
+            envelopeItems[IndexOfEnvelopeBody] = new SokBody(fileName, content, 0);
             envelopeItems[IndexOfMessageAuthenticationCode] = new EmptyHeader(MessageAuthenticationCodeSize);
             envelopeItems[IndexOfSynchrosignal] = new EmptyHeader(SinchrosygnalSize);
         }
