@@ -76,7 +76,7 @@ namespace Lantevan.WinNcc.Edm
         /// </summary>
         public virtual int? NetworkNodeId
         {
-            get { return NetworkNode == null ? (int?) null : NetworkNode.Id; }
+            get { return NetworkNode == null ? null : NetworkNode.Id; }
         }
 
         /// <summary>

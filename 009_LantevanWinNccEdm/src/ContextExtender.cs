@@ -110,7 +110,7 @@ namespace Lantevan.WinNcc.Edm
             // holds that type, such as a derived type with no set of its own or a name shared
             // across namespaces.
             var set = (from es in container.BaseEntitySets
-                where ((EdmType)es.ElementType).Name == GetAncestor(entityType).Name
+                where es.ElementType.Name == GetAncestor(entityType).Name
                 select es).Single();
             return set.Name;
         }

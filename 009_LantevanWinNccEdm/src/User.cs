@@ -253,7 +253,7 @@ namespace Lantevan.WinNcc.Edm
         public virtual DateTime? GetKeyDiskDateCreated(IEntityRepository repository)
         {
             var keyInfo = repository.GetById<UserKeyInfo>(Id);
-            return keyInfo == null ? (DateTime?)null : keyInfo.Date;
+            return keyInfo == null ? null : keyInfo.Date;
         }
 
         public virtual UserDivisionLink LinkWithDivision(Division division, IEntityRepository entityRepository,

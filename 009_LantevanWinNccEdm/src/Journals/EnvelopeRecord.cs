@@ -96,9 +96,9 @@ namespace Lantevan.WinNcc.Edm.Journals
                 // Loads related rows lazily only when EntityExtender.CanLoad allows it and they
                 // are not loaded yet; otherwise returns whatever is already in memory, which may
                 // be empty.
-                if (EntityExtender.CanLoad(this) && !((RelatedEnd)this.envelopeRecordContents).IsLoaded)
+                if (EntityExtender.CanLoad(this) && !this.envelopeRecordContents.IsLoaded)
                 {
-                    ((RelatedEnd)this.envelopeRecordContents).Load();
+                    this.envelopeRecordContents.Load();
                 }
 
                 return this.envelopeRecordContents;
@@ -117,9 +117,9 @@ namespace Lantevan.WinNcc.Edm.Journals
             {
                 // Same lazy-load rule; AddProperty and AddProperties depend on this returning a
                 // type, and a null here makes them throw.
-                if (EntityExtender.CanLoad(this) && !((RelatedEnd)this.envelopeRecordTypeReference).IsLoaded)
+                if (EntityExtender.CanLoad(this) && !this.envelopeRecordTypeReference.IsLoaded)
                 {
-                    ((RelatedEnd)this.envelopeRecordTypeReference).Load();
+                    this.envelopeRecordTypeReference.Load();
                 }
 
                 return this.envelopeRecordType;
@@ -156,9 +156,9 @@ namespace Lantevan.WinNcc.Edm.Journals
         {
             get
             {
-                if (EntityExtender.CanLoad(this) && !((RelatedEnd)this.requestEnvelopeRecordEvents).IsLoaded)
+                if (EntityExtender.CanLoad(this) && !this.requestEnvelopeRecordEvents.IsLoaded)
                 {
-                    ((RelatedEnd)this.requestEnvelopeRecordEvents).Load();
+                    this.requestEnvelopeRecordEvents.Load();
                 }
 
                 return this.requestEnvelopeRecordEvents;
@@ -176,9 +176,9 @@ namespace Lantevan.WinNcc.Edm.Journals
         {
             get
             {
-                if (EntityExtender.CanLoad(this) && !((RelatedEnd)this.transportEnvelopeRecordEvents).IsLoaded)
+                if (EntityExtender.CanLoad(this) && !this.transportEnvelopeRecordEvents.IsLoaded)
                 {
-                    ((RelatedEnd)this.transportEnvelopeRecordEvents).Load();
+                    this.transportEnvelopeRecordEvents.Load();
                 }
 
                 return this.transportEnvelopeRecordEvents;

@@ -102,9 +102,9 @@ namespace Lantevan.WinNcc.Edm.Journals
             {
                 // Loads the parent lazily only when EntityExtender.CanLoad allows it and the
                 // reference is not loaded; otherwise the value may be null.
-                if (EntityExtender.CanLoad(this) && !((RelatedEnd)this.envelopeRecordReference).IsLoaded)
+                if (EntityExtender.CanLoad(this) && !this.envelopeRecordReference.IsLoaded)
                 {
-                    ((RelatedEnd)this.envelopeRecordReference).Load();
+                    this.envelopeRecordReference.Load();
                 }
 
                 return this.envelopeRecord;

@@ -44,7 +44,7 @@ namespace Lantevan.WinNcc.Edm.NHibernate.QueryObjectProcessors.PropertyTranslato
         /// </summary>
         public VirtualPropertyTranslator ConvertWith<TValue, TResult>(Func<TValue, TResult> converter)
         {
-            valueConverter = x => (object) converter((TValue) x);
+            valueConverter = x => converter((TValue) x);
 
             return this;
         }
