@@ -46,7 +46,7 @@ namespace Lantevan.WinNcc.EntityTranslators
             dto.Type = DomainModelMapper2.GetDomainModel(entity.NetworkNode.GetRealType());
             dto.Address = entity.IpAddress;
             // A missing DNS segment gives a null id and null name rather than an error.
-            dto.DnsSegmentId = entity.DnsSegment != null ? entity.DnsSegment.Id : (int?)null;
+            dto.DnsSegmentId = entity.DnsSegment != null ? entity.DnsSegment.Id : null;
             dto.DnsSegmentName = entity.DnsSegment != null ? entity.DnsSegment.Name : null;
 
             dto.ChangeStamp = entity.ChangeStamp;

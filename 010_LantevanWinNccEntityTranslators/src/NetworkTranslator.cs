@@ -67,10 +67,10 @@ namespace Lantevan.WinNcc.EntityTranslators
             dto.Number = entity.Number;
             dto.IsOwnNetwork = entity.IsOwnNetwork;
             // Related entities are sent as ids only; a missing relation becomes null.
-            dto.OwnGateCoordinator = entity.OwnGateCoordinator == null ? null : (int?)entity.OwnGateCoordinator.Id;
-            dto.TrustedGateCoordinator = entity.TrustedGateCoordinator == null ? null : (int?)entity.TrustedGateCoordinator.Id;
+            dto.OwnGateCoordinator = entity.OwnGateCoordinator == null ? null : entity.OwnGateCoordinator.Id;
+            dto.TrustedGateCoordinator = entity.TrustedGateCoordinator == null ? null : entity.TrustedGateCoordinator.Id;
             dto.Description = entity.Description;
-            dto.ParentId = entity.Parent == null ? null : (int?)entity.Parent.Id;
+            dto.ParentId = entity.Parent == null ? null : entity.Parent.Id;
             int nccId;
             // Only the out value is used: the id of the network control centre registered for the
             // key setup task in this network.
@@ -78,7 +78,7 @@ namespace Lantevan.WinNcc.EntityTranslators
                 AppliedTaskNumber.Ncc, entity.Id, out nccId);
             // Zero is the default of the out value and is read as no registered centre, so it
             // becomes null; an id of 0 could never be reported.
-            dto.NccId = nccId != default(int) ? (int?)nccId : null;
+            dto.NccId = nccId != default(int) ? nccId : null;
             dto.NetworkType = entity.NetworkType;
             dto.SoftwareType = entity.SoftwareType;
             dto.MaxVer = entity.MaxVer;

@@ -181,7 +181,7 @@ namespace Lantevan.WinNcc.EntityTranslators
                         Address = dnsServer.IpAddress,
                         DnsSegmentId = dnsServer.DnsSegment == null
                             ? null
-                            : dnsServer.DnsSegment.Id as int?,
+                            : dnsServer.DnsSegment.Id,
                         DnsSegmentName = dnsServer.DnsSegment == null ? null : dnsServer.DnsSegment.Name
                     });
             }
