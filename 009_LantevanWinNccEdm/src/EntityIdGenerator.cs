@@ -63,12 +63,12 @@ namespace Lantevan.WinNcc.Edm
 		{
 			// One connection serves every registered table. Types registered later are not
 			// initialized.
-			using(var llcm = connectionFactory.Create())
+			using(var connection = connectionFactory.Create())
 			{
-				llcm.Open();
+				connection.Open();
 				foreach (var typeInfo in cache.Values)
 				{
-					var maxId = GetMaxIdForTable(llcm, typeInfo.TableName);
+					var maxId = GetMaxIdForTable(connection, typeInfo.TableName);
 					typeInfo.Initialaze(maxId);
 				}
 			}

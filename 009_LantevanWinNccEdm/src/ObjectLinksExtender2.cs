@@ -18,24 +18,24 @@ namespace Lantevan.WinNcc.Edm
         /// <returns>Void.</returns>
         public static void AddForeignLinkToExport(this IObjectsLink2 link, IEntityRepository repository)
         {
-            var obj1 = link.FirstObject;
-            var obj2 = link.SecondObject;
+            var firstObject = link.FirstObject;
+            var secondObject = link.SecondObject;
             // A link is skipped when either end has no network.
-            if ((obj1.Network == null) || (obj2.Network == null))
+            if ((firstObject.Network == null) || (secondObject.Network == null))
             {
                 return;
             }
 
             // A link inside one network needs no export.
-            if (obj1.Network.Id == obj2.Network.Id)
+            if (firstObject.Network.Id == secondObject.Network.Id)
             {
                 return;
             }
 
-            // The choice depends only on obj1's flag. When obj1's network is not own, obj2 is
-            // taken as the own side whatever its flag says.
-            var ownNetworkObject = obj1.Network.IsOwnNetwork ? obj1 : obj2;
-            var foreignNetwork = obj1.Network.IsOwnNetwork ? obj2.Network : obj1.Network;
+            // The choice depends only on firstObject's flag. When firstObject's network is not own,
+            // secondObject is taken as the own side whatever its flag says.
+            var ownNetworkObject = firstObject.Network.IsOwnNetwork ? firstObject : secondObject;
+            var foreignNetwork = firstObject.Network.IsOwnNetwork ? secondObject.Network : firstObject.Network;
 
             // Users are exported with the node unless ShouldAddUsersOnNode rules them out.
             foreignNetwork.AddToExport(repository, ownNetworkObject, ShouldAddUsersOnNode(ownNetworkObject));
@@ -48,21 +48,21 @@ namespace Lantevan.WinNcc.Edm
         /// <returns>Void.</returns>
         public static void ChangeExportStatus(this IObjectsLink2 link)
         {
-            var obj1 = link.FirstObject;
-            var obj2 = link.SecondObject;
+            var firstObject = link.FirstObject;
+            var secondObject = link.SecondObject;
             // Only a link between an own and a foreign network marks anything, and it is always
             // the foreign network that is marked. Links with both ends own, or both foreign,
             // change nothing.
-            if ((obj1.Network != null) && (obj2.Network != null))
+            if ((firstObject.Network != null) && (secondObject.Network != null))
             {
-                if (!obj1.Network.IsOwnNetwork && obj2.Network.IsOwnNetwork)
+                if (!firstObject.Network.IsOwnNetwork && secondObject.Network.IsOwnNetwork)
                 {
-                    obj1.Network.ChangeExportStatusToRequireCreating();
+                    firstObject.Network.ChangeExportStatusToRequireCreating();
                 }
 
-                if (obj1.Network.IsOwnNetwork && !obj2.Network.IsOwnNetwork)
+                if (firstObject.Network.IsOwnNetwork && !secondObject.Network.IsOwnNetwork)
                 {
-                    obj2.Network.ChangeExportStatusToRequireCreating();
+                    secondObject.Network.ChangeExportStatusToRequireCreating();
                 }
             }
         }

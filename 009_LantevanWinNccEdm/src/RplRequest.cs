@@ -163,7 +163,7 @@ namespace Lantevan.WinNcc.Edm
         {
             // Matching is by Id, not by reference, so a different instance with the same Id
             // removes the link; a null networkObject throws here. Only the first match is removed.
-            var item = this.RplRequestNetworkObjects.FirstOrDefault(item1 => item1.NetworkObject.Id == networkObject.Id);
+            var item = this.RplRequestNetworkObjects.FirstOrDefault(x => x.NetworkObject.Id == networkObject.Id);
             if (item != null)
             {
                 this.RplRequestNetworkObjects.Remove(item);

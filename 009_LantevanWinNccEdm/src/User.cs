@@ -663,7 +663,7 @@ namespace Lantevan.WinNcc.Edm
 
         private void BreakLinkWithDivision(Division division, IEntityRepository entityRepository)
         {
-            var link = UserDivisionLinks.FirstOrDefault(link1 => link1.Division.Id == division.Id);
+            var link = UserDivisionLinks.FirstOrDefault(x => x.Division.Id == division.Id);
 
             if (link == null)
             {

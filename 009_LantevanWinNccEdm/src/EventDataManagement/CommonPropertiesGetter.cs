@@ -64,11 +64,11 @@ namespace Lantevan.WinNcc.Edm.EventDataManagement
         /// <summary>
         /// Получение не пустого значения для свойства.
         /// </summary>
-        /// <param name="item1">Значения свойства.</param>
+        /// <param name="value">Значения свойства.</param>
         /// <returns>Значение свойства.</returns>
-        private static string ToNotNullString(object item1)
+        private static string ToNotNullString(object value)
         {
-            return item1 == null ? string.Empty : item1.ToString();
+            return value == null ? string.Empty : value.ToString();
         }
     }
 }

@@ -76,7 +76,7 @@ namespace Lantevan.WinNcc.Edm.EventDataManagement
         {
             // A combined Mode is split into the single flags it contains, so each flag gets its
             // own rule key. For example, a mode of 2|4 yields keys for 2 and for 4.
-            foreach (var mode in individualItems.Where(obj => item.Mode.HasFlag(obj)))
+            foreach (var mode in individualItems.Where(x => item.Mode.HasFlag(x)))
             {
                 var key = new Tuple<string, StateManagerMode>(item.EntityType, mode);
                 // Only Added counts as a creation rule. Any other state, including Deleted, is
