@@ -26,9 +26,7 @@ namespace Lantevan.WinNcc.Edm
             var s = this.UnitOfWork.CreateSqlQuery("exec [Ncc].[usp_GetAmountOfTemplatesByName] :Name, :Id")
                                     .SetParameter("Name", name)
                                     .SetParameter("Id", currentId);
-            var qww = s.UniqueResult<int>();
-
-            return qww;
+            return s.UniqueResult<int>();
         }
     }
 }
