@@ -53,7 +53,7 @@ namespace Lantevan.WinNcc.ServerAuthentication
             get
             {
                 Tuple<Guid, DateTime> sessionIdTuple;
-                return sessions.TryGetValue(loginName, out sessionIdTuple) ? sessionIdTuple.Item1 : (Guid?)null;
+                return sessions.TryGetValue(loginName, out sessionIdTuple) ? sessionIdTuple.Item1 : null;
             }
         }
 

@@ -42,7 +42,7 @@ namespace Lantevan.WinNcc.Contracts.Journal
         public static AuditEventGroup? GetAuditEventGroup(AuditEventType eventType)
         {
             var attribute = EnumParser.GetEnumMemberMetadata(eventType).OfType<AuditEventTypeDescriptionAttribute>().FirstOrDefault();
-            return attribute == null ? (AuditEventGroup?)null : attribute.AuditEventGroup;
+            return attribute == null ? null : attribute.AuditEventGroup;
         }
 
         /// <summary>

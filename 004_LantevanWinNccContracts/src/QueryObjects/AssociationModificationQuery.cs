@@ -102,7 +102,7 @@ namespace Lantevan.WinNcc.Contracts.QueryObjects
             {
                 // Null when no Source is set, so a request without a source reports no type
                 // instead of throwing.
-                return Source != null ? (DomainModel?)Source.DomainType : null;
+                return Source != null ? Source.DomainType : null;
             }
         }
 
@@ -113,7 +113,7 @@ namespace Lantevan.WinNcc.Contracts.QueryObjects
         {
             get
             {
-                return Source != null ? (int?)Source.Id : null;
+                return Source != null ? Source.Id : null;
             }
         }
 
@@ -178,7 +178,7 @@ namespace Lantevan.WinNcc.Contracts.QueryObjects
         {
             get
             {
-                return Dto != null ? (int?)Dto.Id : null;
+                return Dto != null ? Dto.Id : null;
             }
         }
 
@@ -189,7 +189,7 @@ namespace Lantevan.WinNcc.Contracts.QueryObjects
         {
             get
             {
-                return Dto != null ? (DomainModel?)Dto.DomainType : null;
+                return Dto != null ? Dto.DomainType : null;
             }
         }
 
