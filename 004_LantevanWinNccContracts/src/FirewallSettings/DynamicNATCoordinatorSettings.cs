@@ -26,7 +26,7 @@ namespace Lantevan.WinNcc.Contracts.FirewallSettings
 		internal DynamicNATCoordinatorSettings()
 		{
 			ServerPollPeriod = 25;
-			Port = 55777;
+			Port = DefaultPort;
 			NetworkNodeDisposition = NetworkNodeDisposition.InOneLocalNetwork;
 		}
 

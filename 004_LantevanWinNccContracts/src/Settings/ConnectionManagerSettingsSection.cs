@@ -16,7 +16,7 @@ namespace Lantevan.WinNcc.Contracts.Settings {
         /// </summary>
         public static readonly Dictionary<GroupActionParameterName, BaseMetadata> DefaultSnmpAgentConnectionRequestParameters =
             new Dictionary<GroupActionParameterName, BaseMetadata> {
-                {GroupActionParameterName.Port, new IntegerMetadata {Value = 161}},
+                {GroupActionParameterName.Port, new IntegerMetadata {Value = Constants.DefaultSnmpPort}},
                 {GroupActionParameterName.Timeout, new IntegerMetadata {Value = 10000}}
             };
 
