@@ -45,16 +45,13 @@ namespace Lantevan.WinNcc.Core
             // если строка содержит преобразуемое шестнадцатеричное число, в строке не может быть указан знак
             // если строка содержит преобразуемое десятичное число, то в строке может быть указан знак
             // (в этом случае подстрока может иметь 9-ое знаков)
-            int resultInteger = 0;
             // In hex mode no sign or "0x" prefix is allowed, though surrounding spaces are. "00FF"
             // gives 255. "FFFFFFFF" gives -1, because hex text fills the int's bit pattern. Both
             // modes parse with the current culture.
-            resultInteger = int.Parse(
+            return int.Parse(
                 stringForConvert,
                 isHex ? NumberStyles.AllowHexSpecifier | NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite : 
                     NumberStyles.Integer);
-
-            return resultInteger;
         }
 
         /// <summary>
@@ -81,10 +78,8 @@ namespace Lantevan.WinNcc.Core
         /// <returns>Полученное в результате конвертации целое число</returns>
         public static int ConvertToInteger(string stringForConvert, bool isHex)
         {            
-            int resultInteger = 0;
             // Parses the whole string, so an empty string throws FormatException.
-            resultInteger = ConvertToInteger(stringForConvert, 0, stringForConvert.Length, isHex);
-            return resultInteger;
+            return ConvertToInteger(stringForConvert, 0, stringForConvert.Length, isHex);
         }
 
         /// <summary>

@@ -28,8 +28,7 @@ namespace Lantevan.WinNcc.Core
 			var suffix = GetSuffix(source);
 			var newSuffix = GetNewSuffix(suffix);
 			// 50 is the length cap for the generated name.
-			var newName = GetNextNewName(source, suffix, newSuffix, 50);
-			return newName;
+			return GetNextNewName(source, suffix, newSuffix, 50);
 		}
 
 		private static string GetNextNewName(string source, string suffix, string newSuffix, int maxDivisionNameLength)
@@ -68,8 +67,7 @@ namespace Lantevan.WinNcc.Core
 				number++;
 			}
 
-			var newSuffix = $"({number})";
-			return newSuffix;
+			return $"({number})";
 		}
 
 		private static string GetSuffix(string source)

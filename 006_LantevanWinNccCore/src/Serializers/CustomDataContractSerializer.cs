@@ -14,8 +14,7 @@ namespace Lantevan.WinNcc.Core.Serializers
 		{
 			var serializer = this.GetSerializer<T>(knownTypes);
 			// knownTypes may be null. The XmlReader is not disposed here.
-			var result = (T)serializer.ReadObject(XmlReader.Create(reader));
-			return result;
+			return (T)serializer.ReadObject(XmlReader.Create(reader));
 
 		}
 
@@ -29,8 +28,7 @@ namespace Lantevan.WinNcc.Core.Serializers
 		{
 			// Known types let derived types of T be read and written. A null list means none are
 			// added.
-			var serializer = new DataContractSerializer(typeof(T), knownTypes);
-			return serializer;
+			return new DataContractSerializer(typeof(T), knownTypes);
 		}
 	}
 }
