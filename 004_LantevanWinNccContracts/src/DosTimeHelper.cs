@@ -9,8 +9,6 @@ namespace Lantevan.WinNcc.Contracts
         /// </summary>
         public static int GetDosTime(DateTime time)
         {
-            int finalTime = 0;
-
             // Shift the contents (a bitmask is not necessary on shift up)
             int shiftedYr = (time.Year - 1980) << 25;
             // Bit layout: 7 bits year offset from 1980, then 4 bits month, 5 day, 5 hour, 6 minute
@@ -25,8 +23,7 @@ namespace Lantevan.WinNcc.Contracts
             int shiftedSec = (time.Second >> 1) & 0x1F;
 
             // Recreates the time by combining the bits
-            finalTime = shiftedYr | shiftedMnth | shiftedDay | shiftedHr | shiftedMin | shiftedSec;
-            return finalTime;
+            return shiftedYr | shiftedMnth | shiftedDay | shiftedHr | shiftedMin | shiftedSec;
         }
 
         /// <summary>
@@ -49,8 +46,7 @@ namespace Lantevan.WinNcc.Contracts
             DateTimeKind dateTimeKind = isUtcTime ? DateTimeKind.Utc : DateTimeKind.Local;
             // The DateTime constructor throws ArgumentOutOfRangeException for impossible fields,
             // such as month 0 or day 0 from a zero input.
-            var dateTime = new DateTime(yr, mnth, day, hr, min, sec, dateTimeKind);
-            return dateTime;
+            return new DateTime(yr, mnth, day, hr, min, sec, dateTimeKind);
         }
     }
 }

@@ -308,8 +308,7 @@ namespace Lantevan.WinNcc.Contracts.QueryObjects
             {
                 hashBytes = md5.ComputeHash(Encoding.UTF8.GetBytes(stringForHash));
             }
-            int hashInt = BitConverter.ToInt32(hashBytes, 0);
-            return hashInt;
+            return BitConverter.ToInt32(hashBytes, 0);
         }
 
         /// <summary>

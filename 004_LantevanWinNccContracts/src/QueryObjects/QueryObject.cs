@@ -152,9 +152,7 @@ namespace Lantevan.WinNcc.Contracts.QueryObjects
         /// <returns>Строка, представляющая объект.</returns>
         public override string ToString()
         {
-            var query = string.Format("{0} {1} {2}", GetSelectClause(), GetFilterClause(), GetOrderClause());
-
-            return query;
+            return string.Format("{0} {1} {2}", GetSelectClause(), GetFilterClause(), GetOrderClause());
         }
 
         /// <summary>
@@ -381,8 +379,7 @@ namespace Lantevan.WinNcc.Contracts.QueryObjects
         /// <returns>Первая часть суммы хэшей</returns>
         private string GetPartialStringForHash()
         {
-            string seed = string.Empty;
-            seed = TargetType.HasValue ? FastEnumStrings<DomainModel>.GetString((DomainModel)TargetType) : string.Empty;
+            string seed = TargetType.HasValue ? FastEnumStrings<DomainModel>.GetString((DomainModel)TargetType) : string.Empty;
 
             if (OrderBy != null)
             {

@@ -138,9 +138,7 @@ namespace Lantevan.WinNcc.Contracts.Settings
                 // other than what was set.
                 path = string.IsNullOrWhiteSpace(exportEnvelopePath) ? System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) : exportEnvelopePath;
 
-                var result = !System.IO.Directory.Exists(path) ? System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) : path;
-
-                return result;
+                return !System.IO.Directory.Exists(path) ? System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) : path;
             }
 
             set

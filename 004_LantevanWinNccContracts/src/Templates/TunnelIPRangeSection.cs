@@ -73,8 +73,7 @@ namespace Lantevan.WinNcc.Contracts.Templates
 
         public TunnelIpRangeElement FindIpRange(string startIp, string endIp)
         {
-            var ipRangeElement = TunnelIpRangeElements.FirstOrDefault(element => element.LeftIp.Equals((startIp ?? string.Empty)) && element.RightIp.Equals((endIp ?? string.Empty)));
-            return ipRangeElement;
+            return TunnelIpRangeElements.FirstOrDefault(element => element.LeftIp.Equals((startIp ?? string.Empty)) && element.RightIp.Equals((endIp ?? string.Empty)));
         }
 
         public void RemoveIpAddress(string ipAddress)

@@ -334,8 +334,7 @@ namespace Lantevan.WinNcc.Contracts.ConfigSettings.Terminal
 			if (!usbModemSettings.Any())
 				return null;
 
-			var inetElement = new XElement("inet", new XElement("usbmodem", usbModemSettings));
-			return inetElement;
+			return new XElement("inet", new XElement("usbmodem", usbModemSettings));
 		}
 
 		private static XElement SerializeTerminal(TerminalWrapper wrapper)
