@@ -108,14 +108,12 @@ namespace Lantevan.WinNcc.Pipelines
         {
             // The provider is always SqlClient, whatever the input. Metadata chooses between the
             // main model and the journal model resources.
-            var entityBuilder = new EntityConnectionStringBuilder
+            return new EntityConnectionStringBuilder
             {
                 ProviderConnectionString = dataBaseConnectionString,
                 Provider = DefaultProvider,
                 Metadata = metadata
             };
-
-            return entityBuilder;
         }
 
         /// <summary>
