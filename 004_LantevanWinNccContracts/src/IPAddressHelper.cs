@@ -134,39 +134,39 @@ namespace Lantevan.WinNcc.Contracts
 
             // Single addresses are set aside and each list is sorted by numeric left bound, which
             // the two-way merge below relies on.
-            var ranges1 = firstRanges.Where(x => !x.IsSingleIPAddress).OrderBy(x => ConvertToNumber(x.IPLeft.ToString()));
-            var ranges2 = secondRanges.Where(x => !x.IsSingleIPAddress).OrderBy(x => ConvertToNumber(x.IPLeft.ToString()));
-            using (IEnumerator<TunnelIPRangeDto> enum1 = ranges1.GetEnumerator(),
-                enum2 = ranges2.GetEnumerator())
+            var sortedFirstRanges = firstRanges.Where(x => !x.IsSingleIPAddress).OrderBy(x => ConvertToNumber(x.IPLeft.ToString()));
+            var sortedSecondRanges = secondRanges.Where(x => !x.IsSingleIPAddress).OrderBy(x => ConvertToNumber(x.IPLeft.ToString()));
+            using (IEnumerator<TunnelIPRangeDto> firstEnumerator = sortedFirstRanges.GetEnumerator(),
+                secondEnumerator = sortedSecondRanges.GetEnumerator())
             {
-                Boolean end1 = enum1.MoveNext(),
-                        end2 = enum2.MoveNext();
+                Boolean hasFirst = firstEnumerator.MoveNext(),
+                        hasSecond = secondEnumerator.MoveNext();
 
                 // Standard merge of two sorted sequences: always take the smaller left bound so
                 // AddToMergedRanges sees ranges in ascending order and only has to compare with
                 // the last one.
-                while (end1 && end2)
+                while (hasFirst && hasSecond)
                 {
-                    if (IsLess(enum1.Current.IPLeft, enum2.Current.IPLeft))
+                    if (IsLess(firstEnumerator.Current.IPLeft, secondEnumerator.Current.IPLeft))
                     {
-                        AddToMergedRanges(mergedRanges, enum1.Current);
-                        end1 = enum1.MoveNext();
+                        AddToMergedRanges(mergedRanges, firstEnumerator.Current);
+                        hasFirst = firstEnumerator.MoveNext();
                     }
                     else
                     {
-                        AddToMergedRanges(mergedRanges, enum2.Current);
-                        end2 = enum2.MoveNext();
+                        AddToMergedRanges(mergedRanges, secondEnumerator.Current);
+                        hasSecond = secondEnumerator.MoveNext();
                     }
                 }
-                while (end1)
+                while (hasFirst)
                 {
-                    AddToMergedRanges(mergedRanges, enum1.Current);
-                    end1 = enum1.MoveNext();
+                    AddToMergedRanges(mergedRanges, firstEnumerator.Current);
+                    hasFirst = firstEnumerator.MoveNext();
                 }
-                while (end2)
+                while (hasSecond)
                 {
-                    AddToMergedRanges(mergedRanges, enum2.Current);
-                    end2 = enum2.MoveNext();
+                    AddToMergedRanges(mergedRanges, secondEnumerator.Current);
+                    hasSecond = secondEnumerator.MoveNext();
                 }
             }
             // соединяем одиночные ip-адреса и сами отфильтровываем дубликаты

@@ -55,21 +55,21 @@ namespace Lantevan.WinNcc.Contracts
             TState state;
 
             //перебираем все состояния данного перечисления
-            foreach (var state2 in enumList)
+            foreach (var stateField in enumList)
             {
                 // If two names share one numeric value, they parse to the same TState. The later
                 // name then replaces the earlier name's set, so only the transitions on the last
                 // such field survive.
-                state = EnumParser.Parse<TState>(state2.Name);
+                state = EnumParser.Parse<TState>(stateField.Name);
                 // A member with no attributes keeps an empty set, so every transition out of it is
                 // rejected, including a transition to itself.
                 allowedChanges[state] = new HashSet<TState>();
 
                 //для состояния получаем собственные атрибуты задачи
-                IEnumerable<TChangeAttr> list = state2.GetCustomAttributes(attrType,false).OfType<TChangeAttr>();
+                IEnumerable<TChangeAttr> changeDescriptions = stateField.GetCustomAttributes(attrType,false).OfType<TChangeAttr>();
                 
                 //для каждого атрибута (для каждого допустимого перехода)
-                foreach (var changeDescription in list)
+                foreach (var changeDescription in changeDescriptions)
                 {
                     //В атрибуте (описании допустимых переходов) содержится целевое состояние.
                     allowedChanges[state].Add(changeDescription.Allowed);

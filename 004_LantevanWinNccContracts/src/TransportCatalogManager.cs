@@ -160,10 +160,10 @@ namespace Lantevan.WinNcc.Contracts
             RegistryKey cryptoServiceSubKey = localMachine.OpenSubKey(@"SOFTWARE\Lantevan\Setup\Products\LanteVan-CryptoService");
             if (cryptoServiceSubKey != null)
             {
-                object monitorDirectoryStoredInRegistry = cryptoServiceSubKey.GetValue("Path");
-                if (monitorDirectoryStoredInRegistry != null)
+                object cryptoServiceDirectoryStoredInRegistry = cryptoServiceSubKey.GetValue("Path");
+                if (cryptoServiceDirectoryStoredInRegistry != null)
                 {
-                    var directory= monitorDirectoryStoredInRegistry.ToString();
+                    var directory= cryptoServiceDirectoryStoredInRegistry.ToString();
                     WinNccLogger.WriteDebug(string.Format("Найдена ветка реестра ViPNet Crypto Service, путь установки: {0}",
                         directory), "FileWatcher");
                     string result=GetDirectoryFromFile(directory);

@@ -116,9 +116,9 @@ namespace Lantevan.WinNcc.Contracts.Dto
 
         private byte[] GenerateHashCode(string input)
         {
-            using (var cryptoSere = new SHA256CryptoServiceProvider())
+            using (var sha256 = new SHA256CryptoServiceProvider())
             {
-                return cryptoSere.ComputeHash(Encoding.UTF8.GetBytes(input));
+                return sha256.ComputeHash(Encoding.UTF8.GetBytes(input));
             }
         }
     }

@@ -298,46 +298,46 @@ namespace Lantevan.WinNcc.Contracts.FirewallSettings
 
 		protected virtual bool IsEqualsTo(object obj)
 		{
-			BaseFirewallSettings attributes = obj as BaseFirewallSettings;
-			if (attributes == null)
+			BaseFirewallSettings other = obj as BaseFirewallSettings;
+			if (other == null)
 			{
 				return false;
 			}
-			if (this.FirewallType != attributes.FirewallType)
+			if (this.FirewallType != other.FirewallType)
 			{
 				return false;
 			}
-			if (this.ConfigurationType != attributes.ConfigurationType)
+			if (this.ConfigurationType != other.ConfigurationType)
 			{
 				return false;
 			}
-			if (this.UseFirewall != attributes.UseFirewall)
+			if (this.UseFirewall != other.UseFirewall)
 			{
 				return false;
 			}
-			if (this.NodeType != attributes.NodeType)
+			if (this.NodeType != other.NodeType)
 			{
 				return false;
 			}
 			// Null and empty addresses count as equal; otherwise the comparison is ordinal and
 			// case-sensitive.
-			if (!string.IsNullOrEmpty(this.FirewallAdapterIPAddress) || !string.IsNullOrEmpty(attributes.FirewallAdapterIPAddress))
+			if (!string.IsNullOrEmpty(this.FirewallAdapterIPAddress) || !string.IsNullOrEmpty(other.FirewallAdapterIPAddress))
 			{
-				if (!string.Equals(this.FirewallAdapterIPAddress, attributes.FirewallAdapterIPAddress))
+				if (!string.Equals(this.FirewallAdapterIPAddress, other.FirewallAdapterIPAddress))
 				{
 					return false;
 				}
 			}
-			if (this.AdapterIPAddressType != attributes.AdapterIPAddressType)
+			if (this.AdapterIPAddressType != other.AdapterIPAddressType)
 			{
 				return false;
 			}
-			if (this.UseTcpTunnel != attributes.UseTcpTunnel)
+			if (this.UseTcpTunnel != other.UseTcpTunnel)
 			{
 				return false;
 			}
 			// The port is compared even when UseTcpTunnel is false.
-			if (this.TcpTunnelPort != attributes.TcpTunnelPort)
+			if (this.TcpTunnelPort != other.TcpTunnelPort)
 			{
 				return false;
 			}

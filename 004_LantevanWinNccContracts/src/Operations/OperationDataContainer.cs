@@ -58,7 +58,7 @@ namespace Lantevan.WinNcc.Contracts.Operations
         /// <returns>Признак равенства значений</returns>
         public bool Compare(string propertyName, object propertyValue)
         {
-            bool isExists = false;
+            bool isEqual = false;
 
             BaseOperationData objectData = null;
 
@@ -66,10 +66,10 @@ namespace Lantevan.WinNcc.Contracts.Operations
             {
                 // An absent name gives false, just as an unequal value does. Use Contains to tell
                 // the two apart.
-                isExists = objectData.CompareValue(propertyValue);
+                isEqual = objectData.CompareValue(propertyValue);
             }
 
-            return isExists;
+            return isEqual;
         }
 
         /// <summary>

@@ -304,9 +304,9 @@ namespace Lantevan.WinNcc.Contracts.QueryObjects
             // only in subfilters get the same hash code.
             string stringForHash = GetStringForHash();
             byte[] hashBytes;
-            using (var md5 = new SHA256CryptoServiceProvider())
+            using (var sha256 = new SHA256CryptoServiceProvider())
             {
-                hashBytes = md5.ComputeHash(Encoding.UTF8.GetBytes(stringForHash));
+                hashBytes = sha256.ComputeHash(Encoding.UTF8.GetBytes(stringForHash));
             }
             return BitConverter.ToInt32(hashBytes, 0);
         }
