@@ -33,18 +33,18 @@ namespace Lantevan.WinNcc.Core
 
 		private static string GetNextNewName(string source, string suffix, string newSuffix, int maxDivisionNameLength)
 		{
-			var oldPostfixIndex = suffix.Length == 0
+			var nameWithoutSuffix = suffix.Length == 0
 				? source
 				: source.Remove(source.Length - suffix.Length - 2, suffix.Length + 2);
 
-			var nextName = oldPostfixIndex + newSuffix;
+			var nextName = nameWithoutSuffix + newSuffix;
 			if (nextName.Length > maxDivisionNameLength)
 			{
 				// If the name is too long, the base is cut from the end so the new suffix always
 				// fits, e.g. a 49-char base plus "(2)" drops 2 chars.
 				var delta = nextName.Length - maxDivisionNameLength;
-				var oldName = oldPostfixIndex.Remove(oldPostfixIndex.Length - delta, delta);
-				nextName = oldName + newSuffix;
+				var shortenedName = nameWithoutSuffix.Remove(nameWithoutSuffix.Length - delta, delta);
+				nextName = shortenedName + newSuffix;
 			}
 
 			return nextName;

@@ -110,16 +110,16 @@ namespace Lantevan.WinNcc.Core.Batchers
 
         private List<Batch<T>> GetBatches()
         {
-            var list = new List<Batch<T>>();
+            var batches = new List<Batch<T>>();
             // For example, 1200 items with size 500 give batches of 500, 500 and 200. An empty
             // list gives no batches, so the action never runs.
             for (var i = 0; i < this.items.Count; i += this.batchSize)
             {
                 var batch = new Batch<T>(this.items.Skip(i).Take(this.batchSize).ToList());
-                list.Add(batch);
+                batches.Add(batch);
             }
 
-            return list;
+            return batches;
         }
 
         private List<TResult> QueryCore<TResult>(Func<List<T>, IEnumerable<TResult>> query, Batch<T> batch)

@@ -29,24 +29,24 @@ namespace Lantevan.WinNcc.Core.Localization
         /// </summary>
         private int GetIndexByNumber(int number)
         {
-            int n1 = number % 100;
-            if (n1 >= 10 && n1 <= 20)
+            int lastTwoDigits = number % 100;
+            if (lastTwoDigits >= 10 && lastTwoDigits <= 20)
             {
                 return 2;
             }
 
-            int n2 = number % 10;
-            if (n2 == 1)
+            int lastDigit = number % 10;
+            if (lastDigit == 1)
             {
                 return 0;
             }
 
-            if (n2 >= 2 && n2 <= 4)
+            if (lastDigit >= 2 && lastDigit <= 4)
             {
                 return 1;
             }
 
-            if ((n2 >= 5 && n2 <= 9) || n2 == 0)
+            if ((lastDigit >= 5 && lastDigit <= 9) || lastDigit == 0)
             {
                 return 2;
             }
