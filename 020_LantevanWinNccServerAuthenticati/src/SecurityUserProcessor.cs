@@ -114,11 +114,11 @@ namespace Lantevan.WinNcc.ServerAuthentication
                     }
 
                     //поиск других пользователей (кроме удаляемого)
-                    var otherUsers = db.GetAll<SystemUser>().ToList();
+                    var allUsers = db.GetAll<SystemUser>().ToList();
                     // The query loads every account, the one being deleted included, and the check
                     // asks whether any other login remains. With a single account left it throws,
                     // so the console can never lose its last administrator.
-                    if (!otherUsers.Any(i => i.Login != loginName))
+                    if (!allUsers.Any(i => i.Login != loginName))
                     {
                         throw new BusinessRuleException(Resources.ImpossibleToDeleteOfLastUser);
                     }
@@ -203,8 +203,8 @@ namespace Lantevan.WinNcc.ServerAuthentication
                 if (userName != null)
                 {
                     // The manager maps a user name to that user's current session, if any.
-                    Guid? canBeSessionId = sessionManager[userName];
-                    if (!canBeSessionId.HasValue)
+                    Guid? userSessionId = sessionManager[userName];
+                    if (!userSessionId.HasValue)
                     {
                         // The user has no session of their own, so the passed session is accepted
                         // without being tied to the user; without a restart the
@@ -214,7 +214,7 @@ namespace Lantevan.WinNcc.ServerAuthentication
 
                     // The user's session is a different one than the client sent, so the client
                     // session is treated as not existing.
-                    if (canBeSessionId.Value != sessionId)
+                    if (userSessionId.Value != sessionId)
                     {
                         return AuthenticationResult.UsersSessionInvalid;
                     }
