@@ -106,8 +106,8 @@ namespace Lantevan.WinNcc.ServerAuthentication
         /// <param name="loginName">Логин пользователя.</param>
         public void RemoveUsersSession(string loginName)
         {
-            Tuple<Guid, DateTime> id;
-            sessions.TryRemove(loginName, out id);
+            Tuple<Guid, DateTime> removedSession;
+            sessions.TryRemove(loginName, out removedSession);
         }
 
         public void RemoveUsersSession(Guid sessionId)
@@ -115,8 +115,8 @@ namespace Lantevan.WinNcc.ServerAuthentication
             var userLogin = GetUserLoginBySession(sessionId);
             if (string.IsNullOrWhiteSpace(userLogin))
                 return;
-            Tuple<Guid, DateTime> id;
-            sessions.TryRemove(userLogin, out id);
+            Tuple<Guid, DateTime> removedSession;
+            sessions.TryRemove(userLogin, out removedSession);
         }
 
         /// <summary>
@@ -176,8 +176,8 @@ namespace Lantevan.WinNcc.ServerAuthentication
                 var currentSessions = sessions.ToArray();
                 foreach (var session in currentSessions.Where(session => e.SignalTime - session.Value.Item2 > new TimeSpan(0, 0, 0, 0, SessionTimeout)))
                 {
-                    Tuple<Guid, DateTime> id;
-                    sessions.TryRemove(session.Key, out id);
+                    Tuple<Guid, DateTime> removedSession;
+                    sessions.TryRemove(session.Key, out removedSession);
                     WinNccLogger.WriteWarning(string.Format("Удаление пользовательской сессии {2}. Время последнего обновления: {0}, текущее время: {1}", session.Value.Item2, e.SignalTime.ToLongTimeString(), session.Key), "Authentication");
                 }
             }
