@@ -40,7 +40,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation
                         reader.GetInt32(innerNetworkIdentifier), reader.GetInt32(networkNumber), reader.GetString(ipAddresses))
                     {
                         NodeId = reader.GetInt32(nodeId),
-                        DnsSegmentId = reader.IsDBNull(dnsSegmentId) ? (int?)null : reader.GetInt32(dnsSegmentId),
+                        DnsSegmentId = reader.IsDBNull(dnsSegmentId) ? null : reader.GetInt32(dnsSegmentId),
                         OrderNumber = reader.GetInt32(orderNumber)
                     };
                     servers[record.NodeId].Add(record);
