@@ -172,7 +172,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 		{
 			PropertyWrapper codePropertyWrapper = additionalProperties.FirstOrDefault(item => item.Name.Equals("code", StringComparison.InvariantCultureIgnoreCase));
 			int code;
-			return codePropertyWrapper != null && int.TryParse(codePropertyWrapper.CurrentValue, out code) ? (int?)code : null;
+			return codePropertyWrapper != null && int.TryParse(codePropertyWrapper.CurrentValue, out code) ? code : null;
 		}
 
 		/// <summary>

@@ -93,7 +93,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
             // Like the identifier and name overrides, this one checks the node for null
             // before calling GetDomainModel.
             var node = GetNetworkNode(additionalProperties);
-            return node != null ? node.GetDomainModel() : (DomainModel?)null;
+            return node != null ? node.GetDomainModel() : null;
         }
 
         private NetworkNode GetNetworkNode(IEnumerable<PropertyWrapper> additionalProperties)

@@ -66,7 +66,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging.EventsHandlers
 			var node = SourceNode;
 			return node != null
 				? node.GetDomainModel()
-				: (DomainModel?)null;
+				: null;
 		}
 	}
 }
