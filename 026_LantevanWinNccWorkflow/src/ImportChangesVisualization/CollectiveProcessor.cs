@@ -47,7 +47,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             }
 
             // Operations tagged "Legacy" are excluded from the description.
-            if (((string)operation.Tag) == "Legacy")
+            if (operation.Tag == "Legacy")
             {
                 return Enumerable.Empty<ImportOperationDto>();
             }

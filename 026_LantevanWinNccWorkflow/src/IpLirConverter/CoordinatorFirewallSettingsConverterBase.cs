@@ -376,7 +376,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 			var port = match.Groups["port"].Value;
 			// A missing port and "OUT" both give 55777; FIX is matched but not used in this
 			// branch.
-			var portNumber = (uint) (String.IsNullOrWhiteSpace(port)
+			var portNumber = (String.IsNullOrWhiteSpace(port)
 				? 55777
 				: String.Equals(port, "OUT", StringComparison.OrdinalIgnoreCase)
 					? 55777

@@ -307,7 +307,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             // Record number 0 means the coordinator itself; any other number looks up a
             // workstation on that coordinator.
             result = numberOnCoordinator == 0
-                ? (NetworkNode) coordinator
+                ? coordinator
                 : repository.GetWorkstationByCoordinatorAndNumberOnCoordinator(coordinator, numberOnCoordinator);
             return result;
         }

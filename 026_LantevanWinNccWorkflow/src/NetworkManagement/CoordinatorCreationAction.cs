@@ -29,7 +29,7 @@ namespace Lantevan.WinNcc.Workflow.NetworkManagement
             if (section == null)
                 return Enumerable.Empty<AppliedTaskElement>();
             // Only enabled tasks pass; the filter is deferred until the caller enumerates.
-            return ((IEnumerable<AppliedTaskElement>) section.CoordinatorTaskSettings).Where(element => element.IsEnabled);
+            return section.CoordinatorTaskSettings.Where(element => element.IsEnabled);
         }
     }
 }

@@ -191,7 +191,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                     out permissionLevelValue))
                 {
                     permissionLevel = permissionLevelValue == null
-                        ? (char?)null
+                        ? null
                         : permissionLevelValue[0];
                 }
             }
@@ -222,7 +222,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
                 "SpecialSymbol",
                 operation);
             return specialSymbolValue == null ?
-                (char?)null : specialSymbolValue[0];
+                null : specialSymbolValue[0];
         }
 
         private void SetAdditionalParameter(
