@@ -14,10 +14,10 @@ namespace Lantevan.WinNcc.Directories
         private readonly Dictionary<int, NodeInfo> nodes = new Dictionary<int, NodeInfo>();
 
         /// <summary>
-        /// dict2Key maps each node to its matrix index; callers write into buffer starting at
+        /// nodeIndexes maps each node to its matrix index; callers write into buffer starting at
         /// offset, and bits are only ever set, never cleared.
         /// </summary>
-        public void FillNodeMatrixPair(int networkId, Dictionary<NodeMatrixRecord, int> dict2Key, int offset, byte[] buffer)
+        public void FillNodeMatrixPair(int networkId, Dictionary<NodeMatrixRecord, int> nodeIndexes, int offset, byte[] buffer)
         {
             // Reloads the node lookup first, since the procedure returns database node ids that
             // must be translated into network number and inner identifier.
@@ -36,16 +36,16 @@ namespace Lantevan.WinNcc.Directories
                     var target2 = nodes[reader.GetInt32(nodeId2)];
 
                     var matrixPair = new NodeMatrixPairRecord(target1.NetworkNumber, target1.InnerNetworkIdentifier, target2.NetworkNumber, target2.InnerNetworkIdentifier);
-                    FillNodeMatrixPairCore(dict2Key, buffer, offset, matrixPair);
+                    FillNodeMatrixPairCore(nodeIndexes, buffer, offset, matrixPair);
                 }
             }
         }
 
-        public void FillNodeMatrixPairForNode(List<NodeMatrixPairRecord> matrixPairRecords, Dictionary<NodeMatrixRecord, int> dict2Key, int offset, byte[] buffer)
+        public void FillNodeMatrixPairForNode(List<NodeMatrixPairRecord> matrixPairRecords, Dictionary<NodeMatrixRecord, int> nodeIndexes, int offset, byte[] buffer)
         {
             foreach (NodeMatrixPairRecord matrixPair in matrixPairRecords)
             {
-                FillNodeMatrixPairCore(dict2Key, buffer, offset, matrixPair);
+                FillNodeMatrixPairCore(nodeIndexes, buffer, offset, matrixPair);
             }
         }
 
@@ -145,15 +145,15 @@ namespace Lantevan.WinNcc.Directories
         }
 
         /// <summary>
-        /// Pairs whose nodes are missing from dict2Key are skipped silently. Indexes here are
+        /// Pairs whose nodes are missing from nodeIndexes are skipped silently. Indexes here are
         /// treated as one-based, and the diagonal is excluded. Example: indexes 3 and 1 give
         /// 3*2/2+1-1 = 3, which sets 0x10 in byte 0.
         /// </summary>
-        private static void FillNodeMatrixPairCore(Dictionary<NodeMatrixRecord, int> dict2Key, byte[] buffer, int offset, NodeMatrixPairRecord matrixPair)
+        private static void FillNodeMatrixPairCore(Dictionary<NodeMatrixRecord, int> nodeIndexes, byte[] buffer, int offset, NodeMatrixPairRecord matrixPair)
         {
             int index1;
             int index2;
-            if (!dict2Key.TryGetValue(matrixPair.NodeLeft, out index1) || !dict2Key.TryGetValue(matrixPair.NodeRight, out index2))
+            if (!nodeIndexes.TryGetValue(matrixPair.NodeLeft, out index1) || !nodeIndexes.TryGetValue(matrixPair.NodeRight, out index2))
             {
                 return;
             }

@@ -37,8 +37,8 @@ namespace Lantevan.WinNcc.Directories
         /// </summary>
         public override void Generate(NetworkNode node)
         {
-            var npc = builder.GetNodeMatrixPairForNode(node.Id);
-            var nodes = builder.GetNMatrixNodeRecordsByPairs(npc);
+            var matrixPairs = builder.GetNodeMatrixPairForNode(node.Id);
+            var nodes = builder.GetNMatrixNodeRecordsByPairs(matrixPairs);
             int linkedNodesCount = nodes.Count;
             int nodeInfosOffset = GetNodeInfosOffset(linkedNodesCount);
             var sizeArray = GetSizeArray(linkedNodesCount);
@@ -64,7 +64,7 @@ namespace Lantevan.WinNcc.Directories
                 builder.FillOwnLinkedInfo(j, nodeInfosOffset, buffer);
             }
 
-            builder.FillNodeMatrixPairForNode(npc, nodeRecordsInNMatrixDat, nodeInfosOffset, buffer);
+            builder.FillNodeMatrixPairForNode(matrixPairs, nodeRecordsInNMatrixDat, nodeInfosOffset, buffer);
         }
 
         /// <summary>

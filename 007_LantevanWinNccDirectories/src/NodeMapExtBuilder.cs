@@ -20,12 +20,12 @@ namespace Lantevan.WinNcc.Directories
 
                 while (reader.Read())
                 {
-                    int c1 = reader.GetInt32(id1);
-                    int c2 = reader.GetInt32(id2);
-                    int n1 = reader.GetInt32(number1);
-                    int n2 = reader.GetInt32(number2);
+                    int coordinatorId1 = reader.GetInt32(id1);
+                    int coordinatorId2 = reader.GetInt32(id2);
+                    int numberInsideNetwork1 = reader.GetInt32(number1);
+                    int numberInsideNetwork2 = reader.GetInt32(number2);
 
-                    nodeMapExts.Add(CreateMap(c1, c2, n1, n2));
+                    nodeMapExts.Add(CreateMap(coordinatorId1, coordinatorId2, numberInsideNetwork1, numberInsideNetwork2));
                 }
             }
 

@@ -46,16 +46,16 @@ namespace Lantevan.WinNcc.Directories
             // order.
             nodeMapRecords.Sort(NodeMapRecord.CompareMapData);
 
-            foreach (var nmr in nodeMapRecords)
+            foreach (var mapRecord in nodeMapRecords)
             {
-                bytes = nmr.GetBytes(Encoding);
+                bytes = mapRecord.GetBytes(Encoding);
                 Write(bytes, 0, bytes.Length);
             }
 
             var records = graph.GetRecords(coordinator);
-            foreach (var nmcr in records)
+            foreach (var coordinatorsRecord in records)
             {
-                bytes = nmcr.GetBuffer();
+                bytes = coordinatorsRecord.GetBuffer();
                 Write(bytes, 0, bytes.Length);
             }
         }
