@@ -65,8 +65,8 @@ namespace Lantevan.WinNcc.Journals
             IJournalSource source = JournalSources.AuditJournalSource;
             // Uses the first XML column of the audit source; if none exists the pair is default
             // and its key is null.
-            var item = source.Columns.FirstOrDefault(item1 => item1.Value == SqlDbType.Xml);
-            AuditJournalQueryProcessor processor = new AuditJournalQueryProcessor(source, new XmlPropertyProcessor(item.Key), connection);
+            var xmlColumn = source.Columns.FirstOrDefault(column => column.Value == SqlDbType.Xml);
+            AuditJournalQueryProcessor processor = new AuditJournalQueryProcessor(source, new XmlPropertyProcessor(xmlColumn.Key), connection);
             return processor;
         }
         private IEnumerable<JournalRowDto> GetMetadataDictionary(IEnumerable<IDictionary<string, object>> records)

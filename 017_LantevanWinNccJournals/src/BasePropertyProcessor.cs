@@ -46,11 +46,11 @@ namespace Lantevan.WinNcc.Journals
             string leftClause,
             string propertyName,
             object propertyValue,
-            out IList<SqlParameter> list)
+            out IList<SqlParameter> parameters)
         {
             // Called on the value, so a null propertyValue fails here with NullReferenceException.
             Type type = propertyValue.GetType();
-            list = new List<SqlParameter>();
+            parameters = new List<SqlParameter>();
             string parameterName = string.Format("@{0}", propertyName);
 
             // A date pair becomes an inclusive range with two parameters, "@xLeft" and "@xRight".
@@ -63,8 +63,8 @@ namespace Lantevan.WinNcc.Journals
 
                 // Parameter names without '@' are accepted by SqlClient; the text uses the '@'
                 // forms built above.
-                list.Add(new SqlParameter(string.Format("{0}Left", propertyName), tuple.Item1));
-                list.Add(new SqlParameter(string.Format("{0}Right", propertyName), tuple.Item2));
+                parameters.Add(new SqlParameter(string.Format("{0}Left", propertyName), tuple.Item1));
+                parameters.Add(new SqlParameter(string.Format("{0}Right", propertyName), tuple.Item2));
 
                 return string.Format(
                     "({0}{1}{2}){3}({0}{4}{5})",
@@ -85,7 +85,7 @@ namespace Lantevan.WinNcc.Journals
                 str = str.Replace("_", "[_]");
                 // Strings always become a substring match, never an exact comparison.
                 str = "%" + str + "%";
-                list.Add(new SqlParameter(parameterName, str));
+                parameters.Add(new SqlParameter(parameterName, str));
 
                 return string.Format(
                     "{0}{1}{2}",
@@ -99,7 +99,7 @@ namespace Lantevan.WinNcc.Journals
             if (type.IsEnum &&
                 type.GetCustomAttributes(typeof(FlagsAttribute), false).Any())
             {
-                list.Add(new SqlParameter(parameterName, propertyValue));
+                parameters.Add(new SqlParameter(parameterName, propertyValue));
 
                 return string.Format(
                     "{0}{1}{2}{3}{2}",
@@ -115,7 +115,7 @@ namespace Lantevan.WinNcc.Journals
                 type == typeof(bool) ||
                 type.IsEnum)
             {
-                list.Add(new SqlParameter(parameterName, propertyValue));
+                parameters.Add(new SqlParameter(parameterName, propertyValue));
 
                 return string.Format(
                     "{0}{1}{2}",
@@ -129,9 +129,9 @@ namespace Lantevan.WinNcc.Journals
             if (propertyValue is IEnumerable && type.IsArray && type.GetElementType().IsEnum)
             {
                 Type elementType = type.GetElementType();
-                int[] array = (from object item in (IEnumerable)propertyValue
+                int[] enumValues = (from object item in (IEnumerable)propertyValue
                                select (int)Enum.Parse(elementType, item.ToString())).ToArray();
-                string arrayEntries = string.Join(", ", array);
+                string arrayEntries = string.Join(", ", enumValues);
 
                 return string.Format("{0}{1}({2})", leftClause, operatorsMapping[FilterOperator.In], arrayEntries);
             }
@@ -141,13 +141,13 @@ namespace Lantevan.WinNcc.Journals
             // compare an int column, e.g. the envelope types of a journal, with text).
             if (propertyValue is IEnumerable)
             {
-                object[] array = (from object item in (IEnumerable)propertyValue
+                object[] items = (from object item in (IEnumerable)propertyValue
                                   select item).ToArray();
                 var arrayParameters = new List<string>();
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < items.Length; i++)
                 {
                     string itemParameterName = string.Format("{0}{1}", parameterName, i);
-                    list.Add(new SqlParameter(itemParameterName, array[i]));
+                    parameters.Add(new SqlParameter(itemParameterName, items[i]));
                     arrayParameters.Add(itemParameterName);
                 }
 

@@ -33,24 +33,24 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 		{
 			DomainEventData mainEvent = SelectMainEvent(sourceId, sourceType, events);
 			IAuditEventsHandler handlerForMainEventData = GetHandlerForMainEventData(mainEvent);
-			List<AuditActionData> list = new List<AuditActionData>();
+			List<AuditActionData> records = new List<AuditActionData>();
             if (handlerForMainEventData != null)
             {
-                list.AddRange(handlerForMainEventData.GetActionRecord(sourceId, mainEvent, sessionId, events, repository));
+                records.AddRange(handlerForMainEventData.GetActionRecord(sourceId, mainEvent, sessionId, events, repository));
             }
             // Falls back to the unique main events when there is no main event, no handler for it,
             // or its handler returned no records.
-            if (!list.Any<AuditActionData>())
+            if (!records.Any<AuditActionData>())
             {
-                list.AddRange(GetUniqueAuditActionData(sourceId, sessionId, events, repository));
+                records.AddRange(GetUniqueAuditActionData(sourceId, sessionId, events, repository));
             }
-			return list;
+			return records;
 		}
 
 		public AuditActionData GetActionRecord(BlockOperationType blockOperationType)
 		{
-			BackupAuditEventsHandler BackupAuditEventsHandler = new BackupAuditEventsHandler();
-			return BackupAuditEventsHandler.GetActionRecord(blockOperationType);
+			BackupAuditEventsHandler backupAuditEventsHandler = new BackupAuditEventsHandler();
+			return backupAuditEventsHandler.GetActionRecord(blockOperationType);
 		}
 
 		/// <summary>
@@ -114,19 +114,19 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 			Assembly executingAssembly = Assembly.GetExecutingAssembly();
 			// The match is by interface name only, so an interface with the same name from another
 			// namespace also counts.
-			Type[] array = (from type in executingAssembly.GetTypes()
+			Type[] handlerTypes = (from type in executingAssembly.GetTypes()
             where type.GetInterface(typeof(IAuditEventsHandler).Name) != null
 			select type).ToArray<Type>();
-			foreach (Type type2 in array)
+			foreach (Type handlerType in handlerTypes)
 			{
-				AuditEventsHandlerAttribute[] array2 = (from AuditEventsHandlerAttribute at in type2.GetCustomAttributes(typeof(AuditEventsHandlerAttribute), false)
+				AuditEventsHandlerAttribute[] handlerAttributes = (from AuditEventsHandlerAttribute at in handlerType.GetCustomAttributes(typeof(AuditEventsHandlerAttribute), false)
 				select at).ToArray<AuditEventsHandlerAttribute>();
-				foreach (AuditEventsHandlerAttribute auditEventsHandlerAttribute in array2)
+				foreach (AuditEventsHandlerAttribute auditEventsHandlerAttribute in handlerAttributes)
 				{
 					AuditEventData auditEventData = new AuditEventData(auditEventsHandlerAttribute.AssociationType, auditEventsHandlerAttribute.EventType, auditEventsHandlerAttribute.DomainModel, auditEventsHandlerAttribute.SourceEventObjectType);
 					// Each attribute gets its own handler instance, built through a constructor
 					// that takes an AuditEventData.
-					IAuditEventsHandler auditEventsHandler = Activator.CreateInstance(type2, new object[] { auditEventData }) as IAuditEventsHandler;
+					IAuditEventsHandler auditEventsHandler = Activator.CreateInstance(handlerType, new object[] { auditEventData }) as IAuditEventsHandler;
 					handlers.Add(auditEventData, auditEventsHandler);
 				}
 			}
@@ -138,11 +138,11 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
             // GetUniqueAuditActionData.
             foreach (AuditEventType auditEventType in Enum.GetValues(typeof(AuditEventType)).Cast<AuditEventType>().ToList())
             {
-                List<MainAuditEventAttribute> list = typeof(AuditEventType).GetField(auditEventType.ToString()).GetCustomAttributes(false)
+                List<MainAuditEventAttribute> mainEventAttributes = typeof(AuditEventType).GetField(auditEventType.ToString()).GetCustomAttributes(false)
                                                       .OfType<MainAuditEventAttribute>().ToList<MainAuditEventAttribute>();
-                if (list.Any<MainAuditEventAttribute>())
+                if (mainEventAttributes.Any<MainAuditEventAttribute>())
                 {
-                    foreach (AuditEventData item in list.Select(delegate(MainAuditEventAttribute mainEvent)
+                    foreach (AuditEventData item in mainEventAttributes.Select(delegate(MainAuditEventAttribute mainEvent)
                     {
                         AssociationType associationType = mainEvent.AssociationType;
                         DomainEventType domainEventType = mainEvent.DomainEventType;
@@ -203,11 +203,10 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
 			select GetAuditEventData(x)).ToList<AuditEventData>();
 			foreach (AuditEventData auditEventData in uniqueMainEvents)
 			{
-				AuditEventData auditEventData2 = auditEventData;
-				if (eventDataList.Contains(auditEventData2))
+				if (eventDataList.Contains(auditEventData))
 				{
-					DomainEventData uniqueMainDomainEventData = GetUniqueMainDomainEventData(auditEventData2, events);
-					IAuditEventsHandler handlerForUniqueEventData = GetHandlerForUniqueEventData(auditEventData2);
+					DomainEventData uniqueMainDomainEventData = GetUniqueMainDomainEventData(auditEventData, events);
+					IAuditEventsHandler handlerForUniqueEventData = GetHandlerForUniqueEventData(auditEventData);
 					if (handlerForUniqueEventData != null && uniqueMainDomainEventData != null)
 					{
 						return handlerForUniqueEventData.GetActionRecord(sourceId, uniqueMainDomainEventData, sessionId, events, repository);
