@@ -55,8 +55,8 @@ namespace Lantevan.WinNcc.Workflow
             // Only the codes of the existing tasks matter; ids not found in the repository are
             // simply absent from the list.
             List<AppliedTask> roles = repository.GetByIdList<AppliedTask>(existingAppliedTaskIds.ToList());
-            IEnumerable<AppliedTaskNumber> enumerable = roles.Select(x => x.Code).ToArray();
-            return taskRegistrationFactory.GetAdmissibleAppliedTasksFor(templateNodeType, enumerable, 
+            IEnumerable<AppliedTaskNumber> existingTaskCodes = roles.Select(x => x.Code).ToArray();
+            return taskRegistrationFactory.GetAdmissibleAppliedTasksFor(templateNodeType, existingTaskCodes, 
                 saveData);
         }
 

@@ -29,19 +29,19 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
         /// <returns>The collections of messages for network properties.</returns>
         public override IEnumerable<ImportOperationDto> GetMessage(IOperation operation)
         {
-            var message = new List<ImportOperationDto>();
+            var messages = new List<ImportOperationDto>();
             // Operations of other types return an empty list, because flag matching in the caller
             // may route them here.
             if (operation.ObjectType != DomainModel.Network)
             {
-                return message;
+                return messages;
             }
 
             // Each certificate file kind present in the data adds its own certificate message,
             // independent of the others.
             if (operation.OperationData.Contains("CrlFiles"))
             {
-                message.Add(new ImportOperationDto(
+                messages.Add(new ImportOperationDto(
                         ImportAnalyzerCategories.NetworkPropertiesChangesCategory,
                         DomainModel.CertificateFile,
                         ImportAnalyzerMessages.CertificateChangedMessage));
@@ -49,7 +49,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
 
             if (operation.OperationData.Contains("TrlFiles"))
             {
-                message.Add(new ImportOperationDto(
+                messages.Add(new ImportOperationDto(
                         ImportAnalyzerCategories.NetworkPropertiesChangesCategory,
                         DomainModel.CertificateFile,
                         ImportAnalyzerMessages.CertificateCreatedMessage));
@@ -57,7 +57,7 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
 
             if (operation.OperationData.Contains("P7SFiles"))
             {
-                message.Add(new ImportOperationDto(
+                messages.Add(new ImportOperationDto(
                         ImportAnalyzerCategories.NetworkPropertiesChangesCategory,
                         DomainModel.CertificateFile,
                         ImportAnalyzerMessages.CertificateUpdatedMessage));
@@ -71,11 +71,11 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
             // second. With no stored network, a software type change is left out.
             if (network != null && operation.OperationData.Contains("SoftwareType"))
             {
-                var val = operation.OperationData.Get("SoftwareType");
-                message.Add(new ImportOperationDto(
+                var softwareType = operation.OperationData.Get("SoftwareType");
+                messages.Add(new ImportOperationDto(
                         ImportAnalyzerCategories.NetworkPropertiesChangesCategory,
                         DomainModel.Network,
-                        string.Format(ImportAnalyzerMessages.ExportSoftwareTypeChanged, val, network.SoftwareType)));
+                        string.Format(ImportAnalyzerMessages.ExportSoftwareTypeChanged, softwareType, network.SoftwareType)));
             }
 
             if (operation.OperationData.Contains("TrustedGateCoordinator"))
@@ -87,18 +87,18 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                     var selectedCoordinatorName = GetNetworkObjectName(operation, "TrustedGateCoordinator");
                     // The message reads as a replacement when a stored coordinator exists.
                     // Otherwise it reads as a first assignment.
-                    var message1 = coordinator != null
+                    var coordinatorMessage = coordinator != null
                         ? string.Format(ImportAnalyzerMessages.TrustedGateCoordinatorChangedMessage, selectedCoordinatorName, coordinator.Name)
                         : string.Format(ImportAnalyzerMessages.TrustedGateCoordinatorSetMessage, selectedCoordinatorName);
 
-                    message.Add(new ImportOperationDto(
+                    messages.Add(new ImportOperationDto(
                         ImportAnalyzerCategories.NetworkPropertiesChangesCategory,
                         DomainModel.Coordinator,
-                        message1));
+                        coordinatorMessage));
                 }
             }
 
-            return message;
+            return messages;
         }
     }
 }

@@ -289,8 +289,8 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
         /// </summary>
         protected void WriteMessage(MessageEventArgs message, string exceptionMessage)
         {
-            string str = string.Format("{0},Текст ошибки:{1}", message, exceptionMessage);
-            WinNccLogger.WriteError(str, "Converter");
+            string logMessage = string.Format("{0},Текст ошибки:{1}", message, exceptionMessage);
+            WinNccLogger.WriteError(logMessage, "Converter");
 
             if (ConvertorMessageGenerated != null)
                 ConvertorMessageGenerated(this, message);

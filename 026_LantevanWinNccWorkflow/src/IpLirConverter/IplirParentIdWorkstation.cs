@@ -96,7 +96,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
                         // сообщение не показываем для клиента
                         if (workstation.Network.IsOwnNetwork)
                         {
-                            var sett = new ObjectEventProxy(workstation.Name, workstation.NetworkAddress, DomainModel.Coordinator);
+                            var workstationProxy = new ObjectEventProxy(workstation.Name, workstation.NetworkAddress, DomainModel.Coordinator);
                             WriteMessage(MessageBuilder.ErrorMessage(
                                     ConverterOperationType.Find,
                                     ConverterMessageType.Warning,
@@ -105,7 +105,7 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
                                     ConverterObjectType.Coordinator,
                                     parentId,
                                     null,
-                                    sett,
+                                    workstationProxy,
                                     null));
                         }
                     }

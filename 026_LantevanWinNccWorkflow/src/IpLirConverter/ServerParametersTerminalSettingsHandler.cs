@@ -98,10 +98,10 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 
             // First throws if the workstation has no terminal-client window settings. The caller
             // must make sure that entry exists before this runs.
-            var ccs =
+            var terminalConfigSettings =
                 workstation.ConfigSettings.First(
                     x => x.ConfigSettingsType == Contracts.Enumerations.ConfigSettingsType.ViPNetTerminal);
-            var terminalWrapper = TerminalWrapper.CreateFromXml(ccs.Settings);
+            var terminalWrapper = TerminalWrapper.CreateFromXml(terminalConfigSettings.Settings);
 
             foreach (var s in stringsToParse)
             {

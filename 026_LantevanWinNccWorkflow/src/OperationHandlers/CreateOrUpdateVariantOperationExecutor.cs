@@ -32,19 +32,19 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
 
                 // Works on a separately resolved repository that is saved and disposed here, not
                 // the one passed in, so its changes are committed apart from the caller's Save.
-                using (var repo1 = ServiceLocator.Current.Resolve<IEntityRepository>())
+                using (var keyInfoRepository = ServiceLocator.Current.Resolve<IEntityRepository>())
                 {
                     var networkNode = this.GetValueFromCacheByParameterName<NetworkNode>(
                         "Id",
                         operation,
                         cache,
-                        repo1);
+                        keyInfoRepository);
                     // Stays null if the node lookup fails, so the error message then carries no
                     // node name.
                     networkNodeName = networkNode.Name;
                     var variant = this.GetValueFromOperationData<int>("Variant", operation);
-                    networkNode.CreateOrUpdateKeyInfo(variant, repo1);
-                    repo1.Save();
+                    networkNode.CreateOrUpdateKeyInfo(variant, keyInfoRepository);
+                    keyInfoRepository.Save();
                 }
 
                 // Returns no result even on success.

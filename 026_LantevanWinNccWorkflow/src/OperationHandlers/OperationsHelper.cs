@@ -21,7 +21,7 @@ namespace Lantevan.WinNcc.Workflow.OperationHandlers
             var dictionary = new Dictionary<Tuple<OperationMode, DomainModel, string>, IOperationExecutor>();
             // Only non-abstract types can be created below; an abstract subclass with the
             // attribute would make CreateInstance throw.
-            var types = ((Assembly.GetExecutingAssembly()).GetTypes().Where(itemp => itemp.IsSubclassOf(typeof(OperationExecutorBase)) && itemp.IsDefined(typeof(OperationExecutorAttribute), false)));
+            var types = ((Assembly.GetExecutingAssembly()).GetTypes().Where(candidateType => candidateType.IsSubclassOf(typeof(OperationExecutorBase)) && candidateType.IsDefined(typeof(OperationExecutorAttribute), false)));
             foreach (Type type in types)
             {
                 // A type may carry several attributes and gets a separate executor instance per
