@@ -117,8 +117,7 @@ namespace Lantevan.WinNcc.Directories.DataFormation
 
         private List<IntegerPair> GetCoordinatorsForXnw(IEntityRepository repository)
         {
-            var result = repository.ExecuteStoreQuery<IntegerPair>("Ncc.usp_GetCoordinatorsForXnw").ToList();
-            return result;
+            return repository.ExecuteStoreQuery<IntegerPair>("Ncc.usp_GetCoordinatorsForXnw").ToList();
         }
 
         /// <summary>
