@@ -66,8 +66,7 @@ namespace Lantevan.WinNcc.Journals
             // Uses the first XML column of the audit source; if none exists the pair is default
             // and its key is null.
             var xmlColumn = source.Columns.FirstOrDefault(column => column.Value == SqlDbType.Xml);
-            AuditJournalQueryProcessor processor = new AuditJournalQueryProcessor(source, new XmlPropertyProcessor(xmlColumn.Key), connection);
-            return processor;
+            return new AuditJournalQueryProcessor(source, new XmlPropertyProcessor(xmlColumn.Key), connection);
         }
         private IEnumerable<JournalRowDto> GetMetadataDictionary(IEnumerable<IDictionary<string, object>> records)
         {

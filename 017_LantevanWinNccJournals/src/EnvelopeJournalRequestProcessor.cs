@@ -106,8 +106,7 @@ namespace Lantevan.WinNcc.Journals
             IJournalSource journalSource = JournalSources.EnvelopeJournalSource;
             // If no Xml column exists, FirstOrDefault returns a default pair and Key is null.
             var xmlColumn = journalSource.Columns.FirstOrDefault(item => item.Value == SqlDbType.Xml);
-            var journalQueryProcessor = new JournalQueryProcessor(journalSource, new XmlPropertyProcessor(xmlColumn.Key), this.connection);
-            return journalQueryProcessor;
+            return new JournalQueryProcessor(journalSource, new XmlPropertyProcessor(xmlColumn.Key), this.connection);
         }
 
         /// <summary>

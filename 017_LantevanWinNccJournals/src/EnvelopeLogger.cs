@@ -187,8 +187,7 @@ namespace Lantevan.WinNcc.Journals
         /// </returns>
         private EnvelopeRecord GetEnvelopeRecord(string envelopeName)
         {
-            EnvelopeRecord envelopeRecord = this.repository.GetEnvelopeRecordByTransportName(envelopeName);
-            return envelopeRecord;
+            return this.repository.GetEnvelopeRecordByTransportName(envelopeName);
         }
 
         /// <summary>

@@ -121,8 +121,7 @@ namespace Lantevan.WinNcc.Journals
 
             this.GenerateQueryStringAndParamteresList(queryString, parameters);
 
-            var result = this.ExecuteQuery(queryString, parameters);
-            return result;
+            return this.ExecuteQuery(queryString, parameters);
         }
 
         /// <summary>

@@ -141,8 +141,7 @@ namespace Lantevan.WinNcc.Journals.AuditLogging
             // A fresh entity repository is resolved per call and disposed once records are built.
             using (IEntityRepository repository = ServiceLocator.Current.Resolve<IEntityRepository>())
             {
-                List<AuditActionData> result = manager.GetActionRecord(sourceId, sourceType, sessionId, events, repository);
-                return result;
+                return manager.GetActionRecord(sourceId, sourceType, sessionId, events, repository);
             }
         }
         private bool IsEventGroupContainsEventType(AuditEventGroup auditEventGroup, AuditEventType eventType)
