@@ -154,8 +154,7 @@ namespace Lantevan.WinNcc.Workflow
 
                 // Only the first four bytes of the SHA-256 digest are used, read as a 32-bit
                 // integer in machine byte order.
-                var result = BitConverter.ToInt32(value, 0);
-                return result;
+                return BitConverter.ToInt32(value, 0);
             }
         }
 

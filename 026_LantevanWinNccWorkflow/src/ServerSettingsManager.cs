@@ -140,8 +140,7 @@ namespace Lantevan.WinNcc.Workflow
 		private static DataContractSerializer GetSerializer(SettingsType settingsType)
 		{
 			// A settingsType with no registered type throws KeyNotFoundException.
-			var result = new DataContractSerializer(SettingsTypes[settingsType]);
-			return result;
+			return new DataContractSerializer(SettingsTypes[settingsType]);
 		}
 
 		#endregion

@@ -38,8 +38,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment
 				                  TargetType = DomainModel.Workstation
 			                  };
 			queryObject.Filters.AddProperty("Network", ownNetwork.Id);
-			IEnumerable<Workstation> result = repository.GetEntityObjectsByQuery<Workstation>(queryObject);
-			return result;
+			return repository.GetEntityObjectsByQuery<Workstation>(queryObject);
 		}
 		internal static IEnumerable<Workstation> GetDetachedWorkstationsForOwnNetwork()
 		{

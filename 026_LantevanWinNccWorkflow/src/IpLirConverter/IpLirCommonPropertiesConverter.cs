@@ -76,13 +76,11 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
             // IPID records are handled one by one in input order, so with several IPID records
             // each one sets the coordinator again and the last one that resolves to a coordinator
             // is what remains.
-            foreach (var s in stringsToParse)
+            foreach (var record in stringsToParse)
             {
-                var str = s;
-
-                if (Regex.IsMatch(str, @"^IPID=", RegexOptions.IgnoreCase))
+                if (Regex.IsMatch(record, @"^IPID=", RegexOptions.IgnoreCase))
                 {
-                    ProcessIPIDString(node, str, repository);
+                    ProcessIPIDString(node, record, repository);
                 }
             }
         }
