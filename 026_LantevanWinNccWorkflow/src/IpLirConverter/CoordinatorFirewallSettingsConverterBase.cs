@@ -377,9 +377,9 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
 			// A missing port and "OUT" both give 55777; FIX is matched but not used in this
 			// branch.
 			var portNumber = (String.IsNullOrWhiteSpace(port)
-				? 55777
+				? CoordinatorFirewallSettings.DefaultPort
 				: String.Equals(port, "OUT", StringComparison.OrdinalIgnoreCase)
-					? 55777
+					? CoordinatorFirewallSettings.DefaultPort
 					: uint.Parse(port));
 			// The external address is added to the node's own addresses unless it is already
 			// there.
