@@ -151,12 +151,12 @@ namespace Lantevan.WinNcc.Directories
 			TransactionScopeDecorator transactionScopeDecorator = new TransactionScopeDecorator(TransactionScopeOption.RequiresNew, transactionOptions);
 			try
 			{
-				int num;
+				int coordinatorsCount;
 				using (IEntityRepository entityRepository = new EntityRepository(new UnitOfWork()))
 				{
 					// The coordinator list is queried only when the count is above zero.
-					num = entityRepository.GetCoordinatorsCountForNodeList(nodeIds);
-					if (num > 0)
+					coordinatorsCount = entityRepository.GetCoordinatorsCountForNodeList(nodeIds);
+					if (coordinatorsCount > 0)
 						coordinatorsId = entityRepository.GetCoordinatorsByIdList(nodeIds).Select(i => i.Id).ToList();
 					transactionScopeDecorator.Complete();
 				}

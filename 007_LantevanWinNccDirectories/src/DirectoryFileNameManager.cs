@@ -8,25 +8,25 @@ namespace Lantevan.WinNcc.Directories
 		public string GetDirectoryFileName(NetworkNode node, DictionaryType dictionaryType)
 		{
 			// Four-digit upper-case hex of the inner id, e.g. 26 gives "001A".
-			string s = string.Format("{0:X4}", node.InnerNetworkIdentifier);
+			string innerIdHex = string.Format("{0:X4}", node.InnerNetworkIdentifier);
 			switch (dictionaryType)
 			{
 				case DictionaryType.Dns:
 					return string.Format("Dns.txt");
 				case DictionaryType.Apn:
-					return string.Format("apn{0}.txt", s);
+					return string.Format("apn{0}.txt", innerIdHex);
 				case DictionaryType.Apu:
-					return string.Format("apu{0}.txt", s);
+					return string.Format("apu{0}.txt", innerIdHex);
 				case DictionaryType.Apa:
-					return string.Format("apa{0}.txt", s);
+					return string.Format("apa{0}.txt", innerIdHex);
 				case DictionaryType.Apc:
-					return string.Format("apc{0}.txt", s);
+					return string.Format("apc{0}.txt", innerIdHex);
 				case DictionaryType.Apl:
-					return string.Format("apl{0}.txt", s);
+					return string.Format("apl{0}.txt", innerIdHex);
 				case DictionaryType.Aps:
-					return string.Format("aps{0}.txt", s);
+					return string.Format("aps{0}.txt", innerIdHex);
 				case DictionaryType.Api:
-					return string.Format("api{0}.txt", s);
+					return string.Format("api{0}.txt", innerIdHex);
 				// Coordinators are named by their decimal number inside the network, other nodes
 				// by four-digit hex of the inner id.
 				case DictionaryType.NodeMap:
@@ -50,7 +50,7 @@ namespace Lantevan.WinNcc.Directories
 					}
 					return string.Format("NODE{0:X4}.tun", node.InnerNetworkIdentifier);
 				case DictionaryType.ApnCrg:
-					return string.Format("apn{0}.crg", s);
+					return string.Format("apn{0}.crg", innerIdHex);
 				case DictionaryType.ExtNet:
 					return "EXTNET.DOC";
 				case DictionaryType.IplirAddr:
