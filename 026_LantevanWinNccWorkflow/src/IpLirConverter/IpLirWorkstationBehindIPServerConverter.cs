@@ -133,8 +133,8 @@ namespace Lantevan.WinNcc.Workflow.IpLirConverter
                     {
                         // Relies on the factory returning DynamicNATSettings for
                         // FirewallType.DynamicNAT.
-                        var set = settings as DynamicNATSettings;
-                        set.RedirectTrafficThroughIPServer = true;
+                        var dynamicNatSettings = settings as DynamicNATSettings;
+                        dynamicNatSettings.RedirectTrafficThroughIPServer = true;
                     }
                 }
             }
