@@ -11,7 +11,7 @@
 -- ==================== helpers ====================
 
 -- Ids of the nodes linked with a node (either direction of ncc.networknode_networknode).
-create or replace function ncc.p16_linkednodes(nodeid integer)
+create or replace function ncc.fn_linkednodes(nodeid integer)
 returns table (id integer) language plpgsql stable as $$
 begin
     return query
@@ -21,7 +21,7 @@ begin
 end $$;
 
 -- Are two nodes linked?
-create or replace function ncc.p16_nodeslinked(node1 integer, node2 integer)
+create or replace function ncc.fn_nodeslinked(node1 integer, node2 integer)
 returns boolean language plpgsql stable as $$
 begin
     return exists (select 1 from ncc.networknode_networknode l
@@ -30,7 +30,7 @@ begin
 end $$;
 
 -- Codes of a ';'-separated list ("3;7;12"); an empty or null string gives no codes.
-create or replace function ncc.p16_splitints(list text)
+create or replace function ncc.fn_splitints(list text)
 returns table (id integer) language plpgsql immutable as $$
 begin
     return query
@@ -46,7 +46,7 @@ returns table ("ID" integer) language plpgsql stable as $$
 begin
     return query
     select ln.id
-    from ncc.p16_linkednodes(nodeid) ln
+    from ncc.fn_linkednodes(nodeid) ln
     join ncc.networkobject nobj on nobj.id = ln.id
     where nobj.networkid = trustednetworkid and ln.id <> nodeid;
 end $$;
@@ -112,7 +112,7 @@ returns table ("ID" integer) language plpgsql stable as $$
 begin
     return query
     select nn.id
-    from ncc.p16_linkednodes(networknodeid) ln
+    from ncc.fn_linkednodes(networknodeid) ln
     join ncc.networknode nn on nn.id = ln.id
     join ncc.networkobject nobj on nobj.id = nn.id
     join ncc.network n on n.id = nobj.networkid
@@ -127,7 +127,7 @@ returns table ("ID" integer) language plpgsql stable as $$
 begin
     return query
     select nn.id
-    from (select ln.id from ncc.p16_linkednodes(networknodeid) ln union select networknodeid) ids
+    from (select ln.id from ncc.fn_linkednodes(networknodeid) ln union select networknodeid) ids
     join ncc.networknode nn on nn.id = ids.id
     join ncc.networkobject nobj on nobj.id = nn.id
     join ncc.network n on n.id = nobj.networkid
@@ -297,13 +297,13 @@ begin
     from ncc.coordinator c
     join ncc.networkobject co on co.id = c.id
     join ncc.network cn on cn.id = co.networkid and cn.isownnetwork
-    join ncc.p16_linkednodes(c.id) ln on true
+    join ncc.fn_linkednodes(c.id) ln on true
     join ncc.workstation w on w.id = ln.id
     join ncc.networkobject wo on wo.id = w.id
     join ncc.network wn on wn.id = wo.networkid and not wn.isownnetwork
     join ncc.gateway g on g.networkid = wn.id
     where g.owngatecoordinatorid is not null and g.owngatecoordinatorid <> c.id
-      and not ncc.p16_nodeslinked(c.id, g.owngatecoordinatorid);
+      and not ncc.fn_nodeslinked(c.id, g.owngatecoordinatorid);
 end $$;
 
 -- Own workstation linked with a node of a trusted network whose coordinator is not linked with the own gate
@@ -316,13 +316,13 @@ begin
     from ncc.workstation w
     join ncc.networkobject wo on wo.id = w.id
     join ncc.network wn on wn.id = wo.networkid and wn.isownnetwork
-    join ncc.p16_linkednodes(w.id) ln on true
+    join ncc.fn_linkednodes(w.id) ln on true
     join ncc.networkobject tobj on tobj.id = ln.id
     join ncc.network tn on tn.id = tobj.networkid and not tn.isownnetwork
     join ncc.gateway g on g.networkid = tn.id
     where w.coordinatorid is not null and g.owngatecoordinatorid is not null
       and g.owngatecoordinatorid <> w.coordinatorid
-      and not ncc.p16_nodeslinked(w.coordinatorid, g.owngatecoordinatorid);
+      and not ncc.fn_nodeslinked(w.coordinatorid, g.owngatecoordinatorid);
 end $$;
 
 -- A workstation linked with a coordinator other than its own, its own coordinator not linked with that one
@@ -333,10 +333,10 @@ begin
     return query
     select distinct least(w.coordinatorid, c.id), greatest(w.coordinatorid, c.id)
     from ncc.workstation w
-    join ncc.p16_linkednodes(w.id) ln on true
+    join ncc.fn_linkednodes(w.id) ln on true
     join ncc.coordinator c on c.id = ln.id
     where w.coordinatorid is not null and c.id <> w.coordinatorid
-      and not ncc.p16_nodeslinked(w.coordinatorid, c.id);
+      and not ncc.fn_nodeslinked(w.coordinatorid, c.id);
 end $$;
 
 -- Two linked workstations on different coordinators that are not linked with each other (conflict 24).
@@ -349,7 +349,7 @@ begin
     join ncc.workstation w1 on w1.id = l.networknode1id
     join ncc.workstation w2 on w2.id = l.networknode2id
     where w1.coordinatorid is not null and w2.coordinatorid is not null and w1.coordinatorid <> w2.coordinatorid
-      and not ncc.p16_nodeslinked(w1.coordinatorid, w2.coordinatorid);
+      and not ncc.fn_nodeslinked(w1.coordinatorid, w2.coordinatorid);
 end $$;
 
 -- One page of the users of the given networks (all when the list is empty) not linked with the user, the user
@@ -535,7 +535,7 @@ begin
     join ncc.networkobject nobj on nobj.id = u.id
     where exists (select 1 from ncc.collective c
                   where c.linkablenetworkobjectid = u.id
-                    and c.networknodeid in (select s.id from ncc.p16_splitints(networknodesid) s))
+                    and c.networknodeid in (select s.id from ncc.fn_splitints(networknodesid) s))
     order by u.id;
 end $$;
 
@@ -620,7 +620,7 @@ begin
     join ncc.user u on u.id = c.linkablenetworkobjectid
     group by c.linkablenetworkobjectid
     having count(*) = 1
-       and bool_and(c.networknodeid in (select s.id from ncc.p16_splitints(networknodesid) s))
+       and bool_and(c.networknodeid in (select s.id from ncc.fn_splitints(networknodesid) s))
     order by 1;
 end $$;
 
@@ -656,7 +656,7 @@ begin
     join ncc.linkablenetworkobject lo on lo.id = w.id
     join ncc.networkobject nobj on nobj.id = w.id
     where nobj.networkid = firstnetworkid
-      and exists (select 1 from ncc.p16_linkednodes(w.id) ln
+      and exists (select 1 from ncc.fn_linkednodes(w.id) ln
                   join ncc.networkobject o on o.id = ln.id
                   where o.networkid = secondnetworkid)
     order by nn.id;
@@ -777,10 +777,10 @@ end $$;
 -- GetNetworkNodesForSoftwareUpdateByStoredProcedure). taskCodeString: ';'-separated task codes, empty for no
 -- task filter (every node of the kind). isRegistered: the node holds a listed task (consideralltasks: all of
 -- them); not isRegistered: it holds none of them (consideralltasks: not all of them).
-create or replace function ncc.p16_nodesinappliedtasklist(taskcodestring text, isregistered boolean, consideralltasks boolean)
+create or replace function ncc.fn_nodesinappliedtasklist(taskcodestring text, isregistered boolean, consideralltasks boolean)
 returns table (id integer) language plpgsql stable as $$
 declare
-    codes integer[] := array(select s.id from ncc.p16_splitints(taskcodestring) s);
+    codes integer[] := array(select s.id from ncc.fn_splitints(taskcodestring) s);
 begin
     return query
     select nn.id
@@ -813,7 +813,7 @@ language plpgsql stable as $$
 begin
     return query
     select * from ncc.usp_getcoordinatordtobyidlist(
-        array(select l.id from ncc.p16_nodesinappliedtasklist(taskcodestring, isregistered, consideralltasks) l));
+        array(select l.id from ncc.fn_nodesinappliedtasklist(taskcodestring, isregistered, consideralltasks) l));
 end $$;
 
 create or replace function ncc.usp_getendpointsinappliedtasklist(
@@ -830,7 +830,7 @@ language plpgsql stable as $$
 begin
     return query
     select * from ncc.usp_getendpointdtobyidlist(
-        array(select l.id from ncc.p16_nodesinappliedtasklist(taskcodestring, isregistered, consideralltasks) l));
+        array(select l.id from ncc.fn_nodesinappliedtasklist(taskcodestring, isregistered, consideralltasks) l));
 end $$;
 
 create or replace function ncc.usp_getworkstationsinappliedtasklist(
@@ -847,5 +847,5 @@ language plpgsql stable as $$
 begin
     return query
     select * from ncc.usp_getworkstationdtobyidlist(
-        array(select l.id from ncc.p16_nodesinappliedtasklist(taskcodestring, isregistered, consideralltasks) l));
+        array(select l.id from ncc.fn_nodesinappliedtasklist(taskcodestring, isregistered, consideralltasks) l));
 end $$;
