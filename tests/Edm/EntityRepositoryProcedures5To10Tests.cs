@@ -18,8 +18,9 @@ namespace Lantevan.WinNcc.Tests.Edm
     using Xunit;
 
     /// <summary>
-    /// The procedures and SQL of EntityRepository.5 to .10 and NetworkStatisticsRepository on the database
-    /// (connection string WinNccContext of the tests' App.config), on rows these tests make (ids 960000..969999,
+    /// The procedures and SQL of EntityRepository.NetworkNodes, .NodesWithTasksNetworks, .NotLinkedOwnSimpleDtos,
+    /// .TemplatesUserLinks, .UsersWorkstationsChecks and .ChecksSavesQueryHelpers and NetworkStatisticsRepository on the
+    /// database (connection string WinNccContext of the tests' App.config), on rows these tests make (ids 960000..969999,
     /// an own network 96001 and a trusted network 96002) and remove at the end.
     /// </summary>
     public sealed class EntityRepositoryProcedures5To10Tests : IClassFixture<EntityRepositoryProcedures5To10Tests.Rows>

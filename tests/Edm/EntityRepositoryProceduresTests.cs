@@ -17,8 +17,9 @@ namespace Lantevan.WinNcc.Tests.Edm
     using Xunit;
 
     /// <summary>
-    /// The procedures that EntityRepository.cs, .2, .3 and .4 call, through EntityRepository on the database
-    /// (tests/App.config's WinNccContext). Each test makes its rows in a transaction that is rolled back.
+    /// The procedures that EntityRepository.cs, .AmountsAppliedTasksCoordinators, .DefaultNamesDnsEntities and
+    /// .LinksExportsNetworkGroups call, through EntityRepository on the database (tests/App.config's WinNccContext).
+    /// Each test makes its rows in a transaction that is rolled back.
     /// </summary>
     public class EntityRepositoryProceduresTests : IDisposable
     {

@@ -108,8 +108,8 @@ namespace Lantevan.WinNcc.Tests.Edm
                 var link = new UsersLink(user2, user1, repository, LinkStatus.EnabledInTrustedNetwork);
                 var userDivisionLink = new UserDivisionLink(LinkStatus.DisabledInTrustedNetwork, user1, division);
                 var userDivisionRegistration = new UserDivisionRegistration(true, user2, division);
-                // CollectiveFactory also recalculates key information through EntityRepository.5's procedures; the
-                // collective alone is made with its own constructor.
+                // CollectiveFactory also recalculates key information through the procedures of
+                // EntityRepository.NetworkNodes; the collective alone is made with its own constructor.
                 var divisionOnNode = (Collective)Activator.CreateInstance(
                     typeof(Collective), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { division, repository.GetById<Coordinator>(b), false }, null);
                 repository.Add(link);

@@ -14,7 +14,8 @@ namespace Lantevan.WinNcc.Tests.Edm
 
     /// <summary>
     /// The procedures of UserRepository, NetworkNodeRepository, NetworkGroupRepository, DivisionRepository,
-    /// TemplateRepository, EntityRepository.11 and JournalRepository, through those classes, on rows the tests make.
+    /// TemplateRepository, EntityRepository.VersionsAndHelpers and JournalRepository, through those classes, on rows the
+    /// tests make.
     /// </summary>
     public class RepositoryProceduresTests : IDisposable
     {

@@ -992,7 +992,7 @@ create table import.appparam (app_id varchar, node_id varchar, param1 varchar, p
 create table import.serverclient (id_srv varchar, id_clnt varchar, app_id varchar);
 
 -- ==================== table types ====================
--- [Ncc].[IntArray] is a plain int[] parameter. [Ncc].[RoleLicenseInfo] (EntityRepository.10.cs):
+-- [Ncc].[IntArray] is a plain int[] parameter. [Ncc].[RoleLicenseInfo] (EntityRepository.ChecksSavesQueryHelpers.cs):
 create type ncc.roleLicenseInfo as (
     code integer,
     maxinstallations integer,
@@ -1003,7 +1003,7 @@ create type ncc.roleLicenseInfo as (
 );
 
 -- ==================== views ====================
--- Nodes whose firewall settings use a coordinator (EntityRepository.4.cs
+-- Nodes whose firewall settings use a coordinator (EntityRepository.LinksExportsNetworkGroups.cs
 -- GetIdOfNetworkNodesWichUseNodeInFirewallSettings). The used coordinators are the settings' UsedNodes
 -- (ncc.networknode_firewallsettings); the input-connection coordinator of a client is its CoordinatorID.
 create view ncc.vw_nodefirewallsettings as
@@ -1024,7 +1024,8 @@ from (
 ) s
 left join ncc.networknode_firewallsettings nf on nf.firewallsettingsid = s.firewallsettingsid;
 
--- Users of a network registered on at least one node (EntityRepository.3.cs reads UsersCount as a long).
+-- Users of a network registered on at least one node (EntityRepository.DefaultNamesDnsEntities.cs reads UsersCount as
+-- a long).
 create view ncc.vw_countofregistredusersfornetwork as
 select nobj.networkid, count(distinct u.id) as userscount
 from ncc.user u

@@ -1,7 +1,7 @@
--- Stored procedures, group 1 of 5 (issue 14), as PL/pgSQL functions:
+-- Stored procedures, as PL/pgSQL functions:
 --   1. the statements of the NHibernate maps (usp_*_Create/_Update/_Delete/_Delete2);
 --   2. the procedures of UserRepository, NHibernate/Repositories/NetworkNodeRepository,
---      NetworkGroupRepository, DivisionRepository, TemplateRepository, EntityRepository.11.cs and
+--      NetworkGroupRepository, DivisionRepository, TemplateRepository, EntityRepository.VersionsAndHelpers.cs and
 --      JournalRepository (009).
 -- Map statements: NHibernate passes the mapped properties in the order the entity class declares them
 -- (checked in the statements NHibernate sends), then the key, then (update) the old ChangeStamp; each map
@@ -48,8 +48,8 @@ begin
 end $$;
 
 -- NetworkNodesLinkMap: FirstNetworkNode (p0), LinkStatus (p1), SecondNetworkNode (p2),
--- TechnicalLinkReasons = Linkflags (p3); key (p4); old ChangeStamp (p5). EntityRepository.10 also calls
--- the create by name (@NetworkNode1ID, @NetworkNode2ID, @LinkStatusId, @LinkFlags, @Id).
+-- TechnicalLinkReasons = Linkflags (p3); key (p4); old ChangeStamp (p5). EntityRepository.ChecksSavesQueryHelpers
+-- also calls the create by name (@NetworkNode1ID, @NetworkNode2ID, @LinkStatusId, @LinkFlags, @Id).
 create or replace function ncc.usp_networknode_networknode_create(networknode1id integer, networknode2id integer, linkstatusid integer, linkflags integer, id integer)
 returns integer language plpgsql as $$
 declare n integer;
@@ -86,8 +86,8 @@ begin
 end $$;
 
 -- UsersLinkMap: FirstLinkedUser = User1ID (p0), SecondLinkedUser = User2ID (p1), linkStatusId (p2);
--- key (p3); old ChangeStamp (p4). EntityRepository.10 calls the create by name (@user1ID, @user2ID,
--- @LinkStatusID, @id).
+-- key (p3); old ChangeStamp (p4). EntityRepository.ChecksSavesQueryHelpers calls the create by name (@user1ID,
+-- @user2ID, @LinkStatusID, @id).
 create or replace function ncc.usp_user_user_link_create(user1id integer, user2id integer, linkstatusid integer, id integer)
 returns integer language plpgsql as $$
 declare n integer;

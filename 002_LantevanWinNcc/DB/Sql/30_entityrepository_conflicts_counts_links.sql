@@ -1,6 +1,7 @@
 -- Stored procedures (PostgreSQL stands in for SQL Server) called by 009_LantevanWinNccEdm/src/EntityRepository.cs,
--- EntityRepository.2.cs, .3.cs and .4.cs: conflict checks, default names, link and collective queries, applied-task
--- groups, counts, key information, name masks and the import link queries.
+-- EntityRepository.AmountsAppliedTasksCoordinators.cs, .DefaultNamesDnsEntities.cs and .LinksExportsNetworkGroups.cs:
+-- conflict checks, default names, link and collective queries, applied-task groups, counts, key information, name
+-- masks and the import link queries.
 -- Names and parameter names are the callers'; result columns are named (quoted) where the callers read them by name.
 -- Bodies are worked out from the callers, their comments and the domain; columns are always qualified, so the bare
 -- names in the bodies are the parameters.
@@ -8,7 +9,8 @@
 -- SQL Server's procedure gave no result set, and NHibernate reads a void column as an error.
 
 -- ============================================================================================================
--- Conflicts (EntityRepository.cs, .2, .3). Conflict types are ConflictTypeNumber (004); Ncc.ConflictType.ID = number.
+-- Conflicts (EntityRepository.cs, .AmountsAppliedTasksCoordinators, .DefaultNamesDnsEntities). Conflict types are
+-- ConflictTypeNumber (004); Ncc.ConflictType.ID = number.
 -- ============================================================================================================
 
 -- Clears every conflict before a check (ConflictManager.Check).
@@ -294,7 +296,8 @@ begin
 end $$;
 
 -- ============================================================================================================
--- Counts between two networks (EntityRepository.2.cs, .3.cs). Links are counted in both directions.
+-- Counts between two networks (EntityRepository.AmountsAppliedTasksCoordinators.cs, .DefaultNamesDnsEntities.cs).
+-- Links are counted in both directions.
 -- ============================================================================================================
 
 create or replace function ncc.usp_getamountofcoordinatorlinkswithcoordinatorsinothernetwork(firstnetworkid integer, secondnetworkid integer)
@@ -411,7 +414,7 @@ begin
 end $$;
 
 -- ============================================================================================================
--- Applied tasks (EntityRepository.2.cs, .3.cs)
+-- Applied tasks (EntityRepository.AmountsAppliedTasksCoordinators.cs, .DefaultNamesDnsEntities.cs)
 -- ============================================================================================================
 
 -- The groups (ncc.appliedtaskgroup_appliedtask, 01_schema.sql) that hold the role code. (usp_GetAppliedTaskCodesByGroupId,
@@ -488,7 +491,7 @@ begin
 end $$;
 
 -- ============================================================================================================
--- Collectives and links (EntityRepository.2.cs, .4.cs)
+-- Collectives and links (EntityRepository.AmountsAppliedTasksCoordinators.cs, .LinksExportsNetworkGroups.cs)
 -- ============================================================================================================
 
 -- When a user leaves a division: the user's collectives on the nodes where the division is registered.
@@ -597,8 +600,8 @@ begin
 end $$;
 
 -- ============================================================================================================
--- Default names (EntityRepository.3.cs): the next serial number after DefaultName + NameSeparator + n in the own
--- network (1 when there is none).
+-- Default names (EntityRepository.DefaultNamesDnsEntities.cs): the next serial number after DefaultName + NameSeparator
+-- + n in the own network (1 when there is none).
 -- ============================================================================================================
 
 create or replace function ncc.usp_getdefaultnamefornetworknode(defaultname varchar, nameseparator varchar default '')
@@ -656,7 +659,7 @@ begin
 end $$;
 
 -- ============================================================================================================
--- Numbers (EntityRepository.4.cs)
+-- Numbers (EntityRepository.LinksExportsNetworkGroups.cs)
 -- ============================================================================================================
 
 -- Largest number n among node names Prefix + n + Postfix (0 when none). The caller escapes % as [%] (SQL Server's
@@ -689,8 +692,9 @@ begin
 end $$;
 
 -- ============================================================================================================
--- Import (EntityRepository.4.cs): links between own objects and objects of the trusted network, whose link status is
--- set after an import. Columns by position: ID, first id, second id, UpdateDateTime, status, [Linkflags,] ChangeStamp.
+-- Import (EntityRepository.LinksExportsNetworkGroups.cs): links between own objects and objects of the trusted network,
+-- whose link status is set after an import. Columns by position: ID, first id, second id, UpdateDateTime, status,
+-- [Linkflags,] ChangeStamp.
 -- ============================================================================================================
 
 create or replace function import.usp_getuserslinktosetlinkstatuses(trustednetworkid integer)

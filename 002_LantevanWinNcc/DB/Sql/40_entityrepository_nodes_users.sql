@@ -1,5 +1,7 @@
--- Stored procedures of EntityRepository.5.cs .. EntityRepository.10.cs (and usp_GetWorkstationsInAppliedTaskList of
--- EntityRepository.11.cs, the sibling of the coordinator/endpoint lists of .10), as PL/pgSQL functions for
+-- Stored procedures of EntityRepository.NetworkNodes.cs, .NodesWithTasksNetworks.cs, .NotLinkedOwnSimpleDtos.cs,
+-- .TemplatesUserLinks.cs, .UsersWorkstationsChecks.cs and .ChecksSavesQueryHelpers.cs (and
+-- usp_GetWorkstationsInAppliedTaskList of EntityRepository.VersionsAndHelpers.cs, the sibling of the
+-- coordinator/endpoint lists of .ChecksSavesQueryHelpers.cs), as PL/pgSQL functions for
 -- PostgreSQL (SQL Server's replacement here). Names and parameter names are the callers'; result columns are quoted
 -- in the case the callers read them. Bodies are worked out from the callers, their comments and the domain.
 -- Conventions used below:
@@ -37,7 +39,7 @@ begin
     select distinct s::integer from unnest(string_to_array(coalesce(list, ''), ';')) s where btrim(s) <> '';
 end $$;
 
--- ==================== EntityRepository.5.cs ====================
+-- ==================== EntityRepository.NetworkNodes.cs ====================
 
 -- Nodes of the trusted network linked with the given node (Network.RemoveTrustedNetworkNodeLinks).
 create or replace function ncc.usp_getnetworknodelinkswithnetworknodesintrustednetwork(
@@ -185,7 +187,7 @@ begin
                       where c.networknodeid = ids.id and c.linkablenetworkobjectid = any(usersid));
 end $$;
 
--- ==================== EntityRepository.6.cs ====================
+-- ==================== EntityRepository.NodesWithTasksNetworks.cs ====================
 
 -- Nodes exported to the trusted network on which the user is registered and no other user registered on
 -- the node is exported to that network (Network.RemoveExportedUser removes them from the export).
@@ -258,7 +260,7 @@ begin
     order by l.id;
 end $$;
 
--- ==================== EntityRepository.7.cs ====================
+-- ==================== EntityRepository.NotLinkedOwnSimpleDtos.cs ====================
 
 -- Links between the nodes of two network groups made for the groups' link (reason NetworkGroup, 256),
 -- removed with it. (The caller passes the second group's id as targetNetworkNodeId.)
@@ -494,7 +496,7 @@ begin
     order by u.id;
 end $$;
 
--- ==================== EntityRepository.8.cs ====================
+-- ==================== EntityRepository.TemplatesUserLinks.cs ====================
 
 -- Users linked with the template user (either direction) that the user is to be linked with as well: not the
 -- user itself, not yet linked with the user, and the template link neither NotSet (5) nor DisabledInOwnNetwork
@@ -583,7 +585,7 @@ begin
     order by u.id;
 end $$;
 
--- ==================== EntityRepository.9.cs ====================
+-- ==================== EntityRepository.UsersWorkstationsChecks.cs ====================
 
 -- The user's links with users of the trusted network, read by position: User1ID, User2ID, LinkStatusID,
 -- UpdateDateTime, ID, ChangeStamp.
@@ -705,7 +707,7 @@ begin
                      and t.code in (select * from ncc.usp_getappliedtaskcodesbygroupid($2)));
 end $$;
 
--- ==================== EntityRepository.10.cs ====================
+-- ==================== EntityRepository.ChecksSavesQueryHelpers.cs ====================
 
 -- Coordinators on which the user is the last (only) registered user.
 create or replace function ncc.usp_isuserlastoncoordinator(userid integer)
@@ -773,7 +775,7 @@ begin
              where d.name = $1 and o.networkid = $2 and d.id <> $3))::integer;
 end $$;
 
--- Nodes of the own network for a software update, by the tasks they hold (EntityRepository.11
+-- Nodes of the own network for a software update, by the tasks they hold (EntityRepository.VersionsAndHelpers
 -- GetNetworkNodesForSoftwareUpdateByStoredProcedure). taskCodeString: ';'-separated task codes, empty for no
 -- task filter (every node of the kind). isRegistered: the node holds a listed task (consideralltasks: all of
 -- them); not isRegistered: it holds none of them (consideralltasks: not all of them).
