@@ -23,7 +23,7 @@ namespace Lantevan.WinNcc.Tests.Edm
     /// database (connection string WinNccContext of the tests' App.config), on rows these tests make (ids 960000..969999,
     /// an own network 96001 and a trusted network 96002) and remove at the end.
     /// </summary>
-    public sealed class EntityRepositoryProcedures5To10Tests : IClassFixture<EntityRepositoryProcedures5To10Tests.Rows>
+    public sealed class EntityRepositoryNodeAndUserProceduresTests : IClassFixture<EntityRepositoryNodeAndUserProceduresTests.Rows>
     {
         // Own network: coordinators C1 (number 1), C2 (number 2); workstations W1 on C1 (1/1), W2 on C2 (2/1);
         // endpoint E1 on C1 (1/2); users U1 Alice (on W1), U2 Bob (on W2 and C1); division D1.
@@ -33,7 +33,7 @@ namespace Lantevan.WinNcc.Tests.Edm
 
         private readonly Rows rows;
 
-        public EntityRepositoryProcedures5To10Tests(Rows rows)
+        public EntityRepositoryNodeAndUserProceduresTests(Rows rows)
         {
             this.rows = rows;
         }
