@@ -32,32 +32,32 @@ namespace Lantevan.WinNcc.Tests.Directories
             ServiceLocator.Current.RegisterType<SqlConnection>(new InjectionConstructor(ConnectionString));
             Remove();
             Exec(
-                "insert into ncc.network (id, isownnetwork, exportversion, name, number, softwaretype) values (880001, true, 0, 'p18', 7701, 'Win')",
+                "insert into ncc.network (id, isownnetwork, exportversion, name, number, softwaretype) values (880001, true, 0, 'dir', 7701, 'Win')",
                 "insert into ncc.networkobject (id, networkid) values (880101, 880001), (880102, 880001), (880103, 880001), (880201, 880001), (880202, 880001)",
                 "insert into ncc.linkablenetworkobject (id, collectivetypeidentifier) values (880101, 1), (880102, 2), (880103, 3), (880201, 17), (880202, 18)",
                 "insert into ncc.networknode (id, innernetworkidentifier, dictionarystatus, distributivestatus, ison, keysetstatus, laststatechange, name, "
                 + "summarykeyinfostateid, dnsresolvingid, previousdictionarystatus, usedns, usemftp, usesmtp, caupdatestatus, mftpaddress) values "
-                + "(880101, 257, 0, 0, true, 0, now(), 'P18 C1', 0, 0, 0, false, false, false, 0, null), "
-                + "(880102, 258, 0, 0, true, 0, now(), 'P18 W1', 0, 0, 0, false, true, false, 0, '10.9.9.9'), "
-                + "(880103, 259, 0, 0, true, 0, now(), 'P18 C2', 0, 0, 0, false, false, false, 0, null)",
+                + "(880101, 257, 0, 0, true, 0, now(), 'Dir C1', 0, 0, 0, false, false, false, 0, null), "
+                + "(880102, 258, 0, 0, true, 0, now(), 'Dir W1', 0, 0, 0, false, true, false, 0, '10.9.9.9'), "
+                + "(880103, 259, 0, 0, true, 0, now(), 'Dir C2', 0, 0, 0, false, false, false, 0, null)",
                 "insert into ncc.coordinator (id, numberinsidenetwork, tunnelscount) values (880101, 1, 4), (880103, 2, 0)",
                 "insert into ncc.workstation (id, coordinatorid, coordinatornumber, numberoncoordinator) values (880102, 880101, 1, 2)",
                 "insert into ncc.user (id, registrationpointadministratorauthority, innernetworkidentifier, issuecertificate, keydiskstatusid, name) values "
-                + "(880201, false, 513, false, 0, 'P18 User'), (880202, false, 514, false, 0, 'P18 Peer')",
+                + "(880201, false, 513, false, 0, 'Dir User'), (880202, false, 514, false, 0, 'Dir Peer')",
                 "insert into ncc.collective (id, networknodeid, ison, linkablenetworkobjectid) values (880401, 880102, true, 880201), (880402, 880101, false, 880202)",
                 "insert into ncc.usermaincollective (userid, collectiveid) values (880201, 880401)",
                 "insert into ncc.user_user_link (id, user1id, user2id) values (880501, 880201, 880202)",
-                "insert into ncc.useralias (id, name, userid) values (880601, 'p18alias', 880201)",
+                "insert into ncc.useralias (id, name, userid) values (880601, 'diralias', 880201)",
                 "insert into ncc.networknode_networknode (id, networknode1id, networknode2id, linkflags) values (880301, 880101, 880102, 0), (880302, 880101, 880103, 0)",
                 "insert into ncc.interserverchannel (coordinator1id, coordinator2id) values (880101, 880103)",
-                "insert into ncc.dnssegment (id, name) values (880701, 'p18 segment')",
+                "insert into ncc.dnssegment (id, name) values (880701, 'dir segment')",
                 "insert into ncc.dnswinsaddress (id, type, ipaddress, networknodeid, dnssegmentid) values (880801, 'DNS', '10.0.0.53', 880101, 880701)",
                 "insert into ncc.networknodednsserver (networknodeid, addressid, ordernumber) values (880102, 880801, 1)",
-                "insert into ncc.dnszone (id, dnssegmentid, name) values (880901, 880701, 'p18.local')",
+                "insert into ncc.dnszone (id, dnssegmentid, name) values (880901, 880701, 'dir.local')",
                 "insert into ncc.appliedtask (id, code, name) values (880951, 73, 'ViPNet Terminal'), (880952, 1262, 'Chat and file exchange')",
                 "insert into ncc.networknode_appliedtask (id, appliedtaskid, networknodeid) values (880961, 880951, 880102), (880962, 880952, 880102)",
                 "insert into ncc.ownipaddress (id, networknodeid, value) values (880971, 880101, '192.168.0.1')",
-                "insert into ncc.dnsname (id, networknodeid, value) values (880981, 880101, 'c1.p18.local')",
+                "insert into ncc.dnsname (id, networknodeid, value) values (880981, 880101, 'c1.dir.local')",
                 "insert into ncc.tunneliprange (id, networknodeid, ipleft, ipright) values (880991, 880101, '10.1.0.1', null)");
         }
 
@@ -76,20 +76,20 @@ namespace Lantevan.WinNcc.Tests.Directories
             apsBuilder.InitializeCommonData(targets);
             var aps = Build(new ApsTxtFile(apsBuilder), w1);
             Assert.Equal("APS0102.TXT", aps.Item1);
-            Assert.Contains("p18alias", aps.Item2);
+            Assert.Contains("diralias", aps.Item2);
 
             var apaBuilder = new ApaBuilder();
             apaBuilder.InitializeCommonData(targets);
             var apa = Build(new ApaTxtFile(apaBuilder), w1);
-            Assert.Contains("P18 User", apa.Item2);
-            Assert.Contains("P18 Peer", apa.Item2); // registered on C1, which W1 is linked with
+            Assert.Contains("Dir User", apa.Item2);
+            Assert.Contains("Dir Peer", apa.Item2); // registered on C1, which W1 is linked with
             var c2Apa = Build(new ApaTxtFile(apaBuilder), Node(new Coordinator { InnerNetworkIdentifier = 259 }, C2)).Item2;
-            Assert.Contains("P18 Peer", c2Apa);
-            Assert.DoesNotContain("P18 User", c2Apa); // W1 is not linked with C2
+            Assert.Contains("Dir Peer", c2Apa);
+            Assert.DoesNotContain("Dir User", c2Apa); // W1 is not linked with C2
 
             var apuBuilder = new ApuBuilder();
             apuBuilder.InitializeCommonData(targets);
-            Assert.Contains("P18 User", Build(new ApuTxtFile(apuBuilder), w1).Item2);
+            Assert.Contains("Dir User", Build(new ApuTxtFile(apuBuilder), w1).Item2);
 
             var apcBuilder = new ApcBuilder();
             apcBuilder.InitializeCommonData(targets);
@@ -102,7 +102,7 @@ namespace Lantevan.WinNcc.Tests.Directories
             dnsBuilder.InitializeCommonData(targets);
             var dns = Build(new DnsTxtFile(dnsBuilder), w1);
             Assert.Contains("10.0.0.53", dns.Item2);
-            Assert.Contains("p18.local", dns.Item2);
+            Assert.Contains("dir.local", dns.Item2);
             Assert.Empty(dnsBuilder.GetDnsWinsRecords(C1));
 
             var extNetBuilder = new ExtNetBuilder();
@@ -117,8 +117,8 @@ namespace Lantevan.WinNcc.Tests.Directories
             var names = new NodeNameDocFile();
             names.GenerateForAllNodes();
             var lines = Text(names).Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
-            Assert.Contains(lines, x => x.StartsWith("P18 C1 ") && x.Contains(" S "));
-            Assert.Contains(lines, x => x.StartsWith("P18 W1 ") && x.Contains(" A "));
+            Assert.Contains(lines, x => x.StartsWith("Dir C1 ") && x.Contains(" S "));
+            Assert.Contains(lines, x => x.StartsWith("Dir W1 ") && x.Contains(" A "));
 
             var nodeMap = new NodeMapBuilder();
             var map = nodeMap.FillNodeMap(C1).OrderBy(x => x.Id).ToList();
@@ -161,12 +161,12 @@ namespace Lantevan.WinNcc.Tests.Directories
             Assert.Empty(ipLir[4]);
             Assert.Equal("192.168.0.1", ipLir[5].Single()["Value"]);
             Assert.Equal(DBNull.Value, ipLir[6].Single()["IPRight"]);
-            Assert.Equal("c1.p18.local", ipLir[7].Single()["Value"]);
+            Assert.Equal("c1.dir.local", ipLir[7].Single()["Value"]);
 
             var apn = sets.Read("[Dictionary].[usp_FillAuxiliaryTablesForApnDictionary]", null);
             Assert.Equal(4, apn.Count);
             var role = Assert.Single(apn[0], x => (int)x["NodeId"] == W1 && (int)x["TaskCode"] == 73);
-            Assert.Equal(new object[] { "P18 W1", 73, 1, 2, true }, new[] { role["NodeName"], role["TaskCode"], role["NumberInsideNetwork"], role["NumberOnCoordinator"], role["IsOwnNetwork"] });
+            Assert.Equal(new object[] { "Dir W1", 73, 1, 2, true }, new[] { role["NodeName"], role["TaskCode"], role["NumberInsideNetwork"], role["NumberOnCoordinator"], role["IsOwnNetwork"] });
             Assert.Equal(new[] { W1, C2 }, sets.Read("[Dictionary].[usp_GetLinkedNetworkNodesForApn]", "@NodeList", C1)[0].Select(x => (int)x["NodeID2"]).OrderBy(x => x));
 
             var drametec = sets.Read("Ncc.usp_GetDrametecData", "@NodeList", W1, C1)[0];

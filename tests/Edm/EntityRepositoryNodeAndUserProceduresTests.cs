@@ -297,7 +297,7 @@ namespace Lantevan.WinNcc.Tests.Edm
         {
             private const string Insert = @"
 insert into ncc.network (id, changestamp, isownnetwork, exportversion, name, number, softwaretype) values
- (960001, '\x00', true, 1, 'p16 own', 96001, 'x'), (960002, '\x00', false, 1, 'p16 trusted', 96002, 'x');
+ (960001, '\x00', true, 1, 'own 96001', 96001, 'x'), (960002, '\x00', false, 1, 'trusted 96002', 96002, 'x');
 insert into ncc.networkobject (id, changestamp, networkid, description) values
  (960011,'\x00',960001,'c1'),(960012,'\x00',960001,'w1'),(960013,'\x00',960001,'c2'),(960014,'\x00',960001,'w2'),
  (960021,'\x00',960002,'tw'),(960015,'\x00',960001,'e1'),(960031,'\x00',960001,'u1'),(960032,'\x00',960001,'u2'),

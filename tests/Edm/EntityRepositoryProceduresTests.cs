@@ -37,7 +37,7 @@ namespace Lantevan.WinNcc.Tests.Edm
             repository = new EntityRepository(new UnitOfWork(session));
 
             Exec("insert into ncc.network (id, name, isownnetwork, exportversion, number, softwaretype) values "
-                 + "(900001, 'p15 own', true, 0, 64001, 'Win'), (900002, 'p15 trusted', false, 0, 64002, 'Win')");
+                 + "(900001, 'repo own', true, 0, 64001, 'Win'), (900002, 'repo trusted', false, 0, 64002, 'Win')");
         }
 
         public void Dispose()
@@ -49,10 +49,10 @@ namespace Lantevan.WinNcc.Tests.Edm
         [Fact]
         public void UserRegistrationConflictIsFoundForAUserOnNoNodeAndClearedWithTheOthers()
         {
-            var node = Node(900021, Own, "p15 node", "workstation");
-            var registered = User(900011, Own, "p15 registered");
-            var unregistered = User(900012, Own, "p15 unregistered");
-            var beingDeleted = User(900013, Own, "p15 deleted");
+            var node = Node(900021, Own, "repo node", "workstation");
+            var registered = User(900011, Own, "repo registered");
+            var unregistered = User(900012, Own, "repo unregistered");
+            var beingDeleted = User(900013, Own, "repo deleted");
             Collective(900031, node, registered);
 
             repository.ClearConflicts();
@@ -69,22 +69,22 @@ namespace Lantevan.WinNcc.Tests.Edm
         [Fact]
         public void DefaultNameTakesTheNumberAfterTheLargestOne()
         {
-            Node(900021, Own, "p15Узел-1", "workstation");
-            Node(900022, Own, "p15Узел-3", "coordinator");
-            Node(900023, Own, "p15Узел-x", "workstation");
-            Node(900024, Trusted, "p15Узел-9", "workstation");
+            Node(900021, Own, "repoУзел-1", "workstation");
+            Node(900022, Own, "repoУзел-3", "coordinator");
+            Node(900023, Own, "repoУзел-x", "workstation");
+            Node(900024, Trusted, "repoУзел-9", "workstation");
 
-            Assert.Equal("p15Узел-4", repository.GetDefaultNameForNetworkNode("p15Узел", "-"));
-            Assert.Equal("p15Группа-1", repository.GetDefaultNameForNetworkNode("p15Группа", "-"));
+            Assert.Equal("repoУзел-4", repository.GetDefaultNameForNetworkNode("repoУзел", "-"));
+            Assert.Equal("repoГруппа-1", repository.GetDefaultNameForNetworkNode("repoГруппа", "-"));
         }
 
         [Fact]
         public void LinkedUsersGiveTheLinkedCollectivesOfANodeAndTheNodePairsStillToLink()
         {
-            var a = Node(900021, Own, "p15 a", "workstation");
-            var b = Node(900022, Own, "p15 b", "workstation");
-            var first = User(900011, Own, "p15 first");
-            var second = User(900012, Own, "p15 second");
+            var a = Node(900021, Own, "repo a", "workstation");
+            var b = Node(900022, Own, "repo b", "workstation");
+            var first = User(900011, Own, "repo first");
+            var second = User(900012, Own, "repo second");
             Collective(900031, a, first);
             Collective(900032, b, second);
             Exec("insert into ncc.user_user_link (id, user1id, user2id, linkstatusid) values (900041, 900011, 900012, 0)");
@@ -97,16 +97,16 @@ namespace Lantevan.WinNcc.Tests.Edm
 
             Exec("insert into ncc.networknode_networknode (id, networknode1id, networknode2id, linkflags, linkstatusid) values (900051, 900022, 900021, 0, 0)");
             Assert.Empty(repository.GetNetworkNodeIDsForLinking(first, second));
-            Assert.Empty(repository.GetLinkedCollectivesByNetworkNodeId(Node(900023, Own, "p15 c", "workstation")));
+            Assert.Empty(repository.GetLinkedCollectivesByNetworkNodeId(Node(900023, Own, "repo c", "workstation")));
         }
 
         [Fact]
         public void LinksBetweenTwoNetworksAreCountedByKindOfNode()
         {
-            var ownCoordinator = Node(900021, Own, "p15 c1", "coordinator");
-            var ownWorkstation = Node(900022, Own, "p15 w1", "workstation");
-            var trustedCoordinator = Node(900023, Trusted, "p15 c2", "coordinator");
-            var trustedWorkstation = Node(900024, Trusted, "p15 w2", "workstation");
+            var ownCoordinator = Node(900021, Own, "repo c1", "coordinator");
+            var ownWorkstation = Node(900022, Own, "repo w1", "workstation");
+            var trustedCoordinator = Node(900023, Trusted, "repo c2", "coordinator");
+            var trustedWorkstation = Node(900024, Trusted, "repo w2", "workstation");
             NodeLink(900051, ownCoordinator, trustedCoordinator);
             NodeLink(900052, trustedWorkstation, ownWorkstation);
             NodeLink(900053, ownCoordinator, trustedWorkstation);
@@ -122,8 +122,8 @@ namespace Lantevan.WinNcc.Tests.Edm
         [Fact]
         public void RegistrationsInAnAppliedTaskAreCountedPerTaskAndNetwork()
         {
-            var a = Node(900021, Own, "p15 a", "workstation");
-            var b = Node(900022, Own, "p15 b", "coordinator");
+            var a = Node(900021, Own, "repo a", "workstation");
+            var b = Node(900022, Own, "repo b", "coordinator");
             var task = session.CreateSQLQuery(
                 "insert into ncc.appliedtask (code, maxversion) values (64001, '4.2') returning id").UniqueResult<int>();
             Exec("insert into ncc.networknode_appliedtask (id, appliedtaskid, networknodeid) values "
@@ -145,18 +145,18 @@ namespace Lantevan.WinNcc.Tests.Edm
         [Fact]
         public void NumbersInANameMaskAndOnACoordinatorAreTheLargestTaken()
         {
-            Node(900021, Own, "p15A%7-x", "workstation");
-            Node(900022, Own, "p15A%12-x", "workstation");
-            Node(900023, Own, "p15B%99-x", "workstation");
-            Node(900024, Own, "p15A%x-x", "workstation");
-            var coordinator = Node(900025, Own, "p15 c", "coordinator");
+            Node(900021, Own, "repoA%7-x", "workstation");
+            Node(900022, Own, "repoA%12-x", "workstation");
+            Node(900023, Own, "repoB%99-x", "workstation");
+            Node(900024, Own, "repoA%x-x", "workstation");
+            var coordinator = Node(900025, Own, "repo c", "coordinator");
             Exec("update ncc.workstation set coordinatorid = 900025, numberoncoordinator = 5 where id = 900021");
             Exec("update ncc.workstation set coordinatorid = 900025, numberoncoordinator = 3 where id = 900022");
 
-            Assert.Equal(12, repository.GetMaxNumberForNetworkNodeNameMask("p15A%", "-x"));
-            Assert.Equal(0, repository.GetMaxNumberForNetworkNodeNameMask("p15C%", "-x"));
+            Assert.Equal(12, repository.GetMaxNumberForNetworkNodeNameMask("repoA%", "-x"));
+            Assert.Equal(0, repository.GetMaxNumberForNetworkNodeNameMask("repoC%", "-x"));
             Assert.Equal(5, repository.GetMaxNumberOnCoordinator(coordinator));
-            Assert.Equal(0, repository.GetMaxNumberOnCoordinator(Node(900026, Own, "p15 c2", "coordinator")));
+            Assert.Equal(0, repository.GetMaxNumberOnCoordinator(Node(900026, Own, "repo c2", "coordinator")));
         }
 
         [Fact]
@@ -165,13 +165,13 @@ namespace Lantevan.WinNcc.Tests.Edm
             // GetEnvelopeByTransportName reads on a connection of its own, so these rows are committed and removed.
             const string Cleanup = "delete from ncc.networknode_envelope where id = 900071; delete from ncc.envelope where id in (900072, 900073)";
             Committed("insert into ncc.envelope (id, name, sentdate, contenttypeid) values "
-                      + "(900072, 'p15env1', now(), 1), (900073, 'p15env2', now(), 2); "
-                      + "insert into ncc.networknode_envelope (id, networknodeid, envelopeid, transportenvelopename) values (900071, 900021, 900072, 'p15env2')");
+                      + "(900072, 'repoenv1', now(), 1), (900073, 'repoenv2', now(), 2); "
+                      + "insert into ncc.networknode_envelope (id, networknodeid, envelopeid, transportenvelopename) values (900071, 900021, 900072, 'repoenv2')");
             try
             {
-                Assert.Equal(900072, repository.GetEnvelopeByTransportName("p15env2").Id);
-                Assert.Equal("p15env1", repository.GetEnvelopeByTransportName("p15env1").Name);
-                Assert.Null(repository.GetEnvelopeByTransportName("p15none"));
+                Assert.Equal(900072, repository.GetEnvelopeByTransportName("repoenv2").Id);
+                Assert.Equal("repoenv1", repository.GetEnvelopeByTransportName("repoenv1").Name);
+                Assert.Null(repository.GetEnvelopeByTransportName("reponone"));
             }
             finally
             {
@@ -183,7 +183,7 @@ namespace Lantevan.WinNcc.Tests.Edm
         public void NccAddressIsTheOwnWorkstationWithTheNccTask()
         {
             Exec("update ncc.network set number = 26 where id = 900001");
-            var workstation = Node(900021, Own, "p15 ncc", "workstation");
+            var workstation = Node(900021, Own, "repo ncc", "workstation");
             Exec("update ncc.workstation set coordinatornumber = 1, numberoncoordinator = 5 where id = 900021");
             var task = session.CreateSQLQuery("insert into ncc.appliedtask (code) values (4) returning id").UniqueResult<int>();
             Exec($"insert into ncc.networknode_appliedtask (id, appliedtaskid, networknodeid) values (900061, {task}, {workstation})");

@@ -161,7 +161,7 @@ namespace Lantevan.WinNcc.Tests.Edm
                 db.Exec("insert into ncc.networknode_appliedtask (id, networknodeid, appliedtaskid) values ((select coalesce(max(id), 0) + 1 from ncc.networknode_appliedtask), @p0, @p1)", registration[0], registration[1]);
             }
 
-            int template = db.Scalar("insert into ncc.templatecontainer (id, name, nodetype, templatecontent) values ((select coalesce(max(id), 0) + 1 from ncc.templatecontainer), 'p14 template', 0, '') returning id");
+            int template = db.Scalar("insert into ncc.templatecontainer (id, name, nodetype, templatecontent) values ((select coalesce(max(id), 0) + 1 from ncc.templatecontainer), 'repository template', 0, '') returning id");
             try
             {
                 using (var unitOfWork = UnitOfWork.CreateWithoutEvents())
@@ -170,8 +170,8 @@ namespace Lantevan.WinNcc.Tests.Edm
                     Assert.Null(new NetworkGroupRepository(unitOfWork).GetDefaultNetworkGroup(other));
 
                     var templates = new TemplateRepository(unitOfWork);
-                    Assert.Equal(0, templates.GetAmountOfTemplatesByNameProc("p14 template", template));
-                    Assert.Equal(1, templates.GetAmountOfTemplatesByNameProc("p14 template", 0));
+                    Assert.Equal(0, templates.GetAmountOfTemplatesByNameProc("repository template", template));
+                    Assert.Equal(1, templates.GetAmountOfTemplatesByNameProc("repository template", 0));
 
                     Assert.Empty(new DivisionRepository(unitOfWork).GetUserLinksWithDivisionsInTrustedNetwork(u1, trusted));
 
@@ -193,8 +193,8 @@ namespace Lantevan.WinNcc.Tests.Edm
 
             // The envelope journal keeps what is newer than the date.
             int type = db.Scalar("select min(id) from journal.enveloperecordtype");
-            int old = db.Scalar("insert into journal.enveloperecord (enveloperecordtypeid, envelopename, recorddate, properties) values (@p0, 'p14.old', now() - interval '10 days', '') returning id", type);
-            int recent = db.Scalar("insert into journal.enveloperecord (enveloperecordtypeid, envelopename, recorddate, properties) values (@p0, 'p14.new', now(), '') returning id", type);
+            int old = db.Scalar("insert into journal.enveloperecord (enveloperecordtypeid, envelopename, recorddate, properties) values (@p0, 'envelope.old', now() - interval '10 days', '') returning id", type);
+            int recent = db.Scalar("insert into journal.enveloperecord (enveloperecordtypeid, envelopename, recorddate, properties) values (@p0, 'envelope.new', now(), '') returning id", type);
             try
             {
                 // ClearEnvelopeJournal opens its own connection from the "JournalDataContext" entry and leaves the

@@ -28,13 +28,13 @@ namespace Lantevan.WinNcc.Tests.Journals
         public JournalQueryTests()
         {
             Remove();
-            Exec("insert into journal.enveloperecordtype (id, name, propetiesscheme) values (880001, 'p18', '')",
-                 "insert into journal.enveloperecordeventstatus (id, name) values (880001, 'p18') on conflict do nothing",
-                 "insert into journal.networknoderecord (id, networknumber, innernetworkidentifier, coordinatornumber, numberoncoordinator, name) values (880001, 7701, 258, 1, 2, 'P18 W1')",
+            Exec("insert into journal.enveloperecordtype (id, name, propetiesscheme) values (880001, 'query', '')",
+                 "insert into journal.enveloperecordeventstatus (id, name) values (880001, 'query') on conflict do nothing",
+                 "insert into journal.networknoderecord (id, networknumber, innernetworkidentifier, coordinatornumber, numberoncoordinator, name) values (880001, 7701, 258, 1, 2, 'Query W1')",
                  "insert into journal.enveloperecord (id, enveloperecordtypeid, envelopename, recorddate, properties) values "
-                 + "(880001, 880001, 'p18_a', '2024-01-02', '<EnvelopeProperties><Sender Type=\"System.String\" Value=\"alpha_1\" /></EnvelopeProperties>'), "
-                 + "(880002, 880001, 'p18_b', '2024-01-03', '<EnvelopeProperties><Sender Type=\"System.String\" Value=\"beta\" /></EnvelopeProperties>'), "
-                 + "(880003, 880001, 'p18_c', '2024-01-04', '<EnvelopeProperties><Sender Type=\"System.String\" Value=\"alphax1\" /></EnvelopeProperties>')",
+                 + "(880001, 880001, 'query_a', '2024-01-02', '<EnvelopeProperties><Sender Type=\"System.String\" Value=\"alpha_1\" /></EnvelopeProperties>'), "
+                 + "(880002, 880001, 'query_b', '2024-01-03', '<EnvelopeProperties><Sender Type=\"System.String\" Value=\"beta\" /></EnvelopeProperties>'), "
+                 + "(880003, 880001, 'query_c', '2024-01-04', '<EnvelopeProperties><Sender Type=\"System.String\" Value=\"alphax1\" /></EnvelopeProperties>')",
                  "insert into journal.enveloperecordevent (id, requestenveloperecordid, networknoderecordid, statusid) values (880001, 880001, 880001, 880001), (880002, 880002, 880001, 880001), (880003, 880003, 880001, 880001)");
         }
 
@@ -52,7 +52,7 @@ namespace Lantevan.WinNcc.Tests.Journals
                 { "NodeName", new JournalPropertyDescription("System.String", 2) },
                 { "Sender", new JournalPropertyDescription("System.String", 3) }
             };
-            var journal = EnvelopeJournal.CreateEnvelopeJournal(880001, "p18", SerializerHelper.DataContractSerializer.Serialize(description));
+            var journal = EnvelopeJournal.CreateEnvelopeJournal(880001, "query", SerializerHelper.DataContractSerializer.Serialize(description));
             var repository = Fake.Of<IJournalRepository>((call, args) =>
                 call.MethodName == "GetSqlConnection" ? new SqlConnection(ConnectionString)
                 : call.MethodName == "GetEnvelopeJournal" ? journal : (object)null);
@@ -62,20 +62,20 @@ namespace Lantevan.WinNcc.Tests.Journals
             {
                 FilterProperties = new Dictionary<string, BaseMetadata>
                 {
-                    { "NodeName", new StringMetadata { Value = "P18 W" } },
+                    { "NodeName", new StringMetadata { Value = "Query W" } },
                     { "Sender", new StringMetadata { Value = "alpha_" } } // "_" is a literal, so alphax1 is left out
                 }
             };
             var rows = processor.GetData(request).FilteredJournalRows;
 
             var row = Assert.Single(rows);
-            Assert.Equal("p18_a", ((StringMetadata)row.Properties["EnvelopeName"]).Value);
+            Assert.Equal("query_a", ((StringMetadata)row.Properties["EnvelopeName"]).Value);
             Assert.Equal("alpha_1", row.Properties["Sender"].GetValue());
-            Assert.Equal("P18 W1", ((StringMetadata)row.Properties["NodeName"]).Value);
+            Assert.Equal("Query W1", ((StringMetadata)row.Properties["NodeName"]).Value);
 
             request.FilterProperties = new Dictionary<string, BaseMetadata> { { "Sender", new StringMetadata { Value = "a" } } };
             var names = processor.GetData(request).FilteredJournalRows.Select(x => ((StringMetadata)x.Properties["EnvelopeName"]).Value).OrderBy(x => x);
-            Assert.Equal(new[] { "p18_a", "p18_b", "p18_c" }, names);
+            Assert.Equal(new[] { "query_a", "query_b", "query_c" }, names);
         }
 
         private static void Exec(params string[] statements)
