@@ -137,10 +137,10 @@ namespace Lantevan.WinNcc.Edm
                 // RemoveEmptyEntries keeps a trailing separator from producing an empty last part.
                 // A name without the separator yields the whole name, which then usually fails to
                 // parse.
-                var temp = existingDnsSegmentName.Split(new[] { defaultSeparator }, StringSplitOptions.RemoveEmptyEntries)
+                var lastNamePart = existingDnsSegmentName.Split(new[] { defaultSeparator }, StringSplitOptions.RemoveEmptyEntries)
                     .Last();
                 int nameSuffix;
-                if (int.TryParse(temp, out nameSuffix))
+                if (int.TryParse(lastNamePart, out nameSuffix))
                 {
                     return string.Format("{0}{1}{2}", dnsSegmentDefaultName, defaultSeparator, nameSuffix + 1);
                 }
@@ -322,7 +322,7 @@ namespace Lantevan.WinNcc.Edm
             // Identifiers are sent in batches of 500 so that each Contains query stays within a
             // bounded parameter list.
             Batcher<int> batcher = new Batcher<int>(collectiveTypeIdentifiers, 500);
-            return batcher.Query<ForbiddenCollective>(zg => Query<ForbiddenCollective>().Where(x => zg.Contains(x.CollectiveTypeIdentifier) && x.Enabled).ToList());
+            return batcher.Query<ForbiddenCollective>(typeIdentifiers => Query<ForbiddenCollective>().Where(x => typeIdentifiers.Contains(x.CollectiveTypeIdentifier) && x.Enabled).ToList());
         }
 
         public List<int> GetEndpointIdsOnCoordinatorForStatistic(NetworkNodeInfo coordinator)

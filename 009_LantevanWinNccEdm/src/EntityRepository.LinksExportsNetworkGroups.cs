@@ -31,13 +31,13 @@ namespace Lantevan.WinNcc.Edm
                 SetParameter("nodeId", nodeId);
 
             var result = query.List<object[]>();
-            var dic = new Dictionary<int, int>();
+            var relations = new Dictionary<int, int>();
 
             // Dictionary.Add throws if the procedure returns the same first column twice.
-            foreach (var obj in result)
-                dic.Add((int)obj[0], (int)obj[1]);
+            foreach (var row in result)
+                relations.Add((int)row[0], (int)row[1]);
 
-            return dic;
+            return relations;
         }
 
         public User GetFirstUserRegistredOnNetworkNode(int networkNodeId)
@@ -208,9 +208,9 @@ namespace Lantevan.WinNcc.Edm
             var result = query.List<object[]>();
             // The result holds every first node id followed by every second node id, not pairs.
             // Ids may repeat, and an empty result gives an empty list.
-            var list = new List<int>(result.Select(x => (int) x[0]));
-            list.AddRange(result.Select(x=>(int) x[1]));
-            return list;
+            var nodeIds = new List<int>(result.Select(x => (int) x[0]));
+            nodeIds.AddRange(result.Select(x=>(int) x[1]));
+            return nodeIds;
         }
 
         public List<int> GetLinkedNodeIdsForStatistic(NetworkNodeInfo node)

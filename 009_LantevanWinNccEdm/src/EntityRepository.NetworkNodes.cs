@@ -37,7 +37,7 @@ namespace Lantevan.WinNcc.Edm
         /// <returns>Коллекция идентификаторов узлов.</returns>
         public Dictionary<int, NetworkNodeType> GetNetworkNodeIdsForResetDictionaries(params NetworkNodeType[] nodeTypes)
         {
-            var keyValuePairss = new Dictionary<int, NetworkNodeType>();
+            var nodeTypesById = new Dictionary<int, NetworkNodeType>();
             foreach (var networkNodeType in nodeTypes)
             {
                 // Results from several types merge into one dictionary. A node ID returned for a
@@ -46,10 +46,10 @@ namespace Lantevan.WinNcc.Edm
                 var sql = GetResetDictionariesQuery(networkNodeType);
                 // ToDictionary throws if a single query returns the same node ID twice. Duplicates
                 // are only absorbed between queries, not within one.
-                ArrayHelper.AddOrOverride(keyValuePairss, unitOfWork.CreateSqlQuery(sql.ToString()).List<object[]>().ToDictionary(x => (int)x[0], x => (NetworkNodeType)x[1]));
+                ArrayHelper.AddOrOverride(nodeTypesById, unitOfWork.CreateSqlQuery(sql.ToString()).List<object[]>().ToDictionary(x => (int)x[0], x => (NetworkNodeType)x[1]));
             }
 
-            return keyValuePairss;
+            return nodeTypesById;
         }
 
         /// <summary>
@@ -264,17 +264,17 @@ namespace Lantevan.WinNcc.Edm
             // Each node kind is queried separately with the same filter, and the results are
             // combined.
             query.TargetType = DomainModel.Workstation;
-            var q1 = GetEntityObjectsByQuery<NetworkNode>(query);
+            var workstations = GetEntityObjectsByQuery<NetworkNode>(query);
 
             query.TargetType = DomainModel.Coordinator;
-            var q2 = GetEntityObjectsByQuery<NetworkNode>(query);
+            var coordinators = GetEntityObjectsByQuery<NetworkNode>(query);
 
             query.TargetType = DomainModel.Endpoint;
-            var q3 = GetEntityObjectsByQuery<NetworkNode>(query);
+            var endpoints = GetEntityObjectsByQuery<NetworkNode>(query);
 
             // Union drops nodes that compare equal, so a node found under more than one kind
             // appears once. ToList runs all three queries before returning.
-            return q1.Union(q2).Union(q3).ToList();
+            return workstations.Union(coordinators).Union(endpoints).ToList();
         }
 
         /// <summary>
@@ -306,14 +306,14 @@ namespace Lantevan.WinNcc.Edm
         /// <returns>Массив узловю</returns>
         public IEnumerable<NetworkNode> GetNetworkNodesForKeyInfoStateUpdateWhenCollectiveIsCreated(int? nodeId, int? linkObjectId)
         {
-            var list = unitOfWork.CreateSqlQuery("exec [Ncc].[usp_GetNetworkNodeIdsForKeyInfoStateUpdateWhenCollectiveIsCreated] @NodeId= :NodeId, @LinkObjectId = :LinkObjectId")
+            var nodeIds = unitOfWork.CreateSqlQuery("exec [Ncc].[usp_GetNetworkNodeIdsForKeyInfoStateUpdateWhenCollectiveIsCreated] @NodeId= :NodeId, @LinkObjectId = :LinkObjectId")
                 .SetParameter("NodeId", nodeId)
                 .SetParameter("LinkObjectId", linkObjectId)
                 .List<int?>();
 
             // Value throws if the procedure returns a NULL ID, so every returned row must carry an
             // ID.
-            var values = list.Select(item => item.Value).ToArray();
+            var values = nodeIds.Select(item => item.Value).ToArray();
 
             return NetworkNodeRepository.GetNetworkNodesByListOfIds(values);
         }
@@ -339,8 +339,8 @@ namespace Lantevan.WinNcc.Edm
             // Each SoftwareUpdateType member is expected to carry exactly one
             // SoftwareUpdateTypeBaseAttribute. A member without one makes attributes[0] throw
             // IndexOutOfRangeException.
-            var fi = softwareUpdateType.GetType().GetField(softwareUpdateType.ToString());
-            var attributes = (SoftwareUpdateTypeBaseAttribute[])fi.GetCustomAttributes(typeof(SoftwareUpdateTypeBaseAttribute), false);
+            var field = softwareUpdateType.GetType().GetField(softwareUpdateType.ToString());
+            var attributes = (SoftwareUpdateTypeBaseAttribute[])field.GetCustomAttributes(typeof(SoftwareUpdateTypeBaseAttribute), false);
 
             var attribute = attributes[0];
 
@@ -384,13 +384,13 @@ namespace Lantevan.WinNcc.Edm
             // A null status is sent as -1, so the procedure receives an int in every case.
             int statusId = dictionaryStatusId.HasValue ? (int)dictionaryStatusId.Value : -1;
 
-            var list = unitOfWork
+            var nodeIds = unitOfWork
                 .CreateSqlQuery("exec [Ncc].[usp_GetNetworkNodesIdsFromOwnNetworkLinkedWithNetworkNode] @NetworkNodeId = :NetworkNodeId, @DictionaryStatusID = :DictionaryStatusID")
                 .SetParameter("NetworkNodeId", networkNodeId)
                 .SetParameter("DictionaryStatusID", statusId)
                 .List<int>();
 
-            return NetworkNodeRepository.GetNetworkNodesByListOfIds(list);
+            return NetworkNodeRepository.GetNetworkNodesByListOfIds(nodeIds);
          }
 
         /// <summary>
@@ -403,13 +403,13 @@ namespace Lantevan.WinNcc.Edm
             int networkNodeId,
             int keyStatus)
         {
-            var list = unitOfWork
+            var nodeIds = unitOfWork
                 .CreateSqlQuery("exec [Ncc].[usp_GetNetworkNodesIdsFromOwnNetworkLinkedWithNetworkNodeExceptKeyStatus] @NetworkNodeId = :NetworkNodeId, @KeyStatusID = :KeyStatusID")
                 .SetParameter("NetworkNodeId", networkNodeId)
                 .SetParameter("KeyStatusID", keyStatus)
                 .List<int>();
 
-            return NetworkNodeRepository.GetNetworkNodesByListOfIds(list);
+            return NetworkNodeRepository.GetNetworkNodesByListOfIds(nodeIds);
         }
 
         /// <summary>

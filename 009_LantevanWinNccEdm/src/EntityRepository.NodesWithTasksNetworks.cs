@@ -133,9 +133,9 @@ namespace Lantevan.WinNcc.Edm
                 var dataRows = new List<DataRow>();
                 // The procedure may return several result sets; rows from all of them are
                 // collected, not just the first table.
-                foreach (var src in dataSet.Tables)
+                foreach (var table in dataSet.Tables)
                 {
-                    foreach (DataRow item in (src as DataTable).Rows)
+                    foreach (DataRow item in (table as DataTable).Rows)
                     {
                         dataRows.Add(item as DataRow);
                     }
@@ -333,16 +333,16 @@ namespace Lantevan.WinNcc.Edm
                     // Load returns the link for the id and its fields are then overwritten with
                     // the values from the procedure row, so the returned links carry what the
                     // procedure reported rather than what was mapped before.
-                    var nnl = unitOfWork.Load<NetworkNodesLink>(id);
+                    var link = unitOfWork.Load<NetworkNodesLink>(id);
 
-                    nnl.TechnicalLinkReasons = (TechnicalLinkReasons)x[1];
-                    nnl.LinkStatus = (LinkStatus)x[2];
-                    nnl.FirstNetworkNode = unitOfWork.Load<NetworkNode>((int)x[3]);
-                    nnl.SecondNetworkNode = unitOfWork.Load<NetworkNode>((int)x[4]);
-                    nnl.UpdateDateTime = (DateTime)x[5];
-                    nnl.ChangeStamp = (byte[])x[6];
+                    link.TechnicalLinkReasons = (TechnicalLinkReasons)x[1];
+                    link.LinkStatus = (LinkStatus)x[2];
+                    link.FirstNetworkNode = unitOfWork.Load<NetworkNode>((int)x[3]);
+                    link.SecondNetworkNode = unitOfWork.Load<NetworkNode>((int)x[4]);
+                    link.UpdateDateTime = (DateTime)x[5];
+                    link.ChangeStamp = (byte[])x[6];
 
-                    return nnl;
+                    return link;
                 })
                 .ToList();
         }

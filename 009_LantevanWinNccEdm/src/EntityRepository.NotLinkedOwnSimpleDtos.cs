@@ -248,12 +248,12 @@ namespace Lantevan.WinNcc.Edm
 		public AppliedTask GetPolicyManagerDefaultAppliedTask()
 		{
 			// Every task with this code is loaded before the default is picked in memory.
-			var defaultAppliedTask = unitOfWork.CreateCriteria<AppliedTask>()
+			var policyManagerTasks = unitOfWork.CreateCriteria<AppliedTask>()
 				.Add(Restrictions.Eq("Code", AppliedTaskNumber.ManagePolicyViaPolicyManager))
                 .List<AppliedTask>();
 
 			// Single throws unless exactly one of the policy-manager tasks is the default.
-			return defaultAppliedTask.Single(x => x.IsDefault());
+			return policyManagerTasks.Single(x => x.IsDefault());
 		}
 
 		public int GetPolicyManagerNetworkNodesCount()

@@ -148,15 +148,15 @@ namespace Lantevan.WinNcc.Edm
             // The procedure takes the node ids as one delimited string. For example, [3, 7, 12]
             // becomes "3;7;12".
             var networkNodes = string.Join(";", networkNodesIds);
-            const string pr = "exec [Ncc].[usp_GetUsersRegistredOnNetworkNodes] @NetworkNodesId";
-            var sql = new
+            const string command = "exec [Ncc].[usp_GetUsersRegistredOnNetworkNodes] @NetworkNodesId";
+            var parameters = new
             {
                 NetworkNodesId = networkNodes
             };
 
             // Dapper binds the parameters by name from the anonymous object's properties, so the
             // property names must match the names in the command text.
-            var users = unitOfWork.GetConnection().Query<UserDto>(pr, sql).ToList();
+            var users = unitOfWork.GetConnection().Query<UserDto>(command, parameters).ToList();
 
             return users;
         }
@@ -184,8 +184,8 @@ namespace Lantevan.WinNcc.Edm
 
         public List<UserUserLinkDto> GetUserLinksByFilter(int userId, IEnumerable<int> networkIds, string nameFilter, int pageNumber, int pageSize)
         {
-            const string pr = "exec [Ncc].[usp_GetUserLinksByFilter] @NetworkList, @UserId, @NameFilter, @PageNumber, @PageSize";
-            var sql = new
+            const string command = "exec [Ncc].[usp_GetUserLinksByFilter] @NetworkList, @UserId, @NameFilter, @PageNumber, @PageSize";
+            var parameters = new
             {
                 NetworkList = networkIds.ToDataTable().AsTableValuedParameter("[Ncc].[IntArray]"),
                 UserId = userId,
@@ -193,7 +193,7 @@ namespace Lantevan.WinNcc.Edm
                 PageNumber = pageNumber,
                 PageSize = pageSize
             };
-            var list = unitOfWork.GetConnection().Query<UserUserLinkDto>(pr, sql).ToList();
+            var list = unitOfWork.GetConnection().Query<UserUserLinkDto>(command, parameters).ToList();
 
             return list;
         }

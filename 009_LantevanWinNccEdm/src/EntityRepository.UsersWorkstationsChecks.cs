@@ -136,7 +136,7 @@ namespace Lantevan.WinNcc.Edm
         /// <returns>Список пользователей</returns>
         public IEnumerable<User> GetUsersRegistredOnNodesOnce(string networkNodesId)
         {
-            IList<Hashtable> usersIds = unitOfWork.CreateSqlQuery("exec [Ncc].[usp_GetUsersRegistredOnNodesOnce] @NetworkNodesId = :NetworkNodesId")
+            IList<Hashtable> userRows = unitOfWork.CreateSqlQuery("exec [Ncc].[usp_GetUsersRegistredOnNodesOnce] @NetworkNodesId = :NetworkNodesId")
                     .SetParameter("NetworkNodesId", networkNodesId)
                     .SetResultTransformer(Transformers.AliasToEntityMap)
                     .List<Hashtable>();
@@ -144,9 +144,9 @@ namespace Lantevan.WinNcc.Edm
             var users = new List<User>();
             // Each id is loaded in a separate GetById call, so the number of lookups grows with
             // the size of the result.
-            foreach (var userId in usersIds)
+            foreach (var userRow in userRows)
             {
-                var user = UserRepository.GetById((int)userId["ID"]);
+                var user = UserRepository.GetById((int)userRow["ID"]);
                 users.Add(user);
             }
 
@@ -350,14 +350,14 @@ namespace Lantevan.WinNcc.Edm
                 + "SELECT * FROM Ncc.User_User_Link uul "
                 + "JOIN ncc.Collective c  ON c.LinkableNetworkObjectID = uul.User1ID AND trustedUser.Id = uul.User2ID AND c.NetworkNodeID = :nodeId)";
 
-            var hasLinkWithOtherNodes = unitOfWork.CreateSqlQuery(Sql)
+            var unlinkedTrustedUser = unitOfWork.CreateSqlQuery(Sql)
                 .SetParameter("nodeId", networkNodeId)
                 .SetParameterStructuredId("trustedNodes", GetDataTableForIdArray(trustedNetworkNodeIds.Distinct()))
                 .UniqueResult();
 
             // UniqueResult gives null when the query returns no row, so a null result here means
             // every trusted user is linked.
-            return hasLinkWithOtherNodes != null;
+            return unlinkedTrustedUser != null;
         }
 
         /// <summary>

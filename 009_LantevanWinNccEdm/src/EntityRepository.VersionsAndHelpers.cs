@@ -57,12 +57,12 @@ namespace Lantevan.WinNcc.Edm
                 // Runs three separate stored procedure calls with the same arguments.
                 case SoftwareUpdateNetworkNodeType.Any:
                     {
-                        var untrustedWorkstations = GetWorkstationNodesInAppliedTaskList(convertedAppliedTaskCodes, isRegistered, considerAllTasks);
+                        var workstations = GetWorkstationNodesInAppliedTaskList(convertedAppliedTaskCodes, isRegistered, considerAllTasks);
                         var coordinators = GetCoordinatorNodesInAppliedTaskList(convertedAppliedTaskCodes, isRegistered, considerAllTasks);
                         var endpoints = GetEndpointNodesInAppliedTaskList(convertedAppliedTaskCodes, isRegistered, considerAllTasks);
                         // The combined result reuses the coordinator list, so the order is
-                        // coordinators, then untrusted workstations, then endpoints.
-                        coordinators.AddRange(untrustedWorkstations);
+                        // coordinators, then workstations, then endpoints.
+                        coordinators.AddRange(workstations);
                         coordinators.AddRange(endpoints);
                         return coordinators;
                     }
