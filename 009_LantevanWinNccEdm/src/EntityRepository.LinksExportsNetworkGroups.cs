@@ -355,7 +355,7 @@ namespace Lantevan.WinNcc.Edm
             // The Ncc applied task is identified by code 4. UniqueResult throws if more than one
             // row has that code.
             return unitOfWork.CreateCriteria<AppliedTask>().
-                Add(Restrictions.Eq("Code", 4)).UniqueResult<AppliedTask>();
+                Add(Restrictions.Eq("Code", (int)AppliedTaskNumber.Ncc)).UniqueResult<AppliedTask>();
         }
 
         public string GetNetworAddressOfNccInOwnNetwork()
