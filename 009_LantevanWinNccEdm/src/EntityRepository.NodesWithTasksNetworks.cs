@@ -137,7 +137,7 @@ namespace Lantevan.WinNcc.Edm
                 {
                     foreach (DataRow item in (table as DataTable).Rows)
                     {
-                        dataRows.Add(item as DataRow);
+                        dataRows.Add(item);
                     }
                 }
 
