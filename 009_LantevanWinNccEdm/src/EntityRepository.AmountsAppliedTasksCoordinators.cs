@@ -302,12 +302,10 @@ WHERE nObj.NetworkID = :NetworkID").SetParameter("NetworkID", networkId).UniqueR
         public IEnumerable<AppliedTaskGroup> GetAppliedTaskGroupByAppliedTaskCode(int appliedTaskCode)
         {
             // ToArray materialises the result so the caller does not hold the session's list.
-            var appliedTaskGroups = unitOfWork.CreateSqlQuery("exec [Ncc].[usp_GetAppliedTaskGroupByAppliedTaskCode] @AppliedTaskCode = :AppliedTaskCode")
+            return unitOfWork.CreateSqlQuery("exec [Ncc].[usp_GetAppliedTaskGroupByAppliedTaskCode] @AppliedTaskCode = :AppliedTaskCode")
                 .SetParameter("AppliedTaskCode", appliedTaskCode)
                 .List<AppliedTaskGroup>()
                 .ToArray();
-
-            return appliedTaskGroups;
         }
 
         /// <summary>
@@ -469,8 +467,7 @@ WHERE nObj.NetworkID = :NetworkID").SetParameter("NetworkID", networkId).UniqueR
         {
             // Contains on the collection is translated into a membership subquery, which uses the
             // node's identity.
-            var res = this.Query<FirewallSettings>().Where(fs => fs.UsedNodes.Contains(networkNode)).ToList();
-            return res;
+            return this.Query<FirewallSettings>().Where(fs => fs.UsedNodes.Contains(networkNode)).ToList();
         }
 
         /// <summary>
@@ -540,9 +537,7 @@ WHERE nObj.NetworkID = :NetworkID").SetParameter("NetworkID", networkId).UniqueR
             var collectiveIds = sqlResult.Select(x => (int)x[0]).ToList();
 
             // When the procedure returns no rows, this query gets an empty IN list.
-            var result = unitOfWork.Session.QueryOver<Collective>().WhereRestrictionOn(c => c.Id).IsIn(collectiveIds).List();
-
-            return result;
+            return unitOfWork.Session.QueryOver<Collective>().WhereRestrictionOn(c => c.Id).IsIn(collectiveIds).List();
         }
 
         /// <summary>
@@ -740,9 +735,7 @@ WHERE nObj.NetworkID = :NetworkID").SetParameter("NetworkID", networkId).UniqueR
 
             // The ids come back as object, so Contains relies on them holding ints that the
             // provider can turn into an IN list.
-            var result = Query<Coordinator>().Where(x => coordinatorsIds.Contains(x.Id)).ToList();
-
-            return result;
+            return Query<Coordinator>().Where(x => coordinatorsIds.Contains(x.Id)).ToList();
         }
 
         /// <summary>

@@ -165,11 +165,9 @@ COMMIT";
 		{
 		    var sqlString = @"exec [Ncc].[usp_IsUserLastOnCoordinator] @UserId = :UserId";
 
-			var splitted = unitOfWork.CreateSqlQuery(sqlString)
+			return unitOfWork.CreateSqlQuery(sqlString)
 				.SetParameter("UserId", userId)
 				.List<int>();
-
-            return splitted;
 		}
 
 		public bool IsUsersLinked(int firstUserId, int secondUserId)

@@ -54,9 +54,7 @@ namespace Lantevan.WinNcc.Edm
             const string sqlQuery = @"exec [Ncc].[usp_GetCountOfRegistrationInTask] @AppliedTaskId = :appliedTaskId";
 
             // UniqueResult throws if the procedure returns more than one row.
-            int answer = unitOfWork.CreateSqlQuery(sqlQuery).SetParameter("appliedTaskId", appliedTaskId).UniqueResult<int>();
-
-            return answer;
+            return unitOfWork.CreateSqlQuery(sqlQuery).SetParameter("appliedTaskId", appliedTaskId).UniqueResult<int>();
         }
 
         public int GetCountOfRegistredUsers(int networkId)
@@ -221,12 +219,10 @@ namespace Lantevan.WinNcc.Edm
         {
             // Picks the group whose inner identifier marks the "all network" group of the given
             // network; null when that network has none.
-            NetworkGroup networkGroup = unitOfWork.Session.QueryOver<NetworkGroup>()
+            return unitOfWork.Session.QueryOver<NetworkGroup>()
                 .Where(ng => ng.Network.Id == id && ng.InnerNetworkIdentifier == NetworkGroup.NetworkIdentifierOfGroupNamedAllNetwork)
                 .Take(1)
                 .SingleOrDefault();
-
-            return networkGroup;
         }
 
         public Dictionary<DictionaryType, int> GetDictionaryTypesForNode(int nodeId)
@@ -266,13 +262,11 @@ namespace Lantevan.WinNcc.Edm
 
         public IEnumerable<Division> GetDivisionsLinkedUsersInOtherNetwork(int firstNetworkId, int secondNetworkId)
         {
-            IList<Division> divisions = unitOfWork
+            return unitOfWork
                 .CreateSqlQuery(@"exec [Ncc].[usp_GetDivisionsLinkedUsersInOtherNetwork] @FirstNetworkId = :firstNetworkId, @SecondNetworkId = :secondNetworkId")
                 .SetParameter("firstNetworkId", firstNetworkId)
                 .SetParameter("secondNetworkId", secondNetworkId).SetResultTransformer(Transformers.AliasToBean<Division>())
                 .List<Division>();
-
-            return divisions;
         }
 
         public int GetDnsSegmentsCount()
@@ -307,8 +301,7 @@ namespace Lantevan.WinNcc.Edm
         public List<int> GetDnsServersWithNoSegments()
         {
             var sqlQuery = unitOfWork.CreateSqlQuery("exec [Ncc].[usp_CheckConflictForDnsSegments]");
-            List<int> result = sqlQuery.List<int>().ToList();
-            return result;
+            return sqlQuery.List<int>().ToList();
         }
 
         public List<int> GetDynamicCoordinatorsWithoutAddressesConflicts()

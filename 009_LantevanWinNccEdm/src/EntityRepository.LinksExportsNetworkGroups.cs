@@ -395,10 +395,9 @@ namespace Lantevan.WinNcc.Edm
 
         public IList<int> GetNetworkExportedObjectIdsByNetwork(int networkId)
         {
-            var result =
+            return
                 unitOfWork.CreateSqlQuery("SELECT NetworkObjectId FROM [Ncc].[ExportedObject] WHERE NetworkId = :NetworkId")
                     .SetParameter("NetworkId", networkId).List<int>();
-            return result;
         }
 
         public IList<NetworkObject> GetNetworkExportedObjectsByNetwork(Network network)
@@ -431,8 +430,7 @@ namespace Lantevan.WinNcc.Edm
                      and g.Name like '%' + @NameFilter + '%'";
             // The name filter is used as a substring, so an empty string matches every name.
             var parameters = new { Filter = filterGroups, NameFilter = nameFilter };
-            var networkGroups = unitOfWork.GetConnection().Query<NetworkGroupDto>(sql, parameters).ToList();
-            return networkGroups;
+            return unitOfWork.GetConnection().Query<NetworkGroupDto>(sql, parameters).ToList();
         }
 
         public List<NetworkGroup> GetNetworkGroupsOfNetworkNodes(IEnumerable<int> nodes)
@@ -451,9 +449,8 @@ namespace Lantevan.WinNcc.Edm
         public NetworkNode GetNetworkNodeByInnerNetworkId(int networkNumber, int innerNetworkId)
         {
             // Take(1) limits the query to one row, so SingleOrDefault never throws on duplicates.
-            var result = unitOfWork.Session.QueryOver<NetworkNode>().
+            return unitOfWork.Session.QueryOver<NetworkNode>().
                     Where(x => x.InnerNetworkIdentifier == innerNetworkId && x.NetworkNumber == networkNumber).Take(1).SingleOrDefault();
-            return result;
         }
 
         public List<int> GetNetworkNodeIdsAintInIpLir(List<string> nodes)
@@ -490,13 +487,12 @@ namespace Lantevan.WinNcc.Edm
         public List<NetworkNodeIDsForLinking> GetNetworkNodeIDsForLinking(int firstUserId, int secondUserNodeId)
         {
             // The result columns are mapped by alias to properties of the same names.
-            var result =
+            return
                 unitOfWork.CreateSqlQuery("exec [Ncc].[usp_GetNetworkNodeIDsForLinking] @User1Id = :User1Id, @User2Id = :User2Id")
                     .SetParameter("User1Id", firstUserId)
                     .SetParameter("User2Id", secondUserNodeId)
                     .SetResultTransformer(global::NHibernate.Transform.Transformers.AliasToBean(typeof(NetworkNodeIDsForLinking)))
                     .List<NetworkNodeIDsForLinking>().ToList();
-            return result;
         }
     }
 

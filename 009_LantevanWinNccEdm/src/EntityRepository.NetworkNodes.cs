@@ -175,11 +175,9 @@ namespace Lantevan.WinNcc.Edm
             // A link matches only if it carries every requested reason, not just one of them.
             // Links with no reasons are always excluded. If technicalLinkReasons is None, every
             // link with at least one reason matches.
-            var query = this.Query<NetworkNodesLink>().
+            return this.Query<NetworkNodesLink>().
                 Where(x => x.TechnicalLinkReasons != TechnicalLinkReasons.None && (x.TechnicalLinkReasons & technicalLinkReasons) == technicalLinkReasons).
                 ToList();
-
-            return query;
         }
 
         /// <summary>
@@ -292,9 +290,7 @@ namespace Lantevan.WinNcc.Edm
 
             // The command timeout is 600 seconds, that is 10 minutes, instead of the provider
             // default.
-            var queryResult = connection.Query<NetworkNodeIDsForLinking>("exec [Ncc].[usp_GetNodesForIplirAddrCreation] @NodeList", new { NodeList = parameter }, null, true, 600).ToArray();
-
-            return queryResult;
+            return connection.Query<NetworkNodeIDsForLinking>("exec [Ncc].[usp_GetNodesForIplirAddrCreation] @NodeList", new { NodeList = parameter }, null, true, 600).ToArray();
         }
 
         /// <summary>
@@ -443,11 +439,9 @@ namespace Lantevan.WinNcc.Edm
                 new Tuple<int, int>(linkedNodeId, node.Id) : new Tuple<int, int>(node.Id, linkedNodeId);
 
             // FirstOrDefault returns null when no link exists between the two nodes.
-            var result = this.Query<NetworkNodesLink>().
+            return this.Query<NetworkNodesLink>().
                 FirstOrDefault(x => x.FirstNetworkNode.Id == linkedCoordinatorsIds.Item1 &&
                 x.SecondNetworkNode.Id == linkedCoordinatorsIds.Item2);
-
-            return result;
         }
 
         /// <summary>
@@ -469,9 +463,7 @@ namespace Lantevan.WinNcc.Edm
 
             // Parameters are bound by position in the exec text, so their order must match the
             // procedure's signature.
-            var queryResult = connection.Query<NetworkNodesLinkDto>("exec [Ncc].[usp_GetNetworkNodesLinksByFilter] @NetworkList, @NetworkNodeId, @NameFilter, @PageNumber, @PageSize", new { NetworkList = parameter, NetworkNodeId = networNodeId, NameFilter = nameFilter, PageNumber = pageNumber, PageSize = pageSize }).ToList();
-
-            return queryResult;
+            return connection.Query<NetworkNodesLinkDto>("exec [Ncc].[usp_GetNetworkNodesLinksByFilter] @NetworkList, @NetworkNodeId, @NameFilter, @PageNumber, @PageSize", new { NetworkList = parameter, NetworkNodeId = networNodeId, NameFilter = nameFilter, PageNumber = pageNumber, PageSize = pageSize }).ToList();
         }
 
         /// <summary>
@@ -490,10 +482,8 @@ namespace Lantevan.WinNcc.Edm
             var connection = unitOfWork.GetConnection();
 
             // The command timeout is 300 seconds, that is 5 minutes.
-            var resultCommand = connection.Query<int>("exec [Ncc].[usp_GetNetworkNodesWhithoutCurrentUsers] @UsersId, @NetworkNodesId",
+            return connection.Query<int>("exec [Ncc].[usp_GetNetworkNodesWhithoutCurrentUsers] @UsersId, @NetworkNodesId",
                 new { UsersId = usersParameter, NetworkNodesId = networkNodeParameter }, null, true, 300).ToList();
-
-            return resultCommand;
         }
 
         /// <summary>
@@ -514,7 +504,7 @@ namespace Lantevan.WinNcc.Edm
 
             // Only nodes of the own network qualify, and only those whose summary key-info state
             // is not Unknown.
-            var result = unitOfWork.Session.QueryOver(() => node)
+            return unitOfWork.Session.QueryOver(() => node)
                 .JoinAlias(x => x.AppliedTaskRegistrations, () => appliedTaskRegistration, JoinType.InnerJoin)
                 .JoinAlias(() => appliedTaskRegistration.AppliedTask, () => appliedTask, JoinType.InnerJoin)
                 .JoinAlias(x => x.Network, () => network, JoinType.InnerJoin)
@@ -523,8 +513,6 @@ namespace Lantevan.WinNcc.Edm
                 .Where(() => ((object)appliedTask.Code).IsIn(tasks))
                 .TransformUsing(Transformers.DistinctRootEntity)
                 .List<NetworkNode>().ToList();
-
-            return result;
         }
 
         #endregion

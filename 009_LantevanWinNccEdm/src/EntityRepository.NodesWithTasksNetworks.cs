@@ -57,11 +57,10 @@ namespace Lantevan.WinNcc.Edm
         /// <returns>Список сетевых объектов.</returns>
         public List<NetworkNode> GetNetworkNodesWithAppliedTaskCodeForOwnNetwork(AppliedTaskNumber appliedTaskNumber)
         {
-            var result = unitOfWork.Query<NetworkNode>()
+            return unitOfWork.Query<NetworkNode>()
                 .Where(x => x.AppliedTaskRegistrations.Any(atr => atr.AppliedTask.Code == appliedTaskNumber))
                 .Where(x => x.Network.IsOwnNetwork)
                 .ToList();
-            return result;
         }
 
         /// <summary>
@@ -95,12 +94,11 @@ namespace Lantevan.WinNcc.Edm
         /// <returns>Список сетевых объектов, для которых существуют DNS-адреса на указанных сегметах.</returns>
         public List<NetworkNode> GetNetworkNodesWithDnsSegments(List<int> segmentIds)
         {
-            var result = Query<NetworkNode>()
+            return Query<NetworkNode>()
                 .Where(x => x.Network.IsOwnNetwork)
                 .Where(x => x.DnsServers.Any(y => segmentIds.Contains(y.DnsSegment.Id)))
                 .Distinct()
                 .ToList();
-            return result;
         }
 
         /// <summary>
@@ -147,8 +145,7 @@ namespace Lantevan.WinNcc.Edm
                 var ids = dataRows.Select(x => (int)x[0]).ToList();
                 // Each id is loaded one at a time through the node repository, so a result of N
                 // ids costs up to N separate loads after the procedure returns.
-                var nn = ids.Select(x => NetworkNodeRepository.LoadById<NetworkNode>(x)).ToList();
-                return nn;
+                return ids.Select(x => NetworkNodeRepository.LoadById<NetworkNode>(x)).ToList();
             }
         }
 
@@ -222,13 +219,11 @@ namespace Lantevan.WinNcc.Edm
         {
             // The procedure must return exactly one row whose column names match the properties of
             // the result type; more than one row makes UniqueResult throw, and no rows give null.
-            NetworkStatisticsDto result = unitOfWork
+            return unitOfWork
                 .CreateSqlQuery("exec [Ncc].[usp_GetNetworkObjectsCount] @networkId = :networkId")
                 .SetParameter("networkId", networkId)
                 .SetResultTransformer(Transformers.AliasToBean<NetworkStatisticsDto>())
                 .UniqueResult<NetworkStatisticsDto>();
-
-            return result;
         }
 
         /// <summary>
@@ -282,12 +277,10 @@ namespace Lantevan.WinNcc.Edm
         /// <returns>Список сетей.</returns>
         public List<Network> GetNetworksWhichExportIncludesCurrentObject(int objectId)
         {
-            var networks = Query<NetworkObject>()
+            return Query<NetworkObject>()
                 .Where(nobj => nobj.Id == objectId)
                 .SelectMany(nobj => nobj.ExportedNetworks)
                 .ToList();
-
-            return networks;
         }
 
         /// <summary>
@@ -299,13 +292,12 @@ namespace Lantevan.WinNcc.Edm
         {
             // The null check on the own-gate coordinator comes before the id comparison, so
             // networks whose gateway has no such coordinator are left out.
-            var result = Query<Network>()
+            return Query<Network>()
                 .Where(x => x.Gateway.OwnGateCoordinator != null)
                 .Where(x => x.Gateway.OwnGateCoordinator.Id == coordinatorId)
                 .Fetch(x => x.Gateway)
                 .ThenFetch(x => x.OwnGateCoordinator)
                 .ToList();
-            return result;
         }
 
         /// <summary>

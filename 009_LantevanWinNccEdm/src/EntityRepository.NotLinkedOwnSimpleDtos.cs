@@ -86,9 +86,7 @@ namespace Lantevan.WinNcc.Edm
 
             // ToArray runs the row mapping here, so the caller receives a finished array rather
             // than a deferred sequence over the data table.
-            var temp = dataTable.Rows.Cast<DataRow>().Select(row => GetNetworkNodeDto(row)).ToArray();
-
-			return temp;
+            return dataTable.Rows.Cast<DataRow>().Select(row => GetNetworkNodeDto(row)).ToArray();
 		}
 
         public List<TunnelIpRangeInfo> GetNodeTunnelsForStatistic(NetworkNodeInfo node)
@@ -108,42 +106,34 @@ namespace Lantevan.WinNcc.Edm
 
 		public List<CoordinatorIDsForConflict> GetNotLinkedCoordinatorAndGatewayForLinkBetweenOwnCoordinatorAndTrustedWorkstation()
 		{
-			var result = unitOfWork.CreateSqlQuery("exec [Ncc].[usp_CheckConflictsForLinkBetweenOwnCoordinatorAndTrustedWorkstation]")
+			return unitOfWork.CreateSqlQuery("exec [Ncc].[usp_CheckConflictsForLinkBetweenOwnCoordinatorAndTrustedWorkstation]")
 				.SetResultTransformer(Transformers.AliasToBean(typeof(CoordinatorIDsForConflict)))
 				.List<CoordinatorIDsForConflict>()
 				.ToList();
-
-			return result;
 		}
 
 		public List<CoordinatorIDsForConflict> GetNotLinkedCoordinatorAndGatewayForLinkBetweenOwnWorkstationAndTrustedNode()
 		{
-			var result = unitOfWork.CreateSqlQuery("exec [Ncc].[usp_CheckConflictsForLinkBetweenOwnWorkstationAndTrustedNode]")
+			return unitOfWork.CreateSqlQuery("exec [Ncc].[usp_CheckConflictsForLinkBetweenOwnWorkstationAndTrustedNode]")
 				.SetResultTransformer(Transformers.AliasToBean(typeof(CoordinatorIDsForConflict)))
 				.List<CoordinatorIDsForConflict>()
 				.ToList();
-
-			return result;
 		}
 
 		public List<CoordinatorIDsForConflict> GetNotLinkedCoordinatorsForLinkedWorkstationAndCoordinatorConflicts()
 		{
-			var result = unitOfWork.CreateSqlQuery("exec [Ncc].[usp_CheckConflictForNotLinkedCoordinatorsWhenWorkstationLinksCoordinator]")
+			return unitOfWork.CreateSqlQuery("exec [Ncc].[usp_CheckConflictForNotLinkedCoordinatorsWhenWorkstationLinksCoordinator]")
 				.SetResultTransformer(Transformers.AliasToBean(typeof(CoordinatorIDsForConflict)))
 				.List<CoordinatorIDsForConflict>()
 				.ToList();
-
-			return result;
 		}
 
 		public List<CoordinatorIDsForConflict> GetNotLinkedCoordinatorsWithLinkedNodesConflicts()
 		{
-			var result = unitOfWork.CreateSqlQuery("exec [Ncc].[usp_CheckConflictForNotLinkedCoordinatorsWithLinkedWorkstations]")
+			return unitOfWork.CreateSqlQuery("exec [Ncc].[usp_CheckConflictForNotLinkedCoordinatorsWithLinkedWorkstations]")
 				.SetResultTransformer(Transformers.AliasToBean(typeof(CoordinatorIDsForConflict)))
 				.List<CoordinatorIDsForConflict>()
 				.ToList();
-
-			return result;
 		}
 
 		public IEnumerable<UserDto> GetNotLinkedUsersByFilter(int userId, IEnumerable<int> networkIds, string nameFilter, int pageNumber, int pageSize)
@@ -271,10 +261,9 @@ namespace Lantevan.WinNcc.Edm
 
 		public int GetPreviousCoordinators(int innerNetworkIdentifier)
 		{
-			var result = unitOfWork.CreateSqlQuery("exec [Ncc].[usp_GetNumberOfPreviousCoordinatorsByInnerNetworIdentifier] @innerNetworkIdentifier = :innerNetworkIdentifier")
+			return unitOfWork.CreateSqlQuery("exec [Ncc].[usp_GetNumberOfPreviousCoordinatorsByInnerNetworIdentifier] @innerNetworkIdentifier = :innerNetworkIdentifier")
 				.SetParameter<int>("innerNetworkIdentifier", innerNetworkIdentifier)
 				.UniqueResult<int>();
-			return result;
 		}
 
 		public IEnumerable<PreviousCoordinator> GetPreviousListForNewCoordinator(int coordinatorId)

@@ -156,9 +156,7 @@ namespace Lantevan.WinNcc.Edm
 
             // Dapper binds the parameters by name from the anonymous object's properties, so the
             // property names must match the names in the command text.
-            var users = unitOfWork.GetConnection().Query<UserDto>(command, parameters).ToList();
-
-            return users;
+            return unitOfWork.GetConnection().Query<UserDto>(command, parameters).ToList();
         }
 
         /// <summary>
@@ -193,9 +191,7 @@ namespace Lantevan.WinNcc.Edm
                 PageNumber = pageNumber,
                 PageSize = pageSize
             };
-            var list = unitOfWork.GetConnection().Query<UserUserLinkDto>(command, parameters).ToList();
-
-            return list;
+            return unitOfWork.GetConnection().Query<UserUserLinkDto>(command, parameters).ToList();
         }
 
         public List<Division> GetUserLinksWithDivisionsInTrustedNetwork(int userId, int trustedNetworkId)
@@ -250,13 +246,11 @@ namespace Lantevan.WinNcc.Edm
         {
             string query = "exec [Ncc].[usp_GetUsersLinkedWithDivisionsInOtherNetwork] @FirstNetworkId, " +
                            "@SecondNetworkId";
-            List<UserDto> users = unitOfWork.GetConnection().Query<UserDto>(query, new
+            return unitOfWork.GetConnection().Query<UserDto>(query, new
             {
                 FirstNetworkId = firstNetworkId,
                 SecondNetworkId = secondNetworkId
             }).ToList();
-
-            return users;
         }
     }
 }

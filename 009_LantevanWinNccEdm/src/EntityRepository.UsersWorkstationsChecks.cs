@@ -124,10 +124,8 @@ namespace Lantevan.WinNcc.Edm
         /// <returns> Количество пользователей</returns>
         public int GetUsersRegistrationsOnNodesCount(int networkId)
         {
-            var result = unitOfWork.CreateSqlQuery("exec [Ncc].[usp_GetUsersCollectivesCount] @networkId = :networkId")
+            return unitOfWork.CreateSqlQuery("exec [Ncc].[usp_GetUsersCollectivesCount] @networkId = :networkId")
                     .SetParameter("networkId", networkId).UniqueResult<int>();
-
-            return result;
         }
 
         /// <summary>
@@ -202,11 +200,9 @@ namespace Lantevan.WinNcc.Edm
 
             // Keeps WINS addresses from the own network. It also keeps those from other networks
             // whose node has at least one collective registered to a User.
-            var result = query
+            return query
                 .Where(x => !(!x.NetworkNode.Network.IsOwnNetwork &&
                               !x.NetworkNode.RegisteredCollectives.Any(z => z.LinkableNetworkObject is User))).ToList();
-
-            return result;
         }
 
         /// <summary>
@@ -288,14 +284,12 @@ namespace Lantevan.WinNcc.Edm
         /// <returns>Рабочие станции координатора.</returns>
         public IList<Workstation> GetWorkstationsOnCoordinator(Coordinator coordinator)
         {
-            IList<Workstation> workstations = unitOfWork
+            return unitOfWork
                 .Session
                 .QueryOver<Workstation>()
                 .JoinQueryOver(x => x.Coordinator)
                 .Where(w => w.Id == coordinator.Id)
                 .List();
-
-            return workstations;
         }
 
         /// <summary>

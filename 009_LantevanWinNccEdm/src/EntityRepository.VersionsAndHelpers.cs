@@ -139,8 +139,7 @@ namespace Lantevan.WinNcc.Edm
         {
             // A network is kept when it has no export or its export is not OutOfProgress; Distinct
             // removes networks exported by several of the given objects.
-            var netIds = Query<NetworkObject>().Where(nobj => ids.Contains(nobj.Id)).SelectMany(nobj => nobj.ExportedNetworks).Where(n => n.Export == null || n.Export.ExportStatus != ExportStatus.Processed).Distinct().ToList();
-            return netIds;
+            return Query<NetworkObject>().Where(nobj => ids.Contains(nobj.Id)).SelectMany(nobj => nobj.ExportedNetworks).Where(n => n.Export == null || n.Export.ExportStatus != ExportStatus.Processed).Distinct().ToList();
         }
 
         /// <summary>
