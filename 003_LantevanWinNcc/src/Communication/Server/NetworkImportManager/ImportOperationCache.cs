@@ -205,9 +205,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 			Tuple<IOperation, IOperation> linkOperationObjects = GetLinkOperationObjects(firstId, secondId);
 			if (linkOperationObjects != null)
 			{
-				int valueFromOperationData = GetValueFromOperationData<int>("Id", linkOperationObjects.Item1);
-				int valueFromOperationData2 = GetValueFromOperationData<int>("Id", linkOperationObjects.Item2);
-				return dbCache.GetLinkStatus(valueFromOperationData, valueFromOperationData2);
+				int firstObjectId = GetValueFromOperationData<int>("Id", linkOperationObjects.Item1);
+				int secondObjectId = GetValueFromOperationData<int>("Id", linkOperationObjects.Item2);
+				return dbCache.GetLinkStatus(firstObjectId, secondObjectId);
 			}
 			return null;
 		}
@@ -355,8 +355,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 			}
 			if (operation.OperationMode == OperationMode.Retrieve && operation.OperationData.Contains("Id"))
 			{
-				int valueFromOperationData = GetValueFromOperationData<int>("Id", operation);
-				return dbCache.GetNetworkObjectName(valueFromOperationData, operation.ObjectType);
+				int objectId = GetValueFromOperationData<int>("Id", operation);
+				return dbCache.GetNetworkObjectName(objectId, operation.ObjectType);
 			}
 			if (operation.OperationMode == OperationMode.Create && operation.OperationData.Contains("Name"))
 			{
@@ -446,8 +446,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 			{
 				if (cacheData.OperationMode == OperationMode.Retrieve)
 				{
-					int valueFromOperationData = GetValueFromOperationData<int>("Id", cacheData.Operation);
-					IEnumerable<LinkableDbCacheObject> usersInDivision = dbCache.GetUsersInDivision(valueFromOperationData);
+					int divisionId = GetValueFromOperationData<int>("Id", cacheData.Operation);
+					IEnumerable<LinkableDbCacheObject> usersInDivision = dbCache.GetUsersInDivision(divisionId);
 					if (usersInDivision != null && usersInDivision.Any<LinkableDbCacheObject>())
 					{
 						operationIdList.AddRange(from item in usersInDivision
@@ -478,12 +478,12 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 				return workstationToEndpointSet;
 			}
 			workstationToEndpointSet = new HashSet<string>();
-			foreach (string text in endpointIdentifiers)
+			foreach (string endpointIdentifier in endpointIdentifiers)
 			{
-				NodeDbCacheObject networkNodeFromDbCache = GetNetworkNodeFromDbCache(text);
+				NodeDbCacheObject networkNodeFromDbCache = GetNetworkNodeFromDbCache(endpointIdentifier);
 				if (networkNodeFromDbCache != null && networkNodeFromDbCache.Type == DomainModel.Endpoint)
 				{
-					workstationToEndpointSet.Add(text);
+					workstationToEndpointSet.Add(endpointIdentifier);
 				}
 			}
 			return workstationToEndpointSet;
@@ -506,9 +506,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 			Tuple<IOperation, IOperation> linkOperationObjects = GetLinkOperationObjects(firstId, secondId);
 			if (linkOperationObjects != null)
 			{
-				int valueFromOperationData = GetValueFromOperationData<int>("Id", linkOperationObjects.Item1);
-				int valueFromOperationData2 = GetValueFromOperationData<int>("Id", linkOperationObjects.Item2);
-				return dbCache.IsLinkExists(valueFromOperationData, valueFromOperationData2, type, linkOperationObjects.Item1.ObjectType, linkOperationObjects.Item2.ObjectType);
+				int firstObjectId = GetValueFromOperationData<int>("Id", linkOperationObjects.Item1);
+				int secondObjectId = GetValueFromOperationData<int>("Id", linkOperationObjects.Item2);
+				return dbCache.IsLinkExists(firstObjectId, secondObjectId, type, linkOperationObjects.Item1.ObjectType, linkOperationObjects.Item2.ObjectType);
 			}
 			return false;
 		}
@@ -542,39 +542,39 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 			// Exactly 8 hex digits parse into an int without overflow. The high half wraps
 			// negative, for example "80000000" gives int.MinValue.
 			int innerNetworkIdentifierHash = int.Parse(innerNetworkIdentifier, System.Globalization.NumberStyles.HexNumber);
-			IEnumerable<ImportOperationCacheData> enumerable = cache.Where((ImportOperationCacheData item) => item.InnerNetworkIdentifierHash == innerNetworkIdentifierHash);
+			IEnumerable<ImportOperationCacheData> matchingEntries = cache.Where((ImportOperationCacheData item) => item.InnerNetworkIdentifierHash == innerNetworkIdentifierHash);
 			ImportOperationCacheData importOperationCacheData;
 			// Any network object type matches any cached network object with the same identifier,
 			// so a node may be found under a different concrete type. Other types must match
 			// exactly.
 			if (DomainModel.NetworkObject.HasFlag(domainModel))
 			{
-				importOperationCacheData = enumerable.FirstOrDefault((ImportOperationCacheData item) => DomainModel.NetworkObject.HasFlag(item.ObjectType));
+				importOperationCacheData = matchingEntries.FirstOrDefault((ImportOperationCacheData item) => DomainModel.NetworkObject.HasFlag(item.ObjectType));
 			}
 			else
 			{
-				importOperationCacheData = enumerable.FirstOrDefault((ImportOperationCacheData item) => item.ObjectType == domainModel);
+				importOperationCacheData = matchingEntries.FirstOrDefault((ImportOperationCacheData item) => item.ObjectType == domainModel);
 			}
-			Guid guid = Guid.Empty;
+			Guid operationId = Guid.Empty;
 			// Only network objects and users fall back to the database. For other types a cache
 			// miss yields Guid.Empty and false.
 			if (importOperationCacheData == null)
 			{
 				if (DomainModel.NetworkObject.HasFlag(domainModel))
 				{
-					guid = GetNetworkNodeByInnerNetworkIdentifier(innerNetworkIdentifierHash);
+					operationId = GetNetworkNodeByInnerNetworkIdentifier(innerNetworkIdentifierHash);
 				}
 				if (domainModel == DomainModel.User)
 				{
-					guid = GetUserByInnerNetworkIdentifier(innerNetworkIdentifierHash);
+					operationId = GetUserByInnerNetworkIdentifier(innerNetworkIdentifierHash);
 				}
 			}
 			else
 			{
-				guid = importOperationCacheData.OperationId;
+				operationId = importOperationCacheData.OperationId;
 			}
-			entity = guid;
-			return guid != Guid.Empty;
+			entity = operationId;
+			return operationId != Guid.Empty;
 		}
 
 		private void AddDeleteOperation(IOperation operation)
@@ -585,8 +585,8 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 			{
 				return;
 			}
-			Guid valueFromOperationData = GetValueFromOperationData<Guid>("Id", operation);
-			ImportOperationCacheData importOperationCacheData = cache.FirstOrDefault("OperationId", valueFromOperationData);
+			Guid targetOperationId = GetValueFromOperationData<Guid>("Id", operation);
+			ImportOperationCacheData importOperationCacheData = cache.FirstOrDefault("OperationId", targetOperationId);
 			if (importOperationCacheData != null)
 			{
 				// The old hash is read before ResetAllProperties clears it, because
@@ -692,33 +692,33 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 
 		private Tuple<IOperation, IOperation> GetLinkOperationObjects(Guid firstId, Guid secondId)
 		{
-			ImportOperationCacheData importOperationCacheData = cache.FirstOrDefault("OperationId", firstId);
-			ImportOperationCacheData importOperationCacheData2 = cache.FirstOrDefault("OperationId", secondId);
-			IOperation operation;
-			if (importOperationCacheData == null)
+			ImportOperationCacheData firstCacheData = cache.FirstOrDefault("OperationId", firstId);
+			ImportOperationCacheData secondCacheData = cache.FirstOrDefault("OperationId", secondId);
+			IOperation firstOperation;
+			if (firstCacheData == null)
 			{
 				// Operations missing from the main cache may be applied task operations, which are
 				// stored only in appliedTaskOperations.
-				operation = appliedTaskOperations.FirstOrDefault((KeyValuePair<int, IOperation> item) => item.Value.Id == firstId).Value;
+				firstOperation = appliedTaskOperations.FirstOrDefault((KeyValuePair<int, IOperation> item) => item.Value.Id == firstId).Value;
 			}
 			else
 			{
-				operation = importOperationCacheData.Operation;
+				firstOperation = firstCacheData.Operation;
 			}
-			IOperation operation2;
-			if (importOperationCacheData2 == null)
+			IOperation secondOperation;
+			if (secondCacheData == null)
 			{
-				operation2 = appliedTaskOperations.FirstOrDefault((KeyValuePair<int, IOperation> item) => item.Value.Id == secondId).Value;
+				secondOperation = appliedTaskOperations.FirstOrDefault((KeyValuePair<int, IOperation> item) => item.Value.Id == secondId).Value;
 			}
 			else
 			{
-				operation2 = importOperationCacheData2.Operation;
+				secondOperation = secondCacheData.Operation;
 			}
 			// Only Retrieve operations carry a database "Id", so a link check is possible only
 			// when both sides are Retrieve. Otherwise null is returned.
-			if (operation != null && operation2 != null && operation.OperationMode == OperationMode.Retrieve && operation2.OperationMode == OperationMode.Retrieve)
+			if (firstOperation != null && secondOperation != null && firstOperation.OperationMode == OperationMode.Retrieve && secondOperation.OperationMode == OperationMode.Retrieve)
 			{
-				return new Tuple<IOperation, IOperation>(operation, operation2);
+				return new Tuple<IOperation, IOperation>(firstOperation, secondOperation);
 			}
 			return null;
 		}
@@ -736,31 +736,31 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 
 		private int GetNetworkNumber(IOperation operation)
 		{
-			int num = 0;
+			int networkNumber = 0;
 			if (operation.OperationData.Contains("Network"))
 			{
 				Tuple<int, IOperation> tuple = networkCache.FirstOrDefault((Tuple<int, IOperation> item) => item.Item2.Id == GetValueFromOperationData<Guid>("Network", operation));
 				if (tuple != null)
 				{
-					num = tuple.Item1;
+					networkNumber = tuple.Item1;
 				}
 			}
 			// A "Number" value overrides a number found through the "Network" reference.
 			if (operation.OperationData.Contains("Number"))
 			{
-				num = GetValueFromOperationData<int>("Number", operation);
+				networkNumber = GetValueFromOperationData<int>("Number", operation);
 			}
 			// A number of 0 means unknown. Only Retrieve operations fall back to the number stored
 			// in their cache entry, because Create operations have no database state to draw on.
-			if (num == 0 && operation.OperationMode == OperationMode.Retrieve)
+			if (networkNumber == 0 && operation.OperationMode == OperationMode.Retrieve)
 			{
 				ImportOperationCacheData importOperationCacheData = cache.FirstOrDefault("OperationId", operation.Id);
 				if (importOperationCacheData != null)
 				{
-					num = importOperationCacheData.NetworkNumber;
+					networkNumber = importOperationCacheData.NetworkNumber;
 				}
 			}
-			return num;
+			return networkNumber;
 		}
 
 		private int GetNetworkNumberFromString(string objectIdentity)
@@ -843,18 +843,18 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 		private void InitNetworks(IOperation trustedNetwork, IEntityRepository repository)
 		{
 			networkCache = new List<Tuple<int, IOperation>>();
-			int num;
+			int trustedNetworkNumber;
 			int networkId = 0;
 			// A trusted network being created has no database row yet, so its number comes from
 			// the operation data and networkId stays 0 for CurrentDbStateCache.
 			if (trustedNetwork.OperationMode == OperationMode.Create)
 			{
-				num = GetValueFromOperationData<int>("Number", trustedNetwork);
+				trustedNetworkNumber = GetValueFromOperationData<int>("Number", trustedNetwork);
 			}
 			else
 			{
 				networkId = GetValueFromOperationData<int>("Id", trustedNetwork);
-				num = repository.GetById<Network>(networkId).Number;
+				trustedNetworkNumber = repository.GetById<Network>(networkId).Number;
 			}
 			// dbCache must exist before GetOwnNetwork is called. Every other member also depends
 			// on it, so it is built in the constructor.
@@ -866,7 +866,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 			operationDataContainer.Add("Id", ownNetwork.Id);
 			IOperation operation = CreateRetrieveOperation(DomainModel.Network, operationDataContainer);
 			networkCache.Add(new Tuple<int, IOperation>(OwnNetworkNumber, operation));
-			networkCache.Add(new Tuple<int, IOperation>(num, trustedNetwork));
+			networkCache.Add(new Tuple<int, IOperation>(trustedNetworkNumber, trustedNetwork));
 		}
 
 		private void SetCollectiveTypeIdentifier(IOperation operation, ImportOperationCacheData cacheData)
