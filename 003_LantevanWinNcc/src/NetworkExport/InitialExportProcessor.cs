@@ -185,12 +185,12 @@ namespace Lantevan.WinNcc.NetworkExport
             
             foreach (var group in groups)
             {
-                var query2 = new QueryObject(DomainModel.NetworkObject | DomainModel.None, false, false);
-                query2.Filters.AddProperty("Id", group);
+                var query = new QueryObject(DomainModel.NetworkObject | DomainModel.None, false, false);
+                query.Filters.AddProperty("Id", group);
 
-                var ojb = Repository.GetEntityObjectsByQuery(query2).OfType<NetworkObject>().ToArray();
+                var networkObjects = Repository.GetEntityObjectsByQuery(query).OfType<NetworkObject>().ToArray();
 
-                foreach (var n in ojb)
+                foreach (var n in networkObjects)
                 {
 
                     network.AddToExport(Repository, n, false);
@@ -198,7 +198,7 @@ namespace Lantevan.WinNcc.NetworkExport
                 Repository.Save();
 
                 // Evicting saved objects keeps the repository from holding every batch in memory.
-                Repository.Evict(ojb);
+                Repository.Evict(networkObjects);
             }
 
             // The gate coordinator is set last, so CheckLoadedNetwork rejects a second initial

@@ -38,7 +38,7 @@ namespace Lantevan.WinNcc.Server
         {
             // A request of another type throws here, before the error handling below, so nothing
             // is reported to the session.
-            var request1 = (DeleteNetworkGroupRequest)request;
+            var deleteRequest = (DeleteNetworkGroupRequest)request;
             var eventsCache = ServiceLocator.Current.Resolve<IEventsCache>();
             var notifier = new OperationProgressNotifier(
                 SingletonEventPublisher.Instance, 
@@ -50,7 +50,7 @@ namespace Lantevan.WinNcc.Server
             {
                 try
                 {
-                    var networkGroups = networkGroupService.GetNetworkGroups(request1.NetworkGroupIds, repository);
+                    var networkGroups = networkGroupService.GetNetworkGroups(deleteRequest.NetworkGroupIds, repository);
                     var allOperationsCount = networkGroupService.GetNumberOfOperationOfDeletionNetworkGroup(
                         networkGroups);
                     // Must run before the deletion so the client knows the total operation count
@@ -58,7 +58,7 @@ namespace Lantevan.WinNcc.Server
                     notifier.NotifyAboutOperationStarted(allOperationsCount, networkGroups.Count);
                     IDictionary<NetworkGroup, AuditEventState> result = networkGroupService.DeleteNetworkGroup(
                         networkGroups,
-                        request1.DeleteLinks,
+                        deleteRequest.DeleteLinks,
                         repository,
                         notifier,
                         () => SingletonEventPublisher.Instance.RaiseEvents(sessionId, request.RequestId, eventsCache.PopEventsData()));

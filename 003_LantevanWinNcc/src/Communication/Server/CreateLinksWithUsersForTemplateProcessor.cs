@@ -145,14 +145,14 @@ namespace Lantevan.WinNcc.Communication.Server
         {
             // Each node pair gets its own repository and Save, so one failed pair does not roll
             // back the others.
-            foreach (var gnl in networkNodeIDsForLinking)
+            foreach (var nodePair in networkNodeIDsForLinking)
             {
                 using (var repository = ServiceLocator.Current.Resolve<IEntityRepository>())
                 {
                     try
                     {
-                        var firstNetworkNode = repository.GetById<NetworkNode>(gnl.FirstNetworkNodeId);
-                        var secondNetworkNode = repository.GetById<NetworkNode>(gnl.SecondNetworkNodeId);
+                        var firstNetworkNode = repository.GetById<NetworkNode>(nodePair.FirstNetworkNodeId);
+                        var secondNetworkNode = repository.GetById<NetworkNode>(nodePair.SecondNetworkNodeId);
 
                         firstNetworkNode.CreateLinkWithNetworkNode(secondNetworkNode, repository);
 
@@ -160,7 +160,7 @@ namespace Lantevan.WinNcc.Communication.Server
                     }
                     catch (Exception e)
                     {
-                        WinNccLogger.WriteError(e, string.Format("Не удалось связать узлы с ID:{0} и ID:{1}", gnl.FirstNetworkNodeId, gnl.SecondNetworkNodeId), "NetworkManagement");
+                        WinNccLogger.WriteError(e, string.Format("Не удалось связать узлы с ID:{0} и ID:{1}", nodePair.FirstNetworkNodeId, nodePair.SecondNetworkNodeId), "NetworkManagement");
                     }
                 }
             }

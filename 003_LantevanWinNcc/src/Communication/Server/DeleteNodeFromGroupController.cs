@@ -41,12 +41,12 @@ namespace Lantevan.WinNcc.Communication.Server
         /// </param>
         public override void Execute(Guid sessionId, BaseRequest request)
         {
-            var request1 = (DeleteNodeFromGroupRequest)request;
+            var deleteRequest = (DeleteNodeFromGroupRequest)request;
             var eventsCache = ServiceLocator.Current.Resolve<IEventsCache>();
 
             // GroupSide selects the operation type the client sees: removing a group from nodes
             // rather than nodes from a group.
-            var notifier = new OperationProgressNotifier(SingletonEventPublisher.Instance, eventsCache, sessionId, request.RequestId, request1.GroupSide ? LongRunningOperationType.DeletingGroupFromNode : LongRunningOperationType.DeletingNodeFromGroup);
+            var notifier = new OperationProgressNotifier(SingletonEventPublisher.Instance, eventsCache, sessionId, request.RequestId, deleteRequest.GroupSide ? LongRunningOperationType.DeletingGroupFromNode : LongRunningOperationType.DeletingNodeFromGroup);
             // Initialised to empty lists so the catch block can build audit entries even when
             // loading failed.
             var networkGroups = new List<NetworkGroup>();
@@ -56,23 +56,23 @@ namespace Lantevan.WinNcc.Communication.Server
             {
                 try
                 {
-                    networkGroups = GetNetworkGroups(request1.NetworkGroupIds, repository);
-                    networkNodes = GetNetworkNodes(request1.NetworkNodeIds, repository);
+                    networkGroups = GetNetworkGroups(deleteRequest.NetworkGroupIds, repository);
+                    networkNodes = GetNetworkNodes(deleteRequest.NetworkNodeIds, repository);
                     var allOperationsCount = this.networkGroupService.GetNumberOfOperationsForAddingOrDeletingNodesInGroup(networkGroups, networkNodes);
                     // The item count in the progress report is nodes when GroupSide is set and
                     // groups otherwise.
-                    notifier.NotifyAboutOperationStarted(allOperationsCount, request1.GroupSide ? networkNodes.Count : networkGroups.Count);
-                    this.networkGroupService.DeleteNodesFromGroup(networkGroups, networkNodes, request1.DeleteLinks, repository, notifier, request1.GroupSide, true);
+                    notifier.NotifyAboutOperationStarted(allOperationsCount, deleteRequest.GroupSide ? networkNodes.Count : networkGroups.Count);
+                    this.networkGroupService.DeleteNodesFromGroup(networkGroups, networkNodes, deleteRequest.DeleteLinks, repository, notifier, deleteRequest.GroupSide, true);
 
                     // One success entry is written per audit record, covering every requested
                     // group or node even if only part of the work was done.
-                    this.LogSuccsessAuditEvents(this.GetLogAuditDatas(sessionId, networkGroups, networkNodes, request1.GroupSide));
+                    this.LogSuccsessAuditEvents(this.GetLogAuditDatas(sessionId, networkGroups, networkNodes, deleteRequest.GroupSide));
                 }
                 catch (Exception exception)
                 {
                     // On failure, fault entries cover whatever groups and nodes were loaded before
                     // the exception; they may be empty.
-                    this.LogFaultAuditEvents(this.GetLogAuditDatas(sessionId, networkGroups, networkNodes, request1.GroupSide));
+                    this.LogFaultAuditEvents(this.GetLogAuditDatas(sessionId, networkGroups, networkNodes, deleteRequest.GroupSide));
                     WinNccLogger.WriteError(exception, "NetworkManagement");
                     notifier.NotifyAboutError(exception);
                     var informationData = new InformationData { MessageType = MessageType.Error, Message = exception.Message };

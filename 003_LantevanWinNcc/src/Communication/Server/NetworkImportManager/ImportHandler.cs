@@ -114,12 +114,12 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
         {
             try
             {
-                using (IEntityRepository _entityRepository = ServiceLocator.Current.Resolve<IEntityRepository>())
+                using (IEntityRepository repository = ServiceLocator.Current.Resolve<IEntityRepository>())
                 {
-                    Network ownNetwork = _entityRepository.GetOwnNetwork();
-                    Network trustedNetwork = _entityRepository.GetNetworkByNumber(trustedNetworkNumber);
-                    ownNetwork.LinkOwnNccToTrustedNetworkNcc(trustedNetwork, _entityRepository);
-                    _entityRepository.Save();
+                    Network ownNetwork = repository.GetOwnNetwork();
+                    Network trustedNetwork = repository.GetNetworkByNumber(trustedNetworkNumber);
+                    ownNetwork.LinkOwnNccToTrustedNetworkNcc(trustedNetwork, repository);
+                    repository.Save();
                 }
             }
             catch (Exception e)

@@ -88,12 +88,12 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.DbStateChach
             this.repository = repository;
             this.trustedNetworkId = trustedNetworkId;
 
-            Network _Network = repository.GetById<Network>(trustedNetworkId);
-            if (_Network != null)
+            Network trustedNetwork = repository.GetById<Network>(trustedNetworkId);
+            if (trustedNetwork != null)
             {
                  // If the network is not found, trustedNetworkNumber stays null and
                  // GetTrustedCoordinatorsAndEndpoints returns an empty list.
-                 trustedNetworkNumber = _Network.Number;
+                 trustedNetworkNumber = trustedNetwork.Number;
             }
             ownNetwork = repository.GetOwnNetwork();
 
@@ -185,12 +185,12 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.DbStateChach
         /// <returns></returns>
         public LinkableDbCacheObject GetLinkableNetworkObjectByCollectiveTypeNumber(int collectiveTypeNumber)
         {
-            LinkableDbCacheObject object_ = indexedLinkableNetworkObjects.FirstOrDefault("CollectiveTypeIdentifierHashCode", collectiveTypeNumber);
-            if (object_ != null)
+            LinkableDbCacheObject linkableObject = indexedLinkableNetworkObjects.FirstOrDefault("CollectiveTypeIdentifierHashCode", collectiveTypeNumber);
+            if (linkableObject != null)
             {
-                object_.IsUsed = true;
+                linkableObject.IsUsed = true;
             }
-            return object_;
+            return linkableObject;
         }
 
         /// <summary>
@@ -683,17 +683,17 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.DbStateChach
         /// </summary>
         private void InitializationAppliedTasks()
         {
-            List<AppliedTask> pal = repository.GetEntityObjectsByQuery<AppliedTask>(new QueryObject(DomainModel.AppliedTask, false, false))
+            List<AppliedTask> defaultAppliedTasks = repository.GetEntityObjectsByQuery<AppliedTask>(new QueryObject(DomainModel.AppliedTask, false, false))
                                   .Where<AppliedTask>(x => x.IsDefault())
                                   .ToList();
 
             // Both dictionaries are keyed by task Code. Two default tasks with the same Code make
             // ToDictionary throw.
-            appliedTaskIds = pal.ToDictionary(task => (Int32) task.Code, task => task.Id);
+            appliedTaskIds = defaultAppliedTasks.ToDictionary(task => (Int32) task.Code, task => task.Id);
 
             // The flag is true when the task has at least one permission level. The integer is its
             // priority.
-            appliedTaskData = pal.ToDictionary(item => item.Code, item => new Tuple<Boolean, Int32>(item.GetPermissionLevels().Any(), item.Priority));
+            appliedTaskData = defaultAppliedTasks.ToDictionary(item => item.Code, item => new Tuple<Boolean, Int32>(item.GetPermissionLevels().Any(), item.Priority));
         }
 
         /// <summary>

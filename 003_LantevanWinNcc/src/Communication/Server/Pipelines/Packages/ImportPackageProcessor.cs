@@ -181,13 +181,13 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 				return coordinator;
 			}
 
-			var query2 = new QueryObject(DomainModel.Workstation, false, false);
+			var workstationQuery = new QueryObject(DomainModel.Workstation, false, false);
 
-			query2.Filters.AddProperty("Coordinator", coordinator.Id);
-			query2.Filters.AddProperty("NumberOnCoordinator", sixthPart);
-			query2.Filters.AddProperty("NetworkNumber", fourthPart);
+			workstationQuery.Filters.AddProperty("Coordinator", coordinator.Id);
+			workstationQuery.Filters.AddProperty("NumberOnCoordinator", sixthPart);
+			workstationQuery.Filters.AddProperty("NetworkNumber", fourthPart);
 
-			return this.repository.GetEntityObjectsByQuery<Workstation>(query2).FirstOrDefault();
+			return this.repository.GetEntityObjectsByQuery<Workstation>(workstationQuery).FirstOrDefault();
 		}
 
 		/// <summary>
