@@ -230,9 +230,9 @@ namespace Lantevan.WinNcc.Hosting
         private TimeSpan GetTimestampValidityMessage()
         {
             int minutes;
-            string key = ConfigurationManager.AppSettings["TimestampValidityMessage"];
+            string setting = ConfigurationManager.AppSettings["TimestampValidityMessage"];
 
-            if (Int32.TryParse(key, out minutes))
+            if (Int32.TryParse(setting, out minutes))
                 return TimeSpan.FromMinutes(minutes);
 
             return TimeSpan.FromMinutes(60);
