@@ -201,7 +201,7 @@ namespace Lantevan.WinNcc.Communication.Server
         /// </summary>
         private static Exception Refusal(FaultException fault)
         {
-            return IsMono ? new TargetInvocationException(new FaultException<ExceptionDetail>(new ExceptionDetail(fault), fault.Reason, fault.Code)) : (Exception)fault;
+            return IsMono ? new TargetInvocationException(new FaultException<ExceptionDetail>(new ExceptionDetail(fault), fault.Reason, fault.Code)) : fault;
         }
 
         #endregion // Class methods

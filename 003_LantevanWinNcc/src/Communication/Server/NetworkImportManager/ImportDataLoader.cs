@@ -371,7 +371,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
                     long domainModel = reader.GetInt64(domainModelColumnIndex);
                     // A NULL tunnel count is kept as null, unlike the key variant, so callers can
                     // tell a missing count from zero.
-                    int? tunnelCount = reader.IsDBNull(tunnelCountIndex) ? null : (int?)reader.GetInt32(tunnelCountIndex);
+                    int? tunnelCount = reader.IsDBNull(tunnelCountIndex) ? null : reader.GetInt32(tunnelCountIndex);
 
                     var obj = new NodeDbCacheObject(
                         id, networkNumber, networkNodeID, name, numberInsideNetwork, numberInCoordinator, keyVariant, (Contracts.DomainModel)domainModel, tunnelCount);

@@ -837,7 +837,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 		private T GetValueFromOperationData<T>(string parameterName, IOperation operation)
 		{
 			object value = operation.OperationData.Get(parameterName);
-			return (T)((object)value);
+			return (T)value;
 		}
 
 		private void InitNetworks(IOperation trustedNetwork, IEntityRepository repository)

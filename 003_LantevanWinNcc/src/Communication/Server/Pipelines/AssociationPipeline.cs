@@ -30,7 +30,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                 // stop the others from being disposed.
                 try
                 {
-                    ((IDisposable)translator.Value).Dispose();
+                    translator.Value.Dispose();
                 }
                 catch (Exception ex)
                 {

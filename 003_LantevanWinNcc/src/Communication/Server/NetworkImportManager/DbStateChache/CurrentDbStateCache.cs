@@ -233,7 +233,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager.DbStateChach
         public LinkStatus? GetLinkStatus(int firstId, int secondId)
         {
             LinkDbCacheObject link = GetLinkableObjectsLink(firstId, secondId);
-            return IsLinkableObjectsLinkExists(link) ? (LinkStatus?) objectLinks[link].LinkStatus : null;
+            return IsLinkableObjectsLinkExists(link) ? objectLinks[link].LinkStatus : null;
         }
 
         /// <summary>

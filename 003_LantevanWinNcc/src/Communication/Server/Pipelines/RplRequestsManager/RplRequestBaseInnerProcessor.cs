@@ -129,7 +129,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 			// on a cache miss.
 			var getSecondNetworkNodeOperation = getSecondNodeOperations.Last();
 
-			var createNetworkNodesLinkOperation = OperationFactory.CreateOperation(DomainModel.NetworkNodesLink, OperationMode.Create) as OperationBase;
+			var createNetworkNodesLinkOperation = OperationFactory.CreateOperation(DomainModel.NetworkNodesLink, OperationMode.Create);
 			createNetworkNodesLinkOperation.OperationData.Add("FirstNetworkNode", getFirstNetworkNodeOperationId);
 			createNetworkNodesLinkOperation.OperationData.Add("SecondNetworkNode", getSecondNetworkNodeOperation.Id);
 			createNetworkNodesLinkOperation.OperationData.Add("LinkUsersOnMainCollectives", linkUsersOnMainCollectives);
@@ -145,7 +145,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 		{
 			// The USER field wins; CN is used only when USER is absent.
 			var userName = RplRequestContent.User ?? RplRequestContent.CnAttribute;
-			var createUserOperation = OperationFactory.CreateOperation(DomainModel.User, OperationMode.Create) as OperationBase;
+			var createUserOperation = OperationFactory.CreateOperation(DomainModel.User, OperationMode.Create);
 			createUserOperation.OperationData.Add("Name", userName);
 			createUserOperation.OperationData.Add("Network", retrieveOwnNetworkOperationId);
 			return createUserOperation;
@@ -198,7 +198,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 			var operations = new List<IOperation>();
 			var retrieveAppliedTask = GetRetrieveAppliedTaskByCode(taskCode);
 
-			var addNetworkNodeInAppliedTaskOperation = OperationFactory.CreateOperation(DomainModel.AppliedTaskRegistration, OperationMode.Create) as OperationBase;
+			var addNetworkNodeInAppliedTaskOperation = OperationFactory.CreateOperation(DomainModel.AppliedTaskRegistration, OperationMode.Create);
 			addNetworkNodeInAppliedTaskOperation.OperationData.Add("NetworkNode", getNetworkNodeOperationId);
 			addNetworkNodeInAppliedTaskOperation.OperationData.Add("AppliedTask", retrieveAppliedTask.Id);
 			addNetworkNodeInAppliedTaskOperation.UseSeparateContext = true;
@@ -217,7 +217,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 			var operations = new List<IOperation>();
 			var retrieveAppliedTask = GetRetrieveAppliedTaskByCode((int)appliedTaskElement.TaskCode);
 
-			var addNetworkNodeInAppliedTaskOperation = OperationFactory.CreateOperation(DomainModel.AppliedTaskRegistration, OperationMode.Create) as OperationBase;
+			var addNetworkNodeInAppliedTaskOperation = OperationFactory.CreateOperation(DomainModel.AppliedTaskRegistration, OperationMode.Create);
 			addNetworkNodeInAppliedTaskOperation.OperationData.Add("NetworkNode", getNetworkNodeOperationId);
 			addNetworkNodeInAppliedTaskOperation.OperationData.Add("AppliedTask", retrieveAppliedTask.Id);
 			if (appliedTaskElement.SpecialSymbol != null) {
@@ -242,7 +242,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 
 		protected IOperation GetRegisterUserOnNodeOperation(Guid createUserOpeationId, Guid createWorkstationOperationId)
 		{
-			var createRegistrationUserOnNodeOperation = OperationFactory.CreateOperation(DomainModel.Collective, OperationMode.Create) as OperationBase;
+			var createRegistrationUserOnNodeOperation = OperationFactory.CreateOperation(DomainModel.Collective, OperationMode.Create);
 			createRegistrationUserOnNodeOperation.OperationData.Add("LinkableNetworkObject", createUserOpeationId);
 			createRegistrationUserOnNodeOperation.OperationData.Add("NetworkNode", createWorkstationOperationId);
 
@@ -251,7 +251,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 
 		protected IOperation GetRetrieveAppliedTaskByCode(int taskCode)
 		{
-			var retrieveAppliedTask = OperationFactory.CreateOperation(DomainModel.AppliedTask, OperationMode.Retrieve) as OperationBase;
+			var retrieveAppliedTask = OperationFactory.CreateOperation(DomainModel.AppliedTask, OperationMode.Retrieve);
 			retrieveAppliedTask.OperationData.Add("Code", taskCode);
 			return retrieveAppliedTask;
 		}
@@ -278,7 +278,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 				getCoordinatorOperation = GetRetrieveNetworkObjectOperationByIdentifierFromOwnNetwork(DomainModel.Coordinator, innerNetworkIdentifier, fieldName, retrieveOwnNetworkOperationId);
 			}
 			else {
-				getCoordinatorOperation = OperationFactory.CreateOperation(DomainModel.Coordinator, OperationMode.Retrieve) as OperationBase;
+				getCoordinatorOperation = OperationFactory.CreateOperation(DomainModel.Coordinator, OperationMode.Retrieve);
 				getCoordinatorOperation.OperationData.Add("Id", RequestSender.Coordinator.Id);
 			}
 			return getCoordinatorOperation;
@@ -286,7 +286,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 
 		protected IOperation GetRetrieveNetworkObjectOperationById(int networkObjectId, DomainModel domainModel)
 		{
-			var retrieveNetworkObjectOperation = OperationFactory.CreateOperation(domainModel, OperationMode.Retrieve) as OperationBase;
+			var retrieveNetworkObjectOperation = OperationFactory.CreateOperation(domainModel, OperationMode.Retrieve);
 			retrieveNetworkObjectOperation.OperationData.Add("Id", networkObjectId);
 
 			return retrieveNetworkObjectOperation;
@@ -315,7 +315,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 				operations.Add(retrieveNetworkOperation);
 			}
 
-			var retrieveNetworkObjectOperation = OperationFactory.CreateOperation(objectType, OperationMode.Retrieve) as OperationBase;
+			var retrieveNetworkObjectOperation = OperationFactory.CreateOperation(objectType, OperationMode.Retrieve);
 			retrieveNetworkObjectOperation.OperationData.Add("InnerNetworkIdentifier", objectOnlineIdentifier);
 			retrieveNetworkObjectOperation.OperationData.Add("Network", retrieveNetworkOperationId);
 
@@ -336,7 +336,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 				throw new RplRequestException(string.Format(Resources.NetworkNumberInIdentifierDoesNotCoincideWithNumberOfTheirNetwork, fieldName, innerNetworkIdentifier));
 			}
 			
-			var retrieveNetworkObjectOperation = OperationFactory.CreateOperation(objectType, OperationMode.Retrieve) as OperationBase;
+			var retrieveNetworkObjectOperation = OperationFactory.CreateOperation(objectType, OperationMode.Retrieve);
 			retrieveNetworkObjectOperation.OperationData.Add("InnerNetworkIdentifier", objectOnlineIdentifier);
 			retrieveNetworkObjectOperation.OperationData.Add("Network", retrieveOwnNetworkOperationId);
 
@@ -345,14 +345,14 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 
 		protected IOperation GetRetrieveNetworkOperation(int networkNumber)
 		{
-			var retrieveNetworkOperation = OperationFactory.CreateOperation(DomainModel.Network, OperationMode.Retrieve) as OperationBase;
+			var retrieveNetworkOperation = OperationFactory.CreateOperation(DomainModel.Network, OperationMode.Retrieve);
 			retrieveNetworkOperation.OperationData.Add("Number", networkNumber);
 			return retrieveNetworkOperation;
 		}
 
 		protected IOperation GetRetrieveOwnNetworkOperation()
 		{
-			var retrieveOwnNetworkOperation = OperationFactory.CreateOperation(DomainModel.Network, OperationMode.Retrieve) as OperationBase;
+			var retrieveOwnNetworkOperation = OperationFactory.CreateOperation(DomainModel.Network, OperationMode.Retrieve);
 			retrieveOwnNetworkOperation.OperationData.Add("IsOwnNetwork", true);
 			return retrieveOwnNetworkOperation;
 		}
