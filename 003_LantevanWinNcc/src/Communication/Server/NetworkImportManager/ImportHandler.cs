@@ -158,8 +158,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
                                                                                                         DomainModel,
                                                                                                         string>(
                 operation.OperationMode, operation.ObjectType, operation.Tag);
-            IOperationExecutor executor = GetExecutor(operationModeAndObjectHandlingResult);
-            return executor;
+            return GetExecutor(operationModeAndObjectHandlingResult);
         }
 
         private IOperationExecutor GetExecutor(Tuple<OperationMode, DomainModel, string> key)

@@ -145,8 +145,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 		public Guid GetEntityObjectByInnerNetworkIdentifier(string innerNetworkIdentifier, DomainModel domainModel)
 		{
 			Guid entity;
-			bool flag = TryGetEntityObjectByInnerNetworkIdentifier(innerNetworkIdentifier, domainModel, out entity);
-			if (!flag)
+			if (!TryGetEntityObjectByInnerNetworkIdentifier(innerNetworkIdentifier, domainModel, out entity))
 			{
 				WinNccLogger.WriteError(string.Format("Не удалось найти объект {0} по его внутресетивому идентификатору {1}", domainModel, innerNetworkIdentifier), "Import");
 			}
@@ -624,8 +623,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
 		{
 			OperationBase operationBase = new OperationBase(domainModel, OperationMode.Retrieve, null);
 			operationBase.OperationData = operationDataContainer;
-			IOperation operation = operationBase;
-			return operation;
+			return operationBase;
 		}
 
 		private IOperation CreateRetrieveOperationByObjectId(DomainModel domainModel, int objectId)

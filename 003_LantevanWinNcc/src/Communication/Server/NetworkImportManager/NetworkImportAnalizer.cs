@@ -50,8 +50,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
         public ImportInfo FindImportInformationInFiles(string directoryPath)
         {
             string networkInfoFileName = GetImportInfoFileName(directoryPath);
-            var importInfo = ParseImportInfoFile(networkInfoFileName);
-            return importInfo;
+            return ParseImportInfoFile(networkInfoFileName);
         }
 
         public DateTime GetImportFormationTime(string directoryPath, string networkNumber)

@@ -249,8 +249,7 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
                 // The whole stream is buffered in memory before parsing, so large files are held
                 // in full.
                 content.CopyTo(outputStream);
-                ImportInfo info = importContentProcessor.ProcessImportStream(outputStream, repository, envelopeName, networkNumber);
-                return info;
+                return importContentProcessor.ProcessImportStream(outputStream, repository, envelopeName, networkNumber);
             }
         }
 

@@ -422,7 +422,6 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
         /// <param name="successfulImportProcessing">Успешна ли загрузка и обработка справки</param>
         private void ModifyImportStateAfterProcessing(Network network, ImportContent content, bool successfulImportProcessing)
         {
-            var network1 = content;
             // A network with no import record gets a new one. The status is reset to None whether
             // processing succeeded or failed.
             var import = network.Import ?? new Import();
@@ -449,7 +448,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines
                     repository.Delete(oldIc);
                 }
 
-                import.LastProcessedImportContent = network1;
+                import.LastProcessedImportContent = content;
             }
         }
 

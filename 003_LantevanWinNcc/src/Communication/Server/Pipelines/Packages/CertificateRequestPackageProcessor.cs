@@ -259,8 +259,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 
 
 			// The result may be null when the coordinator has no workstation with this number.
-			Workstation workstation = this.repository.GetWorkstationByCoordinatorAndNumberOnCoordinator(coordinator, sixthPart); 
-			return workstation;
+			return this.repository.GetWorkstationByCoordinatorAndNumberOnCoordinator(coordinator, sixthPart);
 		}
 
 		/// <summary>

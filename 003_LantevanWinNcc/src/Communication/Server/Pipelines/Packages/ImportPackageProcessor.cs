@@ -135,8 +135,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.Packages
 			NetworkNode networkNode = this.GetSenderNetworkNode(address);
 			// With no matching node the receipt still goes out, to the raw address with inner
 			// identifier 0.
-			EnvelopeBuilder.NetworkNodeInfo result = networkNode == null ? new EnvelopeBuilder.NetworkNodeInfo(address, 0) : this.GetNetworkNodeInfo(networkNode);
-			return result;
+			return networkNode == null ? new EnvelopeBuilder.NetworkNodeInfo(address, 0) : this.GetNetworkNodeInfo(networkNode);
 		}
 
 		/// <summary>
