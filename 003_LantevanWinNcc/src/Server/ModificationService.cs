@@ -26,7 +26,7 @@ namespace Lantevan.WinNcc.Server
     /// WCF служба модификации данных: передает каждый запрос контроллеру, обрабатывающему запросы этого типа.
     /// </summary>
     [ServiceBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, ConfigurationName = "ModificationService",
-        InstanceContextMode = InstanceContextMode.PerSession, MaxItemsInObjectGraph = 2147483647, UseSynchronizationContext = false)]
+        InstanceContextMode = InstanceContextMode.PerSession, MaxItemsInObjectGraph = int.MaxValue, UseSynchronizationContext = false)]
     [ServiceErrorBehavior]
     public class ModificationService : BaseService, IModificationService
     {

@@ -33,7 +33,7 @@ namespace Lantevan.WinNcc.Server
     /// Сервис, предоставляющий интерфейс взаимодействия с клиентом на уровне сетевой файбрики.
     /// </summary>
     [ServiceBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, ConfigurationName = "NetworkInteractionService",
-        InstanceContextMode = InstanceContextMode.PerSession, MaxItemsInObjectGraph = 2147483647, UseSynchronizationContext = false)]
+        InstanceContextMode = InstanceContextMode.PerSession, MaxItemsInObjectGraph = int.MaxValue, UseSynchronizationContext = false)]
     [ServiceErrorBehavior]
     public class NetworkInteractionService : BaseService, INetworkInteractionService
     {
