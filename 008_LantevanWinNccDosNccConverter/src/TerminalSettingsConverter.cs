@@ -160,7 +160,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             }
 
             Entities.NetworkNode target = numberOnCoordinator == 0
-                                              ? (Entities.NetworkNode)coordinator
+                                              ? coordinator
                                               : repository.GetWorkstationByCoordinatorAndNumberOnCoordinator(coordinator, numberOnCoordinator);
             return target;
         }

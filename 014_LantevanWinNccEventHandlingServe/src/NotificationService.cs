@@ -100,7 +100,7 @@ namespace Lantevan.WinNcc.EventHandling.Server
 
         internal static void RaisEventOnSubscribers(NotificationPackage eventsData)
         {
-            EventLogHelper.LogEvents((IEnumerable<BaseEventData>)eventsData, "NotificationService.RaisEventOnSubscribers");
+            EventLogHelper.LogEvents(eventsData, "NotificationService.RaisEventOnSubscribers");
             try
             {
                 #region calculate complex objects states
@@ -173,7 +173,7 @@ namespace Lantevan.WinNcc.EventHandling.Server
                     lock (subscriber)
                     {
                         subscriber.RaiseEvents(eventsData);
-                        EventLogHelper.LogEvents((IEnumerable<BaseEventData>) eventsData, "NotificationService.RaiseEventOnSubscriber");
+                        EventLogHelper.LogEvents(eventsData, "NotificationService.RaiseEventOnSubscriber");
                     }
                 }
                 catch (Exception ex)

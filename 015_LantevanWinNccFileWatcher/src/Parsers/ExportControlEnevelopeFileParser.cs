@@ -161,7 +161,7 @@ namespace Lantevan.WinNcc.FileWatcher.Parsers
             query.Filters["Number"] = GetNetworkNumber(networkAddress);
 
             // This returns the first matching network, or null if none matches.
-            return (NetworkDto)DataService.GetEntityObjectsByQuery(new RetrieveRequest(query)).OfType<NetworkDto>().FirstOrDefault();
+            return DataService.GetEntityObjectsByQuery(new RetrieveRequest(query)).OfType<NetworkDto>().FirstOrDefault();
         }
     }
 }
