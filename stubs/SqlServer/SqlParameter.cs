@@ -100,7 +100,7 @@ namespace Stubs.SqlServer
                 {
                     // ncc.roleLicenseInfo[]: sent as an array literal of the composite, typed by the function's argument.
                     p.NpgsqlDbType = NpgsqlDbType.Unknown;
-                    p.Value = table == null ? (object)DBNull.Value : CompositeArrayLiteral(table);
+                    p.Value = table == null ? DBNull.Value : CompositeArrayLiteral(table);
                 }
                 else
                 {
