@@ -127,8 +127,8 @@ namespace Lantevan.WinNcc.DosNccConverter
 			var result = new List<Tuple<string, int>>();
 			foreach (var convertor in Convertors)
 			{
-				var errorCount = convertor.GetErrorsResult();
-				result.Add(errorCount);
+				var stepErrorsResult = convertor.GetErrorsResult();
+				result.Add(stepErrorsResult);
 			}
 
 			return result;

@@ -175,13 +175,13 @@ namespace Lantevan.WinNcc.DosNccConverter
                 {
                     try
                     {
-                        var item = reader.GetString(addressColumnId);
+                        var vipNetAddress = reader.GetString(addressColumnId);
                         var innerNetworkIdentifier = reader.GetString(ident2Id);
 
                         // Offset 4 holds the network number and offset 8 the coordinator number,
                         // each four characters long.
-                        int networkNumber = DosNccFieldParser.ConvertToInteger(item, 4, 4, true);
-                        int coordinatorNumber = DosNccFieldParser.ConvertToInteger(item, 8, 4, true);
+                        int networkNumber = DosNccFieldParser.ConvertToInteger(vipNetAddress, 4, 4, true);
+                        int coordinatorNumber = DosNccFieldParser.ConvertToInteger(vipNetAddress, 8, 4, true);
 
                         StoreOffCoordinator(networkNumber, coordinatorNumber, innerNetworkIdentifier);
 

@@ -44,7 +44,7 @@ namespace Lantevan.WinNcc.DosNccConverter
         #endregion
 
         #region private methods
-        private Endpoint CreateEndpoint(IEntityRepository repository, Coordinator coordinator, Network network, string convertObjectNameFromDosToWinNcc, int coordinatorNumber, int innerNetworkIdentifier, int numberOnCoordinator)
+        private Endpoint CreateEndpoint(IEntityRepository repository, Coordinator coordinator, Network network, string endpointName, int coordinatorNumber, int innerNetworkIdentifier, int numberOnCoordinator)
         {
             var endpointFactory = CreateRepositoryDependentObject<EndpointFactory>(repository);
 
@@ -55,12 +55,12 @@ namespace Lantevan.WinNcc.DosNccConverter
             if (coordinator == null && LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber != network.Number)
             {
                 repository.Attach(network);
-                return endpointFactory.Create(convertObjectNameFromDosToWinNcc, network, coordinatorNumber, true, innerNetworkIdentifier, numberOnCoordinator);
+                return endpointFactory.Create(endpointName, network, coordinatorNumber, true, innerNetworkIdentifier, numberOnCoordinator);
             }
 
             // Reached when a coordinator was found; for the licensed network MakeEndpoint has
             // already rejected a missing coordinator.
-            return endpointFactory.Create(convertObjectNameFromDosToWinNcc, coordinator, true, innerNetworkIdentifier, numberOnCoordinator);
+            return endpointFactory.Create(endpointName, coordinator, true, innerNetworkIdentifier, numberOnCoordinator);
         }
 
         private void DisableTcpTunnelInFirewallSettings(Endpoint endpoint, IEntityRepository repository)
@@ -78,8 +78,8 @@ namespace Lantevan.WinNcc.DosNccConverter
             // The address string is parsed by fixed position: characters 4 to 7 give the network
             // number and 8 to 11 the coordinator number inside it.
             var networkNumber = DosNccFieldParser.ConvertToInteger(vipNetAddress, 4, 4, true);
-            var endpointNumberOnCoordinator = DosNccFieldParser.ConvertToInteger(vipNetAddress, 8, 4, true);
-            return repository.GetCoordinatorByNumberInsideNetwork(networkNumber, endpointNumberOnCoordinator);
+            var coordinatorNumber = DosNccFieldParser.ConvertToInteger(vipNetAddress, 8, 4, true);
+            return repository.GetCoordinatorByNumberInsideNetwork(networkNumber, coordinatorNumber);
         }
 
         private void MakeEndpoint(EndpointInfo endpointInfo)
@@ -135,7 +135,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             // Characters 12 to 15 give the number on the coordinator, and 8 to 11 the coordinator
             // number, the same field GetCurrentCoordinator uses.
             var numberOnCoordinator = DosNccFieldParser.ConvertToInteger(endpointInfo.VipNetAddress, 12, 4, true);
-            var endpointNumber = DosNccFieldParser.ConvertToInteger(endpointInfo.VipNetAddress, 8, 4, true);
+            var coordinatorNumber = DosNccFieldParser.ConvertToInteger(endpointInfo.VipNetAddress, 8, 4, true);
             var innerNetworkIdentifier = GetInnerNetwokIdentifierFromString(endpointInfo.InnerNetworkIdentifier);
 
             var networkNodeName = ObjectNameConvertor.CreateValidNameForNetworkNodeOrNetworkGroup(ObjectNameConvertor.ConvertObjectNameFromDosToWinNcc(endpointInfo.Name, network.Number, LicenseContainer.LicenseInfo.NetworkInformation.NetworkNumber), network.Number);
@@ -144,14 +144,14 @@ namespace Lantevan.WinNcc.DosNccConverter
             var endpoint = GetNetworkObjectByNetworkAndIdentifier<Endpoint>(network.Id, innerNetworkIdentifier, repository);
             if (endpoint == null)
             {
-                endpoint = CreateEndpoint(repository, coordinator, network, networkNodeName, endpointNumber, innerNetworkIdentifier, numberOnCoordinator);
+                endpoint = CreateEndpoint(repository, coordinator, network, networkNodeName, coordinatorNumber, innerNetworkIdentifier, numberOnCoordinator);
                 // The tunnel is switched off only on newly created endpoints; existing ones keep
                 // their firewall settings.
                 DisableTcpTunnelInFirewallSettings(endpoint, repository);                
             }
             else
             {
-                UpdateEndpoint(endpoint, networkNodeName, repository, coordinator, endpointNumber, numberOnCoordinator);
+                UpdateEndpoint(endpoint, networkNodeName, repository, coordinator, coordinatorNumber, numberOnCoordinator);
             }
             // Compares the final name with the original one so a name altered during conversion is
             // still kept somewhere.
@@ -272,9 +272,9 @@ namespace Lantevan.WinNcc.DosNccConverter
             WriteMessage(MessageBuilder.CustomMessage(ConverterOperationType.General, ConverterMessageType.Information, message));
         }
 
-        private void UpdateEndpoint(Endpoint endpoint, string convertObjectNameFromDosToWinNcc, IEntityRepository repository, Coordinator coordinator, int coordinatorNumber, int numberOnCoordinator)
+        private void UpdateEndpoint(Endpoint endpoint, string endpointName, IEntityRepository repository, Coordinator coordinator, int coordinatorNumber, int numberOnCoordinator)
         {
-            endpoint.SetName(convertObjectNameFromDosToWinNcc, repository);
+            endpoint.SetName(endpointName, repository);
             // Passing a null coordinator here is allowed for endpoints outside the licensed
             // network.
             endpoint.SetCoordinator(coordinator, repository);

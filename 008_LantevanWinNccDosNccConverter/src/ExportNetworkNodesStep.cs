@@ -460,8 +460,8 @@ namespace Lantevan.WinNcc.DosNccConverter
 		/// <returns>Идетификатор записи объекта в ЦР</returns>
 		private int ReadNodeIdentifier(Match match)
 		{
-			var str = match.Groups["Id_NO"].Value.Trim();
-			var nodeIdentifier = DosNccFieldParser.GetObjectIdentifierFromInnerNetworkIdentifier(str);
+			var innerNetworkIdentifier = match.Groups["Id_NO"].Value.Trim();
+			var nodeIdentifier = DosNccFieldParser.GetObjectIdentifierFromInnerNetworkIdentifier(innerNetworkIdentifier);
 			return nodeIdentifier;
 		}
 
@@ -472,8 +472,8 @@ namespace Lantevan.WinNcc.DosNccConverter
 		/// <returns>Идетификатор записи объекта в ЦР</returns>
 		private int ReadTypeCollectiveIdentifier(Match match)
 		{
-			var str = match.Groups["Id_UG"].Value.Trim();
-			var typeCollectiveIdentifier = DosNccFieldParser.GetObjectIdentifierFromInnerNetworkIdentifier(str);
+			var innerNetworkIdentifier = match.Groups["Id_UG"].Value.Trim();
+			var typeCollectiveIdentifier = DosNccFieldParser.GetObjectIdentifierFromInnerNetworkIdentifier(innerNetworkIdentifier);
 			return typeCollectiveIdentifier;
 		}
 

@@ -84,7 +84,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     // Lists the missing names joined by ";"; Aggregate is safe here because this
                     // branch runs only when at least one name is missing.
                     string result = string.Format(Properties.Resources.LackNecessaryFiles, fileNames.Except(existingFiles)
-                        .Aggregate((s, s1) => s + ";" + s1));
+                        .Aggregate((joinedNames, fileName) => joinedNames + ";" + fileName));
                     this.hasErrors = true;
                     this.WriteMessage(new MessageEventArgs(ConverterOperationType.General, null, null, ConverterMessageType.Error, result));
                 }

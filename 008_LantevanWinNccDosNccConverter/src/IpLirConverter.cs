@@ -49,7 +49,7 @@ namespace Lantevan.WinNcc.DosNccConverter
         public override void DoWork()
         {
             var nodeData = new List<string>();
-            string str;
+            string line;
 
             if (this.fileStream == null)
             {
@@ -63,9 +63,9 @@ namespace Lantevan.WinNcc.DosNccConverter
             var stream = new StreamReader(this.fileStream, Encoding.GetEncoding(1251));
             // Reading stops at the first empty line or at the end of the file, so lines after a
             // blank one are never imported.
-            while (!string.IsNullOrEmpty(str = stream.ReadLine()))
+            while (!string.IsNullOrEmpty(line = stream.ReadLine()))
             {
-                nodeData.Add(str.Trim());
+                nodeData.Add(line.Trim());
             }
 
             // Each line is split on whitespace; lines with fewer than three fields are dropped,

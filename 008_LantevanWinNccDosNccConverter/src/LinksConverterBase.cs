@@ -466,12 +466,12 @@ namespace Lantevan.WinNcc.DosNccConverter
 
             repository.Save();
             var objectIdentifier = user.InnerNetworkIdentifier.ToString();
-            var user1 = new ObjectEventProxy(
+            var sourceObject = new ObjectEventProxy(
                     user.Name,
                     objectIdentifier,
                     DomainModel.User);
             var divisionCollectiveType = division.CollectiveTypeIdentifier.ToString();
-            var user2 = new[]
+            var targetObjects = new[]
                         {
                                 new ObjectEventProxy(
                                         user.Name,
@@ -485,8 +485,8 @@ namespace Lantevan.WinNcc.DosNccConverter
                             MessageBuilder.Quote(user.Name),
                             ConverterObjectType.Division,
                             MessageBuilder.Quote(division.Name),
-                            user1,
-                            user2));
+                            sourceObject,
+                            targetObjects));
             // The status recorded is the one stored after saving, not the incoming value, so later
             // duplicates merge against what is actually in the database. A key that already
             // exists is overwritten with the new stored status.
@@ -822,7 +822,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             using (var repository = RepositoryFactory.CreateWithoutEvents())
             {
                 var objects = repository.Query<LinkableNetworkObject>().ToList();
-                var ids = objects.Select(id => id.Id).ToList();
+                var ids = objects.Select(networkObject => networkObject.Id).ToList();
                 this.lockManager = new LockManager(ids);
                 scope.Complete();
                 return objects;
@@ -1125,13 +1125,13 @@ namespace Lantevan.WinNcc.DosNccConverter
         }
 
         /// <summary>Записывает сообщение об отсутствии данных о ТКД в базе данных.</summary>
-        /// <param name="linkInfoFirstCollectiveTypeNumber">ID ТКД.</param>
-        private void WriteWarning(DosNetworkObjectAddress linkInfoFirstCollectiveTypeNumber)
+        /// <param name="collectiveTypeNumber">ID ТКД.</param>
+        private void WriteWarning(DosNetworkObjectAddress collectiveTypeNumber)
         {
             // Warnings are written at most once per address. This set is shared with
             // WriteNoUserOnCollectiveTypeWarning, so whichever warning comes first for an address
             // suppresses the other one.
-            if (!this.warningAddresses.ContainsKey(linkInfoFirstCollectiveTypeNumber.Address))
+            if (!this.warningAddresses.ContainsKey(collectiveTypeNumber.Address))
             {
                 this.WriteMessage(
                         MessageBuilder.CustomMessage(
@@ -1139,13 +1139,13 @@ namespace Lantevan.WinNcc.DosNccConverter
                                 ConverterMessageType.Warning,
                                 string.Format(
                                         Resources.AtGatewayOfInformationFromNetworkIsInformationOnRelationshipWithTKDetailsOfWhichNotAvailableInDatabase,
-                                        linkInfoFirstCollectiveTypeNumber.NetworkNumber,
-                                        linkInfoFirstCollectiveTypeNumber)));
+                                        collectiveTypeNumber.NetworkNumber,
+                                        collectiveTypeNumber)));
                 // Check and add are two separate steps, so parallel callers can still write the
                 // same warning twice. TryAdd only keeps the set itself free of duplicates.
                 this.warningAddresses.TryAdd(
-                        linkInfoFirstCollectiveTypeNumber.Address,
-                        linkInfoFirstCollectiveTypeNumber.RawValue);
+                        collectiveTypeNumber.Address,
+                        collectiveTypeNumber.RawValue);
             }
         }
 
@@ -1237,34 +1237,34 @@ namespace Lantevan.WinNcc.DosNccConverter
             #region Methods
 
             /// <summary>Входит в конструкцию lock.</summary>
-            /// <param name="linkableNetwork1">Первый связанный объект.</param>
-            /// <param name="linkableNetwork2">Второй связанный объект.</param>
+            /// <param name="firstObject">Первый связанный объект.</param>
+            /// <param name="secondObject">Второй связанный объект.</param>
             /// <returns>Возвращает объект для выхода из конструкции lock.</returns>
-            public LockManagerDisposeWrapper Enter(LinkableNetworkObject linkableNetwork1,
-                                                   LinkableNetworkObject linkableNetwork2)
+            public LockManagerDisposeWrapper Enter(LinkableNetworkObject firstObject,
+                                                   LinkableNetworkObject secondObject)
             {
                 // Both locks are always taken in ascending Id order, whatever order the caller
                 // passes the objects in. Two threads that lock the same pair from opposite ends
                 // therefore cannot deadlock. For example, Enter(obj 42, obj 7) and Enter(obj 7,
                 // obj 42) both take lock 7 first and then lock 42.
-                var lowerId = Math.Min(linkableNetwork1.Id, linkableNetwork2.Id);
-                var higherId = Math.Max(linkableNetwork1.Id, linkableNetwork2.Id);
+                var lowerId = Math.Min(firstObject.Id, secondObject.Id);
+                var higherId = Math.Max(firstObject.Id, secondObject.Id);
                 // The indexer throws KeyNotFoundException for an Id that was not loaded in
                 // InitializeLockManager. Every object passed here must come from the set queried
                 // at the start of DoWork. When both arguments have the same Id, Monitor is
                 // re-entrant, so the same lock is simply entered twice.
                 Monitor.Enter(this.linkableNetworkObjects[lowerId]);
                 Monitor.Enter(this.linkableNetworkObjects[higherId]);
-                return new LockManagerDisposeWrapper(this, linkableNetwork1, linkableNetwork2);
+                return new LockManagerDisposeWrapper(this, firstObject, secondObject);
             }
 
             /// <summary>Выходит из конструкции lock.</summary>
-            /// <param name="linkableNetwork1">Первый связанный объект.</param>
-            /// <param name="linkableNetwork2">Второй связанный объект.</param>
-            private void Exit(LinkableNetworkObject linkableNetwork1, LinkableNetworkObject linkableNetwork2)
+            /// <param name="firstObject">Первый связанный объект.</param>
+            /// <param name="secondObject">Второй связанный объект.</param>
+            private void Exit(LinkableNetworkObject firstObject, LinkableNetworkObject secondObject)
             {
-                var lowerId = Math.Min(linkableNetwork1.Id, linkableNetwork2.Id);
-                var higherId = Math.Max(linkableNetwork1.Id, linkableNetwork2.Id);
+                var lowerId = Math.Min(firstObject.Id, secondObject.Id);
+                var higherId = Math.Max(firstObject.Id, secondObject.Id);
                 // Locks are released in the reverse order of Enter: higher Id first, then lower.
                 // Monitor.Exit must run on the thread that called Enter, so the wrapper has to be
                 // disposed on that same thread.
@@ -1279,9 +1279,9 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 #region Fields
 
-                private readonly LinkableNetworkObject linkableNetwork1;
+                private readonly LinkableNetworkObject firstObject;
 
-                private readonly LinkableNetworkObject linkableNetwork2;
+                private readonly LinkableNetworkObject secondObject;
 
                 private readonly LockManager lockManager;
 
@@ -1291,14 +1291,14 @@ namespace Lantevan.WinNcc.DosNccConverter
 
                 /// <summary>Конструктор для создания экземпляра класса <see cref="LockManagerDisposeWrapper" />.</summary>
                 /// <param name="lockManager">Менеджер объектов блокировок для обеспечения работоспособности конвертера в многопоточном режиме.</param>
-                /// <param name="linkableNetwork1">Первый связанный объект.</param>
-                /// <param name="linkableNetwork2">Второй связанный объект.</param>
+                /// <param name="firstObject">Первый связанный объект.</param>
+                /// <param name="secondObject">Второй связанный объект.</param>
                 public LockManagerDisposeWrapper(LockManager lockManager,
-                                                 LinkableNetworkObject linkableNetwork1,
-                                                 LinkableNetworkObject linkableNetwork2)
+                                                 LinkableNetworkObject firstObject,
+                                                 LinkableNetworkObject secondObject)
                 {
-                    this.linkableNetwork1 = linkableNetwork1;
-                    this.linkableNetwork2 = linkableNetwork2;
+                    this.firstObject = firstObject;
+                    this.secondObject = secondObject;
                     this.lockManager = lockManager;
                 }
 
@@ -1309,7 +1309,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 /// <summary>Выходит из конструкции lock.</summary>
                 public void Dispose()
                 {
-                    this.lockManager.Exit(this.linkableNetwork1, this.linkableNetwork2);
+                    this.lockManager.Exit(this.firstObject, this.secondObject);
                 }
 
                 #endregion

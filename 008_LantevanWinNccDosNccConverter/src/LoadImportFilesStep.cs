@@ -107,22 +107,22 @@ namespace Lantevan.WinNcc.DosNccConverter
                                           match = fileNameMask.Match(Path.GetFileName(filePath))
                                       };
 
-            var fileNamesWithNetworkNumber = from b in fileNamesAndMatches
-                                             where b.match.Success
+            var fileNamesWithNetworkNumber = from fileNameAndMatch in fileNamesAndMatches
+                                             where fileNameAndMatch.match.Success
                                              select new
                                              {
                                                  // The hex and decimal alternatives are exclusive, so
                                                  // exactly one of the two groups succeeds. A decimal
                                                  // run beyond Int32 range makes Int32.Parse throw
                                                  // OverflowException, which ends the whole step.
-                                                 NetworkNumber = b.match.Groups["networkHex"].Success ?
-                                                 Int32.Parse(b.match.Groups["networkHex"].Value, NumberStyles.HexNumber) : Int32.Parse(b.match.Groups["networkDec"].Value, NumberStyles.Integer),
-                                                 b.filePath
+                                                 NetworkNumber = fileNameAndMatch.match.Groups["networkHex"].Success ?
+                                                 Int32.Parse(fileNameAndMatch.match.Groups["networkHex"].Value, NumberStyles.HexNumber) : Int32.Parse(fileNameAndMatch.match.Groups["networkDec"].Value, NumberStyles.Integer),
+                                                 fileNameAndMatch.filePath
                                              };
 
             // One key can hold several files of different kinds, and all of them are imported
             // together.
-            return fileNamesWithNetworkNumber.ToLookup(g => g.NetworkNumber, g => g.filePath);
+            return fileNamesWithNetworkNumber.ToLookup(file => file.NetworkNumber, file => file.filePath);
         }
 
         private void CreateImport(IEnumerable<string> filePaths, string tempDirectory, string envelopeName, int networkNumber)

@@ -139,7 +139,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 
         private void ProcessExportInfo(ExportInfo exportInfo)
         {
-            using (var ses = UnitOfWork.OpenInTransaction(IsolationLevel.ReadCommitted))
+            using (var scope = UnitOfWork.OpenInTransaction(IsolationLevel.ReadCommitted))
             using (var repository = RepositoryFactory.CreateWithoutEvents())
             {
                 try
@@ -181,7 +181,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     repository.Save();
                     // Complete is reached only after Save succeeds. Any earlier exception goes to
                     // the catch below, and this network is reported as an error.
-                    ses.Complete();
+                    scope.Complete();
 
                     // The cache is updated only after the commit, so later lookups see the network
                     // with its saved import or export.
@@ -233,7 +233,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 
         private void ProcessImportInfo(ImportInfo importInfo)
         {
-            using (var ses = UnitOfWork.OpenInTransaction(IsolationLevel.ReadCommitted))
+            using (var scope = UnitOfWork.OpenInTransaction(IsolationLevel.ReadCommitted))
             using (var repository = RepositoryFactory.CreateWithoutEvents())
             {
                 try
@@ -262,7 +262,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     }
 
                     repository.Save();
-                    ses.Complete();
+                    scope.Complete();
 
                     LocalCache.SetNetwork(network);
 

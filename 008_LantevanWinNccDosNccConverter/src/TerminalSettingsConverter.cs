@@ -77,7 +77,7 @@ namespace Lantevan.WinNcc.DosNccConverter
         public override void DoWork()
         {
             List<string> lines = new List<string>();
-            string s = string.Empty;
+            string fileLine = string.Empty;
             // A missing file is logged and the step does nothing. ShouldContinue is not affected.
             if (this.fileStream == null)
             {
@@ -90,9 +90,9 @@ namespace Lantevan.WinNcc.DosNccConverter
             StreamReader reader = new StreamReader(this.fileStream, Encoding.GetEncoding(1251));
             // Reading stops at the first empty line, not only at the end of the file, so any lines
             // after a blank line are ignored.
-            while (!string.IsNullOrEmpty(s = reader.ReadLine()))
+            while (!string.IsNullOrEmpty(fileLine = reader.ReadLine()))
             {
-                lines.Add(s.Trim()); 
+                lines.Add(fileLine.Trim()); 
             }
 
             // Lines are grouped per address, keeping all setting lines for each node. The OrderBy
@@ -119,21 +119,21 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 // The address is read as hex-digit fields: chars 0–3 are the network number and
                 // 4–7 the object number. For example "12340005" gives network 0x1234 and object 5,
-                // and an 8-character address gives altNumber 0.
+                // and an 8-character address gives numberOnCoordinator 0.
                 int networkNumber = DosNccFieldParser.ConvertToInteger(address, 0, 4);
-                int networkObjectNumber = DosNccFieldParser.ConvertToInteger(address, 4, 4);
+                int numberInsideNetwork = DosNccFieldParser.ConvertToInteger(address, 4, 4);
 
-                int altNumber = 0;
+                int numberOnCoordinator = 0;
                 // For 12-character addresses, chars 8–11 give the number on the coordinator. A
                 // value of 0 there means the coordinator itself.
                 if (address.Length == 12)
                 {
                     // для оконечных узлов есть старший разряд 
-                    altNumber = DosNccFieldParser.ConvertToInteger(address, 8, 4);
+                    numberOnCoordinator = DosNccFieldParser.ConvertToInteger(address, 8, 4);
                 }
 
                 Entities.Network network = repository.GetNetworkByNumber(networkNumber);
-                node = GetTargetNode(network, networkObjectNumber, altNumber, repository);
+                node = GetTargetNode(network, numberInsideNetwork, numberOnCoordinator, repository);
             }
             catch (Exception ex)
             {

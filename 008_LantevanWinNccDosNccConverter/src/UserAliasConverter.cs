@@ -97,7 +97,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     // the ones assigned on save.
                     ts.Complete();
 
-                    var aliasConverters =
+                    var aliasProxies =
                         aliases.Select(
                             alias =>
                                 new ObjectEventProxy(alias.Name, alias.Id.ToString(), DomainModel.UserAlias)).
@@ -105,7 +105,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 
                     var innerNetworkIdentifierProxy = new ObjectEventProxy(null, userAliasInfo.InnerNetworkIdentifier, DomainModel.NetworkObject);
                     WriteMessage(MessageBuilder.SuccessMessage(ConverterOperationType.Create, ConverterObjectType.UserAliases, null, ConverterObjectType.User, MessageBuilder.Quote(user.Name), innerNetworkIdentifierProxy,
-                        aliasConverters, null));
+                        aliasProxies, null));
                 }
                 catch (Exception ex)
                 {

@@ -50,15 +50,15 @@ where ul.Main = '1'";
                     using (var sqlDataReader = command.ExecuteReader())
                     {
                         var abnIdOrdinal = sqlDataReader.GetOrdinal("Id_Abn");
-                        var ugCustomFieldOrdinal = sqlDataReader.GetOrdinal("Id_UG");
+                        var collectiveTypeIdOrdinal = sqlDataReader.GetOrdinal("Id_UG");
                         while (sqlDataReader.Read())
                         {
                             // Both columns are read as strings; a NULL makes GetString throw and
                             // the whole read is reported as one error, returning the users
                             // gathered so far.
-                            var id = sqlDataReader.GetString(abnIdOrdinal);
-                            var colletiveTypeId = sqlDataReader.GetString(ugCustomFieldOrdinal);
-                            var userColletiveInfo = UserCollectiveInfo.Create(id, colletiveTypeId);
+                            var userId = sqlDataReader.GetString(abnIdOrdinal);
+                            var colletiveTypeId = sqlDataReader.GetString(collectiveTypeIdOrdinal);
+                            var userColletiveInfo = UserCollectiveInfo.Create(userId, colletiveTypeId);
                             // Rows whose identifiers cannot be parsed are dropped silently.
                             if (userColletiveInfo != null)
                                 users.Add(userColletiveInfo);

@@ -91,7 +91,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             IEntityRepository repository,
             Coordinator coordinator,
             Network network,
-            string convertObjectNameFromDosToWinNcc,
+            string workstationName,
             int coordinatorNumber,
             int innerNetworkIdentifier,
             int numberOnCoordinator)
@@ -104,7 +104,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 // The network is attached to this repository before the factory uses it.
                 repository.Attach(network);
                 return workstationFactory.Create(
-                    convertObjectNameFromDosToWinNcc,
+                    workstationName,
                     network,
                     coordinatorNumber,
                     true,
@@ -112,7 +112,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     numberOnCoordinator);
             }
 
-            return workstationFactory.Create(convertObjectNameFromDosToWinNcc, coordinator, true, innerNetworkIdentifier, numberOnCoordinator);
+            return workstationFactory.Create(workstationName, coordinator, true, innerNetworkIdentifier, numberOnCoordinator);
         }
 
         /// <summary>
@@ -223,7 +223,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             int innerNetworkIdentifierFromString = GetInnerNetwokIdentifierFromString(workstationInfo.InnerNetworkIdentifier);
             // The name is converted from the imported form and then made valid and unique within
             // the target network.
-            string convertObjectNameFromDosToWinNcc =
+            string workstationName =
                 ObjectNameConvertor.CreateValidNameForNetworkNodeOrNetworkGroup(
                     ObjectNameConvertor.ConvertObjectNameFromDosToWinNcc(
                         workstationInfo.WorkstationName,
@@ -243,7 +243,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                     repository,
                     coordinator,
                     network,
-                    convertObjectNameFromDosToWinNcc,
+                    workstationName,
                     numberInsideNetwork,
                     innerNetworkIdentifierFromString,
                     numberOnCoordinator);
@@ -252,7 +252,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             {
                 UpdateWorkstation(
                     workstation,
-                    convertObjectNameFromDosToWinNcc,
+                    workstationName,
                     repository,
                     coordinator,
                     numberInsideNetwork,
@@ -309,13 +309,13 @@ namespace Lantevan.WinNcc.DosNccConverter
 
         private void UpdateWorkstation(
             Workstation workstation,
-            string convertObjectNameFromDosToWinNcc,
+            string workstationName,
             IEntityRepository repository,
             Coordinator coordinator,
             int coordinatorNumber,
             int numberOnCoordinator)
         {
-            workstation.SetName(convertObjectNameFromDosToWinNcc, repository);
+            workstation.SetName(workstationName, repository);
             workstation.SetCoordinator(coordinator, repository);
 
             // The IP address server is taken from the coordinator only when there is one.
