@@ -117,7 +117,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 bulkCopyReader.DestinationTableName = destinationTableName;
 
                 // One hour, in seconds.
-                bulkCopyReader.BulkCopyTimeout = 3600;
+                bulkCopyReader.BulkCopyTimeout = ConvertionConstants.BulkCopyTimeout;
                 foreach (var columnsName in columnsNames)
                 {
                     // Maps by name, so the destination table needs a column named after each regex

@@ -54,7 +54,7 @@ namespace Lantevan.WinNcc.DosNccConverter
                 }
 
                 bulkCopyReader.DestinationTableName = sqlTableName;
-                bulkCopyReader.BulkCopyTimeout = 3600;
+                bulkCopyReader.BulkCopyTimeout = ConvertionConstants.BulkCopyTimeout;
                 bulkCopyReader.WriteToServer(reader);
             }
         }

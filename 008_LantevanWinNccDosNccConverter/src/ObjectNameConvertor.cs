@@ -65,7 +65,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 
             // Divisions and users share one set per network, so a division cannot take a name a
             // user already holds. Divisions are cut to 50 characters.
-            return CreateValidNameForNetworkObject(networkObjectName, UserAndDivisionNames[networkNumber], 50);
+            return CreateValidNameForNetworkObject(networkObjectName, UserAndDivisionNames[networkNumber], NetworkObject.DefaultMaxNameLength);
 	    }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 
             // This only checks against pushed names. After a successful save,
             // PushNetworkNodeOrNetworkGroupName must be called to reserve the result.
-            return CreateValidNameForNetworkObject(networkObjectName, NetworkNodeNames[networkNumber], 50);
+            return CreateValidNameForNetworkObject(networkObjectName, NetworkNodeNames[networkNumber], NetworkObject.DefaultMaxNameLength);
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             }
 
             // Users are cut to 56 characters but are checked against the same set as divisions.
-            return CreateValidNameForNetworkObject(networkObjectName, UserAndDivisionNames[networkNumber], 56);
+            return CreateValidNameForNetworkObject(networkObjectName, UserAndDivisionNames[networkNumber], User.MaxUserNameLength);
         }
 
 
