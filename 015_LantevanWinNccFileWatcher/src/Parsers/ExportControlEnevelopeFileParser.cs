@@ -33,7 +33,7 @@ namespace Lantevan.WinNcc.FileWatcher.Parsers
             // Only a sender with the RFO applied task is accepted; every other role is rejected
             // before any network lookup.
             if (nodeInfo.AppliedTask != AppliedTaskNumber.Ncc)
-                return Failed(Resources.SenderRoleNumberDoesNotEqual, (byte)4);
+                return Failed(Resources.SenderRoleNumberDoesNotEqual, (byte)AppliedTaskNumber.Ncc);
 
             // More than one receiver is rejected. Zero receivers passes here but fails the
             // own-network check below, because Any over an empty list is false.
