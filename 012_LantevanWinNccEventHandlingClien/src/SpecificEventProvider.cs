@@ -156,8 +156,8 @@ namespace Lantevan.WinNcc.EventHandling.Client
                     var progressChanged = baseEventData as ProgressChangedEventData;
                     if (progressChanged != null)
                     {
-                        var emailProgressChangedEventArgs = progressChanged.ToInformationEventArgs(sessionId, requestId);
-                        OnProgressChanged(emailProgressChangedEventArgs);
+                        var progressChangedEventArgs = progressChanged.ToInformationEventArgs(sessionId, requestId);
+                        OnProgressChanged(progressChangedEventArgs);
                         continue;
                     }
 

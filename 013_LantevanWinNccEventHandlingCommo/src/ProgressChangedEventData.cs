@@ -165,16 +165,16 @@ namespace Lantevan.WinNcc.EventHandling.Common
         {
             if (!base.IsEqualsTo(obj))
                 return false;
-            var o = (ProgressChangedEventData) obj;
-            if (!CurrentIndex.Equals(o.CurrentIndex))
+            var other = (ProgressChangedEventData) obj;
+            if (!CurrentIndex.Equals(other.CurrentIndex))
                 return false;
-            if (!TotalCount.Equals(o.TotalCount))
+            if (!TotalCount.Equals(other.TotalCount))
                 return false;
-            if (!OperationType.Equals(o.OperationType))
+            if (!OperationType.Equals(other.OperationType))
                 return false;
-            if (!WorkState.Equals(o.WorkState))
+            if (!WorkState.Equals(other.WorkState))
                 return false;
-            if (!ErrorsCount.Equals(o.ErrorsCount))
+            if (!ErrorsCount.Equals(other.ErrorsCount))
                 return false;
             return true;
         }

@@ -23,13 +23,13 @@ namespace Lantevan.WinNcc.EventHandling.Server
         public void ApplyDispatchBehavior(ServiceDescription serviceDescription,
             ServiceHostBase serviceHostBase)
         {
-            foreach (ChannelDispatcher cd in serviceHostBase.ChannelDispatchers)
+            foreach (ChannelDispatcher channelDispatcher in serviceHostBase.ChannelDispatchers)
             {
                 // This returns rather than continues. Once a dispatcher already has this handler,
                 // the remaining dispatchers are left unchanged.
-                if (cd.ErrorHandlers.OfType<ServiceErrorHendler>().Any())
+                if (channelDispatcher.ErrorHandlers.OfType<ServiceErrorHendler>().Any())
                     return;
-                cd.ErrorHandlers.Add(new ServiceErrorHendler());
+                channelDispatcher.ErrorHandlers.Add(new ServiceErrorHendler());
             }
         }
 

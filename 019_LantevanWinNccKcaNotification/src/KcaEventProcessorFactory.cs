@@ -78,9 +78,9 @@ namespace Lantevan.WinNcc.KcaNotification
 			// и строим словарь на основе выборки.
 			processors =
 				types.SelectMany(
-						i => i.GetCustomAttributes(typeof(KcaInformationTypeToEventProcessorAttribute), true).OfType<KcaInformationTypeToEventProcessorAttribute>(),
-						(p, i) => new { Type = p, i.InformationType })
-					.ToDictionary(i => i.InformationType, i => i.Type);
+						type => type.GetCustomAttributes(typeof(KcaInformationTypeToEventProcessorAttribute), true).OfType<KcaInformationTypeToEventProcessorAttribute>(),
+						(type, attribute) => new { Type = type, attribute.InformationType })
+					.ToDictionary(mapping => mapping.InformationType, mapping => mapping.Type);
 		}
 	}
 }

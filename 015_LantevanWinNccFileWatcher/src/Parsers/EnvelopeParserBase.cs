@@ -137,15 +137,15 @@ namespace Lantevan.WinNcc.FileWatcher.Parsers
 
             // Single throws when more than one receiver has the sender role; the exception reaches
             // ParseFile, and the next parser is tried.
-            var senderInfo = envelopeView.Receivers.Single(info => info.AppliedTask == AppliedTaskNumber.Ncc);
+            var receiverInfo = envelopeView.Receivers.Single(info => info.AppliedTask == AppliedTaskNumber.Ncc);
 
             var selfNetworkAddress = this.DataService.GetNetworAddressOfNccInOwnNetwork();
 
             // The network address is formatted as 12 upper-case hex digits and compared,
             // case-sensitively, with the stored address.
-            if (selfNetworkAddress != senderInfo.NetworkAddress.ToString("X12"))
+            if (selfNetworkAddress != receiverInfo.NetworkAddress.ToString("X12"))
             {
-                return this.Skipped(Resources.DifferentNetworkAddressesOfEnvelopeAndNcc, selfNetworkAddress, senderInfo.NetworkAddress.ToString("X12"));
+                return this.Skipped(Resources.DifferentNetworkAddressesOfEnvelopeAndNcc, selfNetworkAddress, receiverInfo.NetworkAddress.ToString("X12"));
             }
 
             // Код типа конверта - не соответствует конвертам ни одного вида (входящие, исходящие) - это неправильный конверт
