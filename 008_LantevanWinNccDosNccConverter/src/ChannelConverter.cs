@@ -158,8 +158,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 				// The cached network is attached so the repository can use it inside this session.
 				repository.Attach(network);
 				var numberInsideNetworkInt = DosNccFieldParser.ConvertToInteger(numberInsideNetwork, false);
-				var result = repository.GetCoordinatorByNumberInsideNetworkAndNetworkId(network.Id, numberInsideNetworkInt);
-				return result;
+				return repository.GetCoordinatorByNumberInsideNetworkAndNetworkId(network.Id, numberInsideNetworkInt);
 			}
 			catch (Exception ex)
 			{
@@ -179,8 +178,7 @@ namespace Lantevan.WinNcc.DosNccConverter
 		{
 			int networkNumberInt = Core.DosNccFieldParser.ConvertToInteger(networkNumber, false);
 			int coordinatorNumberInt = Core.DosNccFieldParser.ConvertToInteger(coordinatorNumber, false);
-			bool isCoordOff = LocalCache.IsCoordinatorOff(networkNumberInt, coordinatorNumberInt);
-			return isCoordOff;
+			return LocalCache.IsCoordinatorOff(networkNumberInt, coordinatorNumberInt);
 		}
 
 		private void ThrowIfCoordIsNull(Coordinator coord, string networkNumber, string coordinatorNumber)

@@ -85,8 +85,7 @@ namespace Lantevan.WinNcc.DosNccConverter
             var info = new CoordinatorInfo(networkNumb, numbInsideNetwork);
             // List.Contains compares with CoordinatorInfo.Equals, doing a linear scan. The hash
             // code plays no part.
-            bool containsKey = offCoordinators.Contains(info);
-            return containsKey;
+            return offCoordinators.Contains(info);
         }
 
         /// <summary>
@@ -96,8 +95,7 @@ namespace Lantevan.WinNcc.DosNccConverter
         public bool IsCoordinatorOff(int networkNumber, string innerNetwokIdentifier)
         {
             var info = new CoordinatorInfo(networkNumber, innerNetwokIdentifier);
-            bool containsKey = offCoordinators.Contains(info);
-            return containsKey;
+            return offCoordinators.Contains(info);
         }
 
         public bool IsEndpoint(string identifier)
@@ -108,8 +106,7 @@ namespace Lantevan.WinNcc.DosNccConverter
         public bool IsEndpointOff(int networkNumber, string innerNetwokIdentifier)
         {
             var info = new EndpointInfo(networkNumber, innerNetwokIdentifier);
-            bool containsKey = offEndpoints.Contains(info);
-            return containsKey;
+            return offEndpoints.Contains(info);
         }
 
         /// <summary>
@@ -126,8 +123,7 @@ namespace Lantevan.WinNcc.DosNccConverter
         public bool IsWorkstationOff(int networkNumber, string innerNetwokIdentifier)
         {
             var info = new WorkstationInfo(networkNumber, innerNetwokIdentifier);
-            bool containsKey = offWorkstations.Contains(info);
-            return containsKey;
+            return offWorkstations.Contains(info);
         }
 
         public void PutObjectNameToCacheByCollectiveIdentifier(string key, string name)
