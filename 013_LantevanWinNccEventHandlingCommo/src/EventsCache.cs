@@ -77,8 +77,7 @@ namespace Lantevan.WinNcc.EventHandling.Common
             {
                 popped.Add(eventData);
             }
-            var filteredCache = popped.AsReadOnly().FilterEventsDataSet();
-            return filteredCache;
+            return popped.AsReadOnly().FilterEventsDataSet();
         }
 
         #endregion
