@@ -229,8 +229,7 @@ namespace Lantevan.WinNcc.FileWatcher.Parsers
                     return ParseFileResult.Failed(EnvelopeAnalyzerAction.DoNothing);
                 }
 
-                var result = this.ParseFileContent(content);
-                return result;
+                return this.ParseFileContent(content);
             }
         }
 
