@@ -26,14 +26,14 @@ namespace Stubs.SqlServer
 
     internal static class TSqlTranslator
     {
-        private enum K { Space, Comment, Word, Bracket, Quoted, String, Param, Var, Number, Op, Dollar }
+        private enum TokenKind { Space, Comment, Word, Bracket, Quoted, String, Param, Var, Number, Op, Dollar }
 
-        private sealed class Tok
+        private sealed class Token
         {
-            public K Kind;
+            public TokenKind Kind;
             public string Text;
 
-            public Tok(K kind, string text)
+            public Token(TokenKind kind, string text)
             {
                 Kind = kind;
                 Text = text;
@@ -41,17 +41,17 @@ namespace Stubs.SqlServer
 
             public bool Is(string word)
             {
-                return Kind == K.Word && string.Equals(Text, word, StringComparison.OrdinalIgnoreCase);
+                return Kind == TokenKind.Word && string.Equals(Text, word, StringComparison.OrdinalIgnoreCase);
             }
 
             public bool IsOp(string op)
             {
-                return Kind == K.Op && Text == op;
+                return Kind == TokenKind.Op && Text == op;
             }
 
             public bool Significant
             {
-                get { return Kind != K.Space && Kind != K.Comment && Text.Length > 0; }
+                get { return Kind != TokenKind.Space && Kind != TokenKind.Comment && Text.Length > 0; }
             }
         }
 
@@ -112,12 +112,12 @@ namespace Stubs.SqlServer
         {
             var t = Tokenize(name);
             Names(t);
-            return string.Concat(t.Select(x => x.Kind == K.Word ? "\"" + x.Text.ToLowerInvariant() + "\"" : x.Text));
+            return string.Concat(t.Select(x => x.Kind == TokenKind.Word ? "\"" + x.Text.ToLowerInvariant() + "\"" : x.Text));
         }
 
-        private static List<Tok> Tokenize(string s)
+        private static List<Token> Tokenize(string s)
         {
-            var list = new List<Tok>();
+            var list = new List<Token>();
             int i = 0;
             while (i < s.Length)
             {
@@ -126,18 +126,18 @@ namespace Stubs.SqlServer
                 if (char.IsWhiteSpace(c))
                 {
                     while (i < s.Length && char.IsWhiteSpace(s[i])) i++;
-                    list.Add(new Tok(K.Space, s.Substring(start, i - start)));
+                    list.Add(new Token(TokenKind.Space, s.Substring(start, i - start)));
                 }
                 else if (c == '-' && At(s, i + 1) == '-')
                 {
                     while (i < s.Length && s[i] != '\n') i++;
-                    list.Add(new Tok(K.Comment, s.Substring(start, i - start)));
+                    list.Add(new Token(TokenKind.Comment, s.Substring(start, i - start)));
                 }
                 else if (c == '/' && At(s, i + 1) == '*')
                 {
                     int end = s.IndexOf("*/", i + 2, StringComparison.Ordinal);
                     i = end < 0 ? s.Length : end + 2;
-                    list.Add(new Tok(K.Comment, s.Substring(start, i - start)));
+                    list.Add(new Token(TokenKind.Comment, s.Substring(start, i - start)));
                 }
                 else if (c == '\'' || ((c == 'N' || c == 'n') && At(s, i + 1) == '\'' && !IsWordChar(At(s, i - 1))))
                 {
@@ -151,7 +151,7 @@ namespace Stubs.SqlServer
                         else if (s[i] == '\'') { i++; break; }
                         else i++;
                     }
-                    list.Add(new Tok(K.String, s.Substring(q, i - q)));
+                    list.Add(new Token(TokenKind.String, s.Substring(q, i - q)));
                 }
                 else if (c == '"' || c == '[')
                 {
@@ -164,14 +164,14 @@ namespace Stubs.SqlServer
                         else if (s[i] == close) { i++; break; }
                         else sb.Append(s[i++]);
                     }
-                    list.Add(new Tok(c == '"' ? K.Quoted : K.Bracket, c == '"' ? s.Substring(start, i - start) : sb.ToString()));
+                    list.Add(new Token(c == '"' ? TokenKind.Quoted : TokenKind.Bracket, c == '"' ? s.Substring(start, i - start) : sb.ToString()));
                 }
                 else if (c == '@')
                 {
                     bool isVar = At(s, i + 1) == '@';
                     i += isVar ? 2 : 1;
                     while (i < s.Length && IsWordChar(s[i])) i++;
-                    list.Add(new Tok(isVar ? K.Var : K.Param, s.Substring(start, i - start)));
+                    list.Add(new Token(isVar ? TokenKind.Var : TokenKind.Param, s.Substring(start, i - start)));
                 }
                 else if (c == '$' && (At(s, i + 1) == '$' || char.IsLetter(At(s, i + 1))) && DollarEnd(s, i) > i)
                 {
@@ -180,17 +180,17 @@ namespace Stubs.SqlServer
                     string tag = s.Substring(i, tagEnd - i + 1);
                     int end = s.IndexOf(tag, tagEnd + 1, StringComparison.Ordinal);
                     i = end < 0 ? s.Length : end + tag.Length;
-                    list.Add(new Tok(K.Dollar, s.Substring(start, i - start)));
+                    list.Add(new Token(TokenKind.Dollar, s.Substring(start, i - start)));
                 }
                 else if (char.IsDigit(c))
                 {
                     while (i < s.Length && (char.IsDigit(s[i]) || s[i] == '.')) i++;
-                    list.Add(new Tok(K.Number, s.Substring(start, i - start)));
+                    list.Add(new Token(TokenKind.Number, s.Substring(start, i - start)));
                 }
                 else if (IsWordChar(c))
                 {
                     while (i < s.Length && IsWordChar(s[i])) i++;
-                    list.Add(new Tok(K.Word, s.Substring(start, i - start)));
+                    list.Add(new Token(TokenKind.Word, s.Substring(start, i - start)));
                 }
                 else
                 {
@@ -198,12 +198,12 @@ namespace Stubs.SqlServer
                     if (two == "=>" || two == "<>" || two == "!=" || two == ">=" || two == "<=" || two == "||" || two == "::")
                     {
                         i += 2;
-                        list.Add(new Tok(K.Op, two));
+                        list.Add(new Token(TokenKind.Op, two));
                     }
                     else
                     {
                         i++;
-                        list.Add(new Tok(K.Op, c.ToString()));
+                        list.Add(new Token(TokenKind.Op, c.ToString()));
                     }
                 }
             }
@@ -228,32 +228,32 @@ namespace Stubs.SqlServer
             return char.IsLetterOrDigit(c) || c == '_' || c == '#' || c == '$';
         }
 
-        private static int Next(List<Tok> t, int i)
+        private static int Next(List<Token> t, int i)
         {
             for (i++; i < t.Count; i++)
                 if (t[i].Significant) return i;
             return -1;
         }
 
-        private static int Prev(List<Tok> t, int i)
+        private static int Prev(List<Token> t, int i)
         {
             for (i--; i >= 0; i--)
                 if (t[i].Significant) return i;
             return -1;
         }
 
-        private static Tok Get(List<Tok> t, int i)
+        private static Token Get(List<Token> t, int i)
         {
-            return i >= 0 && i < t.Count ? t[i] : new Tok(K.Space, string.Empty);
+            return i >= 0 && i < t.Count ? t[i] : new Token(TokenKind.Space, string.Empty);
         }
 
-        private static void Remove(List<Tok> t, int from, int to)
+        private static void Remove(List<Token> t, int from, int to)
         {
-            for (int i = from; i <= to; i++) t[i] = new Tok(K.Space, i == from ? " " : string.Empty);
+            for (int i = from; i <= to; i++) t[i] = new Token(TokenKind.Space, i == from ? " " : string.Empty);
         }
 
         /// <summary>Index of the ")" closing the "(" at <paramref name="open"/>.</summary>
-        private static int Close(List<Tok> t, int open)
+        private static int Close(List<Token> t, int open)
         {
             int depth = 0;
             for (int i = open; i < t.Count; i++)
@@ -266,7 +266,7 @@ namespace Stubs.SqlServer
         }
 
         // SET TRANSACTION ISOLATION LEVEL ... / BEGIN TRAN[SACTION] / COMMIT [TRAN[SACTION]] / SET NOCOUNT ON.
-        private static void DropWrappers(List<Tok> t)
+        private static void DropWrappers(List<Token> t)
         {
             bool begun = false;
             for (int i = 0; i < t.Count; i++)
@@ -275,7 +275,7 @@ namespace Stubs.SqlServer
                 if (t[i].Is("set") && Get(t, n1).Is("transaction") && Get(t, n2).Is("isolation"))
                 {
                     int end = Next(t, n2); // LEVEL
-                    while (IsolationWords.Contains(Get(t, Next(t, end)).Text) && Get(t, Next(t, end)).Kind == K.Word) end = Next(t, end);
+                    while (IsolationWords.Contains(Get(t, Next(t, end)).Text) && Get(t, Next(t, end)).Kind == TokenKind.Word) end = Next(t, end);
                     Remove(t, i, end);
                 }
                 else if (t[i].Is("set") && Get(t, n1).Is("nocount") && (Get(t, n2).Is("on") || Get(t, n2).Is("off")))
@@ -295,12 +295,12 @@ namespace Stubs.SqlServer
         }
 
         // WITH (NOEXPAND), WITH (NOLOCK, ...), WITH (UPDLOCK, ROWLOCK): table hints are dropped.
-        private static void DropTableHints(List<Tok> t)
+        private static void DropTableHints(List<Token> t)
         {
             for (int i = 0; i < t.Count; i++)
             {
                 int open = Next(t, i);
-                if (t[i].Is("with") && Get(t, open).IsOp("(") && Get(t, Next(t, open)).Kind == K.Word && TableHints.Contains(t[Next(t, open)].Text))
+                if (t[i].Is("with") && Get(t, open).IsOp("(") && Get(t, Next(t, open)).Kind == TokenKind.Word && TableHints.Contains(t[Next(t, open)].Text))
                 {
                     Remove(t, i, Close(t, open));
                 }
@@ -308,19 +308,19 @@ namespace Stubs.SqlServer
         }
 
         // SCOPE_IDENTITY() / @@IDENTITY -> lastval(); EF6's "@@ROWCOUNT > 0 AND" guard is dropped.
-        private static void Identity(List<Tok> t)
+        private static void Identity(List<Token> t)
         {
             for (int i = 0; i < t.Count; i++)
             {
                 if (t[i].Is("scope_identity") && Get(t, Next(t, i)).IsOp("("))
                 {
-                    t[i] = new Tok(K.Word, "lastval");
+                    t[i] = new Token(TokenKind.Word, "lastval");
                 }
-                else if (t[i].Kind == K.Var && t[i].Text.Equals("@@identity", StringComparison.OrdinalIgnoreCase))
+                else if (t[i].Kind == TokenKind.Var && t[i].Text.Equals("@@identity", StringComparison.OrdinalIgnoreCase))
                 {
-                    t[i] = new Tok(K.Word, "lastval()");
+                    t[i] = new Token(TokenKind.Word, "lastval()");
                 }
-                else if (t[i].Kind == K.Var && t[i].Text.Equals("@@rowcount", StringComparison.OrdinalIgnoreCase))
+                else if (t[i].Kind == TokenKind.Var && t[i].Text.Equals("@@rowcount", StringComparison.OrdinalIgnoreCase))
                 {
                     int gt = Next(t, i), zero = Next(t, gt), and = Next(t, zero);
                     if (Get(t, gt).IsOp(">") && Get(t, zero).Text == "0" && Get(t, and).Is("and")) Remove(t, i, and);
@@ -330,7 +330,7 @@ namespace Stubs.SqlServer
 
         // SELECT [Id] FROM ... -> SELECT [Id] AS [Id] FROM ...: a select item that is only a (qualified) bracketed column
         // keeps SQL Server's result name (Entity Framework reads the identity it reads back by that name).
-        private static void BareColumns(List<Tok> t)
+        private static void BareColumns(List<Token> t)
         {
             for (int s = 0; s < t.Count; s++)
             {
@@ -353,10 +353,10 @@ namespace Stubs.SqlServer
                 {
                     int from = e == 0 ? start : Next(t, ends[e - 1]);
                     int last = ends[e] < 0 ? Prev(t, t.Count) : Prev(t, ends[e]);
-                    if (from < 0 || last < from || t[last].Kind != K.Bracket) continue;
-                    bool bare = from == last || (Next(t, from) == Prev(t, last) && t[from].Kind == K.Bracket && Get(t, Next(t, from)).IsOp("."));
+                    if (from < 0 || last < from || t[last].Kind != TokenKind.Bracket) continue;
+                    bool bare = from == last || (Next(t, from) == Prev(t, last) && t[from].Kind == TokenKind.Bracket && Get(t, Next(t, from)).IsOp("."));
                     if (bare)
-                        t.InsertRange(last + 1, new[] { new Tok(K.Space, " "), new Tok(K.Word, "AS"), new Tok(K.Space, " "), new Tok(K.Bracket, t[last].Text) });
+                        t.InsertRange(last + 1, new[] { new Token(TokenKind.Space, " "), new Token(TokenKind.Word, "AS"), new Token(TokenKind.Space, " "), new Token(TokenKind.Bracket, t[last].Text) });
                 }
             }
         }
@@ -364,27 +364,27 @@ namespace Stubs.SqlServer
         // [Name] -> "name" (PostgreSQL's folded name); an alias after AS keeps its case: AS [Id] / AS 'Id' -> AS "Id",
         // unless the statement also names it next to a dot (a table or subquery alias, or a subquery's column, as
         // Entity Framework writes [Extent1].[Id] ... AS [Extent1]): then it is folded like those references.
-        private static void Names(List<Tok> t)
+        private static void Names(List<Token> t)
         {
-            var qualified = new HashSet<string>(t.Where((x, i) => x.Kind == K.Bracket && (Get(t, Prev(t, i)).IsOp(".") || Get(t, Next(t, i)).IsOp(".")))
+            var qualified = new HashSet<string>(t.Where((x, i) => x.Kind == TokenKind.Bracket && (Get(t, Prev(t, i)).IsOp(".") || Get(t, Next(t, i)).IsOp(".")))
                 .Select(x => x.Text.ToLowerInvariant()));
             for (int i = 0; i < t.Count; i++)
             {
                 bool afterAs = Get(t, Prev(t, i)).Is("as");
-                if (t[i].Kind == K.Bracket)
+                if (t[i].Kind == TokenKind.Bracket)
                 {
                     string name = afterAs && !qualified.Contains(t[i].Text.ToLowerInvariant()) ? t[i].Text : t[i].Text.ToLowerInvariant();
-                    t[i] = new Tok(K.Quoted, "\"" + name.Replace("\"", "\"\"") + "\"");
+                    t[i] = new Token(TokenKind.Quoted, "\"" + name.Replace("\"", "\"\"") + "\"");
                 }
-                else if (t[i].Kind == K.String && afterAs && !InCast(t, i))
+                else if (t[i].Kind == TokenKind.String && afterAs && !InCast(t, i))
                 {
                     string name = t[i].Text.Substring(1, t[i].Text.Length - 2).Replace("''", "'");
-                    t[i] = new Tok(K.Quoted, "\"" + name.Replace("\"", "\"\"") + "\"");
+                    t[i] = new Token(TokenKind.Quoted, "\"" + name.Replace("\"", "\"\"") + "\"");
                 }
             }
         }
 
-        private static bool InCast(List<Tok> t, int i)
+        private static bool InCast(List<Token> t, int i)
         {
             int depth = 0;
             for (int j = i - 1; j >= 0; j--)
@@ -397,13 +397,13 @@ namespace Stubs.SqlServer
         }
 
         // CAST(x AS nvarchar(max)|bit|datetime|uniqueidentifier|...) -> PostgreSQL's types.
-        private static void Casts(List<Tok> t)
+        private static void Casts(List<Token> t)
         {
             for (int i = 0; i < t.Count; i++)
             {
                 if (!t[i].Is("as") || !InCast(t, i)) continue;
                 int ty = Next(t, i);
-                if (ty < 0 || t[ty].Kind != K.Word || !CastTypes.TryGetValue(t[ty].Text, out var pg)) continue;
+                if (ty < 0 || t[ty].Kind != TokenKind.Word || !CastTypes.TryGetValue(t[ty].Text, out var pg)) continue;
                 int open = Next(t, ty);
                 bool sized = Get(t, open).IsOp("(");
                 if (sized && (Get(t, Next(t, open)).Is("max") || pg == "bytea" || pg == "numeric" || pg == "double precision"))
@@ -412,67 +412,67 @@ namespace Stubs.SqlServer
                     if (pg == "varchar") pg = "text";
                 }
 
-                t[ty] = new Tok(K.Word, pg);
+                t[ty] = new Token(TokenKind.Word, pg);
             }
         }
 
         // COUNT(...) is an int in SQL Server, a bigint in PostgreSQL: COUNT(...) -> COUNT(...)::integer (COUNT_BIG stays).
-        private static void Counts(List<Tok> t)
+        private static void Counts(List<Token> t)
         {
             for (int i = 0; i < t.Count; i++)
             {
                 int open = Next(t, i);
                 if (!t[i].Is("count") || !Get(t, open).IsOp("(")) continue;
                 int close = Close(t, open);
-                t.Insert(close + 1, new Tok(K.Op, "::"));
-                t.Insert(close + 2, new Tok(K.Word, "integer"));
+                t.Insert(close + 1, new Token(TokenKind.Op, "::"));
+                t.Insert(close + 2, new Token(TokenKind.Word, "integer"));
             }
         }
 
         // String concatenation: '%' + @x + '%' -> '%' || @x || '%' (a + beside a string literal).
-        private static void Concatenation(List<Tok> t)
+        private static void Concatenation(List<Token> t)
         {
             for (int i = 0; i < t.Count; i++)
             {
-                if (t[i].IsOp("+") && (Get(t, Prev(t, i)).Kind == K.String || Get(t, Next(t, i)).Kind == K.String))
+                if (t[i].IsOp("+") && (Get(t, Prev(t, i)).Kind == TokenKind.String || Get(t, Next(t, i)).Kind == TokenKind.String))
                 {
-                    t[i] = new Tok(K.Op, "||");
+                    t[i] = new Token(TokenKind.Op, "||");
                 }
             }
         }
 
         // LIKE patterns: [_] / [%] / [[] escapes -> \_ / \% / [ (PostgreSQL's default LIKE escape).
-        private static void LikeEscapes(List<Tok> t)
+        private static void LikeEscapes(List<Token> t)
         {
             for (int i = 0; i < t.Count; i++)
             {
                 if (!t[i].Is("like")) continue;
                 int p = Next(t, i);
-                if (Get(t, p).Kind == K.String)
+                if (Get(t, p).Kind == TokenKind.String)
                 {
-                    t[p] = new Tok(K.String, t[p].Text.Replace("[_]", "\\_").Replace("[%]", "\\%").Replace("[[]", "["));
+                    t[p] = new Token(TokenKind.String, t[p].Text.Replace("[_]", "\\_").Replace("[%]", "\\%").Replace("[[]", "["));
                 }
-                else if (Get(t, p).Kind == K.Param)
+                else if (Get(t, p).Kind == TokenKind.Param)
                 {
-                    t.Insert(p + 1, new Tok(K.Op, ", '[_]', '\\_'), '[%]', '\\%')"));
-                    t.Insert(p, new Tok(K.Op, "replace(replace("));
+                    t.Insert(p + 1, new Token(TokenKind.Op, ", '[_]', '\\_'), '[%]', '\\%')"));
+                    t.Insert(p, new Token(TokenKind.Op, "replace(replace("));
                 }
             }
         }
 
         // INSERT [Schema].[Table] ... -> INSERT INTO ...
-        private static void InsertInto(List<Tok> t)
+        private static void InsertInto(List<Token> t)
         {
             for (int i = 0; i < t.Count; i++)
             {
                 if (t[i].Is("insert") && !Get(t, Next(t, i)).Is("into"))
                 {
-                    t.InsertRange(i + 1, new[] { new Tok(K.Space, " "), new Tok(K.Word, "INTO") });
+                    t.InsertRange(i + 1, new[] { new Token(TokenKind.Space, " "), new Token(TokenKind.Word, "INTO") });
                 }
                 // DELETE [S].[T] WHERE ... (T-SQL's FROM is optional) -> DELETE FROM.
-                else if (t[i].Is("delete") && (Get(t, Next(t, i)).Kind == K.Quoted || Get(t, Next(t, i)).Kind == K.Bracket))
+                else if (t[i].Is("delete") && (Get(t, Next(t, i)).Kind == TokenKind.Quoted || Get(t, Next(t, i)).Kind == TokenKind.Bracket))
                 {
-                    t.InsertRange(i + 1, new[] { new Tok(K.Space, " "), new Tok(K.Word, "FROM") });
+                    t.InsertRange(i + 1, new[] { new Token(TokenKind.Space, " "), new Token(TokenKind.Word, "FROM") });
                 }
             }
         }
@@ -481,7 +481,7 @@ namespace Stubs.SqlServer
 
         // T-SQL batches separate statements by nothing but white space (EF6: "INSERT ... VALUES (...) SELECT ...");
         // a ';' goes before each statement that starts a new one.
-        private static void SplitStatements(List<Tok> t)
+        private static void SplitStatements(List<Token> t)
         {
             string kind = null;
             bool values = false, main = false;
@@ -494,7 +494,7 @@ namespace Stubs.SqlServer
                 if (x.IsOp(")")) { depth--; continue; }
                 if (depth != 0) continue;
                 if (x.IsOp(";")) { kind = null; continue; }
-                if (x.Kind != K.Word) continue;
+                if (x.Kind != TokenKind.Word) continue;
                 if (x.Is("values")) values = true;
                 string w = x.Text.ToLowerInvariant();
                 if (!StatementWords.Contains(w)) continue;
@@ -514,7 +514,7 @@ namespace Stubs.SqlServer
                 }
                 else if (w == "with")
                 {
-                    part = !(Get(t, Next(t, i)).Kind == K.Word && (Get(t, Next(t, Next(t, i))).Is("as") || Get(t, Next(t, Next(t, i))).IsOp("(")));
+                    part = !(Get(t, Next(t, i)).Kind == TokenKind.Word && (Get(t, Next(t, Next(t, i))).Is("as") || Get(t, Next(t, Next(t, i))).IsOp("(")));
                 }
                 else
                 {
@@ -527,7 +527,7 @@ namespace Stubs.SqlServer
                     continue;
                 }
 
-                t.Insert(i, new Tok(K.Op, ";"));
+                t.Insert(i, new Token(TokenKind.Op, ";"));
                 i++;
                 kind = w;
                 values = main = false;
@@ -535,7 +535,7 @@ namespace Stubs.SqlServer
         }
 
         // exec [S].[P] @a = @p0, @b = 1 -> select * from "s"."p"("a" => @p0, "b" => 1); positional stays positional.
-        private static bool ExecCalls(List<Tok> t, TranslatedSql result)
+        private static bool ExecCalls(List<Token> t, TranslatedSql result)
         {
             bool first = true, firstIsCall = false;
             for (int i = 0; i < t.Count; i++)
@@ -552,7 +552,7 @@ namespace Stubs.SqlServer
                 {
                     var name = new StringBuilder();
                     for (int j = nameStart; j <= nameEnd; j++)
-                        if (t[j].Significant) name.Append(t[j].Kind == K.Word ? t[j].Text.ToLowerInvariant() : t[j].Text);
+                        if (t[j].Significant) name.Append(t[j].Kind == TokenKind.Word ? t[j].Text.ToLowerInvariant() : t[j].Text);
                     int end = after;
                     while (end >= 0 && end < t.Count && !t[end].IsOp(";")) end = end + 1 < t.Count ? end + 1 : -1;
                     int last = end < 0 ? t.Count - 1 : end - 1;
@@ -571,7 +571,7 @@ namespace Stubs.SqlServer
                             continue;
                         }
 
-                        if (x.Kind == K.Param && cur.ToString().Trim().Length == 0 && Get(t, Next(t, j)).IsOp("=") && Next(t, j) <= last)
+                        if (x.Kind == TokenKind.Param && cur.ToString().Trim().Length == 0 && Get(t, Next(t, j)).IsOp("=") && Next(t, j) <= last)
                         {
                             cur.Append("\"" + x.Text.Substring(1).ToLowerInvariant() + "\" =>");
                             j = Next(t, j);
@@ -605,13 +605,13 @@ namespace Stubs.SqlServer
         }
 
         /// <summary>Last index of a (qualified) name starting at <paramref name="i"/>, or i - 1 if none.</summary>
-        private static int QualifiedNameEnd(List<Tok> t, int i)
+        private static int QualifiedNameEnd(List<Token> t, int i)
         {
-            if (i < 0 || (t[i].Kind != K.Word && t[i].Kind != K.Quoted)) return i - 1;
-            if (t[i].Kind == K.Word && IsKeyword(t[i].Text) && !Get(t, Next(t, i)).IsOp(".")) return i - 1;
+            if (i < 0 || (t[i].Kind != TokenKind.Word && t[i].Kind != TokenKind.Quoted)) return i - 1;
+            if (t[i].Kind == TokenKind.Word && IsKeyword(t[i].Text) && !Get(t, Next(t, i)).IsOp(".")) return i - 1;
             int end = i;
             bool dotted = false;
-            while (Get(t, end + 1).IsOp(".") && (Get(t, end + 2).Kind == K.Word || Get(t, end + 2).Kind == K.Quoted))
+            while (Get(t, end + 1).IsOp(".") && (Get(t, end + 2).Kind == TokenKind.Word || Get(t, end + 2).Kind == TokenKind.Quoted))
             {
                 end += 2;
                 dotted = true;
@@ -636,7 +636,7 @@ namespace Stubs.SqlServer
         }
 
         // SELECT [DISTINCT] TOP n | TOP (n) | TOP (@p) ... -> SELECT [DISTINCT] ... LIMIT n, at the end of that select.
-        private static void Top(List<Tok> t)
+        private static void Top(List<Token> t)
         {
             for (int i = 0; i < t.Count; i++)
             {
@@ -656,9 +656,9 @@ namespace Stubs.SqlServer
                     else if (depth == 0 && (t[j].IsOp(";") || t[j].Is("union") || t[j].Is("except") || t[j].Is("intersect"))) break;
                 }
 
-                var ins = new List<Tok> { new Tok(K.Space, " "), new Tok(K.Word, "LIMIT"), new Tok(K.Space, " ") };
+                var ins = new List<Token> { new Token(TokenKind.Space, " "), new Token(TokenKind.Word, "LIMIT"), new Token(TokenKind.Space, " ") };
                 ins.AddRange(countToks);
-                ins.Add(new Tok(K.Space, " "));
+                ins.Add(new Token(TokenKind.Space, " "));
                 t.InsertRange(j, ins);
             }
         }
@@ -671,28 +671,28 @@ namespace Stubs.SqlServer
 
         // A table-valued parameter used as a table ([Ncc].[IntArray], column ID): FROM/JOIN @ids [alias]
         // -> FROM/JOIN unnest(@ids) alias("id").
-        private static void TableParameters(List<Tok> t)
+        private static void TableParameters(List<Token> t)
         {
             for (int i = 0; i < t.Count; i++)
             {
-                if (t[i].Kind != K.Param || !(Get(t, Prev(t, i)).Is("from") || Get(t, Prev(t, i)).Is("join"))) continue;
+                if (t[i].Kind != TokenKind.Param || !(Get(t, Prev(t, i)).Is("from") || Get(t, Prev(t, i)).Is("join"))) continue;
                 int a = Next(t, i);
                 if (Get(t, a).Is("as")) a = Next(t, a);
-                bool aliased = Get(t, a).Kind == K.Word && !AfterTable.Contains(t[a].Text) || Get(t, a).Kind == K.Quoted;
+                bool aliased = Get(t, a).Kind == TokenKind.Word && !AfterTable.Contains(t[a].Text) || Get(t, a).Kind == TokenKind.Quoted;
                 string alias = aliased ? t[a].Text : "\"" + t[i].Text.Substring(1).ToLowerInvariant() + "\"";
                 if (aliased) Remove(t, i + 1, a);
-                t.Insert(i + 1, new Tok(K.Op, ") " + alias + "(\"id\") "));
-                t.Insert(i, new Tok(K.Op, "unnest("));
+                t.Insert(i + 1, new Token(TokenKind.Op, ") " + alias + "(\"id\") "));
+                t.Insert(i, new Token(TokenKind.Op, "unnest("));
                 i += 2;
             }
         }
 
         // @name placeholders -> @_p0, @_p1, ... (the command binds its parameters to these, case-insensitively).
-        private static void Parameters(List<Tok> t, List<string> names)
+        private static void Parameters(List<Token> t, List<string> names)
         {
             for (int i = 0; i < t.Count; i++)
             {
-                if (t[i].Kind != K.Param || t[i].Text.Length < 2) continue;
+                if (t[i].Kind != TokenKind.Param || t[i].Text.Length < 2) continue;
                 string name = t[i].Text.Substring(1);
                 int k = names.FindIndex(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
                 if (k < 0)
@@ -701,7 +701,7 @@ namespace Stubs.SqlServer
                     names.Add(name);
                 }
 
-                t[i] = new Tok(K.Word, "@_p" + k.ToString(CultureInfo.InvariantCulture));
+                t[i] = new Token(TokenKind.Word, "@_p" + k.ToString(CultureInfo.InvariantCulture));
             }
         }
     }
