@@ -108,24 +108,24 @@ namespace Lantevan.WinNcc.DosNccConverter
 
         private void MakeBulkCopy(SqlConnection connection, DataTable dataFromFile)
         {
-            SqlBulkCopy bulkCopyReader = null;
+            SqlBulkCopy bulkCopy = null;
 
             try
             {
-                bulkCopyReader = new SqlBulkCopy(connection);
+                bulkCopy = new SqlBulkCopy(connection);
 
-                bulkCopyReader.DestinationTableName = destinationTableName;
+                bulkCopy.DestinationTableName = destinationTableName;
 
                 // One hour, in seconds.
-                bulkCopyReader.BulkCopyTimeout = ConvertionConstants.BulkCopyTimeout;
+                bulkCopy.BulkCopyTimeout = ConvertionConstants.BulkCopyTimeout;
                 foreach (var columnsName in columnsNames)
                 {
                     // Maps by name, so the destination table needs a column named after each regex
                     // group.
-                    bulkCopyReader.ColumnMappings.Add(columnsName, columnsName);
+                    bulkCopy.ColumnMappings.Add(columnsName, columnsName);
                 }
 
-                bulkCopyReader.WriteToServer(dataFromFile);
+                bulkCopy.WriteToServer(dataFromFile);
             }
             catch (Exception exception)
             {
@@ -133,9 +133,9 @@ namespace Lantevan.WinNcc.DosNccConverter
             }
             finally
             {
-                if (bulkCopyReader != null)
+                if (bulkCopy != null)
                 {
-                    ((IDisposable)bulkCopyReader).Dispose();
+                    ((IDisposable)bulkCopy).Dispose();
                 }
             }
         }

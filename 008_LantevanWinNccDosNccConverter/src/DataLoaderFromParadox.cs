@@ -45,17 +45,17 @@ namespace Lantevan.WinNcc.DosNccConverter
         /// </summary>
         public static void MakeBulkCopy(SqlConnection sqlConnection, string sqlTableName, IDataReader reader)
         {
-            using (SqlBulkCopy bulkCopyReader = new SqlBulkCopy(sqlConnection))
+            using (SqlBulkCopy bulkCopy = new SqlBulkCopy(sqlConnection))
             {
                 for (int i = 0; i < reader.FieldCount; i++)
                 {
                     string columnName = reader.GetName(i);
-                    bulkCopyReader.ColumnMappings.Add(columnName, columnName);
+                    bulkCopy.ColumnMappings.Add(columnName, columnName);
                 }
 
-                bulkCopyReader.DestinationTableName = sqlTableName;
-                bulkCopyReader.BulkCopyTimeout = ConvertionConstants.BulkCopyTimeout;
-                bulkCopyReader.WriteToServer(reader);
+                bulkCopy.DestinationTableName = sqlTableName;
+                bulkCopy.BulkCopyTimeout = ConvertionConstants.BulkCopyTimeout;
+                bulkCopy.WriteToServer(reader);
             }
         }
 
