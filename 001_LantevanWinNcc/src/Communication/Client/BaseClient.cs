@@ -37,8 +37,7 @@ namespace Lantevan.WinNcc.Communication.Client
             DataContractSerializerOperationBehavior dataContractBehavior;
             foreach (OperationDescription op in Endpoint.Contract.Operations)
             {
-                dataContractBehavior = op.Behaviors.Find<DataContractSerializerOperationBehavior>()
-                    as DataContractSerializerOperationBehavior;
+                dataContractBehavior = op.Behaviors.Find<DataContractSerializerOperationBehavior>();
                 if (dataContractBehavior != null)
                 {
                     dataContractBehavior.MaxItemsInObjectGraph = int.MaxValue;
