@@ -159,7 +159,7 @@ namespace Lantevan.WinNcc.UICommon
                 // the node". The setter of SelectedIPAddress recognises it by equality, and the
                 // node's own addresses follow it.
                 yield return SetOnNode;
-                foreach (var ip in ((NetworkNodeDto)CurrentEndpoint).IPAddresses)
+                foreach (var ip in CurrentEndpoint.IPAddresses)
                 {
                     yield return ip.Value;
                 }

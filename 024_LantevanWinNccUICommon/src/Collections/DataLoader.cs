@@ -272,7 +272,7 @@ namespace Lantevan.WinNcc.UICommon.Collections
         {
             // The query is created here, so GetObjects never meets the null-query check for this
             // loader.
-            Query = new QueryObject((DomainModel)DomainModel.AppliedTask);
+            Query = new QueryObject(DomainModel.AppliedTask);
             this.section = section;
         }
 
@@ -555,7 +555,7 @@ namespace Lantevan.WinNcc.UICommon.Collections
         {
             // The list enumerator is boxed and cast to the generic interface it already
             // implements.
-            return (IEnumerator<DataLoader<T>>)this.dataLoaders.GetEnumerator();
+            return this.dataLoaders.GetEnumerator();
         }
     }
 
@@ -631,7 +631,7 @@ namespace Lantevan.WinNcc.UICommon.Collections
         {
             // A fresh query is built on every call so the current BooleanFilter and Filter values
             // always apply; it replaces Query before the base loader runs.
-            var query = new QueryObject((DomainModel)(DomainModel.NetworkNode | DomainModel.NetworkGroup)) { IsDeepLoad = false };
+            var query = new QueryObject(DomainModel.NetworkNode | DomainModel.NetworkGroup) { IsDeepLoad = false };
             query.Filters["Network.Id"] = this.ownNetworkId;
             // With BooleanFilter set, only objects whose key information is fully completed are
             // returned; otherwise any of the listed states is accepted.

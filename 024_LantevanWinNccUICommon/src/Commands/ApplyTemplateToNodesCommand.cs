@@ -230,7 +230,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                                           };
             // A null result, such as a closed window, is read as false, so callers treat it as
             // cancel.
-            return ((bool?)CustomMessageBox.Show(messageBoxViewModel, 400)).GetValueOrDefault();
+            return CustomMessageBox.Show(messageBoxViewModel, 400).GetValueOrDefault();
         }
 
         /// <summary>

@@ -96,7 +96,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 var vm = new ConflictsDialogPageViewModel(ConflictCheckType.Dictionary, ConflictCheckReasonType.DictionaryCreate);
                 ((ConflictsViewModel)vm.ContextView).InitConflicts(conflicts);
 
-                var wnd = DialogService.CreateDialog(vm) as IDialog;
+                var wnd = DialogService.CreateDialog(vm);
                 var res1 = wnd.ShowDialog(vm);
                 // The dialog result is a nullable bool; closing or cancelling returns false or
                 // null, and no dictionaries are created.

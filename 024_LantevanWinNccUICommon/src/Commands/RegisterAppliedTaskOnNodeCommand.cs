@@ -147,7 +147,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // negative.
             view.Filter = dtoModel =>
             {
-                AppliedTaskDto task = dtoModel as AppliedTaskDto;
+                AppliedTaskDto task = dtoModel;
                 return allowedTasks.Contains(task.Id) && task.NumberOfAvailableLicenses >= 0;
             };
             view.QueryOfDefaultDataLoader = BuildQuery(networkNodeDto);

@@ -68,7 +68,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // OK stays disabled until at least one network is selected, so a confirmed dialog
             // never yields an empty list.
             dialogViewModel.OkCommand.CanExecuteDelegate = o1 => view.SelectedItemsCount > 0;
-            if ((bool?)DialogService.ShowDialog(dialogViewModel) == true)
+            if (DialogService.ShowDialog(dialogViewModel) == true)
             {
                 // Cleared only after OK; on cancel the earlier selection stays untouched.
                 selectedNetworkIdentifiers.Clear();

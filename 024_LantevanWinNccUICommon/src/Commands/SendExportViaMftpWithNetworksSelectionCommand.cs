@@ -227,7 +227,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 						col.CanChangeVisibility = true;
 						col.IsVisible = true;
 						col.ShowInContextMenu = true;
-						col.DisplayName = (string)Resources.DateOfChangeStatus;
+						col.DisplayName = Resources.DateOfChangeStatus;
 						col.DateTimeFormatRequired = true;
 						break;
 					case "NetworkDescription":

@@ -50,7 +50,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
             dialogPageViewModel.CancelCommand.IsVisible = false;
             dialogPageViewModel.DialogTitle = string.Format(Resources.OperationJournal, sourceViewModel.OperationTitle);
             // Save is inserted at the front so it appears before the standard buttons.
-            dialogPageViewModel.Commands.Insert(0, (ICommand)sourceViewModel.OperationLogViewModel.SaveCommand);
+            dialogPageViewModel.Commands.Insert(0, sourceViewModel.OperationLogViewModel.SaveCommand);
             dialogPageViewModel.ShowMinimizeButton = true;
             dialogPageViewModel.CanResize = true;
             dialogPageViewModel.MinWidth = 800;

@@ -298,7 +298,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
             // OrderBy is stable, so commands with equal DisplayIndex keep scan order; e.g. node
             // registration (5) comes before division registration (6) for UserDto.
-            return cachedCommands[typeof(T)].OrderBy(arg => arg.Item1.DisplayIndex).Select(commandRecord => (ICommandBase)CreateCommand(commandRecord.Item2, commandRecord.Item1)).Cast<ICommand>().ToList();
+            return cachedCommands[typeof(T)].OrderBy(arg => arg.Item1.DisplayIndex).Select(commandRecord => CreateCommand(commandRecord.Item2, commandRecord.Item1)).Cast<ICommand>().ToList();
         }
         #endregion
     }

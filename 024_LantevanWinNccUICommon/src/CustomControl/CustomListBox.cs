@@ -65,7 +65,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
                 typeof(int),
                 typeof(CustomListBox),
                 new FrameworkPropertyMetadata(
-                    (int)0,
+                    0,
                     FrameworkPropertyMetadataOptions.AffectsMeasure |
                         FrameworkPropertyMetadataOptions.AffectsArrange |
                         FrameworkPropertyMetadataOptions.AffectsRender,

@@ -51,7 +51,7 @@ namespace Lantevan.WinNcc.UICommon.Extensions
         /// </summary>
         public object KeyCommandParameter
         {
-            get { return (object)GetValue(KeyCommandParameterProperty); }
+            get { return GetValue(KeyCommandParameterProperty); }
 
             set { SetValue(KeyCommandParameterProperty, value); }
         }

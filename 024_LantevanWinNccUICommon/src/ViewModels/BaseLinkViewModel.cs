@@ -58,7 +58,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 var modelContext = ContextFactory.GetContext(ContextId, DomainModel.NetworkObject);
                 var linkedModelContext = ContextFactory.GetContext(LinkedObjectId, DomainModel.NetworkObject);
                 // Compared through dynamic, so a proxy without NetworkId fails only at run time.
-                return ((dynamic)modelContext.Proxy).NetworkId == ((dynamic)linkedModelContext.Proxy).NetworkId;
+                return modelContext.Proxy.NetworkId == linkedModelContext.Proxy.NetworkId;
             }
         }
 
@@ -68,7 +68,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         [Column("ConnectionState", TemplateName = "LinkStatusTemplate")]
         public LinkStatus LinkStatus
         {
-            get { return ((dynamic)Proxy).LinkStatus; }
+            get { return Proxy.LinkStatus; }
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// <param name="status">Статус связи</param>
         public void SetLinkStatus(LinkStatus status)
         {
-            ((dynamic)Proxy).LinkStatus = status;
+            Proxy.LinkStatus = status;
 
             // Each property derived from LinkStatus is refreshed, including the ones named only by
             // string.

@@ -186,7 +186,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             this.UpdateAdditionalPropertiesForViewModel(ovm, model);
             // Weak listener with an empty property name subscribes to all property changes of the
             // item without keeping it alive through this collection.
-            PropertyChangedEventManager.AddListener((INotifyPropertyChanged)ovm, this, string.Empty);
+            PropertyChangedEventManager.AddListener(ovm, this, string.Empty);
 
             return ovm as DtoObjectViewModel;
         }
@@ -205,7 +205,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             // An explicitly supplied item view-model type always wins over the attribute lookup;
             // if neither exists, null is returned.
-            if (type == (Type)null || this.CollectionInListViewModelType != null)
+            if (type == null || this.CollectionInListViewModelType != null)
             {
                 type = this.CollectionInListViewModelType;
             }

@@ -38,7 +38,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
     public DomainModel? GetObjectType()
     {
       // Null when there is no object, so callers must check before using the value.
-      return Value == null ? (DomainModel?)null : Value.DomainType;
+      return Value == null ? null : Value.DomainType;
     }
 
     #region Overrides of ContextBase<BaseDto>

@@ -89,7 +89,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// <param name="model">Объект типа DtoBase.</param>
         /// </summary>
         public DtoObjectViewModel(BaseDto model)
-            : this((IModelContext<BaseDto>)ContextFactory.GetContextForDto(model))
+            : this(ContextFactory.GetContextForDto(model))
         {
         }
 
@@ -293,7 +293,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // An edit made in another session is reported as a possible conflict even when no
             // composite event follows. Comparing the session ids keeps this client's own saves
             // from being flagged as conflicts.
-            if (args.SessionId != service.SessionId && args.EventsData.OfType<SummaryKeyInfoStateEventData>().Any(x => x.EntityType == ((dynamic)DtoProxy).DomainType && x.ObjectId == ((dynamic)DtoProxy).Id))
+            if (args.SessionId != service.SessionId && args.EventsData.OfType<SummaryKeyInfoStateEventData>().Any(x => x.EntityType == DtoProxy.DomainType && x.ObjectId == DtoProxy.Id))
             {
                 ProcessObjectModification();
             }
@@ -302,7 +302,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // one batch, the later ones are ignored.
             var receivedEventData =
                 args.EventsData.OfType<CompositeObjectEventData>()
-                    .FirstOrDefault(arg => arg.EntityType == ((dynamic)DtoProxy).DomainType && arg.ObjectIdentifiers.Contains(((dynamic)DtoProxy).Id));
+                    .FirstOrDefault(arg => arg.EntityType == DtoProxy.DomainType && arg.ObjectIdentifiers.Contains(DtoProxy.Id));
 
             // No composite event for this object means there is nothing more to react to. Key-info
             // events were already handled above.

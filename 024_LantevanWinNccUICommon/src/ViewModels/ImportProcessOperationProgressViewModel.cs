@@ -130,7 +130,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                         // failures. For example, Total 10 with 3 errors gives 7, so the message
                         // reads "7 of 10". If ErrorsCount exceeds Total, the unsigned subtraction
                         // wraps around.
-                        uint errorsCount = Total - (uint)args.ErrorsCount;
+                        uint errorsCount = Total - args.ErrorsCount;
 
                         // The declension is chosen from the last two digits of Total, because that
                         // is all Russian plural forms depend on, for example 112 behaves like 12.

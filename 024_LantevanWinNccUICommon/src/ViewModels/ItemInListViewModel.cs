@@ -162,13 +162,13 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // The query is deferred, so the dynamic DomainType is read again for each event while
             // Contains enumerates it.
             var ids = args.EventsData.OfType<CompositeObjectEventData>().
-                Where(arg => arg.EventType == DomainEventType.Modified && arg.EntityType == ((dynamic)DtoProxy).DomainType).
+                Where(arg => arg.EventType == DomainEventType.Modified && arg.EntityType == DtoProxy.DomainType).
                 SelectMany(ev => ev.ObjectIdentifiers);
 
             // The object's own id is looked up among Changed events of its domain type; when it
             // matches, only the single-object handler runs and the additional handler is skipped
             // for this batch.
-            if (ids.Contains((int)((dynamic)DtoProxy).Id))
+            if (ids.Contains((int)DtoProxy.Id))
             {
                 ProcessEventsForSingleObject(args.EventsData);
                 //Дополнительная обработка для видимых в дереве модели (это группы и их дочерние элементы)
@@ -183,8 +183,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // This check is independent of the branch above, so a key-state event for this object
             // refreshes the context even when a change event was already handled in the same
             // batch.
-            bool hasKeyInfoStateEvent = args.EventsData.OfType<SummaryKeyInfoStateEventData>().Any(x => x.EntityType == ((dynamic)DtoProxy).DomainType &&
-                 x.ObjectId == ((dynamic)DtoProxy).Id);
+            bool hasKeyInfoStateEvent = args.EventsData.OfType<SummaryKeyInfoStateEventData>().Any(x => x.EntityType == DtoProxy.DomainType &&
+                 x.ObjectId == DtoProxy.Id);
 
             if (hasKeyInfoStateEvent)
             {

@@ -174,7 +174,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         public DateTime? ReadableLastStateChange
         {
             // Groups have no state-change date, so the cell stays empty for them.
-            get { return this.DtoProxy.DomainType == DomainModel.NetworkGroup ? (DateTime?)null : (DateTime)this.DtoProxy.LastStateChange; }
+            get { return this.DtoProxy.DomainType == DomainModel.NetworkGroup ? null : (DateTime)this.DtoProxy.LastStateChange; }
         }
 
         /// <summary>

@@ -403,7 +403,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         private int? GetSelectedIndexTemplate()
         {
             TemplateInListViewModel tem = TemplateContainers.FirstOrDefault(item => item.IsSelected);
-            return tem != null ? TemplateContainers.IndexOf(tem) : (int?)null;
+            return tem != null ? TemplateContainers.IndexOf(tem) : null;
         }
         /// <summary>
         /// Отобржает ли узел только одного пользователя.

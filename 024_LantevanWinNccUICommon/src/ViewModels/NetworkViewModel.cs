@@ -101,7 +101,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// Инициализирует новый экземпляр класса <see cref="NetworkViewModel"/>.
         /// </summary>
         /// <param name="model">Сеть</param>
-        public NetworkViewModel(NetworkDto model) : this((IModelContext<BaseDto>)ContextFactory.GetContextForDto(model))
+        public NetworkViewModel(NetworkDto model) : this(ContextFactory.GetContextForDto(model))
         {
         }
 

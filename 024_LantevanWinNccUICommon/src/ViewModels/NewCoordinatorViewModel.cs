@@ -214,7 +214,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // Enter and double-click both run the same OK command as the Choose button, so they
             // obey its selection check.
             view.Actions.Add(
-                ActionManager.CreateAction((InputGesture)new KeyGesture(Key.Return), (ICommand)page.OkCommand));
+                ActionManager.CreateAction(new KeyGesture(Key.Return), page.OkCommand));
 
             view.Actions.Add(
                 ActionManager.CreateAction(new MouseGesture(MouseAction.LeftDoubleClick), page.OkCommand));

@@ -459,7 +459,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 case WorkState.ProgressChanged:
                     // Only updates the percentage and title; returning null means progress ticks
                     // are not logged.
-                    PercentageOperation = args.Percentage.HasValue ? (uint?)args.Percentage : null;
+                    PercentageOperation = args.Percentage.HasValue ? args.Percentage : null;
 
                     Notify(() => TitleWithPercent);
                     return null;

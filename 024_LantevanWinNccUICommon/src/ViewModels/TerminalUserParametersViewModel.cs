@@ -145,7 +145,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                             var result = dialog.ShowDialog(dialogPage);
                             if (result ?? false)
                             {
-                                ((List<TerminalParameter>)SettingsDelegate().TerminalParameters).Remove(paramToDelete);
+                                SettingsDelegate().TerminalParameters.Remove(paramToDelete);
                                 // Removing first, then adding the edited copy, replaces the entry
                                 // instead of duplicating it.
                                 SettingsDelegate().SetUserParameter(tmpParam);
@@ -174,7 +174,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                         
                         if (result ?? false)
                         {
-                            ((List<TerminalParameter>)SettingsDelegate().TerminalParameters).Remove(SelectedItem.GetContext<TerminalParameter>().Value);
+                            SettingsDelegate().TerminalParameters.Remove(SelectedItem.GetContext<TerminalParameter>().Value);
                             NeedsRefresh = true;
                         }
                     },

@@ -23,8 +23,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 				var contextView = (DtoObjectViewModel) ContextView;
 				// The proxy is read dynamically, so a missing Name or Id member fails only at run
 				// time.
-				string alias = ((dynamic) contextView.Context.Proxy).Name;
-				int userId = ((dynamic) contextView.Context.Proxy).Id;
+				string alias = contextView.Context.Proxy.Name;
+				int userId = contextView.Context.Proxy.Id;
 				if (!ViewModel.service.IsUserAliasUniqueInNetwork(userId, alias))
 				{
 					var monboxModel = new MessageBoxViewModel()

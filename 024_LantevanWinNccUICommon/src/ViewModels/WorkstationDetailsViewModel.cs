@@ -124,8 +124,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // Only association events that name this node's id and concern node associations are
             // considered for the lists below.
             var links = args.EventsData.OfType<CompositeAssociationEventData>().Where(arg =>
-                ((BaseCompositeEvent)arg).ObjectIdentifiers.Contains(this.DtoProxy.Id)
-                && ((BaseCompositeEvent)arg).EntityType == DomainModel.NetworkNodesLink).ToArray();
+                arg.ObjectIdentifiers.Contains(this.DtoProxy.Id)
+                && arg.EntityType == DomainModel.NetworkNodesLink).ToArray();
 
             var updatedLinks = links.Where(x => x.AssociationType == AssociationType.Collective).ToList();
             // A user-registration change on this node reloads the registered users and drops their

@@ -128,12 +128,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
         {
             get
             {
-                return ((NamedDto)networkDto).Name;
+                return networkDto.Name;
             }
 
             set
             {
-                ((NamedDto)networkDto).Name = value;
+                networkDto.Name = value;
                 Notify();
             }
         }
