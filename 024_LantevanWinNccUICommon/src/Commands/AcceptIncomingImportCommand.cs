@@ -37,15 +37,15 @@ namespace Lantevan.WinNcc.UICommon.Commands
             query.Filters["Id"] = network.Id;
             query.Filters["ImportStatus"] = (int)ImportStatus.RequireProcessing;
             query.TakeFirst();
-            // Despite the name this holds the first matching ImportDto or null, not a count.
-            var importObjectsCount = Service.GetEntityObjectsByQuery(query)
+            // This holds the first matching ImportDto or null.
+            var verifiedImport = Service.GetEntityObjectsByQuery(query)
                                             .OfType<ImportDto>()
                                             .FirstOrDefault();
 
             var canAcceptImport = CanAcceptImport(network);
             // Both a missing verified import and a network without its own gate coordinator lead
             // to the same "no data" message.
-            if ((importObjectsCount == null) || !canAcceptImport)
+            if ((verifiedImport == null) || !canAcceptImport)
             {
                 CustomMessageBox.Show(Resources.noRawInternetworkInformationForSelectedNetwork, Resources.ApplicationTitle);
                 return;

@@ -31,13 +31,13 @@ namespace Lantevan.WinNcc.UICommon.Commands
 
         protected override void ExecuteCommand(object parameter)
         {
-            // A client node needs at least one coordinator in the own network; the query counts
-            // coordinators despite its name.
-            var workstationQuery = new QueryObject(DomainModel.Coordinator, false, false);
-            workstationQuery.Filters["Network.Id"] = ownNetwork.Id;
-            var ncoordinatorsCount = Service.GetObjectsCountByQuery(workstationQuery);
+            // A client node needs at least one coordinator in the own network, so the coordinators
+            // there are counted.
+            var coordinatorQuery = new QueryObject(DomainModel.Coordinator, false, false);
+            coordinatorQuery.Filters["Network.Id"] = ownNetwork.Id;
+            var coordinatorsCount = Service.GetObjectsCountByQuery(coordinatorQuery);
             // With none, the user is offered to create a coordinator instead.
-            if (ncoordinatorsCount <= 0)
+            if (coordinatorsCount <= 0)
             {
                 ShowWarningMessage(parameter);
                 return;

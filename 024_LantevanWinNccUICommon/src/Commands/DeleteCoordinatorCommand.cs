@@ -99,9 +99,9 @@ namespace Lantevan.WinNcc.UICommon.Commands
                     CommandContext.Cursor = Cursors.Wait;
                     StartOperation(null);
                     // Both endpoints and coordinators are narrowed to the allowed ids.
-                    IEnumerable<NetworkNodeDto> castendCoordinators = endpoints.Where(e => resultCoordinatorsToRemove.Contains(e.Id)).Cast<NetworkNodeDto>();
-                    List<NetworkNodeDto> endpointsToRemove = castendCoordinators.Union(coordinators.Where(c => resultCoordinatorsToRemove.Contains(c.Id))).ToList();
-                    requestId = Service.DeleteObjects(endpointsToRemove, parameterType);
+                    IEnumerable<NetworkNodeDto> endpointNodesToRemove = endpoints.Where(e => resultCoordinatorsToRemove.Contains(e.Id)).Cast<NetworkNodeDto>();
+                    List<NetworkNodeDto> nodesToRemove = endpointNodesToRemove.Union(coordinators.Where(c => resultCoordinatorsToRemove.Contains(c.Id))).ToList();
+                    requestId = Service.DeleteObjects(nodesToRemove, parameterType);
                 }
                 // Nodes blocked by the check are reported even when others were removed.
                 ShowErrorMessage(gridViewModel.SelectedItemContexts.OfType<NetworkNodeInListViewModelBase>().Where(node => errorCoordinatorsId.Contains((int)node.DtoProxy.Id)));

@@ -126,17 +126,17 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 // операция закончилась - либо успешно, либо с ошибками
                 case WorkState.WorkCompleted:
                     {
-                        // Despite its name, this holds the processed count: Total minus the
+                        // This holds the processed count: Total minus the
                         // failures. For example, Total 10 with 3 errors gives 7, so the message
                         // reads "7 of 10". If ErrorsCount exceeds Total, the unsigned subtraction
                         // wraps around.
-                        uint errorsCount = Total - args.ErrorsCount;
+                        uint processedCount = Total - args.ErrorsCount;
 
                         // The declension is chosen from the last two digits of Total, because that
                         // is all Russian plural forms depend on, for example 112 behaves like 12.
                         string templateMessage = args.ErrorsCount == 0
                           ? TemplateOfMessageAboutFinishedWork
-                          : String.Format(TemplateOfMessageAboutErrorCount, errorsCount, Total, GetCorrectDeclensionItemTitleForInformationHeader(OperationProgressViewModel.GetTwoLastDigitsOfNumber(Total)));
+                          : String.Format(TemplateOfMessageAboutErrorCount, processedCount, Total, GetCorrectDeclensionItemTitleForInformationHeader(OperationProgressViewModel.GetTwoLastDigitsOfNumber(Total)));
                         string message = String.Format(Properties.Resources.OperationIsFinished, templateMessage);
                         return new OperationProgressLogMessage(message, args.ErrorsCount == 0 ? MessageType.Information : MessageType.Error);
                     }

@@ -130,13 +130,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			// The cast throws if the context value is not a UserDto; the attribute binds this
 			// editor to UserDto only.
 			var user = (UserDto)Context.Value;
-			// The result means the name is unique, despite the variable name: false stops the
-			// save.
-			bool existsUserWithName = ViewModel.service.IsUserOrDivisionNameUniqueInNetwork(user.Name, user.Id, user.NetworkId);
+			// The result is true when the name is unique; false stops the save.
+			bool isNameUnique = ViewModel.service.IsUserOrDivisionNameUniqueInNetwork(user.Name, user.Id, user.NetworkId);
 
 			// The name must be unique among users and divisions of the user's network, excluding
 			// this user by id.
-			if (!existsUserWithName)
+			if (!isNameUnique)
 			{
 				CustomMessageBox.Show(Properties.Resources.UserWithNameAlreadyExists);
 				return new SaveDataResult(false);
