@@ -97,10 +97,10 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 ((ConflictsViewModel)vm.ContextView).InitConflicts(conflicts);
 
                 var wnd = DialogService.CreateDialog(vm);
-                var res1 = wnd.ShowDialog(vm);
+                var dialogResult = wnd.ShowDialog(vm);
                 // The dialog result is a nullable bool; closing or cancelling returns false or
                 // null, and no dictionaries are created.
-                if (res1 == true)
+                if (dialogResult == true)
                     CreateDictionariesForNodes(conflicts);
             }
             else

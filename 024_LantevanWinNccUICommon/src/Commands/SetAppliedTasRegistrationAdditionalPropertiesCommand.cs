@@ -120,11 +120,11 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 if (additionalAttribute.UseNetworkNodeContext)
                 {
                     int networkNodeId = appliedTaskRegistration.NetworkNodeId;
-                    BaseDto networkNodeDto2 = GetNetworkNodeFromServer(networkNodeId);
+                    BaseDto networkNodeFromServer = GetNetworkNodeFromServer(networkNodeId);
                     // The settings view type must offer a constructor with exactly these
                     // arguments, otherwise Activator throws; a null result surfaces at the Name
                     // assignment.
-                    viewModel = Activator.CreateInstance(additionalAttribute.ViewModel, ContextFactory.GetCopyContext(networkNodeDto2)) as DtoObjectViewModel;
+                    viewModel = Activator.CreateInstance(additionalAttribute.ViewModel, ContextFactory.GetCopyContext(networkNodeFromServer)) as DtoObjectViewModel;
                 }
                 else
                 {

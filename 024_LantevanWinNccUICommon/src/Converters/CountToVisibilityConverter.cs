@@ -24,10 +24,10 @@ namespace Lantevan.WinNcc.UICommon.Converters
         {
             // The unboxing cast throws for null or any value that is not a boxed int, such as a
             // long or a string.
-            var costCount = (int)value;
+            var count = (int)value;
             // The result is inverted: a count of 0 or less gives Visible, so this suits
             // placeholders such as "no items", e.g. 0 → Visible and 3 → Collapsed.
-            return costCount > 0 ? Visibility.Collapsed : Visibility.Visible;
+            return count > 0 ? Visibility.Collapsed : Visibility.Visible;
         }
 
         /// <summary>

@@ -74,9 +74,9 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
             // Tolerance is double epsilon scaled by the operands' size, plus 10 so values near
             // zero still get a margin. For two values near 1 it is about 12 * 2.22e-16.
             var eps = (Math.Abs(value1) + Math.Abs(value2) + 10.0) * 2.220446049250313E-16;
-            var num = value1 - value2;
+            var difference = value1 - value2;
 
-            return -eps < num && eps > num;
+            return -eps < difference && eps > difference;
         }
 
         /// <summary>

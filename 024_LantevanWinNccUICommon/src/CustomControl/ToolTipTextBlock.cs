@@ -27,7 +27,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
 
 		public ToolTipTextBlock()
 		{
-			SizeChanged += (param0, param1) =>
+			SizeChanged += (sender, args) =>
 			{
 				// Trimming is checked only for single-line text; wrapped text leaves IsTrimmed
 				// unchanged.

@@ -265,14 +265,14 @@ namespace Lantevan.WinNcc.UICommon.Dialogs
 
             if (dialog is Window)
             {
-                var window1 = (dialog as Window);
+                var dialogWindow = (dialog as Window);
                 EventHandler activatedHandler = null;
                 // Focus is set again on first activation, because focus set on Loaded can be lost
                 // when the window activates. The model's default element is focused first, then
                 // the first TextBox found.
                 activatedHandler = (sender, args) =>
                 {
-                    window1.Focus();
+                    dialogWindow.Focus();
                     SetDefaultFocus(model);
                     DependencyObject parent = dialog as DependencyObject;
                     TextBox textBoxFocused = VisualHelper.FindVisualChild<TextBox>(parent);
@@ -280,10 +280,10 @@ namespace Lantevan.WinNcc.UICommon.Dialogs
                     {
                         FocusManager.SetFocusedElement(parent, textBoxFocused);
                     }
-                    window1.Activated -= activatedHandler;
+                    dialogWindow.Activated -= activatedHandler;
                 };
 
-                window1.Activated += activatedHandler;
+                dialogWindow.Activated += activatedHandler;
             }
             return dialog;
         }

@@ -814,8 +814,8 @@ namespace Lantevan.WinNcc.UICommon.Presenters
         {
             var current = grid.Columns.FirstOrDefault(col =>
             {
-                var g1 = col.Header as GridColumnModel;
-                return g1 != null && g1.Name == header.Name;
+                var columnModel = col.Header as GridColumnModel;
+                return columnModel != null && columnModel.Name == header.Name;
             });
             if (current != null)
             {

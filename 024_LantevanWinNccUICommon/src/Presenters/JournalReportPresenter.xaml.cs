@@ -209,9 +209,9 @@ namespace Lantevan.WinNcc.UICommon.Presenters
             }
             else
             {
-                foreach (var col1 in grid.Columns)
+                foreach (var gridColumn in grid.Columns)
                 {
-                    var header = col1.Header as GridColumnModel;
+                    var header = gridColumn.Header as GridColumnModel;
                     header.CanChangeVisibility = true;
                 }
             }

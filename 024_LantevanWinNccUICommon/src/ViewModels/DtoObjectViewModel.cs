@@ -353,14 +353,14 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             // Only the first open CommonDialog is closed. The lookup is not tied to this view
             // model's own window.
-            Window obj = System.Windows.Application.Current.Windows.Cast<Window>().Where(win => win is CommonDialog).FirstOrDefault();
-            if (obj != null)
+            Window openDialog = System.Windows.Application.Current.Windows.Cast<Window>().Where(win => win is CommonDialog).FirstOrDefault();
+            if (openDialog != null)
             {
                 // The dialog is closed and the user is told only when this model sits inside a
                 // TabbedViewModel. In other hosts a deletion on the server is ignored here.
                 if (Parent is TabbedViewModel)
                 {
-                    obj.DialogResult = false;
+                    openDialog.DialogResult = false;
                     CustomMessageBox.Show(Properties.Resources.ObjectWasDeletedOnServer, Properties.Resources.InformationAboutObject);
                 }
             }
@@ -373,8 +373,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         {
             if (Parent is TabbedViewModel)
             {
-                var obj = Parent as TabbedViewModel;
-                obj.StatusString = Properties.Resources.ObjectWasModifiedOnServerPossibleConflictOfUpdates;
+                var tabbedParent = Parent as TabbedViewModel;
+                tabbedParent.StatusString = Properties.Resources.ObjectWasModifiedOnServerPossibleConflictOfUpdates;
             }
         }
 

@@ -385,7 +385,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 HelpTopicIdentifier = "Registering_Client_on_Another_Coordinator.htm"
             };
             // The hyperlink in the warning opens the help topic named by HelpTopicIdentifier.
-            nccSetCoordinatorMessageBoxViewmodel.HypeLinkCommand.ExecuteDelegate = (param0) => ShowHelpCommandBase.ShowHelp(HelpNavigator.Topic,
+            nccSetCoordinatorMessageBoxViewmodel.HypeLinkCommand.ExecuteDelegate = (parameter) => ShowHelpCommandBase.ShowHelp(HelpNavigator.Topic,
             nccSetCoordinatorMessageBoxViewmodel.HelpTopicIdentifier, 0);
 
             // Only an explicit true from the box counts as confirmation; false or null cancel the

@@ -192,11 +192,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             // The link row is viewed from one of its two ends: when the record's own node is not
             // the context object, that node is the other end; otherwise the linked node is.
-            var obj = Proxy.NetworkNodeId != ContextId
+            var otherEndNodeId = Proxy.NetworkNodeId != ContextId
                             ? Proxy.NetworkNodeId
                             : Proxy.LinkedNetworkNodeId;
 
-            return obj;
+            return otherEndNodeId;
         }
 
         protected override void ProcessAdditionalActions(IEnumerable<BaseEventData> eventsData)

@@ -402,8 +402,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         /// </summary>
         private int? GetSelectedIndexTemplate()
         {
-            TemplateInListViewModel tem = TemplateContainers.FirstOrDefault(item => item.IsSelected);
-            return tem != null ? TemplateContainers.IndexOf(tem) : null;
+            TemplateInListViewModel selectedTemplate = TemplateContainers.FirstOrDefault(item => item.IsSelected);
+            return selectedTemplate != null ? TemplateContainers.IndexOf(selectedTemplate) : null;
         }
         /// <summary>
         /// Отобржает ли узел только одного пользователя.

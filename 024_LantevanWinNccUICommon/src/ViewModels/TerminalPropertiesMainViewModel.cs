@@ -86,10 +86,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 
             // The settings indexer is queried for every public property name. Any non-blank text
             // it returns counts as a validation error on the model itself.
-            var invalidasync = settings.GetType()
+            var isInvalid = settings.GetType()
                                   .GetProperties()
                                   .Any(prop => !string.IsNullOrWhiteSpace(settings[prop.Name]));
-            return invalidasync;
+            return isInvalid;
         }
 
         #endregion

@@ -31,7 +31,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels
                                     @"93A8D9AC-A7FB-4BFD-A303-415409968568";
             // Only the listed columns are shown; ObjectDescription stays in the list, so it is
             // always shown, and its else branch is never reached.
-            SetColumnsDelegate = param0 =>
+            SetColumnsDelegate = columns =>
                                  {
                                      var showingColumns = new[]
                                                           {

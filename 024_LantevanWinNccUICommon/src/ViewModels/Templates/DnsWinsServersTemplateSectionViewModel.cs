@@ -57,7 +57,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
                 };
             DnsWinsCollectionViewModel = new DnsWinsCollectionViewModel(new DtoContext()) { NeedsRefresh = true };
             // Any update of the inner collection is forwarded to the derived section.
-            DnsWinsCollectionViewModel.CollectionUpdated += (param0, param1) => DnsWinsCollectionChanged();
+            DnsWinsCollectionViewModel.CollectionUpdated += (sender, args) => DnsWinsCollectionChanged();
             this.isDns = isDns;
             // WINS servers have no DNS segment, so the column is hidden for WINS.
             if (!isDns)

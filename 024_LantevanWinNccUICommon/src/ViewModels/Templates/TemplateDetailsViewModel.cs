@@ -128,9 +128,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
                         // The XML is parsed again at execution time rather than reusing the outer
                         // template, so sections added or removed since the menu was built are
                         // kept.
-                        var template1 = TemplateSerializer.FromXml(DtoProxy.TemplateContent);
-                        template1.AddSection(innerSection);
-                        DtoProxy.TemplateContent = TemplateSerializer.ToXml(template1);
+                        var currentTemplate = TemplateSerializer.FromXml(DtoProxy.TemplateContent);
+                        currentTemplate.AddSection(innerSection);
+                        DtoProxy.TemplateContent = TemplateSerializer.ToXml(currentTemplate);
 
                         AddSection(innerSection);
 

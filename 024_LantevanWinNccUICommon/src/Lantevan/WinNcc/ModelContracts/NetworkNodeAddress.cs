@@ -8,11 +8,11 @@ namespace Lantevan.WinNcc.ModelContracts
         /// The fields are in order of significance for CompareTo: network, number inside network,
         /// number on coordinator.
         /// </summary>
-        private readonly int[] array;
+        private readonly int[] parts;
 
         public NetworkNodeAddress(int networkNumber, int numberInsideNetwork, int numberOnCoordinator)
         {
-            this.array = new int[]
+            this.parts = new int[]
                              {
                                  networkNumber, 
                                  numberInsideNetwork, 
@@ -24,7 +24,7 @@ namespace Lantevan.WinNcc.ModelContracts
         {
             // The network number is padded to four digits, so (12, 3, 5) prints as "0012.3.5".
             // Larger numbers are not cut.
-            return string.Format("{0:d4}.{1}.{2}", this.array[0], this.array[1], this.array[2]);
+            return string.Format("{0:d4}.{1}.{2}", this.parts[0], this.parts[1], this.parts[2]);
         }
 
         #region Implementation of IComparable<in NetworkNodeAddress>
@@ -56,11 +56,11 @@ namespace Lantevan.WinNcc.ModelContracts
 
             // Compares field by field, and the first difference decides. Example: (1, 9, 9) is
             // less than (2, 0, 0).
-            for (int i = 0; i < this.array.Length; i++)
+            for (int i = 0; i < this.parts.Length; i++)
             {
-                if (!this.array[i].Equals(other.array[i]))
+                if (!this.parts[i].Equals(other.parts[i]))
                 {
-                    return this.array[i].CompareTo(other.array[i]);
+                    return this.parts[i].CompareTo(other.parts[i]);
                 }
             }
 

@@ -241,9 +241,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
             // The new tunnel sets only IPLeft, which makes it a single-address entry for the
             // entered value; the node is written to the service before the address is added to the
             // task list.
-            var tunnel2 = ModelsFactory.Create<TunnelIPRangeDto>();
-            tunnel2.IPLeft = parsedIpAddress;
-            tunnels.Add(tunnel2);
+            var newTunnel = ModelsFactory.Create<TunnelIPRangeDto>();
+            newTunnel.IPLeft = parsedIpAddress;
+            tunnels.Add(newTunnel);
             this.UpdateTunnels(nodeDto, tunnels);
             ViewModel.service.ModifyObjects(new List<BaseDto> { nodeDto });
             return true;

@@ -21,7 +21,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
         private bool isGateway;
         private NetworkDto networkDto;
         private int? networkNumber;
-        private PropertyChangedEventHandler cnv;
+        private PropertyChangedEventHandler propertyChanged;
         private IClientService service = ModelsFactory.Container.Resolve<IClientService>();
 
         #endregion
@@ -237,9 +237,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
         /// </summary>
         protected void Notify([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
-            if (this.cnv != null)
+            if (this.propertyChanged != null)
             {
-                this.cnv(this, new PropertyChangedEventArgs(propertyName));
+                this.propertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 
@@ -270,29 +270,29 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.NetworkInteraction
             // concurrent subscriptions are not lost.
             add
             {
-                PropertyChangedEventHandler handler2;
-                PropertyChangedEventHandler cnv = this.cnv;
+                PropertyChangedEventHandler original;
+                PropertyChangedEventHandler current = this.propertyChanged;
                 do
                 {
-                    handler2 = cnv;
-                    PropertyChangedEventHandler handler3 = (PropertyChangedEventHandler)Delegate.Combine(handler2, value);
-                    cnv = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.cnv, handler3, handler2);
+                    original = current;
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Combine(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChanged, updated, original);
                 }
-                while (cnv != handler2);
+                while (current != original);
             }
             // Same compare-and-swap loop for unsubscribing; removing a handler that was never
             // added leaves the list unchanged.
             remove
             {
-                PropertyChangedEventHandler handler2;
-                PropertyChangedEventHandler cnv = this.cnv;
+                PropertyChangedEventHandler original;
+                PropertyChangedEventHandler current = this.propertyChanged;
                 do
                 {
-                    handler2 = cnv;
-                    PropertyChangedEventHandler handler3 = (PropertyChangedEventHandler)Delegate.Remove(handler2, value);
-                    cnv = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.cnv, handler3, handler2);
+                    original = current;
+                    PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Remove(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChanged, updated, original);
                 }
-                while (cnv != handler2);
+                while (current != original);
             }
         }
 
