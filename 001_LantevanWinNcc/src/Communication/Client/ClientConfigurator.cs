@@ -26,7 +26,7 @@ namespace Lantevan.WinNcc.Communication.Client
 
 			Bindings = new Dictionary<string, Binding>();
 			
-			var neversionBinding = new NetTcpBinding
+			var managementBinding = new NetTcpBinding
 			{
 				PortSharingEnabled = false,
 				CloseTimeout = TimeSpan.FromMinutes(100),
@@ -63,7 +63,7 @@ namespace Lantevan.WinNcc.Communication.Client
 					Message = {ClientCredentialType = MessageCredentialType.UserName}
 				}
 			};
-			Bindings["NetTcpBinding_INetworkManagementService"] = WcfHelper.UpdateSecurityBindingElement(neversionBinding, GetTimestampValidityMessage());
+			Bindings["NetTcpBinding_INetworkManagementService"] = WcfHelper.UpdateSecurityBindingElement(managementBinding, GetTimestampValidityMessage());
 
 			var binaryBinding = new NetTcpBinding
 			{
