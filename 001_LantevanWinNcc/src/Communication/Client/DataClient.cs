@@ -36,7 +36,7 @@ namespace Lantevan.WinNcc.Communication.Client
         /// Constructor for the service client
         /// </summary>
         public DataClient(Binding binding, EndpointAddress endpoint, string userName = null)
-            : base(binding, endpoint, userName, 3)
+            : base(binding, endpoint, userName, DefaulRequestCount)
         {
         }
 

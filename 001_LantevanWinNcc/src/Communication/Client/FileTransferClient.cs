@@ -25,7 +25,7 @@ namespace Lantevan.WinNcc.Communication.Client
         { }
 
         public FileTransferClient(Binding binding, EndpointAddress endpoint, string userName = null)
-            : base(binding, endpoint, userName, 3)
+            : base(binding, endpoint, userName, DefaulRequestCount)
         { }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace Lantevan.WinNcc.Communication.Client
 
         }
         public ModificationClient(Binding binding, EndpointAddress endpoint, string userName = null)
-            : base(binding, endpoint, userName, 3)
+            : base(binding, endpoint, userName, DefaulRequestCount)
         {
         }
 
