@@ -20,14 +20,12 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Terminal
         #region Private constant fields
 
         /// <summary>
-        /// Cap on the class list, but the add command checks the literal 20 rather than this
-        /// constant, so changing it alone does not move the limit.
+        /// Cap on the class list, checked by the add command.
         /// </summary>
         private const int MaxClasses = 20;
 
         /// <summary>
-        /// Cap on the identifier list; the add command likewise checks the literal 20, not this
-        /// constant.
+        /// Cap on the identifier list, checked by the add command.
         /// </summary>
         private const int MaxDevices = 20;
 
@@ -156,7 +154,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Terminal
                 {
 					// At 20 entries the add is refused before any dialog opens; the count can
 					// still exceed 20 if the settings already held more.
-					if (this.UsbClasses.Count >= 20)
+					if (this.UsbClasses.Count >= MaxClasses)
 					{
 						CustomMessageBox.Show(Resources.UsbClassCountOutOfBounds);
 						
@@ -257,9 +255,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Terminal
                     Name = Resources.add3,
                     ExecuteDelegate = param =>
                         {
-							// Identifiers share the fixed cap of 20 with classes, checked only
+							// Identifiers are capped at 20 as well, checked only
 							// when adding.
-							if (this.UsbIdentifiers.Count >= 20)
+							if (this.UsbIdentifiers.Count >= MaxDevices)
 							{
 								CustomMessageBox.Show(Resources.UsbDeviceCountOutOfBounds);
 								

@@ -41,7 +41,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Wizards.InitialNetworkDeployment
                 // The full name is kept within 50 characters. The limit subtracts the digits of
                 // both numbers and one separator character. For example, 150 clients and 12
                 // coordinators leave 50 - 3 - 2 - 1 = 44.
-                return 50 - this.Quantity.ToString().Length - this.DeploymentContext.CoordinatorsDeploymentSettings.Quantity.ToString().Length - 1;
+                return MaxLengthOfName - this.Quantity.ToString().Length - this.DeploymentContext.CoordinatorsDeploymentSettings.Quantity.ToString().Length - 1;
             }
         }
 
