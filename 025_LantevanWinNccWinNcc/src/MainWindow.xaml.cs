@@ -145,17 +145,17 @@ namespace Lantevan.WinNcc.WinNcc {
         private void GridSplitter_DragDelta(object sender, DragDeltaEventArgs args) {
             // A positive vertical change means dragging down, which shrinks the list and gives the
             // pane above more room.
-            var swipeUp = Math.Sign(args.VerticalChange) > 0;
+            var shrink = Math.Sign(args.VerticalChange) > 0;
 
             // The drag distance is converted into whole item rows; a 40 px drag with 20 px items
             // moves 2 rows, and anything under half a row is ignored.
-            var quadr = Math.Abs(args.VerticalChange) / navList.ItemHeight;
-            var count = Convert.ToInt32(Math.Round(quadr));
+            var rowsDragged = Math.Abs(args.VerticalChange) / navList.ItemHeight;
+            var count = Convert.ToInt32(Math.Round(rowsDragged));
 
             if (count < 1) {
                 return;
             }
-            SetNavListVisibleItems(swipeUp, count);
+            SetNavListVisibleItems(shrink, count);
         }
 
         /// <summary>
