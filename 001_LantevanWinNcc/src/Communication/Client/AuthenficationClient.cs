@@ -41,8 +41,7 @@ namespace Lantevan.WinNcc.Communication.Client
 
         public Guid Login(string userName, Byte[] password)
         {
-            var result = RunSynchronously(service => service.Login(userName, password));
-            return result;
+            return RunSynchronously(service => service.Login(userName, password));
         }
 
         public void Logout(SystemUserRequest request)
