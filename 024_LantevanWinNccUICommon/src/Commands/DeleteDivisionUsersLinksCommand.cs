@@ -25,8 +25,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                     NoButtonText = Properties.Resources.cancel
                 };
 
-            var result = CustomMessageBox.Show(viewModel, 400);
-            return result;
+            return CustomMessageBox.Show(viewModel, 400);
         }
     }
 }

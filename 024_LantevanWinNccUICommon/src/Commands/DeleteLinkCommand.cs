@@ -131,8 +131,7 @@ namespace Lantevan.WinNcc.UICommon.Commands
                 Message = WarningDescription
             };
 
-            var result = CustomMessageBox.Show(viewModel, 400);
-            return result;
+            return CustomMessageBox.Show(viewModel, 400);
         }
 
         /// <summary>

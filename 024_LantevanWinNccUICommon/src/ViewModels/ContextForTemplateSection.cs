@@ -70,8 +70,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             var sections = TemplateSerializer.FromXml(source.TemplateContent);
             // The section with the same type as the current value, or null if the parsed content
             // has none.
-            var result = sections.Sections.FirstOrDefault(s => s.SectionType == this.Value.SectionType);
-            return result;
+            return sections.Sections.FirstOrDefault(s => s.SectionType == this.Value.SectionType);
         }
     }
 }

@@ -17,8 +17,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 		{
 			get
 			{
-				var res = Context.Value as CoordinatorDto;
-				return res;
+				return Context.Value as CoordinatorDto;
 			}
 		}
 

@@ -76,8 +76,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             var settings = this.SettingsDelegate();
             // This is valid when a user name is given, or when no password is given. For example,
             // a password with an empty user name is invalid.
-            var result = !string.IsNullOrWhiteSpace(settings.UserName) || string.IsNullOrWhiteSpace(settings.Password);
-            return result;
+            return !string.IsNullOrWhiteSpace(settings.UserName) || string.IsNullOrWhiteSpace(settings.Password);
         }
 
         private bool IsTerminalSettingsInvalid()

@@ -191,8 +191,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             {
                 // With a frozen count the whole maximum is reported; otherwise only what is left
                 // after the current count.
-                var result = FreezeTunnelsCount ? MaxTunnelsCount : MaxTunnelsCount - TunnelsCount;
-                return result;
+                return FreezeTunnelsCount ? MaxTunnelsCount : MaxTunnelsCount - TunnelsCount;
             }
         }
 

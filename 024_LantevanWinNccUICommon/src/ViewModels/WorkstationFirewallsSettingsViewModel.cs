@@ -107,8 +107,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			{
 				// This returns null when no settings view model matches the selected configuration
 				// type.
-				var result = firewallSettingsObjectViewModels.FirstOrDefault(i => i.Settings.ConfigurationType == selectedConfigurationType);
-				return result;
+				return firewallSettingsObjectViewModels.FirstOrDefault(i => i.Settings.ConfigurationType == selectedConfigurationType);
 			}
 		}
 

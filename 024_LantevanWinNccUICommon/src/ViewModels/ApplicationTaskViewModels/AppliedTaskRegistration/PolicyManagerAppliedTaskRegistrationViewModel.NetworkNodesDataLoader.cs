@@ -77,8 +77,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
                 FilterOperator.In);
             queryObject.IsDeepLoad = false;
 
-            var result = clientService.GetEntityObjectsByQuery(queryObject).Cast<NetworkNodeDto>().ToArray();
-            return result;
+            return clientService.GetEntityObjectsByQuery(queryObject).Cast<NetworkNodeDto>().ToArray();
         }
 
         private List<int> FilterByName(IEnumerable<int> idsOfNodes, string filter)

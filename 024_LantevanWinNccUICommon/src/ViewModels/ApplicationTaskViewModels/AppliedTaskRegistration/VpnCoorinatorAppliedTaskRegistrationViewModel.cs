@@ -235,8 +235,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.ApplicationTaskViewModels.AppliedT
             query.Filters["Id"] = this.DtoProxy.Id;
             query.Filters["IsOwnNetwork"] = true;
             query.IsDeepLoad = false;
-            bool result = ViewModel.service.GetEntityObjectsByQuery(query).Any();
-            return result;
+            return ViewModel.service.GetEntityObjectsByQuery(query).Any();
         }
     }
 }

@@ -740,8 +740,7 @@ namespace Lantevan.WinNcc.Models.Facade
 
         public IEnumerable<NetworkNodeDto> GetExportedNodes(int trustedNetworkId)
         {
-            var result = client.GetExportedNodes(trustedNetworkId);
-            return result;
+            return client.GetExportedNodes(trustedNetworkId);
         }
 
         public IEnumerable<int> GetExportedObjectsCountForNetwork(int networkId)
@@ -751,8 +750,7 @@ namespace Lantevan.WinNcc.Models.Facade
 
         public IEnumerable<UserDto> GetExportedUsers(int trustedNetworkId)
         {
-            var result = client.GetExportedUsers(trustedNetworkId);
-            return result;
+            return client.GetExportedUsers(trustedNetworkId);
         }
 
         public FileStreamData GetExportFile(int networkNumber)
