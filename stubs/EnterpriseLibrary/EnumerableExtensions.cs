@@ -1,5 +1,5 @@
 // Stand-in for Microsoft Enterprise Library's Common.Utility.EnumerableExtensions (Enterprise Library is not served).
-// Only ForEach is used (024 UICommon: TextBoxWithSeparator, TreeViewJournalFilterRowViewModel).
+// Only ForEach is used (UICommon: TextBoxWithSeparator, TreeViewJournalFilterRowViewModel).
 namespace Microsoft.Practices.EnterpriseLibrary.Common.Utility
 {
     using System;

@@ -1,5 +1,5 @@
 // Stand-in for pack_ke.dll, the maker's native packer of key information (its PKEGlue* exports), which can't be had
-// here; KeyInformationPacker (007) calls these instead of P/Invoke. It keeps a package of named files in memory
+// here; KeyInformationPacker (Directories) calls these instead of P/Invoke. It keeps a package of named files in memory
 // behind a handle and writes it out for real. Package format of this stand-in: "PKE1", Int32 file count, then per
 // file its name (length-prefixed UTF-8), last write time (Int64 ticks), attributes (Int32), length (Int32) and bytes.
 // A buffer opened here must be such a package or empty; the native library's own format is not known.

@@ -14,7 +14,7 @@ namespace Lantevan.WinNcc.Tests.Edm
         [Fact]
         public void MapsBuildIntoASessionFactory()
         {
-            // The server registers each assigned-id table at start (021 ServiceLocatorManager); the maps read the names.
+            // The server registers each assigned-id table at start (ServerDependencies ServiceLocatorManager); the maps read the names.
             var register = typeof(EntityIdGenerator).GetMethod("Register");
             foreach (var type in typeof(EntityKeyObject).Assembly.GetTypes().Where(t => typeof(EntityKeyObject).IsAssignableFrom(t) && !t.ContainsGenericParameters))
             {

@@ -39,7 +39,7 @@ namespace Lantevan.WinNcc.Tests.EventHandlingServer
             var host = new NotificationServiceHost(SingletonEventPublisher.Instance);
             host.AddServiceEndpoint(typeof(INotificationService), binding, address);
             host.Open();
-            // The client's own subscriber (012) needs a callback dispatcher Mono does not give, so a plain
+            // The client's own subscriber (EventHandling.Client) needs a callback dispatcher Mono does not give, so a plain
             // duplex channel with the same callback contract stands for it.
             var subscriber = new Listener();
             var factory = new DuplexChannelFactory<INotificationService>(new InstanceContext(subscriber), binding, address);

@@ -12,7 +12,7 @@ namespace Lantevan.WinNcc.Tests.Journals
     using Xunit;
 
     /// <summary>
-    /// The action journal in the database of tests/App.config (002_LantevanWinNcc/DB/Sql/create-database.sh), through
+    /// The action journal in the database of tests/App.config (Lantevan.WinNcc.Hosting/DB/Sql/create-database.sh), through
     /// the journal's EF model; each test removes what it wrote and puts the journal's code back.
     /// </summary>
     public class JournalDatabaseTests

@@ -50,8 +50,8 @@ namespace Lantevan.WinNcc.Tests.WinNcc
         [Fact]
         public void ClientAddressesAreTheServersLocalEndpoints()
         {
-            var client = OpenConfig("025_LantevanWinNccWinNcc");
-            var server = OpenConfig("002_LantevanWinNcc");
+            var client = OpenConfig("Lantevan.WinNcc.WinNcc");
+            var server = OpenConfig("Lantevan.WinNcc.Hosting");
 
             // The endpoint names the clients of Communication.Client ask ClientConfigurator for.
             foreach (var key in new[] { "DataService", "ModificationService", "AuthenficationService", "NetworkInteractionService",
