@@ -1,6 +1,6 @@
--- The journal: schema journal, the tables of the EF6 journal model (009.../Journals/JournalDataContext.ssdl, store names
+-- The journal: schema journal, the tables of the EF6 journal model (Lantevan.WinNcc.Edm/.../Journals/JournalDataContext.ssdl, store names
 -- [Journal].[X] in lower case), the two views that Journals reads, the journal version (Major 9, JournalDataContext.cs), the
--- fixed dictionaries that 004's enums name, the journals the client lists, and the model's four function imports. Runs
+-- fixed dictionaries that the Contracts enums name, the journals the client lists, and the model's four function imports. Runs
 -- after 00_compat/01_schema/02_data.
 
 create schema if not exists journal;
@@ -435,7 +435,7 @@ insert into journal.enveloperecordeventstatus (id, name) values
 -- Action journals: Contracts AuditJournalType (the administrator client reads the id as it), each named by its resource key in
 -- Edm (ActionJournal.DisplayName) and showing its event groups (AllEvents all of them; the client's event filter offers
 -- the event types of these groups, and Journals selects the checked ones). Their properties (ActionJournal.Properties, a
--- DataContract Dictionary<string, JournalPropertyDescription>) are the columns of journal.vw_actionjournal that 017
+-- DataContract Dictionary<string, JournalPropertyDescription>) are the columns of journal.vw_actionjournal that Journals
 -- reads and the client shows, the filters first.
 insert into journal.actionjournal (id, name, properties)
 select j.id, j.name, p.properties

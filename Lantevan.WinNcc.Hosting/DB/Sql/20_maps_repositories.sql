@@ -2,7 +2,7 @@
 --   1. the statements of the NHibernate maps (usp_*_Create/_Update/_Delete/_Delete2);
 --   2. the procedures of UserRepository, NHibernate/Repositories/NetworkNodeRepository,
 --      NetworkGroupRepository, DivisionRepository, TemplateRepository, EntityRepository.VersionsAndHelpers.cs and
---      JournalRepository (009).
+--      JournalRepository (Edm).
 -- Map statements: NHibernate passes the mapped properties in the order the entity class declares them
 -- (checked in the statements NHibernate sends), then the key, then (update) the old ChangeStamp; each map
 -- text reorders them (e.g. "@p2, @p0, @p1"), and the parameters below follow the text. Each returns

@@ -10,7 +10,7 @@
 
 -- ============================================================================================================
 -- Conflicts (EntityRepository.cs, .AmountsAppliedTasksCoordinators, .DefaultNamesDnsEntities). Conflict types are
--- ConflictTypeNumber (004); Ncc.ConflictType.ID = number.
+-- ConflictTypeNumber (Contracts); Ncc.ConflictType.ID = number.
 -- ============================================================================================================
 
 -- Clears every conflict before a check (ConflictManager.Check).

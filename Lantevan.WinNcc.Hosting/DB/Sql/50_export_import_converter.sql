@@ -579,7 +579,7 @@ end
 $$;
 
 ------------------------------------------------------------------------------------------------
--- The DOS NCC converter (008)
+-- The DOS NCC converter (DosNccConverter)
 ------------------------------------------------------------------------------------------------
 
 -- Empties every staging table of the import schema before a conversion.

@@ -1,4 +1,4 @@
--- Procedures of the directory builders (007: DictionaryBuilderBase and its builders, DataFormation) and the
+-- Procedures of the directory builders (Directories: DictionaryBuilderBase and its builders, DataFormation) and the
 -- [Dictionary] schema, as PL/pgSQL functions with the names and parameter names the builders pass.
 -- Every builder reads named columns; the four procedures read with NextResult (Api, Apn's auxiliary tables,
 -- IpLir, Dns) return setof refcursor, one cursor per result set, in the order the builder reads them.
