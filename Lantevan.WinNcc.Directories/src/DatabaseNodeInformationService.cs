@@ -93,7 +93,7 @@ namespace Lantevan.WinNcc.Directories
 
 		public void SaveDictionariesForNode(NetworkNode node, IEnumerable<AafRecord> records, IEntityRepository repository)
 		{
-			if (records.Any(x => x.DictionaryType == DictionaryType.NMatrix && x.DictionaryType == DictionaryType.NodeName))
+			if (records.Any(x => x.DictionaryType == DictionaryType.NMatrix) && records.Any(x => x.DictionaryType == DictionaryType.NodeName))
 			{
 				throw new ArgumentException();
 			}

@@ -110,6 +110,19 @@ namespace Lantevan.WinNcc.Tests.Directories
             Assert.Equal(-1, NodeMapRecord.CompareMapData(new NodeMapRecord { InnerNetworkId = 3, StationType = 1 }, first));
         }
 
+        [Fact]
+        public void NodeDictionariesWithBothTheMatrixAndTheNodeNamesAreRefused()
+        {
+            var matrix = new NMatrixDatFile(new NMatrixBuilder(), 1);
+            matrix.SetContent(new byte[] { 1 });
+            var names = new NodeNameDocFile();
+            names.SetContent(new byte[] { 2 });
+            var repository = Fake.Of<IEntityRepository>((call, args) => null);
+
+            Assert.Throws<ArgumentException>(() => new DatabaseNodeInformationService(repository)
+                .SaveDictionariesForNode(new Workstation(), new AafRecord[] { matrix, names }, repository));
+        }
+
         private static NetworkNodeData Coordinator(int id, BaseFirewallSettings settings)
         {
             return new NetworkNodeData(id)
