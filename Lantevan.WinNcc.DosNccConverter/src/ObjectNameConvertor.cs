@@ -207,6 +207,9 @@ namespace Lantevan.WinNcc.DosNccConverter
                 networkObjectName = networkObjectName.Remove(networkObjectName.Length - counttoRemove, counttoRemove);
             }
 
+            //чтобы в имени объекта не было недопустимых символов
+            networkObjectName = ReplaceInvalidSymbolsInName(networkObjectName);
+
             if (uniqueNames.Contains(networkObjectName.ToUpper()))
             {
                 var nameGenerator = new SequenceNameGenerator();
@@ -218,9 +221,6 @@ namespace Lantevan.WinNcc.DosNccConverter
                     networkObjectName = nameGenerator.GetNewName(networkObjectName);
                 }
             }
-
-            //чтобы в имени объекта не было недопустимых символов
-            networkObjectName = ReplaceInvalidSymbolsInName(networkObjectName);
 
             if (addToUniqNames && !uniqueNames.Contains(networkObjectName.ToUpper()))
             {

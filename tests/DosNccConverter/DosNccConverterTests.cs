@@ -131,6 +131,14 @@ namespace Lantevan.WinNcc.Tests.DosNccConverter
         }
 
         [Fact]
+        public void NameWhoseReplacedFormIsTakenGetsTheNextFreeName()
+        {
+            var taken = new HashSet<string> { "A_B" };
+
+            Assert.Equal("A_B(1)", ObjectNameConvertor.CreateValidNameForNetworkObject("A*B", taken, 50));
+        }
+
+        [Fact]
         public void IpLirLinesAreGroupedByNodeAddressUpToTheFirstBlankLine()
         {
             // Один адрес в двух строках, строка из двух полей, строка после пустой: остаются два узла.
