@@ -254,13 +254,13 @@ namespace Lantevan.WinNcc.UICommon.Commands
             // связи сотрудников, которые принадлежат подразделению
             var divisionId = sourceIdentifier;
             // Users come from two sources: user-division links that belong to the source as a
-            // division, and user-user links in either direction. User-user links marked OnDelete
-            // or Added are skipped.
+            // division, and user-user links in either direction. User-user links already removed
+            // (NotSet) are skipped.
             var userIds = (from link in objectList.OfType<UserDivisionLinkDto>()
                           where link.DivisionId == divisionId
                           select link.UserId)
                           .Concat(from link in objectList.OfType<UserUserLinkDto>()
-                                  where link.LinkStatus != LinkStatus.NotSet && link.LinkStatus != LinkStatus.EnabledInOwnNetwork
+                                  where link.LinkStatus != LinkStatus.NotSet
                                   select link.FirstLinkedUser == sourceIdentifier
                                              ? link.SecondLinkedUser
                                              : link.FirstLinkedUser);
