@@ -62,7 +62,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
         
         
         public static readonly RoutedEvent ValueChangedEvent = EventManager.RegisterRoutedEvent("ValueChanged",
-                                       RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<decimal>), typeof(NumericUpDown));
+                                       RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<decimal?>), typeof(NumericUpDown));
 
         public static readonly DependencyProperty ValueProperty =
             DependencyProperty.Register("Value", typeof(decimal?), typeof(NumericUpDown), 
@@ -72,7 +72,7 @@ namespace Lantevan.WinNcc.UICommon.CustomControl
         /// <summary>
         /// Occurs when the current ConstraintValue has changed.
         /// </summary>
-        public event RoutedPropertyChangedEventHandler<decimal> ValueChanged
+        public event RoutedPropertyChangedEventHandler<decimal?> ValueChanged
         {
             add { AddHandler(ValueChangedEvent, value); }
             remove { RemoveHandler(ValueChangedEvent, value); }
