@@ -145,10 +145,10 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 oldTemplateType = templateType;
                 query.Filters.SubFiltersList.Clear();
 
-                var filter = new Filter();
+                var filter = new Filter(false, true);
               
-                // For users and divisions both flags match, so the one filter requires both
-                // HasLinkedUser and HasDivisionLinks.
+                // For users and divisions both flags match, so the one filter asks for
+                // HasLinkedUser or HasDivisionLinks, at least one link of either kind.
                 if (TemplateType.HasFlag(LinkTemplateType.User))
                 {
                     filter["HasLinkedUser"] = true;
