@@ -228,9 +228,8 @@ namespace Lantevan.WinNcc.Edm
         private void SetImito()
         {
             var imitoBuilder = new StringBuilder();
-            // Calling ToString on a byte array yields the type name, not the contents, so the
-            // password bytes themselves do not affect Imito.
-            imitoBuilder.Append(Password == null ? string.Empty : Password.ToString());
+            // The password hash enters as Base64 text, so a changed hash changes Imito.
+            imitoBuilder.Append(Password == null ? string.Empty : Convert.ToBase64String(Password));
             imitoBuilder.Append(Login);
             imitoBuilder.Append(ShouldChangePasswordAfterAuthorisation);
             // LastChangePasswordDate is formatted with the current culture, so the same date can

@@ -178,12 +178,32 @@ namespace Lantevan.WinNcc.Tests.Edm
             Assert.True(FirewallSettingValidation.Validate(settings, new Coordinator(), null).HasErrors());
         }
 
+        [Fact]
+        public void SystemUserChecksumFollowsItsPasswordHash()
+        {
+            var user = new StoredSystemUser();
+            user.SetPasswordHash(new byte[] { 1, 2, 3 });
+            var imito = user.Imito;
+
+            user.SetPasswordHash(new byte[] { 1, 2, 4 });
+
+            Assert.NotEqual(imito, user.Imito);
+        }
+
         private static Workstation Node(Network network)
         {
             var node = new Workstation();
             node.AddToNetwork(network);
             Assert.True(node.Id > 0);
             return node;
+        }
+
+        private sealed class StoredSystemUser : SystemUser
+        {
+            public void SetPasswordHash(byte[] hash)
+            {
+                Password = hash;
+            }
         }
 
         /// <summary>
