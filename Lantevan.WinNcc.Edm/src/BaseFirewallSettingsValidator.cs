@@ -68,7 +68,7 @@ namespace Lantevan.WinNcc.Edm
         {
             if (firewall.NodeType != NodeType.WorkstationBehindIPServer && firewall.NodeType != NodeType.Endpoint)
             {
-                if (firewall.FirewallAdapterIPAddress != null && firewall.AdapterIPAddressType != AdapterIPAddressType.SetOnNode)
+                if (!string.IsNullOrEmpty(firewall.FirewallAdapterIPAddress) && firewall.AdapterIPAddressType == AdapterIPAddressType.SetOnNode)
                 {
                     results.AddError(Resources.IPAddressAdapterShouldNotBeSet, ExceptionType.BusinessRuleError);
                     return false;

@@ -190,6 +190,19 @@ namespace Lantevan.WinNcc.Tests.Edm
             Assert.NotEqual(imito, user.Imito);
         }
 
+        [Fact]
+        public void AnAdapterAddressIsGivenOnlyWithASpecificAdapter()
+        {
+            var settings = FirewallSettingsFactory.CreateWithoutTcpTunnel(NodeType.Workstation, FirewallType.StaticNAT, false);
+            settings.AdapterIPAddressType = AdapterIPAddressType.IPAddress;
+            settings.FirewallAdapterIPAddress = "10.0.0.1";
+
+            Assert.False(FirewallSettingValidation.Validate(settings, new Workstation(), null).HasErrors());
+
+            settings.AdapterIPAddressType = AdapterIPAddressType.SetOnNode;
+            Assert.True(FirewallSettingValidation.Validate(settings, new Workstation(), null).HasErrors());
+        }
+
         private static Workstation Node(Network network)
         {
             var node = new Workstation();
