@@ -57,20 +57,20 @@ namespace Lantevan.WinNcc.Edm
 				{
 					return network.GetNextNetworkObjectIdentifier();
 				}
+				// The lookup takes the first freed identifier that is not yet marked and has a Variant
+				// of at most 255.
+				var result =
+					repository.Query<FreeNodeIdentifier>().FirstOrDefault(
+						x => x.MarkForDelete == false && x.Variant <= MaxVariant);
+				if (result == null)
+				{
+					throw new BusinessRuleException(Resources.UnableToCreateNodeBecauseOfLimit);
+				}
+				// Marking the entry makes later lookups skip it. Nothing is saved here, so the marking
+				// persists only when the caller saves.
+				result.MarkForDelete = true;
+				return result.InnerNetworkId;
 			}
-			// The lookup takes the first freed identifier that is not yet marked and has a Variant
-			// of at most 255.
-			var result =
-				repository.Query<FreeNodeIdentifier>().FirstOrDefault(
-					x => x.MarkForDelete == false && x.Variant <= MaxVariant);
-			if (result == null)
-			{
-				throw new BusinessRuleException(Resources.UnableToCreateNodeBecauseOfLimit);
-			}
-			// Marking the entry makes later lookups skip it. Nothing is saved here, so the marking
-			// persists only when the caller saves.
-			result.MarkForDelete = true;
-			return result.InnerNetworkId;
 		}
 
 		/// <summary>
@@ -86,23 +86,23 @@ namespace Lantevan.WinNcc.Edm
 				{
 					return network.GetNextUserIdentifier();
 				}
-			}
-			var result =
-				repository.Query<FreeUserIdentifier>().FirstOrDefault(
-					x => x.MarkForDelete == false && x.Variant <= MaxVariant);
-			if (result == null)
-			{
-				// No usable entry was found. If unmarked entries still exist, they all have a
-				// Variant above 255, which is reported as an overflow. Otherwise the pool is
-				// exhausted.
-				if (repository.Query<FreeUserIdentifier>().Any(x => !x.MarkForDelete))
+				var result =
+					repository.Query<FreeUserIdentifier>().FirstOrDefault(
+						x => x.MarkForDelete == false && x.Variant <= MaxVariant);
+				if (result == null)
 				{
-					throw new BusinessRuleException(Resources.UserInnerIdOveflow);
+					// No usable entry was found. If unmarked entries still exist, they all have a
+					// Variant above 255, which is reported as an overflow. Otherwise the pool is
+					// exhausted.
+					if (repository.Query<FreeUserIdentifier>().Any(x => !x.MarkForDelete))
+					{
+						throw new BusinessRuleException(Resources.UserInnerIdOveflow);
+					}
+					throw new BusinessRuleException(Resources.UnableToCreateUserBecauseOfLimit);
 				}
-				throw new BusinessRuleException(Resources.UnableToCreateUserBecauseOfLimit);
+				result.MarkForDelete = true;
+				return result.InnerNetworkId;
 			}
-			result.MarkForDelete = true;
-			return result.InnerNetworkId;
 		}
 	}
 }

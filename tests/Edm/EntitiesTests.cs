@@ -2,8 +2,10 @@ namespace Lantevan.WinNcc.Tests.Edm
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Runtime.Remoting.Messaging;
     using System.Runtime.Remoting.Proxies;
+    using System.Threading;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.FirewallSettings;
     using Lantevan.WinNcc.Edm;
@@ -203,6 +205,22 @@ namespace Lantevan.WinNcc.Tests.Edm
             Assert.True(FirewallSettingValidation.Validate(settings, new Workstation(), null).HasErrors());
         }
 
+        [Fact]
+        public void TwoNodesOfAFullNetworkTakeTwoFreedIdentifiers()
+        {
+            var network = new Network { IsOwnNetwork = true, NetworkObjectIdentifier = ushort.MaxValue };
+            var pool = new[] { new SlowFreeNodeIdentifier { InnerNetworkId = 7 }, new FreeNodeIdentifier { InnerNetworkId = 8 } };
+            var provider = new InnerNetworkIdentifierProvider(FakeRepository.Create(("Query", a => pool.AsQueryable())));
+            int other = 0;
+            var thread = new Thread(() => other = provider.GetNextNetworkObjectIdentifier(network));
+
+            thread.Start();
+            int mine = provider.GetNextNetworkObjectIdentifier(network);
+            thread.Join();
+
+            Assert.Equal(new[] { 7, 8 }, new[] { mine, other }.OrderBy(x => x));
+        }
+
         private static Workstation Node(Network network)
         {
             var node = new Workstation();
@@ -216,6 +234,26 @@ namespace Lantevan.WinNcc.Tests.Edm
             public void SetPasswordHash(byte[] hash)
             {
                 Password = hash;
+            }
+        }
+
+        /// <summary>
+        /// Свободный идентификатор, чтение отметки которого ждёт второго читателя (до полусекунды).
+        /// </summary>
+        private sealed class SlowFreeNodeIdentifier : FreeNodeIdentifier
+        {
+            private readonly Barrier readers = new Barrier(2);
+
+            public override bool MarkForDelete
+            {
+                get
+                {
+                    var marked = base.MarkForDelete;
+                    readers.SignalAndWait(500);
+                    return marked;
+                }
+
+                set { base.MarkForDelete = value; }
             }
         }
 
