@@ -4,8 +4,12 @@ namespace Lantevan.WinNcc.Tests.Server
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using System.Reflection;
     using System.Runtime.Remoting.Messaging;
     using System.Runtime.Remoting.Proxies;
+    using System.ServiceModel;
+    using System.ServiceModel.Channels;
+    using System.ServiceModel.Dispatcher;
     using Lantevan.WinNcc.Communication.Server;
     using Lantevan.WinNcc.Communication.Server.Controllers;
     using Lantevan.WinNcc.Communication.Server.Pipelines;
@@ -24,6 +28,7 @@ namespace Lantevan.WinNcc.Tests.Server
     using Lantevan.WinNcc.ServerAuthentication;
     using Lantevan.WinNcc.ServiceLocation;
     using Lantevan.WinNcc.Wrappers;
+    using Stubs.SqlServer;
     using Unity;
     using Xunit;
 
@@ -184,6 +189,31 @@ namespace Lantevan.WinNcc.Tests.Server
 
             Assert.Equal(typeof(ConnectionService).Assembly.GetName().Version, service.GetServerAssemblyVersion());
             Assert.True(service.GetCultureLCID() > 0);
+        }
+
+        [Fact]
+        public void OperationIsRefusedWhenTheDatabaseFailsDuringTheSessionCheck()
+        {
+            var busy = (Exception)typeof(SqlException).GetMethod("Create", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "timeout", -2 });
+            var entityException = Type.GetType("System.Data.EntityException, System.Data.Entity, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089");
+            Use(Fake<ISecurityUserProcessor>(call => { throw (Exception)Activator.CreateInstance(entityException, "busy", busy); }));
+            var invoker = new AuthenticationOperationInvoker(Fake<IOperationInvoker>(call => null));
+            var context = new OperationContext(Fake<IContextChannel>(call => null));
+            var message = Message.CreateMessage(MessageVersion.Soap12WSAddressing10, "Upload");
+            message.Headers.Add(MessageHeader.CreateHeader("SessionId", "lantevan", Guid.NewGuid()));
+            message.Headers.Add(MessageHeader.CreateHeader("ServerSessionId", "lantevan", Guid.NewGuid()));
+            typeof(OperationContext).GetProperty("IncomingMessage", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(context, message);
+            context.EndpointDispatcher = new EndpointDispatcher(new EndpointAddress("net.tcp://192.0.2.1/FileTransferService"), typeof(IFileTransferService).Name, "ns");
+            typeof(EndpointDispatcher).GetProperty("ChannelDispatcher").SetValue(context.EndpointDispatcher, new ChannelDispatcher(Fake<IChannelListener>(call => null), "NetTcpBinding"));
+            Exception refusal;
+            using (new OperationContextScope(context))
+            {
+                object[] outputs;
+                refusal = Assert.ThrowsAny<Exception>(() => invoker.Invoke(null, new object[0], out outputs));
+            }
+
+            Assert.Equal(AuthenticationResult.UsersSessionInvalid.ToString(), ((FaultException)(refusal.InnerException ?? refusal)).Code.Name);
+            Assert.DoesNotContain(calls, c => c.MethodName == "Invoke");
         }
 
         public void Dispose()

@@ -175,8 +175,8 @@ namespace Lantevan.WinNcc.Communication.Server
                 if (exception is EntityException && exception.InnerException is SqlException)
                 {
                     // Исключение генерируется в случае, когда к базе подключился другой клиент
-                    // и нужно произвести вход системы с ролью Техник
-                    result = AuthenticationResult.AuthenticationSucceeded;
+                    // и нужно произвести вход системы с ролью Техник; сессия не проверена, поэтому вызов отклоняется
+                    result = AuthenticationResult.UsersSessionInvalid;
                 }
                 else
                 {
