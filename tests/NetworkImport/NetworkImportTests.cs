@@ -73,6 +73,25 @@ namespace Lantevan.WinNcc.Tests.NetworkImport
         }
 
         [Fact]
+        public void ConflictingFirstImportMarksItsEnvelopeAsError()
+        {
+            var content = new ImportContent { NetworkNumber = 10, EnvelopeName = "0A0B0C0D.ctl", ImportFiles = Files(ConsistentImport, ImportFileType.NetworkNode) };
+            var ncc = new Coordinator();
+            var ownNetwork = new Network { Number = 20 };
+            var repository = Fake<IEntityRepository>(call => call.MethodName == "GetImportContent" ? content
+                : call.MethodName == "GetNodeWithNccTask" ? ncc : call.MethodName == "GetOwnNetwork" ? (object)ownNetwork : null);
+            var marked = new List<object>();
+            var logger = Fake<IEnvelopeLogger>(call => { marked.Add(call.MethodName + ":" + call.Args[1]); return null; });
+
+            using (var analyzer = new ImportAnalyzer(repository, new ImportVerifier(repository, logger), logger))
+            {
+                analyzer.Analyze(10);
+            }
+
+            Assert.Equal(new[] { "UpdateEnvelopeStatus:" + EnvelopeEventStatus.ErrorData }, marked);
+        }
+
+        [Fact]
         public void DeltaGivesAddedAndDeletedLines()
         {
             var previous = Content(Files(ConsistentImport), ImportFileType.Aboname);

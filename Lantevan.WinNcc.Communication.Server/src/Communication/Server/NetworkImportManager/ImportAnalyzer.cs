@@ -153,8 +153,9 @@ namespace Lantevan.WinNcc.Communication.Server.NetworkImportManager
                 WinNccLogger.WriteInformation(
                     $"В импорте из сети {trustedNetworkNumber} обнаружены конфликтные данные.", "Import");
                 
-                // The status change is saved here, because Analyze returns straight after this.
-                trustedNetwork.Import.SetImportStatus(ImportStatus.ErrorData, this.repository);
+                // The status change is saved here, because Analyze returns straight after this. A
+                // network not yet in the database has no import status to set.
+                trustedNetwork?.Import.SetImportStatus(ImportStatus.ErrorData, this.repository);
                 SetErrorEnvelopeEventStatus(trustedNetworkNumber, importContent);
                 this.repository.Save();
 
