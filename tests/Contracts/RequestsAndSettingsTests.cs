@@ -122,6 +122,13 @@ namespace Lantevan.WinNcc.Tests.Contracts
         }
 
         [Fact]
+        public void GroupLinkDtosCarryTheDomainTypeOfTheirLink()
+        {
+            Assert.Equal(DomainModel.NetworkGroupNodeLink, new NetworkGroupNodeLinkDto().DomainType);
+            Assert.Equal(DomainModel.NetworkGroupsLink, new NetworkGroupsLinkDto().DomainType);
+        }
+
+        [Fact]
         public void FilterIsComparedByParameterValuesAndSurvivesTheWire()
         {
             var query = new QueryObject(DomainModel.User);

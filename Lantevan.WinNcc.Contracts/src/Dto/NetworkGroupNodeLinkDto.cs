@@ -4,7 +4,7 @@ using Lantevan.WinNcc.Contracts.Attributes;
 namespace Lantevan.WinNcc.Contracts.Dto
 {
 	[DataContract(Namespace = "http://winncc.example")]
-	[DtoDomainType(DomainType = DomainModel.NetworkGroupsLink)]
+	[DtoDomainType(DomainType = DomainModel.NetworkGroupNodeLink)]
 	public class NetworkGroupNodeLinkDto : BaseDto
 	{
 		[DataMember]
