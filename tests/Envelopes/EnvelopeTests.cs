@@ -57,6 +57,17 @@ namespace Lantevan.WinNcc.Tests.Envelopes
         }
 
         [Fact]
+        public void ControlEnvelopeBuiltThroughTheInterfaceSendsFilesByDefault()
+        {
+            var builder = new TempBuilder();
+
+            var info = ((IEnvelopeBuilder)builder).CreateAndSendControlEnvelopeFile(new Dictionary<string, byte[]> { { "ap1a2b.lzh", new byte[] { 1 } } }, new[] { NodeA }, Sender);
+
+            var envelope = Read(builder.Dir, info.Name, (s, n) => new ControlEnvelope(s, n));
+            Assert.Equal((byte)EnvelopeCommandType.SendFiles, envelope.CommonHeader[CommonHeader.AppliedEnvelopeTypeFieldName][0]);
+        }
+
+        [Fact]
         public void UnpackRefusesAFileNameLeadingOutOfTheDirectory()
         {
             var envelope = new ControlEnvelope(Sender, new[] { NodeA }, new Dictionary<string, byte[]> { { "../evil.txt", new byte[] { 9 } } },

@@ -36,7 +36,7 @@ namespace Lantevan.WinNcc.Envelopes.EnvelopeBuilder
         /// <param name="senderNodeInfo">Адрес узла, с которого отправляются конверты</param>
         /// <param name="envelopeCommandType">Тип запроса.</param>
         /// <returns>Общая информация об конверте</returns>
-        EnvelopeInformation CreateAndSendControlEnvelopeFile(IDictionary<string, byte[]> files, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, NetworkNodeInfo senderNodeInfo, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.NAckFilesCmd);
+        EnvelopeInformation CreateAndSendControlEnvelopeFile(IDictionary<string, byte[]> files, IEnumerable<NetworkNodeInfo> recipientsNodesInfo, NetworkNodeInfo senderNodeInfo, EnvelopeCommandType envelopeCommandType = EnvelopeCommandType.SendFiles);
 
         /// <summary>
         /// Получает путь, где находится каталог транспортного модуля
