@@ -203,7 +203,7 @@ namespace Lantevan.WinNcc.Tests.Server
             message.Headers.Add(MessageHeader.CreateHeader("SessionId", "lantevan", Guid.NewGuid()));
             message.Headers.Add(MessageHeader.CreateHeader("ServerSessionId", "lantevan", Guid.NewGuid()));
             typeof(OperationContext).GetProperty("IncomingMessage", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(context, message);
-            context.EndpointDispatcher = new EndpointDispatcher(new EndpointAddress("net.tcp://192.0.2.1/FileTransferService"), typeof(IFileTransferService).Name, "ns");
+            context.EndpointDispatcher = new EndpointDispatcher(new EndpointAddress("net.tcp://localhost/FileTransferService"), typeof(IFileTransferService).Name, "ns");
             typeof(EndpointDispatcher).GetProperty("ChannelDispatcher").SetValue(context.EndpointDispatcher, new ChannelDispatcher(Fake<IChannelListener>(call => null), "NetTcpBinding"));
             Exception refusal;
             using (new OperationContextScope(context))
