@@ -148,17 +148,17 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
         }
 
         /// <summary>
-        /// A checked WithoutVpnServerFunction maps to VpnServer and an unchecked one to Endpoint,
+        /// A checked WithoutVpnServerFunction maps to Endpoint and an unchecked one to Coordinator,
         /// so the template type follows that flag.
         /// </summary>
         protected override TemplateNodeType GetTemplateNodeType()
         {
             if (WithoutVpnServerFunction)
             {
-                return TemplateNodeType.Coordinator;
+                return TemplateNodeType.Endpoint;
             }
 
-            return TemplateNodeType.Endpoint;
+            return TemplateNodeType.Coordinator;
         }
 
         protected override void OnTemplatesChanged()
