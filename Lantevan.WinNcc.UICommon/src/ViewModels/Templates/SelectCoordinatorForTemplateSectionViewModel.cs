@@ -103,9 +103,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels.Templates
             var ncc = ViewModel.service.GetOwnNetwork();
             // The list is limited to coordinators of the user's own network.
             q.Filters["Network.Id"] = ncc.Id;
-            // This filter uses the current coordinator id, or 0 when none is set, so the query
-            // always has a value for it.
-            q.Filters.AddProperty("Id", this.Section.CoordinatorId ?? 0, FilterOperator.Equals);
+            // The current coordinator is excluded, so the chooser offers a different one; with none
+            // set, the id is 0 and every coordinator is offered.
+            q.Filters.AddProperty("Id", this.Section.CoordinatorId ?? 0, FilterOperator.NotEquals);
             var view = new ChooseObjectsViewModel<CoordinatorDto, QueryObject>(new CoordinatorDto())
                            {
                                OperationDescription = Resources.SelectCoordinator, 
