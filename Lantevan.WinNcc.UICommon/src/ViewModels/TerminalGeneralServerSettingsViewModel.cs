@@ -581,8 +581,11 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
 			}
 			else
 			{
-				// Gateway and NCC flags are only updated for the matching node type. For other
-				// types they keep their previous values.
+				// Gateway and NCC flags are cleared first and set only for the matching node type,
+				// so a node of another type does not keep the previous node's values.
+				IsGateway = false;
+				IsNcc = false;
+
 				if (node.DomainType == DomainModel.Coordinator)
 				{
 					IsGateway = (node as CoordinatorDto).IsGateway;
