@@ -187,7 +187,8 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                 Id = aliasViewModel.DtoProxy.Id
             };
 
-            var model = new UserAliasViewModel(ContextFactory.GetCopyContext(aliasDto))
+            var copyContext = ContextFactory.GetCopyContext(aliasDto);
+            var model = new UserAliasViewModel(copyContext)
             {
                 ViewModelTemplate = "UserAliasPresenterTemplate",
                 CheckUniqueness = () =>
@@ -195,7 +196,7 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
                     IList<UserAliasDto> usersAliases = (IList<UserAliasDto>)DtoProxy.UserAliases;
                     // Reads the live list when the check runs. The alias being edited is excluded
                     // by its id.
-                    return !usersAliases.Any(alias => alias.Name == aliasDto.Name && alias.Id != aliasDto.Id);
+                    return !usersAliases.Any(alias => alias.Name == ((UserAliasDto)copyContext.Value).Name && alias.Id != aliasDto.Id);
                 }
             };
 
