@@ -135,9 +135,9 @@ namespace Lantevan.WinNcc.UICommon.ViewModels
             // The dialog lists only coordinators in the workstation's own network.
             chooseQo.Filters["Network.Id"] = DtoProxy.NetworkId;
 
-            // The current selection is passed as an Id filter as well, alongside the network
-            // filter.
-            chooseQo.Filters.AddProperty("Id", SelectedId);
+            // The current selection is excluded, so the dialog offers the other coordinators; with
+            // no address server set, the id is 0 and none is excluded.
+            chooseQo.Filters.AddProperty("Id", SelectedId, Contracts.Enumerations.FilterOperator.NotEquals);
 
             var viewmodel = new ChooseObjectsViewModel<CoordinatorDto, QueryObject>(Context)
                 {
