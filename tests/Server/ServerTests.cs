@@ -16,6 +16,7 @@ namespace Lantevan.WinNcc.Tests.Server
     using Lantevan.WinNcc.Communication.Server.Services.DictionaryKeysAutoUpdate;
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.DataContracts;
+    using Lantevan.WinNcc.Contracts.Dto;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Interfaces;
     using Lantevan.WinNcc.Contracts.Requests;
@@ -24,6 +25,8 @@ namespace Lantevan.WinNcc.Tests.Server
     using Lantevan.WinNcc.Core.Logging;
     using Lantevan.WinNcc.Edm;
     using Lantevan.WinNcc.Edm.Repositories;
+    using Lantevan.WinNcc.EventHandling.Common;
+    using Lantevan.WinNcc.EventHandling.Common.EventData;
     using Lantevan.WinNcc.Server;
     using Lantevan.WinNcc.ServerAuthentication;
     using Lantevan.WinNcc.ServiceLocation;
@@ -214,6 +217,18 @@ namespace Lantevan.WinNcc.Tests.Server
 
             Assert.Equal(AuthenticationResult.UsersSessionInvalid.ToString(), ((FaultException)(refusal.InnerException ?? refusal)).Code.Name);
             Assert.DoesNotContain(calls, c => c.MethodName == "Invoke");
+        }
+
+        [Fact]
+        public void FailedUserDivisionUnlinkIsReportedToTheClient()
+        {
+            Use(Fake<IEntityRepository>(call => null));
+            var request = new RemoveLinkBetweenUserAndDivisionRequest(new List<UserDto> { new UserDto { Id = 1 } }, new List<DivisionDto> { new DivisionDto { Id = 2 } }, true);
+
+            var groups = (IList<EventsGroupData>)typeof(RemoveLinkBetweenUserAndDivisionController).GetMethod("ExecuteCore", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(new RemoveLinkBetweenUserAndDivisionController(), new object[] { Guid.NewGuid(), request, new EventsCache() });
+
+            Assert.Contains(groups.Single().EventsList, e => e is InformationData && ((InformationData)e).MessageType == MessageType.Error);
         }
 
         public void Dispose()

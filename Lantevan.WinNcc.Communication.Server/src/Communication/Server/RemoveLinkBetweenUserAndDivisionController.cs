@@ -46,10 +46,7 @@ namespace Lantevan.WinNcc.Communication.Server
 						}
 						catch (Exception exception)
 						{
-							// Unlike the sibling controllers, failures are only written to the log
-							// and do not reach the events cache, so the client still receives the
-							// usual events group.
-							WinNccLogger.WriteError(exception, "DomainLogic");
+							ExceptionHandlerHelper.AddExceptionInfoInEventsData(exception, eventsCache);
 						}
 					}
 				}
