@@ -13,12 +13,15 @@ namespace Lantevan.WinNcc.Tests.Server
     using Lantevan.WinNcc.Communication.Server;
     using Lantevan.WinNcc.Communication.Server.Controllers;
     using Lantevan.WinNcc.Communication.Server.Pipelines;
+    using Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager;
     using Lantevan.WinNcc.Communication.Server.Services.DictionaryKeysAutoUpdate;
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.DataContracts;
     using Lantevan.WinNcc.Contracts.Dto;
     using Lantevan.WinNcc.Contracts.Enumerations;
     using Lantevan.WinNcc.Contracts.Interfaces;
+    using Lantevan.WinNcc.Contracts.Operations;
+    using Lantevan.WinNcc.Contracts.QueryObjects;
     using Lantevan.WinNcc.Contracts.Requests;
     using Lantevan.WinNcc.Contracts.Settings;
     using Lantevan.WinNcc.Core.DictionaryAutoUpdate;
@@ -231,9 +234,34 @@ namespace Lantevan.WinNcc.Tests.Server
             Assert.Contains(groups.Single().EventsList, e => e is InformationData && ((InformationData)e).MessageType == MessageType.Error);
         }
 
+        [Fact]
+        public void RplUpdateWithoutUserOrNodeKeepsTheStoredNames()
+        {
+            var workstation = Entity(new Workstation { Name = "W1" }, 5);
+            var user = Entity(new User { Name = "Ivanov" }, 6);
+            var collective = (Collective)Activator.CreateInstance(typeof(Collective), true);
+            typeof(Collective).GetProperty("NetworkNode").GetSetMethod(true).Invoke(collective, new object[] { workstation });
+            ((IList<Collective>)typeof(LinkableNetworkObject).GetField("collectives", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(user)).Add(collective);
+            var repository = Fake<IEntityRepository>(call =>
+                call.MethodName == "GetEntityObjectsByQuery" ? new EntityKeyObject[] { ((QueryObject)call.Args[0]).TargetType == DomainModel.User ? (EntityKeyObject)user : workstation }
+                : call.MethodName == "GetLinkedCollectivesByNetworkNodeId" ? new LinkedCollective[0] : null);
+            var source = new RplRequestCollectionBasedSource(new[] { "ACTN=UPDATE", "PUID=001A00050", "USID=001A00060", "APPID=0003" });
+
+            var result = new RplRequestParser().ProcessRequest(source, Entity(new Workstation(), 7), repository);
+
+            Assert.DoesNotContain(result.OperationContainer, o => ((OperationBase)o).OperationMode == OperationMode.Update && ((OperationBase)o).OperationData.Contains("Name"));
+        }
+
         public void Dispose()
         {
             restore.ForEach(action => action());
+        }
+
+        private static T Entity<T>(T entity, int id) where T : NetworkObject
+        {
+            typeof(EntityKeyObject).GetProperty("Id").GetSetMethod(true).Invoke(entity, new object[] { id });
+            typeof(NetworkObject).GetProperty("NetworkNumber").GetSetMethod(true).Invoke(entity, new object[] { 0x1A });
+            return entity;
         }
 
         private void Use<T>(T fake)

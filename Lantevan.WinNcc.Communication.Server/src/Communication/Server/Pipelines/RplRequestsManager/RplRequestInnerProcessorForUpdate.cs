@@ -158,10 +158,10 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
       this.UpdateWorkstation(operationsContainer, retrieveWorkstationOperation, this.workstation);
 
       // проверка изменения имени пользователя
-      if (this.user.Name != this.RplRequestContent.User)
+      if (this.RplRequestContent.User != null && this.user.Name != this.RplRequestContent.User)
       {
-        // A rename operation is added only when the stored name differs from USER. A null USER
-        // with a stored name also differs, so it produces an update with a null name.
+        // A rename operation is added only when USER is given and differs from the stored name;
+        // a request without USER keeps the stored name.
         OperationBase updateUserOperation = OperationFactory.CreateOperation(DomainModel.User, OperationMode.Update);
         OperationDataContainer updateUserData = new OperationDataContainer();
         updateUserData.Add("Id", retrieveUserOperation.Id);

@@ -99,7 +99,7 @@ namespace Lantevan.WinNcc.Communication.Server.Pipelines.RplRequestsManager
 				operationsContainer.AddRange(GetUpdateAppliedTasksOperations(networkNodeRolesWithoutDependents, retrieveWorkstationOperation));
 			}
 
-			if (workstation.Name != RplRequestContent.Node)
+			if (RplRequestContent.Node != null && workstation.Name != RplRequestContent.Node)
 			{
 				//сменилось имя узла
 				workstationData.Add<string>("Name", RplRequestContent.Node);
