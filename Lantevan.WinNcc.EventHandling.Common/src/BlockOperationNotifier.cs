@@ -29,9 +29,6 @@ namespace Lantevan.WinNcc.EventHandling.Common
          this.eventPublisher = eventPublisher;
          this.sessionId = sessionId;
          this.requestId = requestId;
-			// Every new notifier resets the shared status to None, so creating one clears whatever
-			// block state an earlier instance recorded.
-			ServerStatus = BlockOperationType.None;
       }
 
 			public static BlockOperationType ServerStatus { get; set; }

@@ -111,6 +111,18 @@ namespace Lantevan.WinNcc.Tests.EventHandling
             Assert.Equal(new[] { "Service is busy by block operation", "Service is in free access" }, raised.Select(a => a.EventsData.Single().Message));
         }
 
+        [Fact]
+        public void NotifierOfAnotherSessionLeavesTheRunningBlockInPlace()
+        {
+            var publisher = new EventPublisher();
+            new BlockOperationNotifier(publisher, Guid.NewGuid(), Guid.NewGuid()).NotifyAboutBlockOperation(BlockOperationType.Started);
+
+            new BlockOperationNotifier(publisher, Guid.NewGuid(), Guid.NewGuid());
+
+            Assert.Equal(BlockOperationType.Started, BlockOperationNotifier.ServerStatus);
+            BlockOperationNotifier.ServerStatus = BlockOperationType.None;
+        }
+
         [Theory]
         [InlineData(5, DomainModel.None, typeof(ArgumentException))]
         [InlineData(0, DomainModel.User, typeof(ArgumentOutOfRangeException))]
