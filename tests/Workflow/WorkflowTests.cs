@@ -273,6 +273,24 @@ namespace Lantevan.WinNcc.Tests.Workflow
             Assert.Null(new UpdateNetworkNodeLinkOperationExecutor().Execute(operation, cache, repository));
         }
 
+        [Fact]
+        public void AFailedSaveOfANodeLinkReachesTheLinkerForItsRetry()
+        {
+            var network = new Network { IsOwnNetwork = true };
+            var nodes = new[] { Node(network), Node(network) };
+            // Сохранение связи не удаётся, как при ошибке базы данных во время параллельного связывания.
+            var repository = Fake.Repository(
+                ("GetById", a => nodes[(int)a[0]]),
+                ("Save", a => throw new InvalidOperationException("deadlock")));
+            var linkerType = typeof(InitialNetworkDeployer).Assembly.GetType("Lantevan.WinNcc.Workflow.InitialNetworkDeployment.WorkstationsLinker.AllWorkstationsToAllNodesLinker");
+            var linker = Activator.CreateInstance(linkerType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { false }, null);
+            var link = linkerType.GetMethod("LinkWorkstationToNodeAndLinkUsers", BindingFlags.Instance | BindingFlags.NonPublic);
+
+            var error = Assert.Throws<TargetInvocationException>(() => link.Invoke(linker, new object[] { 0, 1, -1, repository }));
+
+            Assert.IsType<InvalidOperationException>(error.InnerException);
+        }
+
         /// <summary>
         /// Регистрирует счётчик идентификаторов, не сбрасывая уже заведённый другими тестами.
         /// </summary>

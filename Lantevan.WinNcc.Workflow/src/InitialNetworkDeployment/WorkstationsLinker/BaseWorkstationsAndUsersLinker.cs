@@ -80,6 +80,7 @@ namespace Lantevan.WinNcc.Workflow.InitialNetworkDeployment.WorkstationsLinker
                     "Не удалось связать клиент {0}(id = \"{1}\") с узлом {2}(id = \"{3}\") либо их пользователей.",
                     workstationName, workstationId, nodeName, nodeId),
                     "NetworkManagement");
+                throw;
             }
         }
 
