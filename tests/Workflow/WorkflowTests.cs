@@ -232,6 +232,24 @@ namespace Lantevan.WinNcc.Tests.Workflow
         }
 
         [Fact]
+        public void AddingARoleWhoseTaskIsARetrieveOperationNamesTheNodeWhoseRolesChange()
+        {
+            var workstation = Node(new Network { IsOwnNetwork = true });
+            workstation.Name = "АРМ 1";
+            // Так импорт ссылается на прикладную задачу из базы: операцией получения с её идентификатором.
+            var task = new OperationBase(DomainModel.AppliedTask, OperationMode.Retrieve);
+            task.OperationData.Add("Id", 3);
+            var registration = new OperationBase(DomainModel.AppliedTaskRegistration, OperationMode.Create);
+            registration.OperationData.Add("AppliedTask", task.Id);
+            registration.OperationData.Add("NetworkNode", 7);
+            var repository = Fake.Repository(("GetById", a => (int)a[0] == 7 ? workstation : null));
+
+            var messages = new ImportChangesProcessor(repository).Process(new OperationContainerBase(new IOperation[] { task, registration }), 1, true);
+
+            Assert.Equal("Изменен состав ролей на узле АРМ 1.", Assert.Single(messages).FirstMessage);
+        }
+
+        [Fact]
         public void RegisteringAUserOnANodeFindsItsExecutor()
         {
             // Так собирает операцию сервер для RPL-запросов нового узла и добавления абонента.

@@ -56,13 +56,13 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
 
             if (operation.OperationMode == OperationMode.Create)
             {
-                // The applied task is dereferenced without a null check, so an Add operation must
-                // reference an existing task.
+                // A task that cannot be resolved (null) is not the NCC task, so no NCC notice is
+                // added for it.
                 var appliedTask = GetExistingEntityObject<AppliedTask>(operation, "AppliedTask");
                 // Adding the NCC task to a node moves the NCC role, so the node currently holding
                 // it in this network is named in the notice. Null from the repository means no
                 // node holds it yet and no notice is added.
-                if (appliedTask.Code == AppliedTaskNumber.Ncc)
+                if (appliedTask != null && appliedTask.Code == AppliedTaskNumber.Ncc)
                 {
                     var networkNodeName = GetNetworkObjectName(operation, "NetworkNode");
                     var existingNodeWithNccTask = Repository.GetNodeWithNccTask(networkNumber);
