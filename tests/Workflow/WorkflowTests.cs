@@ -250,6 +250,26 @@ namespace Lantevan.WinNcc.Tests.Workflow
         }
 
         [Fact]
+        public void ChangingRoleParametersWhoseTaskIsARetrieveOperationLeavesTheAnalysisWhole()
+        {
+            var workstation = Node(new Network { IsOwnNetwork = true });
+            workstation.Name = "АРМ 1";
+            var task = new OperationBase(DomainModel.AppliedTask, OperationMode.Retrieve);
+            task.OperationData.Add("Id", 3);
+            var registration = new OperationBase(DomainModel.AppliedTaskRegistration, OperationMode.Update);
+            registration.OperationData.Add("AppliedTask", task.Id);
+            registration.OperationData.Add("NetworkNode", 7);
+            var rename = new OperationBase(DomainModel.Workstation, OperationMode.Update);
+            rename.OperationData.Add("Id", 7);
+            rename.OperationData.Add("Name", "АРМ 2");
+            var repository = Fake.Repository(("GetById", a => (int)a[0] == 7 ? workstation : null));
+
+            var messages = new ImportChangesProcessor(repository).Process(new OperationContainerBase(new IOperation[] { task, registration, rename }), 1, true);
+
+            Assert.Equal("Имя АРМ 1 изменено на АРМ 2.", Assert.Single(messages).FirstMessage);
+        }
+
+        [Fact]
         public void RegisteringAUserOnANodeFindsItsExecutor()
         {
             // Так собирает операцию сервер для RPL-запросов нового узла и добавления абонента.

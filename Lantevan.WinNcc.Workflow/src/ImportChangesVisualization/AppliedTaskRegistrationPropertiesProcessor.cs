@@ -94,13 +94,15 @@ namespace Lantevan.WinNcc.Workflow.ImportChangesVisualization
                 var networkNode = GetExistingEntityObject<NetworkNode>(operation, "NetworkNode");
                 if (networkNode != null)
                 {
-                    // The task is only looked up after the node is found, and its name goes into
-                    // the notice unchecked, so an Edit on an existing node must reference an
-                    // existing task.
+                    // The task is only looked up after the node is found; a task that cannot be
+                    // resolved gives no notice rather than one with a missing name.
                     var appliedTask = GetExistingEntityObject<AppliedTask>(operation, "AppliedTask");
                     var domain = GetDomainModelForNetworkObject(networkNode);
                     var category = networkNode is Workstation ? ImportAnalyzerCategories.WorkstationPropertiesChangesCategory : ImportAnalyzerCategories.CoordinatorPropertiesChangesCategory;
-                    messages.Add(new ImportOperationDto(category, domain, string.Format(ImportAnalyzerMessages.RoleParametersOnNodeChangedMessage, networkNode.Name, appliedTask.Name)));
+                    if (appliedTask != null)
+                    {
+                        messages.Add(new ImportOperationDto(category, domain, string.Format(ImportAnalyzerMessages.RoleParametersOnNodeChangedMessage, networkNode.Name, appliedTask.Name)));
+                    }
                 }
             }
 
