@@ -26,14 +26,13 @@ namespace Lantevan.WinNcc.Edm
                 return;
             }
 
-            // A link inside one network needs no export.
-            if (firstObject.Network.Id == secondObject.Network.Id)
+            // A link inside one network, or between two foreign networks, needs no export.
+            if (firstObject.Network.Id == secondObject.Network.Id || (!firstObject.Network.IsOwnNetwork && !secondObject.Network.IsOwnNetwork))
             {
                 return;
             }
 
-            // The choice depends only on firstObject's flag. When firstObject's network is not own,
-            // secondObject is taken as the own side whatever its flag says.
+            // One end is own here. When firstObject's network is not own, secondObject is the own side.
             var ownNetworkObject = firstObject.Network.IsOwnNetwork ? firstObject : secondObject;
             var foreignNetwork = firstObject.Network.IsOwnNetwork ? secondObject.Network : firstObject.Network;
 

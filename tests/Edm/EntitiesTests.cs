@@ -221,6 +221,18 @@ namespace Lantevan.WinNcc.Tests.Edm
             Assert.Equal(new[] { 7, 8 }, new[] { mine, other }.OrderBy(x => x));
         }
 
+        [Fact]
+        public void ALinkBetweenTwoForeignNetworksExportsNothing()
+        {
+            var first = Node(new Network());
+            var second = Node(new Network());
+
+            new NetworkNodesLink(LinkStatus.Enabled, first, second).AddForeignLinkToExport(FakeRepository.Create());
+
+            Assert.Empty(first.ExportedNetworks);
+            Assert.Empty(second.ExportedNetworks);
+        }
+
         private static Workstation Node(Network network)
         {
             var node = new Workstation();
