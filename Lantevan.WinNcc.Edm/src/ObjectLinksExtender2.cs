@@ -183,7 +183,7 @@ namespace Lantevan.WinNcc.Edm
         /// </summary>
         private static void UpdateKeySetStatus(LinkableNetworkObject object1, LinkableNetworkObject object2)
         {
-            if (object1.EntityStateEntry.EventType != DomainEventType.Added && object1.Network.IsOwnNetwork)
+            if (object1.EntityStateEntry.EventType != DomainEventType.Added && object1.Network != null && object1.Network.IsOwnNetwork)
             {
                 foreach (var collective in object1.Collectives.Where(x => x.NetworkNode != null))
                 {
@@ -191,7 +191,7 @@ namespace Lantevan.WinNcc.Edm
                 }
             }
 
-            if (object2.EntityStateEntry.EventType != DomainEventType.Added && object2.Network.IsOwnNetwork)
+            if (object2.EntityStateEntry.EventType != DomainEventType.Added && object2.Network != null && object2.Network.IsOwnNetwork)
             {
                 foreach (var collective in object2.Collectives.Where(x => x.NetworkNode != null))
                 {
@@ -206,7 +206,7 @@ namespace Lantevan.WinNcc.Edm
         /// </summary>
         private static void UpdateKeySetStatus(LinkableNetworkObject object1, LinkableNetworkObject object2, IEnumerable<int> networkNodesToUpdate)
         {
-            if (object1.EntityStateEntry.EventType != DomainEventType.Added && object1.Network.IsOwnNetwork)
+            if (object1.EntityStateEntry.EventType != DomainEventType.Added && object1.Network != null && object1.Network.IsOwnNetwork)
             {
                 foreach (var collective in object1.Collectives.Where(x => x.NetworkNode != null && networkNodesToUpdate.Contains(x.NetworkNode.Id)))
                 {
@@ -214,7 +214,7 @@ namespace Lantevan.WinNcc.Edm
                 }
             }
 
-            if (object2.EntityStateEntry.EventType != DomainEventType.Added && object2.Network.IsOwnNetwork)
+            if (object2.EntityStateEntry.EventType != DomainEventType.Added && object2.Network != null && object2.Network.IsOwnNetwork)
             {
                 foreach (var collective in object2.Collectives.Where(x => x.NetworkNode != null && networkNodesToUpdate.Contains(x.NetworkNode.Id)))
                 {

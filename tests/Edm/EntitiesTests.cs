@@ -233,6 +233,16 @@ namespace Lantevan.WinNcc.Tests.Edm
             Assert.Empty(second.ExportedNetworks);
         }
 
+        [Fact]
+        public void AStoredEnabledLinkToANodeWithNoNetworkChangesItsStatus()
+        {
+            var link = new StoredNetworkNodesLink(Node(new Network { IsOwnNetwork = true }), new Workstation());
+
+            link.SetLinkStatus(LinkStatus.NotSet, false);
+
+            Assert.Equal(LinkStatus.NotSet, link.LinkStatus);
+        }
+
         private static Workstation Node(Network network)
         {
             var node = new Workstation();
@@ -246,6 +256,15 @@ namespace Lantevan.WinNcc.Tests.Edm
             public void SetPasswordHash(byte[] hash)
             {
                 Password = hash;
+            }
+        }
+
+        private sealed class StoredNetworkNodesLink : NetworkNodesLink
+        {
+            public StoredNetworkNodesLink(NetworkNode first, NetworkNode second)
+                : base(LinkStatus.Enabled, first, second)
+            {
+                ChangeStamp = new byte[8];
             }
         }
 
