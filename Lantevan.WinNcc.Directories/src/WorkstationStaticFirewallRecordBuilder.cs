@@ -34,6 +34,7 @@ namespace Lantevan.WinNcc.Directories
                     if (setting is StaticNATSettings)
                     {
                         var staticSettings = (StaticNATSettings)setting;
+                        var recordsBefore = resultIpLirRows.Count;
                         if (staticSettings.UseFixedIP)
                         {
                             resultIpLirRows.Add(new IplirAdrRecord(node.NetworkAddress,
@@ -55,9 +56,9 @@ namespace Lantevan.WinNcc.Directories
                             }
                         }
 
-                        // The count covers the whole list, so the "STAT:port" fallback is added
-                        // only while no earlier setting has produced a record.
-                        if (resultIpLirRows.Count == default(int))
+                        // The "STAT:port" fallback is added when this setting has produced no
+                        // record, whatever earlier settings produced.
+                        if (resultIpLirRows.Count == recordsBefore)
                         {
                             resultIpLirRows.Add(new IplirAdrRecord(node.NetworkAddress,
                                 String.Format("{0}:{1}", "STAT", staticSettings.Port),

@@ -67,6 +67,25 @@ namespace Lantevan.WinNcc.Tests.Directories
             Assert.Equal(new[] { "1A2B00010000 17 203.0.113.5:OUT" }, builder.GetRecords(workstation, coordinator).Select(x => x.GetStringValue()));
         }
 
+        [Fact]
+        public void WorkstationStaticNatSettingWithoutRecordsOfItsOwnGetsStatAfterAnotherSetting()
+        {
+            var fixedSettings = (StaticNATSettings)FirewallSettingsFactory.Create(NodeType.Workstation, FirewallType.StaticNAT);
+            fixedSettings.IPAddresses.Add("203.0.113.5");
+            fixedSettings.UseFixedIP = true;
+            fixedSettings.FixedIPAddress = "203.0.113.5";
+            fixedSettings.ConfigurationType = ConfigurationType.K0;
+            var plainSettings = (StaticNATSettings)FirewallSettingsFactory.Create(NodeType.Workstation, FirewallType.StaticNAT);
+            plainSettings.ConfigurationType = ConfigurationType.K1;
+            var workstation = new NetworkNodeData(2) { NetworkNumber = 0x1A2B, CoordinatorNumberInternal = 1, NumberOnCoordinator = 2 };
+            workstation.FirewallSettings.Add(FirewallSettingsFactory.WriteToXml(fixedSettings));
+            workstation.FirewallSettings.Add(FirewallSettingsFactory.WriteToXml(plainSettings));
+
+            var builder = IpLirRecordBuilderFactory.GetBuilders(DomainModel.Workstation, FirewallType.StaticNAT).OfType<WorkstationStaticFirewallRecordBuilder>().Single();
+
+            Assert.Equal(new[] { "1A2B00010002 17 K0:203.0.113.5:55777:FIX", "1A2B00010002 17 K1:STAT:55777" }, builder.GetRecords(workstation, workstation).Select(x => x.GetStringValue()));
+        }
+
         [Theory]
         [InlineData(55777u, "1A2B00010000 17 DNS://gw.example:OUT")]
         [InlineData(5000u, "1A2B00010000 17 DNS://gw.example:5000")]
