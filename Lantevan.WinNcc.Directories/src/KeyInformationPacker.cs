@@ -78,10 +78,11 @@ namespace Lantevan.WinNcc.Directories
                 var now = DateTime.Now.Date;
 
                 var handle = PKEGlueOpenBuffer(keyInfo, keyInfo.Length);
+                var status = 0;
 
                 if (uctTrlContent != null)
                 {
-                    PKEGlueAddFile(
+                    status = PKEGlueAddFile(
                         handle,
                         string.Format(@"d_station/{0}_trl.p7s", ownNetworkNumber.ToString("X4")),
                         uctTrlContent,
@@ -90,9 +91,9 @@ namespace Lantevan.WinNcc.Directories
                         now);
                 }
 
-                if (uadTrlContent != null)
+                if (uadTrlContent != null && status == 0)
                 {
-                    PKEGlueAddFile(
+                    status = PKEGlueAddFile(
                         handle,
                         @"d_station/0000_trl.p7s",
                         uadTrlContent,
@@ -101,11 +102,22 @@ namespace Lantevan.WinNcc.Directories
                         now);
                 }
 
-                int bufferSize;
+                int bufferSize = 0;
 
                 // The first call passes a null buffer only to learn the required size, and the
                 // second call fills the array.
-                PKEGlueSerializeToBuffer(handle, IntPtr.Zero, out bufferSize);
+                if (status == 0)
+                {
+                    status = PKEGlueSerializeToBuffer(handle, IntPtr.Zero, out bufferSize);
+                }
+
+                // A non-zero status means a file was not added or the size is unknown: the package
+                // is not returned.
+                if (status != 0)
+                {
+                    PKEGlueCloseObject(handle);
+                    throw new InvalidOperationException(string.Format("pack_ke status {0}", status));
+                }
 
                 var keyInformationPackage = new byte[bufferSize];
 
@@ -114,12 +126,17 @@ namespace Lantevan.WinNcc.Directories
                 var pinnedArray = GCHandle.Alloc(keyInformationPackage, GCHandleType.Pinned);
                 var pointer = pinnedArray.AddrOfPinnedObject();
 
-                PKEGlueSerializeToBuffer(handle, pointer, out bufferSize);
+                status = PKEGlueSerializeToBuffer(handle, pointer, out bufferSize);
 
                 // The native object is closed before the pin is released. Both are needed to avoid
                 // leaking the handle or keeping the array pinned.
                 PKEGlueCloseObject(handle);
                 pinnedArray.Free();
+
+                if (status != 0)
+                {
+                    throw new InvalidOperationException(string.Format("pack_ke status {0}", status));
+                }
 
                 return keyInformationPackage;
             }
