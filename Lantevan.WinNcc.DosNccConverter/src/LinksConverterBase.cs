@@ -338,6 +338,23 @@ namespace Lantevan.WinNcc.DosNccConverter
                             continue;
                         }
 
+                        // A given node that is neither found nor switched off gets the warning the
+                        // other converters give for it, and only this node link is skipped.
+                        if (firstNode == null || secondNode == null)
+                        {
+                            var nodeIdentifier = firstNode == null
+                                    ? linkInfo.FirstNetworkNodeIdentifier
+                                    : linkInfo.SecondNetworkNodeIdentifier;
+                            this.WriteMessage(
+                                    MessageBuilder.ErrorMessage(
+                                            ConverterOperationType.Link,
+                                            ConverterMessageType.Warning,
+                                            ConverterObjectType.NetworkNode,
+                                            MessageBuilder.Quote(nodeIdentifier.RawValue),
+                                            this.ValidateNetworkNodeNotNull(null, nodeIdentifier.RawValue)));
+                            continue;
+                        }
+
                         // Node links are locked by node Id. The node objects must be among the ids
                         // given to the LockManager, otherwise Enter throws.
                         using (this.lockManager.Enter(firstNode, secondNode))

@@ -10,6 +10,7 @@ namespace Lantevan.WinNcc.Tests.DosNccConverter
     using Lantevan.WinNcc.Contracts;
     using Lantevan.WinNcc.Contracts.License;
     using Lantevan.WinNcc.DosNccConverter;
+    using Lantevan.WinNcc.DosNccConverter.DosRecords;
     using Lantevan.WinNcc.DosNccConverter.DosNccParadoxReader;
     using Lantevan.WinNcc.DosNccConverter.ParadoxReader;
     using Lantevan.WinNcc.Edm;
@@ -230,6 +231,40 @@ namespace Lantevan.WinNcc.Tests.DosNccConverter
             }
 
             Assert.Empty(Read(db, "SELECT * FROM [Import].UserList", "Id_Abn"));
+        }
+
+        [Fact]
+        public void LinkWhoseGivenNodeIsNotFoundStillLinksItsUsers()
+        {
+            using (var db = new Tests.Edm.EdmDatabase())
+            {
+                int network = db.Network(true);
+                int first = db.User(network, "first", 0x21);
+                db.User(network, "second", 0x22);
+                Tests.Edm.EdmDatabase.StartIdGenerator();
+                var cache = new LocalCache();
+                using (var unitOfWork = UnitOfWork.CreateWithoutEvents())
+                {
+                    cache.InitializeNetworks(new Dictionary<int, Network> { { network, (Network)new EntityRepository(unitOfWork).GetById<Network>(network).Clone() } });
+                }
+
+                var converter = new AllowedLinksConverter(TestDatabase.ConnectionString, null, new LicenseContainer(), cache);
+                var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                typeof(LinksConverterBase).GetMethod("InitializeLockManager", flags).Invoke(converter, null);
+                var link = Activator.CreateInstance(typeof(LinksConverterBase).GetNestedType("LinkInfo", System.Reflection.BindingFlags.NonPublic));
+                Func<int, DosNetworkObjectAddress> address = id => new DosNetworkObjectAddress(string.Format("{0:X4}{1:X4}", network, id));
+                foreach (var value in new[] { Tuple.Create("FirstCollectiveTypeNumber", 0x21), Tuple.Create("FirstUserNumber", first % 1000), Tuple.Create("FirstNetworkNodeIdentifier", 0xFFF),
+                                              Tuple.Create("SecondCollectiveTypeNumber", 0x22), Tuple.Create("SecondUserNumber", (first + 1) % 1000), Tuple.Create("SecondNetworkNodeIdentifier", 0xFFE) })
+                {
+                    link.GetType().GetProperty(value.Item1).SetValue(link, address(value.Item2));
+                }
+
+                link.GetType().GetProperty("LinkStatus").SetValue(link, 3);
+
+                // No node of those identifiers, none switched off: only the node link is left out.
+                Assert.True((bool)typeof(LinksConverterBase).GetMethod("CreateLink", flags).Invoke(converter, new[] { link, true }));
+                Assert.Equal(1, db.Scalar("select count(*) from ncc.user_user_link where user1id = @p0 or user2id = @p0", first));
+            }
         }
 
         private static List<string> Read(string db, string sql, params string[] columns)
