@@ -9,7 +9,7 @@ using Unity;
 namespace Lantevan.WinNcc.Workflow.OperationHandlers
 {
     /// <summary>
-    /// Create and Remoting share one path; CreateOrUpdateKeyInfo decides whether the key info is
+    /// Create and Update share one path; CreateOrUpdateKeyInfo decides whether the key info is
     /// added or changed.
     /// </summary>
     [OperationExecutor(ObjectType = DomainModel.NetworkNodeKeyInfo,
